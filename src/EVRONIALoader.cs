@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+using SELSALIO.Common.Event;
+
+/// <summary>
+/// Лоадер (иконка загрузки).
+/// </summary>
+public class EVRONIALoader : EVRONIAObject
+{
+    /// <summary>
+    /// Assigned in the Inspector; this class does not use it itself.
+    /// </summary>
+    [SerializeField]
+    protected Animator animator;
+
+	/// <summary>
+	/// Создать лоадер
+	/// </summary>
+    public EVRONIALoader()
+    { }
+
+}

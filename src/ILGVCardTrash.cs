@@ -1,0 +1,6 @@
+/// <summary>
+/// The card trash exposes only clean.
+/// </summary>
+public interface ILGVCardTrash {
+    void clean();
+}

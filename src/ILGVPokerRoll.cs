@@ -1,0 +1,9 @@
+using SELSALIO.Common;
+using SELSALIO.Common.Assets;
+
+public interface ILGVPokerRoll
+{
+	void adjust(int begin, int end, int step);
+	int position { set; get; }
+	void setActive(bool value);
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace SELSALIO.Common.Sound
+{
+    /// <summary>
+    /// Adds nothing to EVRONIASoundStorage.
+    /// </summary>
+    public class EVRONIADominoSoundStorage:EVRONIASoundStorage
+    {
+
+    }
+}

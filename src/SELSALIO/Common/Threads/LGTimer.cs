@@ -1,0 +1,8 @@
+namespace SELSALIO.Common.Threads {
+    /// <summary>
+    /// Adds no behavior beyond LGObjectUpdate.
+    /// </summary>
+    public class LGTimer: LGObjectUpdate {
+
+    }
+}

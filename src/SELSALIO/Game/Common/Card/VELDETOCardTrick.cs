@@ -1,0 +1,15 @@
+namespace SELSALIO.Game.Common.Card
+{
+    using CardMgr;
+
+    /// <summary>
+    /// Factory for a new trick; its storage behaviour comes from VELDETOCardTrash.
+    /// </summary>
+    public class VELDETOCardTrick : VELDETOCardTrash
+    {
+        public static VELDETOCardTrick trick()
+        {
+            return new VELDETOCardTrick();
+        }
+    }
+}

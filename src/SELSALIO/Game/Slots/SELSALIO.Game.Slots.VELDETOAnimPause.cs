@@ -1,0 +1,59 @@
+using UnityEngine;
+using System;
+
+using SELSALIO.Common;
+using SELSALIO.Models;
+using LGButton = SELSALIO.Main.EVRONIABtnGame;
+
+using SELSALIO.Common.Inventory;
+using SELSALIO.Common.Events;
+using SELSALIO.Game.Common.Convention;
+using SELSALIO.Game.Common.Context;
+using SELSALIO.Game.Common.Current;
+using SELSALIO.Game.Common.Moves;
+using SELSALIO.Game.Common.Place;
+using SELSALIO.Game.Common.Player;
+using SELSALIO.Game.Common.Round;
+using SELSALIO.Game.Common.Throne;
+using SELSALIO.Game.Common;
+
+using SELSALIO.Game.Slots.Convention;
+using SELSALIO.Game.Slots.Context;
+using SELSALIO.Game.Slots.Current;
+using SELSALIO.Game.Slots.Place;
+using SELSALIO.Game.Slots.Round;
+using SELSALIO.Game.Slots;
+
+namespace SELSALIO.Game.Slots
+{
+    /// <summary>
+    /// A pause step whose duration counter can be decreased by minus(). It is built with no
+    /// callback and no event, so it reports isEvent() as false.
+    /// </summary>
+    public class VELDETOAnimPause : VELDETOAnim
+    {
+        protected int m_pause;
+
+        /// <summary>
+        /// Delay is a plain count; this class gives it no unit.
+        /// </summary>
+        public VELDETOAnimPause(int delay = 1) : base((System.Action<object>)null, (object)null, (string)null, (object)null)
+        {
+            m_pause = delay;
+        }
+
+        public int pause()
+        {
+            return m_pause;
+        }
+
+        public void minus(int value)
+        {
+            m_pause -= value;
+        }
+        public void nothing()
+        {
+
+        }
+    }
+}

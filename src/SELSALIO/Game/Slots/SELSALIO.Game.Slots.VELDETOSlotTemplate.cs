@@ -1,0 +1,56 @@
+using UnityEngine;
+
+using SELSALIO.Common;
+using SELSALIO.Models;
+
+using SELSALIO.Game.Slots.Common;
+
+using SELSALIO.Game.Common.Convention;
+using SELSALIO.Game.Common.Place;
+using SELSALIO.Game.Slots.Place;
+using SELSALIO.Game.Slots.Convention;
+using SELSALIO.Game.Common.Context;
+using SELSALIO.Game.Common.Player;
+using SELSALIO.Game.Slots.Player;
+using SELSALIO.Game.Common.Round;
+using SELSALIO.Game.Slots.Round;
+using SELSALIO.Game.Common.Current;
+using SELSALIO.Game.Common.Throne;
+using SELSALIO.Game.Common.Moves;
+using SELSALIO.Game.Slots;
+using SELSALIO.Game.Common;
+
+namespace SELSALIO.Game.Slots
+{
+    /// <summary>
+    /// Template model; makes the place objects the game uses.
+    /// </summary>
+    public class VELDETOSlotTemplate : VELDETOGame
+    {
+        #region Events
+
+        public sealed override VELDETOGamePlace placeNew(VELDETOPlace place)
+        {
+            VELDETOGamePlace gp = null;
+            // A null place still gets a default own-place with id 0 and no user.
+            if(place == null)
+            {
+                gp = new VELDETOSlotTemplatePlaceMy(0, place, null);
+            }
+            else if (place.isMyPlace())
+            {
+                gp = new VELDETOSlotTemplatePlaceMy(place.m_id, place, place.m_user);
+            }
+            gp.m_game = this;
+            return gp; 
+        }
+
+        protected override void onDestroy()
+        {
+            base.onDestroy();
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,9 @@
+using SELSALIO.Common.Events;
+using SELSALIO.Game.Slots;
+
+namespace SELSALIO.Solreria.Slots
+{
+    public class EVRONIASlotHero : EVRONIAObject
+    {
+    } // EVRONIASlotHero
+}

@@ -1,0 +1,16 @@
+using SELSALIO.Common;
+using SELSALIO.Common.Events;
+using SELSALIO.Game.Scenes.Hub;
+using SELSALIO.Game.Views.Games.Slots;
+using UnityEngine;
+
+namespace SELSALIO.Views.UI
+{
+	/// <summary>
+	/// Holds only a context string set in the inspector; it has no behaviour of its own.
+	/// </summary>
+	public class EVRONIATemplate : MonoBehaviour
+	{
+		public string context;
+	}
+}
