@@ -1,14 +1,8 @@
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
-using LG.Network;
-using LGUI;
-using SELSALIO.Common.Signal;
 
 using UnityEngine;
 using UnityEngine.UI;
-using LGUI.Button;
-using LGUI.Controller;
 using TMPro;
 
 /// <summary>

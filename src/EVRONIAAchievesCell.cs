@@ -2,13 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
 
-using LG.Prefab.Prefonts;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Modals;
 
 /// <summary>
 /// Ячейка результата для текущей игры

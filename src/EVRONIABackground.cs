@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EVRONIA = LG.Entity.View;
 using VELDETO = SELSALIO.Models;
 
 /// <summary>

@@ -3,10 +3,8 @@ using UnityEngine.UI;
 
 using SELSALIO;
 using SELSALIO.Common;
-using LG.Event;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Config;
 
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Blackjack.Convention;

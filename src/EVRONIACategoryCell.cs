@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Vexe.Runtime.Extensions;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;

@@ -2,14 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Models;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.LGTK;
 
 using System;
 using SELSALIO.Common.Events;
 
 using SELSALIO.Common;
 
-using SimpleJSON;
 using SoftMasking;
 
 /// <summary>

@@ -266,7 +266,7 @@ public class EVRONIAContacts : EVRONIAObject
 		// Messages are sent through the contact service, not added here. The history cell appears
 		// when the service raises the event back.
 		m_input.caretPosition = m_input.text.Length;
-		LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text);
+		LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text, "");
 		LGApplication.app().contact().send(mes);
 		m_input.text = "";
 		m_input.OnDeselect(null);
@@ -283,7 +283,7 @@ public class EVRONIAContacts : EVRONIAObject
 			return;
 		}
 		m_input.caretPosition = m_input.text.Length;
-		LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text);
+		LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text, "");
 		LGApplication.app().contact().send(mes);
 		m_input.text = "";
 		m_input.OnDeselect(null);
@@ -803,7 +803,7 @@ public class EVRONIAContacts : EVRONIAObject
 			{
 				return '\0';
 			}
-			LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text);
+			LGContactMessage mes = LGContactMessage.message(m_userCurrent.ToString(), 12, "", VELDETOUser.lgMe(), m_userCurrent, m_input.text, "");
 			LGApplication.app().contact().send(mes);
 			m_input.text = "";
 			m_input.OnDeselect(null);

@@ -6,7 +6,6 @@ using SELSALIO.Common;
 
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Modules.Locale;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Common.Events;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Common.File;
 using SELSALIO.Models;
 

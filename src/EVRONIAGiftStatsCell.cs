@@ -5,9 +5,7 @@ using SELSALIO;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
 
-using LG.Prefab.Prefonts;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Modals;
 
 /// <summary>
 /// Результат

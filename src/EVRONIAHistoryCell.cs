@@ -7,9 +7,7 @@ using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
 
-using LG.Prefab.Prefonts;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Modals;
 
 /// <summary>
 /// Результат

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Common.Event;
 
 /// <summary>
 /// Лоадер (иконка загрузки).

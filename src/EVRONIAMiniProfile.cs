@@ -6,14 +6,12 @@ using SELSALIO.Config;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Services;
 using SELSALIO.Modules.Session;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using static SELSALIO.Modules.Navigator.EVRONIAModals;
 
 /// <summary>
 /// Profile screen: fills its fields from the session profile, lazily loads stats and history tabs,

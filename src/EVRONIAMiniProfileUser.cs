@@ -9,9 +9,8 @@ using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Modules.Chat;
-using SELSALIO.Modules.Text;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Prefab;
 
@@ -1801,7 +1800,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		// contact event comes back.
 		if (m_user.isNobody())
 		{
-			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user);
+			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
 			msg.m_relation = 3;
 			LGApplication.app().contact().send(msg);
 		}
@@ -1809,13 +1808,13 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		{
 			if (!m_user.isFriend())
 			{
-				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user);
+				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
 				msg.m_relation = 3;
 				LGApplication.app().contact().send(msg);
 			}
 			else
 			{
-				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user);
+				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
 				msg.m_relation = 2;
 				LGApplication.app().contact().send(msg);
 			}
@@ -1830,7 +1829,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 	{
 		if (m_user.isNobody())
 		{
-			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user);
+			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
 			msg.m_relation = 4;
 			LGApplication.app().contact().send(msg);
 		}
@@ -1838,13 +1837,13 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		{
 			if (!m_user.isEnemy())
 			{
-				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user);
+				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
 				msg.m_relation = 4;
 				LGApplication.app().contact().send(msg);
 			}
 			else
 			{
-				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user);
+				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
 				msg.m_relation = 2;
 				LGApplication.app().contact().send(msg);
 			}
@@ -1854,7 +1853,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 	public void onRemoveTouch()
 	{
 		// Sends the current relation so that exactly that relation is removed.
-		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.remrel, "", m_user);
+		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.remrel, "", m_user, "", "");
 		msg.m_relation = m_user.m_relation;
 		LGApplication.app().contact().send(msg);
 	}
@@ -1865,7 +1864,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		// closes the user-info modal.
 		if (m_user.isNobody())
 		{
-			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user);
+			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
 			msg.m_relation = 2;
 			LGApplication.app().contact().send(msg);
 		}
@@ -1875,7 +1874,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 
 	public void onBanTouch()
 	{
-		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.ingset, "", m_user);
+		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.ingset, "", m_user, "", "");
 		msg.m_ignore = true;
 		LGApplication.app().contact().send(msg);
 
@@ -1895,7 +1894,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 
 	public void onUnbanTouch()
 	{
-		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.uningset, "", m_user);
+		LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.uningset, "", m_user, "", "");
 		msg.m_ignore = false;
 		LGApplication.app().contact().send(msg);
 

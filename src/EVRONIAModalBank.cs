@@ -10,7 +10,6 @@ using SELSALIO.Modules.Chat;
 using SELSALIO.Modules.Modal;
 using System;
 using System.Collections.Generic;
-using SELSALIO.Modules.Marketing;
 
 
 

@@ -2,15 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using LGC = SELSALIO.Common;
 using LGE = SELSALIO.Common.Events;
-using LGCD = SELSALIO.Common.Debug;
-using LGCP = SELSALIO.Common.Platform;
-using LGMP = SELSALIO.Modules.Protocol;
-using LGMA = SELSALIO.Modules.Entity;
 using LGMN = SELSALIO.Modules.Navigator;
 using VELDETO = SELSALIO.Models;
-using LGU = LG.Loader.Unity;
 using LGMM = SELSALIO.Modules.Modal;
-using LGMD = SELSALIO.Modules.Description;
+using SELSALIO.Common.Photo;
 
 /// <summary>
 /// Profile window: one content view plus gift, award and photo lists, each built under its own

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Modules.Game;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Models;
 using SELSALIO.Modules.Session;

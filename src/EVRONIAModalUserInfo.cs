@@ -3,10 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Models;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Modules.Prefab;
+using SELSALIO.Common.Photo;
 
 /// <summary>
 /// Modal that shows one user's profile, gifts, awards and photos, with stat and history views drawn

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Config;
-using SELSALIO.Game.Basics;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Model;
 using SELSALIO.Game.Nardi;
 using SELSALIO.Game.Nardi.Convention;
 using UnityEngine;

@@ -1,16 +1,12 @@
 using System;
-using SELSALIO.Common.Config;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using SELSALIO.Common.Model;
 using SELSALIO.Common;
-using SELSALIO.Game.Basics;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Nardi;
 using SELSALIO.Game.Nardi.Convention;
 using UnityEngine.Events;
-using SELSALIO.Game.Common.Adapter;
 
 /// <summary>
 /// New-game panel with colour, colour change, dave, type and win-count choices. There is no mars

@@ -4,8 +4,6 @@ using SELSALIO.Models;
 using SELSALIO.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using LG.Network;
-using SELSALIO.Common.Signal;
 using SELSALIO.Game.Common.Convention;
 using TMPro;
 using SELSALIO.Game.Nardi.Convention;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using SELSALIO;
 using SELSALIO.Common;
-using SELSALIO.Common.Mvc;
 using SELSALIO.Models;
 using SELSALIO.Modules.News;
-using SELSALIO.Services.Logon;
 using UnityEngine;
 using UnityEngine.UI;
 

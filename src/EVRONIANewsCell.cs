@@ -1,12 +1,7 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Mvc;
 using SELSALIO.Models;
-using SELSALIO.Modules.Download;
-using SELSALIO.Modules.Flash;
-using SELSALIO.Modules.Lobby;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 

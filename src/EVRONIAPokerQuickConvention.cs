@@ -5,8 +5,6 @@ using SELSALIO.Models;
 using SELSALIO.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using LG.Network;
-using SELSALIO.Common.Signal;
 using TMPro;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Poker.Convention;

@@ -2,10 +2,8 @@ using SELSALIO.Models;
 using SELSALIO.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using LGUI;
 using TMPro;
 
-using SELSALIO.Common.Signal;
 using SELSALIO.Game.Common.Card;
 
 /// <summary>

@@ -3,8 +3,6 @@ using SELSALIO.Models;
 using SELSALIO.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using LG.Network;
-using SELSALIO.Common.Signal;
 using TMPro;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Card;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Config;
 using SELSALIO.Modules.Prefab;
 

@@ -1,8 +1,5 @@
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Modules.Navigation;
-using SELSALIO.Modules.CommonFrames;
-using SELSALIO.Modules.Embedded;
 using SELSALIO.Modules.Prefab;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,11 +3,8 @@ using SELSALIO.Common;
 using UnityEngine;
 using UnityEngine.UI;
 
-using SELSALIO.Modules.Navigation;
 
-using SELSALIO.Modules.CommonFrames;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Embedded;
 using System.Collections.Concurrent;
 
 /// <summary>

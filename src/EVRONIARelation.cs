@@ -1,6 +1,5 @@
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Common.Events;
 
 /// <summary>

@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Ookii.Dialogs;
 
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Game;
 
 using SELSALIO.Game.Roulette.Convention;
 

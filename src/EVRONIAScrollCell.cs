@@ -1,5 +1,4 @@
 using UnityEngine;
-using SELSALIO.Common.Event;
 
 /// <summary>
 /// A list row created lazily by EVRONIAScrollCellHolder; the holder passes in the data, the list and

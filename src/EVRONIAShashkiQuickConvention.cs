@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Ookii.Dialogs;
 
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Game;
 
 using SELSALIO.Game.Shashki.Convention;
 

@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO;
-using LG.Event;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Config;
 
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Billiards.Convention;

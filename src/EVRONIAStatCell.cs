@@ -2,16 +2,11 @@ using System;
 using SELSALIO.Common;
 using SELSALIO.Common.Media;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Storages;
-using LG.Config;
-using SELSALIO.Modules.Scroller;
-using SELSALIO.Modules.List;
-using SELSALIO.Modules.ScrollRect;
+using SELSALIO.Config;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Models;
-using LG.Protocols.Http;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,10 +6,6 @@ using SELSALIO.Models;
 using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Platform;
-using SELSALIO.Common.Downloader;
-using SELSALIO.Models.Logon;
-using SELSALIO.Logics.Downloader;
 
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Modules.Navigator;
@@ -480,7 +476,7 @@ public class EVRONIAToolBarLobby : EVRONIAToolBarBase {
     }
 
     void OnEnable() {
-        LGLogon logon = LGApplication.app().session();
+        SELSALIO.Modules.Session.LGSession logon = LGApplication.app().session();
         // When not logged on, only the child components are disabled, so their GameObjects stay
         // visible. No events are subscribed, so nothing updates until the toolbar is enabled again
         // after logon.

@@ -1,6 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Models;
 using System;

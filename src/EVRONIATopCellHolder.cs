@@ -5,7 +5,6 @@ using SELSALIO.Models;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using static SELSALIO.LGApi.LGApiEvent;
 
 public class EVRONIATopCellHolder : EVRONIAScrollCellHolder {
 	public EVRONIATopCell.OnButtonPressDelegate OnButtonPress;

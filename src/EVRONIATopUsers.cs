@@ -218,14 +218,14 @@ public class EVRONIATopUsers : EVRONIAObject, ILGVTop
     public void onUserShortPress(VELDETOUser user)
     {
         EVRONIAObject cell = m_topUserCellPrefab[0];
-        LGSceneBase scene = cell.GetComponent<EVRONIAUser>().m_userInfoScreen;
+        EVRONIASceneBase scene = cell.GetComponent<EVRONIAUser>().m_userInfoScreen;
         LGApplication.app().navigator().gotoScene(scene, user);
     }
 
     public void onUserLongPress(VELDETOUser user)
     {
         EVRONIAObject cell = m_topUserCellPrefab[0];
-        LGSceneBase scene = cell.GetComponent<EVRONIAUser>().m_userInfoScreen;
+        EVRONIASceneBase scene = cell.GetComponent<EVRONIAUser>().m_userInfoScreen;
         LGApplication.app().navigator().gotoScene(scene, user);
     }
 

@@ -1,8 +1,7 @@
 using SELSALIO.Common;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Models;
 using SELSALIO.Modules.Storage;
-using SELSALIO.Modules.Timer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

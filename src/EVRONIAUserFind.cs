@@ -6,9 +6,7 @@ using UnityEngine.UI;
 using TMPro;
 
 using SELSALIO.Common;
-using SELSALIO.Common.UI;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Views;
 
 using SELSALIO.Models;
 

@@ -4,9 +4,6 @@ using TMPro;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
-using SELSALIO.Common.Resource;
-using SELSALIO.Common.Views;
 
 using SELSALIO.Models;
 

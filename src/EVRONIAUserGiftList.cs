@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
-using SELSALIO.Common.Views;
 
 using SELSALIO.Models;
 

@@ -1,5 +1,4 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Assets;
 
 public interface ILGVPokerRoll
 {

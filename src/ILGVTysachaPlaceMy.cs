@@ -1,6 +1,5 @@
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Assets;
 
 public interface ILGVTysachaPlaceMy : ILGVGamePlaceMy
 {

@@ -2,21 +2,14 @@ using System.Collections.Generic;
 using System;
 using SoftMasking;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Modules.Image;
-using LG.Session;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Modules.Prefab;
-using LG.Convention;
-using SELSALIO.Modules.LGTK;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Session;
-using SELSALIO.Common.Pass;
 using SELSALIO.Modules.Navigator;
-using static SELSALIO.Modules.Session.LGSession;
 
 /// <summary>
 /// Lobby scene for one category. It lays out a fixed grid of tiles for subcategories, rooms and
@@ -94,6 +87,14 @@ public class LGSCategory : EVRONIASceneBase
         }
 
         return cell;
+	}
+
+	// The grid sizes this holder as one of its cells.
+	protected RectTransform CreateChildrenGameObject(RectTransform parent)
+	{
+        RectTransform child = new GameObject("cell", typeof(RectTransform)).GetComponent<RectTransform>();
+        child.SetParent(parent, false);
+        return child;
 	}
 	
 
@@ -501,7 +502,7 @@ public class LGSCategory : EVRONIASceneBase
                 }
                 if (LGConfig.isIncludedGame(category.m_path))
                 {
-                    m_navigator.gotoScene("LGSGame", new VELDETOTable(category.m_path, 1));
+                    m_navigator.gotoScene("LGSGame", new VELDETOTable(category.m_path, 1, 0));
                 }
                 else
                 if (LGApplication.app().assets().hasAvailableAsset(category.m_path, "game"))
@@ -560,7 +561,7 @@ public class LGSCategory : EVRONIASceneBase
                 }
                 if (LGConfig.isIncludedGame(room.m_handle))
                 {
-                    m_navigator.gotoScene("LGSGame", new VELDETOTable(room.m_handle, 1));
+                    m_navigator.gotoScene("LGSGame", new VELDETOTable(room.m_handle, 1, 0));
                 }
                 else
                 if (LGApplication.app().assets().hasAvailableAsset(room.m_handle, "game"))
@@ -608,7 +609,7 @@ public class LGSCategory : EVRONIASceneBase
         }
         else
         {
-            m_navigator.gotoScene("LGSGame", new VELDETOTable(m_downloadRoom.m_handle, 1));
+            m_navigator.gotoScene("LGSGame", new VELDETOTable(m_downloadRoom.m_handle, 1, 0));
         }
     }
 
@@ -661,7 +662,7 @@ public class LGSCategory : EVRONIASceneBase
             }
             if (LGConfig.isIncludedGame(room.m_handle))
             {
-                VELDETOTable gtable = new VELDETOTable(room.m_handle, room.m_id);
+                VELDETOTable gtable = new VELDETOTable(room.m_handle, room.m_id, 0);
                 gtable.m_convention.m_xml = new LGData(convention);
                 LGGameDescription descr = PeltaTiatorage.getGameDescription( room.m_handle );
                 m_quickView = descr.GameQuickConventionView.instantiate<EVRONIAObject>( EVRONIARoot.current.ModalPlace );

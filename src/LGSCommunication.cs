@@ -4,22 +4,12 @@ using UnityEngine;
 
 
 using BestHTTP;
-using VoxelBusters.NativePlugins;
-using VoxelBusters.Utility;
 using TMPro;
 using UnityEngine.UI;
 
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Avatar;
-using SELSALIO.Modules.LiveTV;
-using SELSALIO.Modules.MediaPlayer;
-using SELSALIO.Modules.VideoV2;
-using SELSALIO.Modules.Friends;
-using SELSALIO.Modules.Localization;
 using SELSALIO.Models;
-using LG.Sync;
-using LG.External.Android;
 
 //*************************************************************************
 public class LGSCommunication : EVRONIASceneBase

@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Components;
 
 /// <summary>
 /// Entry scene that lists the sign-in choices and, on first open, jumps straight to the last-used

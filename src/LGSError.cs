@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Components;
 
 /// <summary>
 /// Shows a recoverable error. The context may be a localization key string, an Int32 or Int64 code,

@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Components;
 
 /// <summary>
 /// Fatal error screen with no back button; Close is shown only when the navigator has a scene to

@@ -1,14 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Components;
 using SELSALIO.Models;
-using LG.SQLDatabase;
 
 /// <summary>
 /// Hosts a game table. It forwards navbar buttons and lifecycle and connection events to the game

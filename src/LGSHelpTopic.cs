@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Components;
 
 /// <summary>
 /// Help topic list with an inline viewer. Its m_help is read by LGSHelp through prevScene().

@@ -2,13 +2,8 @@ using System.Collections.Generic;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Mvc;
 using SELSALIO.Models;
-using SELSALIO.Modules.Download;
-using SELSALIO.Modules.Flash;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Sound;
-using SELSALIO.Services.Logon;
 using UnityEngine;
 
 /// <summary>

@@ -1,10 +1,7 @@
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Mvc;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Sound;
-using SELSALIO.Services.Logon;
 using UnityEngine;
 using UnityEngine.UI;
 

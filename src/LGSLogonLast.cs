@@ -1,6 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Net;
 using SELSALIO.Modules.Navigator;
 using TMPro;
 using UnityEngine;

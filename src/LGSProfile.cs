@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using SELSALIO.Common.Photo;
 
 /// <summary>
 /// Profile scene for the local player. The scene-level tabs are profile, gift, award and photo;

@@ -1,8 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Mvc;
 using SELSALIO.Models;
-using SELSALIO.Modules.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -108,7 +108,7 @@ public class LGSRegister : SELSALIO.Modules.Navigator.EVRONIASceneBase
     }
     public void onRegisterButtonPress()
     {
-        SELSALIO.Common.LGApplication.app().session().registrationCallerios(Login.text, Password.text, null);
+        SELSALIO.Common.LGApplication.app().session().registrationGalvira(Login.text, Password.text, null);
         // Back is locked while registration is pending; no handler shown here unlocks it on
         // failure.
         this.disableBackButton();

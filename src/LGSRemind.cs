@@ -2,14 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using SELSALIO.Common.Library;
 
 using LGC = SELSALIO.Common;
 using LGCE = SELSALIO.Common.Events;
-using LGE = SELSALIO.Common.Entity;
 
 using VELDETO = SELSALIO.Models;
-using LGU = LG.Loader.Unity;
 
 
 /// <summary>

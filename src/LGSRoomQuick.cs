@@ -1,6 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using LG.Config;
+using SELSALIO.Config;
 using SELSALIO.Game;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Prefab;
@@ -370,7 +370,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
                 data.nodeAdd("room");
                 data.attrAdd("room.currency", "all");
                 data.attrAdd("room.type", "all");
-                LGApplication.app().session().sendServer("/lobby/lobby_return", data);
+                LGApplication.app().session().sendServer("/lobby/lobby_return", data, null, null);
 
                 string[] backScenesNames = new string[] { "LGSLobby", "LGSQuick" };
                 m_navigator.scenePopTo(backScenesNames);
@@ -650,7 +650,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
         data.attrAddInt("room.id", m_room.m_id);
         data.attrAdd("room.handle", m_room.m_handle);
         data.attrAdd("room.return", "1");
-        LGApplication.app().session().sendServer("/lobby/room_leave", data);
+        LGApplication.app().session().sendServer("/lobby/room_leave", data, null, null);
 
         m_isInRoomYet = false;
     }

@@ -7,7 +7,6 @@ using SELSALIO.Models;
 using SELSALIO.Game;
 
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Popup;
 using SELSALIO.Modules.Session;
 using SELSALIO.Modules.Prefab;
 using UnityEngine.UI;
@@ -236,7 +235,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 
         // In the lobby the whole room's stream is followed and filtered by table id; inside a game
         // only this table's path is followed.
-        if (!navigator().isGame())
+        if (!LGApplication.app().navigator().isGame())
         {
             eventRoomUpdate = "/" + m_table.m_handle + "/" + m_table.m_room + "/room_update";
 
@@ -279,7 +278,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
         // scene would not give.
         string eventRoomUpdate = "";
 
-        if (!navigator().isGame())
+        if (!LGApplication.app().navigator().isGame())
         {
             eventRoomUpdate = "/" + m_table.m_handle + "/" + m_table.m_room + "/room_update";
 
@@ -450,14 +449,14 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 		if (m_table.m_id == 0) return;
 
         // Inside a game both actions only show their locked buttons.
-        if (navigator().isGame())
+        if (LGApplication.app().navigator().isGame())
         {
             if (WatchLockButton) WatchLockButton.SetActive(true);
             if (JoinLockButton) JoinLockButton.SetActive(true);
             return;
         }
 
-        long mybalance = session().balance();
+        long mybalance = LGApplication.app().session().balance();
 
         if (!m_table.m_private)
         {
@@ -820,7 +819,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 			imCell.setUser(m_table.player(i), false);
 		}
 
-        long mybalance = session().balance();
+        long mybalance = LGApplication.app().session().balance();
 
         if (playersCell.Button != null)
         {

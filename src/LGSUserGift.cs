@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO.Common;
-using SELSALIO.Common.UI;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
 

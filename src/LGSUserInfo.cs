@@ -5,6 +5,7 @@ using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
+using SELSALIO.Common.Photo;
 
 /// <summary>
 /// Окно профайла

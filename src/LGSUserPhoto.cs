@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
-using LG.Protocols.Http;
-using LG.Config;
-using SELSALIO.Common.Storages;
+using SELSALIO.Config;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Scroller;
-using SELSALIO.Modules.List;
-using SELSALIO.Modules.ScrollRect;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Common.Media;
 using SELSALIO.Modules.Modal;
 using UnityEngine;
 using UnityEngine.UI;
+using SELSALIO.Common.Photo;
 
 /// <summary>
 /// Photo album scene for one user. m_PhotoPlaces must stay index-aligned with m_user.m_photoList,

@@ -2,7 +2,6 @@ using SELSALIO.Common;
 using SELSALIO.Common.Photo;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
-using SimpleJSON;
 using UnityEngine;
 
 

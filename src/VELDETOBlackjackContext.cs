@@ -3,7 +3,6 @@ using UnityEngine;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Config;
 
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Context;

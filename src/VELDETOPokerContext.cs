@@ -1,11 +1,7 @@
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Game.Common.Context;
 using UnityEngine;
-using SELSALIO.Game.Common.Type;
-using SELSALIO.Game.Common.Status;
-using LG.Rule.Poker;
 
 /// <summary>
 /// Poker table context; keeps the poker subtree of the table data.

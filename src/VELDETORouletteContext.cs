@@ -1,11 +1,7 @@
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Event;
 using SELSALIO.Game.Common.Context;
 using UnityEngine;
-using SELSALIO.Game.Common.Type;
-using SELSALIO.Game.Common.Status;
-using LG.Network;
 
 /// <summary>
 /// Roulette table context; keeps the roulette subtree of the table data.

@@ -4,7 +4,6 @@ using UnityEngine;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Roulette;
 using SELSALIO.Game.Roulette.Place;
-using SELSALIO.Game.Roulette.Model;
 
 /// <summary>
 /// Roulette seat model holding the current and last-round bet and win for one player.

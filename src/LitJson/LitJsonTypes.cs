@@ -12,15 +12,10 @@ namespace LitJson
         Value
     }
 
-    /// <summary>
-    /// Internal and public forms of each delegate coexist: the generic ones are typed for callers,
-    /// while the non-generic ones take object.
-    /// </summary>
+    // The package declares these internal; its public generic delegates come from the package.
     internal delegate void ExporterFunc(object obj, JsonWriter writer);
-    public delegate void ExporterFunc<T>(T obj, JsonWriter writer);
 
     internal delegate object ImporterFunc(object input);
-    public delegate TValue ImporterFunc<TJson, TValue>(TJson input);
 
     internal struct PropertyMetadata
     {
@@ -28,6 +23,4 @@ namespace LitJson
         public bool IsField;
         public Type Type;
     }
-
-    public delegate IJsonWrapper WrapperFactory();
 }

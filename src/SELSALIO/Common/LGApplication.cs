@@ -5,7 +5,6 @@ using SELSALIO.Common.File;
 using SELSALIO.Common.Asset;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Threads;
-using SELSALIO.Common.Renderer;
 using SELSALIO.Config;
 
 namespace SELSALIO.Common
@@ -1461,7 +1460,7 @@ namespace SELSALIO.Common
 
         public void close()
         {
-            m_state.pathFail();
+            m_state.pathFail(0);
             m_state.pathBegin(m_ptClose);
         }
 

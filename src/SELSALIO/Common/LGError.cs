@@ -5,6 +5,7 @@ namespace SELSALIO.Common {
     /// </summary>
     public class LGError: VELDETOObject {
         public const long  errorNone							= 0;
+        public const long  None								= errorNone;
         public const long  errorUnknown							= 1;
 
         public const long  errorSessionConnection				= 10001;

@@ -379,7 +379,7 @@ namespace SELSALIO.Game
             m_myPlace = 0;
             m_convention = null;
 
-            create(true, true);
+            create();
         }
 
         /// <summary>

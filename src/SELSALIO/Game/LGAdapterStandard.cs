@@ -391,7 +391,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
     
     private bool isDistributedGame()
     {
-        return m_game is ILGGameDistributed;
+        return m_game is ILGGameDistributed1;
     }
 
     /// <summary>
@@ -1384,7 +1384,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
                 place.reduceCurrentTurnTimer(now);
                 if (isDistributedGame())
                 {
-                    ILGGameDistributed game = m_game as ILGGameDistributed;
+                    ILGGameDistributed1 game = m_game as ILGGameDistributed1;
                     // The game is told the turn time is up on every tick while the turn timer
                     // stays at zero, not just once. Only the game timer reaching zero stops the
                     // place from running.
@@ -2311,7 +2311,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             {
                 m_adapterMachine.delState(state_adapter_round_offer);
                 m_adapterMachine.delState(state_adapter_round_accept);
-                ILGGameCentralized game = m_game as ILGGameCentralized;
+                ILGGameCentralized1 game = m_game as ILGGameCentralized1;
                 if (game != null)
                     game.rootRoundBegin(new LGError(9100002), null);
             }
@@ -2555,7 +2555,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         if (req.isError())
         {
             logMsg("<color=red><b>receiveMsgSaveRecoverData</b></color> ERROR - " + req.error());
-            ILGGameDistributed game = m_game as ILGGameDistributed;
+            ILGGameDistributed1 game = m_game as ILGGameDistributed1;
             if (game != null)
                 game.rootSaveRecoverData(new LGError(req.error()), 0); 
             
@@ -2573,7 +2573,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         logMsg("<color=green><b>receiveCmdSaveRecoverData</b></color> " + ev.toPrettyString());
         
         LGData data = ev.node("data");
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         if (game != null)
             game.rootSaveRecoverData(null, data.attrInt("id"));   
     }
@@ -2602,7 +2602,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_load_recover_data); 
         m_adapterMachine.delState(state_adapter_load_recover_data);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -2657,7 +2657,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         if (req.isError())
         {
             logMsg("<color=red><b>receiveMsgGame</b></color> ERROR - " + req.error());
-            ILGGameDistributed game = m_game as ILGGameDistributed;
+            ILGGameDistributed1 game = m_game as ILGGameDistributed1;
             if (game != null)
                 game.rootReceive(new LGError(req.error()), null); 
             
@@ -2675,7 +2675,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         logMsg("<color=green><b>receiveCmdGame</b></color> " + ev.toPrettyString());
         
         LGData data = ev.node("data");
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         if (game != null)
             game.rootReceive(null, data.node(0));   
      }
@@ -2710,7 +2710,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_random);
         m_adapterMachine.delState(state_adapter_random);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -2751,7 +2751,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_shuffle); 
         m_adapterMachine.delState(state_adapter_shuffle);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -2788,7 +2788,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_voting); 
         m_adapterMachine.delState(state_adapter_voting);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         // The server can also report a failure as an error node inside a normal reply, so both
         // forms count as a rejection.
@@ -2869,7 +2869,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         // back to the server unchanged.
         m_votingSubject = data.attrStr("subject").ToLower();
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (game == null)
         {
@@ -2944,7 +2944,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -2974,7 +2974,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(id);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (game != null)
             game.rootVotingAccept(null, place_for_data);     
@@ -3008,7 +3008,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -3037,7 +3037,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(id);
 
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (game != null)
             game.rootVotingDecline(null, place_for_data);     
@@ -3056,7 +3056,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         m_adapterMachine.delState(state_adapter_voting_in_progress);
     
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         if (data == null || game == null)
         {
             game.rootVotingClose(0);     
@@ -3091,7 +3091,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         m_adapterMachine.delState(state_adapter_voting_in_progress);
         
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         
         if (req.isError())
         {
@@ -3118,7 +3118,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
              
         m_adapterMachine.delState(state_adapter_voting_in_progress);
     
-        ILGGameDistributed game = m_game as ILGGameDistributed;
+        ILGGameDistributed1 game = m_game as ILGGameDistributed1;
         if (game != null)
             game.rootVotingDrop(null);     
     }
@@ -3138,7 +3138,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.delState(state_adapter_round_end);
         m_adapterMachine.addState(state_adapter_round_offer);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootRoundOffer();     
     }
@@ -3172,7 +3172,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
                 m_adapterMachine.delState(state_adapter_round_accept);
                 VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
                 
-                ILGGameCentralized game = m_game as ILGGameCentralized;
+                ILGGameCentralized1 game = m_game as ILGGameCentralized1;
                 if (game != null)
                     game.rootRoundAccept(new LGError(req.error()), place_for_data); 
             }
@@ -3196,7 +3196,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(id);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootRoundAccept(null, place_for_data);     
      }
@@ -3226,7 +3226,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             m_adapterMachine.goToState(state_adapter_error);
             VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
             
-            ILGGameCentralized game = m_game as ILGGameCentralized;
+            ILGGameCentralized1 game = m_game as ILGGameCentralized1;
             if (game != null)
                 game.rootRoundDecline(new LGError(req.error()), place_for_data);    
             
@@ -3253,7 +3253,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         // request, because the round will not start.
         m_adapterMachine.goToStateWithoutAction(state_adapter_round_decline);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootRoundDecline(null, place_for_data);   
     }
@@ -3286,7 +3286,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         m_table.m_gameNode = ev.node("game");
 
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootRoundBegin(null, m_table.toXmlFull());  
      }
@@ -3316,7 +3316,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         LGData data = new LGData("data");
         data.nodeAdd(m_table.toXml());
 
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootRoundEnd(data);
      }
@@ -3340,7 +3340,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             VELDETOPlace place = turnOfferForUserWithData(user);
 
             logMsg("<color=green><b>receiveCmdTurnOffer</b></color> place = " + place.m_id);
-            ILGGameCentralized game = m_game as ILGGameCentralized;
+            ILGGameCentralized1 game = m_game as ILGGameCentralized1;
             if (game != null)
                 game.rootTurnOffer(ev, place);   
         }
@@ -3362,7 +3362,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
                 pidsString += place.m_id;
             }
             logMsg("<color=green><b>receiveCmdTurnOffer</b></color> places = " + pidsString);
-            ILGGameCentralized game = m_game as ILGGameCentralized;
+            ILGGameCentralized1 game = m_game as ILGGameCentralized1;
             if (game != null)
                 game.rootTurnOffers(ev, places);
         }
@@ -3403,7 +3403,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             m_adapterMachine.delState(state_adapter_turn_offer);
         }
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         if (game != null)
             game.rootTurnOfferCancel(null, place);          
     }
@@ -3435,7 +3435,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             logMsg("<color=red><b>receiveMsgTurnMake</b></color> ERROR - " + req.error());
             
             VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
-            ILGGameCentralized game = m_game as ILGGameCentralized;
+            ILGGameCentralized1 game = m_game as ILGGameCentralized1;
             if (game != null)
                 game.rootTurnMake(new LGError(req.error()), null, place_for_data); 
             return;
@@ -3477,7 +3477,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         LGData data = m_table.toXml();
         data.nameSet("data");
         logMsg("<color=green><b>receiveCmdTurnMake</b></color> place = " + ((place != null) ? place.m_id.ToString() : ""));
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
 
         if (game != null)
         {
@@ -3510,7 +3510,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_voting);
         m_adapterMachine.delState(state_adapter_voting);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         
         if (e.isError())
         {
@@ -3551,7 +3551,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_voting);
         m_adapterMachine.delState(state_adapter_voting);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
         
@@ -3587,7 +3587,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         // and gameVotingDecline pass their guards.
         m_adapterMachine.addState(state_adapter_voting_in_progress);
         m_votingSubject = "draw";
-        (m_game as ILGGameCentralized).rootDrawOffer(null, place_for_data); 
+        (m_game as ILGGameCentralized1).rootDrawOffer(null, place_for_data); 
      }
 
 
@@ -3613,7 +3613,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_voting);
         m_adapterMachine.delState(state_adapter_voting);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
         
@@ -3646,7 +3646,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(id);
         
         m_adapterMachine.addState(state_adapter_voting_in_progress);
-        (m_game as ILGGameCentralized).rootDrawAccept(null, place_for_data);   
+        (m_game as ILGGameCentralized1).rootDrawAccept(null, place_for_data);   
     }
     //---- receiveCmdDrawDecline ----------------------------------------------
 
@@ -3670,7 +3670,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_adapterMachine.doStepForState(state_adapter_voting);
         m_adapterMachine.delState(state_adapter_voting);
         
-        ILGGameCentralized game = m_game as ILGGameCentralized;
+        ILGGameCentralized1 game = m_game as ILGGameCentralized1;
         
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(m_selfId);
         
@@ -3703,7 +3703,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         VELDETOPlace place_for_data = m_table.lastPlaceForPlayerWithId(id);
         
         m_adapterMachine.addState(state_adapter_voting_in_progress);
-        (m_game as ILGGameCentralized).rootDrawDecline(null, place_for_data);  
+        (m_game as ILGGameCentralized1).rootDrawDecline(null, place_for_data);  
     }
 
     //---- sendFinishRequest ----------------------

@@ -1,19 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SELSALIO.Gadget.Logs;
 using SELSALIO.Common;
 using SELSALIO.Common.Sockets;
-using SELSALIO.Common.Files;
-using SELSALIO.Common.Texts;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Resources;
-using SELSALIO.Common.Resources.Assets;
-using SELSALIO.Gadget.Screen;
-using SELSALIO.Game.Bank;
-using SELSALIO.Game.Slot.Features.Ears;
-using SELSALIO.Game.Win;
-using SELSALIO.Game.Dialog.MsgBox;
 using SELSALIO.Modules.Session;
 
 namespace SELSALIO.Game

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Sockets;
-using SELSALIO.Common.Encoder;
 using SELSALIO.Common.Events;
 
 namespace SELSALIO.Game

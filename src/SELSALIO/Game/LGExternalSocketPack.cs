@@ -2,11 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Formats;
 using SELSALIO.Common.Sockets;
-using SELSALIO.Common.Texts;
-using SELSALIO.Common.Files;
-using SELSALIO.Common.Encoder;
 using SELSALIO.Common.Events;
 
 namespace SELSALIO.Game

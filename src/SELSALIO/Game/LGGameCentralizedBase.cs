@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Models;
 using SELSALIO.Game.Common.Place;

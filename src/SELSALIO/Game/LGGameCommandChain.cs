@@ -3,10 +3,7 @@ using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Data;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.State;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Models;
 

@@ -1,17 +1,11 @@
 using SELSALIO.Common;
 using SELSALIO.Config;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.OptionBar;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Modules;
-using SELSALIO.Protocol;
 using SELSALIO.Models;
-using SELSALIO.Algorithms;
-using SELSALIO.Game.Common.Gesture;
 using SELSALIO.Game.Common;
-using SELSALIO.Client;
-using SELSALIO.Game.Common.Users;
 using SELSALIO.Modules.Prefab;
 
 using System.Collections;

@@ -2,7 +2,6 @@ using SELSALIO.Common;
 using SELSALIO.Config;
 using SELSALIO.Models;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Utils;
 
 namespace SELSALIO.Game
 {

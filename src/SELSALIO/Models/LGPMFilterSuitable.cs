@@ -38,7 +38,7 @@ namespace SELSALIO.Models
                 return true;
             }
             // Only m_placeFree decides the result; the balance read here is not used in it.
-            int yourBalance = LGApplication.app().session().balance();
+            long yourBalance = LGApplication.app().session().balance();
             return (table.m_placeFree > 0);
         }
     }

@@ -1,7 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Storage;
-using SELSALIO.Secure;
 
 namespace SELSALIO.Models
 {

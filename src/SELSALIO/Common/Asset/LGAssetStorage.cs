@@ -5,10 +5,8 @@ using UnityEngine.Networking;
 
 using System.Collections;
 using System.Collections.Generic;
-using SELSALIO.Common.Cs;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
-using SELSALIO.Common.Const;
 
 namespace SELSALIO.Common.Asset
 {

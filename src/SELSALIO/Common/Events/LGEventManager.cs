@@ -615,7 +615,7 @@ namespace SELSALIO.Common.Events
 			// Executa todos os callback de evento
 			for(int i=0; i< lt_copy.Count; i++)
 			{
-				((LGCallback)lt_copy[i]).execute(e.m_name, e);
+				((LGCallback)lt_copy[i]).execute(e.m_name, e, false);
 			}
 			return e;
 		}

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Ookii.Dialogs;
 using UnityEngine.UI;
 
 using SELSALIO.Common.Events;

@@ -2,9 +2,6 @@ using UnityEngine;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Modal;
-using SELSALIO.Modules.Navigation;
-using SELSALIO.Modules.Navigation.Data;
-using SELSALIO.Common.Debugger;
 
 namespace SELSALIO.Common.Modal {
     public class EVRONIAGameChat : SELSALIO.Modules.Modal.EVRONIAModal {

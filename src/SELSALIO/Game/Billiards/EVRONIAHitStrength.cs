@@ -1,6 +1,5 @@
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.IO;
 using SELSALIO.Common.Events;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ namespace SELSALIO.Game.Billiards {
 		
 	using SELSALIO.Common;
 	using SELSALIO.Common.Events;
-	using SELSALIO.Game.Turnier;
 	using SELSALIO.Game.Billiards.Place;
 
 

@@ -1,6 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Extensions;
 using UnityEngine;
 
 namespace SELSALIO.Game.Billiards

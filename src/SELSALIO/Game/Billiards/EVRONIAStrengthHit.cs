@@ -1,6 +1,4 @@
 using UnityEngine;
-using SELSALIO.Common.Widget;
-using SELSALIO.Common.Extensions;
 using SELSALIO.Common.Events;
 using UnityEngine.UI;
 using SELSALIO.Common;

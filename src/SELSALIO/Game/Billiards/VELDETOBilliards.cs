@@ -1,7 +1,6 @@
 using UnityEngine;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Models;
-using SELSALIO.Game.Common.Round;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Context;

@@ -8,13 +8,7 @@ using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Network.Transport;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.User;
-using SELSALIO.Game.Common.Chips;
-using SELSALIO.Game.Common.Bet;
-using SELSALIO.Game.Common.Combination;
-using SELSALIO.Game.Common.WordMeanings;
 using SELSALIO.Game.Blackjack;
 
 namespace SELSALIO.Game.Blackjack

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SELSALIO.Common.Networking;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using System;
 using UnityEngine.UI;
 using SELSALIO.Game.Blackjack.Convention;
-using SELSALIO.Common.Networking.Data;
 using SELSALIO.Game.Blackjack.Common;
 
 namespace SELSALIO.Game.Blackjack {

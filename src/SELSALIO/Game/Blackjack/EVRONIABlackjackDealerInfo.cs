@@ -1,5 +1,4 @@
 using UnityEngine;
-using SELSALIO.Common.Networking;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using System;

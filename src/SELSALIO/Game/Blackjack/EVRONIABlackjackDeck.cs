@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Networking;
 using SELSALIO.Game.Common;
 
 namespace SELSALIO.Game.Blackjack {
@@ -34,7 +33,7 @@ namespace SELSALIO.Game.Blackjack {
 				cardPrefab.transform.SetParent(deck.cardsPlace, false);
 				EVRONIACard card = cardPrefab.GetComponent<EVRONIACard>();
 				deck.m_cardViews.Add(card);
-				card.setCard(Card.Back.Back);
+				card.setCard(0);
 				RectTransform rt = (RectTransform)cardPrefab.transform;
 				// Each card is shifted one 25th of the template width, so 39 cards span about 1.5
 				// template widths.

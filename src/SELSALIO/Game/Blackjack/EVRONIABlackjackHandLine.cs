@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SELSALIO.Common.Prefab;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;

@@ -6,8 +6,6 @@ using SELSALIO.Game.Poker;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using MonadicBinding;
-using SELSALIO.Common.Prefab;
 using TMPro;
 
 namespace SELSALIO.Game.Blackjack

@@ -2,13 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Common.RemoteConfig;
-using SELSALIO.Common.Analytics;
-using SELSALIO.Common.Lang;
 using SELSALIO.Common;
 using TMPro;
-using SELSALIO.Game.Common.Menu;
-using MonadicBinding;
 
 namespace SELSALIO.Game.Blackjack
 {

@@ -3,15 +3,9 @@ using UnityEngine.UI;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Common.Debuging;
-using SELSALIO.Game.Common.Menu;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Common.Lang;
-using SELSALIO.Common.Error;
 using SELSALIO.Common;
-using MonadicBinding;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Common.Prefab;
 
 namespace SELSALIO.Game.Blackjack
 {

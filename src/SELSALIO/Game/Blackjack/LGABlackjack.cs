@@ -9,12 +9,8 @@ using SELSALIO.Modules;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Bet;
-using SELSALIO.Game.Common.User;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Combination;
 using SELSALIO.Game.Blackjack.Convention;
-using SELSALIO.Game.Common.WordMeanings;
 
 namespace SELSALIO.Game.Blackjack
 {

@@ -7,7 +7,6 @@ using SELSALIO;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Dialog;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Game.Bura.Place;
 using SELSALIO.Game.Common.Place;

@@ -4,7 +4,6 @@ using SELSALIO;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Dialog;
 
 namespace SELSALIO.Game.Bura
 {

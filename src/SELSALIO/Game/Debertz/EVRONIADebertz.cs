@@ -6,7 +6,6 @@ using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Game.Common.Turn;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Debertz.Context;
 using SELSALIO.Game.Debertz.Modal;

@@ -5,7 +5,6 @@ using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Turn;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Game.Debertz.Context;
 using SELSALIO.Game.Debertz.Place;

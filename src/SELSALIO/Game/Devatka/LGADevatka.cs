@@ -3,10 +3,11 @@ namespace SELSALIO.Game.Devatka
     using SELSALIO.Common;
     using SELSALIO.Models;
     using SELSALIO.Game.Common;
+    using SELSALIO.Game.Common.Card;
     using SELSALIO.Game.Common.Convention;
     using SELSALIO.Game.Common.Context;
+    using SELSALIO.Game.Common.Place;
     using SELSALIO.Game.Devatka.Convention;
-    using LGSimpleJSON;
 
     /// <summary>
     /// Game controller for Devatka. It builds the model and view and applies the deal and turn

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Launcher;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Common.Bones;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Bone;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Domino.Place;
-using SELSALIO.Game.Common.Sys;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Common.Events;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.AssetMgr;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Launcher;
 using UnityEngine;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;

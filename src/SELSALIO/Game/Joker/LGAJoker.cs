@@ -3,16 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Models.Comms;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Context;
+using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Game.Joker.Context;
 using SELSALIO.Game.Joker.Convention;
 using SELSALIO.Game.Joker.Place;
-using SELSALIO.Game.Joker.Victory;
-using SELSALIO.Window;
 
 namespace SELSALIO.Game.Joker
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common;
 
 namespace SELSALIO.Game.Match3

@@ -1,5 +1,4 @@
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Window;
 using UnityEngine;
 
 namespace SELSALIO.Game.Match3

@@ -1,3 +1,4 @@
+using SELSALIO.Slot.Match3;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using System;

@@ -1,3 +1,4 @@
+using SELSALIO.Slot.Match3;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

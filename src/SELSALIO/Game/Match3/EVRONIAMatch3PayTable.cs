@@ -1,12 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Common.Math;
-using SELSALIO.Common.Animations;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Views;
-using SELSALIO.Common.Models;
-using SELSALIO.Common.Services;
 
 namespace SELSALIO.Game.Match3
 {

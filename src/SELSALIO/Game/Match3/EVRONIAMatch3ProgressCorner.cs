@@ -1,8 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Common.Math;
-using SELSALIO.Common.Animations;
 using SELSALIO.Common.Events;
 
 

@@ -2,8 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Common.Math;
-using SELSALIO.Common.Animations;
 using SELSALIO.Common.Events;
 
 

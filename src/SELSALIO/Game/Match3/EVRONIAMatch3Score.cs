@@ -1,3 +1,4 @@
+using SELSALIO.Slot.Match3;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,3 +1,4 @@
+using SELSALIO.Slot.Match3;
 namespace SELSALIO.Game.Match3 {
 	public interface ILGVMatch3Field {
 		void initField ();

@@ -6,7 +6,6 @@ namespace SELSALIO.Game.Match3
 {
 	using SELSALIO.Common;
     using SELSALIO.Common.Events;
-    using SELSALIO.Common.View;
 	
 	public class LGWMatch3 : EVRONIAObject
 	{

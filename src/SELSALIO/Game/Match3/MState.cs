@@ -1,4 +1,3 @@
-using UnityEngine.SceneManagement;
 
 namespace SELSALIO.Game.Match3
 {

@@ -1,5 +1,4 @@
 using SELSALIO.Common;
-using SELSALIO.Window;
 
 namespace SELSALIO.Game.Match3
 {

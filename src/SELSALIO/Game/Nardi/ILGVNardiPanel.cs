@@ -1,4 +1,3 @@
-using SELSALIO.Async;
 using SELSALIO.Game.Shashki;
 
 namespace SELSALIO.Game.Nardi {

@@ -8,12 +8,9 @@ using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.View;
 using SELSALIO.Game.Poker.Convention;
 
-using SELSALIO.Tween;
 
-using SELSALIO.Game.Poker.View;
 
 using Hashtable = System.Collections.Hashtable;
 

@@ -6,12 +6,9 @@ using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.View;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Poker;
 using SELSALIO.Game.Poker.Convention;
-using SELSALIO.Game.Poker.Move;
-using SELSALIO.Game.Poker.View;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Poker

@@ -1,12 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using SELSALIO.Game.Common.View;
 
 using SELSALIO.Common;
 using SELSALIO.Game.Common;
 
-using SELSALIO.Tween;
 
 using SELSALIO.Common.Events;
 

@@ -7,13 +7,9 @@ using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.View;
 using SELSALIO.Game.Poker;
 using SELSALIO.Game.Poker.Convention;
-using SELSALIO.Game.Poker.Move;
-using SELSALIO.Game.Poker.View;
 
-using SELSALIO.Tween;
 
 namespace SELSALIO.Game.Poker
 {

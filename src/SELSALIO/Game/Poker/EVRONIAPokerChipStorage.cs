@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Common.View;
 using SELSALIO.Game.Poker;
 
 namespace SELSALIO.Game.Poker

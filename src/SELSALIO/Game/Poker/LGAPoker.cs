@@ -3,32 +3,20 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Game;
 using SELSALIO.Common.Http;
-using SELSALIO.Common.Music;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Meters;
 using UnityEngine.Purchasing;
 
 using SELSALIO.Models;
 
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Navigator;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.Rating;
 using SELSALIO.Game.Common.Card;
 
 using SELSALIO.Game.Poker.Convention;
-using SELSALIO.Game.Poker.Navigator;
 using SELSALIO.Game.Poker.Place;
-using SELSALIO.Game.Poker.Card;
-using SELSALIO.Game.Poker.History;
-using SELSALIO.Game.Poker.Rating;
-using SELSALIO.Game.Poker.Api;
-using SELSALIO.Game.Poker.Settings;
-using SELSALIO.Game.Poker.Animator;
 
 namespace SELSALIO.Game.Poker {
 /// <summary>

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using UnityEngine.SocialPlatforms;
 
-using SELSALIO.Controllers;
 using SELSALIO.Models;
 using SELSALIO.Views;
 using SELSALIO.Common;
@@ -14,7 +12,6 @@ using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Pref.Context;
 using SELSALIO.Game.Pref.Convention;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Game.Pref.Result;
 
 namespace SELSALIO.Game.Pref
 {

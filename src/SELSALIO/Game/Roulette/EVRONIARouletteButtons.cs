@@ -1,25 +1,11 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Analytics;
-using SELSALIO.Common.Boxes;
-using SELSALIO.Common.Detail;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Gapi;
-using SELSALIO.Common.GeoApi;
-using SELSALIO.Common.Modals;
-using SELSALIO.Common.Models;
-using SELSALIO.Common.Netservice;
-using SELSALIO.Common.Notification;
 using SELSALIO.Common.Sound;
-using SELSALIO.Common.User;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.HistoryPanel;
 using SELSALIO.Game.Roulette.Common;
 using SELSALIO.Game.Roulette.Content;
-using SELSALIO.Trailer;
-using SimpleJSON;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Roulette

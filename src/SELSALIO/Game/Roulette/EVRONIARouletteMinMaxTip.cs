@@ -1,12 +1,8 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Animators;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Modals;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Trailer;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Roulette

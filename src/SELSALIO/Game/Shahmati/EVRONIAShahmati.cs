@@ -1,16 +1,12 @@
 using System;
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Storage;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Board;
-using SELSALIO.Game.Common.Lobby;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Game.Common.Message;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Game.Common.Gift;
 using SELSALIO.Game.Shahmati.Modal;
 using SELSALIO.Game.Shahmati.Place;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Storage;
 using SELSALIO.Game.Common;
 
 namespace SELSALIO.Game.Shahmati

@@ -1,4 +1,3 @@
-using SELSALIO.Async;
 using UnityEngine;
 
 namespace SELSALIO.Game.Shahmati {

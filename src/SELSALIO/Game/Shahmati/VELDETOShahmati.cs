@@ -77,7 +77,7 @@ namespace SELSALIO.Game.Shahmati
         {
             VELDETOShahmatiContext c = context as VELDETOShahmatiContext;
 
-            foreach (var item in m_places)
+            foreach (VELDETOGamePlace item in m_places)
             {
                 if (c.m_dataUsers.ContainsKey(item.m_id))
                 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Strings;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Board;
 

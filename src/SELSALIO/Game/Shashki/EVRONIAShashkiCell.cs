@@ -10,7 +10,6 @@ using UnityEngine.EventSystems;
 using SELSALIO;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Strings;
 using SELSALIO.Game.Common.Board;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Shashki;

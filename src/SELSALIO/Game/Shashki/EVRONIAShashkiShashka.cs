@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
-using SELSALIO.Game.Common.Pazl;
 
 namespace SELSALIO.Game.Shashki
 {

@@ -1,4 +1,3 @@
-using SELSALIO.Async;
 
 namespace SELSALIO.Game.Shashki {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Network;
 using SELSALIO.Game.Common.Board;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Convention;

@@ -168,7 +168,7 @@ namespace SELSALIO.Game.Shashki
 
         public VELDETOShashkiPlace opponent() 
 		{
-			foreach (var place in m_places) if (!place.isMyPlace()) return place as VELDETOShashkiPlace; 
+			foreach (VELDETOGamePlace place in m_places) if (!place.isMyPlace()) return place as VELDETOShashkiPlace; 
 			return null;
 		}
 

@@ -1,6 +1,4 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Resources;
-using SELSALIO.Services;
 using SELSALIO.Game.Common;
 
 namespace SELSALIO.Game.Slots

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Game.Views;
 
 namespace SELSALIO.Game.Slots
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Services;
 using SELSALIO.Models;
 
 namespace SELSALIO.Game.Slots

@@ -1,25 +1,16 @@
 using System.Runtime.ExceptionServices;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Current;
-using SELSALIO.Game.Common.Moves;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Player;
-using SELSALIO.Game.Common.Throne;
-using SELSALIO.Game.Common.Round;
 using SELSALIO.Game.Common;
-using LGButton = SELSALIO.Main.EVRONIABtnGame;
 
 using SELSALIO.Game.Slots.Convention;
 using SELSALIO.Game.Slots.Context;
 using SELSALIO.Game.Slots.Place;
-using SELSALIO.Game.Slots.Move;
 using SELSALIO.Models;
 using SELSALIO.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Slots.Round;
 using SELSALIO.Game.Slots;
 
 

@@ -3,25 +3,16 @@ using System;
 
 using SELSALIO.Common;
 using SELSALIO.Models;
-using LGButton = SELSALIO.Main.EVRONIABtnGame;
 
-using SELSALIO.Common.Inventory;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.Current;
-using SELSALIO.Game.Common.Moves;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Player;
-using SELSALIO.Game.Common.Round;
-using SELSALIO.Game.Common.Throne;
 using SELSALIO.Game.Common;
 
 using SELSALIO.Game.Slots.Convention;
 using SELSALIO.Game.Slots.Context;
-using SELSALIO.Game.Slots.Current;
 using SELSALIO.Game.Slots.Place;
-using SELSALIO.Game.Slots.Round;
 using SELSALIO.Game.Slots;
 
 namespace SELSALIO.Game.Slots

@@ -3,20 +3,12 @@ using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Models;
 
-using SELSALIO.Game.Slots.Common;
 
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Slots.Place;
 using SELSALIO.Game.Slots.Convention;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.Player;
-using SELSALIO.Game.Slots.Player;
-using SELSALIO.Game.Common.Round;
-using SELSALIO.Game.Slots.Round;
-using SELSALIO.Game.Common.Current;
-using SELSALIO.Game.Common.Throne;
-using SELSALIO.Game.Common.Moves;
 using SELSALIO.Game.Slots;
 using SELSALIO.Game.Common;
 

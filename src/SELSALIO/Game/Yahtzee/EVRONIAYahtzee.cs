@@ -2,20 +2,13 @@ using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Models;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Adapter;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.DataView;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Game.Common.Round;
-using SELSALIO.Game.Common.Stack;
-using SELSALIO.Game.Common.View;
 using SELSALIO.Game.Yahtzee.Place;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Yahtzee

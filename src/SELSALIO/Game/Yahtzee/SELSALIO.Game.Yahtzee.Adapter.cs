@@ -2,21 +2,15 @@ using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Results;
-using SELSALIO.Game.Common.OptionBar;
 using SELSALIO.Game.Yahtzee.Place;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Yahtzee.Convention;
 using SELSALIO.Game.Common.Context;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Yahtzee.Context;
-using SELSALIO.Cards;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Game.Common.Gesture;
-using SELSALIO.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Sounds;
 
 namespace SELSALIO.Game.Yahtzee
 {

@@ -1,17 +1,11 @@
 using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Users;
-using SELSALIO.Game.Common.OptionBar;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Result;
-using SELSALIO.Cards;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Game.Common.Context;
-using SELSALIO.Game.Common.Gesture;
-using SELSALIO.Game.Common.Results;
 using UnityEngine;
-using SELSALIO.Utils;
 using UnityEngine.UI;
 using SELSALIO.Game.Common.Convention;
 

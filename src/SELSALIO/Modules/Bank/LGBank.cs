@@ -6,7 +6,6 @@ using LitJson;
 
 using SELSALIO.Common;
 using SELSALIO.Common.File;
-using SELSALIO.Common.Web;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
 using SELSALIO.Modules.Session;
@@ -882,7 +881,7 @@ namespace SELSALIO.Modules.Bank
 			
 			if (itemData.name().Equals("ok")) {
 				VELDETOBuy item = m_storeItems[m_currentGroup][m_currentProduct];
-				LGApplication.app().tracker().trackBuy("bank", "buy_" + m_currentGroup, "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_" + m_currentGroup, "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString(), 0);
 				
 				m_currentProduct = null;
 				m_currentGroup = null;
@@ -948,7 +947,7 @@ namespace SELSALIO.Modules.Bank
 			
 			if (itemData.name().Equals("ok")) {
 				VELDETOBuy item = m_storeItems[m_currentGroup][m_currentProduct];
-				LGApplication.app().tracker().trackBuy("bank", "buy_" + m_currentGroup, "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_" + m_currentGroup, "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString(), 0);
 				
 				m_currentProduct = null;
 				m_currentGroup = null;
@@ -1007,7 +1006,7 @@ namespace SELSALIO.Modules.Bank
 			// Only a response that starts with "ok", in any case, counts as a successful offer.
 			if ((e.m_data as LGHttpString).responseString().Substring(0, 2).ToLower().Equals("ok")) {
 				VELDETOBuy item = m_storeItems["Externals"][m_currentProduct];
-				LGApplication.app().tracker().trackBuy("bank", "buy_free", "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_free", "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString(), 0);
 				
 				m_currentProduct = null;
 			} else {
@@ -1052,7 +1051,7 @@ namespace SELSALIO.Modules.Bank
 				logMsg("Free item purchase successful!!!");
 				VELDETOBuy item = m_storeItems["Frees"][m_currentProduct];
 				m_currentProduct = null;
-				LGApplication.app().tracker().trackBuy("bank", "buy_free", "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_free", "", item.m_title, item.purchase(), item.m_currency, item.m_price.ToString(), item.m_amount.ToString(), 0);
 			} else {
 				// An error with code 4 sends no event and keeps m_currentProduct set.
 				if (data.attrInt("code") != 4) {
@@ -1215,7 +1214,7 @@ namespace SELSALIO.Modules.Bank
 			}
 			if (data.name().Equals("ok")) {
 				logMsg("Purchase Successful");
-				LGApplication.app().tracker().trackBuy("bank", "buy_cash", transactionId, buyProduct.m_title, buyProduct.purchase(), buyProduct.m_currency, buyProduct.m_price.ToString(), buyProduct.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_cash", transactionId, buyProduct.m_title, buyProduct.purchase(), buyProduct.m_currency, buyProduct.m_price.ToString(), buyProduct.m_amount.ToString(), 0);
 			} else {
 				logMsg("Purchase Failed");
 			}
@@ -1253,7 +1252,7 @@ namespace SELSALIO.Modules.Bank
 			}
 			if (status.Equals("ok")) {
 				logMsg("Purchase Successful");
-				LGApplication.app().tracker().trackBuy("bank", "buy_cash", token, buyProduct.m_title, buyProduct.purchase(), buyProduct.m_currency, buyProduct.m_price.ToString(), buyProduct.m_amount.ToString());
+				LGApplication.app().tracker().trackBuy("bank", "buy_cash", token, buyProduct.m_title, buyProduct.purchase(), buyProduct.m_currency, buyProduct.m_price.ToString(), buyProduct.m_amount.ToString(), 0);
 			} else {
 				logMsg("Purchase Failed");
 			}

@@ -1434,7 +1434,7 @@ namespace SELSALIO.Modules.Chat
 
             if (a.m_userTo != null)
             {
-                a.m_userTo.awardAdd(a);
+                a.m_userTo.awardAdd(a, 0, false);
             }
 
             int sid = m_user.m_id;
@@ -1504,7 +1504,7 @@ namespace SELSALIO.Modules.Chat
             m_gifts[g.m_id.ToString()] = g.m_id.ToString();
             if (g.m_userTo != null)
             {
-                g.m_userTo.giftAdd(g);
+                g.m_userTo.giftAdd(g, 0, false);
             }
 
             int sid = m_user.m_id;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using SELSALIO.Common;
 using SELSALIO.Models;
 

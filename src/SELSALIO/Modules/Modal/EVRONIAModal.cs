@@ -1,8 +1,6 @@
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Tools;
-using SELSALIO.Common.Timers;
 
 namespace SELSALIO.Modules.Modal {
 	public class EVRONIAModal : EVRONIAObject {

@@ -6,15 +6,10 @@ using UnityEngine.UI;
 
 using SELSALIO.Common.Events;
 using SELSALIO.Common;
-using SELSALIO.Common.Localization;
-using SELSALIO.Common.Categories;
 
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Core;
 using SELSALIO.Modules.Session;
-using SELSALIO.Modules.Session.Unit;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Delegates;
 
 namespace SELSALIO.Modules.Modal
 {
@@ -676,6 +671,11 @@ namespace SELSALIO.Modules.Modal
 
             // не нашли или требуеться перезаписать, создаем новый
             return modalCreate(type, context, unique, true);
+        }
+
+        public EVRONIAModal modalShow(Type type)
+        {
+            return modalShow(type, null, true);
         }
 
         /// <summary>

@@ -2,15 +2,7 @@ using System;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.NetRPC;
-using SELSALIO.Common.Tools;
-using SELSALIO.Common.Timers;
-using SELSALIO.Common.Timers.Events;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Modules.Layout;
-using SELSALIO.Modules.NavigatorParameter;
-using SELSALIO.Common.Utils;
-using SELSALIO.Common.Analytics;
 using SELSALIO.Models;
 
 namespace SELSALIO.Modules.Navigator {

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Tools;
-using SELSALIO.Common.Timers;
 
 namespace SELSALIO.Modules.Navigator {
 	/// <summary>

@@ -424,7 +424,7 @@ namespace SELSALIO.Modules.Prefab
 	#region PREFABS
 
 	[System.Serializable]
-	public class DeviceSpecificPrefabBase : SELSALIO.Modules.Prefab.EVRONIAObject
+	public class DeviceSpecificPrefabBase : EVRONIAObject
 	{
 		public GameObject defaultPrefab;
 

@@ -12,7 +12,6 @@ using SELSALIO.Common.Events;
 using SELSALIO.Common.Sockets;
 using SELSALIO.Models;
 
-using Ookii.Dialogs;
 
 namespace SELSALIO.Modules.Session
 {
@@ -248,12 +247,6 @@ namespace SELSALIO.Modules.Session
 		//================================================================
 		// 静的
 
-		static protected string s_urlAuth          = null;
-		static protected string s_urlCgi           = null;
-		static protected string s_urlImg           = null;
-		static protected string s_urlPs            = null;
-		static protected string s_urlSingle        = null;
-		static protected string s_urlNodejs        = null;
 		static protected string s_globalConfig     = "<d><gs>"
 			+"<g u=\""+LGCommon.urlEncode("https://img.portal.example/locator/locator.xml")      +"\"/>"
 				+"</gs><ls>"

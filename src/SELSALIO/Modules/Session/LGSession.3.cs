@@ -857,11 +857,11 @@ namespace SELSALIO.Modules.Session
         /// <summary>
         ///     Call on event LOGON__LIVEGAMES inside FLOW OPEN.
         /// </summary>
-        protected void onEventLogonLivegamesBegin(LGEvent e)
+        protected void onEventLogonGalviraBegin(LGEvent e)
         {
             var stateMachine = (LGStateMachine2)e.m_sender;
             logMsg("STATEMACHINE("+stateMachine.stateCurrent()+")--("+stateMachine.pathCurrent()+")--("+stateMachine.stateNext()+")-> " + e.m_name);
-            if (!stateMachine.pathIsRun(m_ptLogonLivegames))
+            if (!stateMachine.pathIsRun(m_ptLogonGalvira))
             {
                 return;
             }
@@ -872,11 +872,11 @@ namespace SELSALIO.Modules.Session
         /// <summary>
         ///     Call on event FINISH inside FLOW LOGON__LIVEGAMES.
         /// </summary>
-        protected void onEventLogonLivegamesEnd(LGEvent e)
+        protected void onEventLogonGalviraEnd(LGEvent e)
         {
             var stateMachine = (LGStateMachine2)e.m_sender;
             logMsg("STATEMACHINE("+stateMachine.stateCurrent()+")--("+stateMachine.pathCurrent()+")--("+stateMachine.stateNext()+")-> " + e.m_name);
-            if (stateMachine.pathIsRun(m_ptLogonLivegames))
+            if (stateMachine.pathIsRun(m_ptLogonGalvira))
             {
                 return;
             }

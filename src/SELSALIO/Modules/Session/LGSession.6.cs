@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.IO;
 using SELSALIO.Common;
-using SELSALIO.Common.Mobfox;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
 using SELSALIO.Models;

@@ -7,10 +7,6 @@ using System.Security;
 using System.Net.Sockets;
 using SELSALIO.Common;
 using SELSALIO.Common.Http;
-using SELSALIO.Common.Info;
-using SELSALIO.Common.Json;
-using SELSALIO.Common.Ext;
-using UnityEngine.Rendering;
 
 namespace SELSALIO.Modules.Session
 {
@@ -460,7 +456,6 @@ namespace SELSALIO.Modules.Session
 
     protected Int64 m_balance;
 
-    protected String m_urlUpdate;
 
 		/// <summary>
 		/// These addresses are static, so every LGSession instance shares one set. A value assigned

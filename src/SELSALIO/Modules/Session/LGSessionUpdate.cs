@@ -5,7 +5,6 @@ using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.Http;
-using SELSALIO.Managers;
 using SELSALIO.Models;
 
 namespace SELSALIO.Modules.Session {

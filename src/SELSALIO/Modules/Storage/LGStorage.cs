@@ -1867,7 +1867,7 @@ namespace SELSALIO.Modules.Storage
 		}
 		public void awardInfo(int index)
 		{
-			VELDETOAward award = award(index);
+			VELDETOAward award = this.award(index);
 			if (award != null && award.skipQuery()) {
 				eventSend(award.eventInfoName(), award);
 				return;

@@ -4,13 +4,10 @@ using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Secure;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Slot.Slots;
-using UnityEngine.SceneManagement;
 using SELSALIO.Game.Slots;
-using SELSALIO.Game.Views.Games.Slots;
 
 #endregion
 

@@ -7,7 +7,6 @@ using SELSALIO.Common.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Slot.Slots;
-using UnityEngine.SceneManagement;
 using SELSALIO.Game.Slots;
 
 #endregion

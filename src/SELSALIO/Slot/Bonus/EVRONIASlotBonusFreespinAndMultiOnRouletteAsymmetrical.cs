@@ -494,7 +494,7 @@ namespace SELSALIO.Slot.Bonus
 
 			eventUnsign ("/event/slot/turn/offer/end", onTurnOffer);
 
-			VELDETOSlotBonusOrGambleResult wrm = new VELDETOSlotBonusOrGambleResult (m_id);
+			VELDETOSlotBonusOrGambleResult wrm = new VELDETOSlotBonusOrGambleResult (m_id, 0);
 			eventSend ("/event/slot/bonus/end", wrm);
 
 			if (m_bgBonus != null) {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Slots;
-using SELSALIO.Game.UI;
 using SELSALIO.Slot;
 using SELSALIO.Slot.Bonus;
 using SELSALIO.Slot.Slots;
@@ -606,7 +605,7 @@ namespace SELSALIO.Slot.Bonus
             CancelInvoke();
             eventUnsign("/event/slot/turn/offer/end", onTurnOffer);
 
-            VELDETOSlotBonusOrGambleResult res = new VELDETOSlotBonusOrGambleResult(m_id);
+            VELDETOSlotBonusOrGambleResult res = new VELDETOSlotBonusOrGambleResult(m_id, 0);
 
             eventSend("/event/slot/bonus/end", res);
 

@@ -1,7 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Images;
-using SELSALIO.Common.Text;
 using SELSALIO.Game.Slots;
 using SELSALIO.Slot.Slots;
 using UnityEngine;

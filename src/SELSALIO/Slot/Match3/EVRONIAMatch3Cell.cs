@@ -390,6 +390,21 @@ namespace SELSALIO.Slot.Match3
         {
             m_obj.scaleTo(x, y, duration, delay, method);
         }
+        /// <summary>
+        /// Pulses the cell count times, up to 1.2 and back to 1, 0.25 s each way.
+        /// </summary>
+        public void scaleAnim(int count)
+        {
+            int half = count * 2;
+            m_obj.onScaleEnd = (ob) =>
+            {
+                if (--half > 0)
+                    m_obj.scaleTo(half % 2 == 0 ? 1.2f : 1f, half % 2 == 0 ? 1.2f : 1f, 0.25f);
+                else
+                    m_obj.onScaleEnd = null;
+            };
+            m_obj.scaleTo(1.2f, 1.2f, 0.25f);
+        }
         public void move(
             float x,
             float y,

@@ -7,7 +7,6 @@ using SELSALIO.Common.Events;
 
 using SELSALIO.Game.Slots;
 
-using BestHTTP.JSON;
 
 namespace SELSALIO.Slot.Match3
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Slots;
-using SELSALIO.Common.Cmd;
 
 
 

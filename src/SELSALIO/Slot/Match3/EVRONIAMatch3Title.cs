@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Cmd;
 
 namespace SELSALIO.Slot.Match3
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using SELSALIO.Game.Slots;
 using SELSALIO.Common.Events;
 using SELSALIO.Common;
-using SELSALIO.Slot.Types;
 
 namespace SELSALIO.Slot.Match3
 {

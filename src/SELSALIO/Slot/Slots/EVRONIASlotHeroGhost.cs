@@ -3,9 +3,6 @@ using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 
-using SELSALIO.Slot.Model;
-using SELSALIO.Slot.Components;
-using SELSALIO.Slot.Objects;
 
 namespace SELSALIO.Slot.Slots {
 	public class EVRONIASlotHeroGhost : EVRONIASlotHero {

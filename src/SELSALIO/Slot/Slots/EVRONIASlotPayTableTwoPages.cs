@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Updating;
 using SELSALIO.Common.Events;
 using SELSALIO.Game;
 using SELSALIO.Game.Slots;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.File;
-using SELSALIO.Preloader;
 
 namespace SELSALIO.Slot.Slots {
 
@@ -440,7 +439,7 @@ public class EVRONIASlotSounds : EVRONIAObject {
 		sourceDoubleLoop.Stop ();
 	}
 
-	public void playDoubleLoop(float volume) {
+	public void playDoubleLoop(float volume = 1f) {
 		stopSlotLoop ();
 
 		if (sourceDoubleLoop == null)
@@ -515,7 +514,7 @@ public class EVRONIASlotSounds : EVRONIAObject {
 		}
 	}
 
-	public void playBonusLoop(float volume) {
+	public void playBonusLoop(float volume = 1f) {
 		stopSlotLoop ();
 
 		if (sourceDoubleLoop == null)
@@ -546,7 +545,7 @@ public class EVRONIASlotSounds : EVRONIAObject {
 		playSlotLoop ();
 	}
 
-	public void playBonusSuperLoop(float volume) {
+	public void playBonusSuperLoop(float volume = 1f) {
 		stopSlotLoop ();
 
 		if (sourceDoubleLoop == null)

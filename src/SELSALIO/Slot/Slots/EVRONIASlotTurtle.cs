@@ -3,7 +3,6 @@ namespace SELSALIO.Slot.Slots
     using SELSALIO.Common;
     using SELSALIO.Common.Events;
     using SELSALIO.Game.Slots;
-    using SELSALIO.Util;
     using System;
     using UnityEngine;
 

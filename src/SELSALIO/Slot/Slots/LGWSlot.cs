@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -154,9 +154,9 @@ namespace SELSALIO.Slot.Slots
 				m_capLine	= 1;
 			}
 
-			LGData nd	= m_data.node ("coordinates");
-			for (int i = 0; i < nd.nodeCount (); i++) {
-				LGData ndLine	= nd.node (i);
+			LGData ndCoords	= m_data.node ("coordinates");
+			for (int i = 0; i < ndCoords.nodeCount (); i++) {
+				LGData ndLine	= ndCoords.node (i);
 				m_lines.Add (new VELDETOSlotLine (ndLine));
 			}
 			isCreate	= true;

@@ -7,16 +7,10 @@ using UnityEngine.Networking;
 using UnityDebug = UnityEngine.Debug;
 
 using SELSALIO;
-using SELSALIO.Assets;
-using SELSALIO.Audio;
-using SELSALIO.Bundles;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Effects;
 using SELSALIO.Game.Slots;
-using SELSALIO.Media;
 using SELSALIO.Models;
-using SELSALIO.SceneManagement;
 using SELSALIO.Solreria.Slots;
 
 namespace SELSALIO.Solreria.Bonus

@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using SELSALIO.Common.Tween;
 using SELSALIO.Common;
-using SELSALIO.Templates.Promo;
 using SELSALIO.Models;
 using SELSALIO.Common.Events;
-using SELSALIO.Solreria.Lobbies;
 
 using SELSALIO.Common.Http;
 using SELSALIO.Game.Slots;
 
 using SELSALIO.Solreria.Slots;
-using SELSALIO.Slot.Slots;
 
 using SELSALIO;
 

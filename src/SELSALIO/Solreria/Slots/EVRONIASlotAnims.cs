@@ -1,16 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SELSALIO.Common.Timers;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.GameInitValues;
 
 using SELSALIO.Game;
 using SELSALIO.Game.Slots;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Serialization;
 
 namespace SELSALIO.Solreria.Slots {
     public class EVRONIASlotAnims : EVRONIAObject

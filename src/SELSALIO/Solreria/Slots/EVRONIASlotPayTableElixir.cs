@@ -1,10 +1,8 @@
-using Red;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Widget;
 
 namespace SELSALIO.Solreria.Slots {
 /// <summary>

@@ -5,7 +5,6 @@ using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Slots;
 using SELSALIO.Solreria.Bonus;
-using SELSALIO.Solreria.Gamble;
 using UnityEngine;
 using UnityEngine.UI;
 

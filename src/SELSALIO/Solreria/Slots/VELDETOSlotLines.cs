@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using SELSALIO.Common;
-using SELSALIO.Core.Debug;
 using SELSALIO.Game.Slots;
 using UnityEngine;
 

@@ -1398,7 +1398,7 @@ namespace SELSALIO.Solreria.Slots
 			                int n_id = n.attrInt("id");
 			                if (bonusParamFromId(n_id).isAccum())
 			                {
-			                    eventSend("/event/slot/bonus/accum/update", n, false);
+			                    eventSend("/event/slot/bonus/accum/update", n);
 			                }
 			            }
 
@@ -1839,7 +1839,7 @@ namespace SELSALIO.Solreria.Slots
 
                             if (param != null && param.isAccum())
                             {
-                                eventSend("/event/slot/bonus/accum/show", node, false);
+                                eventSend("/event/slot/bonus/accum/show", node);
                             }
 	                    }
 

@@ -1,4 +1,3 @@
-using Red;
 using System;
 using UnityEngine;
 using SELSALIO.Common;

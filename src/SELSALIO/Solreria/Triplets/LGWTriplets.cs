@@ -1,4 +1,3 @@
-using Red;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Scenes.Hub;
-using SELSALIO.Game.Views.Games.Slots;
 using UnityEngine;
 
 namespace SELSALIO.Views.UI

@@ -1,7 +1,6 @@
 using SELSALIO.Modules;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Blackjack.Common

@@ -6,7 +6,6 @@ using SELSALIO;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Dialog;
 using SELSALIO.Game.Common.Place;
 
 namespace SELSALIO.Game.Bura.Place

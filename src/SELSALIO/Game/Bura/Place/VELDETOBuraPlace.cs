@@ -3,7 +3,6 @@ using SELSALIO;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Dialog;
 using SELSALIO.Game.Common.Place;
 using System.Collections.Generic;
 

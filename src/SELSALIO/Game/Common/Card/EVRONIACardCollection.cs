@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Geometry;
-using SELSALIO.Common.View;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Config;
 using SELSALIO.Common.Sound;
 
 namespace SELSALIO.Game.Common.Card

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Server.Common.Card;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 namespace SELSALIO.Game.Common.Card
 {
-    using CardMgr;
     using System;
     using System.Collections.Generic;
 

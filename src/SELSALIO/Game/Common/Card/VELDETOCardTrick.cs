@@ -1,6 +1,5 @@
 namespace SELSALIO.Game.Common.Card
 {
-    using CardMgr;
 
     /// <summary>
     /// Factory for a new trick; its storage behaviour comes from VELDETOCardTrash.

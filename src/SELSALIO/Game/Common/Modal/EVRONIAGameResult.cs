@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Connection;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Logic;
-using SELSALIO.Common.Tree;
-using SELSALIO.Game.Common.Connection;
-using SELSALIO.Game.Common.Logic;
 using SELSALIO.Game.Common.Result;
 using SELSALIO.Modules.Prefab;
 using UnityEngine;

@@ -1,10 +1,5 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Connection;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Logic;
-using SELSALIO.Common.Tree;
-using SELSALIO.Game.Common.Connection;
-using SELSALIO.Game.Common.Logic;
 using UnityEngine;
 using UnityEngine.UI;
 

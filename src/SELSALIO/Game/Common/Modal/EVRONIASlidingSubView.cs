@@ -95,7 +95,7 @@ namespace SELSALIO.Game.Common.Modal
 
                 // The modal is built from the prefab. Its chat child is marked as game chat and
                 // bound to the current table's game id before connecting.
-                Component prefab = (Component) LGApplication.app().modalmanager().modalShow(m_chatModalViewPrefab, m_chat);
+                Component prefab = (Component) LGApplication.app().modalmanager().modalShow(m_chatModalViewPrefab, m_chat, true);
                 EVRONIAChat chat = prefab.GetComponentInChildren<EVRONIAChat> ();
                 chat.m_chatGame = true;
                 chat.m_gameId = EVRONIAGameWindow.table.gameId();
@@ -107,7 +107,7 @@ namespace SELSALIO.Game.Common.Modal
                 if (tableInfo != null)
                 {
                     tableInfo.m_gameName = EVRONIAGameWindow.table.m_handle;
-                    tableInfo.createTableInfo (EVRONIAGameWindow.table);
+                    tableInfo.createTableInfo (EVRONIAGameWindow.table, null);
                 }
 
                 EVRONIAContacts contacts = prefab.GetComponentInChildren<EVRONIAContacts>();

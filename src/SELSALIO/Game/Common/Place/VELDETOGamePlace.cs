@@ -1,4 +1,3 @@
-using SELSALIO.App;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;

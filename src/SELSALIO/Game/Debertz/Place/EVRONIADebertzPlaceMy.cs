@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common.Card;
+using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;
 using UnityEngine;
 

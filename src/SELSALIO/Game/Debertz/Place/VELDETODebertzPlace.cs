@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Protocol;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Card;
 

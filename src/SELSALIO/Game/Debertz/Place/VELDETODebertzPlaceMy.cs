@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Protocol;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Net;
 
 namespace SELSALIO.Game.Debertz.Place {
 	/// <summary>

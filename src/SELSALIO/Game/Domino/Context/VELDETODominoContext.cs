@@ -7,16 +7,16 @@ namespace SELSALIO.Game.Domino.Context
     /// </summary>
     public class VELDETODominoContext : VELDETOGameContext
     {
-        public Common.LGData m_dataDomino = null;
+        public SELSALIO.Common.LGData m_dataDomino = null;
 
         public VELDETODominoContext() : base()
         {
         }
-        public VELDETODominoContext(Models.VELDETOTable table, Common.LGData data) : base()
+        public VELDETODominoContext(Models.VELDETOTable table, SELSALIO.Common.LGData data) : base()
         {
             this.load(table, data);
         }
-        protected sealed override void doLoad(Models.VELDETOTable table, Common.LGData data)
+        protected sealed override void doLoad(Models.VELDETOTable table, SELSALIO.Common.LGData data)
         {
             // Any base data is ignored; only this node is kept. It may be null if the node is
             // absent.

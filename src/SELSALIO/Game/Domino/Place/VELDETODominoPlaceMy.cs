@@ -1,12 +1,10 @@
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Common.Launcher;
 using UnityEngine;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Bone;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Common.Sys;
 using SELSALIO.Game.Common.Context;
 
 namespace SELSALIO.Game.Domino.Place

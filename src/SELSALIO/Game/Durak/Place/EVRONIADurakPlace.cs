@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.U2D;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Models;

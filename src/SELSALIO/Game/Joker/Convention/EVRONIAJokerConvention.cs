@@ -1,7 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Combination;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Models;
 using UnityEngine;

@@ -2,27 +2,16 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using SELSALIO.Common;
-using SELSALIO.Common.App;
-using SELSALIO.Common.Ad;
-using SELSALIO.Common.Ui;
-using SELSALIO.Common.Control;
-using SELSALIO.Common.Box;
 
-using SELSALIO.Storage;
 
 using SELSALIO.Models;
 
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Common.Panel;
 
 using SELSALIO.Game.Joker;
-using SELSALIO.Game.Joker.Header;
-using SELSALIO.Game.Joker.Info;
 using SELSALIO.Game.Joker.Modal;
-using SELSALIO.Game.Joker.Panel;
 using SELSALIO.Game.Joker.Place;
-using SELSALIO.Game.Joker.Board;
 
 namespace SELSALIO.Game.Joker.Convention
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Common.Template.View;
 
 using SELSALIO.Common;
 using SELSALIO.Models;

@@ -2,18 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Ui;
 
 using SELSALIO.Models;
 
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using Common.Template.Alert;
-using Common.Template.View;
-using UnityEngine.UI.Extensions;
 
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Game.Common.Glow;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Joker.Modal;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
-using SELSALIO.Game.Common.Dice;
 using SELSALIO.Game.Common.Place;
 
 namespace SELSALIO.Game.Nardi.Place

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Convention;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;

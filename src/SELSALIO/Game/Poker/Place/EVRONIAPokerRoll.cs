@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
 
-using SELSALIO.Device;
 
 namespace SELSALIO.Game.Poker.Place {
     public class EVRONIAPokerRoll : EVRONIAObject, ILGVPokerRoll {

@@ -1,7 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Timer;
 using SELSALIO.Models;
 
 namespace SELSALIO.Game.Poker.Place {

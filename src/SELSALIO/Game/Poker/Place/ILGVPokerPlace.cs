@@ -1,6 +1,4 @@
-using SELSALIO.Async;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Timer;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Poker.Place {

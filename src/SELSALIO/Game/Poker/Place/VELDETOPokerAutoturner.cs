@@ -1,8 +1,5 @@
-using SELSALIO.Common.UI.Control.LGDropList;
-using SELSALIO.Environment;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Poker.Convention;
-using SELSALIO.UI.Control.LGInfinityScroll;
 using UnityEngine;
 using UnityEngine.UI;
 

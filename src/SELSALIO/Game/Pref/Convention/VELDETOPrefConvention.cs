@@ -1,6 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Convention;
-using SELSALIO.Game.Table;
 using System.Collections.Generic;
 
 namespace SELSALIO.Game.Pref.Convention

@@ -2,7 +2,6 @@ namespace SELSALIO.Game.Pref.Modal
 {
 	using SELSALIO.Game.Common.Card;
 	using SELSALIO.Game.Common.Modal;
-	using SELSALIO.Game.Common.Utility;
 	using SELSALIO.Game.Pref;
 	using SELSALIO.Game.Pref.Convention;
 	using SELSALIO.Game.Pref.Place;

@@ -1,7 +1,6 @@
 namespace SELSALIO.Game.Pref.Modal
 {
 	using SELSALIO.Game.Common.Modal;
-	using SELSALIO.Game.Common.Utility;
 	using SELSALIO.Game.Pref.Convention;
 	using SELSALIO.Game.Pref.Place;
 	using UnityEngine;

@@ -1,3 +1,4 @@
+using SELSALIO.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Models;

@@ -3,7 +3,6 @@ using SELSALIO.Game.Pref.Convention;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Game.Common.Deal;
 namespace SELSALIO.Game.Pref.Place
 {
   //-------------------------------------------------------------------------------------------------

@@ -2,19 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.UI;
-using SELSALIO.UI.Common;
-using SELSALIO.UI.InfoMessage;
-using SELSALIO.UI.OverInfoMessage;
-using SELSALIO.UI.Agreement;
-using SELSALIO.UI.ResultMessage;
-using SELSALIO.UI.PassCard;
 using SELSALIO.Models;
-using SELSALIO.Game.Base;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Pref.Convention;
-using SELSALIO.Game.Pref.Card;
 
 namespace SELSALIO.Game.Pref.Place
 {

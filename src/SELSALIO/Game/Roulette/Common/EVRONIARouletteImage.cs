@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace SELSALIO.Game.Roulette.Common
 {

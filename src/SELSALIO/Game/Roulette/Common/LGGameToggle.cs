@@ -1,8 +1,6 @@
 using SELSALIO.Common.Events;
-using SELSALIO.Common.vGranite;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI.Extensions;
 using UnityEngine.EventSystems;
 
 namespace SELSALIO.Game.Roulette.Common

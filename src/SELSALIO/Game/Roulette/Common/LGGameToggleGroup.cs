@@ -1,9 +1,7 @@
 using SELSALIO.Common.Events;
-using SELSALIO.Common.vGranite;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Extensions;
 
 namespace SELSALIO.Game.Roulette.Common
 {

@@ -1,5 +1,4 @@
 using SELSALIO.Common.Events;
-using SELSALIO.Common.vGranite;
 using System;
 using UnityEngine;
 using Action = System.Action;

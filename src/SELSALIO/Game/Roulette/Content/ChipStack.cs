@@ -4,12 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Tweens;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Game.Common.Content;
 using SELSALIO.Game.Roulette.Convention;
 
 namespace SELSALIO.Game.Roulette.Content

@@ -1,10 +1,7 @@
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Tweens;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Content;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Modules;
 using SELSALIO.Game.Roulette.Convention;

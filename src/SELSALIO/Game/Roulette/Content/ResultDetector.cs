@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
-using DALVETRO.Content.Roulette;
-using DALVETRO.MasterInfoService.Tunnel.Model.Master;
 using SELSALIO.Game;
 
 namespace SELSALIO.Game.Roulette.Content
@@ -52,7 +50,7 @@ namespace SELSALIO.Game.Roulette.Content
 				// The spaces key is offset by one from the pocket number.
 				EVRONIARoulettePrefabs.spaces [m_number + 1].GetComponent<MeshRenderer> ().enabled = true;
 				int win_sequence = 0;
-				foreach (KeyValuePair<int, DALVETRO.Content.Roulette.EVRONIARouletteBetSpace> item in EVRONIARoulettePrefabs.spaces) {
+				foreach (KeyValuePair<int, SELSALIO.Game.Roulette.Content.EVRONIARouletteBetSpace> item in EVRONIARoulettePrefabs.spaces) {
 					win_sequence += item.Value.flightOfChips (m_number);
 				}
 				GameObject.Find ("WinSequence").GetComponent<WinSequence> ().fillResult (m_number, win_sequence > 0);

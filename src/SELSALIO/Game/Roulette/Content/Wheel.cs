@@ -2,8 +2,6 @@ using System;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Roulette.Common;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.UIElements;
 using Random = UnityEngine.Random;
 
 namespace SELSALIO.Game.Roulette.Content

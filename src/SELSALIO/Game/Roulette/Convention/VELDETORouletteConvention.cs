@@ -1,6 +1,4 @@
 using SELSALIO.Common;
-using SELSALIO.Common.Back;
-using SELSALIO.Common.Net.WebSocket;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Roulette;
 

@@ -1,6 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Roulette.Convention;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Common.Resources;
-using SELSALIO.Services;
 using SELSALIO.Game.Common.Convention;
 
 namespace SELSALIO.Game.Slots.Convention

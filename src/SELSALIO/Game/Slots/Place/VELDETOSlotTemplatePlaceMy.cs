@@ -1,6 +1,5 @@
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Common;
-using SELSALIO.Event;
 using SELSALIO.Models;
 
 namespace SELSALIO.Game.Slots.Place

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using SELSALIO.Game.Models;
-using SELSALIO.Game.Views;
 using SELSALIO.Models;
 using SELSALIO.Views;
 using SELSALIO.Common;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using SELSALIO.Common;
-using SELSALIO.Game.Tysacha.Game;
-using SELSALIO.Game.Tysacha.UIGame;
 using SELSALIO.Game.Common.Convention;
 
 namespace SELSALIO.Game.Tysacha.Convention

@@ -1,5 +1,6 @@
 using UnityEngine.UI;
 using SELSALIO.Common;
+using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 
 namespace SELSALIO.Game.Tysacha.Place

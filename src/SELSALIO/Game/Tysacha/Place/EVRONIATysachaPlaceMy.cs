@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using SELSALIO.Common;
-using SELSALIO.Game.Tysacha.Game;
-using SELSALIO.Game.Tysacha.UIGame;
+using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 
 namespace SELSALIO.Game.Tysacha.Place

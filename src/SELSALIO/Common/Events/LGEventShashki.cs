@@ -1,0 +1,15 @@
+namespace SELSALIO.Common.Events
+{
+	/// <summary>
+	/// Draughts side values; WHITES and BLACKS equal LGCommon.ShashkiColor, NONE is no side.
+	/// </summary>
+	public static class LGEventShashki
+	{
+		public enum eStatus
+		{
+			NONE = 0,
+			WHITES = (int)LGCommon.ShashkiColor.WHITE,
+			BLACKS = (int)LGCommon.ShashkiColor.BLACK,
+		}
+	}
+}

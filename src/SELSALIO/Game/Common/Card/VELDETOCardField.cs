@@ -1,0 +1,42 @@
+namespace SELSALIO.Game.Common.Card
+{
+    /// <summary>
+    /// The table. Its slots are fixed: a card taken off leaves a gap, and the field empties once
+    /// only gaps are left. The view lays the slots out in columns of m_rows.
+    /// </summary>
+    public class VELDETOCardField : VELDETOCardCollection
+    {
+        public int m_rows = 1;
+
+        public static VELDETOCardField field()
+        {
+            return new VELDETOCardField();
+        }
+
+        /// <summary>
+        /// Starts the field anew with count empty slots.
+        /// </summary>
+        public void fill(int count)
+        {
+            cleanImmediate();
+            for (int i = 0; i < count; ++i)
+            {
+                m_cards.Add(VELDETOCard.gap());
+            }
+        }
+
+        protected override void cardOut(VELDETOCard card)
+        {
+            int pos = m_cards.IndexOf(card);
+            if (pos < 0)
+            {
+                return;
+            }
+            m_cards[pos] = VELDETOCard.gap();
+            if (cardCountNoGap() == 0)
+            {
+                m_cards.Clear();
+            }
+        }
+    }
+}

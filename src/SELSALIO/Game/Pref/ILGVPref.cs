@@ -1,0 +1,9 @@
+namespace SELSALIO.Game.Pref
+{
+	/// <summary>
+	/// Preferans table view. The model reaches EVRONIAPref directly, so nothing is added to ILGVGame.
+	/// </summary>
+	public interface ILGVPref : ILGVGame
+	{
+	}
+}
