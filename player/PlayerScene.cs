@@ -39,6 +39,7 @@ public static class PlayerScene
     {
         if (LGConfig.application(target) == null)
             throw new ArgumentException("unknown target '" + target + "'");
+        s_prefabs.Clear();
 
         GameObject root = new GameObject("Canvas");
         root.SetActive(false);
@@ -106,13 +107,13 @@ public static class PlayerScene
     /// <summary>
     /// A prefab asset: a GameObject outside the scene with the component, filled.
     /// </summary>
-    static Component prefab(string name, Type type)
+    static Component prefab(string name, Type type, int depth = 0)
     {
         GameObject go = new GameObject(name);
         StandInPlayer.MarkAsset(go);
         go.AddComponent<RectTransform>();
         Component c = go.AddComponent(type);
-        fill(c, 0);
+        fill(c, depth);
         return c;
     }
 
@@ -159,9 +160,14 @@ public static class PlayerScene
                 {
                     f.SetValue(c, child(c.gameObject, f.Name, null));
                 }
+                else if (ft == typeof(EVRONIAObject))
+                {
+                    if (unset && depth < 2)
+                        f.SetValue(c, prefabOf(f.Name, depth + 1));
+                }
                 else if (typeof(Component).IsAssignableFrom(ft))
                 {
-                    if (ft.IsAbstract || ft == typeof(EVRONIAObject) || ft == typeof(MonoBehaviour) || (ft.Assembly == s_game && depth >= 2))
+                    if (ft.IsAbstract || ft == typeof(MonoBehaviour) || (ft.Assembly == s_game && depth >= 2))
                         continue;
                     Component v = (Component)child(c.gameObject, f.Name, ft);
                     if (v != null && ft.Assembly == s_game)
@@ -175,6 +181,23 @@ public static class PlayerScene
                 }
             }
         }
+    }
+
+    static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();
+
+    /// <summary>
+    /// A reference to another prefab names its view: AvatarPrefab holds an EVRONIAAvatar. One
+    /// blank prefab per view class; null when no class fits the name.
+    /// </summary>
+    static EVRONIAObject prefabOf(string field, int depth)
+    {
+        string name = "EVRONIA" + System.Text.RegularExpressions.Regex.Replace(field, "^m_|Prefab$", "");
+        Type type = s_game.GetType(name, false, true);
+        if (type == null || type.IsAbstract || !type.IsSubclassOf(typeof(EVRONIAObject)))
+            return null;
+        if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
+            s_prefabs[type] = p = (EVRONIAObject)prefab(type.Name, type, depth);
+        return p;
     }
 
     static void set(object o, string field, object value)

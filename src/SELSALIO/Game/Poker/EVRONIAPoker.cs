@@ -69,6 +69,8 @@ namespace SELSALIO.Game.Poker
 
 
 		public static EVRONIAPoker g_poker;
+		public const int BUTTON_FOLD = 1, BUTTON_CHECK = 2, BUTTON_CALL = 3, BUTTON_RAISE = 4, BUTTON_ALL_IN = 5, BUTTONS_COUNT = 5;
+		public const int TOGGLE_FOLD = 1, TOGGLE_CHECK_FOLD = 2, TOGGLE_CHECK = 3, TOGGLE_CHECK_CALL = 4, TOGGLE_RAISE = 5, TOGGLES_COUNT = 5;
 		[NonSerialized]
 		public EVRONIAAnimHandler m_animHandler;
 		[NonSerialized]
@@ -616,7 +618,7 @@ namespace SELSALIO.Game.Poker
             // hide button
             button22().gameObject.SetActive(false);
             // player join game
-            this.gamePlayerEnterToPlace();
+            this.gamePlayerEnterToPlace(-1);
 
         }
 
@@ -758,13 +760,13 @@ namespace SELSALIO.Game.Poker
             b.retire(true);
 			// All buttons are hidden and then exactly one is shown, so only the first holder found
 			// in m_places shows it, even if another move ran in between.
-			foreach(var place in m_places.Values)
+			foreach(ILGVPokerPlace place in m_places.Values)
 			{
 			    if (place != null)
                     if (place.button()!=null)
 				        place.button().hide();
 			}
-			foreach(var place in m_places.Values)
+			foreach(ILGVPokerPlace place in m_places.Values)
 			{
 			    if (place ==null)
 				    continue;

@@ -29,7 +29,7 @@ namespace SELSALIO.Game.Poker
         /// Builds the poker field on the shared field prefab. The prefab's own EVRONIACardField is
         /// destroyed before this subclass is added, so only one field component ends up on it.
         /// </summary>
-        public static EVRONIAPokerCardField fieldPoker(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType)
+        public static EVRONIAPokerCardField fieldPoker(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType = 1)
         {
             // object itself
 

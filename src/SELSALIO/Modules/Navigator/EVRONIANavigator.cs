@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
+using SELSALIO.Config;
 using SELSALIO.Models;
 using SELSALIO.Modules.Prefab;
 using SELSALIO.Modules.Session;
@@ -28,9 +29,10 @@ namespace SELSALIO.Modules.Navigator
         public string m_version;
         public string m_versionShort;
 
-        protected LGData m_data = null;         // lobby tree: a node per target or "universal"
+        protected LGData m_data = null;         // lobby tree: a node per target
         protected LGData m_dataOther = null;    // sister apps from the locator
         protected bool m_sessionOpen = false;
+        protected string m_location = null;     // the table the session reported, as "/handle/room/table"
 
         public EVRONIANavigator(RectTransform place) : base(place)
         {
@@ -223,17 +225,34 @@ namespace SELSALIO.Modules.Navigator
         // data
 
         /// <summary>
-        /// The lobby tree ships with the application as the resource "xml/lobby".
+        /// The lobby tree LGSLobby reads, built once for this target: the root ("house") and a room
+        /// for each game in the game storage that the target supports; a tunnel game's room opens
+        /// straight into a table.
         /// </summary>
         public LGData data()
         {
-            if (m_data == null)
+            if (m_data != null)
+                return m_data;
+
+            string target = LGApplication.app().targetName();
+            m_data = new LGData("lobby");
+            LGData spaces = m_data.nodeAdd(target);
+            spaceAdd(spaces, "root", "root", "house");
+            foreach (string handle in PeltaTiatorage.getInstance().m_games.Keys)
             {
-                m_data = LGData.lgDataFromResource("xml/lobby");
-                if (m_data == null)
-                    logErr("lobby tree 'xml/lobby' not found", "red");
+                if (LGConfig.isGameSupportedByTarget(LGConfig.gameId(handle), target))
+                    spaceAdd(spaces, "root." + handle, "/" + handle + "/1", LGConfig.isTunnelGame(handle) ? "tunnel_room" : "room");
             }
             return m_data;
+        }
+
+        protected static void spaceAdd(LGData spaces, string virt, string absl, string type)
+        {
+            LGData space = spaces.nodeAdd("space");
+            space.attrAdd("virt", virt);
+            space.attrAdd("absl", absl);
+            space.attrAdd("type", type);
+            space.attrAdd("test", "1");
         }
 
         public LGData dataOther()
@@ -261,24 +280,57 @@ namespace SELSALIO.Modules.Navigator
         }
 
         //-----------------------------------------------------------------
-        // session
+        // session: its events only set the pending scene, which the next update opens, once the
+        // other modules have handled the same event.
+
+        protected bool isNotice(string name)
+        {
+            return name != null && Array.IndexOf(s_noticeScenes, name) >= 0;
+        }
+
+        protected void pending(string name, object context)
+        {
+            logMsg("session - " + name);
+            pendingScene = name;
+            pendingContext = context;
+        }
+
+        protected override void onUpdate(long now)
+        {
+            base.onUpdate(now);
+            if (pendingScene == null)
+                return;
+
+            string name = pendingScene;
+            object context = pendingContext;
+            pendingScene = null;
+            pendingContext = null;
+            if (name == sceneDefault)
+            {
+                scenePopTo(new string[] { sceneDefault });
+                return;
+            }
+            gotoSceneOverDefault(name, context);
+            if (name == sceneLobby && m_location != null)
+                gotoScene(sceneGame, m_location);
+            m_location = null;
+        }
 
         protected void onSessionOpen(LGEvent e)
         {
             if (e.isError())
                 return;
             m_sessionOpen = true;
-            logMsg("session open - lobby");
-            gotoSceneOverDefault(sceneLobby, null);
+            m_location = null;
+            pending(sceneLobby, null);
         }
 
+        /// <summary>
+        /// The table the user sits at; it opens over the lobby.
+        /// </summary>
         protected void onSessionLocation(LGEvent e)
         {
-            string path = tablePath(e.m_data as string);
-            if (path == null)
-                return;
-            logMsg("session location " + path);
-            gotoScene(sceneGame, path);
+            m_location = tablePath(e.m_data as string);
         }
 
         protected void onSessionClose(LGEvent e)
@@ -286,35 +338,34 @@ namespace SELSALIO.Modules.Navigator
             if (!m_sessionOpen)
                 return;
             m_sessionOpen = false;
-            if (sceneCount() > 0 && Array.IndexOf(s_noticeScenes, m_layouts.Peek().name) >= 0)
+            if (isNotice(pendingScene) || (sceneCount() > 0 && isNotice(m_layouts.Peek().name)))
                 return;
-            logMsg("session close - sign-in menu");
-            scenePopTo(new string[] { sceneDefault });
+            pending(sceneDefault, null);
         }
 
         protected void onSessionLost(LGEvent e)
         {
-            gotoSceneOverDefault("LGSError", e.m_error);
+            pending("LGSError", e.m_error);
         }
 
         protected void onSessionBan(LGEvent e)
         {
-            gotoSceneOverDefault("LGSBan", null);
+            pending("LGSBan", null);
         }
 
         protected void onSessionBlock(LGEvent e)
         {
-            gotoSceneOverDefault("LGSBlock", null);
+            pending("LGSBlock", null);
         }
 
         protected void onSessionKill(LGEvent e)
         {
-            gotoSceneOverDefault("LGSKill", null);
+            pending("LGSKill", null);
         }
 
         protected void onSessionTimeout(LGEvent e)
         {
-            gotoSceneOverDefault("LGSTimeout", e.m_error);
+            pending("LGSTimeout", e.m_error);
         }
 
         //-----------------------------------------------------------------

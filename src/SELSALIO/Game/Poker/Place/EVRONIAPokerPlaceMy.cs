@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace SELSALIO.Game.Poker.Place {
-public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy {
+public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy, ILGVPokerPlace {
 	[SerializeField] public EVRONIAPokerTip m_tip;
 	public	EVRONIAPokerTip m_tipClone;
 	[SerializeField] public Text m_combination;
@@ -346,7 +346,7 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy {
 	public void updateState() {
 		if (m_poker == null) { return; }
 
-		if ((m_poker.m_state == VELDETOPoker.LGPokerState.LGPokerStateUndefined)
+		if ((m_poker.m_state == VELDETOPoker.LGPokerState.LGPokerStateNone)
 			||
 			(m_poker.m_state == VELDETOPoker.LGPokerState.LGPokerStateNoGame)
 		) {
@@ -362,7 +362,7 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy {
 			m_backWin.gameObject.SetActive(false);
 		}
 
-		if ((m_pokerPlace.placeState() == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateUndefined)
+		if ((m_pokerPlace.placeState() == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateNone)
 			||
 			(m_pokerPlace.placeState() == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateNoGame)
 			||
@@ -413,7 +413,7 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy {
 		}
 
 		if (
-			(m_pokerPlace.placeState() != VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateUndefined)
+			(m_pokerPlace.placeState() != VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateNone)
 			&&
 			(m_pokerPlace.placeState() != VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateNoGame)
 			&&

@@ -354,7 +354,7 @@ namespace SELSALIO.Game.Poker.Place
             }
             else
             {
-                m_state = m_place.m_running ? VELDETOGamePlaceState.VELDETOGamePlaceStateCurrent : VELDETOGamePlaceState.VELDETOGamePlaceStateNormal;
+                m_state = m_place.m_running ? VELDETOGamePlaceState.VELDETOGamePlaceStateActive : VELDETOGamePlaceState.VELDETOGamePlaceStateLight;
             }
 
             if(
@@ -535,7 +535,7 @@ namespace SELSALIO.Game.Poker.Place
                                 // combination in order. Example: if the top value is 10, the
                                 // result is HighTwo + 8. maxCard is dereferenced next, so b5 must
                                 // hold at least one card with a value above zero.
-                                m_combination = (VELDETOPoker.LGPokerCombinations)(maxId + (int)VELDETOPoker.LGPokerCombinations.LGPokerCombinationHighTwo - 2);
+                                m_combination = (VELDETOPoker.LGPokerCombinations)(maxId + (int)VELDETOPoker.LGPokerCombinations.LGPokerCombinationOnePair - 2);
 
                                 cardId = maxCard.m_id;
                             }
@@ -548,7 +548,7 @@ namespace SELSALIO.Game.Poker.Place
                     {
                         m_bc = data3.attrStr("bc");
                     }
-                    else if (m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombinationHighTwo && cardId > 0)
+                    else if (m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombinationOnePair && cardId > 0)
                     {
                         m_bc = cardId.ToString();
                     }
@@ -590,7 +590,7 @@ namespace SELSALIO.Game.Poker.Place
             }
             else
             {
-                m_state = m_place.m_running ? VELDETOGamePlaceState.VELDETOGamePlaceStateCurrent : VELDETOGamePlaceState.VELDETOGamePlaceStateNormal;
+                m_state = m_place.m_running ? VELDETOGamePlaceState.VELDETOGamePlaceStateActive : VELDETOGamePlaceState.VELDETOGamePlaceStateLight;
             }
         }
 
@@ -764,8 +764,8 @@ namespace SELSALIO.Game.Poker.Place
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionCall) > 0) m_actionsStr = m_actionsStr + "__call";
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionRaise) > 0) m_actionsStr = m_actionsStr + "__raise";
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionAllIn) > 0) m_actionsStr = m_actionsStr + "__allin";
-            if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionReplaceCards) > 0) m_actionsStr = m_actionsStr + "__replace";
-            if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionNoReplaceCards) > 0) m_actionsStr = m_actionsStr + "__no_relace";
+            if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionReplace) > 0) m_actionsStr = m_actionsStr + "__replace";
+            if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionNoReplace) > 0) m_actionsStr = m_actionsStr + "__no_relace";
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionSetCoins) > 0) m_actionsStr = m_actionsStr + "__add_coins";
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionResetCoins) > 0) m_actionsStr = m_actionsStr + "__reset_coins";
             if ((actions & (int)VELDETOPoker.LGPokerActions.LGPokerActionActive) > 0) m_actionsStr = m_actionsStr + "__active";

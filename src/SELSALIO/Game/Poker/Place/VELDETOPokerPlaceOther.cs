@@ -348,7 +348,7 @@ namespace SELSALIO.Game.Poker.Place
 			}
 			else
 			{
-				this.m_state = ((!this.m_place.m_running) ? VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateWait : VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStatePlay);
+				this.m_state = ((!this.m_place.m_running) ? VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateLight : VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateActive);
 			}
 			// The light is off when no hand is in progress. Otherwise it is green for the running
 			// place and white for the others.
@@ -508,7 +508,7 @@ namespace SELSALIO.Game.Poker.Place
 					{
 						this.m_bc = lgdata2.attrStr("bc");
 					}
-					else if (this.m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombination9 && num2 > 0)
+					else if (this.m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombinationOnePair && num2 > 0)
 					{
 						this.m_bc = num2.ToString();
 					}
@@ -526,7 +526,7 @@ namespace SELSALIO.Game.Poker.Place
 			}
 			else
 			{
-				this.m_state = ((!this.m_place.m_running) ? VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateWait : VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStatePlay);
+				this.m_state = ((!this.m_place.m_running) ? VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateLight : VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateActive);
 			}
 		}
 
