@@ -41,6 +41,7 @@ namespace SELSALIO.Game.Bura
         private int m_maxCardsInHand;
         private int m_maxScore;
 
+        public enum BuraPhase { Place = 0 } // m_phase 0: the trick's lead is to be placed
         private int m_phase;
         private int m_turn;
 

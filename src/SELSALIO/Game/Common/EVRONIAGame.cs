@@ -1806,7 +1806,7 @@ namespace SELSALIO.Game.Common
             return false;
         }
 
-        public virtual bool onDrag(EVRONIAGameObject obj, int place, EVRONIAGameObject dst)
+        public virtual bool onDrag(EVRONIAGameObject obj, int place, EVRONIAGameObject dst = null)
         {
             return false;
         }

@@ -20,6 +20,7 @@ namespace SELSALIO.Game.Bura.Convention
     public int m_rules;
     public int m_maxScore; //2,6,12
     public int m_facedown;
+    public enum VELDETOBuraFacedown { FacedownDynamic = 2 }
     public int m_winbura;
 
     /// <summary>

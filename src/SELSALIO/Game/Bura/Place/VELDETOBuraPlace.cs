@@ -54,7 +54,7 @@ namespace SELSALIO.Game.Bura.Place
 			m_hand.clean();
 			m_used.Clear();
 			m_trick.clean();
-			m_state = (isOccupy()) ? VELDETOGamePlaceState.VELDETOGamePlaceStateIdle : ((canEnter()) ? VELDETOGamePlaceState.VELDETOGamePlaceStateSitted : VELDETOGamePlaceState.VELDETOGamePlaceStateNothing);
+			m_state = (isOccupy()) ? VELDETOGamePlaceState.VELDETOGamePlaceStateOccupy : ((canEnter()) ? VELDETOGamePlaceState.VELDETOGamePlaceStateEmptyJoin : VELDETOGamePlaceState.VELDETOGamePlaceStateEmpty);
 			m_scoreGame = 0;
 			m_scoreRound = 0;
 			m_scoreOrder = 0;

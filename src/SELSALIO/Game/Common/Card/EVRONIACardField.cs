@@ -24,7 +24,7 @@ public class EVRONIACardField : EVRONIACardCollection
 
 
 	static int g_fieldCtr = 0;
-	public static EVRONIACardField field(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType)
+	public static EVRONIACardField field(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType = 1)
 	{
 		GameObject go = EVRONIACardSpriteStorage.current.FieldPrefab.instantiate();
 		EVRONIACardField field = go.GetComponent<EVRONIACardField>();
@@ -222,7 +222,7 @@ public class EVRONIACardField : EVRONIACardCollection
 	{}
 
 
-	public override void displayCards(float delay)
+	public override void displayCards(float delay = 0)
 	{
 		List<EVRONIACard> arr = new List<EVRONIACard>();
 		// release all available cards

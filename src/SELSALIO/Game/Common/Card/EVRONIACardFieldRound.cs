@@ -33,7 +33,7 @@ namespace SELSALIO.Game.Common.Card {
 		private List<int> m_directionsPlacers;
 		private List<RectTransform> m_placers;
 
-		public static EVRONIACardField field(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType) {
+		public static EVRONIACardField field(VELDETOCardField f, EVRONIAGame parent, string templateName, int resizeType = 1) {
 			GameObject g = EVRONIACardSpriteStorage.current.FieldRoundPrefab.instantiate();
 			var v = g.GetComponent<EVRONIACardFieldRound>();
 			v.m_owner = parent;

@@ -40,7 +40,7 @@ namespace SELSALIO.Game.Common.Card
 		protected List<EVRONIACard> m_row2;
 		
 		
-		public static EVRONIACardHandActive handActive ( VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, string templateName, Dictionary<string,int> props )
+		public static EVRONIACardHandActive handActive ( VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, string templateName = "Player 0 Field", Dictionary<string,int> props = null )
 		{
 			var go = EVRONIACardSpriteStorage.current.HandActivePrefab.instantiate();
 			

@@ -16,7 +16,7 @@ namespace SELSALIO.Game.Common.Card
 	{
 		protected EVRONIACard m_selectedCard;
 
-		public static new EVRONIACardHandActiveClick handActive ( VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, string templateName, Dictionary<string,int> props )
+		public static new EVRONIACardHandActiveClick handActive ( VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, string templateName = "Player 0 Field", Dictionary<string,int> props = null )
 		{
 			var go = EVRONIACardSpriteStorage.current.HandActiveClickPrefab.instantiate();
 			

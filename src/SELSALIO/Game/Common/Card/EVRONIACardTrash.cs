@@ -12,7 +12,7 @@ namespace SELSALIO.Game.Common.Card {
 
     public bool m_dissolve;
 
-    public static EVRONIACardTrash trash(VELDETOCardTrash d, EVRONIAGame parent, string templateName, bool dissolve) {
+    public static EVRONIACardTrash trash(VELDETOCardTrash d, EVRONIAGame parent, string templateName, bool dissolve = false) {
       var gameObject = EVRONIACardSpriteStorage.current.TrashPrefab.instantiate();
       var t = gameObject.GetComponent<EVRONIACardTrash>();
       t.m_owner = parent;

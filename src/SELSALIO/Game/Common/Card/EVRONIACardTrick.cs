@@ -9,7 +9,7 @@ namespace SELSALIO.Game.Common.Card {
   /// while the card target comes from the named template.
   /// </summary>
   public class EVRONIACardTrick : EVRONIACardTrash {
-    public static EVRONIACardTrick trick(VELDETOCardTrick d, EVRONIAGame parent, EVRONIAGamePlace place, string templateName, bool dissolve) {
+    public static EVRONIACardTrick trick(VELDETOCardTrick d, EVRONIAGame parent, EVRONIAGamePlace place, string templateName = "Trash", bool dissolve = false) {
       var gameObject = EVRONIACardSpriteStorage.current.TrickPrefab.instantiate();
       var t = gameObject.GetComponent<EVRONIACardTrick>();
       t.m_owner = parent;

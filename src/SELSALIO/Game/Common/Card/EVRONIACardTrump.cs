@@ -38,8 +38,8 @@ namespace SELSALIO.Game.Common.Card {
 
     protected bool m_rotated = true;
 
-    public static EVRONIACardTrump trump(VELDETOCardTrump d, EVRONIAObject parent, string templateCard, string templateSuit,
-      bool showCard, bool showSuit, bool rotated = false) {
+    public static EVRONIACardTrump trump(VELDETOCardTrump d, EVRONIAObject parent, string templateCard = "", string templateSuit = "",
+      bool showCard = false, bool showSuit = true, bool rotated = false) {
       var gameObject = EVRONIACardSpriteStorage.current.CardTrumpPrefab.instantiate();
       var trump = gameObject.GetComponent<EVRONIACardTrump>();
       trump.m_owner = parent;

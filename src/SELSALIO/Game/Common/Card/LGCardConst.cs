@@ -18,9 +18,10 @@ namespace SELSALIO.Game.Common.Card {
 	}
 
 	/// <summary>
-	/// No member is 0, so default(LGCardValue) names no card.
+	/// LGCardValueNone (0, the default) names no card.
 	/// </summary>
 	public enum LGCardValue {
+		LGCardValueNone = 0,
 		LGCardValue2 = 2, // 2
 		LGCardValue3 = 3, // 3
 		LGCardValue4 = 4, // 4

@@ -82,14 +82,14 @@ namespace SELSALIO.Game.Debertz.Modal {
 			if (m_suit == 0)
 				return;
 			VELDETODebertzPlaceMy place = m_data as VELDETODebertzPlaceMy;
-			if (place.m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet)
+			if (place.m_gameDebertz.m_state == VELDETODebertz.stateTrump)
 				place.bet(0.01f, m_suit);
 			hideModal();
 		}
 
 		public void onButtonPassTouch() {
 			VELDETODebertzPlaceMy place = m_data as VELDETODebertzPlaceMy;
-			if (place.m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet)
+			if (place.m_gameDebertz.m_state == VELDETODebertz.stateTrump)
 				place.pass(0.01f);
 			hideModal();
 		}

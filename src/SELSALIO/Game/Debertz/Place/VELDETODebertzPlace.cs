@@ -199,17 +199,17 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// </summary>
 		protected override void onTimerUpdate() {
 			base.onTimerUpdate();
-			if (m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet) {
+			if (m_gameDebertz.m_state == VELDETODebertz.stateTrump) {
 				if (m_bidWinner)
 					m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else
-					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlink : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
+					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
-			else if (m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) {
+			else if (m_gameDebertz.m_state == VELDETODebertz.stateDrawing) {
 				if (m_lastVzatka)
 					m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else
-					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlink : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
+					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
 			
 			if (m_placeDebertz != null)
@@ -254,7 +254,7 @@ namespace SELSALIO.Game.Debertz.Place {
 					m_placeDebertz.m_terz3.gameObject.SetActive(false);
 				}
 			}
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			// The field slot is m_id - 1, so seat ids start at 1.
 			card.move(m_gameDebertz.m_field, m_id - 1, delay);
 			LGApplication.app().sounds().playCardPut(delay);
@@ -295,7 +295,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// onTimerUpdate shows.
 		/// </summary>
 		public void winTrick(float delay, VELDETOCardSet cards) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			m_lastVzatka = true;
 			m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 			cards.move(m_trick, delay);
@@ -303,7 +303,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		}
 
 		public void loseTrick() {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			m_lastVzatka = false;
 			m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
 		}

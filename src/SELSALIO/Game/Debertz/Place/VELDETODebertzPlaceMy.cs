@@ -192,17 +192,17 @@ namespace SELSALIO.Game.Debertz.Place {
 
 		protected override void onTimerUpdate() {
 			base.onTimerUpdate();
-			if (m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet) {
+			if (m_gameDebertz.m_state == VELDETODebertz.stateTrump) {
 				if (m_bidWinner)
 					m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else
-					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlink : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
+					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
-			else if (m_gameDebertz.m_state == VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) {
+			else if (m_gameDebertz.m_state == VELDETODebertz.stateDrawing) {
 				if (m_lastVzatka)
 					m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else
-					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlink : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
+					m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
 			
 			if (m_placeDebertz != null)
@@ -242,7 +242,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// unshadowed so no second card can be picked before the next offer.
 		/// </summary>
 		public void turnCard(float delay, VELDETOCard card) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			card.move(m_gameDebertz.m_field, m_id - 1, delay);
 			LGApplication.app().sounds().playCardPut(delay);
 			if (m_hand.m_view != null) {
@@ -264,7 +264,7 @@ namespace SELSALIO.Game.Debertz.Place {
 					m_placeDebertz.m_terz3.gameObject.SetActive(false);
 				}
 			}
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			card.move(m_gameDebertz.m_field, m_id - 1, delay);
 			LGApplication.app().sounds().playCardPut(delay);
 			if (m_hand.m_view != null) {
@@ -299,7 +299,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		}
 
 		public void winTrick(float delay, VELDETOCardSet cards) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			m_lastVzatka = true;
 			m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 			cards.move(m_trick, delay);
@@ -307,7 +307,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		}
 
 		public void loseTrick() {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			m_lastVzatka = false;
 			m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
 		}
@@ -334,7 +334,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// swap is applied locally before the request is sent, so the hand updates right away.
 		/// </summary>
 		public void replace(float delay) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			if (m_replace == 0) return;
 			turnReplace(m_replace);
 			LGData data = LGData.lgData("turn");
@@ -360,19 +360,19 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// which the bid dialog preselects.
 		/// </summary>
 		public void offerPass(float delay) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateTrump) return;
 			if (m_gameDebertz.m_view != null)
 				(m_gameDebertz.m_view as EVRONIADebertz).showBetPass(this, 0, (int)m_gameDebertz.m_trumpCard.m_suit, 0);
 		}
 
 		public void offerPassBet(float delay, int s1, int s2, int s3) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateTrump) return;
 			if (m_gameDebertz.m_view != null)
 				(m_gameDebertz.m_view as EVRONIADebertz).showBetPass(this, s1, s2, s3);
 		}
 
 		public void offerBet(float delay, int s1, int s2, int s3) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateBet) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateTrump) return;
 			if (m_gameDebertz.m_view != null)
 				(m_gameDebertz.m_view as EVRONIADebertz).showBetMake(this, s1, s2, s3);
 		}
@@ -381,7 +381,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// The card index is stored so replace() can use it if the player accepts the swap.
 		/// </summary>
 		public void offerReplace(float delay, int replace) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			m_replace = replace;
 			if (m_gameDebertz.m_view != null)
 				(m_gameDebertz.m_view as EVRONIADebertz).showReplace(this);
@@ -392,7 +392,7 @@ namespace SELSALIO.Game.Debertz.Place {
 		/// the whole hand is disabled instead.
 		/// </summary>
 		public void offerCards(float delay, VELDETOCardSet cards) {
-			if (m_gameDebertz.m_state != VELDETODebertz.VELDETODebertzState.VELDETODebertzStateGame) return;
+			if (m_gameDebertz.m_state != VELDETODebertz.stateDrawing) return;
 			if (m_hand.cardsFind(cards.toString()) != null)
 			{
 				if (m_hand.m_view != null)

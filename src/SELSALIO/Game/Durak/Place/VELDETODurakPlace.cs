@@ -23,7 +23,7 @@ namespace SELSALIO.Game.Durak.Place
 		protected override sealed void			onGameEnd		()											
 		{
 			m_hand.clean();
-			m_state		= isOccupy()? VELDETOGamePlaceState.PLACE_OCCUPIED : canEnter()? VELDETOGamePlaceState.PLACE_EMPTY : VELDETOGamePlaceState.NO_PLACE;
+			m_state		= isOccupy()? VELDETOGamePlaceState.VELDETOGamePlaceStateOccupy : canEnter()? VELDETOGamePlaceState.VELDETOGamePlaceStateEmptyJoin : VELDETOGamePlaceState.VELDETOGamePlaceStateEmpty;
 			m_scoreGame	= 0;
 		}
 

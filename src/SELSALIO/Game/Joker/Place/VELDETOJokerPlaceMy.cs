@@ -227,7 +227,7 @@ namespace SELSALIO.Game.Joker.Place
             if (m_gameJoker.m_state == 2 || m_gameJoker.m_state == 3)
             {
                 m_light = m_place.m_running ?
-                          VELDETOGamePlaceLight.VELDETOGamePlaceLightWhiteBlink :
+                          VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite :
                           VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
             }
             else if (m_gameJoker.m_state == 4)
@@ -239,7 +239,7 @@ namespace SELSALIO.Game.Joker.Place
                 else
                 {
                     m_light = m_place.m_running ?
-                              VELDETOGamePlaceLight.VELDETOGamePlaceLightWhiteBlink :
+                              VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite :
                               VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
                 }
             }

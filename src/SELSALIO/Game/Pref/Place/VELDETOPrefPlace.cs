@@ -293,14 +293,14 @@ namespace SELSALIO.Game.Pref.Place
         if (m_vzyatkaChallenger)
           m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
         else
-          m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightOn : VELDETOGamePlaceLight.VELDETOGamePlaceLightOff;
+          m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
       }
       else
       {
         if (m_declarer)
           m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
         else
-          m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightOn : VELDETOGamePlaceLight.VELDETOGamePlaceLightOff;
+          m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
       }
 
     }

@@ -273,7 +273,7 @@ namespace SELSALIO.Game.Pref.Place
                 }
                 else
                 {
-                    m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlack : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
+                    m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightNone : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
                 }
             }
             else
@@ -284,7 +284,7 @@ namespace SELSALIO.Game.Pref.Place
                 }
                 else
                 {
-                    m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightBlack : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
+                    m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightNone : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite;
                 }
             }
         }

@@ -331,12 +331,12 @@ namespace SELSALIO.Game.Tysacha.Place
 			if (m_gameTysacha.m_stage == 1 || m_gameTysacha.m_stage == 2 || m_gameTysacha.m_stage == 3)
 			{
 				if (m_bidWinner) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
-				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNo;
+				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
 			else if (m_gameTysacha.m_stage == 4)
 			{
 				if (m_lastVzatka) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
-				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNo;
+				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
 		}
 		

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using Microsoft.AspNetCore.Builder;
+using SELSALIO.Common;
+using SELSALIO.Modules.Navigator;
+using SELSALIO.Modules.Session;
+using StandInServer;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+// The program as player/ starts it, pointed at the server stand-in through app.global.config:
+// the steps every job test begins with.
+public static class TestApp
+{
+	static WebApplication s_server;
+
+	public static bool run(Func<bool> until, double seconds = 30) { return StandInPlayer.Run(seconds, until); }
+
+	public static LGApplication app() { return LGApplication.app(); }
+
+	public static EVRONIANavigator navigator() { return LGApplication.app().navigator(); }
+
+	public static LGSession session() { return LGApplication.app().session(); }
+
+	public static EVRONIASceneBase scene() { return navigator().LastSceneInStack(); }
+
+	// Starts the server stand-in once for the test run and opens the target's application.
+	public static void open(string target = "durak")
+	{
+		if (s_server == null)
+			s_server = GameServer.start();
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "app.global.config"), GameServer.globalConfig(s_server));
+		StandInPlayer.Reset();
+		PlayerScene.build(target);
+		Assert.True(run(() => app() != null && app().isOpen()), "the application did not open");
+		app().lastClear();
+	}
+
+	// Registers a new user, as LGSRegister does, and waits for the navigator to open the lobby.
+	public static string logon()
+	{
+		string login = "user" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.org";
+		Assert.True(run(() => session().registrationGalvira(login, "secret", null)), "register was not taken");
+		Assert.True(run(() => session().isValid() && scene() is LGSLobby), "the lobby did not open after logon");
+		return login;
+	}
+
+	public static void close()
+	{
+		if (EVRONIARoot.current != null)
+			EVRONIARoot.current.onDestroyTouch();
+	}
+}
