@@ -30,6 +30,37 @@ public static class PlayerScene
     {
         ("EVRONIAWait", "EVRONIAModalWait"), ("EVRONIAWaitLarge", "EVRONIAModalWait"),
     };
+    const string s_card = "SELSALIO.Game.Common.Card.EVRONIACard";
+    // Prefab references whose field does not name their view: [owner class.]field, class name.
+    static readonly Dictionary<string, string> s_fieldPrefabs = new Dictionary<string, string>
+    {
+        ["profilePrefab"] = "EVRONIAMiniProfile", ["infoPrefab"] = "EVRONIAMiniProfileUser", ["giftPrefab"] = "EVRONIAUserPresentList",
+        ["awardPrefab"] = "EVRONIAUserAwardList", ["photoPrefab"] = "SELSALIO.Common.Photo.EVRONIAUserPhoto",
+        ["EVRONIAModalProfile.photoPrefab"] = "SELSALIO.Common.Photo.EVRONIAModalUserPhoto",
+        ["UserGiftPrefab"] = "EVRONIAUserGiftList", ["UserPresentPrefab"] = "EVRONIAUserPresentList", ["UserAwardPrefab"] = "EVRONIAUserAwardList",
+        ["chatViewPrefab"] = "EVRONIAChat", ["contactViewPrefab"] = "EVRONIAContacts", ["findViewPrefab"] = "EVRONIAUserFind",
+        ["reportViewPrefab"] = "EVRONIABugReport", ["EVRONIANews.m_newsPrefab"] = "EVRONIANewsCell", ["GiftCellPrefab"] = "EVRONIAPresentCell",
+        ["GiftCellHolderPrefab"] = "EVRONIAPresentCellHolder", ["UserGiftCellHolderPrefab"] = "EVRONIAScrollCellHolder",
+        ["UserAwardCellHolderPrefab"] = "EVRONIAScrollCellHolder", ["UserCellHolderPrefab"] = "EVRONIAScrollCellHolder",
+        ["m_commonUserCellHolderPrefab"] = "EVRONIAContactsUserCellHolder", ["m_commonUserCell"] = "EVRONIAUser", ["m_chatUserCell"] = "EVRONIAUser",
+        ["m_chatUserMessageCell"] = "EVRONIAContactsMessage", ["m_chatMyMessageCell"] = "EVRONIAContactsMessage",
+        ["m_contactsUserMessageToAllCell"] = "EVRONIAContactsMessage", ["m_contactsMyMessageToAllCell"] = "EVRONIAContactsMessage",
+        ["statPrefab"] = "EVRONIAStatCell", ["gameStatPrefab"] = "PeltaTiatatCell", ["historyPrefab"] = "EVRONIAHistoryCell",
+        ["historyAltPrefab"] = "EVRONIAHistoryAltCell", ["achievesPrefab"] = "EVRONIAAchievesCell",
+        ["m_userInfoScreen"] = "LGSUserInfo",
+        ["LGSCategory.categoryCellPrefab"] = "EVRONIACategoryCollectionCategoryCell", ["LGSCategory.roomCellPrefab"] = "EVRONIACategoryCollectionRoomCell",
+        ["LGSCategory.quickCellPrefab"] = "EVRONIACategoryCollectionQuickCell", ["LGSCategory.emptyCellPrefab"] = "EVRONIACategoryCell",
+        ["LGSRoomQuick.CellCollectionPrefab"] = "EVRONIAQuickCollection", ["EVRONIAQuickCollection.tableCellPrefab"] = "EVRONIAQuickTableCell",
+        ["EVRONIAQuickCollection.freePrefab"] = "EVRONIAScrollCellHolder", ["tableInfoUserCellPrefab"] = "EVRONIAUser",
+        ["tableInfoConventionCellPrefab"] = "EVRONIATableInfoCell", ["EVRONIAQuickUserPlace.m_manPrefab"] = "EVRONIAQuickMan",
+        ["EVRONIACardSpriteStorage.CardPrefab"] = s_card, ["EVRONIACardSpriteStorage.CardTrumpPrefab"] = s_card + "Trump",
+        ["EVRONIACardSpriteStorage.DeckPrefab"] = s_card + "Deck", ["EVRONIACardSpriteStorage.FieldPrefab"] = s_card + "Field",
+        ["EVRONIACardSpriteStorage.FieldActivePrefab"] = s_card + "FieldActive", ["EVRONIACardSpriteStorage.FieldRoundPrefab"] = s_card + "FieldRound",
+        ["EVRONIACardSpriteStorage.HandLinePrefab"] = s_card + "HandLine", ["EVRONIACardSpriteStorage.HandFanPrefab"] = s_card + "HandFan",
+        ["EVRONIACardSpriteStorage.HandActivePrefab"] = s_card + "HandActive", ["EVRONIACardSpriteStorage.HandActiveClickPrefab"] = s_card + "HandActiveClick",
+        ["EVRONIACardSpriteStorage.HandColumnActivePrefab"] = s_card + "HandColumnActive", ["EVRONIACardSpriteStorage.TrashPrefab"] = s_card + "Trash",
+        ["EVRONIACardSpriteStorage.TrickPrefab"] = s_card + "Trick",
+    };
 
     /// <summary>
     /// Builds the scene for a target LGConfig knows; EVRONIARoot starts the application on the
@@ -60,7 +91,7 @@ public static class PlayerScene
         pack.m_specific = "";
         pack.modules = new LGModule[0];
         pack.m_gameStorage = modules.AddComponent<PeltaTiatorage>();
-        set(pack.m_gameStorage, "games", new LGGameDescription[0]);
+        set(pack.m_gameStorage, "games", games(target));
         pack.m_spriteStorage = modules.AddComponent<EVRONIASpriteStorage>();
         pack.m_spriteStorage.m_collections = new EVRONIASpriteCollection[0];
         EVRONIAPrefabStorage storage = pack.m_prefabStorage = modules.AddComponent<EVRONIAPrefabStorage>();
@@ -68,6 +99,11 @@ public static class PlayerScene
         EVRONIALayoutNavbar layout = (EVRONIALayoutNavbar)prefab("Layout", typeof(EVRONIALayoutNavbar));
         layout.navbarType = (EVRONIAObject)prefab("NavBar", typeof(EVRONIANavBarBase));
         layout.m_waitType = (EVRONIAObject)prefab("Wait", typeof(EVRONIAWait));
+        // The lobby and the bank carry the lobby bars: the navbar with the balance, and the top toolbar.
+        EVRONIALayoutNavbarToolbar lobbyLayout = (EVRONIALayoutNavbarToolbar)prefab("LayoutLobby", typeof(EVRONIALayoutNavbarToolbar));
+        lobbyLayout.navbarType = (EVRONIAObject)prefab("NavBarLobby", typeof(EVRONIANavBarLobby));
+        lobbyLayout.toolbarType = (EVRONIAObject)prefab("ToolBarLobby", typeof(EVRONIAToolBarLobby));
+        lobbyLayout.m_waitType = layout.m_waitType;
 
         var scenes = new Dictionary<string, EVRONIAObject>();
         var modals = new Dictionary<string, EVRONIAObject>();
@@ -80,10 +116,13 @@ public static class PlayerScene
             if (type.IsAbstract)
                 continue;
             if (type.IsSubclassOf(typeof(EVRONIASceneBase)))
-                register(scenes, type.Name, type, layout);
+                register(scenes, type.Name, type, type == typeof(LGSLobby) || type == typeof(LGSBank) ? lobbyLayout : layout);
             else if (type.IsSubclassOf(typeof(EVRONIAModal)))
                 register(modals, type.Name, type, null);
         }
+        foreach ((Component c, FieldInfo f, string name) in s_sceneRefs)
+            f.SetValue(c, scenes.GetValueOrDefault(name.ToLower()));
+        s_sceneRefs.Clear();
         set(storage, "scenes", new List<EVRONIAObject>(scenes.Values).ToArray());
         set(storage, "modals", new List<EVRONIAObject>(modals.Values).ToArray());
         storage.sceneAppLoad = scenes["lgsappload"];
@@ -92,6 +131,82 @@ public static class PlayerScene
 
         root.SetActive(true);
         return root;
+    }
+
+    // The games of the asset pack: handle prefix, adapter class, game view class, convention view stem.
+    static readonly (string prefix, string adapter, string view, string convention)[] s_games =
+    {
+        ("durak2", "SELSALIO.Game.Durak.LGADurak", "EVRONIADurak", "Durak"), ("bura", "SELSALIO.Game.Bura.LGABura", "EVRONIABura", "Bura"),
+        ("debertz", "SELSALIO.Game.Debertz.LGADebertz", "EVRONIADebertz", "Debertz"), ("devatka", "SELSALIO.Game.Devatka.LGADevatka", "EVRONIADevatka", "Devatka"),
+        ("joker", "SELSALIO.Game.Joker.LGAJoker", "EVRONIAJoker", "Joker"), ("preference", "SELSALIO.Game.Pref.LGAPref", "EVRONIAPref", "Pref"),
+        ("thousand", "SELSALIO.Game.Tysacha.LGATysacha", "EVRONIATysacha", "Tysacha"), ("domino", "SELSALIO.Game.Domino.LGADomino", "EVRONIADomino", "Domino"),
+        ("nardik", "SELSALIO.Game.Nardi.LGANardi", "EVRONIANardi", "Nardik"), ("nardid", "SELSALIO.Game.Nardi.LGANardi", "EVRONIANardi", "Nardid"),
+        ("shahmati", "SELSALIO.Game.Shahmati.LGAShahmati", "EVRONIAShahmati", "Shahmati"), ("shashki", "SELSALIO.Game.Shashki.LGAShashki", "EVRONIAShashki", "Shashki"),
+        ("poddavki", "SELSALIO.Game.Shashki.LGAShashki", "EVRONIAShashki", "Shashki"), ("ugolki", "SELSALIO.Game.Shashki.LGAShashki", "EVRONIAShashki", "Shashki"),
+        ("pokers", "SELSALIO.Game.Poker.LGAPoker", "EVRONIAPoker", "Poker"), ("roulette", "SELSALIO.Game.Roulette.LGARoulette", "EVRONIARoulette", "Roulette"),
+        ("blackjack", "SELSALIO.Game.Blackjack.LGABlackjack", "EVRONIABlackjack", "Blackjack"), ("snooker", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Snooker"),
+        ("pool", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"), ("piramida", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"),
+        ("yahtzee", "SELSALIO.Game.Yahtzee.LGAYahtzee", "EVRONIAYahtzee", "Yahtzee"), ("slots_m3", "SELSALIO.Game.Match.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
+        ("slots", "SELSALIO.Game.Slots.LGASlotTemplate", "EVRONIASlotTemplate", "Slot"),
+    };
+
+    /// <summary>
+    /// One description per game the target supports, named as LGModule.hasAvailableGame looks it up
+    /// ("lg" + handle without underscores + "description"), with blank window, view and convention
+    /// prefabs. Offline games are left out: the client has no adapter for them.
+    /// </summary>
+    static LGGameDescription[] games(string target)
+    {
+        var list = new List<LGGameDescription>();
+        EVRONIAObject window = (EVRONIAObject)prefab("EVRONIAGameWindow", typeof(EVRONIAGameWindow));
+        for (int id = 1; id < 100; id++)   // LGConfig numbers its games below 100
+        {
+            string handle = LGConfig.handle(id);
+            if (handle == null || LGConfig.isOfflineGame(handle) || !LGConfig.isGameSupportedByTarget(id, target))
+                continue;
+            var g = Array.Find(s_games, x => handle.StartsWith(x.prefix));
+            LGGame game = (LGGame)prefab("lg" + handle.Replace("_", "") + "description", typeof(LGGame));
+            game.gameName = handle;
+            game.isCasinoGame = LGConfig.isCasinoGame(handle);
+            game.isSlotGame = LGConfig.isSlotGame(handle);
+            game.serverVersion = "1.2";
+            game.clientVersion = "1.0";
+            game.m_gameAdapterName = g.adapter;
+            game.GameWindow = window;
+            game.GameView = viewPrefab(g.view, typeof(SELSALIO.Game.Common.EVRONIAGame));
+            gameArt(game.GameView, Array.IndexOf(s_cardGames, g.convention) >= 0);
+            game.GameConventionView = viewPrefab("EVRONIA" + g.convention + "Convention", typeof(SELSALIO.Game.Common.Convention.EVRONIAGameConvention));
+            game.GameQuickConventionView = viewPrefab("EVRONIA" + g.convention + "QuickConvention", typeof(SELSALIO.Game.Common.Convention.EVRONIAGameQuickConvention));
+            list.Add(game);
+        }
+        return list.ToArray();
+    }
+
+    static readonly string[] s_cardGames = { "Durak", "Bura", "Debertz", "Devatka", "Joker", "Pref", "Tysacha", "Poker", "Blackjack" };
+
+    // A game view's placeholder art: the table-conditions panel with its grid and, in a card game, the card storage.
+    static void gameArt(EVRONIAObject view, bool cards)
+    {
+        if (view.GetComponentInChildren<SELSALIO.Game.Common.EVRONIAGrid>(true) == null)
+            fill((Component)child((GameObject)child(view.gameObject, "Conditions", null), "Grid", typeof(SELSALIO.Game.Common.EVRONIAGrid)), 1);
+        if (!cards || view.GetComponentInChildren<SELSALIO.Game.Common.Card.EVRONIACardSpriteStorage>(true) != null)
+            return;
+        fill((Component)child(view.gameObject, "Cards", typeof(SELSALIO.Game.Common.Card.EVRONIACardSpriteStorage)), 1);
+        foreach (string place in new[] { "Trump", "Suit", "Deck", "Trash", "Field", "Hand", "HandOpen", "Turner", "Fres", "trump1", "Trump2", "Trump3" })
+        {
+            // the card places of the table, each with the card frame the collections scale to
+            RectTransform at = (RectTransform)child(view.gameObject, place, typeof(RectTransform));
+            at.sizeDelta = ((RectTransform)child(at.gameObject, "card", typeof(RectTransform))).sizeDelta = new Vector2(100, 140);
+        }
+    }
+
+    // The blank prefab of the view class of that name, or of the common class when the game has none.
+    static EVRONIAObject viewPrefab(string name, Type common)
+    {
+        Type type = Array.Find(s_game.GetTypes(), t => t.Name == name && common.IsAssignableFrom(t)) ?? common;
+        if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
+            s_prefabs[type] = p = (EVRONIAObject)prefab(type.Name, type);
+        return p;
     }
 
     static void register(Dictionary<string, EVRONIAObject> into, string name, Type type, EVRONIAObject layout)
@@ -129,17 +244,24 @@ public static class PlayerScene
             return go;
         if (type == typeof(RectTransform) || type == typeof(Transform))
             return rt;
-        return go.AddComponent(type);
+        Component c = go.AddComponent(type);
+        if (c is ScrollRect scroll)
+            scroll.content = (RectTransform)child(go, "Content", typeof(RectTransform));   // a scroll view holds its content
+        return c;
     }
 
     /// <summary>
     /// Sets the fields Unity would deserialize for a prefab made with placeholder art: empty
     /// strings, arrays and lists, new serializable objects, and a blank child for each scene
     /// object reference; the game's own components are filled two levels deep. References to
-    /// other prefabs (typed EVRONIAObject) and hidden fields stay empty.
+    /// other prefabs (typed EVRONIAObject) hold the whole blank prefab of their view; hidden fields stay empty.
     /// </summary>
     static void fill(Component c, int depth)
     {
+        if (s_parts.TryGetValue(c.GetType().Name, out Type own))
+            c.gameObject.AddComponent(own);
+        if (c is EVRONIASelectableGroup group)
+            choices(group);
         for (Type t = c.GetType(); t != null && t != typeof(EVRONIAObject) && t != typeof(MonoBehaviour); t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -155,6 +277,8 @@ public static class PlayerScene
                 {
                     if (unset)
                         f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                    if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name) is EVRONIAObject one)
+                        f.SetValue(c, new[] { one });   // a list of cell prefabs holds one blank cell
                 }
                 else if (ft == typeof(GameObject))
                 {
@@ -162,14 +286,32 @@ public static class PlayerScene
                 }
                 else if (ft == typeof(EVRONIAObject))
                 {
-                    if (unset && depth < 2)
-                        f.SetValue(c, prefabOf(f.Name, depth + 1));
+                    if (unset)
+                        f.SetValue(c, prefabOf(f.Name, t.Name));
                 }
                 else if (typeof(Component).IsAssignableFrom(ft))
                 {
-                    if (ft.IsAbstract || ft == typeof(MonoBehaviour) || (ft.Assembly == s_game && depth >= 2))
+                    if (typeof(EVRONIASceneBase).IsAssignableFrom(ft))
+                    {
+                        if (s_fieldPrefabs.TryGetValue(f.Name, out string scene))
+                            s_sceneRefs.Add((c, f, scene));   // set once the scene prefabs are made
                         continue;
-                    Component v = (Component)child(c.gameObject, f.Name, ft);
+                    }
+                    if (ft == typeof(Graphic) || ft == typeof(MaskableGraphic))
+                        ft = typeof(Image);   // placeholder art: an image
+                    if (ft.IsAbstract || ft == typeof(MonoBehaviour) || (ft.Assembly == s_game && depth >= 3))
+                        continue;
+                    if (f.Name == "m_owner")
+                    {
+                        // a part's owner is the nearest parent of that type, as the prefab wires it
+                        for (Transform p = c.transform.parent; p != null && f.GetValue(c) == null; p = p.parent)
+                            f.SetValue(c, p.GetComponent(ft));
+                        continue;
+                    }
+                    // a cell's UserView is the cell's own object
+                    Component v = f.Name == "UserView" ? c.gameObject.AddComponent(ft) : (Component)child(c.gameObject, f.Name, ft);
+                    if (v != null && s_parts.TryGetValue(t.Name + "." + f.Name, out Type part))
+                        v.gameObject.AddComponent(part);
                     if (v != null && ft.Assembly == s_game)
                         fill(v, depth + 1);
                     f.SetValue(c, v);
@@ -180,23 +322,62 @@ public static class PlayerScene
                     f.SetValue(c, Activator.CreateInstance(ft));
                 }
             }
+            if (s_nested.TryGetValue(t.Name, out (string child, string parent) nest))
+                c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
         }
     }
 
+    // A choice group's placeholder art: six toggles valued "1" to "6", as a form's options are.
+    static void choices(EVRONIASelectableGroup group)
+    {
+        group.m_toggles = new List<EVRONIASelection>();
+        for (int i = 0; i < 6; i++)
+        {
+            EVRONIASelection s = (EVRONIASelection)child(group.gameObject, "Option" + (i + 1), typeof(EVRONIASelection));
+            s.m_index = i;
+            s.m_value = (i + 1).ToString();
+            s.m_text = (Text)child(s.gameObject, "Label", typeof(Text));
+            s.m_toggle = s.gameObject.AddComponent<Toggle>();
+            s.m_toggle.group = group;
+            group.m_toggles.Add(s);
+        }
+    }
+
+    // Parts placeholder art nests: class, (its field's child, the field's child it sits in).
+    static readonly Dictionary<string, (string, string)> s_nested = new Dictionary<string, (string, string)>
+    {
+        ["EVRONIACategoryCell"] = ("count", "iconCount"),   // a tile's counter in its badge
+    };
+
+    // Components placeholder art carries beside the ones the fields name: class or owner class.field, component.
+    static readonly Dictionary<string, Type> s_parts = new Dictionary<string, Type>
+    {
+        ["LGSRoomQuick.CellCollectionPlace"] = typeof(ScrollRect), ["EVRONIAQuickCollection"] = typeof(GridLayoutGroup),
+    };
+
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();
+    static readonly List<(Component, FieldInfo, string)> s_sceneRefs = new List<(Component, FieldInfo, string)>();
 
     /// <summary>
     /// A reference to another prefab names its view: AvatarPrefab holds an EVRONIAAvatar. One
     /// blank prefab per view class; null when no class fits the name.
     /// </summary>
-    static EVRONIAObject prefabOf(string field, int depth)
+    static EVRONIAObject prefabOf(string field, string owner)
     {
-        string name = "EVRONIA" + System.Text.RegularExpressions.Regex.Replace(field, "^m_|Prefab$", "");
+        string name = s_fieldPrefabs.GetValueOrDefault(owner + "." + field) ?? s_fieldPrefabs.GetValueOrDefault(field)
+            ?? "EVRONIA" + System.Text.RegularExpressions.Regex.Replace(field, "^m_|Prefab$", "");
         Type type = s_game.GetType(name, false, true);
         if (type == null || type.IsAbstract || !type.IsSubclassOf(typeof(EVRONIAObject)))
             return null;
         if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
-            s_prefabs[type] = p = (EVRONIAObject)prefab(type.Name, type, depth);
+        {
+            // A referenced prefab is a whole prefab: filled from its top, cached first so references back to it end.
+            GameObject go = new GameObject(type.Name);
+            StandInPlayer.MarkAsset(go);
+            go.AddComponent<RectTransform>();
+            s_prefabs[type] = p = (EVRONIAObject)go.AddComponent(type);
+            fill(p, 0);
+        }
         return p;
     }
 

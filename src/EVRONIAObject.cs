@@ -337,11 +337,11 @@ public class EVRONIAObject : SELSALIO.EVRONIATweenBase
 			Destroy(v.gameObject);
 	}
 
-	// Without a name: the component on this object; with one: on the nearest descendant so named.
+	// Without a name: the component on this object or below it; with one: on the nearest descendant so named.
 	public T find<T>(string name = null)
 	{
 		if (name == null)
-			return GetComponent<T>();
+			return GetComponentInChildren<T>(true);
 
 		Transform t = findChild(transform, name);
 		return t != null ? t.GetComponent<T>() : default(T);

@@ -242,6 +242,8 @@ namespace BestHTTP.WebSocket
         {
             foreach (var h in InternalRequest.Headers) m_Socket.Options.SetRequestHeader(h.Key, h.Value);
             if (InternalRequest.Proxy != null) m_Socket.Options.Proxy = InternalRequest.Proxy.ToWebProxy();
+            // as for HTTPS: the server stand-in's wss:// on loopback has a self-signed certificate
+            m_Socket.Options.RemoteCertificateValidationCallback = (sn, c, ch, e) => e == System.Net.Security.SslPolicyErrors.None || Uri.IsLoopback;
             // The ping thread becomes the socket's own keep-alive pings.
             m_Socket.Options.KeepAliveInterval = StartPingThread ? TimeSpan.FromMilliseconds(PingFrequency) : TimeSpan.Zero;
             Task.Run(Run);

@@ -27,6 +27,13 @@ namespace UnityStandIn
         public static bool IsQuitting => s_quit;
         internal static void RequestQuit() => s_quit = true;
 
+        /// <summary>Sends OnApplicationPause(paused) to the live behaviours, as Unity does when the app goes to or comes back from the background.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var mb in Runtime.s_behaviours.ToArray())
+                if (mb.m_live && mb.m_started) Runtime.Call(mb, Runtime.MessagesOf(mb.GetType()).OnApplicationPause, paused);
+        }
+
         /// <summary>Runs one frame of the Unity player loop.</summary>
         public static void Frame()
         {

@@ -184,6 +184,7 @@ namespace UnityEngine
     {
         readonly byte[] m_bytes;
         public TextAsset(string text) { m_bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(m_bytes);
         public byte[] bytes => m_bytes;
         public override string ToString() => text;
@@ -207,11 +208,24 @@ namespace UnityEngine
         }
     }
 
-    // Nothing is packed into the stand-in player's Resources.
+    // Resources are the files under <app folder>/Resources (src/Resources copied there by the build): a text asset
+    // is <path>.xml, .txt, .bytes or .json; a missing file gives null as in Unity.
     public static class Resources
     {
-        public static Object Load(string path) => null;
-        public static T Load<T>(string path) where T : Object => null;
+        static readonly string[] s_textExtensions = { ".xml", ".txt", ".bytes", ".json" };
+
+        public static Object Load(string path) => Load<TextAsset>(path);
+        public static T Load<T>(string path) where T : Object
+        {
+            if (string.IsNullOrEmpty(path) || !typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
+            string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            foreach (string ext in s_textExtensions)
+            {
+                string file = Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar) + ext);
+                if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) } as T;
+            }
+            return null;
+        }
     }
 
     public static class Graphics

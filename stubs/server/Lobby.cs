@@ -62,7 +62,7 @@ namespace StandInServer
             m_handlers["/lobby/lobby_return"] = (c, cmd) => { foreach (Room r in m_rooms) r.m_users.Remove(me(c).m_id); return E("ok"); };
             m_handlers["/lobby/table_info2"] = (c, cmd) => E("ok", tableXml(table(cmd, "table.id")));
             m_handlers["/lobby/table_status"] = (c, cmd) => E("ok", E("table", At("id", table(cmd, "table.id").m_id), At("status", "0")));
-            m_handlers["/lobby/table_create"] = (c, cmd) => E("ok", E("table", At("id", tableNew(cmd.A("table.handle"), cmd.I("table.room"), null, me(c), 3).m_id)));
+            m_handlers["/lobby/table_create"] = (c, cmd) => E("ok", E("table", At("id", tableNew(cmd.A("table.handle"), cmd.I("table.room"), null, me(c), 1).m_id)));
             m_handlers["/lobby/table_join"] = tableJoin;
             m_handlers["/lobby/table_quick"] = tableQuick;
             m_handlers["/lobby/table_best"] = tableBest;
@@ -71,8 +71,8 @@ namespace StandInServer
             {
                 User u = user(cmd.I("user.id"));
                 Table t = u == null ? null : tableOf(u);
-                if (t == null) throw new Fail(1);
-                return E("ok", E("user", At("id", u.m_id), E("location", At("handle", t.m_handle), At("room", t.m_room), At("table", t.m_id))));
+                if (u == null) throw new Fail(1001);   // a user at no table has an empty location: the info screens show it without an error
+                return E("ok", E("user", At("id", u.m_id), E("location", At("handle", t?.m_handle), At("room", t?.m_room), At("table", t?.m_id))));
             };
         }
 
@@ -214,8 +214,8 @@ namespace StandInServer
             string handle = cmd.A("table.handle");
             int roomId = cmd.I("table.room");
             Table t = m_tables.Where(x => x.m_handle == handle && x.m_room == roomId && matches(x, cond, u)).OrderByDescending(x => x.m_seats.Count).FirstOrDefault();
-            if (t != null) t.m_intention[u.m_id] = 3;
-            else t = tableNew(handle, roomId, cond?.Elements().FirstOrDefault(), u, 3);
+            if (t != null) t.m_intention[u.m_id] = 1;
+            else t = tableNew(handle, roomId, cond?.Elements().FirstOrDefault(), u, 1);
             return E("ok", E("table", At("id", t.m_id)));
         }
 
@@ -226,7 +226,7 @@ namespace StandInServer
             XElement cond = cmd.Element("table")?.Elements().FirstOrDefault();
             Table t = m_tables.Where(x => x.m_handle == cmd.A("table.handle") && x.m_room == cmd.I("table.room") && matches(x, cond, u))
                 .OrderByDescending(x => x.m_seats.Count).FirstOrDefault() ?? throw new Fail(20002);
-            t.m_intention[u.m_id] = 3;
+            t.m_intention[u.m_id] = 1;
             return E("ok", E("table", At("id", t.m_id)));
         }
 
@@ -353,7 +353,7 @@ namespace StandInServer
                     return E("ok");
                 case "game":
                     if (data == null) throw new Fail(1);
-                    tablePush(t, "game", others, E("data", At("id", uid), data.Elements()));
+                    tablePush(t, "game", t.everyone, E("data", At("id", uid), data.Elements()));   // the sender applies its own packet when it comes back
                     return E("ok");
                 case "random":
                 {

@@ -1,10 +1,11 @@
 // Stand-in for the game's servers, on loopback only: the global list and the locator (HTTP), the session's
 // proxy HTTP URL and WebSocket (binary XML packs <pack len seq hsh sgn> with cmd_ctr/cmd_ctp/cmd_cts requests,
 // msg_* replies and cmd_stc pushes), and the HTTPS hosts the locator names for cgi, img, ps and auth
-// (passremind.php, tracker.php, promotion.php, v3_payment.php, cgi-bin/payment.cgi, the news XML).
+// (passremind.php, tracker.php, support.php, promotion.php, v3_payment.php, cgi-bin/payment.cgi, the news XML),
+// and an operator console (POST /operator/ban|block|kill|timeout?user=id) that pushes those notices to a user.
 // Users, rooms and tables live in its memory; nothing is fetched from anywhere.
 // Usage: dotnet run --project stubs/server -- [--urls http://127.0.0.1:5000] [--https-port 5001]
-//        [--write-config <data folder>] [--verbose]
+//        [--write-config <data folder>] [--user <login>:<password>]... [--verbose]
 using System;
 using System.IO;
 using System.Linq;
@@ -31,7 +32,7 @@ namespace StandInServer
 
         // Starts the stand-in: HTTP (global, locator, proxy, socket) on url and HTTPS (the locator's host
         // names) on httpsPort of the same loopback address; port 0 takes a free one. Returns the started app.
-        public static WebApplication start(string url = "http://127.0.0.1:0", int httpsPort = 0, bool verbose = false)
+        public static WebApplication start(string url = "http://127.0.0.1:0", int httpsPort = 0, bool verbose = false, params string[] users)
         {
             Uri uri = new Uri(url);
             IPAddress ip = uri.Host == "localhost" ? IPAddress.Loopback : IPAddress.Parse(uri.Host.Trim('[', ']'));
@@ -48,13 +49,14 @@ namespace StandInServer
             });
             WebApplication app = builder.Build();
             World world = new World();
+            foreach (string u in users) world.account(u);
             if (verbose) world.log = s => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff ") + s);
             app.UseWebSockets();
             map(app, world);
             app.StartAsync().GetAwaiter().GetResult();
 
             world.m_https = new Uri(address(app, "https")).Authority;
-            Timer ping = new Timer(_ => world.ping(), null, s_pingSeconds * 1000, s_pingSeconds * 1000);
+            Timer ping = new Timer(_ => world.ping(), null, 1000, 1000);   // pings each socket every s_pingSeconds
             app.Lifetime.ApplicationStopping.Register(() => { ping.Dispose(); world.stop(); });
             return app;
         }
@@ -104,6 +106,7 @@ namespace StandInServer
             app.MapPost("/locator", async (HttpRequest r) => xml(world.locator(await body(r), r.Scheme + "://" + r.Host, r.HttpContext.Connection.RemoteIpAddress?.ToString())));
             // The proxy HTTP URL: one command per POST (x-mepscmd* headers repeat what the body says).
             app.MapPost("/proxy", async (HttpRequest r) => xml(world.handle(null, await body(r))?.Xml() ?? E("error", At("code", 1)).Xml()));
+            World.mapExternal(app, world);   // the external games' real-time socket (External.cs)
             app.Map("/sock", async (HttpContext c) =>
             {
                 if (!c.WebSockets.IsWebSocketRequest) { c.Response.StatusCode = 400; return; }
@@ -114,20 +117,22 @@ namespace StandInServer
             app.Map("/passremind.php", (HttpRequest r) => xml(world.remind(r.Query["email"].ToString())));
             app.Map("/tracker.php", () => xml(E("ok").Xml()));
             app.Map("/social/push.php", () => xml(E("ok").Xml()));
-            app.Map("/support.php", () => xml(E("ok").Xml()));
+            app.Map("/support.php", async (HttpRequest r) => xml(world.support(r.Query["cm"].ToString(), r.Query["key"].ToString(), await new StreamReader(r.Body).ReadToEndAsync())));
+            app.MapPost("/operator/{action}", (string action, HttpRequest r) => xml(world.operatorPush(action, int.TryParse(r.Query["user"], out int id) ? id : 0)));
             app.Map("/auth/index.php", () => xml(E("error", At("code", 1001)).Xml()));   // no social network stands behind it
             app.Map("/promotion.php", async (HttpRequest r) => xml(world.promotion(await body(r))));
-            app.Map("/v3_payment.php", async (HttpRequest r) => xml(World.store((await body(r)).A("user.cm"))));
+            app.Map("/v3_payment.php", async (HttpRequest r) => xml(world.store(await body(r))));
             app.Map("/cgi-bin/payment.cgi", async (HttpRequest r) =>
             {
-                if (r.Query.ContainsKey("cm")) return xml(World.store(r.Query["cm"]));
+                if (r.Query.ContainsKey("cm")) return xml(world.store(E("data", E("user", At("cm", r.Query["cm"].ToString()), At("key", r.Query["key"].ToString())))));
                 string s = await new StreamReader(r.Body).ReadToEndAsync();
                 if (s.TrimStart().StartsWith("{")) return Results.Content("{\"status\":\"unpaid\",\"token\":\"\"}", "application/json");
-                try { return xml(World.store(XElement.Parse(s).A("info.cm"))); }
-                catch (System.Xml.XmlException) { return xml(World.store("")); }
+                try { return xml(world.store(XElement.Parse(s), "info")); }
+                catch (System.Xml.XmlException) { return xml(world.store(new XElement("data"))); }
             });
             app.Map("/tools/pay_in.php", () => Results.Text("error: unpaid"));
             app.MapGet("/xml/news/{project}/{file}.xml", (string project, string file) => Results.Text(world.news(file), "text/xml; charset=utf-8"));
+            app.MapPost("/node/{handle}", async (string handle, HttpRequest r) => xml(world.slotScript(handle, await body(r))));   // slot scripts (Slots.cs)
         }
 
         public static int Main(string[] args)
@@ -135,15 +140,17 @@ namespace StandInServer
             string url = "http://127.0.0.1:5000", configDir = null;
             int httpsPort = 5001;
             bool verbose = false;
+            var users = new System.Collections.Generic.List<string>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--urls" && i + 1 < args.Length) url = args[++i].Split(';')[0];
                 else if (args[i] == "--https-port" && i + 1 < args.Length) httpsPort = int.Parse(args[++i]);
                 else if (args[i] == "--write-config" && i + 1 < args.Length) configDir = args[++i];
                 else if (args[i] == "--verbose") verbose = true;
+                else if (args[i] == "--user" && i + 1 < args.Length) users.Add(args[++i]);
                 else if (int.TryParse(args[i], out int port)) url = "http://127.0.0.1:" + port;
             }
-            WebApplication app = start(url, httpsPort, verbose);
+            WebApplication app = start(url, httpsPort, verbose, users.ToArray());
             string config = globalConfig(app);
             Console.WriteLine("game server stand-in on " + address(app) + " and " + address(app, "https"));
             Console.WriteLine("app.global.config: " + config);
@@ -172,10 +179,10 @@ namespace StandInServer
                 E("config",
                     E("show", At("announce", "no"), At("emergency", "no")),
                     E("connect", E("proxy", At("cgi", httpBase + "/proxy"), At("sock", ws + "/sock"))),
-                    E("urls", At("auth", m_https), At("cgi", m_https), At("img", m_https), At("ps", m_https), At("single", m_https)),
+                    E("urls", At("auth", m_https), At("cgi", m_https), At("img", m_https), At("ps", m_https), At("single", m_https), At("nodejs", m_https + "/node/")),
                     E("tracker", E("lg", At("enable", "0"), At("url", httpBase + "/tracker.php"))),
-                    E("support", E("path", At("send_email", httpBase + "/support.php"), At("send_problem", httpBase + "/support.php"),
-                        At("send_log", httpBase + "/support.php"), At("chat_ban", httpBase + "/support.php")),
+                    E("support", E("path", At("send_email", httpBase + "/support.php"), At("send_problem", httpBase + "/support.php?cm=problem&key="),
+                        At("send_log", httpBase + "/support.php?cm=log&key="), At("chat_ban", httpBase + "/support.php")),
                         E("email", At("bug_report", "support@localhost"), At("from_default", "player@localhost"), At("bug_report_cc", ""))))).Xml();
         }
     }

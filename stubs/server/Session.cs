@@ -113,13 +113,19 @@ namespace StandInServer
             }
         }
 
-        // The ping the client must see within 120 s, else it drops the session.
+        // The ping the client must see within 120 s, else it drops the session: every GameServer.s_pingSeconds.
         public void ping()
         {
             lock (m_lock)
+            {
+                if ((DateTime.UtcNow - m_pinged).TotalSeconds < GameServer.s_pingSeconds) return;
+                m_pinged = DateTime.UtcNow;
                 foreach (Conn c in m_conns.Where(c => c.m_user != null))
                     push(c.m_user, "/lobby/ping", E("timer", At("value", Environment.TickCount64)));
+            }
         }
+
+        DateTime m_pinged = DateTime.UtcNow;
 
         User me(Conn c)
         {
@@ -139,6 +145,15 @@ namespace StandInServer
             if (u.m_login.Contains("@")) u.m_email = u.m_login;
             m_users.Add(u);
             return u;
+        }
+
+        // An account the stand-in starts with, "login:password" as --user names it.
+        public void account(string loginPassword)
+        {
+            string[] lp = loginPassword.Split(':', 2);
+            if (lp.Length < 2 || lp[0].Length < 3 || lp[1].Length < 1 || byLogin(lp[0]) != null)
+                throw new ArgumentException("--user wants <login>:<password> of a new account, not '" + loginPassword + "'");
+            lock (m_lock) create(lp[0], lp[1], null, false);
         }
 
         string balanceOf(User u) { return XorEncode3(u.m_balance.ToString(), u.m_key, 4); }

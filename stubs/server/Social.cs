@@ -6,7 +6,7 @@ using static StandInServer.X;
 
 namespace StandInServer
 {
-    // Profiles, finding users, tops, gifts and awards, chat rooms, contacts, the news and the store.
+    // Profiles, finding users, tops, gifts and awards, chat rooms, contacts and the news (the store is in Economy.cs).
     public partial class World
     {
         // What can be given: (id, price per unit, unit in seconds); gifts and awards share the list.
@@ -52,6 +52,26 @@ namespace StandInServer
             m_handlers["/contact/send"] = contactSend;
             foreach (string p in new[] { "/contact/add", "/contact/change", "/contact/del" })
                 m_handlers[p] = (c, cmd) => contactSet(c, cmd, p);
+            m_handlers["/gamer/competition_info"] = competitionInfo;
+            m_handlers["/gamer/competition_result"] = (c, cmd) => { me(c); return E("ok", E("competition", At("id", cmd.I("competition.id")),
+                At("game", cmd.I("competition.game")), At("name", cmd.A("competition.name")), At("chart", ""), At("user_value", 0), At("user_place", 0), At("prize", 0))); };
+        }
+
+        // A game's "win" and "rate" competitions run an hour each; whoever looks at one takes part, with no score yet.
+        readonly Dictionary<string, (int id, DateTime start, List<int> users)> m_competitions = new Dictionary<string, (int, DateTime, List<int>)>();
+
+        XElement competitionInfo(Conn c, XElement cmd)
+        {
+            User u = me(c);
+            int game = cmd.I("competition.game");
+            string name = cmd.A("competition.name"), key = game + "." + name;
+            if (!m_competitions.TryGetValue(key, out var k) || DateTime.UtcNow > k.start.AddHours(1))
+                m_competitions[key] = k = (m_itemNext++, DateTime.UtcNow, new List<int>());
+            if (!k.users.Contains(u.m_id)) k.users.Add(u.m_id);
+            return E("ok", E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
+                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("value", 0), At("progress", "0:10:0"),
+                At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"), At("place", k.users.IndexOf(u.m_id) + 1),
+                At("complete", "0:10"), At("prize", 0)));
         }
 
         // One <user> per id asked, with all profile fields the info screens read and the lists kept here.
@@ -80,10 +100,11 @@ namespace StandInServer
             return E("ok", E("users", found.Take(100).Select(u => E("user", At("id", u.m_id)))));
         }
 
+        // Ties go to who signed on last.
         XElement top(Func<User, long> by, string field)
         {
             int place = 0;
-            return E("ok", E("users", m_users.Where(u => !u.m_guest).OrderByDescending(by).Take(100)
+            return E("ok", E("users", m_users.Where(u => !u.m_guest).OrderByDescending(by).ThenByDescending(u => u.m_enter).Take(100)
                 .Select(u => E("user", At("id", u.m_id), At("top", ++place), At("move", 0), At(field, by(u))))));
         }
 
@@ -241,12 +262,6 @@ namespace StandInServer
                 }
                 return E("ok").Xml();
             }
-        }
-
-        // The store sells nothing: its list is empty and every purchase answers unpaid.
-        public static string store(string cm)
-        {
-            return cm == "list" || cm == "get_list" ? E("ok").Xml() : E("error", At("code", 1), At("status", "unpaid"), At("transaction_id", "")).Xml();
         }
     }
 }

@@ -469,7 +469,8 @@ namespace SELSALIO.Game.Domino
                 set.boneAdd(bone);
             }
             // Highlights in blue the tiles just played by this player.
-            model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
+            if(model.m_field.m_view != null)
+                model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
         }
 
         /// <summary>
@@ -523,7 +524,8 @@ namespace SELSALIO.Game.Domino
                 model.turnWithBone(bone, 4, cross, lck);
                 set.boneAdd(bone);
             }
-            model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
+            if(model.m_field.m_view != null)
+                model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
         }
         
         /// <summary>

@@ -1,6 +1,10 @@
 using SELSALIO.Slot.Match3;
 namespace SELSALIO.Game.Match3 {
-	public interface ILGVMatch3Field {
+	// Also the slot field interface, so the shared EVRONIAMatch3Cell finds this field; the game has no slot window.
+	public interface ILGVMatch3Field : SELSALIO.Slot.Match3.ILGVMatch3Field {
+		SELSALIO.Slot.Match3.LGWMatch3 SELSALIO.Slot.Match3.ILGVMatch3Field.match3Window () { return null; }
+		void SELSALIO.Slot.Match3.ILGVMatch3Field.nbSwapIncrement () { nbSwapIncrement (false); }
+
 		void initField ();
 		void clear ();
 		void fallDownAll ();

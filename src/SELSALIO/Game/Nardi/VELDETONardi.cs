@@ -541,6 +541,8 @@ namespace SELSALIO.Game.Nardi
 			{
 				this.m_animate ++;
 			}
+
+			m_board.stepComplete();
 		}
 
 		//--------------------------------------

@@ -33,6 +33,8 @@ namespace SELSALIO.Game.Common.Board
 
         public static EVRONIABoard board(EVRONIAObject prefab, EVRONIAGame game, RectTransform parent)
         {
+            // A scene without the board art gets no board view; the model plays on without it.
+            if (prefab == null || parent == null) return null;
             EVRONIABoard b = prefab.instantiate<EVRONIABoard>(parent);
             if (b == null) return null;
             b.m_game = game;

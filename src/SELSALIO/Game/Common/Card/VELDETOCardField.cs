@@ -25,6 +25,16 @@ namespace SELSALIO.Game.Common.Card
             }
         }
 
+        // A card opens its whole column: the slots under it stay gaps until answered (Durak's beat, Bura's reply).
+        protected override void cardIn(VELDETOCard card, int pos)
+        {
+            base.cardIn(card, pos);
+            while (m_rows > 1 && m_cards.Count % m_rows != 0)
+            {
+                m_cards.Add(VELDETOCard.gap());
+            }
+        }
+
         protected override void cardOut(VELDETOCard card)
         {
             int pos = m_cards.IndexOf(card);

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Threading;
+using System.Xml.Linq;
+using SELSALIO.Common;
+using SELSALIO.Game.Common;
+using SELSALIO.Game.Durak;
+using SELSALIO.Models;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static StandInServer.X;
+
+// The lobby, a room and its tables, from the program's start against the server stand-in; a second
+// player on its own socket opens the tables the program finds.
+[Collection("LGEventManager")]
+public class LobbyTests
+{
+	// Another player at the server stand-in, on its own socket: it registers, then sends commands and reads their replies.
+	sealed class Other : IDisposable
+	{
+		static string s_sock;   // the stand-in's socket, from the app.global.config TestApp.open writes
+		readonly ClientWebSocket m_ws = new ClientWebSocket();
+		readonly List<byte> m_in = new List<byte>();
+		int m_seq;
+		readonly XElement m_session;
+
+		public Other()
+		{
+			s_sock ??= "ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
+				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/sock");
+			m_ws.ConnectAsync(new Uri(s_sock), CancellationToken.None).Wait();
+			m_session = send("/session/user/register", E("user", At("login", "other" + Guid.NewGuid().ToString("N").Substring(0, 8)), At("password", "secret")));
+		}
+
+		public XElement send(string path, params XElement[] data)
+		{
+			int id = ++m_seq;
+			m_ws.SendAsync(Pack(new[] { E("cmd_cts", At("id", id), At("path", path), data) }, id, null, null, null), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+			byte[] chunk = new byte[65536];
+			while (true)
+			{
+				XElement reply = Unpack(m_in).SelectMany(p => p.Elements()).FirstOrDefault(m => m.Name.LocalName == "msg_stc" && m.I("id") == id);
+				if (reply != null)
+					return reply;
+				m_in.AddRange(chunk.Take(m_ws.ReceiveAsync(chunk, CancellationToken.None).Result.Count));
+			}
+		}
+
+		// Opens a table of that handle in room 1 and sits at place pid of two, as a client's window and adapter do.
+		public int table(string handle, params XAttribute[] convention)
+		{
+			int t = send("/lobby/table_create", E("table", At("handle", handle), At("room", 1))).I("table.id");
+			sit(handle, t, 1, convention);
+			return t;
+		}
+
+		public void sit(string handle, int t, int pid, params XAttribute[] convention)
+		{
+			string path = "/" + handle + "/1/" + t + "/";
+			send("/lobby/table_join", E("table", At("id", t), At("handle", handle), At("room", 1), At("watch", "no")));
+			send(path + "client_ready");
+			if (convention.Length > 0)
+				send(path + "apply_convention", E("convention", At("places", 2), convention));
+			send(path + "waiter_to_player", E("place", At("pid", pid)));
+		}
+
+		public void Dispose()
+		{
+			// logging out leaves its tables, so the next test's rooms start empty
+			send("/session/user/logout", E("user", At("id", m_session.I("user.id"))), E("session", At("key", m_session.A("session.key")), At("sid", m_session.A("session.sid"))));
+			m_ws.Abort();
+		}
+	}
+
+	const string Handle = "durak2_podkidnoy";
+
+	static bool run(Func<bool> until) { return TestApp.run(until, 20); }
+
+	// The room of that handle, opened by a tap on its lobby tile, once it lists those tables.
+	static LGSRoomQuick enterRoom(string handle, params int[] tables)
+	{
+		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && tables.All(r.m_room.m_tables.ContainsKey)), "the room did not list its tables");
+		return (LGSRoomQuick)TestApp.scene();
+	}
+
+	// A tap on the table's cell in the room's list.
+	static void choose(LGSRoomQuick room, int table)
+	{
+		room.GetComponentsInChildren<EVRONIAQuickTableCell>().First(c => (c.getItem() as VELDETOTable)?.m_id == table).onCellTouch();
+	}
+
+	// The navbar's back at the table: the game drops it, table_leave frees the place and the room shows
+	// the table with its other player only.
+	static void leave(LGSRoomQuick room)
+	{
+		int t = ((VELDETOTable)TestApp.scene().context()).m_id;
+		TestApp.scene().backButtonPress();
+		Assert.True(run(() => TestApp.scene() == room && room.m_room.m_tables.TryGetValue(t, out VELDETOTable left) && left.m_players.Count == 1), "leaving did not free the place");
+	}
+
+	// The game view LGSGame holds once the table's adapter has created it.
+	static EVRONIAGame game() { return TestApp.scene() is LGSGame ? TestApp.scene().GetComponentInChildren<EVRONIAGame>(true) : null; }
+
+	static int players() { return game()?.m_model?.playerCount() ?? 0; }
+
+	// The lobby of durak lists the target's five rooms; the one where the other player waits counts one.
+	[Fact]
+	public void LobbyShowsTheTargetsRoomsWithCounts()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			other.table("durak2_perevodnoy", At("gametype", 2));
+			TestApp.logon();
+			var cells = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>();
+			Assert.Equal(new[] { "durak2_podkidnoy", "durak2_perevodnoy", "durak2_dozavala", "durak2_teams", "durak2_teams_p" }, cells.Select(c => c.m_room.m_handle));
+			Text count(string handle) => cells.First(c => c.m_room.m_handle == handle).GetComponentsInChildren<Text>(true).First(t => t.name == "count");
+			Assert.True(run(() => count("durak2_perevodnoy").text == "1"), "the room's count did not come from point_info");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// A room lists the tables it has and takes a new one from room_update.
+	[Fact]
+	public void RoomListsItsTables()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int first = other.table(Handle);
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, first);
+			using Other third = new Other();
+			int second = third.table(Handle);
+			Assert.True(run(() => room.m_room.m_tables.ContainsKey(second)), "room_update did not add the new table");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Create in a room opens LGSGame: the table's Durak adapter, model and view; the creator applies
+	// the convention, and the second player's seat reaches the model through the server's push.
+	[Fact]
+	public void CreateTableOpensTheGame()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle);
+			room.onCreateTouch();
+			Assert.True(run(() => game() is EVRONIADurak), "LGSGame did not load the game view");
+			Assert.IsType<LGADurak>(game().m_adapterHelper);
+			Assert.IsType<VELDETODurak>(game().m_model);
+			Button create = null;
+			Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+			TestApp.run(() => false, 0.5);   // the form wires its button when it starts
+			create.onClick.Invoke();
+			Assert.True(run(() => players() == 1), "the creator was not seated");
+			other.sit(Handle, ((VELDETOTable)TestApp.scene().context()).m_id, 2);
+			Assert.True(run(() => players() == 2), "the other player's seat did not reach the model");
+			leave(room);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Join a table from the room (Join with nothing chosen does nothing), sit beside its player, then leave:
+	// back in the room the table has one player again.
+	[Fact]
+	public void JoinAndLeaveATable()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table(Handle, At("gametype", 1));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, t);
+			room.onJoin();
+			Assert.Same(room, TestApp.scene());
+			choose(room, t);
+			room.onJoin();
+			Assert.True(run(() => players() == 2), "the joined table did not seat both players");
+			Assert.Equal(t, ((VELDETOTable)TestApp.scene().context()).m_id);
+			leave(room);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Quick play takes the free place at the waiting table.
+	[Fact]
+	public void QuickPlayFindsTheFreePlace()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table("durak2_dozavala", At("gametype", 3));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom("durak2_dozavala", t);
+			room.onQuickPlay();
+			Assert.True(run(() => players() == 2), "quick play did not seat the player");
+			Assert.Equal(t, ((VELDETOTable)TestApp.scene().context()).m_id);
+			leave(room);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// A private table asks for its password; a wrong one is refused with error 20002.
+	[Fact]
+	public void WrongTablePasswordIsRefused()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table(Handle, At("gametype", 1), At("key", "right"));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, t);
+			Assert.True(room.m_room.m_tables[t].m_private);
+			choose(room, t);
+			room.onJoin();
+			EVRONIAModalTablePassword modal = EVRONIARoot.current.GetComponentInChildren<EVRONIAModalTablePassword>();
+			InputField field = modal.GetComponentsInChildren<InputField>(true).First(f => f.name == "PasswordInputField");
+			field.text = "wrong";
+			modal.onPasswordEditEnd();
+			modal.onJoinPress();
+			Assert.True(run(() => TestApp.scene() is LGSError), "the wrong password was not refused");
+			Assert.Equal(20002L, TestApp.scene().context());
+		}
+		finally { TestApp.close(); }
+	}
+}
