@@ -60,7 +60,69 @@ public static class PlayerScene
         ["EVRONIACardSpriteStorage.HandActivePrefab"] = s_card + "HandActive", ["EVRONIACardSpriteStorage.HandActiveClickPrefab"] = s_card + "HandActiveClick",
         ["EVRONIACardSpriteStorage.HandColumnActivePrefab"] = s_card + "HandColumnActive", ["EVRONIACardSpriteStorage.TrashPrefab"] = s_card + "Trash",
         ["EVRONIACardSpriteStorage.TrickPrefab"] = s_card + "Trick",
+        ["EVRONIAShashki.boardPrefab"] = s_shashki + "Board", ["EVRONIAShashki.panelPrefab"] = s_shashki + "Panel",
+        ["EVRONIAShashkiBoard.shashkiCellPrefab"] = s_shashki + "Cell", ["EVRONIAShashkiCell.shashkaPrefab"] = s_shashki + "Shashka",
+        ["EVRONIAShahmati.boardPrefab"] = s_shahmati + "Board", ["EVRONIAShahmati.panelPrefab"] = s_shahmati + "Panel",
+        ["EVRONIAShahmatiBoard.shahmatiCellPrefab"] = s_shahmati + "Cell", ["EVRONIAShahmatiCell.shashkaPrefab"] = s_shahmati + "Shahmata",
+        ["EVRONIANardi.boardPrefab"] = s_nardi + "Board", ["EVRONIANardi.panelPrefab"] = s_nardi + "Panel",
+        ["EVRONIANardi.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice", ["EVRONIANardiBoard.nardiCellPrefab"] = s_nardi + "Cell",
+        ["EVRONIANardiCell.shashkaPrefab"] = s_nardi + "Shashka",
+        ["EVRONIAGamePlace.placeBasePrefab"] = s_place + "Base", ["EVRONIAGamePlace.placeTimerGamePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
+        ["EVRONIAGamePlace.placeTimerTurnPrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer", ["EVRONIAGamePlace.placeTimerSinglePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
+        ["EVRONIAGamePlace.placeShinePrefab"] = s_place + "Shine", ["EVRONIAGamePlace.placeScorePrefab"] = "EVRONIAGamePlaceScore",
+        ["EVRONIABoneSpriteStorage.BonePrefab"] = s_bone, ["EVRONIABoneSpriteStorage.DeckPrefab"] = s_bone + "Deck",
+        ["EVRONIABoneSpriteStorage.FieldPrefab"] = s_bone + "Field", ["EVRONIABoneSpriteStorage.HandFanPrefab"] = s_bone + "HandFan",
+        ["EVRONIABoneSpriteStorage.HandActivePrefab"] = s_bone + "HandActive", ["EVRONIABoneSpriteStorage.HandActiveClickPrefab"] = s_bone + "HandActiveClick",
     };
+    const string s_shashki = "SELSALIO.Game.Shashki.EVRONIAShashki", s_shahmati = "SELSALIO.Game.Shahmati.EVRONIAShahmati",
+        s_nardi = "SELSALIO.Game.Nardi.EVRONIANardi", s_bone = "SELSALIO.Game.Common.Bone.EVRONIABone", s_place = "SELSALIO.Game.Common.Place.EVRONIAGamePlace";
+
+    // Arrays the code indexes by a length of its own: class, field, entries the prefab holds.
+    static readonly (string type, string field, int length)[] s_lengths =
+    {
+        ("LGSHelpTopic", "topics", 7),   // one label per entry of m_helps
+    };
+
+    // Named children a view's layout holds for the code to find: class, paths ("a/b" nests b in a).
+    static readonly Dictionary<string, string[]> s_layout = new Dictionary<string, string[]>
+    {
+        ["EVRONIAShashki"] = new[] { "BoardGroup", "Board", "NPanel" },
+        ["EVRONIAShashkiBoard"] = names("Desk/{0}-{1}", 8, 8),
+        ["EVRONIAShahmati"] = new[] { "BoardGroup", "Board", "NPanel" },
+        ["EVRONIAShahmatiBoard"] = names("Desk/{0}-{1}", 8, 8),
+        ["EVRONIANardi"] = new[] { "BoardGroup", "Board", "NPanel", "Dice1", "Dice2", "razmetka" },
+        ["EVRONIANardiBoard"] = names("Desk/Cell {1}", 1, 28, "Desk/RevCell {1}"),
+        ["EVRONIADomino"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80", "HeapPanel", "Bones:" + s_bone + "SpriteStorage" },
+        ["EVRONIAGamePlaceBase"] = new[] { "Label - Nick" },
+    };
+
+    // The seats of a board game view: class, seat view of my place, seat view of the others'.
+    static readonly Dictionary<string, (Type my, Type other)> s_seats = new Dictionary<string, (Type, Type)>
+    {
+        ["EVRONIAShashki"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
+        ["EVRONIAShahmati"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
+        ["EVRONIANardi"] = (typeof(SELSALIO.Game.Nardi.Place.EVRONIANardiPlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
+        ["EVRONIADomino"] = (typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlaceMy), typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlace)),
+    };
+    static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
+    // Children and prefabs the code finds by a name of their own: [owner class.]field or class, name.
+    static readonly Dictionary<string, string> s_names = new Dictionary<string, string>
+    {
+        ["EVRONIAGamePlace.placeBasePlace"] = "BasePlace", ["EVRONIAGamePlaceBase"] = "GameBasePlaceMY2",
+    };
+
+    static string[] names(string format, int rows, int cols, string alt = null)
+    {
+        var list = new List<string>();
+        for (int y = 0; y < rows; y++)
+            for (int x = 0; x < cols; x++)
+            {
+                list.Add(string.Format(format, y, x));
+                if (alt != null)
+                    list.Add(string.Format(alt, y, x));
+            }
+        return list.ToArray();
+    }
 
     /// <summary>
     /// Builds the scene for a target LGConfig knows; EVRONIARoot starts the application on the
@@ -262,6 +324,7 @@ public static class PlayerScene
             c.gameObject.AddComponent(own);
         if (c is EVRONIASelectableGroup group)
             choices(group);
+        layout(c, depth);
         for (Type t = c.GetType(); t != null && t != typeof(EVRONIAObject) && t != typeof(MonoBehaviour); t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -275,14 +338,25 @@ public static class PlayerScene
                 bool unset = f.GetValue(c) == null;
                 if (ft == typeof(string) || ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
                 {
-                    if (unset)
+                    int length = Array.Find(s_lengths, l => l.type == t.Name && l.field == f.Name).length;
+                    if (unset && length > 0)
+                    {
+                        // as many blank children as the code indexes
+                        Array a = Array.CreateInstance(ft.GetElementType(), length);
+                        for (int i = 0; i < length; i++)
+                            a.SetValue(child(c.gameObject, f.Name + i, ft.GetElementType()), i);
+                        f.SetValue(c, a);
+                    }
+                    else if (unset)
                         f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                     if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name) is EVRONIAObject one)
                         f.SetValue(c, new[] { one });   // a list of cell prefabs holds one blank cell
                 }
                 else if (ft == typeof(GameObject))
                 {
-                    f.SetValue(c, child(c.gameObject, f.Name, null));
+                    // a template prefab (a board's cell) is the blank prefab of its view, else a blank child
+                    EVRONIAObject template = s_fieldPrefabs.ContainsKey(t.Name + "." + f.Name) ? prefabOf(f.Name, t.Name) : null;
+                    f.SetValue(c, template != null ? template.gameObject : child(c.gameObject, f.Name, null));
                 }
                 else if (ft == typeof(EVRONIAObject))
                 {
@@ -309,7 +383,7 @@ public static class PlayerScene
                         continue;
                     }
                     // a cell's UserView is the cell's own object
-                    Component v = f.Name == "UserView" ? c.gameObject.AddComponent(ft) : (Component)child(c.gameObject, f.Name, ft);
+                    Component v = f.Name == "UserView" ? c.gameObject.AddComponent(ft) : (Component)child(c.gameObject, s_names.GetValueOrDefault(t.Name + "." + f.Name) ?? f.Name, ft);
                     if (v != null && s_parts.TryGetValue(t.Name + "." + f.Name, out Type part))
                         v.gameObject.AddComponent(part);
                     if (v != null && ft.Assembly == s_game)
@@ -325,6 +399,44 @@ public static class PlayerScene
             if (s_nested.TryGetValue(t.Name, out (string child, string parent) nest))
                 c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
         }
+    }
+
+    // A view's named children (a board's cells, a table's templates; "name:class" holds that
+    // component, filled, as the bone art does; "name=WxH" has that size) and a board game's seats: a
+    // template per seat with its alignment, and a seat view prefab named for each alignment.
+    static void layout(Component c, int depth)
+    {
+        if (s_layout.TryGetValue(c.GetType().Name, out string[] paths))
+            foreach (string path in paths)
+            {
+                GameObject at = c.gameObject;
+                string[] sized = path.Split('=');
+                foreach (string name in sized[0].Split('/'))
+                {
+                    Transform t = at.transform.Find(name);
+                    at = t != null ? t.gameObject : (GameObject)child(at, name, null);
+                }
+                if (path.Contains(":"))
+                {
+                    string[] named = path.Split(':');
+                    at.name = named[0];
+                    fill(at.AddComponent(s_game.GetType(named[1])), depth + 1);
+                }
+                if (sized.Length > 1)
+                {
+                    string[] wh = sized[1].Split('x');
+                    ((RectTransform)at.transform).sizeDelta = new Vector2(int.Parse(wh[0]), int.Parse(wh[1]));
+                }
+            }
+        if (!s_seats.TryGetValue(c.GetType().Name, out (Type my, Type other) seat))
+            return;
+        var views = new List<EVRONIAObject>();
+        for (int i = 0; i < s_aligns.Length; i++)
+        {
+            ((SELSALIO.Views.UI.EVRONIATemplate)child(c.gameObject, "Place" + i, typeof(SELSALIO.Views.UI.EVRONIATemplate))).context = s_aligns[i];
+            views.Add((EVRONIAObject)prefab(c.GetType().Name + "_" + s_aligns[i], i == 0 ? seat.my : seat.other, depth + 1));
+        }
+        set(c, "placeViewPrefabs", views.ToArray());
     }
 
     // A choice group's placeholder art: six toggles valued "1" to "6", as a form's options are.
@@ -372,7 +484,7 @@ public static class PlayerScene
         if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
         {
             // A referenced prefab is a whole prefab: filled from its top, cached first so references back to it end.
-            GameObject go = new GameObject(type.Name);
+            GameObject go = new GameObject(s_names.GetValueOrDefault(type.Name) ?? type.Name);
             StandInPlayer.MarkAsset(go);
             go.AddComponent<RectTransform>();
             s_prefabs[type] = p = (EVRONIAObject)go.AddComponent(type);

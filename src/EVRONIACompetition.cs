@@ -367,7 +367,6 @@ public class EVRONIACompetition: EVRONIAObject {
 	}
 	
 	public void unsignUpdate() {
-		if (m_competition == null) return;   // left before the room's competition came: nothing was signed
 		eventUnsign("EVRONIACompetitionUpdate" + m_competition.m_gameId.ToString(), onTimer);
 		eventUnschedule("EVRONIACompetitionUpdate" + m_competition.m_gameId.ToString());
 		

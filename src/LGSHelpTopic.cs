@@ -23,8 +23,8 @@ public class LGSHelpTopic : EVRONIASceneBase
         setCaption(localizable("help.title", "Help"));
         InviteLabel.text = localizable("help.invite", "Help");
 
-        // Labels are filled for as many topics as the prefab holds, at most the 7 of m_helps.
-        for (int i = 0; i < m_helps.Length && i < topics.Length; i++)
+        // topics needs at least as many entries as m_helps (7), or this goes out of range.
+        for (int i = 0; i < m_helps.Length; i++)
         {
             topics[i].text = localizable("help.title" + m_helps[i],"");
         }

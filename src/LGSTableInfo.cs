@@ -528,7 +528,6 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
     // отправляем на сервер запрос о состоянии "таблицы, в которую мы вошли"
     void sendTableInfo()
 	{
-		if (m_table == null) return; // the scene was left before the room answered
 		LGData sdd = new LGData("data");
 		
 		sdd.nodeAdd("table");

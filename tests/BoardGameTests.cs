@@ -63,6 +63,7 @@ public class BoardGameTests
 		node(tableData, "data.game");
 		adapter.rootView(window);
 		adapter.rootCreate(null);
+		StandInPlayer.Frame();   // the view starts before the server's enter reply comes
 		adapter.rootPlayerEnter(null, table, table.m_places[0], tableData);
 		VELDETOGame model = (VELDETOGame)typeof(LGAGame).GetField("m_model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(adapter);
 		Assert.IsType(view, model.m_view);

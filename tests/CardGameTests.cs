@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
+using SELSALIO.Game;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
@@ -53,8 +54,8 @@ public class CardGameTests
 		}
 	}
 
-	// The view of every server-run card game's table, seats and cards, as their prefabs would answer.
-	public class CardView : TestView, ILGVDebertz, SELSALIO.Game.Tysacha.ILGVTysacha, SELSALIO.Game.Pref.ILGVPref, ILGVJoker, ILGVPoker
+	// The view of the server-run card games' tables, as their prefabs would answer.
+	public class CardView : TestView, ILGVDebertz, SELSALIO.Game.Tysacha.ILGVTysacha, ILGVJoker
 	{
 		public void showBetMake(SELSALIO.Game.Debertz.Place.VELDETODebertzPlaceMy place, int s1, int s2, int s3) { }
 		public void showBetPass(SELSALIO.Game.Debertz.Place.VELDETODebertzPlaceMy place, int s1, int s2, int s3) { }
@@ -65,24 +66,9 @@ public class CardGameTests
 		public void showJokerAdd(SELSALIO.Game.Joker.Place.VELDETOJokerPlaceMy place) { }
 		public void showJokerTip(int tip) { }
 		public void hideJokerTip() { }
-		public void cleanChips() { }
-		public void cleanChipsAnimated() { }
-		public void cleanTableLabels() { }
-		public void cleanTableHighlights() { }
-		public void buttonMove() { }
-		public void getCardsFromDeckToPlaces() { }
-		public void getCardsFromDeckToField() { }
-		public void openCardsOnPlaces() { }
-		public void cardsPropertyShadowedOnFinish() { }
-		public void tipsHide() { }
-		public void moveChipsToField() { }
-		public void placeChipsOnFieldWithDelay(long chips, float delay = 0f) { }
-		public void placeChipsOnField() { }
-		public void drawWinPlace(object place) { }
-		public void drawWinEnd(object winners) { }
 	}
 
-	public interface IAnyPlace : ILGVDurakPlaceMy, ILGVBuraPlaceMy, ILGVDebertzPlace, ILGVTysachaPlace, ILGVTysachaPlaceMy, ILGVPrefPlace, ILGVPrefPlaceMy, ILGVJokerPlace, ILGVPokerPlaceMy { }
+	public interface IAnyPlace : ILGVDurakPlaceMy, ILGVBuraPlaceMy, ILGVDebertzPlace, ILGVTysachaPlace, ILGVTysachaPlaceMy, ILGVJokerPlace { }
 	public interface IAnyCards : ILGVCardCollection, ILGVCardTrump, ILGVCardTrash, ILGVCardDeck { }
 
 	// Records a view's calls with their first argument: "cardsPropertyActive 3,7".

@@ -81,11 +81,13 @@ public class LobbyTests
 
 	static bool run(Func<bool> until) { return TestApp.run(until, 20); }
 
-	// The room of that handle, opened by a tap on its lobby tile, once it lists those tables.
+	// The room of that handle, opened by a tap on its lobby tile, once its entry reply came (the
+	// competition tab shows the room's competition) and it lists those tables.
 	static LGSRoomQuick enterRoom(string handle, params int[] tables)
 	{
 		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && tables.All(r.m_room.m_tables.ContainsKey)), "the room did not list its tables");
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.GetComponentInChildren<EVRONIACompetition>(true)?.m_competition != null
+			&& tables.All(r.m_room.m_tables.ContainsKey)), "the room did not list its tables");
 		return (LGSRoomQuick)TestApp.scene();
 	}
 

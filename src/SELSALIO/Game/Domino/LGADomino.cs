@@ -469,8 +469,7 @@ namespace SELSALIO.Game.Domino
                 set.boneAdd(bone);
             }
             // Highlights in blue the tiles just played by this player.
-            if(model.m_field.m_view != null)
-                model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
+            model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
         }
 
         /// <summary>
@@ -524,8 +523,7 @@ namespace SELSALIO.Game.Domino
                 model.turnWithBone(bone, 4, cross, lck);
                 set.boneAdd(bone);
             }
-            if(model.m_field.m_view != null)
-                model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
+            model.m_field.m_view.bonesPropertyHighlightedBlue(set, true, true);
         }
         
         /// <summary>

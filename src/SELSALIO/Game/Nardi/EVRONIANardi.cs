@@ -51,7 +51,6 @@ namespace SELSALIO.Game.Nardi
 			// reusing one from a previous seat.
 			m_firstDice = null;
 			m_board = EVRONIABoard.board(boardPrefab, this, find<RectTransform>("Board")) as EVRONIANardiBoard;
-			if (m_board == null) return;
 			RectTransform boardGroup = find<RectTransform>("BoardGroup");
 			// The board instance is made to occupy exactly the "BoardGroup" rectangle by copying
 			// its anchors, position and size.
@@ -314,7 +313,6 @@ namespace SELSALIO.Game.Nardi
 		/// </summary>
 		EVRONIAGamePlace placeLeft()
 		{
-			if (m_places.Count < 2) return null;
 			EVRONIAGamePlace p1 = m_places[1];
 			if (p1.m_align.Equals("DL") || p1.m_align.Equals("MY"))
 				return p1;
@@ -326,7 +324,6 @@ namespace SELSALIO.Game.Nardi
 
 		EVRONIAGamePlace placeRight()
 		{
-			if (m_places.Count < 2) return null;
 			EVRONIAGamePlace p1 = m_places[1];
 			if (p1.m_align.Equals("DR") || p1.m_align.Equals("UL") || p1.m_align.Equals("UR"))
 				return p1;

@@ -34,7 +34,6 @@ namespace SELSALIO.Game.Shahmati
 			// The board is created under the "Board" node, then takes the anchors and size of
 			// "BoardGroup" so it fills that area.
 			m_board = EVRONIABoard.board(boardPrefab, this, find<RectTransform>("Board")) as EVRONIAShahmatiBoard;
-			if (m_board == null) return;
 			RectTransform bg = find<RectTransform>("BoardGroup") as RectTransform;
 			RectTransform bi = m_board.transform as RectTransform;
 			bi.anchorMin = bg.anchorMin;
@@ -117,7 +116,6 @@ namespace SELSALIO.Game.Shahmati
 
         private EVRONIAGamePlace placeLeft()
         {
-            if (m_places.Count < 2) return null;
             EVRONIAGamePlace p1 = m_places[1];
 
             // Only seats 1 and 2 are checked; the left place is the one aligned "DL" or "MY", or
@@ -135,7 +133,6 @@ namespace SELSALIO.Game.Shahmati
 
         private EVRONIAGamePlace placeRight()
         {
-            if (m_places.Count < 2) return null;
             EVRONIAGamePlace p1 = m_places[1];
 
             // The right place is whichever of seats 1 and 2 is aligned "DR", "UL" or "UR", or null

@@ -55,7 +55,6 @@ namespace SELSALIO.Game.Shashki
         {
             // создаём доску
             m_board = EVRONIABoard.board(boardPrefab, this, find<RectTransform>("Board")) as EVRONIAShashkiBoard;
-            if (m_board == null) return;
             // The board copies the anchors, position and size of "BoardGroup" so it fills exactly
             // the area laid out for it in the scene.
             RectTransform bg = find<RectTransform>("BoardGroup");
@@ -163,7 +162,6 @@ namespace SELSALIO.Game.Shashki
         {
             // Only places 1 and 2 are examined; the left place is the one aligned "DL" or "MY",
             // with place 1 checked first.
-            if (m_places.Count < 2) return null;
             EVRONIAGamePlace gp1 = m_places[1];
             if (gp1.m_align.Equals("DL") || gp1.m_align.Equals("MY"))
                 return gp1;
@@ -181,7 +179,6 @@ namespace SELSALIO.Game.Shashki
         private EVRONIAGamePlace placeRight()
         {
             // The right place is the one aligned "DR", "UL" or "UR", with place 1 checked first.
-            if (m_places.Count < 2) return null;
             EVRONIAGamePlace gp1 = m_places[1];
             if (gp1.m_align.Equals("DR") || gp1.m_align.Equals("UL") || gp1.m_align.Equals("UR"))
                 return gp1;
@@ -284,12 +281,9 @@ namespace SELSALIO.Game.Shashki
             m_shashki.m_panel.clean();
             // All corner sets are hidden at the end of a round; the next onRoundBegin shows the
             // right one again.
-            if (m_board != null)
-            {
-                m_board.m_corners1.SetActive(false);
-                m_board.m_corners2.SetActive(false);
-                m_board.m_corners3.SetActive(false);
-            }
+            m_board.m_corners1.SetActive(false);
+            m_board.m_corners2.SetActive(false);
+            m_board.m_corners3.SetActive(false);
             // Colours are set again after the panel is cleaned, so they still match the current
             // seating.
             setColor();

@@ -33,12 +33,9 @@ namespace SELSALIO.Game.Common.Board
 
         public static EVRONIABoard board(EVRONIAObject prefab, EVRONIAGame game, RectTransform parent)
         {
-            // A scene without the board art gets no board view; the model plays on without it.
-            if (prefab == null || parent == null) return null;
             EVRONIABoard b = prefab.instantiate<EVRONIABoard>(parent);
-            if (b == null) return null;
             b.m_game = game;
-            if (game.m_activeObjects != null) game.m_activeObjects.Add(b);
+            game.m_activeObjects.Add(b);
             return b;
         }
 

@@ -23,8 +23,6 @@ namespace SELSALIO.Game.Common.Bone {
     /// returned pieces use the template's "card" child as their size and position reference.
     /// </summary>
     public static EVRONIABoneDeck deck (VELDETOBoneDeck d, EVRONIAGame parent, string templateName) {
-      // A scene without the bone art or the template shows no pile; the model plays on without it.
-      if(EVRONIABoneSpriteStorage.current == null || parent.find<RectTransform>(templateName) == null) return null;
       GameObject deckPrefab = EVRONIABoneSpriteStorage.current.DeckPrefab.instantiate();
       EVRONIABoneDeck deckView  = deckPrefab.GetComponent<EVRONIABoneDeck>();
       deckView.m_owner      = parent;

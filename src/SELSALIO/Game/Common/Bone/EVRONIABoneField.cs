@@ -38,8 +38,6 @@ namespace SELSALIO.Game.Common.Bone
         /// </summary>
         public static EVRONIABoneField field(VELDETOBoneField f, EVRONIAGame parent, string templateName)
         {
-            // As for the pile: without the bone art or the template there is no field view.
-            if (EVRONIABoneSpriteStorage.current == null || parent.find<RectTransform>(templateName) == null) return null;
             var obj = EVRONIABoneSpriteStorage.current.FieldPrefab.instantiate();
             var field = obj.GetComponent<EVRONIABoneField>();
             field.m_owner = parent;
