@@ -208,7 +208,8 @@ public static class PlayerScene
         ("pokers", "SELSALIO.Game.Poker.LGAPoker", "EVRONIAPoker", "Poker"), ("roulette", "SELSALIO.Game.Roulette.LGARoulette", "EVRONIARoulette", "Roulette"),
         ("blackjack", "SELSALIO.Game.Blackjack.LGABlackjack", "EVRONIABlackjack", "Blackjack"), ("snooker", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Snooker"),
         ("pool", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"), ("piramida", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"),
-        ("yahtzee", "SELSALIO.Game.Yahtzee.LGAYahtzee", "EVRONIAYahtzee", "Yahtzee"), ("slots_m3", "SELSALIO.Game.Match.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
+        ("yahtzee", "SELSALIO.Game.Yahtzee.LGAYahtzee", "EVRONIAYahtzee", "Yahtzee"), ("slots_m3goldbag", "SELSALIO.Game.Match3.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
+        ("slots_m3dragon", "SELSALIO.Game.Match3.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
         ("slots", "SELSALIO.Game.Slots.LGASlotTemplate", "EVRONIASlotTemplate", "Slot"),
     };
 
