@@ -29,6 +29,7 @@ public static class PlayerScene
     static readonly (string name, string type)[] s_modalPrefabs =
     {
         ("EVRONIAWait", "EVRONIAModalWait"), ("EVRONIAWaitLarge", "EVRONIAModalWait"),
+        ("EVRONIAPickerString", "EVRONIASinglePicker"), ("EVRONIAPickerCountry", "EVRONIASinglePicker"),
     };
     const string s_card = "SELSALIO.Game.Common.Card.EVRONIACard";
     // Prefab references whose field does not name their view: [owner class.]field, class name.
@@ -70,6 +71,11 @@ public static class PlayerScene
         ["EVRONIAGamePlace.placeBasePrefab"] = s_place + "Base", ["EVRONIAGamePlace.placeTimerGamePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeTimerTurnPrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer", ["EVRONIAGamePlace.placeTimerSinglePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeShinePrefab"] = s_place + "Shine", ["EVRONIAGamePlace.placeScorePrefab"] = "EVRONIAGamePlaceScore",
+        ["EVRONIAPrefPlace.placeScorePrefab"] = "EVRONIAPrefPlaceScore", ["EVRONIAPrefPlaceMy.placeScorePrefab"] = "EVRONIAPrefPlaceScore",
+        ["EVRONIAPref.m_modalPrefBidPrefab"] = "SELSALIO.Game.Pref.Modal.EVRONIAPrefBid",
+        ["EVRONIAPokerChipStorage.PokerChipPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChip", ["EVRONIAPokerChipStorage.PokerChipStackPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack",
+        ["EVRONIAPokerChipStorage.PokerChipStackPlacePrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack", ["EVRONIAGame.gameChatModalPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameChatModal",
+        ["EVRONIAGame.modalGameRoundResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameRoundResult", ["EVRONIAGame.modalGameResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameResult",
         ["EVRONIABoneSpriteStorage.BonePrefab"] = s_bone, ["EVRONIABoneSpriteStorage.DeckPrefab"] = s_bone + "Deck",
         ["EVRONIABoneSpriteStorage.FieldPrefab"] = s_bone + "Field", ["EVRONIABoneSpriteStorage.HandFanPrefab"] = s_bone + "HandFan",
         ["EVRONIABoneSpriteStorage.HandActivePrefab"] = s_bone + "HandActive", ["EVRONIABoneSpriteStorage.HandActiveClickPrefab"] = s_bone + "HandActiveClick",
@@ -94,6 +100,9 @@ public static class PlayerScene
         ["EVRONIANardiBoard"] = names("Desk/Cell {1}", 1, 28, "Desk/RevCell {1}"),
         ["EVRONIADomino"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80", "HeapPanel", "Bones:" + s_bone + "SpriteStorage" },
         ["EVRONIAGamePlaceBase"] = new[] { "Label - Nick" },
+        ["EVRONIAPoker"] = new[] { "Chips:SELSALIO.Game.Poker.EVRONIAPokerChipStorage", "Button", "Tips" },
+        ["EVRONIAPref"] = new[] { "RoundField=600x400", "RoundField/card=100x140", "LineField=600x140", "LineField/card=100x140", "Prikup=200x140", "Prikup/card=100x140",
+            "Player 0 Field=800x140", "Player 0 Field/card=100x140", "Player 1 Field=400x140", "Player 1 Field/card=100x140", "Player 2 Field=400x140", "Player 2 Field/card=100x140" },
     };
 
     // The seats of a board game view: class, seat view of my place, seat view of the others'.
@@ -103,6 +112,8 @@ public static class PlayerScene
         ["EVRONIAShahmati"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
         ["EVRONIANardi"] = (typeof(SELSALIO.Game.Nardi.Place.EVRONIANardiPlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
         ["EVRONIADomino"] = (typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlaceMy), typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlace)),
+        ["EVRONIAPref"] = (typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlaceMy), typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlace)),
+        ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
     static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
     // Children and prefabs the code finds by a name of their own: [owner class.]field or class, name.
@@ -356,7 +367,8 @@ public static class PlayerScene
                 else if (ft == typeof(GameObject))
                 {
                     // a template prefab (a board's cell) is the blank prefab of its view, else a blank child
-                    EVRONIAObject template = s_fieldPrefabs.ContainsKey(t.Name + "." + f.Name) ? prefabOf(f.Name, t.Name) : null;
+                    string owner = s_fieldPrefabs.ContainsKey(c.GetType().Name + "." + f.Name) ? c.GetType().Name : t.Name;   // a subclass's own art first
+                    EVRONIAObject template = s_fieldPrefabs.ContainsKey(owner + "." + f.Name) ? prefabOf(f.Name, owner) : null;
                     f.SetValue(c, template != null ? template.gameObject : child(c.gameObject, f.Name, null));
                 }
                 else if (ft == typeof(EVRONIAObject))
@@ -466,6 +478,7 @@ public static class PlayerScene
     static readonly Dictionary<string, Type> s_parts = new Dictionary<string, Type>
     {
         ["LGSRoomQuick.CellCollectionPlace"] = typeof(ScrollRect), ["EVRONIAQuickCollection"] = typeof(GridLayoutGroup),
+        ["EVRONIAGame.m_gameLayer"] = typeof(SELSALIO.Game.Common.EVRONIAGameObject), ["EVRONIAPoker"] = typeof(SELSALIO.Game.Poker.EVRONIAAnimHandler),
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();

@@ -386,7 +386,7 @@ public class CardGameTests
 			Assert.Contains(six, other.m_used);
 
 			adapter.rootRoundEnd(push("round_end", new[] { "id", me() }, new[] { "id", "7002" }));
-			adapter.rootGameEnd(push("game_end", new[] { "id", me(), "result.cash", "0" }, new[] { "id", "7002", "result.cash", "90" }));
+			adapter.rootGameEnd(push("game_end", new[] { "id", me(), "result.cash", "-90" }, new[] { "id", "7002", "result.cash", "90" }));
 			Assert.True(TestApp.run(() => model.m_field.cardCount() == 0 && model.m_deck.cardCount() == 0, 5), "the table was not cleared after the game");
 		}
 		finally
@@ -527,6 +527,96 @@ public class CardGameTests
 		}
 		finally
 		{
+			TestApp.close();
+		}
+	}
+
+	// A push of the game server as the session hands it on: cmd_stc at the table's path (the stand-in does not run these games' rules).
+	static void serverPush(string path, params object[] content)
+	{
+		LGData cmd = LGData.lgDataFromString(E("cmd_stc", At("id", 0), At("path", path), content).ToString());
+		TestApp.session().eventSend(path, SELSALIO.Modules.Session.LGSessionRequest.lgRequest(cmd), 0);
+	}
+
+	// A user of a push: its id, clocks and nodes.
+	static XElement user(int id, params object[] content) => E("user", At("id", id), E("timer", At("turntime", 30), At("roundtime", 600)), content);
+
+	// I (the program) quick-play a new table of the game with the view the player builds for it, guests on raw sockets take
+	// the other places, all accept and the server begins the game.
+	static T seated<T>(string handle, int places, List<RawSeat> guests, out string path, params (string, int)[] convention) where T : EVRONIAGame
+	{
+		TestApp.logon();
+		VELDETOTable table = new VELDETOTable(handle, 1, 0);
+		table.m_convention.m_xml = new LGData("convention");
+		foreach (var (k, v) in new[] { ("places", places), ("bet", 100) }.Concat(convention))
+			table.m_convention.m_xml.attrAddInt(k, v);
+		table.m_wantToQuickPlay = true;
+		TestApp.navigator().gotoScene("LGSGame", table);
+		T view = null;
+		Assert.True(TestApp.run(() => table.m_id != 0 && (view = UnityEngine.Object.FindObjectOfType<T>())?.m_model?.placeMy() != null), "the table did not open");
+		for (int pid = 2; pid <= places; pid++)
+		{
+			RawSeat guest = new RawSeat();
+			guests.Add(guest);
+			guest.ask("/lobby/table_join", E("table", At("id", table.m_id), At("watch", "no")));
+			guest.m_path = "/" + handle + "/1/" + table.m_id;
+			guest.table("client_ready");
+			guest.table("waiter_to_player", E("place", At("pid", pid)));
+			guest.table("game_ready");
+		}
+		Assert.True(TestApp.run(() => guests[0].take(x => x.A("path").EndsWith("/game_offer")) != null), "no game offer");
+		foreach (RawSeat guest in guests)
+			guest.table("game_accept");
+		Assert.True(TestApp.run(() => view.m_model.placeMy().m_state == VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateOccupyVote), "the program got no game offer");
+		view.gameAccept();   // the vote dialog's OK
+		Assert.True(TestApp.run(() => view.m_model.isGameRun()), "the game did not begin");
+		path = guests[0].m_path;
+		return view;
+	}
+
+	// Preference, three places through the server: the game begins, the round deals ten cards each (two stay for the
+	// widow), the server offers me the bidding from its lowest bid, place 2 bids six spades and becomes the declarer,
+	// then the round and the game end.
+	[Fact]
+	public void PrefPushesDealBidOfferAndBid()
+	{
+		TestApp.open("pref");
+		var guests = new List<RawSeat>();
+		try
+		{
+			var view = seated<SELSALIO.Game.Pref.EVRONIAPref>("preference", 3, guests, out string path);
+			var model = (SELSALIO.Game.Pref.VELDETOPref)view.m_model;
+			int[] ids = { VELDETOUser.lgMe().m_id, guests[0].m_id, guests[1].m_id };
+			Func<int, string> hand = n => string.Join(",", Enumerable.Range(n * 10, 10).Select(i => card((LGCardSuit)(i / 8 + 1), (LGCardValue)(i % 8 + 7))));
+			object game = E("game", At("score", 0), At("bullet", 0), At("mount", 0));
+			serverPush(path + "/round_begin", E("users", ids.Select((id, n) => user(id, game, E("cards", At("onhands", hand(n)))))), E("game", E("board", At("passround", 0))));
+			Assert.True(TestApp.run(() => model.m_places.Cast<SELSALIO.Game.Pref.Place.ILGMPrefPlace>().All(p => p.hand().cardCount() == 10), 5), "no deal");
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefState.LGPrefStateTorgovlya, model.m_state);
+			Assert.Equal(2, model.m_deck.cardCountNoGap());
+			Assert.Equal(hand(0).Split(',').Select(int.Parse).OrderBy(x => x), ((SELSALIO.Game.Pref.Place.ILGMPrefPlace)model.placeById(1)).hand().cards().Select(c => c.m_id).OrderBy(x => x));
+
+			// The bid offer: the dialog starts at the lowest bid the server allows, misère allowed (lockmin 0).
+			serverPush(path + "/turn_offer", user(ids[0], game, E("turn", At("gamestate", 1), At("min_order", 2), At("lockmin", 0))));
+			SELSALIO.Game.Pref.Modal.EVRONIAPrefBid bid = null;
+			Assert.True(TestApp.run(() => (bid = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Pref.Modal.EVRONIAPrefBid>()) != null, 5), "no bid dialog");
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder.LGPrefOrder1Clubs, bid.m_minBid);
+			Assert.True(bid.m_buttonMisere.interactable);
+
+			// Place 2 bids six spades: it holds the highest order and is the declarer.
+			serverPush(path + "/turn_make", user(ids[0], game), user(ids[1], game, E("turn", At("gamestate", 1), At("set", 1))), user(ids[2], game));
+			var two = (SELSALIO.Game.Pref.Place.ILGMPrefPlace)model.placeById(2);
+			Assert.True(TestApp.run(() => two.m_declarer, 5), "the bid did not come");
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder.LGPrefOrder1Spades, model.m_order);
+
+			serverPush(path + "/round_end", E("users", ids.Select((id, n) => user(id, E("game", At("score", n == 1 ? 40 : 0), At("scoreround", 0))))));
+			Assert.True(TestApp.run(() => !model.isRoundRun() && two.m_scoreGame == 40, 5), "the round did not end");
+			serverPush(path + "/game_end", E("users", ids.Select((id, n) => E("user", At("id", id), E("result", At("cash", n == 1 ? 90 : 0), At("result", n == 1 ? "win" : "lose"))))));
+			Assert.True(TestApp.run(() => !model.isGameRun(), 5), "the game did not end");
+		}
+		finally
+		{
+			foreach (RawSeat guest in guests)
+				guest.close();
 			TestApp.close();
 		}
 	}

@@ -164,4 +164,70 @@ public class EconomyHelpTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// The lobby toolbar's status button opens LGSBalanceStatus, whose top-up opens the bank and leaves the notice behind.
+	[Fact]
+	public void ToolbarStatusOpensBalanceStatusThenBank()
+	{
+		TestApp.open();
+		try
+		{
+			TestApp.logon();
+			EVRONIAToolBarLobby toolbar = (EVRONIAToolBarLobby)((EVRONIALayoutNavbarToolbar)TestApp.scene().m_layout).toolBar;
+			Assert.True(TestApp.run(() => TestApp.navigator().noAnimPlaying));
+			toolbar.onStatusButtonPress();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSBalanceStatus && TestApp.navigator().noAnimPlaying), "LGSBalanceStatus did not open");
+			((LGSBalanceStatus)TestApp.scene()).onTopUpButtonPress();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSBank && TestApp.navigator().noAnimPlaying), "the bank did not open");
+			TestApp.scene().backButtonPress();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSLobby), "back from the bank did not skip the notice");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The user search's gender picker: a wheel index out of range is ignored, a picked item sets the label; close hides it.
+	[Fact]
+	public void UserFindGenderPickerSetsTheLabel()
+	{
+		TestApp.open();
+		try
+		{
+			TestApp.logon();
+			TestApp.navigator().gotoScene("LGSUserFind");
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSUserFind && find<EVRONIAUserFind>() != null));
+			find<EVRONIAUserFind>().onGenderTouch();
+			Assert.True(TestApp.run(() => modals().isModal(typeof(EVRONIASinglePicker))), "the picker did not open");
+			EVRONIASinglePicker picker = (EVRONIASinglePicker)modals().modalGet(typeof(EVRONIASinglePicker));
+			UnityEngine.UI.Text label = TestApp.scene().GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "genderLabel");
+			picker.onPickerItemChanged(9);
+			Assert.NotEqual("Female", label.text);
+			picker.onPickerItemChanged(2);
+			Assert.Equal("Female", label.text);
+			picker.onClosePress();
+			Assert.True(TestApp.run(() => !modals().isModal(typeof(EVRONIASinglePicker))), "the picker did not close");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// LGSFatal as the web lobby opens it (code 13001): its close returns to the lobby; a forced-logout key shows its panel.
+	[Fact]
+	public void FatalShowsTheErrorAndCloses()
+	{
+		TestApp.open();
+		try
+		{
+			TestApp.logon();
+			TestApp.navigator().gotoScene("LGSFatal", 13001L);
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSFatal && TestApp.navigator().noAnimPlaying));
+			UnityEngine.UI.Text error = TestApp.scene().GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "errorText");
+			Assert.Equal(LGLocalizator.text("errors.error13001", "13001"), error.text);
+			((LGSFatal)TestApp.scene()).onCloseTouch();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSLobby && TestApp.navigator().noAnimPlaying), "closing LGSFatal did not return to the lobby");
+
+			TestApp.navigator().gotoScene("LGSFatal", "errors.errorBan");
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSFatal));
+			Assert.Contains(TestApp.scene().GetComponentsInChildren<Transform>(true), t => t.name == "Ban" && t.gameObject.activeSelf);
+		}
+		finally { TestApp.close(); }
+	}
 }

@@ -1,3 +1,4 @@
+// Part of the game server stand-in (see Program.cs): not the real server; it answers the client from what it keeps in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +28,6 @@ namespace StandInServer
             public readonly WebSocket m_ws;
             public readonly Channel<XElement> m_out = Channel.CreateUnbounded<XElement>();
             public User m_user;
-            public List<XElement> m_held = new List<XElement>();
             public ExConn(WebSocket ws) { m_ws = ws; }
             public void send(XElement node) { m_out.Writer.TryWrite(node); }
         }
@@ -53,14 +53,11 @@ namespace StandInServer
             "smallstraight", "largestraight", "yahtzee", "chance" };
         readonly Dictionary<Table, ExGame> m_exGames = new Dictionary<Table, ExGame>();
         readonly List<ExConn> m_exConns = new List<ExConn>();
-        readonly Dictionary<string, int> m_exReady = new Dictionary<string, int>();   // table path -> client_ready answers
         List<(ExConn, XElement)> m_exPushes;   // a command's pushes, sent after its answer
         int m_exLogNext;
 
         public static void mapExternal(WebApplication app, World world)
         {
-            Action<string> log = world.log;
-            world.log = s => { log(s); world.exLobbyDone(s); };
             app.MapGet("/node/{handle}", async (HttpContext c) =>
             {
                 if (!c.WebSockets.IsWebSocketRequest) { c.Response.StatusCode = 400; return; }
@@ -134,25 +131,6 @@ namespace StandInServer
             }
         }
 
-        // Called with each command the lobby answered ("<path> ok"): a table's second client_ready
-        // shows that its client took the first answer, and the held start answers go out.
-        void exLobbyDone(string line)
-        {
-            if (!line.EndsWith("/client_ready ok")) return;
-            string path = line.Substring(0, line.Length - "/client_ready ok".Length);
-            lock (m_lock)
-            {
-                m_exReady[path] = m_exReady.GetValueOrDefault(path) + 1;
-                if (m_exReady[path] < 2) return;
-                Table t = m_tables.FirstOrDefault(x => x.path == path);
-                foreach (ExConn c in m_exConns.Where(c => c.m_held.Count > 0 && t != null && t.everyone.Contains(c.m_user.m_id)))
-                {
-                    c.m_held.ForEach(c.send);
-                    c.m_held.Clear();
-                }
-            }
-        }
-
         // The handles LGConfig marks as external games.
         static bool isExternal(string handle) { return handle == "yahtzee"; }
 
@@ -160,7 +138,6 @@ namespace StandInServer
         {
             if (cmd.Name.LocalName != "cmd_cts") return;
             string path = cmd.A("path"), id = cmd.A("id");
-            bool again = path.EndsWith("/start") && conn.m_user != null;
             XElement ok;
             var pushes = new List<(ExConn, XElement)>();
             lock (m_lock)
@@ -178,13 +155,7 @@ namespace StandInServer
             }
             log("node " + path + " ok");
             XElement msg = E("msg_stc", At("id", id), At("path", path), ok?.Elements());
-            // The client sends start again when the first answer comes (its state machine repeats a
-            // finished step's action, client_ready's too); that answer waits for the repeated
-            // client_ready, or the client would count client_ready twice and never enter the table.
-            if (again)
-                lock (m_lock) conn.m_held.Add(msg);
-            else
-                conn.send(msg);
+            conn.send(msg);
             // The answer goes first: taking it closes the client's turn offer, which a new offer reopens.
             foreach (var (c, push) in pushes) c.send(push);
         }

@@ -1,3 +1,4 @@
+// Part of the game server stand-in (see Program.cs): not the real server; it answers the client from what it keeps in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -541,9 +541,9 @@ namespace SELSALIO.Common
             // Without candidate joins a finished state just stays current and no action fires.
             if (m_currentUnstableStates.Count > 0)
             {
-                state = updateMetaStable(state);
+                LGStableState next = updateMetaStable(state);
                 // Fires on the returned state, which is the passing state when the join completed.
-                state.doAction(p);
+                if (next != state) next.doAction(p);
             }
             
             

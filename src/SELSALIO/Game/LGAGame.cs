@@ -282,11 +282,11 @@ namespace SELSALIO.Game
             }
 
             int t;
-            // Unused slots keep a cash of 0. A negative cash therefore sorts below them, and its
-            // index can then fall outside the first nodeCount entries.
-            for (int j = 0; j < 5; j++)    //count of compares
+            // Unused slots keep a cash of 0, so only the nodeCount filled slots are sorted: a negative
+            // cash would otherwise sort below them and its index fall outside the first nodeCount.
+            for (int j = 0; j < data.nodeCount() - 1; j++)    //count of compares
             {
-                for (int k = 0; k < 5 - j; k++)  //each compares 
+                for (int k = 0; k < data.nodeCount() - 1 - j; k++)  //each compares 
                 {
                     if (cashes[k] < cashes[k + 1])
                     {

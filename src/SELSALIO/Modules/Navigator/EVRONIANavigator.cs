@@ -389,6 +389,7 @@ namespace SELSALIO.Modules.Navigator
                 case "info": scene.infoButtonPress(); break;
                 case "rating": scene.topButtonPress(); break;
                 case "contact": scene.messageButtonPress(); break;
+                case "status": gotoScene("LGSBalanceStatus"); break;
                 default:
                     if (sceneByName(target) != null)
                         gotoScene(target, VELDETOUser.lgMe());

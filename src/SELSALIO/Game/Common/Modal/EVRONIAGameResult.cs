@@ -233,8 +233,8 @@ namespace SELSALIO.Game.Common.Modal {
         /// </summary>
         public void start(VELDETOGameResult results, Dictionary<int, string> exiters, Dictionary<int, int> flags) {
             m_results = results;
-            m_exiters = new Dictionary<int, string>(exiters);
-            m_exiterFlags = new Dictionary<int, int>(flags);
+            m_exiters = new Dictionary<int, string>(exiters ?? new Dictionary<int, string>());   // null until the game adds a user
+            m_exiterFlags = new Dictionary<int, int>(flags ?? new Dictionary<int, int>());
         }
 
         /// <summary>
