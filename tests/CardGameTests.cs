@@ -620,4 +620,55 @@ public class CardGameTests
 			TestApp.close();
 		}
 	}
+
+	// Texas hold'em at a casino table: I open one from the lobby and sit, a guest sits at place 2; the server's change_state
+	// starts the betting with the blinds (10 mine, 20 the guest's), its turn_offer gives me fold, call 10 or raise, and my
+	// call comes back as its turn_make.
+	[Fact]
+	public void PokerPushesDealOfferAndCall()
+	{
+		TestApp.open("poker");
+		RawSeat guest = null;
+		try
+		{
+			TestApp.logon();
+			VELDETOTable table = new VELDETOTable("pokers_texas", 1, 0);
+			table.m_convention.m_xml = new LGData("convention");
+			foreach (var (k, v) in new[] { ("places", 4), ("chcn", 100), ("chpr", 10), ("ante", 2), ("turntime", 30), ("roundtime", 600) })
+				table.m_convention.m_xml.attrAddInt(k, v);
+			table.m_wantToQuickPlay = true;
+			TestApp.navigator().gotoScene("LGSGame", table);
+			SELSALIO.Game.Poker.EVRONIAPoker view = null;
+			Assert.True(TestApp.run(() => table.m_id != 0 && (view = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Poker.EVRONIAPoker>())?.m_model?.placeMy() != null), "the table did not open");
+			var model = (SELSALIO.Game.Poker.VELDETOPoker)view.m_model;
+			string path = "/pokers_texas/1/" + table.m_id;
+			int me = VELDETOUser.lgMe().m_id;
+			guest = new RawSeat();
+			guest.ask("/lobby/table_join", E("table", At("id", table.m_id), At("watch", "no")));
+			guest.m_path = path;
+			guest.table("client_ready");
+			guest.table("waiter_to_player", E("place", At("pid", 2)));
+			Assert.True(TestApp.run(() => table.placeById(2).m_user?.m_id == guest.m_id, 5), "the guest did not sit");
+			Func<int, int, XElement, XElement> seat = (id, bet, turn) => E("user", At("id", id), E("place", At("id", id == me ? 1 : 2), E("timer", At("turntime", 30), At("roundtime", 600)),
+				E("game", At("stat", "game"), At("balance", 1000), At("bet", bet)), turn));
+			serverPush(path + "/change_state", E("users", seat(me, 10, null), seat(guest.m_id, 20, null)),
+				E("game", E("pokers", At("state", "shop"), At("round", 1), At("bank", 30), At("pot", 30), At("count_cards", 48))));
+			Assert.True(TestApp.run(() => model.m_state == SELSALIO.Game.Poker.VELDETOPoker.LGPokerState.LGPokerStateShop, 5), "no betting");
+			var my = (SELSALIO.Game.Poker.Place.VELDETOPokerPlaceMy)model.placeById(1);
+			Assert.Equal(new long[] { 30, 10 }, new long[] { model.m_bank, my.m_bet });
+
+			serverPush(path + "/turn_offer", E("users", E("user", At("id", me), E("place", At("id", 1), E("timer", At("turntime", 30), At("roundtime", 600)), E("game", At("stat", "game"), At("turn", 1)), E("turn", At("actions", "fold,call,raise"), At("call", 10), At("max_raise", 990))))));
+			Assert.True(TestApp.run(() => my.m_actionsStr == "__fold__call__raise", 5), "no offer: " + my.m_actionsStr);
+			Assert.True(SELSALIO.Game.Poker.EVRONIAPoker.button(SELSALIO.Game.Poker.EVRONIAPoker.BUTTON_CALL).gameObject.activeSelf);
+
+			// My call of 10 comes back as the server's turn_make: my bet matches the big blind and my clock stops.
+			serverPush(path + "/turn_make", seat(me, 20, E("turn", At("action", "call"), At("coins", 10))), seat(guest.m_id, 20, null));
+			Assert.True(TestApp.run(() => my.m_bet == 20 && !table.placeById(1).m_running, 5), "the call did not come");
+		}
+		finally
+		{
+			guest?.close();
+			TestApp.close();
+		}
+	}
 }

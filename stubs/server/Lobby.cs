@@ -126,6 +126,8 @@ namespace StandInServer
             return E("table", At("id", t.m_id), At("desc", desc), At("status", "0"));
         }
 
+        static bool casino(string handle) { return handle.StartsWith("pokers") || handle.StartsWith("roulette"); }
+
         static bool isPrivate(Table t) { return t.conv("private") == "1" || t.conv("key", "password").Length > 0; }
 
         // The table as VELDETOTable.updateTableModelByXmlData reads it (context, moves, table_info2).
@@ -139,7 +141,7 @@ namespace StandInServer
                 At("custom", t.conv("custom")), info == null ? null : At("info", string.Join(":", info)),
                 E("users", t.m_seats.GroupBy(s => s.Value).Select(g => seatXml(t, g.Key))),
                 E("watchers", t.m_watchers.Select(w => E("user", At("id", w)))),
-                E("game", At("state", t.m_state), E("exit")), t.m_saved == null ? null : new XElement(t.m_saved));
+                E("game", At("state", t.m_state), E("exit"), t.m_handle.StartsWith("pokers") ? E("pokers", At("state", "nogame")) : null), t.m_saved == null ? null : new XElement(t.m_saved));
             if (forUser != null && (t.m_seats.ContainsValue(forUser.m_id) || t.m_watchers.Contains(forUser.m_id)) && t.m_intention.GetValueOrDefault(forUser.m_id) == 0)
                 x.Add(At("replace", 1));
             return x;
@@ -149,8 +151,13 @@ namespace StandInServer
         {
             User u = user(uid);
             return E("user", At("id", uid), At("places", string.Join(",", t.m_seats.Where(s => s.Value == uid).Select(s => s.Key))),
-                At("rating_total", u?.m_rating ?? 0), At("rating_game", 0), At("nick", Enc(u?.m_nick)),
-                E("timer", At("turntime", t.convInt("turntime", "ttm")), At("roundtime", t.convInt("roundtime", "rtm"))));
+                At("rating_total", u?.m_rating ?? 0), At("rating_game", 0), At("nick", Enc(u?.m_nick)), casino(t.m_handle)
+                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), E("game", At("stat", "nogame")))) : timer(t));   // a casino seat has its own clock and game
+        }
+
+        static XElement timer(Table t)
+        {
+            return E("timer", At("turntime", t.convInt("turntime", "ttm")), At("roundtime", t.convInt("roundtime", "rtm")));
         }
 
         Table tableNew(string handle, int roomId, XElement convention, User creator, int intention)
@@ -312,7 +319,7 @@ namespace StandInServer
                     t.m_intention[uid] = 0;
                     tablePush(t, "table_update", what == "waiter_to_player" ? t.everyone : others, E("player_add", seatXml(t, uid)));
                     roomUpdate(t, "table_upd");
-                    return what == "waiter_to_player" ? E("ok", seatXml(t, uid)) : E("ok", tableXml(t));
+                    return what == "waiter_to_player" && !casino(handle) ? E("ok", seatXml(t, uid)) : E("ok", tableXml(t));   // LGAdapterCasino reads the table
                 }
                 case "waiter_to_watcher":
                     if (t.conv("observe") == "0") throw new Fail(20002);
