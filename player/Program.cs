@@ -15,7 +15,7 @@ using SELSALIO.Config;
 /// Usage: dotnet run --project player -- [target] [--seconds N]; the target defaults to durak.
 /// Input, one line at a time on standard input: `type <name> <text>` fills the InputField of the
 /// active object with that name, `press <name>` clicks that Button or, with no such button, calls
-/// the current scene's handler of that name (the handlers a prefab wires), `scene` prints the scene.
+/// the current scene's handler of that name or its layout's (the handlers a prefab wires), `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -51,7 +51,13 @@ public static class Program
         string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         var scene = LGApplication.app()?.navigator()?.LastSceneInStack();
         GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
+        // the handler: the scene's own, else one of its layout's (the navbar's buttons)
+        object owner = scene;
         MethodInfo handler = w.Length > 1 && scene != null ? scene.GetType().GetMethod(w[1], Type.EmptyTypes) : null;
+        if (handler == null && w.Length > 1 && scene?.m_layout != null)
+            foreach (MonoBehaviour c in scene.m_layout.GetComponentsInChildren<MonoBehaviour>(true))
+                if (handler == null && (handler = c.GetType().GetMethod(w[1], Type.EmptyTypes)) != null)
+                    owner = c;
         if (w.Length > 0 && w[0] == "scene")
             Console.WriteLine("scene: " + (scene != null ? scene.GetType().Name : "none"));
         else if (w.Length > 1 && w[0] == "type" && go?.GetComponent<InputField>() != null)
@@ -59,7 +65,7 @@ public static class Program
         else if (w.Length > 1 && w[0] == "press" && go?.GetComponent<Button>() != null)
             go.GetComponent<Button>().onClick.Invoke();
         else if (w.Length > 1 && w[0] == "press" && handler != null)
-            handler.Invoke(scene, null);
+            handler.Invoke(owner, null);
         else if (line.Length > 0)
             Console.WriteLine("input: nothing takes '" + line + "'");
     }
