@@ -49,6 +49,7 @@ public static class PlayerScene
         ["statPrefab"] = "EVRONIAStatCell", ["gameStatPrefab"] = "PeltaTiatatCell", ["historyPrefab"] = "EVRONIAHistoryCell",
         ["historyAltPrefab"] = "EVRONIAHistoryAltCell", ["achievesPrefab"] = "EVRONIAAchievesCell",
         ["m_userInfoScreen"] = "LGSUserInfo",
+        ["CellHolderPrefab"] = "EVRONIAScrollCellHolder", ["CellPrefab"] = "EVRONIAPickerItemString",   // a picker's wheel cells
         ["LGSCategory.categoryCellPrefab"] = "EVRONIACategoryCollectionCategoryCell", ["LGSCategory.roomCellPrefab"] = "EVRONIACategoryCollectionRoomCell",
         ["LGSCategory.quickCellPrefab"] = "EVRONIACategoryCollectionQuickCell", ["LGSCategory.emptyCellPrefab"] = "EVRONIACategoryCell",
         ["LGSRoomQuick.CellCollectionPrefab"] = "EVRONIAQuickCollection", ["EVRONIAQuickCollection.tableCellPrefab"] = "EVRONIAQuickTableCell",

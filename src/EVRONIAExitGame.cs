@@ -10,8 +10,8 @@ using SELSALIO.Modules.Prefab;
 using SELSALIO.Common.Events;
 
 /// <summary>
-/// Exit confirmation dialog. It is always hidden by its GameObject name, so that name must match
-/// the one it was shown under.
+/// Exit confirmation dialog. It is always hidden by its class name, the name the modal manager
+/// finds it under.
 /// </summary>
 public class EVRONIAExitGame : EVRONIAModal {
     [SerializeField] protected Text m_buttonYes; //!< Надпись на кнопке "Да"
@@ -19,7 +19,7 @@ public class EVRONIAExitGame : EVRONIAModal {
     [SerializeField] protected Text m_title; //!< Текст первой строки
 
     public virtual void onCloseTouch() {
-        LGApplication.app().modalmanager().modalHide(this.gameObject.name);
+        LGApplication.app().modalmanager().modalHide(className());
     }
 
     /// <summary>
@@ -36,14 +36,14 @@ public class EVRONIAExitGame : EVRONIAModal {
     /// it cannot lead back into the ended session.
     /// </summary>
     public void onButtonYesTouch() {
-        LGApplication.app().modalmanager().modalHide(this.gameObject.name);
+        LGApplication.app().modalmanager().modalHide(className());
         LGApplication.app().session().shutdown();
 
         LGApplication.app().navigator().LastSceneInStack().disableBackButton();
     }
 
     public void onButtonNoTouch() {
-        LGApplication.app().modalmanager().modalHide(this.gameObject.name);
+        LGApplication.app().modalmanager().modalHide(className());
     }
 
     public void setButtonYesCaption(string caption) {

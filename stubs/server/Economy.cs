@@ -84,8 +84,9 @@ namespace StandInServer
             }
         }
 
-        // The operator's console (loopback only, like the whole stand-in): ban, block, kill or time out a user.
-        public string operatorPush(string action, int id)
+        // The operator's console (loopback only, like the whole stand-in): ban, block, kill or time out a user;
+        // error sends the notice as a failed one.
+        public string operatorPush(string action, int id, int error = 0)
         {
             string path = action == "timeout" ? "/lobby/lobby_timeout" : "/lobby/user_" + action;
             if (action != "ban" && action != "block" && action != "kill" && action != "timeout")
@@ -95,7 +96,7 @@ namespace StandInServer
                 User u = user(id);
                 if (u?.m_conn == null)
                     return E("error", At("code", 1001)).Xml();
-                push(u, path, E("user", At("id", u.m_id)));
+                push(u, path, error != 0 ? At("error", error) : null, E("user", At("id", u.m_id)));
                 return E("ok").Xml();
             }
         }

@@ -2,7 +2,7 @@
 // proxy HTTP URL and WebSocket (binary XML packs <pack len seq hsh sgn> with cmd_ctr/cmd_ctp/cmd_cts requests,
 // msg_* replies and cmd_stc pushes), and the HTTPS hosts the locator names for cgi, img, ps and auth
 // (passremind.php, tracker.php, support.php, promotion.php, v3_payment.php, cgi-bin/payment.cgi, the news XML),
-// and an operator console (POST /operator/ban|block|kill|timeout?user=id) that pushes those notices to a user.
+// and an operator console (POST /operator/ban|block|kill|timeout?user=id[&error=code]) that pushes those notices to a user.
 // Users, rooms and tables live in its memory; nothing is fetched from anywhere.
 // Usage: dotnet run --project stubs/server -- [--urls http://127.0.0.1:5000] [--https-port 5001]
 //        [--write-config <data folder>] [--user <login>:<password>]... [--verbose]
@@ -118,7 +118,8 @@ namespace StandInServer
             app.Map("/tracker.php", () => xml(E("ok").Xml()));
             app.Map("/social/push.php", () => xml(E("ok").Xml()));
             app.Map("/support.php", async (HttpRequest r) => xml(world.support(r.Query["cm"].ToString(), r.Query["key"].ToString(), await new StreamReader(r.Body).ReadToEndAsync())));
-            app.MapPost("/operator/{action}", (string action, HttpRequest r) => xml(world.operatorPush(action, int.TryParse(r.Query["user"], out int id) ? id : 0)));
+            app.MapPost("/operator/{action}", (string action, HttpRequest r) => xml(world.operatorPush(action,
+                int.TryParse(r.Query["user"], out int id) ? id : 0, int.TryParse(r.Query["error"], out int error) ? error : 0)));
             app.Map("/auth/index.php", () => xml(E("error", At("code", 1001)).Xml()));   // no social network stands behind it
             app.Map("/promotion.php", async (HttpRequest r) => xml(world.promotion(await body(r))));
             app.Map("/v3_payment.php", async (HttpRequest r) => xml(world.store(await body(r))));
