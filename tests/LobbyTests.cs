@@ -28,13 +28,14 @@ public class LobbyTests
 		readonly List<byte> m_in = new List<byte>();
 		int m_seq;
 		readonly XElement m_session;
+		public readonly string m_login = "other" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
 		public Other()
 		{
 			s_sock ??= "ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
 				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/sock");
 			m_ws.ConnectAsync(new Uri(s_sock), CancellationToken.None).Wait();
-			m_session = send("/session/user/register", E("user", At("login", "other" + Guid.NewGuid().ToString("N").Substring(0, 8)), At("password", "secret")));
+			m_session = send("/session/user/register", E("user", At("login", m_login), At("password", "secret")));
 		}
 
 		public XElement send(string path, params XElement[] data)
@@ -67,6 +68,15 @@ public class LobbyTests
 			if (convention.Length > 0)
 				send(path + "apply_convention", E("convention", At("places", 2), convention));
 			send(path + "waiter_to_player", E("place", At("pid", pid)));
+		}
+
+		// Spends all but 1000 of its points on a gift to itself.
+		public int id() { return m_session.I("user.id"); }
+
+		public void spend()
+		{
+			int me = id();
+			send("/gift/buy", E("gift", At("gift", 1), At("period", 86400L * (StandInServer.World.startBalance - 1000) / 1000), At("user_from", me), At("user_to", me), At("info", "")));
 		}
 
 		public void Dispose()
@@ -237,6 +247,131 @@ public class LobbyTests
 			modal.onJoinPress();
 			Assert.True(run(() => TestApp.scene() is LGSError), "the wrong password was not refused");
 			Assert.Equal(20002L, TestApp.scene().context());
+		}
+		finally { TestApp.close(); }
+	}
+
+	// A player who spent all but 1000 points signs on here for the first time: the lobby greets it with LGSHello.
+	static void poorLogon(string target)
+	{
+		TestApp.open(target);
+		string login;
+		using (Other poor = new Other())
+		{
+			poor.spend();
+			login = poor.m_login;
+			// the stand-in numbers users anew each run: what an earlier run left for this id is not this user's
+			foreach (string d in Directory.GetDirectories(Application.persistentDataPath, "userData*"))
+				if (File.Exists(Path.Combine(d, poor.id().ToString(), "launchCount"))) File.Delete(Path.Combine(d, poor.id().ToString(), "launchCount"));
+		}
+		Assert.True(run(() => TestApp.session().logonGalvira(login, "secret")), "logon was not taken");
+		Assert.True(run(() => TestApp.scene() is LGSHello), "the first launch with a low balance did not open LGSHello" + TestApp.scene()?.GetType() + " " + TestApp.session().balance() + " " + TestApp.app().launchCount());
+	}
+
+	// The greeting's top-up opens the bank; back from the bank skips the greeting.
+	[Fact]
+	public void FirstLaunchWithLowBalanceGreets()
+	{
+		try
+		{
+			poorLogon("durak");
+			Assert.Equal(1000L, TestApp.session().balance());
+			LGSHello hello = (LGSHello)TestApp.scene();
+			Assert.NotEmpty(hello.TopUpButtonLabel.text);
+			hello.onTopUpButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSBank), "top-up did not open the bank");
+			TestApp.scene().backButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSLobby), "back from the bank did not skip the greeting");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// With less than 2500 points a slot's lobby tile opens LGSBalance instead of the game.
+	[Fact]
+	public void LowBalanceTileOpensTheBalanceNotice()
+	{
+		try
+		{
+			poorLogon("slots");
+			TestApp.scene().backButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSLobby), "back from the greeting did not show the lobby");
+			EVRONIACategoryCollectionRoomCell tile = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_type == "tunnel_room");
+			tile.onButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSBalance), "the tile did not open LGSBalance");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Orders in a room is not offered yet: LGSNotAvailable says so, and back returns to the room.
+	[Fact]
+	public void OrdersAreNotAvailable()
+	{
+		TestApp.open("durak");
+		try
+		{
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle);
+			room.onOrdersTouch();
+			Assert.True(run(() => TestApp.scene() is LGSNotAvailable), "no LGSNotAvailable");
+			Assert.NotEmpty(((LGSNotAvailable)TestApp.scene()).errorText.text);
+			TestApp.scene().backButtonPress();
+			Assert.True(run(() => TestApp.scene() == room), "back did not return to the room");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The bet filter lists the tables of its range only; a long press drops it.
+	[Fact]
+	public void BetFilterNarrowsTheTables()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int cheap = other.table(Handle, At("gametype", 1), At("bet", 100));
+			using Other third = new Other();
+			int dear = third.table(Handle, At("gametype", 1), At("bet", 50000));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, cheap, dear);
+			int[] listed() => room.m_proom.m_presentationTables.m_presentedTables.Values.Where(t => t != null).Select(t => t.m_id).OrderBy(t => t).ToArray();
+			Assert.True(run(() => listed().Length == 2));
+			room.onBlindsTouch();
+			Assert.Equal(new[] { cheap }, listed());
+			Assert.Equal("0-200", room.GetComponentsInChildren<Text>(true).First(t => t.name == "Filter3ButtonLabel").text);
+			room.onBlindsTouch();
+			Assert.Equal(new[] { dear }, listed());
+			room.onBlindsLongTouch();
+			Assert.Equal(new[] { cheap, dear }, listed());
+		}
+		finally { TestApp.close(); }
+	}
+
+	// A chosen table's rules come from table_info2 into the room's panel; its info scene shows the table's
+	// players and rules the same way, and Join there seats the player at the table.
+	[Fact]
+	public void TableInfoShowsTheTableAndJoins()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table(Handle, At("gametype", 1), At("bet", 100));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, t);
+			choose(room, t);
+			Assert.True(run(() => room.GetComponentInChildren<EVRONIATableInfo>(true).GetComponentsInChildren<EVRONIATableInfoCell>(true).Length > 0),
+				"table_info2 did not fill the room's table panel");
+			room.onTableInfo();
+			Assert.True(run(() => TestApp.scene() is LGSTableInfo info && info.GetComponentsInChildren<EVRONIATableInfoCell>(true).Length > 0),
+				"table_info2 did not fill LGSTableInfo");
+			LGSTableInfo info = (LGSTableInfo)TestApp.scene();
+			Assert.EndsWith(" " + t, info.GetComponentsInChildren<Text>(true).First(x => x.name == "CaptionAdd").text);
+			Assert.Single(info.GetComponentsInChildren<EVRONIATableInfoSectionCell>(true).First(c => c.name == "playersCell").CellPlace.GetComponentsInChildren<EVRONIAUser>(true));
+			info.onJoin();
+			Assert.True(run(() => players() == 2), "join from the table info did not seat the player");
+			Assert.Equal(t, ((VELDETOTable)TestApp.scene().context()).m_id);
+			TestApp.scene().backButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSTableInfo), "leaving the table did not return to its info");
 		}
 		finally { TestApp.close(); }
 	}
