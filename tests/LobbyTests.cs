@@ -81,6 +81,8 @@ public class LobbyTests
 
 		public void Dispose()
 		{
+			if (m_ws.State != WebSocketState.Open)
+				return;
 			// logging out leaves its tables, so the next test's rooms start empty
 			send("/session/user/logout", E("user", At("id", m_session.I("user.id"))), E("session", At("key", m_session.A("session.key")), At("sid", m_session.A("session.sid"))));
 			m_ws.Abort();
@@ -347,7 +349,8 @@ public class LobbyTests
 	}
 
 	// A chosen table's rules come from table_info2 into the room's panel; its info scene shows the table's
-	// players and rules the same way, and Join there seats the player at the table.
+	// players and rules the same way, and Join there seats the player at the table. Once the table is gone
+	// (its last player left) the info drops it and Join does nothing.
 	[Fact]
 	public void TableInfoShowsTheTableAndJoins()
 	{
@@ -362,16 +365,22 @@ public class LobbyTests
 			Assert.True(run(() => room.GetComponentInChildren<EVRONIATableInfo>(true).GetComponentsInChildren<EVRONIATableInfoCell>(true).Length > 0),
 				"table_info2 did not fill the room's table panel");
 			room.onTableInfo();
-			Assert.True(run(() => TestApp.scene() is LGSTableInfo info && info.GetComponentsInChildren<EVRONIATableInfoCell>(true).Length > 0),
-				"table_info2 did not fill LGSTableInfo");
+			Assert.True(run(() => TestApp.scene() is LGSTableInfo), "no LGSTableInfo");
 			LGSTableInfo info = (LGSTableInfo)TestApp.scene();
-			Assert.EndsWith(" " + t, info.GetComponentsInChildren<Text>(true).First(x => x.name == "CaptionAdd").text);
+			string caption() => info.GetComponentsInChildren<Text>(true).First(x => x.name == "CaptionAdd").text;
+			Assert.True(run(() => caption().EndsWith(" " + t) && info.GetComponentsInChildren<EVRONIATableInfoCell>(true).Length > 0), "table_info2 did not fill LGSTableInfo");
 			Assert.Single(info.GetComponentsInChildren<EVRONIATableInfoSectionCell>(true).First(c => c.name == "playersCell").CellPlace.GetComponentsInChildren<EVRONIAUser>(true));
 			info.onJoin();
 			Assert.True(run(() => players() == 2), "join from the table info did not seat the player");
 			Assert.Equal(t, ((VELDETOTable)TestApp.scene().context()).m_id);
 			TestApp.scene().backButtonPress();
-			Assert.True(run(() => TestApp.scene() is LGSTableInfo), "leaving the table did not return to its info");
+			Assert.True(run(() => TestApp.scene() == info && caption() == ""), "leaving the table did not reopen its info");
+			Assert.True(run(() => caption().EndsWith(" " + t)), "the reopened info got no table_info2");
+			other.Dispose();
+			Assert.True(run(() => info.m_table == null), "table_del did not clear the info");
+			info.onJoin();
+			TestApp.run(() => false, 1);
+			Assert.Same(info, TestApp.scene());
 		}
 		finally { TestApp.close(); }
 	}
