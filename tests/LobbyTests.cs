@@ -70,9 +70,9 @@ public class LobbyTests
 			send(path + "waiter_to_player", E("place", At("pid", pid)));
 		}
 
-		// Spends all but 1000 of its points on a gift to itself.
 		public int id() { return m_session.I("user.id"); }
 
+		// Spends all but 1000 of its points on a gift to itself.
 		public void spend()
 		{
 			int me = id();
@@ -263,11 +263,11 @@ public class LobbyTests
 			poor.spend();
 			login = poor.m_login;
 			// the stand-in numbers users anew each run: what an earlier run left for this id is not this user's
-			foreach (string d in Directory.GetDirectories(Application.persistentDataPath, "userData*"))
-				if (File.Exists(Path.Combine(d, poor.id().ToString(), "launchCount"))) File.Delete(Path.Combine(d, poor.id().ToString(), "launchCount"));
+			foreach (string f in Directory.GetDirectories(Application.persistentDataPath, "userData*").Select(d => Path.Combine(d, poor.id().ToString(), "launchCount")).Where(File.Exists))
+				File.Delete(f);
 		}
 		Assert.True(run(() => TestApp.session().logonGalvira(login, "secret")), "logon was not taken");
-		Assert.True(run(() => TestApp.scene() is LGSHello), "the first launch with a low balance did not open LGSHello" + TestApp.scene()?.GetType() + " " + TestApp.session().balance() + " " + TestApp.app().launchCount());
+		Assert.True(run(() => TestApp.scene() is LGSHello), "the first launch with a low balance did not open LGSHello");
 	}
 
 	// The greeting's top-up opens the bank; back from the bank skips the greeting.
