@@ -336,7 +336,7 @@ public class LobbyTests
 			TestApp.logon();
 			LGSRoomQuick room = enterRoom(Handle, cheap, dear);
 			int[] listed() => room.m_proom.m_presentationTables.m_presentedTables.Values.Where(t => t != null).Select(t => t.m_id).OrderBy(t => t).ToArray();
-			Assert.True(run(() => listed().Length == 2));
+			Assert.True(run(() => listed().Length == 2), "the room did not list both tables");
 			room.onBlindsTouch();
 			Assert.Equal(new[] { cheap }, listed());
 			Assert.Equal("0-200", room.GetComponentsInChildren<Text>(true).First(t => t.name == "Filter3ButtonLabel").text);
