@@ -262,9 +262,6 @@ public class LobbyTests
 		{
 			poor.spend();
 			login = poor.m_login;
-			// the stand-in numbers users anew each run: what an earlier run left for this id is not this user's
-			foreach (string f in Directory.GetDirectories(Application.persistentDataPath, "userData*").Select(d => Path.Combine(d, poor.id().ToString(), "launchCount")).Where(File.Exists))
-				File.Delete(f);
 		}
 		Assert.True(run(() => TestApp.session().logonGalvira(login, "secret")), "logon was not taken");
 		Assert.True(run(() => TestApp.scene() is LGSHello), "the first launch with a low balance did not open LGSHello");
