@@ -37,7 +37,7 @@ public static class PlayerScene
     {
         ["profilePrefab"] = "EVRONIAMiniProfile", ["infoPrefab"] = "EVRONIAMiniProfileUser", ["giftPrefab"] = "EVRONIAUserPresentList",
         ["awardPrefab"] = "EVRONIAUserAwardList", ["photoPrefab"] = "SELSALIO.Common.Photo.EVRONIAUserPhoto",
-        ["EVRONIAModalProfile.photoPrefab"] = "SELSALIO.Common.Photo.EVRONIAModalUserPhoto",
+        ["EVRONIAModalProfile.photoPrefab"] = "SELSALIO.Common.Photo.EVRONIAModalUserPhoto", ["UserPhotoCellPrefab"] = "SELSALIO.Common.Photo.EVRONIAUserPhotoCell",
         ["UserGiftPrefab"] = "EVRONIAUserGiftList", ["UserPresentPrefab"] = "EVRONIAUserPresentList", ["UserAwardPrefab"] = "EVRONIAUserAwardList",
         ["chatViewPrefab"] = "EVRONIAChat", ["contactViewPrefab"] = "EVRONIAContacts", ["findViewPrefab"] = "EVRONIAUserFind",
         ["reportViewPrefab"] = "EVRONIABugReport", ["EVRONIANews.m_newsPrefab"] = "EVRONIANewsCell", ["GiftCellPrefab"] = "EVRONIAPresentCell",
@@ -157,6 +157,12 @@ public static class PlayerScene
         er.BlockInterface = (GameObject)child(root, "BlockInterface", null);
         er.Cutouts = (GameObject)child(root, "Cutouts", null);
         set(er, "DebugTextField", child(root, "DebugTextField", typeof(Text)));
+        // the sound player with its three audio sources; no sound storages (there are no clips here)
+        var sounds = (SELSALIO.Common.Sound.EVRONIASoundPlayer)child(root, "Sounds", typeof(SELSALIO.Common.Sound.EVRONIASoundPlayer));
+        sounds.sourceOneShot = (AudioSource)child(sounds.gameObject, "OneShot", typeof(AudioSource));
+        sounds.sourceLoop1 = (AudioSource)child(sounds.gameObject, "Loop1", typeof(AudioSource));
+        sounds.sourceLoop2 = (AudioSource)child(sounds.gameObject, "Loop2", typeof(AudioSource));
+        set(er, "Sounds", sounds.gameObject);
 
         GameObject modules = (GameObject)child(root, "Modules", null);
         LGModule pack = modules.AddComponent<LGModule>();

@@ -2164,8 +2164,9 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         // Only an "ok" reply rebuilds the root; any other reply leaves the screen as it is.
         if ((e.m_data as LGHttpData).responseData().name().Equals("ok"))
         {
-            EVRONIARoot.current.onDestroyTouch();
-            EVRONIARoot.current.onCreateTouch();
+            EVRONIARoot root = EVRONIARoot.current;   // onDestroyTouch clears current
+            root.onDestroyTouch();
+            root.onCreateTouch();
         }
     }
 }

@@ -197,4 +197,182 @@ public class ProfileTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// Password, language and country edits save at once (an emptied password is not sent), and the
+	// profile opened again reads them back from the stand-in.
+	[Fact]
+	public void PasswordLanguageCountrySaveAndReadBack()
+	{
+		TestApp.open();
+		try
+		{
+			TestApp.logon();
+			EVRONIAMiniProfile p = openMyProfile();
+			InputField password = get<InputField>(p, "passwordInput");
+			password.text = "";
+			p.onPasswordEnd(password.text);
+			p.onLanguageChange(1);
+			TestApp.run(() => false, 1);
+			Assert.Equal("secret", VELDETOUser.lgMe().m_password);
+			Assert.NotEqual(1, VELDETOUser.lgMe().m_language);
+
+			password.text = "changed";
+			p.onPasswordEnd(password.text);
+			p.onCountryChange(3);
+			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_password == "changed" && VELDETOUser.lgMe().m_language == 1
+				&& VELDETOUser.lgMe().m_country == 3), "the profile was not saved");
+
+			TestApp.scene().backButtonPress();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSLobby));
+			VELDETOUser.lgMe().m_password = "";   // forgotten here, so what shows next comes from the stand-in
+			VELDETOUser.lgMe().m_language = VELDETOUser.lgMe().m_country = 0;
+			p = openMyProfile();
+			Assert.Equal("changed", get<InputField>(p, "passwordInput").text);
+			Assert.Equal(1, get<Dropdown>(p, "languageDropdown").value);
+			Assert.Equal(3, get<Dropdown>(p, "countryDropdown").value);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The profile's sound switch is kept in a local file: the application opened again has it off.
+	[Fact]
+	public void SoundSwitchKeptAfterReopen()
+	{
+		TestApp.open();
+		try
+		{
+			TestApp.logon();
+			Assert.True(TestApp.app().sounds().isOn());
+			openMyProfile().onSoundSwitch();
+			Assert.False(TestApp.app().sounds().isOn());
+			TestApp.close();
+			TestApp.open();
+			Assert.False(TestApp.app().sounds().isOn());
+		}
+		finally
+		{
+			TestApp.app()?.sounds()?.soundSwitch(true);
+			TestApp.close();
+		}
+	}
+
+	// Delete account asks first: No keeps the account; Yes GETs the auth host's /delete/ (pointed at the
+	// stand-in by UNITY_STANDIN_HOSTS), the stand-in drops the user and the program starts over, after which
+	// the login is free to register again.
+	[Fact]
+	public void DeleteAccountDropsTheUser()
+	{
+		TestApp.open();
+		try
+		{
+			string login = TestApp.logon();
+			Environment.SetEnvironmentVariable("UNITY_STANDIN_HOSTS", "auth.accounts.example=" + SELSALIO.Modules.Session.LGSession.getUrlAuth());
+			EVRONIAMiniProfile p = openMyProfile();
+			EVRONIAModalYesNo ask = null;
+			p.deleteAccount();
+			Assert.True(TestApp.run(() => (ask = UnityEngine.Object.FindObjectOfType<EVRONIAModalYesNo>()) != null));
+			ask.onNoPress();
+			TestApp.run(() => false, 1);
+			Assert.True(TestApp.scene() is LGSProfile && TestApp.session().isValid());
+
+			LGApplication before = TestApp.app();
+			p.deleteAccount();
+			Assert.True(TestApp.run(() => (ask = UnityEngine.Object.FindObjectOfType<EVRONIAModalYesNo>()) != null));
+			ask.onYesPress();
+			Assert.True(TestApp.run(() => TestApp.app() != null && TestApp.app() != before && TestApp.app().isOpen()), "the program did not start over");
+			Assert.True(TestApp.run(() => TestApp.session().registrationGalvira(login, "secret", null)), "register was not taken");
+			Assert.True(TestApp.run(() => TestApp.session().isValid() && TestApp.scene() is LGSLobby), "the deleted login did not register again");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_STANDIN_HOSTS", null);
+			TestApp.close();
+		}
+	}
+
+	// The profile's photo tab: a picked image posts to tools/adduserpic.php and shows 1/1; the profile opened
+	// again reads it back through /user/photo/list|info (the cell shows its title); deleting it leaves 0/0, and a
+	// cancelled file dialog adds nothing.
+	[Fact]
+	public void PhotoAddedReadBackAndDeleted()
+	{
+		TestApp.open();
+		string file = Path.Combine(Path.GetTempPath(), "standin-photo-" + Guid.NewGuid().ToString("N") + ".png");
+		try
+		{
+			TestApp.logon();
+			File.WriteAllBytes(file, new Texture2D(16, 16).EncodeToPNG());
+			SELSALIO.Common.Photo.EVRONIAUserPhoto album = openAlbum();
+			Text counter = get<Text>(album, "m_counter");
+			Assert.EndsWith("0/0", counter.text);
+			SFB.StandaloneFileBrowser.Picked = new[] { file };
+			album.add();
+			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_photoList.Count == 1 && counter.text.EndsWith("1/1")), "the photo was not added");
+			SFB.StandaloneFileBrowser.Picked = new string[0];
+
+			TestApp.scene().backButtonPress();
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSLobby));
+			album = openAlbum();
+			counter = get<Text>(album, "m_counter");
+			SELSALIO.Common.Photo.EVRONIAUserPhotoCell cell = null;
+			Assert.True(TestApp.run(() => counter.text.EndsWith("1/1") && (cell = album.GetComponentInChildren<SELSALIO.Common.Photo.EVRONIAUserPhotoCell>()) != null
+				&& get<Text>(cell, "Label").text.StartsWith("Photo ")), "the photo was not read back");
+
+			album.del();
+			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_photoList.Count == 0 && counter.text.EndsWith("0/0")), "the photo was not deleted");
+			album.add();
+			TestApp.run(() => false, 1);
+			Assert.Empty(VELDETOUser.lgMe().m_photoList);
+		}
+		finally
+		{
+			SFB.StandaloneFileBrowser.Picked = new string[0];
+			File.Delete(file);
+			TestApp.close();
+		}
+	}
+
+	// In the contacts, a long press on another user opens EVRONIAModalUserInfo: its stat tab fills a cell per game of
+	// the target from /user/info/stat and /user/info/game/stat (a new user has no game on record at the stand-in: 0 won,
+	// 0 lost), its history tab is answered by /user/info/game; a long press on oneself opens EVRONIAModalProfile.
+	[Fact]
+	public void UserInfoModalStatsAndHistory()
+	{
+		TestApp.open();
+		using Peer peer = new Peer();
+		try
+		{
+			TestApp.logon();
+			TestApp.navigator().gotoScene("LGSCommunication", VELDETOUser.lgUser(peer.m_id));
+			EVRONIAContacts contacts = null;
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSCommunication && (contacts = get<EVRONIAContacts>(TestApp.scene(), "m_contactView")) != null));
+			contacts.onUserLongPress(VELDETOUser.lgUser(peer.m_id));
+			EVRONIAModalUserInfo info = null;
+			EVRONIAMiniProfileUser content = null;
+			Assert.True(TestApp.run(() => (info = UnityEngine.Object.FindObjectOfType<EVRONIAModalUserInfo>()) != null
+				&& (content = get<EVRONIABaseProfile>(info, "m_content") as EVRONIAMiniProfileUser) != null && get<InputField>(content, "nickInput").text == peer.m_nick),
+				"the user info did not show the user");
+			info.statTabPress();
+			List<EVRONIAStatCell> cells = get<List<EVRONIAStatCell>>(content, "m_statCell");
+			Assert.True(TestApp.run(() => cells.Count > 0), "no stat cells");
+			Assert.All(cells, c => Assert.Equal(("0", "0"), (get<Text>(c, "m_win").text, get<Text>(c, "m_lose").text)));
+			info.historyTabPress();
+			Assert.True(TestApp.run(() => get<bool>(content, "m_isHistory")), "the history was not answered");
+
+			info.onClosePress();
+			contacts.onUserLongPress(VELDETOUser.lgMe());
+			EVRONIAModalProfile mine = null;
+			Assert.True(TestApp.run(() => (mine = UnityEngine.Object.FindObjectOfType<EVRONIAModalProfile>()) != null
+				&& get<EVRONIABaseProfile>(mine, "m_content") is EVRONIAMiniProfile p && get<bool>(p, "m_canSave")), "my profile modal did not load");
+		}
+		finally { TestApp.close(); }
+	}
+
+	static SELSALIO.Common.Photo.EVRONIAUserPhoto openAlbum()
+	{
+		openMyProfile();
+		LGSProfile profile = (LGSProfile)TestApp.scene();
+		profile.photoTabPress();
+		return profile.GetComponentInChildren<SELSALIO.Common.Photo.EVRONIAUserPhoto>(true);
+	}
 }

@@ -1,4 +1,7 @@
 // Stand-in for Best HTTP/2 (BestHTTP, an Asset Store package): real HTTP over HttpClient and WebSockets over ClientWebSocket, with callbacks on the player loop as the real one does. Not the real package.
+// Setting: UNITY_STANDIN_HOSTS="auth.accounts.example=127.0.0.1:5001;other.example=127.0.0.1:5000" points host names at this
+// machine: a request to such a host connects to the loopback address:port given (TLS still names the host), so no test reaches
+// an outside host. Only loopback targets are taken.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,6 +155,18 @@ namespace BestHTTP
             });
         }
 
+        // The loopback address:port UNITY_STANDIN_HOSTS gives a host name, else null.
+        static IPEndPoint Mapped(string host)
+        {
+            foreach (string pair in (Environment.GetEnvironmentVariable("UNITY_STANDIN_HOSTS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] hp = pair.Split('=', 2);
+                if (hp.Length == 2 && string.Equals(hp[0].Trim(), host, StringComparison.OrdinalIgnoreCase) && IPEndPoint.TryParse(hp[1].Trim(), out var to) && IPAddress.IsLoopback(to.Address))
+                    return to;
+            }
+            return null;
+        }
+
         // One client per connect timeout and proxy, kept for reuse.
         static HttpClient Client(TimeSpan connectTimeout, HTTPProxy proxy)
         {
@@ -163,7 +178,18 @@ namespace BestHTTP
                     var handler = new SocketsHttpHandler { AutomaticDecompression = DecompressionMethods.All };
                     // the server stand-in serves HTTPS on loopback with a self-signed certificate
                     handler.SslOptions.RemoteCertificateValidationCallback = (sn, c, ch, e) => e == System.Net.Security.SslPolicyErrors.None
-                        || ((System.Net.Security.SslStream)sn).TargetHostName is string h && (h == "localhost" || (IPAddress.TryParse(h, out var ip) && IPAddress.IsLoopback(ip)));
+                        || ((System.Net.Security.SslStream)sn).TargetHostName is string h && (h == "localhost" || Mapped(h) != null || (IPAddress.TryParse(h, out var ip) && IPAddress.IsLoopback(ip)));
+                    handler.ConnectCallback = async (ctx, ct) =>
+                    {
+                        var socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp) { NoDelay = true };
+                        try
+                        {
+                            if (Mapped(ctx.DnsEndPoint.Host) is IPEndPoint to) await socket.ConnectAsync(to, ct);
+                            else await socket.ConnectAsync(ctx.DnsEndPoint, ct);
+                            return new System.Net.Sockets.NetworkStream(socket, true);
+                        }
+                        catch { socket.Dispose(); throw; }
+                    };
                     if (connectTimeout > TimeSpan.Zero) handler.ConnectTimeout = connectTimeout;
                     if (proxy != null) { handler.Proxy = proxy.ToWebProxy(); handler.UseProxy = true; }
                     client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };

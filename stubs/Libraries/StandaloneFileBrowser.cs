@@ -1,4 +1,6 @@
-// Stand-in for UnityStandaloneFileBrowser (SFB): there is no file dialog here, so every panel answers with an empty selection. Not the real package.
+// Stand-in for UnityStandaloneFileBrowser (SFB): there is no file dialog here, so a panel answers with the paths set in
+// StandaloneFileBrowser.Picked (what a user would choose; setting: the environment variable UNITY_STANDIN_PICK, paths
+// separated by ';'), else with an empty selection, as a cancelled dialog does. Not the real package.
 using System;
 
 namespace SFB
@@ -12,9 +14,11 @@ namespace SFB
 
     public static class StandaloneFileBrowser
     {
+        public static string[] Picked = (Environment.GetEnvironmentVariable("UNITY_STANDIN_PICK") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries);
+
         public static void OpenFilePanelAsync(string title, string directory, ExtensionFilter[] extensions, bool multiselect, Action<string[]> cb)
         {
-            cb(new string[0]);
+            cb(multiselect || Picked.Length < 2 ? Picked : new[] { Picked[0] });
         }
     }
 }

@@ -50,6 +50,7 @@ namespace StandInServer
             m_handlers["/lobby/pong"] = (c, cmd) => E("ok", E("timer", At("late", Environment.TickCount64 - cmd.L("timer.value"))));
             lobbyHandlers();
             socialHandlers();
+            profileHandlers();
         }
 
         // One command from a socket (conn set) or the proxy HTTP URL (conn null); the reply goes back
@@ -140,7 +141,7 @@ namespace StandInServer
 
         User create(string login, string password, string nick, bool guest)
         {
-            User u = new User { m_id = 1000 + m_users.Count + 1, m_guest = guest, m_password = password ?? Hex(8), m_balance = startBalance };
+            User u = new User { m_id = m_users.Select(x => x.m_id).DefaultIfEmpty(1000).Max() + 1, m_guest = guest, m_password = password ?? Hex(8), m_balance = startBalance };
             u.m_login = login ?? (guest ? "guest" : "player") + u.m_id;
             u.m_nick = string.IsNullOrEmpty(nick) ? (login != null && !login.Contains("@") ? login : (guest ? "Guest" : "Player") + u.m_id) : nick;
             if (u.m_login.Contains("@")) u.m_email = u.m_login;
