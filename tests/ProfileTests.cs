@@ -368,6 +368,37 @@ public class ProfileTests
 		finally { TestApp.close(); }
 	}
 
+	// The profile's upload button: a cancelled file dialog posts nothing; a picked image posts to tools/avatarset.php,
+	// the stand-in keeps it as the own avatar and the profile takes it as its image with the rotate button shown.
+	[Fact]
+	public void AvatarUploaded()
+	{
+		TestApp.open();
+		string file = Path.Combine(Path.GetTempPath(), "standin-avatar-" + Guid.NewGuid().ToString("N") + ".png");
+		try
+		{
+			TestApp.logon();
+			File.WriteAllBytes(file, new Texture2D(16, 16).EncodeToPNG());
+			EVRONIAMiniProfile p = openMyProfile();
+			Button rotate = get<Button>(p, "rotateButton");
+			p.upload();
+			TestApp.run(() => false, 1);
+			Assert.False(rotate.gameObject.activeSelf);
+			Assert.Null(VELDETOUser.lgMe().m_avatarImage);
+
+			SFB.StandaloneFileBrowser.Picked = new[] { file };
+			p.upload();
+			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_avatarImage?.image()?.width == 16 && rotate.gameObject.activeSelf
+				&& UnityEngine.Object.FindObjectOfType<EVRONIAModalWait>() == null), "the avatar was not uploaded");
+		}
+		finally
+		{
+			SFB.StandaloneFileBrowser.Picked = new string[0];
+			File.Delete(file);
+			TestApp.close();
+		}
+	}
+
 	static SELSALIO.Common.Photo.EVRONIAUserPhoto openAlbum()
 	{
 		openMyProfile();

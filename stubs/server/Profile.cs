@@ -9,13 +9,16 @@ using static StandInServer.X;
 
 namespace StandInServer
 {
-    // The photo album (tools/adduserpic.php, /user/photo/list|info, the /userpic/ files) and account deletion (/delete/ on the auth host).
+    // The photo album (tools/adduserpic.php, /user/photo/list|info, the /userpic/ files), the own avatar image
+    // (tools/avatarset.php, the /avatar_big|small/ files) and account deletion (/delete/ on the auth host).
     public partial class World
     {
         // Photos as posted: id, owner, file name ("<2 chars><owner>_<id>.jpg": the client files it under the 2 chars before '_') and bytes.
         readonly List<(int id, int user, string file, byte[] data)> m_photos = new List<(int, int, string, byte[])>();
         int m_photoNext = 1;
+        readonly Dictionary<int, byte[]> m_avatars = new Dictionary<int, byte[]>();   // by user id
 
+        // Registered after socialHandlers(): these replace its photo list and info answers.
         void profileHandlers()
         {
             m_handlers["/user/photo/list"] = (c, cmd) =>
@@ -43,6 +46,14 @@ namespace StandInServer
                 return Results.Content(world.userpic(r.Query.ContainsKey("DelUserpic"), r.Query["key"].ToString(), r.Query["images"].ToString(), body.ToArray()), "text/xml; charset=utf-8");
             });
             app.MapGet("/userpic/{dir}/{file}", (string file) => world.userpicFile(file) is byte[] b ? Results.Bytes(b, "image/jpeg") : Results.NotFound());
+            app.Map("/tools/avatarset.php", async (HttpRequest r) =>
+            {
+                var body = new MemoryStream();
+                await r.Body.CopyToAsync(body);
+                return Results.Content(world.avatarSet(r.Query["key"].ToString(), body.ToArray()), "text/xml; charset=utf-8");
+            });
+            foreach (string size in new[] { "/avatar_big/{dir}/{file}", "/avatar_small/{dir}/{file}" })
+                app.MapGet(size, (string file) => world.avatarFile(file) is byte[] b ? Results.Bytes(b, "image/jpeg") : Results.NotFound());
             app.Map("/delete/", (HttpRequest r) => Results.Content(world.deleteAccount(r.Query["key"].ToString()), "text/xml; charset=utf-8"));
         }
 
@@ -71,6 +82,24 @@ namespace StandInServer
             lock (m_lock) return m_photos.FirstOrDefault(p => p.file == file).data;
         }
 
+        // The posted image becomes the key's user's own avatar (avatar id 0), filed as <id>.jpg.
+        public string avatarSet(string key, byte[] body)
+        {
+            lock (m_lock)
+            {
+                User u = byKey(key);
+                if (u == null || body.Length == 0) return E("error", At("code", u == null ? 1001 : 1)).Xml();
+                m_avatars[u.m_id] = body;
+                u.m_avatar = 0;
+                return E("ok", At("id", u.m_id), At("file", u.m_id.ToString("000000") + ".jpg")).Xml();
+            }
+        }
+
+        public byte[] avatarFile(string file)
+        {
+            lock (m_lock) return int.TryParse(Path.GetFileNameWithoutExtension(file), out int id) ? m_avatars.GetValueOrDefault(id) : null;
+        }
+
         // The user of that session key leaves the tables and is forgotten with its photos.
         public string deleteAccount(string key)
         {
@@ -84,6 +113,7 @@ namespace StandInServer
                 u.m_key = u.m_sid = u.m_hsh = null;
                 m_users.Remove(u);
                 m_photos.RemoveAll(p => p.user == u.m_id);
+                m_avatars.Remove(u.m_id);
                 return E("ok").Xml();
             }
         }

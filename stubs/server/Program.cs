@@ -107,7 +107,7 @@ namespace StandInServer
             // The proxy HTTP URL: one command per POST (x-mepscmd* headers repeat what the body says).
             app.MapPost("/proxy", async (HttpRequest r) => xml(world.handle(null, await body(r))?.Xml() ?? E("error", At("code", 1)).Xml()));
             World.mapExternal(app, world);   // the external games' real-time socket (External.cs)
-            World.mapProfile(app, world);    // photo album files and account deletion (Profile.cs)
+            World.mapProfile(app, world);    // photo album, own avatar and account deletion (Profile.cs)
             app.Map("/sock", async (HttpContext c) =>
             {
                 if (!c.WebSockets.IsWebSocketRequest) { c.Response.StatusCode = 400; return; }
