@@ -290,9 +290,9 @@ public class ProfileTests
 		}
 	}
 
-	// The profile's photo tab: a picked image posts to tools/adduserpic.php and shows 1/1; the profile opened
-	// again reads it back through /user/photo/list|info (the cell shows its title); deleting it leaves 0/0, and a
-	// cancelled file dialog adds nothing.
+	// The profile's photo tab: /user/photo/list answers none (0/0); a picked image posts to tools/adduserpic.php and
+	// shows 1/1; the profile opened again reads it back through /user/photo/info (the cell shows its title); deleting
+	// it leaves 0/0, and a cancelled file dialog adds nothing.
 	[Fact]
 	public void PhotoAddedReadBackAndDeleted()
 	{
@@ -304,6 +304,7 @@ public class ProfileTests
 			File.WriteAllBytes(file, new Texture2D(16, 16).EncodeToPNG());
 			SELSALIO.Common.Photo.EVRONIAUserPhoto album = openAlbum();
 			Text counter = get<Text>(album, "m_counter");
+			Assert.True(TestApp.run(() => VELDETOUser.lgMe().isValid(VELDETOUser.dataPhotoList)), "the photo list was not answered");   // before an add it would replace
 			Assert.EndsWith("0/0", counter.text);
 			SFB.StandaloneFileBrowser.Picked = new[] { file };
 			album.add();
