@@ -317,7 +317,7 @@ public class ProfileTests
 			counter = get<Text>(album, "m_counter");
 			SELSALIO.Common.Photo.EVRONIAUserPhotoCell cell = null;
 			Assert.True(TestApp.run(() => counter.text.EndsWith("1/1") && (cell = album.GetComponentInChildren<SELSALIO.Common.Photo.EVRONIAUserPhotoCell>()) != null
-				&& get<Text>(cell, "Label").text.StartsWith("Photo ")), "the photo was not read back");
+				&& get<Text>(cell, "Label").text.StartsWith("Photo ") && get<Image>(cell, "m_mainImage").overrideSprite != null), "the photo was not read back");
 
 			album.del();
 			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_photoList.Count == 0 && counter.text.EndsWith("0/0")), "the photo was not deleted");

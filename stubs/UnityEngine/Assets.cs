@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): textures with real pixel storage (PNG/JPEG encoding, PNG loading), sprites, materials, audio clips, asset bundles and Resources. Not the real engine.
+// Stand-in for the Unity engine (UnityEngine): textures with real pixel storage (PNG/JPEG encoding; PNG loading, JPEG through the StbImageSharp package), sprites, materials, audio clips, asset bundles and Resources. Not the real engine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -239,15 +239,21 @@ namespace UnityEngine
 
     public static class ImageConversion
     {
-        // Decodes a PNG into the texture (resizing it); other formats (JPEG) are not decoded here and give false.
+        // Decodes a PNG or JPEG into the texture (resizing it); data it can't read gives false.
         public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
         public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
         {
             if (tex == null || data == null) return false;
             if (!UnityStandIn.ImageCodec.DecodePng(data, out int w, out int h, out Color32[] px))
             {
-                Debug.LogWarning("LoadImage: only PNG data is decoded by the stand-in (" + data.Length + " bytes given)");
-                return false;
+                // other formats (JPEG) through StbImageSharp; its rows run top-down, Unity's bottom-up
+                StbImageSharp.ImageResult img;
+                try { img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+                catch (Exception) { return false; }
+                w = img.Width; h = img.Height; px = new Color32[w * h];
+                for (int y = 0, i = 0; y < h; y++)
+                    for (int x = 0; x < w; x++, i += 4)
+                        px[(h - 1 - y) * w + x] = new Color32(img.Data[i], img.Data[i + 1], img.Data[i + 2], img.Data[i + 3]);
             }
             tex.Reinitialize(w, h);
             tex.m_pixels = px;
