@@ -122,6 +122,12 @@ public static class PlayerScene
         ["EVRONIAGamePlace.placeBasePlace"] = "BasePlace", ["EVRONIAGamePlaceBase"] = "GameBasePlaceMY2",
     };
 
+    // Texts a prefab sets in its fields: owner class.field, text.
+    static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
+    {
+        ["EVRONIANavBarLobby.m_screenGift"] = "LGSUserGift", ["EVRONIANavBarLobby.m_screenAward"] = "LGSUserAward",
+    };
+
     static string[] names(string format, int rows, int cols, string alt = null)
     {
         var list = new List<string>();
@@ -360,7 +366,7 @@ public static class PlayerScene
                         f.SetValue(c, a);
                     }
                     else if (unset)
-                        f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        f.SetValue(c, ft == typeof(string) ? s_texts.GetValueOrDefault(t.Name + "." + f.Name, "") : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                     if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name) is EVRONIAObject one)
                         f.SetValue(c, new[] { one });   // a list of cell prefabs holds one blank cell
                 }
@@ -472,6 +478,7 @@ public static class PlayerScene
     static readonly Dictionary<string, (string, string)> s_nested = new Dictionary<string, (string, string)>
     {
         ["EVRONIACategoryCell"] = ("count", "iconCount"),   // a tile's counter in its badge
+        ["EVRONIAUserGiftList"] = ("GiftBuyButton", "GiftsPlace"),   // the list's first cell, kept when the list clears
     };
 
     // Components placeholder art carries beside the ones the fields name: class or owner class.field, component.
@@ -481,6 +488,7 @@ public static class PlayerScene
         ["EVRONIAGame.m_gameLayer"] = typeof(SELSALIO.Game.Common.EVRONIAGameObject), ["EVRONIAPoker"] = typeof(SELSALIO.Game.Poker.EVRONIAAnimHandler),
         ["EVRONIAPoker.m_button1"] = typeof(Text), ["EVRONIAPoker.m_button2"] = typeof(Text), ["EVRONIAPoker.m_button3"] = typeof(Text), ["EVRONIAPoker.m_button4"] = typeof(Text),
         ["EVRONIAPoker.m_button5"] = typeof(Text), ["EVRONIAPoker.m_button21"] = typeof(Text), ["EVRONIAPoker.m_button22"] = typeof(Text),   // the action buttons' labels
+        ["EVRONIAUserGiftList"] = typeof(RectMask2D), ["EVRONIAUserPresentList"] = typeof(RectMask2D), ["EVRONIAUserAwardList"] = typeof(RectMask2D),   // a list's scroll view clips its cells
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();

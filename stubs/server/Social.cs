@@ -137,7 +137,7 @@ namespace StandInServer
                 At("own_till", now.AddSeconds(units * item.unit).ToString("yyyy-MM-dd HH:mm:ss")));
             (kind == "gift" ? to.m_gifts : to.m_awards).Insert(0, owned);
             balanceChange(from, -price);
-            push(to, "/contact/message_" + kind, E("contact", At("guid", ""), At("userFrom", from.m_id), At("userTo", to.m_id), At("message", item.id)));
+            push(to, "/contact/message_" + kind, E("contact", At("guid", ""), At("userFrom", from.m_id), At("userTo", to.m_id), At("message", owned.A("id"))));
             return E("ok", new XElement(owned));
         }
 

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using SELSALIO.Common;
+using SELSALIO.Models;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static StandInServer.X;
+
+// Gifts, awards, finding users, contacts, chat and competitions against the server stand-in, reached as the program reaches them.
+[Collection("LGEventManager")]
+public class SocialTests
+{
+	// Another user on its own socket: it registers with a nick, sends commands and keeps what the stand-in pushes.
+	sealed class Other : IDisposable
+	{
+		readonly ClientWebSocket m_ws = new ClientWebSocket();
+		readonly List<byte> m_in = new List<byte>();
+		readonly List<XElement> m_got = new List<XElement>();
+		int m_seq;
+		public readonly int m_id;
+		public readonly string m_nick = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+		public Other()
+		{
+			m_ws.ConnectAsync(new Uri("ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
+				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/sock")), CancellationToken.None).Wait();
+			m_id = send("/session/user/register", E("user", At("login", m_nick + "@example.org"), At("password", "secret"), At("nick", m_nick))).I("user.id");
+		}
+
+		public XElement send(string path, params XElement[] data)
+		{
+			int id = ++m_seq;
+			m_ws.SendAsync(Pack(new[] { E("cmd_cts", At("id", id), At("path", path), data) }, id, null, null, null), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+			return wait(m => m.Name.LocalName == "msg_stc" && m.I("id") == id);
+		}
+
+		// The first message that fits, waiting for it up to 20 seconds.
+		public XElement wait(Func<XElement, bool> which)
+		{
+			byte[] chunk = new byte[65536];
+			for (DateTime end = DateTime.UtcNow.AddSeconds(20); DateTime.UtcNow < end;)
+			{
+				XElement m = m_got.FirstOrDefault(which);
+				if (m != null)
+					return m;
+				var r = m_ws.ReceiveAsync(chunk, CancellationToken.None);
+				if (!r.Wait(TimeSpan.FromSeconds(20)))
+					break;
+				m_in.AddRange(chunk.Take(r.Result.Count));
+				m_got.AddRange(Unpack(m_in).SelectMany(p => p.Elements()));
+			}
+			return null;
+		}
+
+		public XElement push(string path) { return wait(m => m.A("path") == path); }
+
+		public void Dispose() { m_ws.Abort(); }
+	}
+
+	static T get<T>(object o, string field)
+	{
+		for (Type t = o.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null)
+				return (T)f.GetValue(o);
+		}
+		throw new MissingFieldException(o.GetType().Name, field);
+	}
+
+	static bool run(Func<bool> until) { bool ok = TestApp.run(until, 20); if (!ok) dump(EVRONIARoot.current.transform, ""); return ok; }
+	static void dump(Transform t, string ind) { Console.WriteLine("DUMP " + ind + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name + (c is Text x ? "='" + x.text + "'" : ""))) + "]"); for (int i = 0; i < t.childCount; i++) dump(t.GetChild(i), ind + "  "); }
+
+	// A navbar button, pressed once the scene has finished sliding in (the navigator takes none before).
+	static EVRONIANavBarLobby navbar()
+	{
+		Assert.True(run(() => TestApp.navigator().noAnimPlaying));
+		return EVRONIARoot.current.GetComponentInChildren<EVRONIANavBarLobby>();
+	}
+
+	// The gift cells the list shows, once each has its info.
+	static EVRONIAUserGiftCell[] giftCells() { return TestApp.scene().GetComponentsInChildren<EVRONIAUserGiftCell>().Where(c => c.gift() != null).ToArray(); }
+
+	// The lobby navbar's Gifts opens LGSUserGift with the gift another user gave; its delete asks yes/no and
+	// Yes drops it at the stand-in, and the list shows none.
+	[Fact]
+	public void ReceivedGiftShowsAndIsDropped()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			other.send("/gift/buy", E("gift", At("gift", 2), At("period", 86400), At("user_to", VELDETOUser.lgMe().m_id), At("info", "for%20you")));
+			navbar().onGiftsButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSUserGift && giftCells().Length == 1 && get<Text>(giftCells()[0], "textLabel").text == "for you"),
+				"the received gift did not show");
+			EVRONIAUserGiftCell cell = giftCells()[0];
+			Assert.Equal(other.m_id, cell.gift().m_userFrom.m_id);
+			cell.giftDelete();
+			((EVRONIAModalYesNo)TestApp.app().modalmanager().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
+			Assert.True(run(() => giftCells().Length == 0), "the dropped gift still shows");
+			Assert.Empty(other.send("/user/gift/list", E("users", At("about", VELDETOUser.lgMe().m_id))).Element("users").Element("user").Element("gifts").Elements());
+		}
+		finally { TestApp.close(); }
+	}
+}
