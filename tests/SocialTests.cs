@@ -79,6 +79,8 @@ public class SocialTests
 	static bool run(Func<bool> until) { bool ok = TestApp.run(until, 20); if (!ok) dump(EVRONIARoot.current.transform, ""); return ok; }
 	static void dump(Transform t, string ind) { Console.WriteLine("DUMP " + ind + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name + (c is Text x ? "='" + x.text + "'" : ""))) + "]"); for (int i = 0; i < t.childCount; i++) dump(t.GetChild(i), ind + "  "); }
 
+	static T shown<T>() where T : Component { return TestApp.scene().GetComponentInChildren<T>(); }
+
 	// A navbar button, pressed once the scene has finished sliding in (the navigator takes none before).
 	static EVRONIANavBarLobby navbar()
 	{
@@ -109,6 +111,44 @@ public class SocialTests
 			((EVRONIAModalYesNo)TestApp.app().modalmanager().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
 			Assert.True(run(() => giftCells().Length == 0), "the dropped gift still shows");
 			Assert.Empty(other.send("/user/gift/list", E("users", At("about", VELDETOUser.lgMe().m_id))).Element("users").Element("user").Element("gifts").Elements());
+		}
+		finally { TestApp.close(); }
+	}
+
+	// LGSUserInfo's Gift opens LGSUserPresent on that user: a cell per /gift/list item, priced from /gift/info; a gift dearer
+	// than the balance can't be bought, a cheaper one bought with /user/gift/buy comes off the balance and is in the receiver's list.
+	[Fact]
+	public void PresentIsBoughtForAnotherUser()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			TestApp.navigator().gotoScene("LGSUserInfo", VELDETOUser.lgUser(other.m_id));
+			EVRONIAMiniProfileUser info = null;
+			Assert.True(run(() => TestApp.scene() is LGSUserInfo && (info = get<EVRONIABaseProfile>(TestApp.scene(), "m_content") as EVRONIAMiniProfileUser) != null));
+			info.onGiftTouch();
+			EVRONIAPresentCell[] cells = null;
+			Assert.True(run(() => TestApp.scene() is LGSUserPresent && (cells = TestApp.scene().GetComponentsInChildren<EVRONIAPresentCell>()).Length == 4
+				&& cells.All(c => get<Text>(c, "giftPrice").text != "")), "the presents did not show");
+			EVRONIAPresentCell cell(int id) => cells.First(c => get<VELDETOGift>(c, "m_gift").m_id == id);
+			Assert.Equal("50", get<Text>(cell(2), "giftPrice").text);
+			foreach (EVRONIAPresentCell c in cells)
+				get<VELDETOGift>(c, "m_gift").m_name = "Gift";   // the title a language table gives; the project has none
+			EVRONIAUserPresentList list = shown<EVRONIAUserPresentList>();
+			cell(4).onTouch();
+			Assert.False(get<Button>(list, "buyButton").interactable);
+			list.onCancelTouch();
+			cell(2).onTouch();
+			Assert.True(get<Button>(list, "buyButton").interactable);
+			long balance = TestApp.session().balance();
+			get<InputField>(list, "presentText").text = "thanks";
+			list.onBuyTouch();
+			Assert.True(run(() => TestApp.session().balance() == balance - 5000), "the price did not come off the balance");
+			Assert.NotNull(other.push("/contact/message_gift"));
+			XElement gift = other.send("/user/gift/list", E("users", At("about", other.m_id))).Descendants("gift").Single();
+			Assert.Equal((2, VELDETOUser.lgMe().m_id, "thanks"), (gift.I("gift"), gift.I("user_from"), gift.U("info")));
 		}
 		finally { TestApp.close(); }
 	}

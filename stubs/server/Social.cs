@@ -10,8 +10,8 @@ namespace StandInServer
     // Profiles, finding users, tops, gifts and awards, chat rooms, contacts and the news (the store is in Economy.cs).
     public partial class World
     {
-        // What can be given: (id, price per unit, unit in seconds); gifts and awards share the list.
-        static readonly (int id, int price, int unit)[] s_catalog = { (1, 1000, 86400), (2, 5000, 86400), (3, 25000, 86400) };
+        // What can be given: (id, price per unit, unit in seconds); gifts and awards share the list. The last costs more than a new account holds.
+        static readonly (int id, int price, int unit)[] s_catalog = { (1, 1000, 86400), (2, 5000, 86400), (3, 25000, 86400), (4, 2000000, 86400) };
         readonly Dictionary<string, HashSet<int>> m_chat = new Dictionary<string, HashSet<int>>();
         int m_itemNext = 1;
         public readonly List<(int id, string name, DateTime time, string text)> m_news = new List<(int, string, DateTime, string)>
