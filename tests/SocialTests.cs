@@ -152,4 +152,27 @@ public class SocialTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// The lobby navbar's Awards opens LGSUserAward with the award another user gave, its text from /user/award/info;
+	// its delete asks yes/no and Yes drops it with /user/award/drop.
+	[Fact]
+	public void ReceivedAwardShowsAndIsDropped()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			other.send("/award/buy", E("award", At("award", 1), At("period", 86400), At("user_to", VELDETOUser.lgMe().m_id), At("info", "well%20done")));
+			navbar().onAwardsButtonPress();
+			EVRONIAUserAwardCell[] cells() => TestApp.scene().GetComponentsInChildren<EVRONIAUserAwardCell>();
+			Assert.True(run(() => TestApp.scene() is LGSUserAward && cells().Length == 1 && get<Text>(cells()[0], "awardTextLabel").text == "well done"),
+				"the received award did not show");
+			cells()[0].awardDelete();
+			((EVRONIAModalYesNo)TestApp.app().modalmanager().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
+			Assert.True(run(() => cells().Length == 0), "the dropped award still shows");
+			Assert.Empty(other.send("/user/award/list", E("users", At("about", VELDETOUser.lgMe().m_id))).Descendants("award"));
+		}
+		finally { TestApp.close(); }
+	}
 }

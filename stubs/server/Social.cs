@@ -24,8 +24,10 @@ namespace StandInServer
             foreach (string p in new[] { "/user/info/short", "/user/info/list", "/user/info/common", "/user/info/stat", "/user/info/personal",
                 "/user/info/game", "/user/info/game/stat", "/user/info/game/personal" })
                 m_handlers[p] = (c, cmd) => usersInfo(c, cmd.A("user.about"));
-            foreach (string p in new[] { "/user/award/list", "/user/award/stat", "/user/gift/list", "/user/gift/stat", "/user/photo/list" })
+            foreach (string p in new[] { "/user/award/list", "/user/gift/list", "/user/photo/list" })
                 m_handlers[p] = (c, cmd) => usersInfo(c, cmd.A("users.about"));
+            m_handlers["/user/award/stat"] = (c, cmd) => ownedStat(c, cmd.A("users.about"), "award", "game_id");
+            m_handlers["/user/gift/stat"] = (c, cmd) => ownedStat(c, cmd.A("users.about"), "gift", "user_id");
             m_handlers["/user/photo/info"] = (c, cmd) => throw new Fail(1);   // no photos are kept
             m_handlers["/user/find"] = find;
             m_handlers["/top/userrich"] = (c, cmd) => top(u => u.m_balance, "rate");
@@ -75,12 +77,16 @@ namespace StandInServer
                 At("complete", "0:10"), At("prize", 0)));
         }
 
+        IEnumerable<User> usersAbout(string about)
+        {
+            return about.Split(',').Select(s => int.TryParse(s.Split(':')[0], out int v) ? v : 0).Distinct().Select(user).Where(u => u != null);
+        }
+
         // One <user> per id asked, with all profile fields the info screens read and the lists kept here.
         XElement usersInfo(Conn c, string about)
         {
             me(c);
-            var ids = about.Split(',').Select(s => int.TryParse(s.Split(':')[0], out int v) ? v : 0).Distinct();
-            return E("ok", E("users", ids.Select(user).Where(u => u != null).Select(u => E("user", At("id", u.m_id), At("nick", Enc(u.m_nick)),
+            return E("ok", E("users", usersAbout(about).Select(u => E("user", At("id", u.m_id), At("nick", Enc(u.m_nick)),
                 At("avatar", u.m_avatar), At("country", u.m_country), At("place_country", u.m_country), At("language", u.m_language),
                 At("place_language", u.m_language), At("birthday", u.m_birthday), At("gender", u.m_gender), At("status", u.m_status),
                 At("online", u.m_conn != null ? 1 : 0), At("rating", u.m_rating), At("rate_fun", u.m_rating), At("color", u.m_color),
@@ -89,6 +95,15 @@ namespace StandInServer
                 At("gift_count", u.m_gifts.Count), At("photo_count", 0), At("game_count", 0), At("stat_count", 0),
                 At("name", ""), At("address", ""), At("hobby", ""), At("credo", ""), At("meet", ""),
                 E("games"), E("opponents"), E("awards", u.m_awards), E("gifts", u.m_gifts), E("photos")))));
+        }
+
+        // A user's awards counted per award (of game 0), or gifts per gift and giver, with when the last came.
+        XElement ownedStat(Conn c, string about, string kind, string by)
+        {
+            me(c);
+            return E("ok", E("users", usersAbout(about).Select(u => E("user", At("id", u.m_id), E(kind + "s", (kind == "gift" ? u.m_gifts : u.m_awards)
+                .GroupBy(x => (x.A(kind), kind == "gift" ? x.A("user_from") : "0")).Select(g => E(kind, At("id", g.Key.Item1), At(by, g.Key.Item2),
+                At("count", g.Count()), At("weight", 0), At("last", g.Max(x => x.A("own_from"))))))))));
         }
 
         XElement find(Conn c, XElement cmd)
