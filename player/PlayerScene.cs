@@ -488,7 +488,8 @@ public static class PlayerScene
         ["EVRONIAGame.m_gameLayer"] = typeof(SELSALIO.Game.Common.EVRONIAGameObject), ["EVRONIAPoker"] = typeof(SELSALIO.Game.Poker.EVRONIAAnimHandler),
         ["EVRONIAPoker.m_button1"] = typeof(Text), ["EVRONIAPoker.m_button2"] = typeof(Text), ["EVRONIAPoker.m_button3"] = typeof(Text), ["EVRONIAPoker.m_button4"] = typeof(Text),
         ["EVRONIAPoker.m_button5"] = typeof(Text), ["EVRONIAPoker.m_button21"] = typeof(Text), ["EVRONIAPoker.m_button22"] = typeof(Text),   // the action buttons' labels
-        ["EVRONIAUserGiftList"] = typeof(RectMask2D), ["EVRONIAUserPresentList"] = typeof(RectMask2D), ["EVRONIAUserAwardList"] = typeof(RectMask2D),   // a list's scroll view clips its cells
+        ["EVRONIAUserGiftList"] = typeof(RectMask2D), ["EVRONIAUserPresentList"] = typeof(RectMask2D), ["EVRONIAUserAwardList"] = typeof(RectMask2D),
+        ["EVRONIAUserFind"] = typeof(RectMask2D),   // a list's scroll view clips its cells
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();

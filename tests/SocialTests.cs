@@ -175,4 +175,25 @@ public class SocialTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// The lobby's user-find tile opens LGSCommunication on its find tab: /user/find with a part of a registered
+	// user's nick lists that user.
+	[Fact]
+	public void FindListsAUserByNick()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			TestApp.navigator().gotoScene("LGSCommunication", "find");
+			EVRONIAUserFind find = null;
+			Assert.True(run(() => TestApp.scene() is LGSCommunication && (find = shown<EVRONIAUserFind>()) != null));
+			get<InputField>(find, "Nick").text = other.m_nick.Substring(2);
+			find.onFindTouch();
+			Assert.True(run(() => find.GetComponentsInChildren<EVRONIAUserCell>().Any(c => get<VELDETOUser>(c.UserView, "m_user")?.m_id == other.m_id && c.UserView.nick.text == other.m_nick)),
+				"the user was not found");
+		}
+		finally { TestApp.close(); }
+	}
 }
