@@ -9,6 +9,7 @@ using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
 using SELSALIO.Models;
+using SELSALIO.Modules.Chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -193,6 +194,38 @@ public class SocialTests
 			find.onFindTouch();
 			Assert.True(run(() => find.GetComponentsInChildren<EVRONIAUserCell>().Any(c => get<VELDETOUser>(c.UserView, "m_user")?.m_id == other.m_id && c.UserView.nick.text == other.m_nick)),
 				"the user was not found");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The user info's Friend adds the user with /contact/add, its Enemy changes the relation with /contact/change,
+	// LGSCommunication's contact list shows the user, and its delete (Yes) takes the user off with /contact/del.
+	[Fact]
+	public void ContactIsAddedChangedAndDeleted()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			VELDETOUser user = VELDETOUser.lgUser(other.m_id);
+			TestApp.navigator().gotoScene("LGSUserInfo", user);
+			EVRONIAMiniProfileUser info = null;
+			Assert.True(run(() => TestApp.scene() is LGSUserInfo && (info = get<EVRONIABaseProfile>(TestApp.scene(), "m_content") as EVRONIAMiniProfileUser) != null
+				&& TestApp.app().contact().isOnline()));
+			info.onAddFriendTouch();
+			Assert.True(run(() => user.isFriend()), "the friend was not added");
+			info.onAddEnemyTouch();
+			Assert.True(run(() => user.m_relation == LGContact.relationEnemy), "the relation did not change");
+
+			TestApp.navigator().gotoScene("LGSCommunication", user);
+			EVRONIAContacts contacts = null;
+			Assert.True(run(() => TestApp.scene() is LGSCommunication && (contacts = shown<EVRONIAContacts>()) != null
+				&& get<Dictionary<VELDETOUser, EVRONIAContactsUserCellHolder>>(contacts, "m_users")?.ContainsKey(user) == true), "the contact list does not show the user");
+			contacts.onDeleteContactPress();
+			((EVRONIAModalYesNo)TestApp.app().modalmanager().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
+			Assert.True(run(() => user.isNobody() && !TestApp.app().contact().m_usersContact.ContainsKey(user.m_id)), "the contact was not deleted");
+			Assert.False(get<Dictionary<VELDETOUser, EVRONIAContactsUserCellHolder>>(contacts, "m_users").ContainsKey(user));
 		}
 		finally { TestApp.close(); }
 	}

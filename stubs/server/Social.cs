@@ -241,7 +241,10 @@ namespace StandInServer
             string type = cmd.A("contact.type");
             if (path.EndsWith("/del")) u.m_contacts.Remove(to.m_id);
             else u.m_contacts[to.m_id] = type.Length > 0 ? type : "friend";
-            return E("ok", E("contact", At("id", u.m_id), At("user", to.m_id), At("type", type), At("state", to.m_contactOnline ? "online" : "offline")));
+            // the owner's sessions hear of it as a push too: that is what changes the relation the client keeps
+            XElement contact = E("contact", At("id", u.m_id), At("guid", ""), At("user", to.m_id), At("type", type), At("state", to.m_contactOnline ? "online" : "offline"));
+            push(u, path, contact);
+            return E("ok", contact);
         }
 
         // The news list LGNEWS splits at '>': one self-closed element per item, no root; an item's page is its text.
