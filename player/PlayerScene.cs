@@ -48,7 +48,7 @@ public static class PlayerScene
         ["m_contactsUserMessageToAllCell"] = "EVRONIAContactsMessage", ["m_contactsMyMessageToAllCell"] = "EVRONIAContactsMessage",
         ["statPrefab"] = "EVRONIAStatCell", ["gameStatPrefab"] = "PeltaTiatatCell", ["historyPrefab"] = "EVRONIAHistoryCell",
         ["historyAltPrefab"] = "EVRONIAHistoryAltCell", ["achievesPrefab"] = "EVRONIAAchievesCell",
-        ["m_userInfoScreen"] = "LGSUserInfo",
+        ["m_userInfoScreen"] = "LGSUserInfo", ["EVRONIATop.m_topUserCellPrefab1"] = "EVRONIATopUserCell",
         ["LGSCategory.categoryCellPrefab"] = "EVRONIACategoryCollectionCategoryCell", ["LGSCategory.roomCellPrefab"] = "EVRONIACategoryCollectionRoomCell",
         ["LGSCategory.quickCellPrefab"] = "EVRONIACategoryCollectionQuickCell", ["LGSCategory.emptyCellPrefab"] = "EVRONIACategoryCell",
         ["LGSRoomQuick.CellCollectionPrefab"] = "EVRONIAQuickCollection", ["EVRONIAQuickCollection.tableCellPrefab"] = "EVRONIAQuickTableCell",
@@ -490,6 +490,7 @@ public static class PlayerScene
         ["EVRONIAPoker.m_button5"] = typeof(Text), ["EVRONIAPoker.m_button21"] = typeof(Text), ["EVRONIAPoker.m_button22"] = typeof(Text),   // the action buttons' labels
         ["EVRONIAUserGiftList"] = typeof(RectMask2D), ["EVRONIAUserPresentList"] = typeof(RectMask2D), ["EVRONIAUserAwardList"] = typeof(RectMask2D),
         ["EVRONIAUserFind"] = typeof(RectMask2D),   // a list's scroll view clips its cells
+        ["EVRONIATopUserCellHolder"] = typeof(LayoutElement),   // a top row's height
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();

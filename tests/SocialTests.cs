@@ -9,6 +9,7 @@ using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
 using SELSALIO.Models;
+using SELSALIO.Game.Common;
 using SELSALIO.Modules.Chat;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,7 +26,10 @@ public class SocialTests
 		readonly ClientWebSocket m_ws = new ClientWebSocket();
 		readonly List<byte> m_in = new List<byte>();
 		readonly List<XElement> m_got = new List<XElement>();
+		readonly byte[] m_chunk = new byte[65536];
+		System.Threading.Tasks.Task<WebSocketReceiveResult> m_read;
 		int m_seq;
+		readonly XElement m_session;
 		public readonly int m_id;
 		public readonly string m_nick = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
@@ -33,7 +37,20 @@ public class SocialTests
 		{
 			m_ws.ConnectAsync(new Uri("ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
 				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/sock")), CancellationToken.None).Wait();
-			m_id = send("/session/user/register", E("user", At("login", m_nick + "@example.org"), At("password", "secret"), At("nick", m_nick))).I("user.id");
+			m_session = send("/session/user/register", E("user", At("login", m_nick + "@example.org"), At("password", "secret"), At("nick", m_nick)));
+			m_id = m_session.I("user.id");
+		}
+
+		// Opens a table in room 1 and sits at its first place, as a client's window and adapter do.
+		public int table(string handle)
+		{
+			int t = send("/lobby/table_create", E("table", At("handle", handle), At("room", 1))).I("table.id");
+			string path = "/" + handle + "/1/" + t + "/";
+			send("/lobby/table_join", E("table", At("id", t), At("handle", handle), At("room", 1), At("watch", "no")));
+			send(path + "client_ready");
+			send(path + "apply_convention", E("convention", At("places", 2), At("gametype", 1)));
+			send(path + "waiter_to_player", E("place", At("pid", 1)));
+			return t;
 		}
 
 		public XElement send(string path, params XElement[] data)
@@ -43,27 +60,41 @@ public class SocialTests
 			return wait(m => m.Name.LocalName == "msg_stc" && m.I("id") == id);
 		}
 
-		// The first message that fits, waiting for it up to 20 seconds.
-		public XElement wait(Func<XElement, bool> which)
+		// The first message come so far that fits, or null; it reads what has arrived without waiting.
+		public XElement got(Func<XElement, bool> which)
 		{
-			byte[] chunk = new byte[65536];
-			for (DateTime end = DateTime.UtcNow.AddSeconds(20); DateTime.UtcNow < end;)
+			for (XElement m; (m = m_got.FirstOrDefault(which)) == null; m_read = null)
 			{
-				XElement m = m_got.FirstOrDefault(which);
-				if (m != null)
-					return m;
-				var r = m_ws.ReceiveAsync(chunk, CancellationToken.None);
-				if (!r.Wait(TimeSpan.FromSeconds(20)))
-					break;
-				m_in.AddRange(chunk.Take(r.Result.Count));
+				m_read ??= m_ws.ReceiveAsync(m_chunk, CancellationToken.None);
+				if (!m_read.IsCompleted)
+					return null;
+				m_in.AddRange(m_chunk.Take(m_read.Result.Count));
 				m_got.AddRange(Unpack(m_in).SelectMany(p => p.Elements()));
 			}
-			return null;
+			return m_got.First(which);
 		}
 
-		public XElement push(string path) { return wait(m => m.A("path") == path); }
+		XElement wait(Func<XElement, bool> which)
+		{
+			XElement m = null;
+			SpinWait.SpinUntil(() => (m = got(which)) != null, 20000);
+			return m;
+		}
 
-		public void Dispose() { m_ws.Abort(); }
+		// A push of that path, while the program runs on.
+		public XElement push(string path)
+		{
+			XElement m = null;
+			run(() => (m = got(x => x.A("path") == path)) != null);
+			return m;
+		}
+
+		public void Dispose()
+		{
+			// logging out leaves its tables, so the next test's rooms start empty
+			send("/session/user/logout", E("user", At("id", m_id)), E("session", At("key", m_session.A("session.key")), At("sid", m_session.A("session.sid"))));
+			m_ws.Abort();
+		}
 	}
 
 	static T get<T>(object o, string field)
@@ -226,6 +257,43 @@ public class SocialTests
 			((EVRONIAModalYesNo)TestApp.app().modalmanager().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
 			Assert.True(run(() => user.isNobody() && !TestApp.app().contact().m_usersContact.ContainsKey(user.m_id)), "the contact was not deleted");
 			Assert.False(get<Dictionary<VELDETOUser, EVRONIAContactsUserCellHolder>>(contacts, "m_users").ContainsKey(user));
+		}
+		finally { TestApp.close(); }
+	}
+
+	// At a table the window's Messages opens EVRONIAGameChatModal on the table's LGChat room: a line sent there with
+	// /chat/room_message reaches the other player's socket, and both lines show in the chat.
+	[Fact]
+	public void TableChatCarriesMessagesBothWays()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table("durak2_podkidnoy");
+			TestApp.logon();
+			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == "durak2_podkidnoy").onButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.m_room.m_tables.ContainsKey(t)), "the room did not list the table");
+			TestApp.scene().GetComponentsInChildren<EVRONIAQuickTableCell>().First(c => (c.getItem() as VELDETOTable)?.m_id == t).onCellTouch();
+			((LGSRoomQuick)TestApp.scene()).onJoin();
+			EVRONIAChat chat = null;
+			Assert.True(run(() => TestApp.scene() is LGSGame && TestApp.scene().GetComponentInChildren<EVRONIAGameWindow>(true) != null
+				&& TestApp.scene().GetComponentInChildren<SELSALIO.Game.Common.EVRONIAGame>(true)?.m_model?.playerCount() == 2), "the table did not open");
+			other.send("/chat/user_add", E("room", At("id", t), At("user_id", other.m_id)));
+			TestApp.scene().GetComponentInChildren<EVRONIAGameWindow>(true).goToMessages();
+			Assert.True(run(() => (chat = TestApp.app().modalmanager().modalGet(typeof(SELSALIO.Game.Common.Modal.EVRONIAGameChatModal))?.GetComponentInChildren<EVRONIAChat>()) != null
+				&& get<InputField>(chat, "m_input").interactable), "the table chat did not open");
+
+			get<InputField>(chat, "m_input").text = "good game";
+			get<Button>(chat, "m_sendButton").onClick.Invoke();
+			XElement said = other.push("/chat/room_message");
+			Assert.NotNull(said);
+			Assert.Equal("good game", WebUtility.UrlDecode(said.A("message.text")).Split('_', 3)[2]);
+			other.send("/chat/room_message", E("message", At("room_id", t), At("user_from_id", other.m_id), At("personal", 0), At("text", "_lang=en_well%20played")));
+			bool shows(string line) => chat.GetComponentsInChildren<EVRONIAContactsMessage>().Any(m => m.GetComponentsInChildren<Text>(true).Any(x => x.text == line));
+			Assert.True(run(() => shows("well played") && shows("good game")), "the lines did not show");
+			TestApp.scene().backButtonPress();   // leaving frees the place, so the next test's room starts empty
+			Assert.True(run(() => TestApp.scene() is LGSRoomQuick));
 		}
 		finally { TestApp.close(); }
 	}

@@ -192,7 +192,7 @@ namespace StandInServer
             return E("ok", E("room", At("id", id)));
         }
 
-        // Room messages go to everyone else in the room, personal ones to their receiver.
+        // Room messages go to everyone in the room, personal ones to their receiver; the sender hears its own too, which is how its chat shows it.
         XElement chatSay(Conn c, XElement cmd, string path)
         {
             User u = me(c);
@@ -203,7 +203,7 @@ namespace StandInServer
             XElement sent = new XElement(m);
             sent.SetAttributeValue("gift", m.A("gift_id"));
             sent.SetAttributeValue("date", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"));
-            var to = path.Contains("/user_") ? new[] { m.I("user_to_id") } : r.Where(o => o != u.m_id).ToArray();
+            var to = path.Contains("/user_") ? new[] { m.I("user_to_id"), u.m_id }.Distinct().ToArray() : r.ToArray();
             foreach (int o in to) push(user(o), path, sent);
             return E("ok", sent);
         }
