@@ -122,10 +122,11 @@ public static class PlayerScene
         ["EVRONIAGamePlace.placeBasePlace"] = "BasePlace", ["EVRONIAGamePlaceBase"] = "GameBasePlaceMY2",
     };
 
-    // Texts a prefab sets in its fields: owner class.field, text.
-    static readonly Dictionary<string, string> s_texts = new Dictionary<string, string>
+    // Values a prefab sets in its fields: owner class.field, value.
+    static readonly Dictionary<string, object> s_values = new Dictionary<string, object>
     {
         ["EVRONIANavBarLobby.m_screenGift"] = "LGSUserGift", ["EVRONIANavBarLobby.m_screenAward"] = "LGSUserAward",
+        ["EVRONIACompetition.m_userCount"] = 15,   // the rows a competition tab holds
     };
 
     static string[] names(string format, int rows, int cols, string alt = null)
@@ -352,6 +353,11 @@ public static class PlayerScene
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
                     continue;
 
+                if (s_values.TryGetValue(t.Name + "." + f.Name, out object value))
+                {
+                    f.SetValue(c, value);
+                    continue;
+                }
                 Type ft = f.FieldType;
                 bool unset = f.GetValue(c) == null;
                 if (ft == typeof(string) || ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
@@ -366,7 +372,7 @@ public static class PlayerScene
                         f.SetValue(c, a);
                     }
                     else if (unset)
-                        f.SetValue(c, ft == typeof(string) ? s_texts.GetValueOrDefault(t.Name + "." + f.Name, "") : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                     if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name) is EVRONIAObject one)
                         f.SetValue(c, new[] { one });   // a list of cell prefabs holds one blank cell
                 }

@@ -108,8 +108,7 @@ public class SocialTests
 		throw new MissingFieldException(o.GetType().Name, field);
 	}
 
-	static bool run(Func<bool> until) { bool ok = TestApp.run(until, 20); if (!ok) dump(EVRONIARoot.current.transform, ""); return ok; }
-	static void dump(Transform t, string ind) { Console.WriteLine("DUMP " + ind + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name + (c is Text x ? "='" + x.text + "'" : ""))) + "]"); for (int i = 0; i < t.childCount; i++) dump(t.GetChild(i), ind + "  "); }
+	static bool run(Func<bool> until) { return TestApp.run(until, 20); }
 
 	static T shown<T>() where T : Component { return TestApp.scene().GetComponentInChildren<T>(); }
 
@@ -294,6 +293,30 @@ public class SocialTests
 			Assert.True(run(() => shows("well played") && shows("good game")), "the lines did not show");
 			TestApp.scene().backButtonPress();   // leaving frees the place, so the next test's room starts empty
 			Assert.True(run(() => TestApp.scene() is LGSRoomQuick));
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The navbar's Top opens LGSTop; its competition tab shows the game's "win" competition from /gamer/competition_info (the contest's
+	// progress in the timer field, the player in the list), and another player who looks at it joins the list through competition_update.
+	[Fact]
+	public void CompetitionTabShowsAndUpdates()
+	{
+		TestApp.open();
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			navbar().onRatingButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSTop && TestApp.navigator().noAnimPlaying));
+			((LGSTop)TestApp.scene()).absoluteTabPress();
+			EVRONIACompetition tab = null;
+			bool listed(int id) => tab.m_competition.m_topListWin.Any(u => u.m_user.m_id == id);
+			Assert.True(run(() => (tab = shown<EVRONIACompetition>())?.m_competition?.m_idWin > 0 && listed(VELDETOUser.lgMe().m_id)), "the competition did not show");
+			Assert.Equal("0/10", get<Text>(tab, "topTabTimer").text);
+			Assert.NotEmpty(get<RectTransform>(tab, "topUserPlace").GetComponentsInChildren<EVRONIACompetitionUserCell>());
+			other.send("/gamer/competition_info", E("competition", At("game", tab.m_competition.m_gameId), At("name", "win"), At("chart_size", 15)));
+			Assert.True(run(() => listed(other.m_id)), "the newcomer did not reach the list");
 		}
 		finally { TestApp.close(); }
 	}

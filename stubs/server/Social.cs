@@ -56,25 +56,56 @@ namespace StandInServer
             foreach (string p in new[] { "/contact/add", "/contact/change", "/contact/del" })
                 m_handlers[p] = (c, cmd) => contactSet(c, cmd, p);
             m_handlers["/gamer/competition_info"] = competitionInfo;
-            m_handlers["/gamer/competition_result"] = (c, cmd) => { me(c); return E("ok", E("competition", At("id", cmd.I("competition.id")),
-                At("game", cmd.I("competition.game")), At("name", cmd.A("competition.name")), At("chart", ""), At("user_value", 0), At("user_place", 0), At("prize", 0))); };
+            m_handlers["/gamer/competition_result"] = competitionResult;
         }
 
-        // A game's "win" and "rate" competitions run an hour each; whoever looks at one takes part, with no score yet.
+        // A game's "win" and "rate" competitions run an hour each; whoever looks at one takes part, with no score yet. The others
+        // taking part hear of a newcomer (competition_update); one asked for after its hour ends (competition_end) and the next runs.
         readonly Dictionary<string, (int id, DateTime start, List<int> users)> m_competitions = new Dictionary<string, (int, DateTime, List<int>)>();
+        readonly Dictionary<int, List<int>> m_ended = new Dictionary<int, List<int>>();
 
         XElement competitionInfo(Conn c, XElement cmd)
         {
             User u = me(c);
             int game = cmd.I("competition.game");
             string name = cmd.A("competition.name"), key = game + "." + name;
-            if (!m_competitions.TryGetValue(key, out var k) || DateTime.UtcNow > k.start.AddHours(1))
+            bool had = m_competitions.TryGetValue(key, out var k);
+            if (!had || DateTime.UtcNow > k.start.AddHours(1))
+            {
+                var ended = k;
+                if (had) m_ended[ended.id] = ended.users;
                 m_competitions[key] = k = (m_itemNext++, DateTime.UtcNow, new List<int>());
-            if (!k.users.Contains(u.m_id)) k.users.Add(u.m_id);
-            return E("ok", E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
-                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("value", 0), At("progress", "0:10:0"),
-                At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"), At("place", k.users.IndexOf(u.m_id) + 1),
-                At("complete", "0:10"), At("prize", 0)));
+                foreach (User o in had ? ended.users.Select(user) : Enumerable.Empty<User>())
+                {
+                    push(o, "/gamer/competition_end", E("competition", At("id", ended.id), At("game", game), At("name", name)));
+                    push(o, "/gamer/competition_run", competition(k, game, name, o));
+                }
+            }
+            if (!k.users.Contains(u.m_id))
+            {
+                k.users.Add(u.m_id);
+                foreach (User o in k.users.Where(o => o != u.m_id).Select(user))
+                    push(o, "/gamer/competition_update", competition(k, game, name, o));
+            }
+            return E("ok", competition(k, game, name, u));
+        }
+
+        // An ended competition's places; one still running has none yet.
+        XElement competitionResult(Conn c, XElement cmd)
+        {
+            User u = me(c);
+            List<int> users = m_ended.GetValueOrDefault(cmd.I("competition.id")) ?? new List<int>();
+            return E("ok", E("competition", At("id", cmd.I("competition.id")), At("game", cmd.I("competition.game")), At("name", cmd.A("competition.name")),
+                At("chart", string.Join(";", users.Select((id, i) => (i + 1) + ":" + id + ":0:0"))), At("user_value", 0), At("user_place", users.IndexOf(u.m_id) + 1), At("prize", 0)));
+        }
+
+        // A competition as one taking part sees it: the contest's progress is "complete" in an info reply and "progress" in a push.
+        XElement competition((int id, DateTime start, List<int> users) k, int game, string name, User u)
+        {
+            return E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
+                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("user_value", 0), At("user_progress", "0:10:0"),
+                At("progress", "0:10"), At("complete", "0:10"), At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"),
+                At("place", k.users.IndexOf(u.m_id) + 1), At("prize", 0));
         }
 
         IEnumerable<User> usersAbout(string about)
