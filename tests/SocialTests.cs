@@ -292,7 +292,7 @@ public class SocialTests
 			bool shows(string line) => chat.GetComponentsInChildren<EVRONIAContactsMessage>().Any(m => m.GetComponentsInChildren<Text>(true).Any(x => x.text == line));
 			Assert.True(run(() => shows("well played") && shows("good game")), "the lines did not show");
 			TestApp.scene().backButtonPress();   // leaving frees the place, so the next test's room starts empty
-			Assert.True(run(() => TestApp.scene() is LGSRoomQuick));
+			Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.m_room.m_tables.TryGetValue(t, out VELDETOTable left) && left.m_players.Count == 1));
 		}
 		finally { TestApp.close(); }
 	}
