@@ -260,8 +260,8 @@ public class SocialTests
 		finally { TestApp.close(); }
 	}
 
-	// At a table the window's Messages opens EVRONIAGameChatModal on the table's LGChat room: a line sent there with
-	// /chat/room_message reaches the other player's socket, and both lines show in the chat.
+	// At a table the window's Messages opens EVRONIAGameChatModal on the table's LGChat room: a blank line is not sent, a line
+	// sent with /chat/room_message reaches the other player's socket, and both players' lines show in the chat.
 	[Fact]
 	public void TableChatCarriesMessagesBothWays()
 	{
@@ -283,9 +283,11 @@ public class SocialTests
 			Assert.True(run(() => (chat = TestApp.app().modalmanager().modalGet(typeof(SELSALIO.Game.Common.Modal.EVRONIAGameChatModal))?.GetComponentInChildren<EVRONIAChat>()) != null
 				&& get<InputField>(chat, "m_input").interactable), "the table chat did not open");
 
+			get<InputField>(chat, "m_input").text = "  ";
+			get<Button>(chat, "m_sendButton").onClick.Invoke();   // a blank line is not sent
 			get<InputField>(chat, "m_input").text = "good game";
 			get<Button>(chat, "m_sendButton").onClick.Invoke();
-			XElement said = other.push("/chat/room_message");
+			XElement said = other.push("/chat/room_message");   // the first that came
 			Assert.NotNull(said);
 			Assert.Equal("good game", WebUtility.UrlDecode(said.A("message.text")).Split('_', 3)[2]);
 			other.send("/chat/room_message", E("message", At("room_id", t), At("user_from_id", other.m_id), At("personal", 0), At("text", "_lang=en_well%20played")));
