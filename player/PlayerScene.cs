@@ -48,7 +48,7 @@ public static class PlayerScene
         ["m_contactsUserMessageToAllCell"] = "EVRONIAContactsMessage", ["m_contactsMyMessageToAllCell"] = "EVRONIAContactsMessage",
         ["statPrefab"] = "EVRONIAStatCell", ["gameStatPrefab"] = "PeltaTiatatCell", ["historyPrefab"] = "EVRONIAHistoryCell",
         ["historyAltPrefab"] = "EVRONIAHistoryAltCell", ["achievesPrefab"] = "EVRONIAAchievesCell",
-        ["m_userInfoScreen"] = "LGSUserInfo",
+        ["m_userInfoScreen"] = "LGSUserInfo", ["EVRONIATop.m_topUserCellPrefab1"] = "EVRONIATopUserCell",
         ["CellHolderPrefab"] = "EVRONIAScrollCellHolder", ["CellPrefab"] = "EVRONIAPickerItemString",   // a picker's wheel cells
         ["LGSCategory.categoryCellPrefab"] = "EVRONIACategoryCollectionCategoryCell", ["LGSCategory.roomCellPrefab"] = "EVRONIACategoryCollectionRoomCell",
         ["LGSCategory.quickCellPrefab"] = "EVRONIACategoryCollectionQuickCell", ["LGSCategory.emptyCellPrefab"] = "EVRONIACategoryCell",
@@ -121,6 +121,13 @@ public static class PlayerScene
     static readonly Dictionary<string, string> s_names = new Dictionary<string, string>
     {
         ["EVRONIAGamePlace.placeBasePlace"] = "BasePlace", ["EVRONIAGamePlaceBase"] = "GameBasePlaceMY2",
+    };
+
+    // Values a prefab sets in its fields: owner class.field, value.
+    static readonly Dictionary<string, object> s_values = new Dictionary<string, object>
+    {
+        ["EVRONIANavBarLobby.m_screenGift"] = "LGSUserGift", ["EVRONIANavBarLobby.m_screenAward"] = "LGSUserAward",
+        ["EVRONIACompetition.m_userCount"] = 15,   // the rows a competition tab holds
     };
 
     static string[] names(string format, int rows, int cols, string alt = null)
@@ -353,6 +360,11 @@ public static class PlayerScene
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
                     continue;
 
+                if (s_values.TryGetValue(t.Name + "." + f.Name, out object value))
+                {
+                    f.SetValue(c, value);
+                    continue;
+                }
                 Type ft = f.FieldType;
                 bool unset = f.GetValue(c) == null;
                 if (ft == typeof(string) || ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
@@ -479,6 +491,7 @@ public static class PlayerScene
     static readonly Dictionary<string, (string, string)> s_nested = new Dictionary<string, (string, string)>
     {
         ["EVRONIACategoryCell"] = ("count", "iconCount"),   // a tile's counter in its badge
+        ["EVRONIAUserGiftList"] = ("GiftBuyButton", "GiftsPlace"),   // the list's first cell, kept when the list clears
     };
 
     // Components placeholder art carries beside the ones the fields name: class or owner class.field, component.
@@ -488,6 +501,9 @@ public static class PlayerScene
         ["EVRONIAGame.m_gameLayer"] = typeof(SELSALIO.Game.Common.EVRONIAGameObject), ["EVRONIAPoker"] = typeof(SELSALIO.Game.Poker.EVRONIAAnimHandler),
         ["EVRONIAPoker.m_button1"] = typeof(Text), ["EVRONIAPoker.m_button2"] = typeof(Text), ["EVRONIAPoker.m_button3"] = typeof(Text), ["EVRONIAPoker.m_button4"] = typeof(Text),
         ["EVRONIAPoker.m_button5"] = typeof(Text), ["EVRONIAPoker.m_button21"] = typeof(Text), ["EVRONIAPoker.m_button22"] = typeof(Text),   // the action buttons' labels
+        ["EVRONIAUserGiftList"] = typeof(RectMask2D), ["EVRONIAUserPresentList"] = typeof(RectMask2D), ["EVRONIAUserAwardList"] = typeof(RectMask2D),
+        ["EVRONIAUserFind"] = typeof(RectMask2D),   // a list's scroll view clips its cells
+        ["EVRONIATopUserCellHolder"] = typeof(LayoutElement),   // a top row's height
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();

@@ -18,7 +18,6 @@ namespace StandInServer
         int m_photoNext = 1;
         readonly Dictionary<int, byte[]> m_avatars = new Dictionary<int, byte[]>();   // by user id
 
-        // Registered after socialHandlers(): these replace its photo list and info answers.
         void profileHandlers()
         {
             m_handlers["/user/photo/list"] = (c, cmd) =>

@@ -10,8 +10,8 @@ namespace StandInServer
     // Profiles, finding users, tops, gifts and awards, chat rooms, contacts and the news (the store is in Economy.cs).
     public partial class World
     {
-        // What can be given: (id, price per unit, unit in seconds); gifts and awards share the list.
-        static readonly (int id, int price, int unit)[] s_catalog = { (1, 1000, 86400), (2, 5000, 86400), (3, 25000, 86400) };
+        // What can be given: (id, price per unit, unit in seconds); gifts and awards share the list. The last costs more than a new account holds.
+        static readonly (int id, int price, int unit)[] s_catalog = { (1, 1000, 86400), (2, 5000, 86400), (3, 25000, 86400), (4, 2000000, 86400) };
         readonly Dictionary<string, HashSet<int>> m_chat = new Dictionary<string, HashSet<int>>();
         int m_itemNext = 1;
         public readonly List<(int id, string name, DateTime time, string text)> m_news = new List<(int, string, DateTime, string)>
@@ -24,9 +24,10 @@ namespace StandInServer
             foreach (string p in new[] { "/user/info/short", "/user/info/list", "/user/info/common", "/user/info/stat", "/user/info/personal",
                 "/user/info/game", "/user/info/game/stat", "/user/info/game/personal" })
                 m_handlers[p] = (c, cmd) => usersInfo(c, cmd.A("user.about"));
-            foreach (string p in new[] { "/user/award/list", "/user/award/stat", "/user/gift/list", "/user/gift/stat", "/user/photo/list" })
+            foreach (string p in new[] { "/user/award/list", "/user/gift/list" })
                 m_handlers[p] = (c, cmd) => usersInfo(c, cmd.A("users.about"));
-            m_handlers["/user/photo/info"] = (c, cmd) => throw new Fail(1);   // no photos are kept
+            m_handlers["/user/award/stat"] = (c, cmd) => ownedStat(c, cmd.A("users.about"), "award", "game_id");
+            m_handlers["/user/gift/stat"] = (c, cmd) => ownedStat(c, cmd.A("users.about"), "gift", "user_id");
             m_handlers["/user/find"] = find;
             m_handlers["/top/userrich"] = (c, cmd) => top(u => u.m_balance, "rate");
             m_handlers["/top/userrate"] = (c, cmd) => top(u => u.m_rating, "rate");
@@ -54,33 +55,68 @@ namespace StandInServer
             foreach (string p in new[] { "/contact/add", "/contact/change", "/contact/del" })
                 m_handlers[p] = (c, cmd) => contactSet(c, cmd, p);
             m_handlers["/gamer/competition_info"] = competitionInfo;
-            m_handlers["/gamer/competition_result"] = (c, cmd) => { me(c); return E("ok", E("competition", At("id", cmd.I("competition.id")),
-                At("game", cmd.I("competition.game")), At("name", cmd.A("competition.name")), At("chart", ""), At("user_value", 0), At("user_place", 0), At("prize", 0))); };
+            m_handlers["/gamer/competition_result"] = competitionResult;
         }
 
-        // A game's "win" and "rate" competitions run an hour each; whoever looks at one takes part, with no score yet.
+        // A game's "win" and "rate" competitions run an hour each; whoever looks at one takes part, with no score yet. The others
+        // taking part hear of a newcomer (competition_update); one asked for after its hour ends (competition_end) and the next runs.
         readonly Dictionary<string, (int id, DateTime start, List<int> users)> m_competitions = new Dictionary<string, (int, DateTime, List<int>)>();
+        readonly Dictionary<int, List<int>> m_ended = new Dictionary<int, List<int>>();
 
         XElement competitionInfo(Conn c, XElement cmd)
         {
             User u = me(c);
             int game = cmd.I("competition.game");
             string name = cmd.A("competition.name"), key = game + "." + name;
-            if (!m_competitions.TryGetValue(key, out var k) || DateTime.UtcNow > k.start.AddHours(1))
+            bool had = m_competitions.TryGetValue(key, out var k);
+            if (!had || DateTime.UtcNow > k.start.AddHours(1))
+            {
+                var ended = k;
+                if (had) m_ended[ended.id] = ended.users;
                 m_competitions[key] = k = (m_itemNext++, DateTime.UtcNow, new List<int>());
-            if (!k.users.Contains(u.m_id)) k.users.Add(u.m_id);
-            return E("ok", E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
-                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("value", 0), At("progress", "0:10:0"),
-                At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"), At("place", k.users.IndexOf(u.m_id) + 1),
-                At("complete", "0:10"), At("prize", 0)));
+                foreach (User o in had ? ended.users.Select(user) : Enumerable.Empty<User>())
+                {
+                    push(o, "/gamer/competition_end", E("competition", At("id", ended.id), At("game", game), At("name", name)));
+                    push(o, "/gamer/competition_run", competition(k, game, name, o));
+                }
+            }
+            if (!k.users.Contains(u.m_id))
+            {
+                k.users.Add(u.m_id);
+                foreach (User o in k.users.Where(o => o != u.m_id).Select(user))
+                    push(o, "/gamer/competition_update", competition(k, game, name, o));
+            }
+            return E("ok", competition(k, game, name, u));
+        }
+
+        // An ended competition's places; one still running has none yet.
+        XElement competitionResult(Conn c, XElement cmd)
+        {
+            User u = me(c);
+            List<int> users = m_ended.GetValueOrDefault(cmd.I("competition.id")) ?? new List<int>();
+            return E("ok", E("competition", At("id", cmd.I("competition.id")), At("game", cmd.I("competition.game")), At("name", cmd.A("competition.name")),
+                At("chart", string.Join(";", users.Select((id, i) => (i + 1) + ":" + id + ":0:0"))), At("user_value", 0), At("user_place", users.IndexOf(u.m_id) + 1), At("prize", 0)));
+        }
+
+        // A competition as one taking part sees it: the contest's progress is "complete" in an info reply and "progress" in a push.
+        XElement competition((int id, DateTime start, List<int> users) k, int game, string name, User u)
+        {
+            return E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
+                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("user_value", 0), At("user_progress", "0:10:0"),
+                At("progress", "0:10"), At("complete", "0:10"), At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"),
+                At("place", k.users.IndexOf(u.m_id) + 1), At("prize", 0));
+        }
+
+        IEnumerable<User> usersAbout(string about)
+        {
+            return about.Split(',').Select(s => int.TryParse(s.Split(':')[0], out int v) ? v : 0).Distinct().Select(user).Where(u => u != null);
         }
 
         // One <user> per id asked, with all profile fields the info screens read and the lists kept here.
         XElement usersInfo(Conn c, string about)
         {
             me(c);
-            var ids = about.Split(',').Select(s => int.TryParse(s.Split(':')[0], out int v) ? v : 0).Distinct();
-            return E("ok", E("users", ids.Select(user).Where(u => u != null).Select(u => E("user", At("id", u.m_id), At("nick", Enc(u.m_nick)),
+            return E("ok", E("users", usersAbout(about).Select(u => E("user", At("id", u.m_id), At("nick", Enc(u.m_nick)),
                 At("avatar", u.m_avatar), At("country", u.m_country), At("place_country", u.m_country), At("language", u.m_language),
                 At("place_language", u.m_language), At("birthday", u.m_birthday), At("gender", u.m_gender), At("status", u.m_status),
                 At("online", u.m_conn != null ? 1 : 0), At("rating", u.m_rating), At("rate_fun", u.m_rating), At("color", u.m_color),
@@ -89,6 +125,15 @@ namespace StandInServer
                 At("gift_count", u.m_gifts.Count), At("photo_count", 0), At("game_count", 0), At("stat_count", 0),
                 At("name", ""), At("address", ""), At("hobby", ""), At("credo", ""), At("meet", ""),
                 E("games"), E("opponents"), E("awards", u.m_awards), E("gifts", u.m_gifts), E("photos")))));
+        }
+
+        // A user's awards counted per award (of game 0), or gifts per gift and giver, with when the last came.
+        XElement ownedStat(Conn c, string about, string kind, string by)
+        {
+            me(c);
+            return E("ok", E("users", usersAbout(about).Select(u => E("user", At("id", u.m_id), E(kind + "s", (kind == "gift" ? u.m_gifts : u.m_awards)
+                .GroupBy(x => (x.A(kind), kind == "gift" ? x.A("user_from") : "0")).Select(g => E(kind, At("id", g.Key.Item1), At(by, g.Key.Item2),
+                At("count", g.Count()), At("weight", 0), At("last", g.Max(x => x.A("own_from"))))))))));
         }
 
         XElement find(Conn c, XElement cmd)
@@ -137,7 +182,7 @@ namespace StandInServer
                 At("own_till", now.AddSeconds(units * item.unit).ToString("yyyy-MM-dd HH:mm:ss")));
             (kind == "gift" ? to.m_gifts : to.m_awards).Insert(0, owned);
             balanceChange(from, -price);
-            push(to, "/contact/message_" + kind, E("contact", At("guid", ""), At("userFrom", from.m_id), At("userTo", to.m_id), At("message", item.id)));
+            push(to, "/contact/message_" + kind, E("contact", At("guid", ""), At("userFrom", from.m_id), At("userTo", to.m_id), At("message", owned.A("id"))));
             return E("ok", new XElement(owned));
         }
 
@@ -177,7 +222,7 @@ namespace StandInServer
             return E("ok", E("room", At("id", id)));
         }
 
-        // Room messages go to everyone else in the room, personal ones to their receiver.
+        // Room messages go to everyone in the room, personal ones to their receiver; the sender hears its own too, which is how its chat shows it.
         XElement chatSay(Conn c, XElement cmd, string path)
         {
             User u = me(c);
@@ -188,7 +233,7 @@ namespace StandInServer
             XElement sent = new XElement(m);
             sent.SetAttributeValue("gift", m.A("gift_id"));
             sent.SetAttributeValue("date", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"));
-            var to = path.Contains("/user_") ? new[] { m.I("user_to_id") } : r.Where(o => o != u.m_id).ToArray();
+            var to = path.Contains("/user_") ? new[] { m.I("user_to_id"), u.m_id }.Distinct().ToArray() : r.ToArray();
             foreach (int o in to) push(user(o), path, sent);
             return E("ok", sent);
         }
@@ -226,7 +271,10 @@ namespace StandInServer
             string type = cmd.A("contact.type");
             if (path.EndsWith("/del")) u.m_contacts.Remove(to.m_id);
             else u.m_contacts[to.m_id] = type.Length > 0 ? type : "friend";
-            return E("ok", E("contact", At("id", u.m_id), At("user", to.m_id), At("type", type), At("state", to.m_contactOnline ? "online" : "offline")));
+            // the owner's sessions hear of it as a push too: that is what changes the relation the client keeps
+            XElement contact = E("contact", At("id", u.m_id), At("guid", ""), At("user", to.m_id), At("type", type), At("state", to.m_contactOnline ? "online" : "offline"));
+            push(u, path, contact);
+            return E("ok", contact);
         }
 
         // The news list LGNEWS splits at '>': one self-closed element per item, no root; an item's page is its text.
