@@ -165,8 +165,6 @@ public class SocialTests
 				&& cells.All(c => get<Text>(c, "giftPrice").text != "")), "the presents did not show");
 			EVRONIAPresentCell cell(int id) => cells.First(c => get<VELDETOGift>(c, "m_gift").m_id == id);
 			Assert.Equal("50", get<Text>(cell(2), "giftPrice").text);
-			foreach (EVRONIAPresentCell c in cells)
-				get<VELDETOGift>(c, "m_gift").m_name = "Gift";   // the title a language table gives; the project has none
 			EVRONIAUserPresentList list = shown<EVRONIAUserPresentList>();
 			cell(4).onTouch();
 			Assert.False(get<Button>(list, "buyButton").interactable);

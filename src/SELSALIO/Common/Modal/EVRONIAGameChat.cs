@@ -15,9 +15,8 @@ namespace SELSALIO.Common.Modal {
 
         public void onCloseTouch()
         {
-            // The modal is found by this GameObject's name, so the name has to match what the
-            // modal manager registered.
-            LGApplication.app().modalmanager().modalHide(gameObject.name);
+            // The modal manager finds a modal by its class name.
+            LGApplication.app().modalmanager().modalHide(className());
         }
     }
 }
