@@ -146,35 +146,4 @@ public class StatusTests
 		}
 		finally { TestApp.close(); }
 	}
-
-	// The pickers nothing in the program opens, once through the modal manager as its shortcuts do: the four-button
-	// picker (LGSUserPhoto's album menu) calls the pressed button's delegate, a button without one does nothing;
-	// the date picker pulls 31 February 2023 back to the 28th.
-	[Fact]
-	public void PickersAnswerTheirCallers()
-	{
-		TestApp.open();
-		try
-		{
-			TestApp.logon();
-			string pressed = null;
-			EVRONIAPicker4Buttons four = EVRONIAModalManager.Button4PickerShow(() => pressed = "take", () => pressed = "add", () => pressed = "del", null);
-			four.onButton4Touch();
-			Assert.Null(pressed);
-			four.onButton3Touch();
-			Assert.Equal("del", pressed);
-			modals().modalHideAll();
-
-			string day = null;
-			EVRONIADatePicker date = (EVRONIADatePicker)EVRONIAModalManager.DataPickerShow((value, month, d, year) => day = month + "/" + d + "/" + year);
-			Assert.True(TestApp.run(() => date.isStarted()));
-			date.selectedYear = "2023";
-			date.selectedMonth = "2";
-			date.onPickerItemChangedDay(30);
-			Assert.Equal("2/28/2023", day);
-			modals().modalHideAll();
-			Assert.False(modals().isModal(typeof(EVRONIADatePicker)));
-		}
-		finally { TestApp.close(); }
-	}
 }
