@@ -33,11 +33,36 @@ public class StatusTests
 	}
 
 	// The stand-in's operator console (see EconomyHelpTests), here with the notice's error code.
-	static string operatorPush(string action, int user, int error = 0)
+	static string operatorPush(string action, int user, int error = 0) { return operatorPost(action + "?user=" + user + "&error=" + error); }
+
+	static string operatorPost(string command)
 	{
 		var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator };
 		using (var http = new HttpClient(handler))
-			return http.PostAsync("https://" + LGSession.getUrlCgi() + "/operator/" + action + "?user=" + user + "&error=" + error, null).Result.Content.ReadAsStringAsync().Result;
+			return http.PostAsync("https://" + LGSession.getUrlCgi() + "/operator/" + command, null).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	// When the locator names a newer release, the lobby asks to update; Yes opens the release's page and quits.
+	[Fact]
+	public void NewerReleaseAsksToUpdate()
+	{
+		TestApp.open();
+		try
+		{
+			Assert.Contains("<ok", operatorPost("release?version=9.9&url=" + System.Uri.EscapeDataString("https://" + LGSession.getUrlCgi() + "/release")));
+			TestApp.close();
+			TestApp.open();   // the locator is asked at the start
+			TestApp.logon();
+			Assert.True(TestApp.run(() => modals().isModal(typeof(EVRONIAModalYesNo))), "the lobby did not ask to update");
+			Assert.False(TestApp.session().versionUpToDate());
+			((EVRONIAModalYesNo)modals().modalGet(typeof(EVRONIAModalYesNo))).onYesPress();
+			Assert.True(TestApp.run(() => UnityStandIn.StandInPlayer.IsQuitting, 5), "the program did not quit for the update");
+		}
+		finally
+		{
+			operatorPost("release");
+			TestApp.close();
+		}
 	}
 
 	// LGSRegister's rules button opens LGSRules (the terms); its info button opens LGSHelp on the register's topic.

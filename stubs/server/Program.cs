@@ -2,7 +2,8 @@
 // proxy HTTP URL and WebSocket (binary XML packs <pack len seq hsh sgn> with cmd_ctr/cmd_ctp/cmd_cts requests,
 // msg_* replies and cmd_stc pushes), and the HTTPS hosts the locator names for cgi, img, ps and auth
 // (passremind.php, tracker.php, support.php, promotion.php, v3_payment.php, cgi-bin/payment.cgi, the news XML),
-// and an operator console (POST /operator/ban|block|kill|timeout?user=id[&error=code]) that pushes those notices to a user.
+// and an operator console (POST /operator/ban|block|kill|timeout?user=id[&error=code]) that pushes those notices to a user,
+// and POST /operator/release?version=v&url=u that makes the locator name a newer client release.
 // Users, rooms and tables live in its memory; nothing is fetched from anywhere.
 // Usage: dotnet run --project stubs/server -- [--urls http://127.0.0.1:5000] [--https-port 5001]
 //        [--write-config <data folder>] [--user <login>:<password>]... [--verbose]
@@ -119,6 +120,7 @@ namespace StandInServer
             app.Map("/tracker.php", () => xml(E("ok").Xml()));
             app.Map("/social/push.php", () => xml(E("ok").Xml()));
             app.Map("/support.php", async (HttpRequest r) => xml(world.support(r.Query["cm"].ToString(), r.Query["key"].ToString(), await new StreamReader(r.Body).ReadToEndAsync())));
+            app.MapPost("/operator/release", (HttpRequest r) => xml(world.release(r.Query["version"], r.Query["url"])));
             app.MapPost("/operator/{action}", (string action, HttpRequest r) => xml(world.operatorPush(action,
                 int.TryParse(r.Query["user"], out int id) ? id : 0, int.TryParse(r.Query["error"], out int error) ? error : 0)));
             app.Map("/auth/index.php", () => xml(E("error", At("code", 1001)).Xml()));   // no social network stands behind it
@@ -170,6 +172,14 @@ namespace StandInServer
     public partial class World
     {
         public string m_https = "127.0.0.1";
+        public string m_release, m_releaseUrl;   // the newest client version the operator released and where it is; none: the client's own
+
+        // POST /operator/release?version=&url=: the locator then names that version; no version withdraws it.
+        public string release(string version, string url)
+        {
+            lock (m_lock) { m_release = string.IsNullOrEmpty(version) ? null : version; m_releaseUrl = url; }
+            return E("ok").Xml();
+        }
 
         // The locator's <ok>: the client as seen, the proxy HTTP/socket pair on this address, the HTTPS host names.
         public string locator(XElement data, string httpBase, string ip)
@@ -180,6 +190,7 @@ namespace StandInServer
                     At("geo", "1"), At("gui", data.A("client.interface"))),
                 E("config",
                     E("show", At("announce", "no"), At("emergency", "no")),
+                    m_release != null ? E("version", At("v", m_release), At("content", m_releaseUrl ?? "")) : null,
                     E("connect", E("proxy", At("cgi", httpBase + "/proxy"), At("sock", ws + "/sock"))),
                     E("urls", At("auth", m_https), At("cgi", m_https), At("img", m_https), At("ps", m_https), At("single", m_https), At("nodejs", m_https + "/node/")),
                     E("tracker", E("lg", At("enable", "0"), At("url", httpBase + "/tracker.php"))),
