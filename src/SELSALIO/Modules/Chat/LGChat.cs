@@ -519,7 +519,7 @@ namespace SELSALIO.Modules.Chat
 			SELSALIO.Modules.Session.LGSessionRequest request = (SELSALIO.Modules.Session.LGSessionRequest)e.m_data;
 			SELSALIO.Common.LGData data = request.cmd();
 
-			string name = data.attrStr("room.id");
+			string name = data.attrStr("message.room_id");
 			if (m_name != name) return;
 
 			int userFromId = data.attrInt("message.user_from_id");
