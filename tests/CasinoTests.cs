@@ -18,47 +18,37 @@ using Xunit;
 [Collection("LGEventManager")]
 public class CasinoTests
 {
-	// The roulette view without its table prefab: EVRONIAGame itself.
-	public class RouletteView : EVRONIAGame, ILGVRoulette
+	// A game view without its table prefab: EVRONIAGame itself, with no place prefabs.
+	public class BlankView : EVRONIAGame
+	{
+		protected override void onAwake()
+		{
+			placeWPrefabs = new EVRONIAObject[0];
+			placePPrefabs = new EVRONIAObject[0];
+			placeViewPrefabs = new EVRONIAObject[0];
+			base.onAwake();
+		}
+	}
+
+	public class RouletteView : BlankView, ILGVRoulette
 	{
 		public static RouletteView s_last;
 
-		protected override void onAwake()
-		{
-			placeWPrefabs = new EVRONIAObject[0];
-			placePPrefabs = new EVRONIAObject[0];
-			placeViewPrefabs = new EVRONIAObject[0];
-			s_last = this;
-			base.onAwake();
-		}
+		protected override void onAwake() { s_last = this; base.onAwake(); }
 	}
 
-	public class BlackjackView : EVRONIAGame, ILGVBlackjack
+	public class BlackjackView : BlankView, ILGVBlackjack
 	{
 		public static BlackjackView s_last;
 
-		protected override void onAwake()
-		{
-			placeWPrefabs = new EVRONIAObject[0];
-			placePPrefabs = new EVRONIAObject[0];
-			placeViewPrefabs = new EVRONIAObject[0];
-			s_last = this;
-			base.onAwake();
-		}
+		protected override void onAwake() { s_last = this; base.onAwake(); }
 	}
 
-	public class BilliardsView : EVRONIAGame
+	public class BilliardsView : BlankView
 	{
 		public static BilliardsView s_last;
 
-		protected override void onAwake()
-		{
-			placeWPrefabs = new EVRONIAObject[0];
-			placePPrefabs = new EVRONIAObject[0];
-			placeViewPrefabs = new EVRONIAObject[0];
-			s_last = this;
-			base.onAwake();
-		}
+		protected override void onAwake() { s_last = this; base.onAwake(); }
 	}
 
 	// Stands in for the lobby adapter's table state: a game is running at the table.
@@ -147,12 +137,7 @@ public class CasinoTests
 			table.m_places.Add(new VELDETOPlace(3));
 			table.m_places.Add(new VELDETOPlace(4));
 
-			GameObject prefab = new GameObject("Roulette");
-			StandInPlayer.MarkAsset(prefab);
-			prefab.AddComponent<RectTransform>();
-			EVRONIAGameWindow window = new GameObject("Window").AddComponent<EVRONIAGameWindow>();
-			typeof(EVRONIAGameWindow).GetField("m_backload", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, new GameObject("Backload"));
-			window.setGameView(prefab.AddComponent<RouletteView>());
+			EVRONIAGameWindow window = window<RouletteView>("Roulette");
 
 			LGData data = new LGData("table_data");
 			node(data, "convention", "places", "4", "chpr", "500", "timebet", "30");

@@ -12,65 +12,12 @@ using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 // The profile and social screens against the server stand-in, reached as the program reaches them.
 [Collection("LGEventManager")]
 public class ProfileTests
 {
-	// A second user on its own socket, speaking the stand-in's pack protocol: registers and collects its pushes.
-	class Peer : IDisposable
-	{
-		readonly ClientWebSocket m_ws = new ClientWebSocket();
-		readonly List<byte> m_buf = new List<byte>();
-		public readonly List<XElement> m_got = new List<XElement>();
-		public int m_id;
-		public string m_nick = "Peer" + Guid.NewGuid().ToString("N").Substring(0, 6);
-
-		public Peer()
-		{
-			// app.global.config names the stand-in's /global; its socket is /sock on the same host
-			string global = Uri.UnescapeDataString(XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
-				.Descendants("g").First().Attribute("u").Value);
-			m_ws.ConnectAsync(new Uri("ws" + global.Substring(4).Replace("/global", "/sock")), CancellationToken.None).Wait();
-			send("/session/user/register", new XElement("user", new XAttribute("login", m_nick + "@example.org"), new XAttribute("password", "secret"),
-				new XAttribute("nick", m_nick)));
-			m_id = int.Parse(wait(m => m.Name == "msg_stc").Element("user").Attribute("id").Value);
-		}
-
-		public void send(string path, XElement data)
-		{
-			byte[] pack = X.Pack(new[] { new XElement("cmd_cts", new XAttribute("id", 1), new XAttribute("path", path), data) }, 1, null, null, null);
-			m_ws.SendAsync(pack, WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
-		}
-
-		public XElement wait(Func<XElement, bool> which)
-		{
-			byte[] chunk = new byte[16384];
-			for (DateTime end = DateTime.UtcNow.AddSeconds(20); DateTime.UtcNow < end;)
-			{
-				XElement m = m_got.FirstOrDefault(which);
-				if (m != null) return m;
-				var r = m_ws.ReceiveAsync(chunk, CancellationToken.None);
-				if (!r.Wait(TimeSpan.FromSeconds(20))) break;
-				m_buf.AddRange(new ArraySegment<byte>(chunk, 0, r.Result.Count));
-				m_got.AddRange(X.Unpack(m_buf).SelectMany(p => p.Elements()));
-			}
-			return null;
-		}
-
-		public void Dispose() { m_ws.Abort(); }
-	}
-
-	static T get<T>(object o, string field)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(o);
-		}
-		throw new MissingFieldException(o.GetType().Name, field);
-	}
-
 	static EVRONIAMiniProfile openMyProfile()
 	{
 		TestApp.scene().profileButtonPress();
@@ -115,7 +62,7 @@ public class ProfileTests
 	public void TopListShowsAndOpensUserInfo()
 	{
 		TestApp.open();
-		using Peer peer = new Peer();
+		using Other peer = new Other();
 		try
 		{
 			TestApp.logon();
@@ -138,7 +85,7 @@ public class ProfileTests
 	public void ContactMessageReachesTheOtherUser()
 	{
 		TestApp.open();
-		using Peer peer = new Peer();
+		using Other peer = new Other();
 		try
 		{
 			TestApp.logon();
@@ -340,7 +287,7 @@ public class ProfileTests
 	public void UserInfoModalStatsAndHistory()
 	{
 		TestApp.open();
-		using Peer peer = new Peer();
+		using Other peer = new Other();
 		try
 		{
 			TestApp.logon();

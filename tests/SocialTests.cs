@@ -14,100 +14,13 @@ using SELSALIO.Modules.Chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 using static StandInServer.X;
 
 // Gifts, awards, finding users, contacts, chat and competitions against the server stand-in, reached as the program reaches them.
 [Collection("LGEventManager")]
 public class SocialTests
 {
-	// Another user on its own socket: it registers with a nick, sends commands and keeps what the stand-in pushes.
-	sealed class Other : IDisposable
-	{
-		readonly ClientWebSocket m_ws = new ClientWebSocket();
-		readonly List<byte> m_in = new List<byte>();
-		readonly List<XElement> m_got = new List<XElement>();
-		readonly byte[] m_chunk = new byte[65536];
-		System.Threading.Tasks.Task<WebSocketReceiveResult> m_read;
-		int m_seq;
-		readonly XElement m_session;
-		public readonly int m_id;
-		public readonly string m_nick = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-		public Other()
-		{
-			m_ws.ConnectAsync(new Uri("ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
-				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/sock")), CancellationToken.None).Wait();
-			m_session = send("/session/user/register", E("user", At("login", m_nick + "@example.org"), At("password", "secret"), At("nick", m_nick)));
-			m_id = m_session.I("user.id");
-		}
-
-		// Opens a table in room 1 and sits at its first place, as a client's window and adapter do.
-		public int table(string handle)
-		{
-			int t = send("/lobby/table_create", E("table", At("handle", handle), At("room", 1))).I("table.id");
-			string path = "/" + handle + "/1/" + t + "/";
-			send("/lobby/table_join", E("table", At("id", t), At("handle", handle), At("room", 1), At("watch", "no")));
-			send(path + "client_ready");
-			send(path + "apply_convention", E("convention", At("places", 2), At("gametype", 1)));
-			send(path + "waiter_to_player", E("place", At("pid", 1)));
-			return t;
-		}
-
-		public XElement send(string path, params XElement[] data)
-		{
-			int id = ++m_seq;
-			m_ws.SendAsync(Pack(new[] { E("cmd_cts", At("id", id), At("path", path), data) }, id, null, null, null), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
-			return wait(m => m.Name.LocalName == "msg_stc" && m.I("id") == id);
-		}
-
-		// The first message come so far that fits, or null; it reads what has arrived without waiting.
-		public XElement got(Func<XElement, bool> which)
-		{
-			for (XElement m; (m = m_got.FirstOrDefault(which)) == null; m_read = null)
-			{
-				m_read ??= m_ws.ReceiveAsync(m_chunk, CancellationToken.None);
-				if (!m_read.IsCompleted)
-					return null;
-				m_in.AddRange(m_chunk.Take(m_read.Result.Count));
-				m_got.AddRange(Unpack(m_in).SelectMany(p => p.Elements()));
-			}
-			return m_got.First(which);
-		}
-
-		XElement wait(Func<XElement, bool> which)
-		{
-			XElement m = null;
-			SpinWait.SpinUntil(() => (m = got(which)) != null, 20000);
-			return m;
-		}
-
-		// A push of that path, while the program runs on.
-		public XElement push(string path)
-		{
-			XElement m = null;
-			run(() => (m = got(x => x.A("path") == path)) != null);
-			return m;
-		}
-
-		public void Dispose()
-		{
-			// logging out leaves its tables, so the next test's rooms start empty
-			send("/session/user/logout", E("user", At("id", m_id)), E("session", At("key", m_session.A("session.key")), At("sid", m_session.A("session.sid"))));
-			m_ws.Abort();
-		}
-	}
-
-	static T get<T>(object o, string field)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-				return (T)f.GetValue(o);
-		}
-		throw new MissingFieldException(o.GetType().Name, field);
-	}
-
 	static bool run(Func<bool> until) { return TestApp.run(until, 20); }
 
 	static T shown<T>() where T : Component { return TestApp.scene().GetComponentInChildren<T>(); }
@@ -267,7 +180,7 @@ public class SocialTests
 		using Other other = new Other();
 		try
 		{
-			int t = other.table("durak2_podkidnoy");
+			int t = other.table("durak2_podkidnoy", At("gametype", 1));
 			TestApp.logon();
 			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == "durak2_podkidnoy").onButtonPress();
 			Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.m_room.m_tables.ContainsKey(t)), "the room did not list the table");

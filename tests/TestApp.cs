@@ -46,6 +46,19 @@ public static class TestApp
 		return login;
 	}
 
+	// A field of a view, as its prefab holds it (most are protected or private).
+	public static T get<T>(object o, string field)
+	{
+		for (Type t = o.GetType(); t != null; t = t.BaseType)
+		{
+			System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+				| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			if (f != null)
+				return (T)f.GetValue(o);
+		}
+		throw new MissingFieldException(o.GetType().Name, field);
+	}
+
 	public static void close()
 	{
 		if (EVRONIARoot.current != null)
