@@ -11,28 +11,19 @@ namespace SELSALIO.Game.Common.Bone
     /// offered for a move. Highlights tint it, shadowed darkens it; layouts leave freezed bones
     /// where they are.
     /// </summary>
-    public class EVRONIABone : EVRONIAActiveObject, ILGVBone
+    public class EVRONIABone : EVRONIAPiece, ILGVBone
     {
         private static readonly Color s_blue = new Color(0.6f, 0.8f, 1f, 1f);
         private static readonly Color s_green = new Color(0.65f, 1f, 0.65f, 1f);
         private static readonly Color s_red = new Color(1f, 0.6f, 0.6f, 1f);
-        private static readonly Color s_shadow = new Color(0.55f, 0.55f, 0.55f, 1f);
 
-        public float m_animationDuration = 0.35f;
-        public bool freezed;
         public Image lockImage;
 
         private VELDETOBone m_boneModel;
-        private int m_shownId = -1;
-        private bool m_disclosed;
         private bool m_templated;
         private bool m_blue;
         private bool m_green;
         private bool m_red;
-        private bool m_shadowed;
-        private bool m_place;
-        private Color m_placeColor = Color.white;
-        private Image m_face;
 
         public static EVRONIABone bone(EVRONIAObject prefab, EVRONIAGame owner)
         {
@@ -76,12 +67,6 @@ namespace SELSALIO.Game.Common.Bone
             set { base.m_owner = value as EVRONIAGame; }
         }
 
-        public bool disclosed
-        {
-            get { return m_disclosed; }
-            set { m_disclosed = value; updateImage(); }
-        }
-
         public bool templated
         {
             get { return m_templated; }
@@ -106,34 +91,9 @@ namespace SELSALIO.Game.Common.Bone
             set { m_red = value; updateImage(); }
         }
 
-        public bool shadowed
+        protected override int? modelId()
         {
-            get { return m_shadowed; }
-            set { m_shadowed = value; updateImage(); }
-        }
-
-        protected override void onAwake()
-        {
-            base.onAwake();
-            updateImage();
-        }
-
-        private void LateUpdate()
-        {
-            if (m_boneModel != null && m_boneModel.m_id != m_shownId)
-            {
-                updateImage();
-            }
-        }
-
-        public void setYellow()
-        {
-            setPlace(new Color(1f, 0.92f, 0.016f, 1f));
-        }
-
-        public void setWhite()
-        {
-            setPlace(Color.white);
+            return m_boneModel != null ? m_boneModel.m_id : (int?)null;
         }
 
         public void move(ILGVBoneCollection fromCollection, ILGVBoneCollection toCollection, int position)
@@ -196,27 +156,7 @@ namespace SELSALIO.Game.Common.Bone
             }
         }
 
-        private void setPlace(Color color)
-        {
-            m_place = true;
-            m_placeColor = color;
-            updateImage();
-        }
-
-        private Image faceImage()
-        {
-            if (m_face == null)
-            {
-                m_face = find<Image>("face");
-                if (m_face == null)
-                {
-                    m_face = GetComponent<Image>();
-                }
-            }
-            return m_face;
-        }
-
-        private void updateImage()
+        protected override void updateImage()
         {
             int id = m_boneModel != null ? m_boneModel.m_id : 0;
             m_shownId = id;

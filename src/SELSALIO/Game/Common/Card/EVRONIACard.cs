@@ -11,25 +11,15 @@ namespace SELSALIO.Game.Common.Card
     /// tinted, shadowed ones darkened; layouts leave freezed cards where they are and mark the ones
     /// they put in position as placed.
     /// </summary>
-    public class EVRONIACard : EVRONIAActiveObject, ILGVCard
+    public class EVRONIACard : EVRONIAPiece, ILGVCard
     {
         private static readonly Color s_highlight = new Color(1f, 0.92f, 0.55f, 1f);
-        private static readonly Color s_shadow = new Color(0.55f, 0.55f, 0.55f, 1f);
-        private static readonly Color s_yellow = new Color(1f, 0.92f, 0.016f, 1f);
 
-        public float m_animationDuration = 0.35f;
         public bool placed;
-        public bool freezed;
 
         private VELDETOCard m_cardModel;
         private int m_cardId;
-        private int m_shownId = -1;
-        private bool m_disclosed;
         private bool m_highlighted;
-        private bool m_shadowed;
-        private bool m_place;
-        private Color m_placeColor = Color.white;
-        private Image m_face;
 
         public static EVRONIACard card(EVRONIAObject prefab, EVRONIAGame owner)
         {
@@ -69,36 +59,15 @@ namespace SELSALIO.Game.Common.Card
             set { base.m_owner = value as EVRONIAGame; }
         }
 
-        public bool disclosed
-        {
-            get { return m_disclosed; }
-            set { m_disclosed = value; updateImage(); }
-        }
-
         public bool highlighted
         {
             get { return m_highlighted; }
             set { m_highlighted = value; updateImage(); }
         }
 
-        public bool shadowed
+        protected override int? modelId()
         {
-            get { return m_shadowed; }
-            set { m_shadowed = value; updateImage(); }
-        }
-
-        protected override void onAwake()
-        {
-            base.onAwake();
-            updateImage();
-        }
-
-        private void LateUpdate()
-        {
-            if (m_cardModel != null && m_cardModel.m_id != m_shownId)
-            {
-                updateImage();
-            }
+            return m_cardModel != null ? m_cardModel.m_id : (int?)null;
         }
 
         /// <summary>
@@ -109,16 +78,6 @@ namespace SELSALIO.Game.Common.Card
             m_cardId = id;
             m_place = false;
             updateImage();
-        }
-
-        public void setYellow()
-        {
-            setPlace(s_yellow);
-        }
-
-        public void setWhite()
-        {
-            setPlace(Color.white);
         }
 
         // Upside down, as in the lower half of a column.
@@ -212,27 +171,7 @@ namespace SELSALIO.Game.Common.Card
             }
         }
 
-        private void setPlace(Color color)
-        {
-            m_place = true;
-            m_placeColor = color;
-            updateImage();
-        }
-
-        private Image faceImage()
-        {
-            if (m_face == null)
-            {
-                m_face = find<Image>("face");
-                if (m_face == null)
-                {
-                    m_face = GetComponent<Image>();
-                }
-            }
-            return m_face;
-        }
-
-        private void updateImage()
+        protected override void updateImage()
         {
             int id = m_cardModel != null ? m_cardModel.m_id : m_cardId;
             m_shownId = id;
