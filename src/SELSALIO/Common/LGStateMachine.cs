@@ -542,7 +542,7 @@ namespace SELSALIO.Common
             if (m_currentUnstableStates.Count > 0)
             {
                 LGStableState next = updateMetaStable(state);
-                // Fires on the returned state, which is the passing state when the join completed.
+                // Only a completed join returns another state, the passing one, and fires its action.
                 if (next != state) next.doAction(p);
             }
             
