@@ -16,9 +16,26 @@ using SELSALIO.Modules.Prefab;
 /// named after the class. A blank prefab's serialized UI fields hold blank children, as a prefab
 /// with placeholder art would.
 /// </summary>
-public static class PlayerScene
+public static partial class PlayerScene
 {
+    // Each kind of game adds the art of its views to the tables below (PlayerScene.<kind>.cs).
+    static PlayerScene()
+    {
+        durakBuraGames();
+        trickGames();
+        boardGames();
+        casinoGames();
+        slotGames();
+    }
+
+    static partial void durakBuraGames();
+    static partial void trickGames();
+    static partial void boardGames();
+    static partial void casinoGames();
+    static partial void slotGames();
+
     static readonly Assembly s_game = typeof(EVRONIARoot).Assembly;
+    static readonly Type[] s_types = s_game.GetTypes();
 
     // Prefabs whose name is not their class's name: prefab name, class name.
     static readonly (string name, string type)[] s_scenePrefabs =
@@ -85,7 +102,7 @@ public static class PlayerScene
         s_nardi = "SELSALIO.Game.Nardi.EVRONIANardi", s_bone = "SELSALIO.Game.Common.Bone.EVRONIABone", s_place = "SELSALIO.Game.Common.Place.EVRONIAGamePlace";
 
     // Arrays the code indexes by a length of its own: class, field, entries the prefab holds.
-    static readonly (string type, string field, int length)[] s_lengths =
+    static readonly List<(string type, string field, int length)> s_lengths = new List<(string, string, int)>
     {
         ("LGSHelpTopic", "topics", 7),   // one label per entry of m_helps
     };
@@ -117,11 +134,18 @@ public static class PlayerScene
         ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
     static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
+    // A view's seat alignments when they are not s_aligns (view class), and a table's (view class_place count).
+    static readonly Dictionary<string, string[]> s_seatAligns = new Dictionary<string, string[]>();
+    // The place counts a view's conventions allow, each a table layout; a view not named has tables of two.
+    static readonly Dictionary<string, int[]> s_places = new Dictionary<string, int[]>();
     // Children and prefabs the code finds by a name of their own: [owner class.]field or class, name.
     static readonly Dictionary<string, string> s_names = new Dictionary<string, string>
     {
         ["EVRONIAGamePlace.placeBasePlace"] = "BasePlace", ["EVRONIAGamePlaceBase"] = "GameBasePlaceMY2",
     };
+
+    // The values of a form's options where they are a convention's codes: owner class.field of the choice group, values.
+    static readonly Dictionary<string, string[]> s_options = new Dictionary<string, string[]>();
 
     // Values a prefab sets in its fields: owner class.field, value.
     static readonly Dictionary<string, object> s_values = new Dictionary<string, object>
@@ -164,6 +188,7 @@ public static class PlayerScene
         er.ModalPlace = (RectTransform)child(root, "ModalPlace", typeof(RectTransform));
         er.BlockInterface = (GameObject)child(root, "BlockInterface", null);
         er.Cutouts = (GameObject)child(root, "Cutouts", null);
+        er.m_camera = (Camera)child(root, "Main Camera", typeof(Camera));
         set(er, "DebugTextField", child(root, "DebugTextField", typeof(Text)));
         // the sound player with its three audio sources; no sound storages (there are no clips here)
         var sounds = (SELSALIO.Common.Sound.EVRONIASoundPlayer)child(root, "Sounds", typeof(SELSALIO.Common.Sound.EVRONIASoundPlayer));
@@ -369,7 +394,7 @@ public static class PlayerScene
                 bool unset = f.GetValue(c) == null;
                 if (ft == typeof(string) || ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
                 {
-                    int length = Array.Find(s_lengths, l => l.type == t.Name && l.field == f.Name).length;
+                    int length = s_lengths.Find(l => l.type == t.Name && l.field == f.Name).length;
                     if (unset && length > 0)
                     {
                         // as many blank children as the code indexes
@@ -380,20 +405,20 @@ public static class PlayerScene
                     }
                     else if (unset)
                         f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
-                    if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name) is EVRONIAObject one)
+                    if (ft == typeof(EVRONIAObject[]) && ((Array)f.GetValue(c)).Length == 0 && prefabOf(f.Name, t.Name, t) is EVRONIAObject one)
                         f.SetValue(c, new[] { one });   // a list of cell prefabs holds one blank cell
                 }
                 else if (ft == typeof(GameObject))
                 {
                     // a template prefab (a board's cell) is the blank prefab of its view, else a blank child
                     string owner = s_fieldPrefabs.ContainsKey(c.GetType().Name + "." + f.Name) ? c.GetType().Name : t.Name;   // a subclass's own art first
-                    EVRONIAObject template = s_fieldPrefabs.ContainsKey(owner + "." + f.Name) ? prefabOf(f.Name, owner) : null;
+                    EVRONIAObject template = s_fieldPrefabs.ContainsKey(owner + "." + f.Name) ? prefabOf(f.Name, owner, c.GetType()) : null;
                     f.SetValue(c, template != null ? template.gameObject : child(c.gameObject, f.Name, null));
                 }
                 else if (ft == typeof(EVRONIAObject))
                 {
                     if (unset)
-                        f.SetValue(c, prefabOf(f.Name, t.Name));
+                        f.SetValue(c, prefabOf(f.Name, t.Name, t));
                 }
                 else if (typeof(Component).IsAssignableFrom(ft))
                 {
@@ -420,6 +445,8 @@ public static class PlayerScene
                         v.gameObject.AddComponent(part);
                     if (v != null && ft.Assembly == s_game)
                         fill(v, depth + 1);
+                    if (v is EVRONIASelectableGroup options && s_options.TryGetValue(t.Name + "." + f.Name, out string[] values))
+                        choices(options, values);
                     f.SetValue(c, v);
                 }
                 else if (unset && ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !ft.IsAbstract
@@ -428,58 +455,81 @@ public static class PlayerScene
                     f.SetValue(c, Activator.CreateInstance(ft));
                 }
             }
-            if (s_nested.TryGetValue(t.Name, out (string child, string parent) nest))
-                c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
+            if (s_nested.TryGetValue(t.Name, out (string child, string parent)[] nests))
+                foreach ((string child, string parent) nest in nests)
+                    c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
         }
     }
 
-    // A view's named children (a board's cells, a table's templates; "name:class" holds that
-    // component, filled, as the bone art does; "name=WxH" has that size) and a board game's seats: a
-    // template per seat with its alignment, and a seat view prefab named for each alignment.
+    // A view's named children (a board's cells) and a game's seats: a seat view prefab named for each
+    // alignment, and the table layouts with a template per seat.
     static void layout(Component c, int depth)
     {
-        if (s_layout.TryGetValue(c.GetType().Name, out string[] paths))
-            foreach (string path in paths)
-            {
-                GameObject at = c.gameObject;
-                string[] sized = path.Split('=');
-                foreach (string name in sized[0].Split('/'))
-                {
-                    Transform t = at.transform.Find(name);
-                    at = t != null ? t.gameObject : (GameObject)child(at, name, null);
-                }
-                if (path.Contains(":"))
-                {
-                    string[] named = path.Split(':');
-                    at.name = named[0];
-                    fill(at.AddComponent(s_game.GetType(named[1])), depth + 1);
-                }
-                if (sized.Length > 1)
-                {
-                    string[] wh = sized[1].Split('x');
-                    ((RectTransform)at.transform).sizeDelta = new Vector2(int.Parse(wh[0]), int.Parse(wh[1]));
-                }
-            }
-        if (!s_seats.TryGetValue(c.GetType().Name, out (Type my, Type other) seat))
+        string view = c.GetType().Name;
+        if (s_layout.TryGetValue(view, out string[] paths))
+            build(c.gameObject, paths, depth);
+        if (!s_seats.TryGetValue(view, out (Type my, Type other) seat))
             return;
         var views = new List<EVRONIAObject>();
-        for (int i = 0; i < s_aligns.Length; i++)
-        {
-            ((SELSALIO.Views.UI.EVRONIATemplate)child(c.gameObject, "Place" + i, typeof(SELSALIO.Views.UI.EVRONIATemplate))).context = s_aligns[i];
-            views.Add((EVRONIAObject)prefab(c.GetType().Name + "_" + s_aligns[i], i == 0 ? seat.my : seat.other, depth + 1));
-        }
+        string[] aligns = s_seatAligns.GetValueOrDefault(view) ?? s_aligns;
+        for (int i = 0; i < aligns.Length; i++)
+            views.Add((EVRONIAObject)prefab(view + "_" + aligns[i], i == 0 ? seat.my : seat.other, depth + 1));
         set(c, "placeViewPrefabs", views.ToArray());
+        // The table layouts the view instantiates when one enters as player or as waiter or watcher: one per
+        // place count its conventions allow ("Table_N"; 22 is a team table of four), each with a seat template
+        // per place and the table's own children.
+        var tables = new List<EVRONIAObject>();
+        foreach (int count in s_places.GetValueOrDefault(view) ?? new[] { 2 })
+        {
+            EVRONIAObject table = (EVRONIAObject)prefab("Table_" + count, typeof(EVRONIAObject), depth + 1);
+            string[] at = s_seatAligns.GetValueOrDefault(view + "_" + count) ?? aligns;
+            for (int i = 0; i < (count == 22 ? 4 : count); i++)
+                ((SELSALIO.Views.UI.EVRONIATemplate)child(table.gameObject, "Place" + i, typeof(SELSALIO.Views.UI.EVRONIATemplate))).context = at[i];
+            if (s_layout.TryGetValue(view + "_" + count, out paths) || s_layout.TryGetValue(view + "_table", out paths))
+                build(table.gameObject, paths, depth + 1);
+            tables.Add(table);
+        }
+        set(c, "placePPrefabs", tables.ToArray());
+        set(c, "placeWPrefabs", tables.ToArray());
     }
 
-    // A choice group's placeholder art: six toggles valued "1" to "6", as a form's options are.
-    static void choices(EVRONIASelectableGroup group)
+    // Named children under a prefab object: "a/b" nests b in a, "name:class" holds that component, filled, as
+    // the bone art does, and "name=WxH" has that size.
+    static void build(GameObject root, string[] paths, int depth)
     {
+        foreach (string path in paths)
+        {
+            GameObject at = root;
+            string[] sized = path.Split('=');
+            foreach (string name in sized[0].Split(':')[0].Split('/'))
+            {
+                Transform t = at.transform.Find(name);
+                at = t != null ? t.gameObject : (GameObject)child(at, name, null);
+            }
+            if (sized[0].Contains(":"))
+                fill(at.AddComponent(s_game.GetType(sized[0].Split(':')[1])), depth + 1);
+            if (sized.Length > 1)
+            {
+                string[] wh = sized[1].Split('x');
+                ((RectTransform)at.transform).sizeDelta = new Vector2(int.Parse(wh[0]), int.Parse(wh[1]));
+            }
+        }
+    }
+
+    // A choice group's placeholder art: six toggles valued "1" to "6", as a form's options are, or the
+    // values its form's options carry (a convention's codes).
+    static void choices(EVRONIASelectableGroup group, string[] values = null)
+    {
+        if (group.m_toggles != null)
+            foreach (EVRONIASelection old in group.m_toggles)
+                UnityEngine.Object.DestroyImmediate(old.gameObject);
         group.m_toggles = new List<EVRONIASelection>();
-        for (int i = 0; i < 6; i++)
+        values ??= new[] { "1", "2", "3", "4", "5", "6" };
+        for (int i = 0; i < values.Length; i++)
         {
             EVRONIASelection s = (EVRONIASelection)child(group.gameObject, "Option" + (i + 1), typeof(EVRONIASelection));
             s.m_index = i;
-            s.m_value = (i + 1).ToString();
+            s.m_value = values[i];
             s.m_text = (Text)child(s.gameObject, "Label", typeof(Text));
             s.m_toggle = s.gameObject.AddComponent<Toggle>();
             s.m_toggle.group = group;
@@ -488,16 +538,18 @@ public static class PlayerScene
     }
 
     // Parts placeholder art nests: class, (its field's child, the field's child it sits in).
-    static readonly Dictionary<string, (string, string)> s_nested = new Dictionary<string, (string, string)>
+    static readonly Dictionary<string, (string, string)[]> s_nested = new Dictionary<string, (string, string)[]>
     {
-        ["EVRONIACategoryCell"] = ("count", "iconCount"),   // a tile's counter in its badge
-        ["EVRONIAUserGiftList"] = ("GiftBuyButton", "GiftsPlace"),   // the list's first cell, kept when the list clears
+        ["EVRONIACategoryCell"] = new[] { ("count", "iconCount") },   // a tile's counter in its badge
+        ["EVRONIAUserGiftList"] = new[] { ("GiftBuyButton", "GiftsPlace") },   // the list's first cell, kept when the list clears
+        // each tab's content in its tab, so a hidden tab's list starts only when the tab shows
+        ["EVRONIAModalUserInfo"] = new[] { ("infoPlace", "profileTab"), ("giftPlace", "giftTab"), ("awardPlace", "awardTab"), ("photoPlace", "photoTab") },
     };
 
     // Components placeholder art carries beside the ones the fields name: class or owner class.field, component.
     static readonly Dictionary<string, Type> s_parts = new Dictionary<string, Type>
     {
-        ["LGSRoomQuick.CellCollectionPlace"] = typeof(ScrollRect), ["EVRONIAQuickCollection"] = typeof(GridLayoutGroup),
+        ["LGSRoomQuick.CellCollectionPlace"] = typeof(ScrollRect), ["EVRONIAQuickTableCell.BackShine"] = typeof(Image), ["EVRONIAQuickCollection"] = typeof(GridLayoutGroup),
         ["EVRONIAGame.m_gameLayer"] = typeof(SELSALIO.Game.Common.EVRONIAGameObject), ["EVRONIAPoker"] = typeof(SELSALIO.Game.Poker.EVRONIAAnimHandler),
         ["EVRONIAPoker.m_button1"] = typeof(Text), ["EVRONIAPoker.m_button2"] = typeof(Text), ["EVRONIAPoker.m_button3"] = typeof(Text), ["EVRONIAPoker.m_button4"] = typeof(Text),
         ["EVRONIAPoker.m_button5"] = typeof(Text), ["EVRONIAPoker.m_button21"] = typeof(Text), ["EVRONIAPoker.m_button22"] = typeof(Text),   // the action buttons' labels
@@ -513,11 +565,12 @@ public static class PlayerScene
     /// A reference to another prefab names its view: AvatarPrefab holds an EVRONIAAvatar. One
     /// blank prefab per view class; null when no class fits the name.
     /// </summary>
-    static EVRONIAObject prefabOf(string field, string owner)
+    static EVRONIAObject prefabOf(string field, string owner, Type near = null)
     {
+        // a modal's field names it after "modal": modalGameVoteBeginPrefab holds an EVRONIAGameVoteBegin
         string name = s_fieldPrefabs.GetValueOrDefault(owner + "." + field) ?? s_fieldPrefabs.GetValueOrDefault(field)
-            ?? "EVRONIA" + System.Text.RegularExpressions.Regex.Replace(field, "^m_|Prefab$", "");
-        Type type = s_game.GetType(name, false, true);
+            ?? "EVRONIA" + System.Text.RegularExpressions.Regex.Replace(field, "^(m_)?(modal(?=[A-Z]))?|Prefab$", "");
+        Type type = s_game.GetType(name, false, true) ?? nearest(name, near);
         if (type == null || type.IsAbstract || !type.IsSubclassOf(typeof(EVRONIAObject)))
             return null;
         if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
@@ -530,6 +583,24 @@ public static class PlayerScene
             fill(p, 0);
         }
         return p;
+    }
+
+    // The view class of that short name whose namespace is nearest to the owner's (a game's modal in its own folder).
+    static Type nearest(string name, Type owner)
+    {
+        Type best = null;
+        int shared = -1;
+        foreach (Type t in s_types)
+        {
+            if (!t.Name.Equals(name, StringComparison.OrdinalIgnoreCase) || t.IsAbstract || !t.IsSubclassOf(typeof(EVRONIAObject)))
+                continue;
+            int n = 0;
+            while (owner?.Namespace != null && t.Namespace != null && n < Math.Min(t.Namespace.Length, owner.Namespace.Length) && t.Namespace[n] == owner.Namespace[n])
+                n++;
+            if (n > shared)
+                (best, shared) = (t, n);
+        }
+        return best;
     }
 
     static void set(object o, string field, object value)

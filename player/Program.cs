@@ -1,21 +1,27 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandIn;
 using SELSALIO.Common;
 using SELSALIO.Config;
+using SELSALIO.Modules.Navigator;
 
 /// <summary>
 /// Starts a target as the Unity player would: builds the scene and runs the player loop until the
 /// application quits or, with --seconds N, for N seconds.
 /// Usage: dotnet run --project player -- [target] [--seconds N]; the target defaults to durak.
 /// Input, one line at a time on standard input: `type <name> <text>` fills the InputField of the
-/// active object with that name, `press <name>` clicks that Button or, with no such button, calls
-/// the current scene's handler of that name or its layout's (the handlers a prefab wires), `scene` prints the scene.
+/// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
+/// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
+/// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
+/// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
+/// texts; `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -50,23 +56,107 @@ public static class Program
     {
         string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         var scene = LGApplication.app()?.navigator()?.LastSceneInStack();
-        GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
-        // the handler: the scene's own, else one of its layout's (the navbar's buttons)
-        object owner = scene;
-        MethodInfo handler = w.Length > 1 && scene != null ? scene.GetType().GetMethod(w[1], Type.EmptyTypes) : null;
-        if (handler == null && w.Length > 1 && scene?.m_layout != null)
-            foreach (MonoBehaviour c in scene.m_layout.GetComponentsInChildren<MonoBehaviour>(true))
-                if (handler == null && (handler = c.GetType().GetMethod(w[1], Type.EmptyTypes)) != null)
-                    owner = c;
+        string what = w.Length > 1 ? w[1] : null;
+        int nth = w.Length > 2 && int.TryParse(w[2], out int n) && n > 0 ? n - 1 : 0;
         if (w.Length > 0 && w[0] == "scene")
             Console.WriteLine("scene: " + (scene != null ? scene.GetType().Name : "none"));
-        else if (w.Length > 1 && w[0] == "type" && go?.GetComponent<InputField>() != null)
-            go.GetComponent<InputField>().text = w.Length > 2 ? w[2] : "";
-        else if (w.Length > 1 && w[0] == "press" && go?.GetComponent<Button>() != null)
-            go.GetComponent<Button>().onClick.Invoke();
-        else if (w.Length > 1 && w[0] == "press" && handler != null)
-            handler.Invoke(owner, null);
+        else if (w.Length > 1 && w[0] == "type" && GameObject.Find(what)?.GetComponent<InputField>() != null)
+            GameObject.Find(what).GetComponent<InputField>().text = w.Length > 2 ? w[2] : "";
+        else if (w.Length > 1 && w[0] == "press" && press(scene, what, nth))
+            return;
+        else if (w.Length > 1 && w[0] == "tap" && tap(what, nth))
+            return;
+        else if (w.Length > 1 && w[0] == "show")
+            show(what);
         else if (line.Length > 0)
             Console.WriteLine("input: nothing takes '" + line + "'");
+    }
+
+    // What a press reaches, in order: the active Buttons of that name, the scene's handler of that name, its
+    // layout's (the navbar's buttons), then that handler of every other active component on the screen, the
+    // modals' among them (a cell's onCellTouch, a dialog's onButtonOk). The n-th of them takes the press.
+    static bool press(EVRONIASceneBase scene, string name, int nth)
+    {
+        var found = new List<(object owner, MethodInfo handler)>();
+        foreach (Button b in UnityEngine.Object.FindObjectsOfType(typeof(Button)))
+            if (b.name == name)
+                found.Add((b, null));
+        var owners = new List<Component>();
+        if (scene != null)
+            owners.Add(scene);
+        if (scene?.m_layout != null)
+            owners.AddRange(scene.m_layout.GetComponentsInChildren<MonoBehaviour>(true));
+        foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
+            if (!owners.Contains(c))
+                owners.Add(c);
+        foreach (Component c in owners)
+            if (c.GetType().GetMethod(name, Type.EmptyTypes) is MethodInfo m && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
+                found.Add((c, m));
+        if (nth >= found.Count)
+            return false;
+        if (found[nth].handler == null)
+            ((Button)found[nth].owner).OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+        else
+            found[nth].handler.Invoke(found[nth].owner, null);
+        return true;
+    }
+
+    // A tap on the n-th active object of that name or of that model id (a card, a bone, a board cell, a ball):
+    // its pointer handlers get a press and a release where it stands, else the game piece gets the touch
+    // that begins and ends there, as its game passes a tap on.
+    static bool tap(string name, int nth)
+    {
+        var found = new List<GameObject>();
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
+                found.Add(go);
+        if (nth >= found.Count)
+            return false;
+        GameObject at = found[nth];
+        Vector2 position = at.transform.position;
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
+        var handlers = at.GetComponents<Component>();
+        if (Array.Exists(handlers, c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler))
+        {
+            foreach (Component c in handlers) (c as IPointerDownHandler)?.OnPointerDown(pointer);
+            foreach (Component c in handlers) (c as IPointerUpHandler)?.OnPointerUp(pointer);
+            foreach (Component c in handlers) (c as IPointerClickHandler)?.OnPointerClick(pointer);
+            return true;
+        }
+        var touched = at.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>();
+        if (touched == null)
+            return false;
+        Vector2 touch = position / LGApplication.app().scale();
+        touched.touchesBegan(touch);
+        touched.touchesEnded(touch);
+        return true;
+    }
+
+    // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
+    // one line each: its number for press or tap, its name, its model's id and the text it shows.
+    static void show(string kind)
+    {
+        int i = 0;
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+        {
+            Component c = Array.Find(go.GetComponents<Component>(), x => x.GetType().Name == kind);
+            if (c == null)
+                continue;
+            var texts = new List<string>();
+            foreach (Text t in go.GetComponentsInChildren<Text>())
+                if (!string.IsNullOrEmpty(t.text))
+                    texts.Add(t.text);
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+        }
+        Console.WriteLine("show: " + i + " " + kind);
+    }
+
+    // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
+    static string id(Component c)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
+            ?? c.GetType().GetField("m_context", all)?.GetValue(c);
+        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString();
     }
 }

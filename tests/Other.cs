@@ -33,11 +33,11 @@ public sealed class Other : IDisposable
 		m_id = m_session.I("user.id");
 	}
 
-	// Opens a table of that handle in room 1 and sits at place 1 of two, as a client's window and adapter do.
+	// Opens a table of that handle in room 1 and sits at place 1 (of two unless the convention says), as a client's window and adapter do.
 	public int table(string handle, params XAttribute[] convention)
 	{
 		int t = send("/lobby/table_create", E("table", At("handle", handle), At("room", 1))).I("table.id");
-		sit(handle, t, 1, convention);
+		sit(handle, t, 1, convention.Length > 0 ? convention : new[] { At("places", 2) });   // the room lists a table once its convention is set
 		return t;
 	}
 
@@ -47,7 +47,7 @@ public sealed class Other : IDisposable
 		send("/lobby/table_join", E("table", At("id", t), At("handle", handle), At("room", 1), At("watch", "no")));
 		send(path + "client_ready");
 		if (convention.Length > 0)
-			send(path + "apply_convention", E("convention", At("places", 2), convention));
+			send(path + "apply_convention", E("convention", convention.Any(a => a.Name == "places") ? null : At("places", 2), convention));
 		send(path + "waiter_to_player", E("place", At("pid", pid)));
 	}
 

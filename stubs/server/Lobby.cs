@@ -40,6 +40,12 @@ namespace StandInServer
             public string path { get { return "/" + m_handle + "/" + m_id; } }
         }
 
+        // The rounds of the games whose rules this stand-in plays (the Rounds files), by handle prefix: a table command
+        // past the common flow, and "game_begin" once every player has accepted; null when the command is not theirs.
+        readonly Dictionary<string, Func<Conn, Table, string, XElement, XElement>> m_rounds = new Dictionary<string, Func<Conn, Table, string, XElement, XElement>>();
+
+        Func<Conn, Table, string, XElement, XElement> rounds(string handle) { return m_rounds.FirstOrDefault(r => handle.StartsWith(r.Key)).Value; }
+
         readonly List<Room> m_rooms = new List<Room>();
         readonly List<Table> m_tables = new List<Table>();
         int m_tableNext = 1;
@@ -108,7 +114,7 @@ namespace StandInServer
 
         XElement tables(Room r)
         {
-            return E("tables", m_tables.Where(t => t.m_handle == r.m_handle && t.m_room == r.m_id).Select(tableRow));
+            return E("tables", m_tables.Where(t => t.m_handle == r.m_handle && t.m_room == r.m_id && t.m_convention != null).Select(tableRow));
         }
 
         // A row of the room list as VELDETOTable.updateTableModelByStringData reads "desc" (17 fields).
@@ -165,21 +171,23 @@ namespace StandInServer
             if (handle.Length < 1) throw new Fail(20001);
             Table t = new Table { m_id = m_tableNext++, m_handle = handle, m_room = roomId };
             m_tables.Add(t);
-            if (convention != null) applyConvention(t, convention);
             t.m_intention[creator.m_id] = intention;
-            roomUpdate(t, "table_add");
+            if (convention != null) applyConvention(t, convention);
             return t;
         }
 
+        // A table is announced to its room once its convention, and so its place count, is set.
         void applyConvention(Table t, XElement convention)
         {
             t.m_convention = new XElement("convention", convention.Attributes(), convention.Elements());
             int places = t.convInt("places");
             if (places > 0) t.m_places = places;
+            roomUpdate(t, "table_add");
         }
 
         void roomUpdate(Table t, string what)
         {
+            if (t.m_convention == null) return;
             XElement row = what == "table_del" ? E("table", At("id", t.m_id)) : tableRow(t);
             Room r = room(t.m_handle, t.m_room);
             foreach (int uid in r.m_users.ToList())
@@ -299,10 +307,7 @@ namespace StandInServer
                 }
                 case "apply_convention":
                     if (t.m_convention == null && cmd.Elements().Any())
-                    {
                         applyConvention(t, cmd.Elements().First());
-                        roomUpdate(t, "table_upd");
-                    }
                     if (t.m_convention == null) throw new Fail(20004);
                     return E("ok", new XElement(t.m_convention));
                 case "context":
@@ -357,6 +362,7 @@ namespace StandInServer
                         t.m_saved = null;
                         tablePush(t, "game_begin", t.everyone);
                         roomUpdate(t, "table_upd");
+                        rounds(handle)?.Invoke(c, t, "game_begin", cmd);
                     }
                     return E("ok");
                 case "game":
@@ -389,7 +395,7 @@ namespace StandInServer
                     tablePush(t, what, others, E("user", At("id", uid)), cmd.Elements());
                     return E("ok");
             }
-            throw new Fail(1);   // rules of the server-run games are not rebuilt here
+            return rounds(handle)?.Invoke(c, t, what, cmd) ?? throw new Fail(1);
         }
     }
 }

@@ -51,7 +51,18 @@ namespace StandInServer
             lobbyHandlers();
             socialHandlers();
             profileHandlers();
+            relayRounds();
+            cardRounds();
+            boardRounds();
+            casinoRounds();
+            slotRounds();
         }
+
+        partial void relayRounds();
+        partial void cardRounds();
+        partial void boardRounds();
+        partial void casinoRounds();
+        partial void slotRounds();
 
         // One command from a socket (conn set) or the proxy HTTP URL (conn null); the reply goes back
         // as the client matches it: msg_stc with the payload inline for cmd_cts, msg_rtc/msg_ptc with <ok> otherwise.
