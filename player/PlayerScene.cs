@@ -544,6 +544,7 @@ public static partial class PlayerScene
         ["EVRONIAUserGiftList"] = new[] { ("GiftBuyButton", "GiftsPlace") },   // the list's first cell, kept when the list clears
         // each tab's content in its tab, so a hidden tab's list starts only when the tab shows
         ["EVRONIAModalUserInfo"] = new[] { ("infoPlace", "profileTab"), ("giftPlace", "giftTab"), ("awardPlace", "awardTab"), ("photoPlace", "photoTab") },
+        ["LGSProfile"] = new[] { ("profilePlace", "profileTab"), ("giftPlace", "giftTab"), ("awardPlace", "awardTab"), ("photoPlace", "photoTab") },
     };
 
     // Components placeholder art carries beside the ones the fields name: class or owner class.field, component.
