@@ -89,8 +89,6 @@ public static partial class PlayerScene
         ["EVRONIAGamePlace.placeBasePrefab"] = s_place + "Base", ["EVRONIAGamePlace.placeTimerGamePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeTimerTurnPrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer", ["EVRONIAGamePlace.placeTimerSinglePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeShinePrefab"] = s_place + "Shine", ["EVRONIAGamePlace.placeScorePrefab"] = "EVRONIAGamePlaceScore",
-        ["EVRONIAPrefPlace.placeScorePrefab"] = "EVRONIAPrefPlaceScore", ["EVRONIAPrefPlaceMy.placeScorePrefab"] = "EVRONIAPrefPlaceScore",
-        ["EVRONIAPref.m_modalPrefBidPrefab"] = "SELSALIO.Game.Pref.Modal.EVRONIAPrefBid",
         ["EVRONIAPokerChipStorage.PokerChipPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChip", ["EVRONIAPokerChipStorage.PokerChipStackPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack",
         ["EVRONIAPokerChipStorage.PokerChipStackPlacePrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack", ["EVRONIAGame.gameChatModalPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameChatModal",
         ["EVRONIAGame.modalGameRoundResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameRoundResult", ["EVRONIAGame.modalGameResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameResult",
@@ -119,8 +117,6 @@ public static partial class PlayerScene
         ["EVRONIADomino"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80", "HeapPanel", "Bones:" + s_bone + "SpriteStorage" },
         ["EVRONIAGamePlaceBase"] = new[] { "Label - Nick" },
         ["EVRONIAPoker"] = new[] { "Chips:SELSALIO.Game.Poker.EVRONIAPokerChipStorage", "Button", "Tips" },
-        ["EVRONIAPref"] = new[] { "RoundField=600x400", "RoundField/card=100x140", "LineField=600x140", "LineField/card=100x140", "Prikup=200x140", "Prikup/card=100x140",
-            "Player 0 Field=800x140", "Player 0 Field/card=100x140", "Player 1 Field=400x140", "Player 1 Field/card=100x140", "Player 2 Field=400x140", "Player 2 Field/card=100x140" },
     };
 
     // The seats of a board game view: class, seat view of my place, seat view of the others'.
@@ -130,7 +126,6 @@ public static partial class PlayerScene
         ["EVRONIAShahmati"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
         ["EVRONIANardi"] = (typeof(SELSALIO.Game.Nardi.Place.EVRONIANardiPlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
         ["EVRONIADomino"] = (typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlaceMy), typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlace)),
-        ["EVRONIAPref"] = (typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlaceMy), typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlace)),
         ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
     static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
@@ -300,6 +295,9 @@ public static partial class PlayerScene
     // A game view's placeholder art: the table-conditions panel with its grid and, in a card game, the card storage.
     static void gameArt(EVRONIAObject view, bool cards)
     {
+        string name = view.GetType().Name;
+        if (s_places.ContainsKey(name) && s_layout.ContainsKey(name + "_" + s_places[name][0]))
+            return;   // its table layouts hold its art (PlayerScene.<kind>.cs)
         if (view.GetComponentInChildren<SELSALIO.Game.Common.EVRONIAGrid>(true) == null)
             fill((Component)child((GameObject)child(view.gameObject, "Conditions", null), "Grid", typeof(SELSALIO.Game.Common.EVRONIAGrid)), 1);
         if (!cards || view.GetComponentInChildren<SELSALIO.Game.Common.Card.EVRONIACardSpriteStorage>(true) != null)
@@ -494,7 +492,7 @@ public static partial class PlayerScene
     }
 
     // Named children under a prefab object: "a/b" nests b in a, "name:class" holds that component, filled, as
-    // the bone art does, and "name=WxH" has that size.
+    // the bone art does (or a UI part: "name:UnityEngine.UI.Text"), "name=WxH" has that size and a last "!" keeps it hidden.
     static void build(GameObject root, string[] paths, int depth)
     {
         foreach (string path in paths)
@@ -506,8 +504,12 @@ public static partial class PlayerScene
                 Transform t = at.transform.Find(name);
                 at = t != null ? t.gameObject : (GameObject)child(at, name, null);
             }
-            if (sized[0].Contains(":"))
-                fill(at.AddComponent(s_game.GetType(sized[0].Split(':')[1])), depth + 1);
+            if (sized[0].Contains(":") && s_game.GetType(sized[0].Split(':')[1].TrimEnd('!')) is Type own)
+                fill(at.AddComponent(own), depth + 1);
+            else if (sized[0].Contains(":"))
+                at.AddComponent(typeof(Text).Assembly.GetType(sized[0].Split(':')[1].TrimEnd('!')));   // a UI part (a label, an image)
+            if (path.EndsWith("!"))
+                at.SetActive(false);
             if (sized.Length > 1)
             {
                 string[] wh = sized[1].Split('x');

@@ -133,7 +133,8 @@ public static class Program
     }
 
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
-    // one line each: its number for press or tap, its name, its model's id and the text it shows.
+    // one line each: its number for press or tap, its name, its model's id, "active" for a piece that takes a tap
+    // (a card offered) and the text it shows.
     static void show(string kind)
     {
         int i = 0;
@@ -146,7 +147,8 @@ public static class Program
             foreach (Text t in go.GetComponentsInChildren<Text>())
                 if (!string.IsNullOrEmpty(t.text))
                     texts.Add(t.text);
-            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "")
+                + (c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
     }
@@ -155,8 +157,9 @@ public static class Program
     static string id(Component c)
     {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
+        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetProperty("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
             ?? c.GetType().GetField("m_context", all)?.GetValue(c);
-        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString();
+        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString()
+            ?? model?.GetType().GetProperty("m_id", all)?.GetValue(model)?.ToString();   // a card's id
     }
 }

@@ -89,6 +89,7 @@ namespace StandInServer
                     XElement err = E(name == "cmd_cts" ? "msg_stc" : name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path),
                         At("error", code), E("error", At("code", code)));
                     conn?.send(err);
+                    flushLater();
                     return conn == null ? E("error", At("code", code)) : err;
                 }
             }
@@ -96,7 +97,21 @@ namespace StandInServer
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
                 : E(name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path), ok);
             conn?.send(msg);
+            flushLater();
             return conn == null ? ok : msg;
+        }
+
+        // Pushes that follow a command's reply, as the server answers a move before it deals or offers the next
+        // (a client drops its turn offer when the reply to its own move comes after it).
+        readonly List<Action> m_later = new List<Action>();
+
+        void flushLater()
+        {
+            lock (m_lock)
+            {
+                foreach (Action push in m_later) push();
+                m_later.Clear();
+            }
         }
 
         // A server push; id 0 never matches a request the client waits for.

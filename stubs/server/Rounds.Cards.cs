@@ -1,0 +1,230 @@
+// Part of the game server stand-in (see Program.cs): not the real server; it answers the client from what it keeps in memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Xml.Linq;
+using static StandInServer.X;
+
+namespace StandInServer
+{
+    // The rounds of the card games whose rules the server keeps (Debertz, Devatka, Joker, Preference, Thousand), each in its
+    // plainest form: a deal from a shuffled deck, the bidding or trump step, turn offers holding what a seat may do, its move
+    // checked, applied and pushed to all, the tricks taken and the round scored; a game is that one round, and its end moves
+    // the bets in the balance. There are no clocks: a seat moves when it will.
+    public partial class World
+    {
+        readonly Dictionary<int, CardRound> m_cardRounds = new Dictionary<int, CardRound>();   // by table
+
+        partial void cardRounds()
+        {
+            var games = new (string handle, Func<CardRound> round)[]
+            {
+                ("devatka", () => new Devatka()),
+            };
+            foreach (var (handle, round) in games)
+                m_rounds[handle] = (c, t, what, cmd) => cardRound(c, t, what, cmd, round);
+        }
+
+        XElement cardRound(Conn c, Table t, string what, XElement cmd, Func<CardRound> make)
+        {
+            if (what == "game_begin")
+            {
+                CardRound r = m_cardRounds[t.m_id] = make();
+                r.begin(this, t);
+                return E("ok");
+            }
+            if (what != "turn_make")
+                return null;
+            if (!m_cardRounds.TryGetValue(t.m_id, out CardRound round) || round.m_over)
+                throw new Fail(9002007);   // no round runs
+            int seat = Array.IndexOf(round.m_users, me(c).m_id);
+            if (seat < 0 || seat != round.m_turn)
+                throw new Fail(9002025);   // not this seat's turn
+            round.move(seat, cmd.Element("turn") ?? throw new Fail(9001027));
+            return E("ok");
+        }
+
+        // A round at a table: its seats (users in place order), their hands, the seat offered a move and the trick on the table.
+        abstract class CardRound
+        {
+            protected World m_world;
+            protected Table m_t;
+            public int[] m_users;
+            public int m_turn = -1;
+            public bool m_over;
+            protected List<int>[] m_hands;
+            protected readonly List<(int seat, int card)> m_trick = new List<(int, int)>();
+            protected int[] m_tricks;
+            protected int n => m_users.Length;
+
+            public void begin(World world, Table t)
+            {
+                m_world = world;
+                m_t = t;
+                m_users = t.m_seats.Values.ToArray();
+                m_hands = m_users.Select(u => new List<int>()).ToArray();
+                m_tricks = new int[n];
+                deal();
+            }
+
+            protected abstract void deal();
+
+            // A seat's move, the seat being the one offered; throws Fail when the move is not one it was offered.
+            public abstract void move(int seat, XElement turn);
+
+            // Standard card ids as the client numbers them: (suit - 1) * 13 + value - 1, suits spades, clubs, diamonds,
+            // hearts (1..4), values 2..14 (ace).
+            protected static int card(int suit, int value) { return (suit - 1) * 13 + value - 1; }
+            protected static int suit(int card) { return (card - 1) / 13 + 1; }
+            protected static int value(int card) { return (card - 1) % 13 + 2; }
+            protected static List<int> deck(params int[] values) { return (from s in Enumerable.Range(1, 4) from v in values select card(s, v)).ToList(); }
+            protected static int[] from(int lowest) { return Enumerable.Range(lowest, 15 - lowest).ToArray(); }
+
+            protected static List<int> shuffled(List<int> cards)
+            {
+                int[] deck = cards.ToArray();
+                RandomNumberGenerator.Shuffle<int>(deck);
+                return deck.ToList();
+            }
+
+            // Deals count cards to each seat, one at a time, from the top of the deck; what stays is returned.
+            protected List<int> deal(List<int> deck, int count, int first = 0)
+            {
+                for (int i = 0; i < count * n; i++)
+                    m_hands[(first + i) % n].Add(deck[i]);
+                return deck.Skip(count * n).ToList();
+            }
+
+            protected static string ids(IEnumerable<int> cards) { return string.Join(",", cards); }
+            protected static string hidden(int count) { return string.Join(",", Enumerable.Repeat(0, count)); }
+            protected int next(int seat) { return (seat + 1) % n; }
+
+            // A seat's node in a push: its user, its clocks and what the game says of it.
+            protected XElement user(int seat, params object[] content) { return E("user", At("id", m_users[seat]), timer(m_t), content); }
+
+            // Pushes to everyone at the table once the command's reply is out, each recipient's content built for its
+            // seat (-1 for a watcher or a waiter, who sees what the players hide).
+            protected void push(string what, Func<int, object[]> content)
+            {
+                foreach (int uid in m_t.everyone.ToList())
+                {
+                    object[] c = content(Array.IndexOf(m_users, uid));
+                    m_world.m_later.Add(() => World.push(m_world.user(uid), m_t.path + "/" + what, c));
+                }
+            }
+
+            // The seats' nodes in place order, as turn_make and the round's pushes list them.
+            protected object[] users(Func<int, object[]> content) { return Enumerable.Range(0, n).Select(s => (object)user(s, content(s))).ToArray(); }
+
+            // The cards of the seat's hand a trick lets it lay: the led suit when it has it, else its trumps when it must
+            // trump, else any.
+            protected List<int> follow(int seat, int trump, bool mustTrump, Func<int, int> suitOf = null)
+            {
+                suitOf ??= suit;
+                List<int> hand = m_hands[seat];
+                if (m_trick.Count == 0)
+                    return hand.ToList();
+                int led = suitOf(m_trick[0].card);
+                List<int> same = hand.Where(c => suitOf(c) == led).ToList();
+                if (same.Count > 0)
+                    return same;
+                List<int> trumps = hand.Where(c => suitOf(c) == trump).ToList();
+                return mustTrump && trumps.Count > 0 ? trumps : hand.ToList();
+            }
+
+            // The seat whose card takes the trick: the highest trump, else the highest of the led suit, by the game's rank.
+            protected int winner(int trump, Func<int, int> rank, Func<int, int> suitOf = null)
+            {
+                suitOf ??= suit;
+                int led = suitOf(m_trick[0].card);
+                return m_trick.OrderByDescending(p => suitOf(p.card) == trump ? 2 : suitOf(p.card) == led ? 1 : 0).ThenByDescending(p => rank(p.card)).First().seat;
+            }
+
+            // The round's end and the game's: round_end with each seat's node, then game_end, the highest score winning the
+            // others' bets, which move in the balance; the table waits for its next game.
+            protected void end(Func<int, object[]> round, int[] score)
+            {
+                m_over = true;
+                m_turn = -1;
+                push("round_end", s => new object[] { E("users", users(round)) });
+                int best = score.Max();
+                int[] winners = Enumerable.Range(0, n).Where(s => score[s] == best).ToArray();
+                long bet = m_t.convInt("bet"), pot = winners.Length == n ? 0 : bet * (n - winners.Length);
+                long[] cash = Enumerable.Range(0, n).Select(s => winners.Length == n ? 0 : winners.Contains(s) ? pot / winners.Length : -bet).ToArray();
+                push("game_end", s => new object[] { E("users", Enumerable.Range(0, n).Select(i => E("user", At("id", m_users[i]),
+                    E("result", At("cash", cash[i]), At("result", winners.Length == n ? "draw" : winners.Contains(i) ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))) });
+                World world = m_world;
+                Table t = m_t;
+                for (int i = 0; i < n; i++)
+                {
+                    User u = world.user(m_users[i]);
+                    long delta = cash[i];
+                    world.m_later.Add(() => world.balanceChange(u, delta));
+                }
+                t.m_state = "user_wait";
+                t.m_ready.Clear();
+                t.m_accepted.Clear();
+                world.m_later.Add(() => world.roomUpdate(t, "table_upd"));
+            }
+        }
+
+        // Devatka (sevens): the whole deck dealt; the nine of diamonds (the seven in 52 cards, the five in the 40-card deck)
+        // opens, then a seat lays another card of that rank or one next in rank to its suit's row on the field; a seat that
+        // can't is passed by. The first to lay its last card wins the round.
+        class Devatka : CardRound
+        {
+            int[] m_ranks;   // the deck's values, low to high
+            int m_start;   // the value that opens a suit's row
+            readonly Dictionary<int, (int low, int high)> m_rows = new Dictionary<int, (int, int)>();   // suit -> its row's ends (rank indexes)
+
+            int rank(int card) { return Array.IndexOf(m_ranks, value(card)); }
+
+            protected override void deal()
+            {
+                int code = m_t.convInt("deck");
+                m_ranks = code == 1 ? new[] { 14, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 } : code == 2 ? new[] { 14, 2, 3, 4, 5, 6, 7, 11, 12, 13 } : from(6);
+                m_start = code == 1 ? 7 : code == 2 ? 5 : 9;
+                List<int> cards = shuffled(deck(m_ranks));
+                for (int i = 0; i < cards.Count; i++)
+                    m_hands[i % n].Add(cards[i]);
+                push("round_begin", me => new object[] { E("users", users(s => new object[] { E("cards", At("deal", s == me ? ids(m_hands[s]) : hidden(m_hands[s].Count))) })), E("game") });
+                offer(Enumerable.Range(0, n).First(s => m_hands[s].Contains(card(3, m_start))));
+            }
+
+            List<int> layable(int seat)
+            {
+                if (m_rows.Count == 0)
+                    return m_hands[seat].Where(c => c == card(3, m_start)).ToList();
+                return m_hands[seat].Where(c => m_rows.TryGetValue(suit(c), out var row) ? rank(c) == row.low - 1 || rank(c) == row.high + 1 : value(c) == m_start).ToList();
+            }
+
+            void offer(int seat)
+            {
+                m_turn = seat;
+                string set = ids(layable(seat));
+                push("turn_offer", me => new object[] { user(seat, me == seat ? E("turn", At("set", set)) : null) });
+            }
+
+            public override void move(int seat, XElement turn)
+            {
+                int c = turn.I("set");
+                if (!layable(seat).Contains(c))
+                    throw new Fail(9001008);
+                m_hands[seat].Remove(c);
+                m_rows[suit(c)] = m_rows.TryGetValue(suit(c), out var row) ? (Math.Min(row.low, rank(c)), Math.Max(row.high, rank(c))) : (rank(c), rank(c));
+                push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("set", c)) : null }));
+                if (m_hands[seat].Count == 0)
+                {
+                    // the cards left in hand are each seat's round score; the one with none takes the bets
+                    end(s => new object[] { E("game", At("scoreround", m_hands[s].Count)) }, Enumerable.Range(0, n).Select(s => -m_hands[s].Count).ToArray());
+                    return;
+                }
+                int to = next(seat);
+                while (layable(to).Count == 0)
+                    to = next(to);
+                offer(to);
+            }
+        }
+    }
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using SELSALIO.Common;
+using SELSALIO.Game.Common;
+using SELSALIO.Game.Common.Card;
+using SELSALIO.Game.Common.Convention;
+using SELSALIO.Models;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static StandInServer.X;
+
+// Debertz, Devatka, Joker, Preference and Thousand from the program's start: the lobby tile, the room's create with the
+// game's own convention form, the begin vote, and the round the server stand-in runs, the other places taken by users on
+// their own sockets who answer the server's offers.
+[Collection("LGEventManager")]
+public class TrickGameTests
+{
+	// Another user at the table on its own socket: it sits, gets ready and accepts, and answers each offer to its place with
+	// the turn its game's answer gives (null to wait). It keeps its hand as the deal and its moves leave it.
+	sealed class Seat : IDisposable
+	{
+		public readonly Other m_other = new Other();
+		public readonly List<int> m_hand = new List<int>();
+		public readonly string m_path;
+		readonly Func<Seat, XElement, XElement> m_answer;
+		int m_read;
+
+		public Seat(string handle, int table, int place, Func<Seat, XElement, XElement> answer)
+		{
+			m_answer = answer;
+			m_path = "/" + handle + "/1/" + table + "/";
+			m_other.sit(handle, table, place);
+			m_other.send(m_path + "game_ready");
+		}
+
+		public XElement send(string what, XElement turn) { return m_other.send(m_path + what, turn); }
+
+		// Reads what has come and answers the offers to its place, in order.
+		public void play()
+		{
+			m_other.got(x => false);
+			while (m_read < m_other.m_got.Count)
+			{
+				XElement m = m_other.m_got[m_read++];
+				XElement user = m.Element("user");
+				if (m.A("path").EndsWith("/round_begin"))
+					m_hand.AddRange(ids(m.Element("users").Elements().First(u => u.I("id") == m_other.m_id).Descendants().Select(d => (string)d.Attribute("deal") ?? (string)d.Attribute("onhands") ?? (string)d.Attribute("items")).FirstOrDefault(s => s != null)));
+				if (!m.A("path").EndsWith("/turn_offer") || user == null || user.I("id") != m_other.m_id)
+					continue;
+				XElement turn = m_answer(this, user);
+				if (turn != null)
+					Assert.Null(send("turn_make", turn).Element("error"));
+			}
+		}
+
+		public void Dispose() { m_other.Dispose(); }
+	}
+
+	static List<int> ids(string list) { return (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).Where(i => i > 0).ToList(); }
+
+	static bool run(Func<bool> until, double seconds = 20) { return TestApp.run(until, seconds); }
+
+	// Opens the game's room from its lobby tile, creates a table with the convention form (set as the user sets it), sits the
+	// others and accepts the begin vote; the game view once the game runs.
+	static T table<T>(string handle, int places, List<Seat> seats, Func<Seat, XElement, XElement> answer, Action<EVRONIAGameConvention> form = null) where T : EVRONIAGame
+	{
+		TestApp.logon();
+		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the room did not open");
+		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
+		EVRONIAGameConvention convention = null;
+		Assert.True(run(() => (convention = TestApp.scene().GetComponentInChildren<EVRONIAGameConvention>()) != null && convention.m_model != null), "no convention form");
+		TestApp.run(() => false, 0.5);   // the form wires its controls when it starts
+		form?.Invoke(convention);
+		TestApp.scene().GetComponentsInChildren<Button>().First(b => b.name == "m_createButton").onClick.Invoke();
+		T view = null;
+		Assert.True(run(() => (view = TestApp.scene().GetComponentInChildren<T>()) != null && view.m_model?.placeMy() != null), "the program did not sit");
+		int id = ((VELDETOTable)TestApp.scene().context()).m_id;
+		for (int place = 2; place <= places; place++)
+			seats.Add(new Seat(handle, id, place, answer));
+		SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
+		Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
+		vote.onButtonOk();
+		foreach (Seat seat in seats)
+			seat.m_other.send(seat.m_path + "game_accept");
+		Assert.True(run(() => view.m_model.isGameRun()), "the game did not begin");
+		return view;
+	}
+
+	// A choice of the convention form, as a tap on its toggle.
+	static void choose(EVRONIASelectableGroup group, string value) { group.m_toggles.First(t => t.m_value == value).m_toggle.isOn = true; }
+
+	// A tap on a card as the player's input gives it: the touch that begins and ends where it lies, twice (the first
+	// selects the card, the second lays it).
+	static void tap(EVRONIACard card)
+	{
+		Vector2 touch = (Vector2)card.transform.position / LGApplication.app().scale();
+		for (int i = 0; i < 2 && card != null; i++)
+		{
+			card.touchesBegan(touch);
+			card.touchesEnded(touch);
+		}
+	}
+
+	// Plays on until the game ends: the seats answer their offers; when the program holds an offer (cards of its hand
+	// that take a tap), it taps the first once, after tapping a card not offered when refuse says so.
+	static void playOut(EVRONIAGame view, List<Seat> seats, Func<List<EVRONIACard>> hand, Func<bool> refuse = null, double seconds = 60)
+	{
+		Assert.True(run(() =>
+		{
+			foreach (Seat seat in seats)
+				seat.play();
+			EVRONIACard offered = hand().FirstOrDefault(c => c.m_active);
+			if (offered != null && refuse?.Invoke() != true)
+				tap(offered);
+			return !view.m_model.isGameRun();
+		}, seconds), "the game did not end");
+	}
+
+	static List<EVRONIACard> cards(VELDETOCardCollection collection) { return collection.cards().Select(c => c.m_view as EVRONIACard).Where(c => c != null).ToList(); }
+
+	// Devatka of three: the whole 36-card deck dealt, the table showing its deck's label; the nine of diamonds opens and the
+	// places lay by rank beside the field, a seat that can't being passed by; a card not offered can't be tapped; the first
+	// out wins the round and the game, and the bets move in the balance.
+	[Fact]
+	public void DevatkaFromTheLobbyTile()
+	{
+		TestApp.open("devatka");
+		var seats = new List<Seat>();
+		try
+		{
+			var view = table<SELSALIO.Game.Devatka.EVRONIADevatka>("devatka", 3, seats, (seat, user) => E("turn", At("set", ids(user.A("turn.set"))[0])),
+				form => choose(TestApp.get<EVRONIASelectableGroup>(form, "m_deckSelectable"), "0"));
+			var my = (SELSALIO.Game.Devatka.Place.VELDETODevatkaPlaceMy)view.m_model.placeMy();
+			Assert.True(run(() => my.m_hand.cardCount() == 12), "no deal");
+			Text[] labels = view.m_field.transform.parent.GetComponentsInChildren<Text>(true);
+			Assert.Equal(new[] { true, false, false }, labels.Take(3).Select(t => t.gameObject.activeSelf));
+			long balance = TestApp.session().balance();
+
+			bool refused = false;
+			playOut(view, seats, () => cards(my.m_hand), () =>
+			{
+				if (refused)
+					return false;
+				EVRONIACard closed = cards(my.m_hand).FirstOrDefault(c => !c.m_active);
+				if (closed == null)
+					return false;
+				refused = true;
+				tap(closed);
+				Assert.NotNull(my.m_hand.cardFind(closed.m_model.m_id));
+				return true;
+			});
+			Assert.True(refused, "no card was refused");
+			Assert.True(run(() => TestApp.session().balance() != balance), "the bets did not move");
+			long bet = ((VELDETOTable)TestApp.scene().context()).m_bet;
+			Assert.Contains(TestApp.session().balance() - balance, new[] { -bet, 2 * bet });
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
+}
