@@ -66,6 +66,10 @@ public static partial class PlayerScene
             panels.AddRange(new[] { ("m_jokerWantButtons" + i, "m_jokerPanel"), ("m_jokerTakeButtons" + i, "m_jokerPanel") });
         s_nested["EVRONIAJoker"] = panels.ToArray();
 
+        // the rows of the round's and the game's results, one per place a table may have
+        s_lengths.Add(("EVRONIAGameRoundResult", "Player", 6));
+        s_lengths.Add(("EVRONIAGameResult", "Player", 6));
+
         // the games' own modals, where the field does not name the class
         s_fieldPrefabs["EVRONIATysacha.m_modalTysachaBetMakePrefab"] = s_tysachaModal + "Bet";
         s_fieldPrefabs["EVRONIATysacha.m_modalTysachaBetChangePrefab"] = s_tysachaModal + "Bet";
@@ -75,6 +79,8 @@ public static partial class PlayerScene
         s_fieldPrefabs["EVRONIAPrefPlace.placeScorePrefab"] = s_fieldPrefabs["EVRONIAPrefPlaceMy.placeScorePrefab"] = "EVRONIAPrefPlaceScore";
         foreach (string vote in new[] { "MisereSelect", "WhistOrPass1", "WhistOrPass2", "WhistOrPass3", "OpenOrClose", "SelfGame", "WaitSelfGame", "ReturnSnos" })
             s_fieldPrefabs["EVRONIAPref.m_modalPref" + vote + "Prefab"] = s_prefModal + "Vote";
+
+        s_values["EVRONIADebertzBet.m_suits"] = new UnityEngine.Sprite[4];   // a suit button's image, one per suit
 
         // the convention forms' options valued as the conventions' codes
         s_options["EVRONIAJokerConvention.m_gameTypeSelectable"] = new[] { "6", "7" };   // the full game, the short one

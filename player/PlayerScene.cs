@@ -398,7 +398,12 @@ public static partial class PlayerScene
                         // as many blank children as the code indexes
                         Array a = Array.CreateInstance(ft.GetElementType(), length);
                         for (int i = 0; i < length; i++)
-                            a.SetValue(child(c.gameObject, f.Name + i, ft.GetElementType()), i);
+                        {
+                            object e = child(c.gameObject, f.Name + i, ft.GetElementType());
+                            if (e is Component row && row.GetType().Assembly == s_game)
+                                fill(row, depth + 1);   // a row of the game's own class holds its parts
+                            a.SetValue(e, i);
+                        }
                         f.SetValue(c, a);
                     }
                     else if (unset)

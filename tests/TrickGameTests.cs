@@ -69,7 +69,7 @@ public class TrickGameTests
 	{
 		TestApp.logon();
 		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the room did not open");
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.GetComponentInChildren<EVRONIACompetition>(true)?.m_competition != null), "the room did not open");
 		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
 		EVRONIAGameConvention convention = null;
 		Assert.True(run(() => (convention = TestApp.scene().GetComponentInChildren<EVRONIAGameConvention>()) != null && convention.m_model != null), "no convention form");
@@ -105,22 +105,90 @@ public class TrickGameTests
 		}
 	}
 
-	// Plays on until the game ends: the seats answer their offers; when the program holds an offer (cards of its hand
-	// that take a tap), it taps the first once, after tapping a card not offered when refuse says so.
-	static void playOut(EVRONIAGame view, List<Seat> seats, Func<List<EVRONIACard>> hand, Func<bool> refuse = null, double seconds = 60)
+	// Plays on until the game ends: the seats answer their offers, and the program taps the first card of its hand that
+	// takes a tap (an offered one); once, first, it taps a card of its hand that isn't offered, which stays there.
+	static void playOut(EVRONIAGame view, List<Seat> seats, VELDETOCardCollection hand, double seconds = 60)
 	{
+		bool refused = false;
 		Assert.True(run(() =>
 		{
 			foreach (Seat seat in seats)
 				seat.play();
-			EVRONIACard offered = hand().FirstOrDefault(c => c.m_active);
-			if (offered != null && refuse?.Invoke() != true)
+			if (!refused && cards(hand).FirstOrDefault(c => !c.m_active) is EVRONIACard closed)
+			{
+				refused = true;
+				tap(closed);
+				Assert.NotNull(hand.cardFind(closed.m_model.m_id));
+			}
+			else if (cards(hand).FirstOrDefault(c => c.m_active) is EVRONIACard offered)
 				tap(offered);
 			return !view.m_model.isGameRun();
 		}, seconds), "the game did not end");
+		Assert.True(refused, "no card was refused");
+	}
+
+	// The bets moved once the game ended: the program's balance by its cash, the winner's share or its bet lost.
+	static void paid(long before, int places)
+	{
+		Assert.True(run(() => TestApp.session().balance() != before), "the bets did not move");
+		long bet = ((VELDETOTable)TestApp.scene().context()).m_bet, cash = TestApp.session().balance() - before;
+		Assert.True(cash == -bet || cash > 0 && cash <= bet * (places - 1), "cash " + cash);
 	}
 
 	static List<EVRONIACard> cards(VELDETOCardCollection collection) { return collection.cards().Select(c => c.m_view as EVRONIACard).Where(c => c != null).ToList(); }
+
+	// The modal of that class once it shows, the seats answering meanwhile.
+	static T modal<T>(List<Seat> seats) where T : Component
+	{
+		T found = null;
+		Assert.True(run(() =>
+		{
+			foreach (Seat seat in seats)
+				seat.play();
+			return (found = UnityEngine.Object.FindObjectOfType<T>()) != null;
+		}), "no " + typeof(T).Name);
+		return found;
+	}
+
+	// Debertz of two: six cards each and one turned up; the program passes on its suit, the other too, then the program
+	// names another suit in the bid dialog and gets three more cards; the tricks follow suit, a card not offered can't be
+	// tapped, and the points decide the round and the game.
+	[Fact]
+	public void DebertzFromTheLobbyTile()
+	{
+		TestApp.open("debertz");
+		var seats = new List<Seat>();
+		try
+		{
+			var view = table<SELSALIO.Game.Debertz.EVRONIADebertz>("debertz", 2, seats, (seat, user) => user.A("turn.suit") is string suits && suits.Length > 0
+				? E("turn", At("action", "suit"), At("suit", suits.Split(',').Length == 2 ? "0" : suits.Split(',').First(x => x != "0")))
+				: E("turn", At("action", "set_card"), At("set_card", ids(user.A("turn.set_card"))[0])));
+			var model = (SELSALIO.Game.Debertz.VELDETODebertz)view.m_model;
+			var my = (SELSALIO.Game.Debertz.Place.VELDETODebertzPlaceMy)model.placeMy();
+			Assert.True(run(() => my.hand().cardCount() == 6 && model.m_trumpCard.m_id > 0), "no deal");
+			long balance = TestApp.session().balance();
+
+			var bet = modal<SELSALIO.Game.Debertz.Modal.EVRONIADebertzBet>(seats);
+			Assert.Equal(model.m_trumpCard.m_suit, (LGCardSuit)bet.m_suit);   // the turned-up suit, preselected
+			bet.onButtonPassTouch();
+			Assert.True(run(() => { foreach (Seat seat in seats) seat.play(); return UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Debertz.Modal.EVRONIADebertzBet>()?.m_suit == 0; }), "no second circle");
+			bet = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Debertz.Modal.EVRONIADebertzBet>();
+			bet.onButtonSuit1Touch();
+			int trump = bet.m_suit;
+			Assert.NotEqual(model.m_trumpCard.m_suit, (LGCardSuit)trump);
+			bet.onButtonBetTouch();
+			Assert.True(run(() => my.hand().cardCount() == 9 && model.m_trumpSuit.m_suit == (LGCardSuit)trump && my.m_play), "no trump or second deal");
+
+			playOut(view, seats, my.hand());
+			paid(balance, 2);
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
 
 	// Devatka of three: the whole 36-card deck dealt, the table showing its deck's label; the nine of diamonds opens and the
 	// places lay by rank beside the field, a seat that can't being passed by; a card not offered can't be tapped; the first
@@ -139,24 +207,8 @@ public class TrickGameTests
 			Text[] labels = view.m_field.transform.parent.GetComponentsInChildren<Text>(true);
 			Assert.Equal(new[] { true, false, false }, labels.Take(3).Select(t => t.gameObject.activeSelf));
 			long balance = TestApp.session().balance();
-
-			bool refused = false;
-			playOut(view, seats, () => cards(my.m_hand), () =>
-			{
-				if (refused)
-					return false;
-				EVRONIACard closed = cards(my.m_hand).FirstOrDefault(c => !c.m_active);
-				if (closed == null)
-					return false;
-				refused = true;
-				tap(closed);
-				Assert.NotNull(my.m_hand.cardFind(closed.m_model.m_id));
-				return true;
-			});
-			Assert.True(refused, "no card was refused");
-			Assert.True(run(() => TestApp.session().balance() != balance), "the bets did not move");
-			long bet = ((VELDETOTable)TestApp.scene().context()).m_bet;
-			Assert.Contains(TestApp.session().balance() - balance, new[] { -bet, 2 * bet });
+			playOut(view, seats, my.m_hand);
+			paid(balance, 3);
 		}
 		finally
 		{

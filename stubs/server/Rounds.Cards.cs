@@ -20,7 +20,7 @@ namespace StandInServer
         {
             var games = new (string handle, Func<CardRound> round)[]
             {
-                ("devatka", () => new Devatka()),
+                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()),
             };
             foreach (var (handle, round) in games)
                 m_rounds[handle] = (c, t, what, cmd) => cardRound(c, t, what, cmd, round);
@@ -166,6 +166,123 @@ namespace StandInServer
                 t.m_ready.Clear();
                 t.m_accepted.Clear();
                 world.m_later.Add(() => world.roomUpdate(t, "table_upd"));
+            }
+        }
+
+        // Debertz: six cards each and the next card turned up; in turn each seat may take its suit for trump or pass, then,
+        // when all passed, name another suit or pass, the last seat having to name one. The one who named trump plays, the
+        // others defend; three more cards each, and the tricks: follow the led suit, else trump, else any. The cards taken
+        // score (trump jack 20, nine 14, ace 11, ten 10, king 4, queen 3, jack 2) and the last trick 10; a player who scores
+        // no more than a defender gives them all his points. 36 cards in the Kharkov rules, else 32.
+        class Debertz : CardRound
+        {
+            int m_open, m_trump, m_player = -1, m_passes;
+            readonly int[] m_points = new int[4];
+            readonly string[] m_stat = { "choice", "choice", "choice", "choice" };   // a seat's part in the bidding
+            List<int> m_deck;
+
+            protected override void deal()
+            {
+                m_deck = deal(shuffled(deck(from(m_t.convInt("kharkov") == 1 ? 6 : 7))), 6);
+                m_open = m_deck[0];
+                push("round_begin", me => new object[] { E("users", users(s => new object[] { E("cards", At("deal", s == me ? ids(m_hands[s]) : hidden(6))),
+                    E("game", At("scoreparty", 0)) })), E("game", E("debertz", At("card_open", m_open))) });
+                offer(0);
+            }
+
+            // The suits a seat is offered: the turned-up one or a pass in the first circle, then another or a pass, the last
+            // seat of the second circle without the pass.
+            string suits()
+            {
+                if (m_passes < n)
+                    return "0," + suit(m_open);
+                string others = ids(Enumerable.Range(1, 4).Where(x => x != suit(m_open)));
+                return m_passes < 2 * n - 1 ? "0," + others : others;
+            }
+
+            void offer(int seat)
+            {
+                m_turn = seat;
+                XElement turn = m_player < 0 ? E("turn", At("suit", suits())) : E("turn", At("set_card", ids(follow(seat, m_trump, true))));
+                push("turn_offer", me => new object[] { user(seat, me == seat ? turn : null) });
+            }
+
+            int rank(int c) { return suit(c) != m_trump ? value(c) : value(c) == 11 ? 20 : value(c) == 9 ? 19 : value(c); }
+
+            int points(int c)
+            {
+                int v = value(c);
+                return suit(c) == m_trump && v == 11 ? 20 : suit(c) == m_trump && v == 9 ? 14 : v == 14 ? 11 : v == 10 ? 10 : v == 13 ? 4 : v == 12 ? 3 : v == 11 ? 2 : 0;
+            }
+
+            // A seat's node in a turn_make: its score and its part in the round, the next seat's turn, the trick's winner.
+            object[] node(int s, int next, int bank, XElement cards, XElement turn = null)
+            {
+                return new object[] { turn, cards ?? E("cards"), E("game", At("scoreparty", m_points[s]), At("scoreround", m_points[s]), At("turn", s == next ? 1 : 0),
+                    At("stat", m_player < 0 ? m_stat[s] : s == m_player ? "game" : "vist"), s == bank ? At("bank", 1) : null) };
+            }
+
+            public override void move(int seat, XElement turn)
+            {
+                if (m_player < 0)
+                    bid(seat, turn);
+                else
+                    lay(seat, turn);
+            }
+
+            void bid(int seat, XElement turn)
+            {
+                int chosen = turn.I("suit");
+                if (turn.A("action") != "suit" || !suits().Split(',').Contains(chosen.ToString()))
+                    throw new Fail(9001008);
+                if (chosen == 0)
+                {
+                    m_passes++;
+                    m_stat[seat] = "pass";
+                    push("turn_make", me => users(s => node(s, next(seat), -1, null, s == seat ? E("turn", At("action", "suit"), At("suit", 0)) : null)));
+                    offer(next(seat));
+                    return;
+                }
+                // trump named: the turned-up card goes beside it and three more cards each
+                m_trump = chosen;
+                m_player = seat;
+                deal(m_deck.Skip(1).ToList(), 3);
+                push("turn_make", me => users(s => node(s, 0, -1, E("cards", At("deal", s == me ? ids(m_hands[s]) : hidden(9))),
+                    s == seat ? E("turn", At("action", "suit"), At("suit", chosen), At("card_fres", m_open)) : null)));
+                offer(0);
+            }
+
+            void lay(int seat, XElement turn)
+            {
+                int c = turn.I("set_card");
+                if (turn.A("action") != "set_card" || !follow(seat, m_trump, true).Contains(c))
+                    throw new Fail(9001008);
+                m_hands[seat].Remove(c);
+                m_trick.Add((seat, c));
+                int bank = -1, to = next(seat);
+                if (m_trick.Count == n)
+                {
+                    bank = to = winner(m_trump, rank);
+                    m_points[bank] += m_trick.Sum(p => points(p.card)) + (m_hands[seat].Count == 0 ? 10 : 0);
+                    m_trick.Clear();
+                }
+                push("turn_make", me => users(s => node(s, to, bank, null, s == seat ? E("turn", At("action", "set_card"), At("set_card", c)) : null)));
+                if (m_hands[seat].Count > 0 || bank < 0)
+                {
+                    offer(to);
+                    return;
+                }
+                // a player who scores no more than a defender gives them his points
+                int[] party = m_points.Take(n).ToArray();
+                if (Enumerable.Range(0, n).Any(s => s != m_player && party[s] >= party[m_player]))
+                {
+                    int lost = party[m_player];
+                    party[m_player] = 0;
+                    for (int s = 0; s < n; s++)
+                        if (s != m_player)
+                            party[s] += lost / (n - 1);
+                }
+                end(s => new object[] { E("game", At("scoreparty", party[s]), At("scoreround", party[s])) }, party);
             }
         }
 

@@ -99,9 +99,8 @@ namespace SELSALIO.Game.Common.Modal {
 		    update(m_offer);
 
 		    int p = 0;
-            // Fixed at six seats. Unused slots keep cash 0, so a result with negative cash sorts
-            // below the empty slots.
-            int[] cash = new int[6];
+            // Fixed at six seats. Unused slots hold the least cash, so they sort below every result.
+            int[] cash = { int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue };
             int[] temporders = {0, 1, 2, 3, 4, 5};
 		    for (; p < m_results.count(); p++) {
 		        // Both branches read the same value.
@@ -115,7 +114,7 @@ namespace SELSALIO.Game.Common.Modal {
 		    int tempval = 0;
 		    // Descending bubble sort over six slots that moves the result indices along with the
 		    // cash. The strict < keeps ties in their original order. Example: cash {50, 200, -30}
-		    // gives the order {1, 0, 3, 4, 5, 2}.
+		    // gives the order {1, 0, 2, 3, 4, 5}.
 		    for (p = 0; p < 5; p++) {
 		        for (int p2 = 0; p2 < 5 - p; p2++) {
 		            if (cash[p2] < cash[p2 + 1]) {
