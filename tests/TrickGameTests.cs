@@ -137,15 +137,15 @@ public class TrickGameTests
 
 	static List<EVRONIACard> cards(VELDETOCardCollection collection) { return collection.cards().Select(c => c.m_view as EVRONIACard).Where(c => c != null).ToList(); }
 
-	// The modal of that class once it shows, the seats answering meanwhile.
-	static T modal<T>(List<Seat> seats) where T : Component
+	// The modal of that class once it shows (and the game is ready for it), the seats answering meanwhile.
+	static T modal<T>(List<Seat> seats, Func<bool> ready = null) where T : Component
 	{
 		T found = null;
 		Assert.True(run(() =>
 		{
 			foreach (Seat seat in seats)
 				seat.play();
-			return (found = UnityEngine.Object.FindObjectOfType<T>()) != null;
+			return (found = UnityEngine.Object.FindObjectOfType<T>()) != null && ready?.Invoke() != false;
 		}), "no " + typeof(T).Name);
 		return found;
 	}
@@ -181,6 +181,51 @@ public class TrickGameTests
 
 			playOut(view, seats, my.hand());
 			paid(balance, 2);
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
+
+	// Thousand of three: seven cards each and the talon; the program bids the 100 it must, the next raises to 105 and
+	// the last passes, the program raises to 110 in the bid dialog and the next passes; the talon shown goes to the
+	// program, which gives a card to each (they see theirs), keeps its bid in the dialog and leads the tricks.
+	[Fact]
+	public void ThousandFromTheLobbyTile()
+	{
+		TestApp.open("tysacha");
+		var seats = new List<Seat>();
+		try
+		{
+			var view = table<SELSALIO.Game.Tysacha.EVRONIATysacha>("thousand", 3, seats, (seat, user) =>
+				user.Element("bidding") is XElement bidding ? E("turn", At("type", "bidding"), bidding.I("min_bet") == 105 ? At("bet", 105) : At("pass", 1))
+				: user.Element("changebet") is XElement change ? E("turn", At("type", "changebet"), At("bet", change.I("min_bet")))
+				: user.Element("turn") is XElement turn ? E("turn", At("type", "kon"), At("card", ids(turn.A("cards"))[0])) : null);
+			var model = (SELSALIO.Game.Tysacha.VELDETOTysacha)view.m_model;
+			var my = (SELSALIO.Game.Tysacha.Place.VELDETOTysachaPlaceMy)model.placeMy();
+			Assert.True(run(() => my.hand().cardCount() == 7 && my.m_scoreOrder == 100), "no deal");
+			long balance = TestApp.session().balance();
+
+			var bet = modal<SELSALIO.Game.Tysacha.Modal.EVRONIATysachaBet>(seats);
+			Assert.Equal("110", bet.m_bet.text);
+			bet.onButtonBetTouch();
+			Assert.True(run(() => { foreach (Seat seat in seats) seat.play(); return my.hand().cardCount() == 10 && cards(my.hand()).All(c => c.m_active); }), "the talon did not come");
+			List<EVRONIACard> give = cards(my.hand()).Take(2).ToList();
+			var given = give.Select(c => c.m_model.m_id + ",0").ToList();   // the next seat sees the card it gets, not the other
+			foreach (EVRONIACard card in give)
+				tap(card);
+			Assert.Equal(8, my.hand().cardCount());
+			Assert.True(run(() => seats[0].m_other.got(m => m.A("path").EndsWith("/turn_make") && m.Descendants("turn").Any(t => given.Contains(t.A("cards")))) != null), "the next seat did not get its card");
+			bet = modal<SELSALIO.Game.Tysacha.Modal.EVRONIATysachaBet>(seats, () => model.m_stage == SELSALIO.Game.Tysacha.VELDETOTysacha.stageStavka);
+			Assert.Equal("110", bet.m_betMin.text);
+			bet.onButtonBetTouch();
+
+			playOut(view, seats, my.hand());
+			Assert.Contains(my.m_scoreGame, new[] { 110, -110 });   // the bidder's bid made or lost
+			paid(balance, 3);
 		}
 		finally
 		{

@@ -20,7 +20,7 @@ namespace StandInServer
         {
             var games = new (string handle, Func<CardRound> round)[]
             {
-                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()),
+                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()), ("thousand", () => new Thousand()),
             };
             foreach (var (handle, round) in games)
                 m_rounds[handle] = (c, t, what, cmd) => cardRound(c, t, what, cmd, round);
@@ -78,6 +78,8 @@ namespace StandInServer
             protected static int card(int suit, int value) { return (suit - 1) * 13 + value - 1; }
             protected static int suit(int card) { return (card - 1) / 13 + 1; }
             protected static int value(int card) { return (card - 1) % 13 + 2; }
+            // The rank where the ten goes between the king and the ace.
+            protected static int tenHigh(int card) { return value(card) == 10 ? 13 : value(card) is 11 or 12 or 13 ? value(card) - 1 : value(card); }
             protected static List<int> deck(params int[] values) { return (from s in Enumerable.Range(1, 4) from v in values select card(s, v)).ToList(); }
             protected static int[] from(int lowest) { return Enumerable.Range(lowest, 15 - lowest).ToArray(); }
 
@@ -97,6 +99,7 @@ namespace StandInServer
             }
 
             protected static string ids(IEnumerable<int> cards) { return string.Join(",", cards); }
+            protected static List<int> parse(string list) { return list.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList(); }
             protected static string hidden(int count) { return string.Join(",", Enumerable.Repeat(0, count)); }
             protected int next(int seat) { return (seat + 1) % n; }
 
@@ -207,12 +210,13 @@ namespace StandInServer
                 push("turn_offer", me => new object[] { user(seat, me == seat ? turn : null) });
             }
 
-            int rank(int c) { return suit(c) != m_trump ? value(c) : value(c) == 11 ? 20 : value(c) == 9 ? 19 : value(c); }
+            int rank(int c) { return suit(c) == m_trump && value(c) == 11 ? 20 : suit(c) == m_trump && value(c) == 9 ? 19 : tenHigh(c); }   // the trump jack and nine on top
 
             int points(int c)
             {
-                int v = value(c);
-                return suit(c) == m_trump && v == 11 ? 20 : suit(c) == m_trump && v == 9 ? 14 : v == 14 ? 11 : v == 10 ? 10 : v == 13 ? 4 : v == 12 ? 3 : v == 11 ? 2 : 0;
+                if (suit(c) == m_trump && (value(c) == 11 || value(c) == 9))
+                    return value(c) == 11 ? 20 : 14;
+                return value(c) switch { 14 => 11, 10 => 10, 13 => 4, 12 => 3, 11 => 2, _ => 0 };
             }
 
             // A seat's node in a turn_make: its score and its part in the round, the next seat's turn, the trick's winner.
@@ -341,6 +345,164 @@ namespace StandInServer
                 while (layable(to).Count == 0)
                     to = next(to);
                 offer(to);
+            }
+        }
+        // Thousand of three: 24 cards, seven each and three in the talon. The seat after the dealer bids 100; in turn the
+        // others raise by 5 or pass (no more than 120 without a marriage in hand) until two have passed. The talon is shown
+        // and taken by the bidder, who gives a card to each other seat and may raise his bid; then eight tricks: follow the
+        // led suit, else trump, else any. A king or queen led with its partner in hand, once the seat has taken a trick,
+        // declares a marriage: its suit is trump from then and it scores (spades 40, clubs 60, diamonds 80, hearts 100).
+        // The cards taken score (ace 11, ten 10, king 4, queen 3, jack 2), rounded to 5; the bidder scores his bid, or
+        // loses it when short of it.
+        class Thousand : CardRound
+        {
+            const int s_first = 100, s_step = 5;
+            int m_bid = s_first, m_bidder, m_trump;
+            List<int> m_talon;
+            readonly bool[] m_passed = new bool[3];
+            readonly int[] m_points = new int[3], m_score = new int[3];
+            string m_stage = "bidding";
+
+            static int marriage(int suit) { return new[] { 0, 40, 60, 80, 100 }[suit]; }
+            int married(int seat) { return Enumerable.Range(1, 4).Where(x => m_hands[seat].Contains(card(x, 12)) && m_hands[seat].Contains(card(x, 13))).Sum(marriage); }
+            int most(int seat) { return 120 + married(seat); }
+            static int points(int c) { return value(c) switch { 14 => 11, 10 => 10, 13 => 4, 12 => 3, 11 => 2, _ => 0 }; }
+
+            protected override void deal()
+            {
+                m_talon = deal(shuffled(deck(from(9))), 7);
+                push("round_begin", me => new object[] { E("users", users(s => new object[] { E("cards", At("onhands", s == me ? ids(m_hands[s]) : hidden(7))),
+                    E("game", s == 0 ? At("bidding_winner", 1) : null), E("points", At("bochka_attempt", 0)) })), E("game", E("thousand", At("bet", s_first), At("golden_kon", 0))) });
+                offer(1);
+            }
+
+            XElement tally(int seat, int take = -1) { return E("points", At("partiya", m_score[seat]), At("krug", m_points[seat]), At("palka", 0), At("tricks", m_tricks[seat]), At("bochka", 0), seat == take ? At("get_trick", 1) : null); }
+
+            // The offer of the stage to the seat: its node for itself, and for the others the stage's node without what only it may know.
+            void offer(int seat)
+            {
+                m_turn = seat;
+                XElement mine, theirs;
+                if (m_stage == "bidding")
+                {
+                    mine = m_bid + s_step > most(seat) ? E("bidding", At("pass", 1)) : E("bidding", At("min_bet", m_bid + s_step), At("max_bet", most(seat)), At("step_bet", s_step));
+                    theirs = E("bidding");
+                }
+                else if (m_stage == "talon")
+                    mine = theirs = E("talon", At("cards", ids(m_talon)));
+                else if (m_stage == "changebet")
+                {
+                    mine = E("changebet", At("raspisat", 0), At("min_bet", m_bid), At("max_bet", Math.Max(m_bid, most(seat))), At("step_bet", s_step));
+                    theirs = E("changebet");
+                }
+                else
+                {
+                    mine = E("turn", At("cards", ids(follow(seat, m_trump, true))));
+                    theirs = null;
+                }
+                push("turn_offer", me => new object[] { user(seat, me == seat ? mine : theirs, tally(seat)) });
+            }
+
+            public override void move(int seat, XElement turn)
+            {
+                if (turn.A("type") != (m_stage == "play" ? "kon" : m_stage))
+                    throw new Fail(9001008);
+                if (m_stage == "bidding")
+                    bid(seat, turn);
+                else if (m_stage == "talon")
+                    give(seat, turn);
+                else if (m_stage == "changebet")
+                {
+                    int bet = turn.I("bet");
+                    if (bet < m_bid || bet > Math.Max(m_bid, most(seat)) || bet % s_step != 0)
+                        throw new Fail(9001008);
+                    m_bid = bet;
+                    m_stage = "play";
+                    push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("type", "changebet"), At("bet", bet)) : null, tally(s) }));
+                    offer(seat);
+                }
+                else
+                    lay(seat, turn);
+            }
+
+            void bid(int seat, XElement turn)
+            {
+                bool pass = turn.I("pass") == 1;
+                int bet = turn.I("bet");
+                if (!pass && (bet < m_bid + s_step || bet > most(seat) || bet % s_step != 0))
+                    throw new Fail(9001008);
+                if (pass)
+                    m_passed[seat] = true;
+                else
+                {
+                    m_bid = bet;
+                    m_bidder = seat;
+                }
+                push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("type", "bidding"), pass ? At("pass", 1) : At("bet", bet)) : null, tally(s) }));
+                if (m_passed.Count(p => p) < 2)
+                {
+                    int to = next(seat);
+                    while (m_passed[to])
+                        to = next(to);
+                    offer(to);
+                    return;
+                }
+                // the one left takes the talon, shown to all
+                m_bidder = Array.IndexOf(m_passed, false);
+                m_hands[m_bidder].AddRange(m_talon);
+                m_stage = "talon";
+                offer(m_bidder);
+            }
+
+            // The bidder gives the first card to the next seat, the second to the one before; each sees only its own.
+            void give(int seat, XElement turn)
+            {
+                List<int> two = parse(turn.A("cards"));
+                if (two.Count != 2 || two[0] == two[1] || !two.All(m_hands[seat].Contains))
+                    throw new Fail(9001008);
+                int[] to = { next(seat), (seat + n - 1) % n };
+                for (int i = 0; i < 2; i++)
+                {
+                    m_hands[seat].Remove(two[i]);
+                    m_hands[to[i]].Add(two[i]);
+                }
+                push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("type", "talon"), At("cards", me == seat ? ids(two)
+                    : (me == to[0] ? two[0] : 0) + "," + (me == to[1] ? two[1] : 0))) : null, tally(s) }));
+                m_stage = "changebet";
+                offer(seat);
+            }
+
+            void lay(int seat, XElement turn)
+            {
+                int c = turn.I("card");
+                if (!follow(seat, m_trump, true).Contains(c))
+                    throw new Fail(9001008);
+                bool marriage = m_trick.Count == 0 && m_tricks[seat] > 0 && (value(c) == 12 || value(c) == 13) && m_hands[seat].Contains(card(suit(c), 25 - value(c)));
+                if (marriage)
+                {
+                    m_trump = suit(c);
+                    m_points[seat] += Thousand.marriage(m_trump);
+                }
+                m_hands[seat].Remove(c);
+                m_trick.Add((seat, c));
+                string table = ids(m_trick.Select(p => p.card));
+                int take = -1, to = next(seat);
+                if (m_trick.Count == n)
+                {
+                    take = to = winner(m_trump, tenHigh);
+                    m_tricks[take]++;
+                    m_points[take] += m_trick.Sum(p => points(p.card));
+                    m_trick.Clear();
+                }
+                push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("type", "kon"), At("table_cards", table), marriage ? At("marriage", 1) : null) : null, tally(s, take) }));
+                if (m_hands[seat].Count > 0 || take < 0)
+                {
+                    offer(to);
+                    return;
+                }
+                for (int s = 0; s < n; s++)
+                    m_score[s] = s != m_bidder ? (m_points[s] + 2) / 5 * 5 : m_points[s] >= m_bid ? m_bid : -m_bid;
+                end(s => new object[] { tally(s) }, m_score);
             }
         }
     }
