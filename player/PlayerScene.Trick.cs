@@ -90,6 +90,17 @@ public static partial class PlayerScene
         s_options["EVRONIAPrefConvention.m_pulyaDlinaSelectableGroup"] = new[] { "10", "20", "30" };   // the bullet's length
         s_options["EVRONIAPrefConvention.m_raspasyProgressSelectableGroup"] = new[] { "0", "1", "2", "3", "4" };
         s_options["EVRONIAPrefConvention.m_raspasyExitSelectableGroup"] = new[] { "1", "2", "3" };
+        // the form's handler each choice group's toggles call
+        s_handlers["EVRONIAJokerConvention.m_gameTypeSelectable"] = "onGametypeChange";
+        s_handlers["EVRONIADevatkaConvention.m_deckSelectable"] = "onMaxscoreChange";
+        foreach (string group in new[] { "Kharkov", "Score", "Greedy", "Multihang", "Responsibility", "Replace" })
+            s_handlers["EVRONIADebertzConvention.m_" + group.ToLower()] = "on" + group + "Change";
+        foreach (string group in new[] { "Raspisat", "Shtraf", "Peresdacha", "Prikup", "Zolotoy", "Bochka", "Minus", "Samosval" })
+            s_handlers["EVRONIATysachaConvention.m_" + group.ToLower()] = "on" + group + "Change";
+        s_handlers["EVRONIATysachaConvention.m_tysovy"] = "onTuzovyChange";
+        foreach (string group in new[] { "GameType", "PulyaDlina", "RaspasyProgress", "RaspasyExit", "Whist10", "Stalingrad", "ExitWithout3", "NoWhistRaspasyExit",
+            "BonusForPrikup", "RaspasySlide", "PassPassWhist", "FirstTurnVsvetluy" })
+            s_handlers["EVRONIAPrefConvention.m_" + char.ToLower(group[0]) + group.Substring(1) + "SelectableGroup"] = "on" + group + "Change";
     }
 
     // The table layouts of a view, one per place count it allows, each with the card places, a card frame in every seat template,

@@ -142,6 +142,9 @@ public static partial class PlayerScene
     // The values of a form's options where they are a convention's codes: owner class.field of the choice group, values.
     static readonly Dictionary<string, string[]> s_options = new Dictionary<string, string[]>();
 
+    // The form's handler a choice group's toggles call when they change, as its prefab wires them: owner class.field, handler.
+    static readonly Dictionary<string, string> s_handlers = new Dictionary<string, string>();
+
     // Values a prefab sets in its fields: owner class.field, value.
     static readonly Dictionary<string, object> s_values = new Dictionary<string, object>
     {
@@ -450,6 +453,8 @@ public static partial class PlayerScene
                         fill(v, depth + 1);
                     if (v is EVRONIASelectableGroup options && s_options.TryGetValue(t.Name + "." + f.Name, out string[] values))
                         choices(options, values);
+                    if (v is EVRONIASelectableGroup && s_handlers.TryGetValue(t.Name + "." + f.Name, out string handler))
+                        v.gameObject.AddComponent<ToggleHandler>().wire(c, handler);
                     f.SetValue(c, v);
                 }
                 else if (unset && ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !ft.IsAbstract
@@ -613,5 +618,28 @@ public static partial class PlayerScene
     static void set(object o, string field, object value)
     {
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
+    }
+}
+
+/// <summary>
+/// A choice group's serialized change event: each of its toggles calls the owner's handler with its new state, as a
+/// form's prefab wires its toggles (the owner is the clone's own form, the references of an instantiated prefab being
+/// its own parts).
+/// </summary>
+public class ToggleHandler : MonoBehaviour
+{
+    public Component m_owner;
+    public string m_handler;
+
+    public void wire(Component owner, string handler)
+    {
+        m_owner = owner;
+        m_handler = handler;
+    }
+
+    void Awake()
+    {
+        foreach (Toggle t in GetComponentsInChildren<Toggle>(true))
+            t.onValueChanged.AddListener(on => m_owner.GetType().GetMethod(m_handler, new[] { typeof(bool) }).Invoke(m_owner, new object[] { on }));
     }
 }

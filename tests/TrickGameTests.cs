@@ -106,14 +106,16 @@ public class TrickGameTests
 	}
 
 	// Plays on until the game ends: the seats answer their offers, and the program taps the first card of its hand that
-	// takes a tap (an offered one); once, first, it taps a card of its hand that isn't offered, which stays there.
-	static void playOut(EVRONIAGame view, List<Seat> seats, VELDETOCardCollection hand, double seconds = 60)
+	// takes a tap (an offered one), and answers what the game asks after a tap (each); once, first, it taps a card of its
+	// hand that isn't offered, which stays there.
+	static void playOut(EVRONIAGame view, List<Seat> seats, VELDETOCardCollection hand, Action each = null, double seconds = 60)
 	{
 		bool refused = false;
 		Assert.True(run(() =>
 		{
 			foreach (Seat seat in seats)
 				seat.play();
+			each?.Invoke();
 			if (!refused && cards(hand).FirstOrDefault(c => !c.m_active) is EVRONIACard closed)
 			{
 				refused = true;
@@ -180,6 +182,60 @@ public class TrickGameTests
 			Assert.True(run(() => my.hand().cardCount() == 9 && model.m_trumpSuit.m_suit == (LGCardSuit)trump && my.m_play), "no trump or second deal");
 
 			playOut(view, seats, my.hand());
+			paid(balance, 2);
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
+
+	// Joker, the short game of two: nine cards each, the program names trump in the trump dialog having seen three, both
+	// bid with the bid buttons (the last not so that the bids add up to nine), then the tricks, a joker asking for the
+	// highest of a suit when it leads and taking the trick when it follows.
+	[Fact]
+	public void JokerFromTheLobbyTile()
+	{
+		TestApp.open("joker");
+		var seats = new List<Seat>();
+		try
+		{
+			var view = table<SELSALIO.Game.Joker.EVRONIAJoker>("joker", 2, seats, (seat, user) =>
+			{
+				int state = user.I("state.on");
+				if (state == 3)
+					return E("turn", At("state", 3), At("bid", user.A("turn.bids").Split(',')[0]));
+				List<int> offered = ids(user.A("turn.cards"));
+				int card = offered.FirstOrDefault(c => c != 1 && c != 10, offered[0]);
+				XElement last = seat.m_other.m_got.LastOrDefault(m => m.A("path").EndsWith("/turn_make"));
+				bool lead = last == null || !last.Descendants("turn").Any(t => t.Attribute("card") != null) || last.Descendants("place").Any(p => p.Attribute("is_loop_winner") != null);
+				return E("turn", At("state", 4), At("card", card), card == 1 || card == 10 ? At("bid", lead ? 11 : 1) : null);
+			}, form => choose(TestApp.get<EVRONIASelectableGroup>(form, "m_gameTypeSelectable"), "7"));
+			var model = (SELSALIO.Game.Joker.VELDETOJoker)view.m_model;
+			var my = (SELSALIO.Game.Joker.Place.VELDETOJokerPlaceMy)model.placeMy();
+			Assert.True(run(() => my.hand().cardCount() == 3 && model.m_cardSet.Split(',').Length == 6), "no deal of three, six held back");
+			long balance = TestApp.session().balance();
+
+			var trump = modal<SELSALIO.Game.Joker.Modal.EVRONIAJokerTrump>(seats);
+			trump.onButtonSuit1Touch();
+			trump.onButtonBetTouch();
+			Assert.True(run(() => my.hand().cardCount() == 9 && model.m_trump.m_suit == LGCardSuit.LGCardSuitHearts), "no trump or full hand");
+			Button[] bids = TestApp.get<Button[]>(view, "m_betButtons");
+			Assert.True(run(() => { foreach (Seat seat in seats) seat.play(); return TestApp.get<GameObject>(view, "m_betPanel").activeSelf; }), "no bid buttons");
+			Assert.Equal(10, bids.Count(b => b.gameObject.activeSelf));
+			bids[1].onClick.Invoke();
+			Assert.True(run(() => my.m_scoreOrder == 1), "the bid did not come back");
+
+			playOut(view, seats, my.hand(), () =>
+			{
+				if (TestApp.get<GameObject>(view, "m_jokerPanel").activeSelf)
+					TestApp.get<Button[]>(view, "m_jokerWantButtons")[0].onClick.Invoke();
+				if (TestApp.get<GameObject>(view, "m_jokerAddPanel").activeSelf)
+					TestApp.get<Button>(view, "m_jokerHighButton").onClick.Invoke();
+			});
+			Assert.Equal(9, model.m_places.Cast<SELSALIO.Game.Joker.Place.ILGMJokerPlace>().Sum(p => p.m_scoreRound));
 			paid(balance, 2);
 		}
 		finally

@@ -20,7 +20,7 @@ namespace StandInServer
         {
             var games = new (string handle, Func<CardRound> round)[]
             {
-                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()), ("thousand", () => new Thousand()),
+                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()), ("thousand", () => new Thousand()), ("joker", () => new Joker()),
             };
             foreach (var (handle, round) in games)
                 m_rounds[handle] = (c, t, what, cmd) => cardRound(c, t, what, cmd, round);
@@ -503,6 +503,147 @@ namespace StandInServer
                 for (int s = 0; s < n; s++)
                     m_score[s] = s != m_bidder ? (m_points[s] + 2) / 5 * 5 : m_points[s] >= m_bid ? m_bid : -m_bid;
                 end(s => new object[] { tally(s) }, m_score);
+            }
+        }
+        // Joker: 36 cards numbered as its server does, 1..36 suit by suit from six to ace; the black sixes (1 and 10) are the
+        // jokers. The game's first deal: one card each in the full game, nine in the short one. With fewer than nine the
+        // next card is turned up for trump (a joker: no trump); with nine the first seat names it, or none, having seen
+        // three. Each seat bids its tricks, the last one not so that the bids add up to the cards dealt. The tricks: follow
+        // the led suit, else trump, else any, a joker always; a joker led asks for the highest of a suit (11..14, spades to
+        // hearts) or takes with it (21..24), one that follows takes the trick (1) or gives it (2). A bid made scores 50 a
+        // trick (50 for none), more tricks 10 each, none of a bid -200, fewer 10 each.
+        class Joker : CardRound
+        {
+            int m_count, m_trump, m_state = 3, m_lead;
+            readonly Dictionary<int, int> m_bids = new Dictionary<int, int>(), m_codes = new Dictionary<int, int>();   // seat -> bid; card -> joker code
+
+            static bool joker(int c) { return c == 1 || c == 10; }
+            static int jsuit(int c) { return (c - 1) / 9 + 1; }
+            static int jvalue(int c) { return (c - 1) % 9 + 6; }
+            int led { get { int c = m_trick[0].card; return joker(c) ? m_codes[c] % 10 : jsuit(c); } }   // a joker led names its suit
+
+            protected override void deal()
+            {
+                m_count = m_t.convInt("type_game") == 7 ? 9 : 1;
+                List<int> rest = deal(shuffled(Enumerable.Range(1, 36).ToList()), m_count);
+                bool choose = m_count == 9;
+                m_trump = choose || joker(rest[0]) ? 0 : jsuit(rest[0]);
+                push("round_begin", me => new object[] { E("users", users(s => new object[] { E("cards", s == me ? At("items", ids(m_hands[s])) : At("count", m_count)) })),
+                    E("game", E("joker", At("state", 2), At("need_trump", choose ? 1 : 0), At("trump", choose ? 0 : rest[0]))) });
+                m_state = choose ? 2 : 3;
+                offer(0);
+            }
+
+            // The bids a seat may make: none to all the cards, the last seat not the one that makes them add up.
+            List<int> bids(int seat)
+            {
+                var all = Enumerable.Range(0, m_count + 1).ToList();
+                if (m_bids.Count == n - 1)
+                    all.Remove(m_count - m_bids.Values.Sum());
+                return all;
+            }
+
+            // The cards a seat may lay: a joker always; after a joker that asks for the highest of a suit, the highest it
+            // holds of that suit; else the led suit, else trump, else any.
+            List<int> layable(int seat)
+            {
+                List<int> hand = m_hands[seat];
+                if (m_trick.Count == 0)
+                    return hand.ToList();
+                List<int> cards = hand.Where(c => !joker(c) && jsuit(c) == led).ToList();
+                if (cards.Count > 0 && joker(m_trick[0].card) && m_codes[m_trick[0].card] < 20)
+                    cards = new List<int> { cards.Max() };
+                if (cards.Count == 0)
+                    cards = hand.Where(c => !joker(c) && jsuit(c) == m_trump).ToList();
+                if (cards.Count == 0)
+                    return hand.ToList();
+                return cards.Concat(hand.Where(joker)).ToList();
+            }
+
+            void offer(int seat)
+            {
+                m_turn = seat;
+                XElement turn = m_state == 2 ? E("turn") : m_state == 3 ? E("turn", At("bids", ids(bids(seat)))) : E("turn", At("cards", ids(layable(seat))));
+                push("turn_offer", me => new object[] { user(seat, E("state", At("on", m_state)), me == seat ? turn : null) });
+            }
+
+            object[] place(int s, int winner = -1)
+            {
+                return new object[] { E("place", At("trick", m_tricks[s]), m_bids.ContainsKey(s) ? At("bid", m_bids[s]) : null, winner < 0 ? null : At("is_loop_winner", s == winner ? 1 : 0)) };
+            }
+
+            public override void move(int seat, XElement turn)
+            {
+                if (turn.I("state") != m_state)
+                    throw new Fail(9001008);
+                if (m_state == 2)
+                {
+                    // a suit, or none (0): the echo shows its ace, or a joker for none, and the hands are dealt in full
+                    int suit = turn.I("suit");
+                    if (suit < 0 || suit > 4)
+                        throw new Fail(9001008);
+                    m_trump = suit;
+                    m_state = 3;
+                    push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("trump", suit == 0 ? 1 : (suit - 1) * 9 + 9)) : null }.Concat(place(s)).ToArray()));
+                    offer(0);
+                    return;
+                }
+                if (m_state == 3)
+                {
+                    int bid = turn.I("bid");
+                    if (!bids(seat).Contains(bid))
+                        throw new Fail(9001008);
+                    m_bids[seat] = bid;
+                    push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("bid", bid)) : null }.Concat(place(s)).ToArray()));
+                    if (m_bids.Count == n)
+                        m_state = 4;
+                    offer(next(seat));
+                    return;
+                }
+                lay(seat, turn);
+            }
+
+            void lay(int seat, XElement turn)
+            {
+                int c = turn.I("card"), code = turn.I("bid");
+                bool lead = m_trick.Count == 0;
+                if (!layable(seat).Contains(c) || joker(c) && !(lead ? code is > 10 and < 15 or > 20 and < 25 : code is 1 or 2))
+                    throw new Fail(9001008);
+                if (joker(c))
+                    m_codes[c] = code;
+                m_hands[seat].Remove(c);
+                m_trick.Add((seat, c));
+                int take = -1, to = next(seat);
+                if (m_trick.Count == n)
+                {
+                    take = to = taker();
+                    m_tricks[take]++;
+                    m_trick.Clear();
+                }
+                push("turn_make", me => users(s => new object[] { s == seat ? E("turn", At("card", c), joker(c) ? At("bid", code) : null) : null }.Concat(place(s, take)).ToArray()));
+                if (m_hands[seat].Count > 0 || take < 0)
+                {
+                    offer(to);
+                    return;
+                }
+                int[] score = Enumerable.Range(0, n).Select(s => m_tricks[s] == m_bids[s] ? Math.Max(50, 50 * m_bids[s]) : m_tricks[s] == 0 ? -200 : 10 * m_tricks[s]).ToArray();
+                end(s => new object[] { E("scores", At("items", m_bids[s] + "," + score[s])) }.Concat(place(s)).ToArray(), score);
+            }
+
+            // Who takes the trick: the last joker that takes, else the highest trump, else a joker led that asks for the
+            // highest, else the highest of the led suit.
+            int taker()
+            {
+                var high = m_trick.Where(p => joker(p.card) && p != m_trick[0] && m_codes[p.card] == 1).ToList();
+                if (high.Count > 0)
+                    return high.Last().seat;
+                var trumps = m_trick.Where(p => !joker(p.card) && jsuit(p.card) == m_trump).ToList();
+                if (trumps.Count > 0)
+                    return trumps.OrderBy(p => jvalue(p.card)).Last().seat;
+                if (joker(m_trick[0].card) && m_codes[m_trick[0].card] < 20)
+                    return m_trick[0].seat;
+                var suited = m_trick.Where(p => !joker(p.card) && jsuit(p.card) == led).ToList();
+                return suited.Count > 0 ? suited.OrderBy(p => jvalue(p.card)).Last().seat : m_trick[0].seat;
             }
         }
     }

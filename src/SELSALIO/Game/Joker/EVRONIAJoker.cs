@@ -49,9 +49,9 @@ namespace SELSALIO.Game.Joker
             m_jokerModel = m_model as VELDETOJoker;
         }
 
-        protected override void onCreate()
+        protected override void onAwake()
         {
-            base.onCreate();
+            base.onAwake();
 
             for (int i = 0; m_betButtons != null && i < m_betButtons.Length; i++)
             {
