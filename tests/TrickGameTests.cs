@@ -246,6 +246,57 @@ public class TrickGameTests
 		}
 	}
 
+	// Preference of three: ten cards each and two in the widow; the program bids six spades in the bid dialog, which keeps
+	// the least bid when asked for one below it, and the others pass; the widow shown goes to the program, which lays two
+	// cards away (confirming them in the dialog) and names six spades, the others whist and the ten tricks are played.
+	[Fact]
+	public void PreferenceFromTheLobbyTile()
+	{
+		TestApp.open("pref");
+		var seats = new List<Seat>();
+		try
+		{
+			var view = table<SELSALIO.Game.Pref.EVRONIAPref>("preference", 3, seats, (seat, user) => user.I("turn.gamestate") switch
+			{
+				1 => E("turn", At("gamestate", 1), At("set", -1)),
+				4 => E("turn", At("gamestate", 4), At("set", -2)),
+				7 => E("turn", At("gamestate", 7), At("set", ids(user.A("turn.set"))[0])),
+				_ => null,
+			});
+			var model = (SELSALIO.Game.Pref.VELDETOPref)view.m_model;
+			var my = (SELSALIO.Game.Pref.Place.VELDETOPrefPlaceMy)model.placeMy();
+			Assert.True(run(() => my.hand().cardCount() == 10 && model.m_deck.cardCountNoGap() == 2), "no deal");
+			long balance = TestApp.session().balance();
+
+			var bid = modal<SELSALIO.Game.Pref.Modal.EVRONIAPrefBid>(seats);
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder.LGPrefOrder1Spades, bid.m_minBid);
+			bid.onSuitDownTouch();   // below the least bid: the dialog keeps it
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder.LGPrefOrder1Spades, TestApp.get<SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder>(bid, "m_bidValue"));
+			bid.onBidTouch();
+
+			Assert.True(run(() => { foreach (Seat seat in seats) seat.play(); return my.hand().cardCount() == 12 && cards(my.hand()).All(c => c.m_active); }), "the widow did not come");
+			TestApp.run(() => false, 2.2);   // the widow's cards fly into the hand for two seconds
+			foreach (EVRONIACard card in cards(my.hand()).Take(2).ToList())
+				tap(card);
+			modal<SELSALIO.Game.Pref.Modal.EVRONIAPrefVote>(seats).onButton1Touch();   // lay them away
+			bid = modal<SELSALIO.Game.Pref.Modal.EVRONIAPrefBid>(seats, () => model.m_state == SELSALIO.Game.Pref.VELDETOPref.LGPrefState.LGPrefStateZakaz);
+			Assert.Equal(10, my.hand().cardCount());
+			bid.onBidTouch();
+			Assert.True(run(() => { foreach (Seat seat in seats) seat.play(); return model.m_state == SELSALIO.Game.Pref.VELDETOPref.LGPrefState.LGPrefStateGame; }), "no whist");
+			Assert.Equal(SELSALIO.Game.Pref.VELDETOPref.LGPrefOrder.LGPrefOrder1Spades, model.m_order);
+
+			playOut(view, seats, my.hand());
+			Assert.True(my.m_scoreGame == 20 || my.m_scoreGame < 0, "score " + my.m_scoreGame);   // six made is worth 20, a trick short loses 2
+			paid(balance, 3);
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
+
 	// Thousand of three: seven cards each and the talon; the program bids the 100 it must, the next raises to 105 and
 	// the last passes, the program raises to 110 in the bid dialog and the next passes; the talon shown goes to the
 	// program, which gives a card to each (they see theirs), keeps its bid in the dialog and leads the tricks.

@@ -20,7 +20,7 @@ namespace StandInServer
         {
             var games = new (string handle, Func<CardRound> round)[]
             {
-                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()), ("thousand", () => new Thousand()), ("joker", () => new Joker()),
+                ("debertz", () => new Debertz()), ("devatka", () => new Devatka()), ("thousand", () => new Thousand()), ("joker", () => new Joker()), ("preference", () => new Preference()),
             };
             foreach (var (handle, round) in games)
                 m_rounds[handle] = (c, t, what, cmd) => cardRound(c, t, what, cmd, round);
@@ -644,6 +644,201 @@ namespace StandInServer
                     return m_trick[0].seat;
                 var suited = m_trick.Where(p => !joker(p.card) && jsuit(p.card) == led).ToList();
                 return suited.Count > 0 ? suited.OrderBy(p => jvalue(p.card)).Last().seat : m_trick[0].seat;
+            }
+        }
+        // Preference of three: 32 cards, ten each and two in the widow. From the first hand the seats bid (six spades to ten
+        // no trump, as the client numbers the bids: 1..15 six to eight, 17..21 nine, 24..28 ten) or pass until two have
+        // passed; the widow is shown and taken by the declarer, who lays two cards away and names his contract, no lower
+        // than his bid. Each defender whists or passes; with no whist the declarer has his game unplayed, else all three
+        // play their own cards, closed: follow the led suit, else trump, else any. All passing plays it out with no trump,
+        // each trick a point lost. The contract costs 2 (six) to 10 (ten): made, the declarer scores ten times it, else loses
+        // it for each trick short; a whister scores it for each trick he takes.
+        class Preference : CardRound
+        {
+            const int s_misere = 16;
+            int m_bid, m_declarer = -1, m_contract, m_trump, m_clear = -1;
+            bool m_raspasy;
+            List<int> m_widow;
+            readonly Dictionary<int, int> m_bids = new Dictionary<int, int>();   // seat -> its last bid, -1 a pass
+            readonly Dictionary<int, int> m_whists = new Dictionary<int, int>();   // defender -> -2 whist, -1 pass
+            readonly int[] m_score = new int[3], m_round = new int[3], m_bullet = new int[3], m_mount = new int[3];
+            int m_state = 1;
+
+            static int level(int order) { return order < s_misere ? (order - 1) / 5 + 6 : order < 22 ? 9 : 10; }
+            static int trumpOf(int order) { int step = order < s_misere ? (order - 1) % 5 : order < 22 ? order - 17 : order - 24; return step == 4 ? 0 : step + 1; }
+            static bool plain(int order) { return order >= 1 && order <= 28 && order != s_misere && order != 22 && order != 23; }
+            static int cost(int order) { return 2 * (level(order) - 5); }
+            static int above(int order) { int o = order + 1; while (o <= 28 && !plain(o)) o++; return o; }
+
+            protected override void deal()
+            {
+                m_widow = deal(shuffled(deck(from(7))), 10);
+                push("round_begin", me => new object[] { E("users", users(s => node(s, me))), E("game", E("board", At("passround", 0))) });
+                offer(0);
+            }
+
+            // A seat's node: its hand (hidden from the others) and its game: scores, first hand, its bid or part, whose turn.
+            object[] node(int s, int me)
+            {
+                string type = m_declarer < 0 ? null : s == m_declarer ? "order" : m_whists.GetValueOrDefault(s) == -2 ? "vist" : "pass";
+                return new object[] { E("cards", At("onhands", s == me ? ids(m_hands[s]) : hidden(m_hands[s].Count))), E("game", At("score", m_score[s]), At("scoreround", m_round[s]),
+                    At("bullet", m_bullet[s]), At("mount", m_mount[s]), At("vistleft", 0), At("vistright", 0), s == 0 ? At("firsthand", 1) : null,
+                    m_bids.GetValueOrDefault(s) > 0 ? At("oldanswer", m_bids[s]) : null, type == null ? null : At("type", type), At("typeplay", m_raspasy ? 3 : 0),
+                    s == m_turn ? At("turn", 1) : null, s == m_clear ? At("clear", 1) : null) };
+            }
+
+            List<int> layable(int seat) { return follow(seat, m_trump, true); }
+
+            void offer(int seat)
+            {
+                m_turn = seat;
+                XElement turn = m_state switch
+                {
+                    1 => E("turn", At("gamestate", 1), At("min_order", m_bid == 0 ? 1 : above(m_bid)), At("lockmin", 1)),
+                    2 => E("turn", At("gamestate", 2), At("pulling", 1)),
+                    3 => E("turn", At("gamestate", 3), At("min_order", m_bid), At("lockmin", 1)),
+                    4 => E("turn", At("gamestate", 4), At("variant", "-2,-1")),
+                    _ => E("turn", At("gamestate", 7), At("set", ids(layable(seat)))),
+                };
+                push("turn_offer", me => new object[] { user(seat, node(seat, me), me == seat ? turn : E("turn", At("gamestate", m_state))) });
+            }
+
+            // The move pushed to all, the mover's node with its turn; newstate when the stage changes with it.
+            void made(int seat, Func<int, XElement> turn)
+            {
+                push("turn_make", me => users(s => s == seat ? node(s, me).Append(turn(me)).ToArray() : node(s, me)));
+            }
+
+            public override void move(int seat, XElement turn)
+            {
+                if (turn.I("gamestate") != m_state)
+                    throw new Fail(9001008);
+                int set = turn.I("set");
+                switch (m_state)
+                {
+                    case 1:
+                        if (set != -1 && (!plain(set) || set < (m_bid == 0 ? 1 : above(m_bid))))
+                            throw new Fail(9001008);   // below the least bid, or one this stand-in does not play
+                        bid(seat, set);
+                        break;
+                    case 2:
+                    {
+                        List<int> away = parse(turn.A("set"));
+                        if (away.Count != 2 || away[0] == away[1] || !away.All(m_hands[seat].Contains))
+                            throw new Fail(9001008);
+                        foreach (int c in away)
+                            m_hands[seat].Remove(c);
+                        m_state = 3;
+                        made(seat, me => E("turn", At("gamestate", 2), At("pulling", 1), At("set", me == seat ? ids(away) : hidden(2)), At("newstate", 3)));
+                        offer(seat);
+                        break;
+                    }
+                    case 3:
+                        if (!plain(set) || set < m_bid)
+                            throw new Fail(9001008);
+                        m_contract = set;
+                        m_trump = trumpOf(set);
+                        m_state = 4;
+                        made(seat, me => E("turn", At("gamestate", 3), At("set", set), At("newstate", 4)));
+                        offer(next(seat));
+                        break;
+                    case 4:
+                        if (set != -2 && set != -1)
+                            throw new Fail(9001008);
+                        m_whists[seat] = set;
+                        bool last = m_whists.Count == 2;
+                        if (last && !m_whists.ContainsValue(-2))
+                        {
+                            // no whist: the declarer has his game without play
+                            made(seat, me => E("turn", At("gamestate", 4), At("set", set)));
+                            finish();
+                            break;
+                        }
+                        if (last)
+                            m_state = 7;
+                        made(seat, me => E("turn", At("gamestate", 4), At("set", set), last ? At("newstate", 7) : null));
+                        offer(last ? 0 : next(seat));
+                        break;
+                    default:
+                        lay(seat, set);
+                        break;
+                }
+            }
+
+            void bid(int seat, int set)
+            {
+                m_bids[seat] = set;
+                if (set > 0)
+                    m_bid = set;
+                int passed = m_bids.Values.Count(b => b == -1);
+                bool over = passed == 2 && m_bid > 0 || passed == 3;
+                if (!over)
+                {
+                    int to = next(seat);
+                    while (m_bids.GetValueOrDefault(to) == -1)
+                        to = next(to);
+                    made(seat, me => E("turn", At("gamestate", 1), At("set", set)));
+                    offer(to);
+                    return;
+                }
+                if (passed == 3)
+                {
+                    // all passed: played out with no trump
+                    m_raspasy = true;
+                    m_state = 7;
+                    made(seat, me => E("turn", At("gamestate", 1), At("set", set), At("newstate", 7)));
+                    offer(0);
+                    return;
+                }
+                // the widow shown and taken by the declarer
+                m_declarer = m_bids.First(b => b.Value > 0 && b.Value == m_bid).Key;
+                m_hands[m_declarer].AddRange(m_widow);
+                m_state = 2;
+                made(seat, me => E("turn", At("gamestate", 1), At("set", set), At("newstate", 2), At("widow", ids(m_widow))));
+                offer(m_declarer);
+            }
+
+            void lay(int seat, int c)
+            {
+                if (!layable(seat).Contains(c))
+                    throw new Fail(9001008);
+                m_hands[seat].Remove(c);
+                m_trick.Add((seat, c));
+                m_clear = -1;
+                int to = next(seat);
+                if (m_trick.Count == n)
+                {
+                    m_clear = to = winner(m_trump, value);
+                    m_tricks[m_clear]++;
+                    m_trick.Clear();
+                }
+                made(seat, me => E("turn", At("gamestate", 7), At("set", c)));
+                m_clear = -1;
+                if (m_hands.All(h => h.Count == 0))
+                    finish();
+                else
+                    offer(to);
+            }
+
+            // The round's scores, and the game's end.
+            void finish()
+            {
+                for (int s = 0; s < n; s++)
+                {
+                    if (m_raspasy)
+                        m_round[s] = -m_tricks[s];
+                    else if (s == m_declarer)
+                        m_round[s] = m_tricks[s] >= level(m_contract) || !m_whists.ContainsValue(-2) ? 10 * cost(m_contract) : -cost(m_contract) * (level(m_contract) - m_tricks[s]);
+                    else
+                        m_round[s] = m_whists.GetValueOrDefault(s) == -2 ? cost(m_contract) * m_tricks[s] : 0;
+                    m_score[s] += m_round[s];
+                    if (m_round[s] > 0 && s == m_declarer)
+                        m_bullet[s] += cost(m_contract);
+                    else if (m_round[s] < 0)
+                        m_mount[s] -= m_round[s];
+                }
+                m_turn = -1;
+                end(s => node(s, -1), m_score);
             }
         }
     }
