@@ -22,17 +22,19 @@ public class TrickGameTests
 	// the turn its game's answer gives (null to wait). It keeps its hand as the deal and its moves leave it.
 	sealed class Seat : IDisposable
 	{
-		public readonly Other m_other = new Other();
+		public readonly Other m_other;
 		public readonly List<int> m_hand = new List<int>();
 		public readonly string m_path;
 		readonly Func<Seat, XElement, XElement> m_answer;
 		int m_read;
 
-		public Seat(string handle, int table, int place, Func<Seat, XElement, XElement> answer)
+		public Seat(string handle, int table, int place, Func<Seat, XElement, XElement> answer, Other other = null)
 		{
 			m_answer = answer;
 			m_path = "/" + handle + "/1/" + table + "/";
-			m_other.sit(handle, table, place);
+			m_other = other ?? new Other();
+			if (other == null)
+				m_other.sit(handle, table, place);
 			m_other.send(m_path + "game_ready");
 		}
 
@@ -333,6 +335,84 @@ public class TrickGameTests
 			playOut(view, seats, my.hand());
 			Assert.Contains(my.m_scoreGame, new[] { 110, -110 });   // the bidder's bid made or lost
 			paid(balance, 3);
+		}
+		finally
+		{
+			foreach (Seat seat in seats)
+				seat.Dispose();
+			TestApp.close();
+		}
+	}
+
+	// The stand-in's rules refuse what a seat was not offered: a move out of turn, a bid below the least one, a card laid
+	// away that is not in hand, and in the tricks a card of another suit while the seat holds the led one; the round goes
+	// on with the offered moves to its end. Three users on their own sockets at a Preference table.
+	[Fact]
+	public void MovesNotOfferedAreRefused()
+	{
+		TestApp.open("pref");
+		var seats = new List<Seat>();
+		try
+		{
+			var first = new Other();
+			int t = first.table("preference", At("places", 3));
+			for (int place = 1; place <= 3; place++)
+				seats.Add(new Seat("preference", t, place, null, place == 1 ? first : null));
+			foreach (Seat seat in seats)
+				Assert.NotNull(seat.m_other.wait(m => m.A("path").EndsWith("/game_offer")));
+			foreach (Seat seat in seats)
+				seat.send("game_accept", null);
+			var hands = seats.Select(seat => ids(seat.m_other.wait(m => m.A("path").EndsWith("/round_begin")).Element("users").Elements().First(u => u.I("id") == seat.m_other.m_id).A("cards.onhands"))).ToList();
+			int[] seen = new int[3];
+			Func<int, List<XElement>> offers = i => { seats[i].m_other.got(x => false); return seats[i].m_other.m_got.Where(m => m.A("path").EndsWith("/turn_offer") && m.Element("user").I("id") == seats[i].m_other.m_id).ToList(); };
+			// the seat whose offer is not yet answered, and that offer's turn node
+			Func<(int seat, XElement turn)> next = () =>
+			{
+				int i = -1;
+				Assert.True(run(() => (i = Enumerable.Range(0, 3).FirstOrDefault(x => offers(x).Count > seen[x], -1)) >= 0), "no offer");
+				return (i, offers(i)[seen[i]++].Element("user").Element("turn"));
+			};
+			Func<int, object[], int> make = (i, turn) => seats[i].send("turn_make", E("turn", turn)).I("error");
+
+			var (bidder, offer) = next();
+			Assert.Equal((0, 1), (bidder, offer.I("min_order")));
+			Assert.Equal(9002025, make(1, new object[] { At("gamestate", 1), At("set", 1) }));   // not its turn
+			Assert.Equal(0, make(0, new object[] { At("gamestate", 1), At("set", 1) }));
+			Assert.Equal(2, next().turn.I("min_order"));
+			Assert.Equal(9001008, make(1, new object[] { At("gamestate", 1), At("set", 1) }));   // below the least bid
+			Assert.Equal(0, make(1, new object[] { At("gamestate", 1), At("set", -1) }));
+			next();
+			Assert.Equal(0, make(2, new object[] { At("gamestate", 1), At("set", -1) }));
+			Assert.NotNull(next().turn.Attribute("pulling"));   // the widow, shown in the last pass
+			hands[0].AddRange(ids(seats[0].m_other.m_got.Last(m => m.A("path").EndsWith("/turn_make")).Descendants("turn").First().A("widow")));
+			Assert.Equal(9001008, make(0, new object[] { At("gamestate", 2), At("set", hands[0][0] + "," + hands[1][0]) }));   // not its card
+			Assert.Equal(0, make(0, new object[] { At("gamestate", 2), At("set", hands[0][0] + "," + hands[0][1]) }));
+			hands[0].RemoveRange(0, 2);
+			next();
+			Assert.Equal(0, make(0, new object[] { At("gamestate", 3), At("set", 1) }));
+			for (int i = 1; i <= 2; i++)
+			{
+				next();
+				Assert.Equal(0, make(i, new object[] { At("gamestate", 4), At("set", -2) }));
+			}
+
+			// the tricks: each seat lays its first offered card, once trying one of its cards that isn't offered
+			bool refused = false;
+			for (int move = 0; move < 30; move++)
+			{
+				var (i, turn) = next();
+				List<int> offered = ids(turn.A("set"));
+				int closed = hands[i].FirstOrDefault(c => !offered.Contains(c));
+				if (!refused && closed != 0)
+				{
+					refused = true;
+					Assert.Equal(9001008, make(i, new object[] { At("gamestate", 7), At("set", closed) }));
+				}
+				Assert.Equal(0, make(i, new object[] { At("gamestate", 7), At("set", offered[0]) }));
+				hands[i].Remove(offered[0]);
+			}
+			Assert.True(refused, "no card of another suit was tried");
+			Assert.NotNull(seats[0].m_other.wait(m => m.A("path").EndsWith("/game_end")));
 		}
 		finally
 		{
