@@ -21,7 +21,7 @@ using SELSALIO.Modules.Navigator;
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
 /// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
-/// texts; `scene` prints the scene.
+/// texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -133,8 +133,8 @@ public static class Program
     }
 
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
-    // one line each: its number for press or tap, its name, its model's id, "active" for a piece that takes a tap
-    // (a card offered) and the text it shows.
+    // one line each: its number for press or tap, its name, its model's id, where a card lies, "active" for a piece that
+    // takes a tap (a card offered) and the text it shows.
     static void show(string kind)
     {
         int i = 0;
@@ -148,9 +148,18 @@ public static class Program
                 if (!string.IsNullOrEmpty(t.text))
                     texts.Add(t.text);
             Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "")
-                + (c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+                + where(c) + (c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
+    }
+
+    // Where a card lies (" hand", " field", " trick", " deck"...), as a laid card keeps the active flag it had in the hand.
+    static string where(Component c)
+    {
+        Type at = c is SELSALIO.Game.Common.Card.EVRONIACard card ? card.m_model?.location()?.GetType() : null;
+        while (at != null && at.Namespace != typeof(SELSALIO.Game.Common.Card.VELDETOCardHand).Namespace)
+            at = at.BaseType;   // a game's own hand is a hand
+        return at != null ? " " + at.Name.Replace("VELDETOCard", "").ToLower() : "";
     }
 
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.

@@ -633,8 +633,8 @@ namespace SELSALIO.Game.Joker
 				if (data.isAttr("turn.bids"))
 				{
 					int score = -1;
-					// turn.bids lists forbidden bids; the highest allowed value from 0 to hand
-					// size is offered as the default, or -1 if none.
+					// turn.bids lists the bids allowed; the one from 0 to hand size it leaves out
+					// (the last seat's) is the forbidden bid, or -1 if none.
 					List<string> strings = new List<string>(data.attrStr("turn.bids").Split(','));
 					for (int n = 0; n <= place.hand().cardCount(); n++)
 					{
