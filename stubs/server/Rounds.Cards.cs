@@ -91,10 +91,10 @@ namespace StandInServer
             }
 
             // Deals count cards to each seat, one at a time, from the top of the deck; what stays is returned.
-            protected List<int> deal(List<int> deck, int count, int first = 0)
+            protected List<int> deal(List<int> deck, int count)
             {
                 for (int i = 0; i < count * n; i++)
-                    m_hands[(first + i) % n].Add(deck[i]);
+                    m_hands[i % n].Add(deck[i]);
                 return deck.Skip(count * n).ToList();
             }
 
@@ -120,28 +120,25 @@ namespace StandInServer
             // The seats' nodes in place order, as turn_make and the round's pushes list them.
             protected object[] users(Func<int, object[]> content) { return Enumerable.Range(0, n).Select(s => (object)user(s, content(s))).ToArray(); }
 
-            // The cards of the seat's hand a trick lets it lay: the led suit when it has it, else its trumps when it must
-            // trump, else any.
-            protected List<int> follow(int seat, int trump, bool mustTrump, Func<int, int> suitOf = null)
+            // The cards of the seat's hand a trick lets it lay: the led suit when it has it, else its trumps, else any.
+            protected List<int> follow(int seat, int trump)
             {
-                suitOf ??= suit;
                 List<int> hand = m_hands[seat];
                 if (m_trick.Count == 0)
                     return hand.ToList();
-                int led = suitOf(m_trick[0].card);
-                List<int> same = hand.Where(c => suitOf(c) == led).ToList();
+                int led = suit(m_trick[0].card);
+                List<int> same = hand.Where(c => suit(c) == led).ToList();
                 if (same.Count > 0)
                     return same;
-                List<int> trumps = hand.Where(c => suitOf(c) == trump).ToList();
-                return mustTrump && trumps.Count > 0 ? trumps : hand.ToList();
+                List<int> trumps = hand.Where(c => suit(c) == trump).ToList();
+                return trumps.Count > 0 ? trumps : hand.ToList();
             }
 
             // The seat whose card takes the trick: the highest trump, else the highest of the led suit, by the game's rank.
-            protected int winner(int trump, Func<int, int> rank, Func<int, int> suitOf = null)
+            protected int winner(int trump, Func<int, int> rank)
             {
-                suitOf ??= suit;
-                int led = suitOf(m_trick[0].card);
-                return m_trick.OrderByDescending(p => suitOf(p.card) == trump ? 2 : suitOf(p.card) == led ? 1 : 0).ThenByDescending(p => rank(p.card)).First().seat;
+                int led = suit(m_trick[0].card);
+                return m_trick.OrderByDescending(p => suit(p.card) == trump ? 2 : suit(p.card) == led ? 1 : 0).ThenByDescending(p => rank(p.card)).First().seat;
             }
 
             // The round's end and the game's: round_end with each seat's node, then game_end, the highest score winning the
@@ -206,7 +203,7 @@ namespace StandInServer
             void offer(int seat)
             {
                 m_turn = seat;
-                XElement turn = m_player < 0 ? E("turn", At("suit", suits())) : E("turn", At("set_card", ids(follow(seat, m_trump, true))));
+                XElement turn = m_player < 0 ? E("turn", At("suit", suits())) : E("turn", At("set_card", ids(follow(seat, m_trump))));
                 push("turn_offer", me => new object[] { user(seat, me == seat ? turn : null) });
             }
 
@@ -259,7 +256,7 @@ namespace StandInServer
             void lay(int seat, XElement turn)
             {
                 int c = turn.I("set_card");
-                if (turn.A("action") != "set_card" || !follow(seat, m_trump, true).Contains(c))
+                if (turn.A("action") != "set_card" || !follow(seat, m_trump).Contains(c))
                     throw new Fail(9001008);
                 m_hands[seat].Remove(c);
                 m_trick.Add((seat, c));
@@ -347,6 +344,7 @@ namespace StandInServer
                 offer(to);
             }
         }
+
         // Thousand of three: 24 cards, seven each and three in the talon. The seat after the dealer bids 100; in turn the
         // others raise by 5 or pass (no more than 120 without a marriage in hand) until two have passed. The talon is shown
         // and taken by the bidder, who gives a card to each other seat and may raise his bid; then eight tricks: follow the
@@ -397,7 +395,7 @@ namespace StandInServer
                 }
                 else
                 {
-                    mine = E("turn", At("cards", ids(follow(seat, m_trump, true))));
+                    mine = E("turn", At("cards", ids(follow(seat, m_trump))));
                     theirs = null;
                 }
                 push("turn_offer", me => new object[] { user(seat, me == seat ? mine : theirs, tally(seat)) });
@@ -475,7 +473,7 @@ namespace StandInServer
             void lay(int seat, XElement turn)
             {
                 int c = turn.I("card");
-                if (!follow(seat, m_trump, true).Contains(c))
+                if (!follow(seat, m_trump).Contains(c))
                     throw new Fail(9001008);
                 bool marriage = m_trick.Count == 0 && m_tricks[seat] > 0 && (value(c) == 12 || value(c) == 13) && m_hands[seat].Contains(card(suit(c), 25 - value(c)));
                 if (marriage)
@@ -505,6 +503,7 @@ namespace StandInServer
                 end(s => new object[] { tally(s) }, m_score);
             }
         }
+
         // Joker: 36 cards numbered as its server does, 1..36 suit by suit from six to ace; the black sixes (1 and 10) are the
         // jokers. The game's first deal: one card each in the full game, nine in the short one. With fewer than nine the
         // next card is turned up for trump (a joker: no trump); with nine the first seat names it, or none, having seen
@@ -514,7 +513,7 @@ namespace StandInServer
         // trick (50 for none), more tricks 10 each, none of a bid -200, fewer 10 each.
         class Joker : CardRound
         {
-            int m_count, m_trump, m_state = 3, m_lead;
+            int m_count, m_trump, m_state = 3;
             readonly Dictionary<int, int> m_bids = new Dictionary<int, int>(), m_codes = new Dictionary<int, int>();   // seat -> bid; card -> joker code
 
             static bool joker(int c) { return c == 1 || c == 10; }
@@ -646,6 +645,7 @@ namespace StandInServer
                 return suited.Count > 0 ? suited.OrderBy(p => jvalue(p.card)).Last().seat : m_trick[0].seat;
             }
         }
+
         // Preference of three: 32 cards, ten each and two in the widow. From the first hand the seats bid (six spades to ten
         // no trump, as the client numbers the bids: 1..15 six to eight, 17..21 nine, 24..28 ten) or pass until two have
         // passed; the widow is shown and taken by the declarer, who lays two cards away and names his contract, no lower
@@ -687,7 +687,7 @@ namespace StandInServer
                     s == m_turn ? At("turn", 1) : null, s == m_clear ? At("clear", 1) : null) };
             }
 
-            List<int> layable(int seat) { return follow(seat, m_trump, true); }
+            List<int> layable(int seat) { return follow(seat, m_trump); }
 
             void offer(int seat)
             {
