@@ -18,12 +18,11 @@ using static StandInServer.X;
 [Collection("LGEventManager")]
 public class TrickGameTests
 {
-	// Another user at the table on its own socket: it sits, gets ready and accepts, and answers each offer to its place with
-	// the turn its game's answer gives (null to wait). It keeps its hand as the deal and its moves leave it.
+	// Another user at the table on its own socket: it sits and gets ready, and answers each offer to its place with the turn
+	// its game's answer gives (null to wait).
 	sealed class Seat : IDisposable
 	{
 		public readonly Other m_other;
-		public readonly List<int> m_hand = new List<int>();
 		public readonly string m_path;
 		readonly Func<Seat, XElement, XElement> m_answer;
 		int m_read;
@@ -48,8 +47,6 @@ public class TrickGameTests
 			{
 				XElement m = m_other.m_got[m_read++];
 				XElement user = m.Element("user");
-				if (m.A("path").EndsWith("/round_begin"))
-					m_hand.AddRange(ids(m.Element("users").Elements().First(u => u.I("id") == m_other.m_id).Descendants().Select(d => (string)d.Attribute("deal") ?? (string)d.Attribute("onhands") ?? (string)d.Attribute("items")).FirstOrDefault(s => s != null)));
 				if (!m.A("path").EndsWith("/turn_offer") || user == null || user.I("id") != m_other.m_id)
 					continue;
 				XElement turn = m_answer(this, user);
@@ -345,8 +342,8 @@ public class TrickGameTests
 	}
 
 	// The stand-in's rules refuse what a seat was not offered: a move out of turn, a bid below the least one, a card laid
-	// away that is not in hand, and in the tricks a card of another suit while the seat holds the led one; the round goes
-	// on with the offered moves to its end. Three users on their own sockets at a Preference table.
+	// away that is not in hand, and in the tricks a card the led suit (or the trump) rules out; the round goes on with the
+	// offered moves to its end. Three users on their own sockets at a Preference table.
 	[Fact]
 	public void MovesNotOfferedAreRefused()
 	{
@@ -396,7 +393,7 @@ public class TrickGameTests
 				Assert.Equal(0, make(i, new object[] { At("gamestate", 4), At("set", -2) }));
 			}
 
-			// the tricks: each seat lays its first offered card, once trying one of its cards that isn't offered
+			// the tricks: each seat lays its first offered card, once trying first one of its cards that isn't offered
 			bool refused = false;
 			for (int move = 0; move < 30; move++)
 			{
