@@ -21,7 +21,7 @@ using SELSALIO.Modules.Navigator;
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
 /// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
-/// texts; `scene` prints the scene.
+/// texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -133,7 +133,8 @@ public static class Program
     }
 
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
-    // one line each: its number for press or tap, its name, its model's id and the text it shows.
+    // one line each: its number for press or tap, its name, its model's id, where a card lies, "active" for a piece that
+    // takes a tap (a card offered) and the text it shows.
     static void show(string kind)
     {
         int i = 0;
@@ -146,17 +147,28 @@ public static class Program
             foreach (Text t in go.GetComponentsInChildren<Text>())
                 if (!string.IsNullOrEmpty(t.text))
                     texts.Add(t.text);
-            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "")
+                + where(c) + (c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
+    }
+
+    // Where a card lies (" hand", " field", " trick", " deck"...), as a laid card keeps the active flag it had in the hand.
+    static string where(Component c)
+    {
+        Type at = c is SELSALIO.Game.Common.Card.EVRONIACard card ? card.m_model?.location()?.GetType() : null;
+        while (at != null && at.Namespace != typeof(SELSALIO.Game.Common.Card.VELDETOCardHand).Namespace)
+            at = at.BaseType;   // a game's own hand is a hand
+        return at != null ? " " + at.Name.Replace("VELDETOCard", "").ToLower() : "";
     }
 
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
+        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetProperty("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
             ?? c.GetType().GetField("m_context", all)?.GetValue(c);
-        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString();
+        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString()
+            ?? model?.GetType().GetProperty("m_id", all)?.GetValue(model)?.ToString();   // a card's id
     }
 }
