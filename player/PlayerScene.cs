@@ -134,6 +134,10 @@ public static partial class PlayerScene
         ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
     static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
+    // The modules of the default pack: a builder each, given the Modules object.
+    static readonly List<Func<GameObject, LGModule>> s_modules = new List<Func<GameObject, LGModule>>();
+    // What a view's table layout holds beyond named children (widgets with their own values): view class, builder.
+    static readonly Dictionary<string, Action<GameObject>> s_tableArt = new Dictionary<string, Action<GameObject>>();
     // A view's seat alignments when they are not s_aligns (view class), and a table's (view class_place count).
     static readonly Dictionary<string, string[]> s_seatAligns = new Dictionary<string, string[]>();
     // The place counts a view's conventions allow, each a table layout; a view not named has tables of two.
@@ -201,7 +205,7 @@ public static partial class PlayerScene
         LGModule pack = modules.AddComponent<LGModule>();
         pack.m_isDefaultPack = true;
         pack.m_specific = "";
-        pack.modules = new LGModule[0];
+        pack.modules = s_modules.ConvertAll(m => m(modules)).ToArray();   // the games' common modules (lights, materials)
         pack.m_gameStorage = modules.AddComponent<PeltaTiatorage>();
         set(pack.m_gameStorage, "games", games(target));
         pack.m_spriteStorage = modules.AddComponent<EVRONIASpriteStorage>();
@@ -487,6 +491,7 @@ public static partial class PlayerScene
                 ((SELSALIO.Views.UI.EVRONIATemplate)child(table.gameObject, "Place" + i, typeof(SELSALIO.Views.UI.EVRONIATemplate))).context = at[i];
             if (s_layout.TryGetValue(view + "_" + count, out paths) || s_layout.TryGetValue(view + "_table", out paths))
                 build(table.gameObject, paths, depth + 1);
+            s_tableArt.GetValueOrDefault(view)?.Invoke(table.gameObject);
             tables.Add(table);
         }
         set(c, "placePPrefabs", tables.ToArray());

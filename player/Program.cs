@@ -20,7 +20,7 @@ using SELSALIO.Modules.Navigator;
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
-/// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
+/// id (a card, a bone, a cell; a 3D object such as a bet space gets Unity's mouse messages); `show <class>` lists the active objects of that class with their ids and
 /// texts; `scene` prints the scene.
 /// </summary>
 public static class Program
@@ -123,6 +123,8 @@ public static class Program
             foreach (Component c in handlers) (c as IPointerClickHandler)?.OnPointerClick(pointer);
             return true;
         }
+        if (mouse(at))
+            return true;
         var touched = at.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>();
         if (touched == null)
             return false;
@@ -130,6 +132,21 @@ public static class Program
         touched.touchesBegan(touch);
         touched.touchesEnded(touch);
         return true;
+    }
+
+    // A click on an object of the 3D scene (a roulette bet space): Unity sends its scripts OnMouseDown, then
+    // OnMouseUpAsButton and OnMouseUp. False when none of its scripts takes them.
+    static bool mouse(GameObject at)
+    {
+        bool taken = false;
+        foreach (string message in new[] { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp" })
+            foreach (MonoBehaviour c in at.GetComponents<MonoBehaviour>())
+                if (c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) is MethodInfo m)
+                {
+                    m.Invoke(c, null);
+                    taken = true;
+                }
+        return taken;
     }
 
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),

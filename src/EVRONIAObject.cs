@@ -337,13 +337,13 @@ public class EVRONIAObject : SELSALIO.EVRONIATweenBase
 			Destroy(v.gameObject);
 	}
 
-	// Without a name: the component on this object or below it; with one: on the nearest descendant so named.
+	// Without a name: the component on this object or below it; with one: on the nearest descendant so named that has it.
 	public T find<T>(string name = null)
 	{
 		if (name == null)
 			return GetComponentInChildren<T>(true);
 
-		Transform t = findChild(transform, name);
+		Transform t = findChild(transform, name, x => x.GetComponent<T>() != null);
 		return t != null ? t.GetComponent<T>() : default(T);
 	}
 
@@ -365,12 +365,19 @@ public class EVRONIAObject : SELSALIO.EVRONIATweenBase
 		return default(T);
 	}
 
-	// Direct children first, then deeper, including inactive ones.
-	private static Transform findChild(Transform parent, string name)
+	// Direct children first, then deeper, including inactive ones; with fits, only a child it takes.
+	private static Transform findChild(Transform parent, string name, Func<Transform, bool> fits = null)
 	{
 		Transform found = parent.Find(name);
+		if (found != null && fits != null && !fits(found))
+		{
+			found = null;
+			for (int i = 0; found == null && i < parent.childCount; i++)
+				if (parent.GetChild(i).name == name && fits(parent.GetChild(i)))
+					found = parent.GetChild(i);
+		}
 		for (int i = 0; found == null && i < parent.childCount; i++)
-			found = findChild(parent.GetChild(i), name);
+			found = findChild(parent.GetChild(i), name, fits);
 		return found;
 	}
 

@@ -132,7 +132,7 @@ namespace StandInServer
             return E("table", At("id", t.m_id), At("desc", desc), At("status", "0"));
         }
 
-        static bool casino(string handle) { return handle.StartsWith("pokers") || handle.StartsWith("roulette"); }
+        static bool casino(string handle) { return handle.StartsWith("pokers") || handle.StartsWith("roulette") || handle.StartsWith("blackjack"); }
 
         static bool isPrivate(Table t) { return t.conv("private") == "1" || t.conv("key", "password").Length > 0; }
 
@@ -147,7 +147,7 @@ namespace StandInServer
                 At("custom", t.conv("custom")), info == null ? null : At("info", string.Join(":", info)),
                 E("users", t.m_seats.GroupBy(s => s.Value).Select(g => seatXml(t, g.Key))),
                 E("watchers", t.m_watchers.Select(w => E("user", At("id", w)))),
-                E("game", At("state", t.m_state), E("exit"), t.m_handle.StartsWith("pokers") ? E("pokers", At("state", "nogame")) : null), t.m_saved == null ? null : new XElement(t.m_saved));
+                E("game", At("state", t.m_state), E("exit"), casinoGame(t)), t.m_saved == null ? null : new XElement(t.m_saved));
             if (forUser != null && (t.m_seats.ContainsValue(forUser.m_id) || t.m_watchers.Contains(forUser.m_id)) && t.m_intention.GetValueOrDefault(forUser.m_id) == 0)
                 x.Add(At("replace", 1));
             return x;
@@ -158,7 +158,7 @@ namespace StandInServer
             User u = user(uid);
             return E("user", At("id", uid), At("places", string.Join(",", t.m_seats.Where(s => s.Value == uid).Select(s => s.Key))),
                 At("rating_total", u?.m_rating ?? 0), At("rating_game", 0), At("nick", Enc(u?.m_nick)), casino(t.m_handle)
-                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), E("game", At("stat", "nogame")))) : timer(t));   // a casino seat has its own clock and game
+                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), casinoSeat(t, s.Key))) : timer(t));   // a casino seat has its own clock and game
         }
 
         static XElement timer(Table t)
@@ -345,6 +345,7 @@ namespace StandInServer
                 case "game_ready":
                     if (!t.m_seats.ContainsValue(uid)) throw new Fail(20003);
                     t.m_ready.Add(uid);
+                    if (casino(handle)) return rounds(handle)?.Invoke(c, t, what, cmd) ?? E("ok");   // a casino table deals to whoever is ready, with no offer
                     if (t.m_state == "user_wait" && t.m_seats.Count == t.m_places && t.m_seats.Values.All(t.m_ready.Contains))
                     {
                         t.m_state = "game_wait";

@@ -72,8 +72,10 @@ namespace StandInServer
             if (!name.StartsWith("cmd_"))
                 return null;
             XElement ok;
+            List<Action> after;
             lock (m_lock)
             {
+                m_afterReply.Clear();
                 try
                 {
                     Func<Conn, XElement, XElement> h;
@@ -81,13 +83,14 @@ namespace StandInServer
                     if (m_handlers.TryGetValue(path, out h)) ok = h(conn, cmd);
                     else if (m.Success) ok = tableCommand(conn, cmd, m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), m.Groups[4].Value);
                     else throw new Fail(1);
+                    after = m_afterReply.ToList();
                 }
                 catch (Exception e)
                 {
                     int code = e is Fail f ? f.m_code : 1;
                     log(path + " -> error " + code + (e is Fail ? "" : " " + e));
                     XElement err = E(name == "cmd_cts" ? "msg_stc" : name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path),
-                        At("error", code), E("error", At("code", code)));
+                        At("error", code), E("error", At("code", code), At("id", code)));   // a game's turn error is read from error.id
                     conn?.send(err);
                     return conn == null ? E("error", At("code", code)) : err;
                 }
@@ -96,8 +99,13 @@ namespace StandInServer
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
                 : E(name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path), ok);
             conn?.send(msg);
+            if (after.Count > 0)
+                lock (m_lock) after.ForEach(a => a());
             return conn == null ? ok : msg;
         }
+
+        // What a command sends once its reply has gone (a new turn offer: the client closes its offer when the turn's reply comes).
+        readonly List<Action> m_afterReply = new List<Action>();
 
         // A server push; id 0 never matches a request the client waits for.
         public static void push(User u, string path, params object[] content)
