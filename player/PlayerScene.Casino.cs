@@ -22,6 +22,85 @@ public static partial class PlayerScene
         s_fieldPrefabs["EVRONIARoulettePrefabs.m_modalMinMaxTip"] = s_roulette + "EVRONIARouletteMinMaxTip";
         s_parts["EVRONIARouletteTimer.m_timer"] = typeof(Image);   // the time bar
         s_modules.Add(modules => module(modules, "LGRouletteCommonModule", typeof(SELSALIO.Game.Roulette.LGRouletteCommonModule)));
+
+        // Blackjack: three boxes, each with its seat button, bet and insurance stacks, hand places and info; the
+        // dealer's hand and info, the shoe ("Deck") and the chips to choose.
+        s_seats["EVRONIABlackjack"] = (typeof(SELSALIO.Game.Blackjack.Place.EVRONIABlackjackPlace), typeof(SELSALIO.Game.Blackjack.Place.EVRONIABlackjackPlace));
+        s_places["EVRONIABlackjack"] = new[] { 3 };
+        s_tableArt["EVRONIABlackjack"] = blackjackTable;
+        s_fieldPrefabs["EVRONIABlackjackPrefabs.m_modalMessage"] = s_blackjack + "EVRONIABlackjackMessage";
+        s_parts["EVRONIABlackjackTimer.m_strip"] = typeof(Image);   // the time bar
+        foreach (string stack in new[] { "Bet", "BetSplit", "Insurance", "InsuranceSplit" })
+            s_parts["EVRONIABlackjackChipStack" + stack] = typeof(Image);   // the chip frame a stack sizes its chips to
+        s_parts["EVRONIABlackjackPlaceButton"] = typeof(Button);   // a box's button, with its image
+        s_modules.Add(modules => module(modules, "LGBlackjackCommonModule", typeof(SELSALIO.Game.Blackjack.LGBlackjackCommonModule)));
+    }
+
+    const string s_blackjack = "SELSALIO.Game.Blackjack.";
+
+    static void blackjackTable(GameObject table)
+    {
+        foreach (string widget in new[] { "EVRONIABlackjackTimer", "EVRONIABlackjackMinMax", "EVRONIABlackjackInfo", "EVRONIABlackjackButtons",
+            "EVRONIABlackjackBalance", "EVRONIABlackjackDealerInfo" })
+            fill((Component)child(table, widget, s_game.GetType(s_blackjack + widget)), 0);
+        fill((Component)child(table, "AudioManager", typeof(SELSALIO.Game.Blackjack.Common.AudioManager)), 0);
+        GameObject coins = (GameObject)child(table, "Coins", null);
+        for (int i = 1; i <= 3; i++)
+        {
+            var coin = (SELSALIO.Game.Blackjack.EVRONIABlackjackCoin)child(coins, "Coin" + i, typeof(SELSALIO.Game.Blackjack.EVRONIABlackjackCoin));
+            coin.gameObject.AddComponent<Toggle>();
+            fill(coin, 0);
+            coin.m_id = i;
+        }
+        var prefabs = (SELSALIO.Game.Blackjack.EVRONIABlackjackPrefabs)child(table, "Prefabs", typeof(SELSALIO.Game.Blackjack.EVRONIABlackjackPrefabs));
+        fill(prefabs, 0);
+        prefabs.m_chipPrefabs = new GameObject[3];
+        prefabs.m_chipOtherPrefabs = new GameObject[3];
+        prefabs.m_hands = new RectTransform[3];
+        prefabs.m_handsSplit = new RectTransform[3];
+        for (int i = 0; i < 3; i++)
+        {
+            prefabs.m_chipPrefabs[i] = chip(prefabs.gameObject, "Chip" + (i + 1));
+            prefabs.m_chipOtherPrefabs[i] = chip(prefabs.gameObject, "ChipSeat" + (i + 1));
+            prefabs.m_hands[i] = slot(table, "Hand" + (i + 1));
+            prefabs.m_handsSplit[i] = slot(table, "HandSplit" + (i + 1));
+            foreach (string widget in new[] { "EVRONIABlackjackPlaceButton", "EVRONIABlackjackPlaceInfo", "EVRONIABlackjackPlaceInfoSplit",
+                "EVRONIABlackjackChipStackBet", "EVRONIABlackjackChipStackBetSplit", "EVRONIABlackjackChipStackInsurance", "EVRONIABlackjackChipStackInsuranceSplit" })
+                seatWidget(table, widget + (i + 1), s_game.GetType(s_blackjack + widget), i + 1);
+        }
+        prefabs.m_handDealer = slot(table, "HandDealer");
+    }
+
+    // A hand's place on the table, with the card frame its cards are drawn to.
+    static RectTransform slot(GameObject table, string name)
+    {
+        RectTransform at = (RectTransform)child(table, name, typeof(RectTransform));
+        at.sizeDelta = new Vector2(300, 140);
+        ((RectTransform)child(at.gameObject, "card", typeof(RectTransform))).sizeDelta = new Vector2(100, 140);
+        return at;
+    }
+
+    // A chip's prefab: its image and label.
+    static GameObject chip(GameObject parent, string name)
+    {
+        GameObject chip = (GameObject)child(parent, name, null);
+        chip.AddComponent<Image>();
+        child(chip, "Text", typeof(Text));
+        return chip;
+    }
+
+    // A widget of one box, given the box's id in its own id field.
+    static void seatWidget(GameObject table, string name, Type type, int id)
+    {
+        Component c = (Component)child(table, name, type);
+        fill(c, 0);
+        (type.GetField("m_id") ?? type.GetField("m_placeId")).SetValue(c, id);
+        if (type.GetField("m_dealer") is System.Reflection.FieldInfo dealer)
+            dealer.SetValue(c, table.transform.Find("Dealer")?.GetComponent<EVRONIAObject>() ?? child(table, "Dealer", typeof(EVRONIAObject)));   // where lost chips fly
+        if (type.GetField("m_tipObject") is System.Reflection.FieldInfo tip)
+            tip.SetValue(c, child(c.gameObject, "Tip", typeof(EVRONIAObject)));   // the box's tip that fades out
+        if (c.GetComponent<Button>() != null)
+            c.gameObject.AddComponent<Image>();   // a box's button shows its image
     }
 
     static void rouletteTable(GameObject table)

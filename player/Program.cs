@@ -19,7 +19,7 @@ using SELSALIO.Modules.Navigator;
 /// Input, one line at a time on standard input: `type <name> <text>` fills the InputField of the
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
-/// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
+/// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]` taps the n-th active object of that name or model
 /// id (a card, a bone, a cell; a 3D object such as a bet space gets Unity's mouse messages); `show <class>` lists the active objects of that class with their ids and
 /// texts; `scene` prints the scene.
 /// </summary>
@@ -89,8 +89,11 @@ public static class Program
         foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
             if (!owners.Contains(c))
                 owners.Add(c);
+        // "object.handler" takes the handler of the object of that name only (a blackjack box's click)
+        string only = name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null;
+        name = name.Substring(name.LastIndexOf('.') + 1);
         foreach (Component c in owners)
-            if (c.GetType().GetMethod(name, Type.EmptyTypes) is MethodInfo m && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
+            if ((only == null || c.name == only) && c.GetType().GetMethod(name, Type.EmptyTypes) is MethodInfo m && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
                 found.Add((c, m));
         if (nth >= found.Count)
             return false;

@@ -26,7 +26,11 @@ namespace StandInServer
             public List<int> m_history = new List<int>();
             public Dictionary<int, Dictionary<int, int>> m_stakes = new Dictionary<int, Dictionary<int, int>>();   // place -> spot -> chips
             public Dictionary<int, int> m_win = new Dictionary<int, int>();   // place -> chips won
-            public HashSet<int> m_done = new HashSet<int>();   // the seats that asked to spin
+            public HashSet<int> m_done = new HashSet<int>();   // the seats that asked to spin, or that asked for the deal
+            // Blackjack: the shoe, the boxes' hands, the dealer's hand and the box on turn.
+            public List<int> m_shoe = new List<int>(), m_dealer = new List<int>();
+            public Dictionary<int, List<int>> m_hands = new Dictionary<int, List<int>>();
+            public int m_turn;
         }
 
         readonly Dictionary<Table, Casino> m_casinos = new Dictionary<Table, Casino>();
@@ -50,6 +54,7 @@ namespace StandInServer
         partial void casinoRounds()
         {
             m_rounds["roulette"] = roulette;
+            m_rounds["blackjack"] = blackjack;
         }
 
         Casino casinoOf(Table t)
@@ -67,13 +72,14 @@ namespace StandInServer
         XElement casinoGame(Table t)
         {
             if (t.m_handle.StartsWith("pokers")) return E("pokers", At("state", "nogame"));
-            if (!t.m_handle.StartsWith("roulette")) return null;
-            return rouletteGame(casinoOf(t));
+            if (t.m_handle.StartsWith("blackjack")) return blackjackGame(casinoOf(t));
+            return t.m_handle.StartsWith("roulette") ? rouletteGame(casinoOf(t)) : null;
         }
 
-        XElement casinoSeat(Table t, int place)
+        object casinoSeat(Table t, int place)
         {
-            if (!t.m_handle.StartsWith("roulette") || !m_casinos.TryGetValue(t, out Casino g)) return E("game", At("stat", "nogame"));
+            if (!m_casinos.TryGetValue(t, out Casino g)) return E("game", At("stat", "nogame"));
+            if (t.m_handle.StartsWith("blackjack")) return blackjackSeat(g, place);
             return rouletteSeat(g, place);
         }
 
@@ -161,7 +167,7 @@ namespace StandInServer
             if (action == "spin" && t.m_seats.Keys.All(g.m_done.Contains))
                 rouletteSpin(t, g);
             else if (action != "spin")
-                m_afterReply.Add(() => push(u, t.path + "/turn_offer", rouletteOffer(t, place)));
+                afterReply(() => push(u, t.path + "/turn_offer", rouletteOffer(t, place)));
             return E("ok");
         }
 
@@ -206,6 +212,202 @@ namespace StandInServer
                 tablePush(t, "change_state", t.everyone, E("game", rouletteGame(g)), casinoUsers(t, p => new object[] { rouletteSeat(g, p) }));
                 later(t, g, 5, () => rouletteBets(t, g));
             });
+        }
+
+        // ---- Blackjack: bets on the boxes while "bet", the deal when the players ask for it, hit or stand box by box,
+        // the dealer's draw to 17 and the payout at "finish", then the next round. Six decks, shuffled when a quarter is left.
+
+        static readonly int[] s_bjCoins = { 1, 5, 100 };
+
+        XElement blackjackGame(Casino g)
+        {
+            bool shown = g.m_state == "finish";
+            return E("blackjack", At("state", g.m_state.Length > 0 ? g.m_state : "bet"), At("deck", g.m_shoe.Count), At("deck_length", 312),
+                At("dealer.deal", string.Join(",", g.m_dealer.Select((c, i) => i == 0 && !shown ? 0 : c))),
+                At("dealer.weights", g.m_dealer.Count == 0 ? "" : weights(shown ? g.m_dealer : g.m_dealer.Skip(1).ToList())),
+                shown && blackjack(g.m_dealer) ? At("dealer.blackjack", 1) : null,
+                s_bjCoins.Select((price, i) => E("coin", At("id", i + 1), At("price", price))));
+        }
+
+        object[] blackjackSeat(Casino g, int place, params object[] more)
+        {
+            var hand = g.m_hands.GetValueOrDefault(place) ?? new List<int>();
+            int bet = stakeOf(g, place);
+            return new object[]
+            {
+                E("game", At("all_bet", bet), At("bet", bet), At("win", g.m_win.GetValueOrDefault(place))),
+                E("cards", At("deal", string.Join(",", hand)), At("weights", hand.Count == 0 ? "" : weights(hand)), blackjack(hand) ? At("blackjack", 1) : null),
+                g.m_state == "finish" ? E("win", At("bet", g.m_win.GetValueOrDefault(place))) : null,
+                more.Length > 0 ? more : E("turn", At("actions", "")),   // a box keeps its offered actions until they are cleared
+            };
+        }
+
+        // A hand's totals as the box shows them: "7,17" while an ace can count 11, else the one total.
+        static int value(int card) { int v = (card - 1) % 13 + 2; return v == 14 ? 1 : Math.Min(v, 10); }
+        static int total(List<int> hand) { int hard = hand.Sum(value); return hand.Any(c => value(c) == 1) && hard + 10 <= 21 ? hard + 10 : hard; }
+        static string weights(List<int> hand) { int hard = hand.Sum(value), best = total(hand); return best != hard ? hard + "," + best : hard.ToString(); }
+        static bool blackjack(List<int> hand) { return hand.Count == 2 && total(hand) == 21; }
+
+        XElement blackjack(Conn c, Table t, string what, XElement cmd)
+        {
+            Casino g = casinoOf(t);
+            User u = me(c);
+            if (what == "game_ready")
+            {
+                if (g.m_state == "") blackjackBets(t, g);
+                else if (g.m_state == "bet") blackjackOffer(t, g, u.m_id);
+                return E("ok");
+            }
+            if (what == "place_join" || what == "place_leave")
+            {
+                // another box for the player, or one given up (never the last: a player keeps a seat)
+                int box = (cmd.Element("data")?.Element("place") ?? cmd.Element("place"))?.I("id") ?? 0;
+                bool join = what == "place_join";
+                if (join ? box < 1 || box > t.m_places || t.m_seats.ContainsKey(box) || !t.m_seats.ContainsValue(u.m_id) : t.m_seats.GetValueOrDefault(box) != u.m_id)
+                    throw new Fail(20003);
+                if (!join && (t.m_seats.Count(s => s.Value == u.m_id) == 1 || stakeOf(g, box) > 0)) return E("ok");
+                if (join) t.m_seats[box] = u.m_id;
+                else t.m_seats.Remove(box);
+                tablePush(t, what, t.everyone, E("user", At("id", u.m_id), E("place", At("id", box))));
+                if (join && g.m_state == "bet") afterReply(() => blackjackOffer(t, g, u.m_id));
+                return E("ok");
+            }
+            if (what != "turn_make") return null;
+            XElement turn = cmd.Element("data")?.Element("turn") ?? cmd.Element("turn");
+            int place = turn?.I("place") ?? 0;
+            if (turn == null || t.m_seats.GetValueOrDefault(place) != u.m_id) throw new Fail(20003);
+            string action = turn.A("action");
+            long price = Math.Max(1, t.convInt("chpr", "bet"));
+            var mine = g.m_stakes.GetValueOrDefault(place) ?? (g.m_stakes[place] = new Dictionary<int, int>());
+            int bet = mine.Values.Sum();
+            if (g.m_state == "bet" && action == "bet_add")
+            {
+                int coins = turn.I("coins");
+                if (coins < 1 || bet + coins > s_bjCoins.Last()) throw new Fail(20003);
+                if (coins * price > u.m_balance) throw new Fail(noMoney);
+                mine[0] = bet + coins;
+                balanceChange(u, -coins * price);
+            }
+            else if (g.m_state == "bet" && (action == "bet_del" || action == "clear_bet"))
+            {
+                int coins = action == "clear_bet" ? bet : turn.I("coins");
+                if (coins < 1 || coins > bet) throw new Fail(20003);
+                mine[0] = bet - coins;
+                balanceChange(u, coins * price);
+            }
+            else if (g.m_state == "bet" && action == "deal" && bet > 0)
+                g.m_done.Add(place);
+            else if (g.m_state == "game" && g.m_turn == place && (action == "hit" || action == "stand"))
+            {
+                if (action == "hit") g.m_hands[place].Add(draw(g));
+            }
+            else throw new Fail(20003);
+            tablePush(t, "turn_make", t.everyone, E("user", At("id", u.m_id), E("place", At("id", place), timer(t), blackjackSeat(g, place, E("turn", At("action", action), At("actions", ""))))));
+            if (g.m_state == "bet")
+            {
+                if (t.m_seats.Keys.All(g.m_done.Contains))
+                    blackjackDeal(t, g);
+                else
+                    afterReply(() => blackjackOffer(t, g, u.m_id));
+            }
+            else if (action == "stand" || total(g.m_hands[place]) >= 21)
+                blackjackNext(t, g);
+            else
+                afterReply(() => blackjackTurn(t, g));
+            return E("ok");
+        }
+
+        // The bets: each box of the user is offered its bet actions.
+        void blackjackOffer(Table t, Casino g, int uid)
+        {
+            var boxes = t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList();
+            if (boxes.Count == 0) return;
+            push(user(uid), t.path + "/turn_offer", E("users", boxes.Select(p => E("user", At("id", uid), E("place", At("id", p), timer(t),
+                E("turn", At("actions", stakeOf(g, p) > 0 ? "bet_add,bet_del,clear_bet,deal" : "bet_add")))))));
+        }
+
+        void blackjackBets(Table t, Casino g)
+        {
+            g.m_round++;
+            g.m_state = "bet";
+            g.m_stakes.Clear();
+            g.m_win.Clear();
+            g.m_done.Clear();
+            g.m_hands.Clear();
+            g.m_dealer.Clear();
+            g.m_turn = 0;
+            t.m_state = "round_run";
+            if (g.m_shoe.Count < 78)
+            {
+                // six decks, shuffled
+                int[] shoe = Enumerable.Range(0, 312).Select(i => i % 52 + 1).ToArray();
+                RandomNumberGenerator.Shuffle<int>(shoe);
+                g.m_shoe = shoe.ToList();
+            }
+            tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
+            foreach (int uid in t.m_seats.Values.Distinct().ToList())
+                blackjackOffer(t, g, uid);
+            // the deal comes when every box has asked for it, or when the betting time is out for the boxes that bet
+            later(t, g, Math.Max(10, t.convInt("timebet")), () =>
+            {
+                if (g.m_stakes.Values.Any(b => b.Values.Sum() > 0)) blackjackDeal(t, g);
+                else blackjackBets(t, g);
+            });
+        }
+
+        int draw(Casino g)
+        {
+            int card = g.m_shoe[0];
+            g.m_shoe.RemoveAt(0);
+            return card;
+        }
+
+        // Two cards to each box with a bet and to the dealer (the first face down), then the first box's turn.
+        void blackjackDeal(Table t, Casino g)
+        {
+            g.m_round++;   // the betting time's end is past
+            g.m_state = "game";
+            var boxes = t.m_seats.Keys.Where(p => stakeOf(g, p) > 0).ToList();
+            for (int round = 0; round < 2; round++)
+            {
+                foreach (int p in boxes) (g.m_hands.GetValueOrDefault(p) ?? (g.m_hands[p] = new List<int>())).Add(draw(g));
+                g.m_dealer.Add(draw(g));
+            }
+            tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
+            g.m_turn = 0;
+            blackjackNext(t, g);
+        }
+
+        // The next box that can still draw gets the turn; when none is left the dealer draws to 17 and the boxes are paid.
+        void blackjackNext(Table t, Casino g)
+        {
+            g.m_turn = g.m_hands.Keys.OrderBy(p => p).FirstOrDefault(p => p > g.m_turn && total(g.m_hands[p]) < 21 && t.m_seats.ContainsKey(p));
+            if (g.m_turn > 0)
+            {
+                afterReply(() => blackjackTurn(t, g));
+                return;
+            }
+            g.m_state = "finish";
+            if (g.m_hands.Values.Any(h => total(h) <= 21 && !blackjack(h)))
+                while (total(g.m_dealer) < 17) g.m_dealer.Add(draw(g));
+            int dealer = total(g.m_dealer);
+            long price = Math.Max(1, t.convInt("chpr", "bet"));
+            foreach (var box in g.m_hands)
+            {
+                int bet = stakeOf(g, box.Key), mine = total(box.Value);
+                double pays = mine > 21 ? 0 : blackjack(box.Value) ? (blackjack(g.m_dealer) ? 1 : 2.5) : blackjack(g.m_dealer) ? 0
+                    : dealer > 21 || mine > dealer ? 2 : mine == dealer ? 1 : 0;
+                g.m_win[box.Key] = (int)(bet * pays);
+                if (g.m_win[box.Key] > 0 && t.m_seats.TryGetValue(box.Key, out int uid)) balanceChange(user(uid), (long)(g.m_win[box.Key] * price));
+            }
+            tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
+            later(t, g, 6, () => blackjackBets(t, g));
+        }
+
+        void blackjackTurn(Table t, Casino g)
+        {
+            if (g.m_state != "game" || !t.m_seats.TryGetValue(g.m_turn, out int uid)) return;
+            tablePush(t, "turn_offer", t.everyone, E("users", E("user", At("id", uid), E("place", At("id", g.m_turn), timer(t), E("turn", At("actions", "hit,stand"))))));
         }
     }
 }

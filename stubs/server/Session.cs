@@ -72,10 +72,10 @@ namespace StandInServer
             if (!name.StartsWith("cmd_"))
                 return null;
             XElement ok;
-            List<Action> after;
+            List<Action> after = new List<Action>();
             lock (m_lock)
             {
-                m_afterReply.Clear();
+                m_afterReply = after;
                 try
                 {
                     Func<Conn, XElement, XElement> h;
@@ -83,10 +83,10 @@ namespace StandInServer
                     if (m_handlers.TryGetValue(path, out h)) ok = h(conn, cmd);
                     else if (m.Success) ok = tableCommand(conn, cmd, m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), m.Groups[4].Value);
                     else throw new Fail(1);
-                    after = m_afterReply.ToList();
                 }
                 catch (Exception e)
                 {
+                    after.Clear();
                     int code = e is Fail f ? f.m_code : 1;
                     log(path + " -> error " + code + (e is Fail ? "" : " " + e));
                     XElement err = E(name == "cmd_cts" ? "msg_stc" : name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path),
@@ -94,6 +94,7 @@ namespace StandInServer
                     conn?.send(err);
                     return conn == null ? E("error", At("code", code)) : err;
                 }
+                finally { m_afterReply = null; }
             }
             log(path + " ok");
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
@@ -104,8 +105,15 @@ namespace StandInServer
             return conn == null ? ok : msg;
         }
 
-        // What a command sends once its reply has gone (a new turn offer: the client closes its offer when the turn's reply comes).
-        readonly List<Action> m_afterReply = new List<Action>();
+        // What a command sends once its reply has gone (a new turn offer: the client closes its offer when the turn's reply
+        // comes); null outside a command, where afterReply sends at once.
+        List<Action> m_afterReply;
+
+        void afterReply(Action send)
+        {
+            if (m_afterReply != null) m_afterReply.Add(send);
+            else send();
+        }
 
         // A server push; id 0 never matches a request the client waits for.
         public static void push(User u, string path, params object[] content)
