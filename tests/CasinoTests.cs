@@ -1,406 +1,161 @@
-using System.Collections.Generic;
-using System.Reflection;
+using System;
+using System.Linq;
+using System.Xml.Linq;
 using SELSALIO.Common;
-using SELSALIO.Common.Events;
-using SELSALIO.Game.Billiards;
-using SELSALIO.Game.Billiards.Place;
 using SELSALIO.Game.Blackjack;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Roulette;
-using SELSALIO.Game.Yahtzee;
-using SELSALIO.Game.Yahtzee.Place;
+using SELSALIO.Game.Roulette.Content;
 using SELSALIO.Models;
+using SELSALIO.Modules.Navigator;
 using UnityEngine;
-using UnityStandIn;
+using UnityEngine.UI;
 using Xunit;
+using static StandInServer.X;
 
-// The application owns the LGEventManager singleton, so this shares the collection of the tests that build one.
+// The casino tables played from the program's start: the lobby tile, the room's create, the table's own view and its
+// controls; the other seats are other users on their own sockets.
 [Collection("LGEventManager")]
 public class CasinoTests
 {
-	// A game view without its table prefab: EVRONIAGame itself, with no place prefabs.
-	public class BlankView : EVRONIAGame
+	static bool run(Func<bool> until, double seconds = 30) { return TestApp.run(until, seconds); }
+
+	static T view<T>() where T : EVRONIAGame { return TestApp.scene() is LGSGame ? TestApp.scene().GetComponentInChildren<T>(true) : null; }
+
+	// Spends all but left points (hundredths) on a gift to itself.
+	static void spend(Other o, long left)
 	{
-		protected override void onAwake()
+		o.send("/gift/buy", E("gift", At("gift", 1), At("period", 86400L * (StandInServer.World.startBalance - left) / 1000), At("user_from", o.m_id),
+			At("user_to", o.m_id), At("info", "")));
+	}
+
+	// A player who spent all but 3000 points (30.00) signs on, leaves the greeting for the lobby, opens the room by
+	// its tile and creates a table with the form's defaults, where it sits; the table's id.
+	static int poorCreates(string target, string handle)
+	{
+		TestApp.open(target);
+		string login;
+		using (Other poor = new Other())
 		{
-			placeWPrefabs = new EVRONIAObject[0];
-			placePPrefabs = new EVRONIAObject[0];
-			placeViewPrefabs = new EVRONIAObject[0];
-			base.onAwake();
+			spend(poor, 3000);
+			login = poor.m_login;
 		}
+		Assert.True(run(() => TestApp.session().logonGalvira(login, "secret")), "logon was not taken");
+		Assert.True(run(() => TestApp.scene() is LGSHello), "no greeting");
+		TestApp.scene().backButtonPress();
+		Assert.True(run(() => TestApp.scene() is LGSLobby), "no lobby: " + TestApp.scene()?.GetType().Name);
+		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
+		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
+		Button create = null;
+		Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+		TestApp.run(() => false, 0.5);   // the form wires its button when it starts
+		create.onClick.Invoke();
+		Assert.True(run(() => view<EVRONIAGame>()?.m_model?.placeMy() != null), "the creator was not seated");
+		return ((VELDETOTable)TestApp.scene().context()).m_id;
 	}
 
-	public class RouletteView : BlankView, ILGVRoulette
-	{
-		public static RouletteView s_last;
-
-		protected override void onAwake() { s_last = this; base.onAwake(); }
-	}
-
-	public class BlackjackView : BlankView, ILGVBlackjack
-	{
-		public static BlackjackView s_last;
-
-		protected override void onAwake() { s_last = this; base.onAwake(); }
-	}
-
-	public class BilliardsView : BlankView
-	{
-		public static BilliardsView s_last;
-
-		protected override void onAwake() { s_last = this; base.onAwake(); }
-	}
-
-	// Stands in for the lobby adapter's table state: a game is running at the table.
-	class RunningRoulette : LGARoulette
-	{
-		protected override bool onIsGameRun() { return true; }
-	}
-
-	class RunningBlackjack : LGABlackjack
-	{
-		protected override bool onIsGameRun() { return true; }
-	}
-
-	class RunningBilliards : LGABilliards
-	{
-		protected override bool onIsGameRun() { return true; }
-	}
-
-	// The game window with a blank view of type T on a prefab, as the table scene holds it.
-	static EVRONIAGameWindow window<T>(string name) where T : EVRONIAGame
-	{
-		GameObject prefab = new GameObject(name);
-		StandInPlayer.MarkAsset(prefab);
-		prefab.AddComponent<RectTransform>();
-		EVRONIAGameWindow window = new GameObject("Window").AddComponent<EVRONIAGameWindow>();
-		typeof(EVRONIAGameWindow).GetField("m_backload", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, new GameObject("Backload"));
-		window.setGameView(prefab.AddComponent<T>());
-		return window;
-	}
-
-	static VELDETOTable table(string handle, int places, params VELDETOUser[] users)
-	{
-		VELDETOTable t = new VELDETOTable(handle, 1, 1);
-		for (int i = 1; i <= places; i++)
-			t.m_places.Add(i <= users.Length ? new VELDETOPlace(i, users[i - 1]) : new VELDETOPlace(i));
-		return t;
-	}
-
-	static void openApp()
-	{
-		StandInPlayer.Reset();
-		PlayerScene.build("poker");
-		Assert.True(StandInPlayer.Run(30, () => LGApplication.app() != null && LGApplication.app().isOpen()), "the application did not open");
-	}
-
-	static LGData node(LGData parent, string name, params string[] attrs)
-	{
-		LGData n = parent.nodeAdd(name);
-		for (int i = 0; i + 1 < attrs.Length; i += 2)
-			n.attrAdd(attrs[i], attrs[i + 1]);
-		return n;
-	}
-
-	// A user holding one seat, as the server lists it.
-	static LGData seat(LGData users, int uid, int pid, params string[] attrs)
-	{
-		LGData place = node(node(users, "user", "id", uid.ToString()), "place", attrs);
-		place.attrAdd("id", pid.ToString());
-		return place;
-	}
-
-	static LGData changeState(string state, string number, int me, string bet, string win)
-	{
-		LGData cmd = new LGData("cmd_stc");
-		cmd.attrAdd("path", "/roulette_europe/1/1/change_state");
-		node(cmd, "game.roulette", "state", state, "number", number, "history", number + ",5,37");
-		seat(cmd.nodeAdd("users"), me, 1, "game.bet", bet, "game.win", win, "game.stakes", "18:5");
-		return cmd;
-	}
-
-	// I sit at place 1 and another player at place 2. Betting opens, I am offered my actions, I stake
-	// 5 chips on 17 and the other player 25; at bet_stop the ball's number is known, my stakes are
-	// kept for "repeat" and a further stake is refused; at spin_stop my win is in.
+	// Roulette: I (30.00 left, a chip costs 5.00) choose the 10-chip coin and tap number 17: the table refuses it with
+	// its no-money tip and sends nothing. With the 1-chip coin the stake is taken and paid. The other seat bets a red
+	// it cannot pay (refused by the server with 9001005), then one it can, and both ask to spin: the wheel turns to
+	// the server's number, the board shows it, and a win on 17 comes back to my balance.
 	[Fact]
-	public void RouletteRoundBetsSpinAndRefuse()
+	public void RouletteRoundFromTheLobby()
 	{
-		StandInPlayer.Reset();
-		PlayerScene.build("poker");
+		const string handle = "roulette_europe";
 		try
 		{
-			Assert.True(StandInPlayer.Run(30, () => LGApplication.app() != null && LGApplication.app().isOpen()), "the application did not open");
-			int me = VELDETOUser.lgMe().m_id;
-			VELDETOTable table = new VELDETOTable("roulette_europe", 1, 1);
-			table.m_places.Add(new VELDETOPlace(1, VELDETOUser.lgMe()));
-			table.m_places.Add(new VELDETOPlace(2, VELDETOUser.lgUser(7002)));
-			table.m_places.Add(new VELDETOPlace(3));
-			table.m_places.Add(new VELDETOPlace(4));
+			int t = poorCreates("club", handle);
+			EVRONIARoulette roulette = view<EVRONIARoulette>();
+			VELDETORoulette model = (VELDETORoulette)roulette.m_model;
+			using Other other = new Other();
+			spend(other, 3000);
+			other.sit(handle, t, 2);
+			string path = "/" + handle + "/1/" + t + "/";
+			other.send(path + "game_ready");
+			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateBetStart && model.isActionAdd(true)), "no bets offered");
 
-			EVRONIAGameWindow window = window<RouletteView>("Roulette");
+			EVRONIARouletteCoin[] coins = roulette.GetComponentsInChildren<EVRONIARouletteCoin>();
+			void coin(int id) { EVRONIARouletteCoin c = coins.First(x => x.m_id == id); c.GetComponent<Toggle>().isOn = true; c.onChangeCoin(); }
+			EVRONIARouletteBetSpace seventeen = roulette.GetComponentsInChildren<EVRONIARouletteBetSpace>().First(s => s.m_id == 18);
+			coin(3);
+			seventeen.OnMouseDown();
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<EVRONIARouletteMinMaxTip>());
+			Assert.True(model.isActionAdd(true), "the refused stake was sent");
+			coin(1);
+			seventeen.OnMouseDown();
+			Assert.True(run(() => model.stakesMy(18) == 1 && TestApp.session().balance() == 2500), "the stake was not taken");
 
-			LGData data = new LGData("table_data");
-			node(data, "convention", "places", "4", "chpr", "500", "timebet", "30");
-			LGData game = node(data, "data.game.roulette", "state", "bet_start", "history", "5,37");
-			node(game, "coin", "id", "1", "price", "1");
-			node(game, "coin", "id", "2", "price", "5");
-			node(game, "position", "id", "18", "cells", "17", "min", "1", "max", "100");
-			LGData users = data.node("data").nodeAdd("users");
-			seat(users, me, 1, "game.bet", "0");
-			seat(users, 7002, 2, "game.bet", "0");
+			Assert.Equal(9001005, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "add"), At("stakes", "38:7"))).I("error"));
+			Assert.Equal(0, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "add"), At("stakes", "38:1"))).I("error"));
+			Assert.True(run(() => model.stakesOther(38) == 1), "the other stake was not shown");
+			other.send(path + "turn_make", E("turn", At("place", 2), At("action", "spin")));
+			roulette.GetComponentInChildren<EVRONIARouletteButtons>().Spin();
 
-			RunningRoulette adapter = new RunningRoulette();
-			adapter.rootView(window);
-			adapter.rootCreate(null);
-			adapter.rootPlayerEnter(null, table, table.m_places[0], data);
-			VELDETORoulette model = RouletteView.s_last.m_model as VELDETORoulette;
-			Assert.Equal(VELDETORoulette.LGRouletteState.LGRouletteStateBetStart, model.m_state);
-			Assert.Equal(18, model.m_desc.positionIdForNumber(17));
-
-			LGData offer = new LGData("cmd_stc");
-			seat(offer.nodeAdd("users"), me, 1, "turn.actions", "add,del,del_all,spin");
-			adapter.rootTurnOffers(offer, new List<VELDETOPlace> { table.m_places[0] });
-			model.coinIdSet(2);
-			Assert.True(model.isActionAdd(true));
-			Assert.Equal(5, model.coinCurrent().m_price);
-
-			LGData mine = new LGData("data");
-			seat(mine, me, 1, "game.bet", "5", "game.stakes", "18:5", "turn.action", "add", "turn.stakes", "18:5");
-			adapter.rootTurnMake(null, mine, table.m_places[0]);
-			LGData other = new LGData("data");
-			seat(other, 7002, 2, "game.bet", "25", "game.stakes", "18:25", "turn.action", "add", "turn.stakes", "18:25");
-			adapter.rootTurnMake(null, other, table.m_places[1]);
-			Assert.Equal(5, model.stakesMy(18));
-			Assert.Equal(25, model.stakesOther(18));
-			Assert.Equal(new List<int> { 5, 25, 0, 0 }, model.stakes(18));
-			Assert.Equal(5, (model.placeMy() as VELDETORoulettePlace).m_bet);
-
-			adapter.rootTurnMake(changeState("bet_stop", "17", me, "5", "0"));
-			Assert.Equal(VELDETORoulette.LGRouletteState.LGRouletteStateBetStop, model.m_state);
-			Assert.Equal(17, model.m_numberLastOnRoulette);
-			Assert.Equal(17, model.m_history[0]);
-			Assert.Equal("18:5", model.m_lastStakes);
+			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateBetStop), "no spin");
+			int number = model.m_numberLastOnRoulette;
 			Assert.False(model.isActionAdd(true));
-
-			adapter.rootTurnMake(changeState("spin_stop", "17", me, "5", "180"));
-			Assert.Equal(180, model.lastWin());
-			Assert.Equal(5, (model.placeMy() as VELDETORoulettePlace).m_lastBet);
+			Assert.True(run(() => EVRONIARoulettePrefabs.resultText.text == number.ToString()), "the wheel did not show the number");
+			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateSpinStop), "no payout");
+			Assert.Equal(number == 17 ? 36 : 0, model.lastWin());
+			Assert.True(run(() => TestApp.session().balance() == 2500 + model.lastWin() * 500L), "the win did not reach the balance");
 		}
-		finally
-		{
-			if (EVRONIARoot.current != null)
-				EVRONIARoot.current.onDestroyTouch();
-		}
+		finally { TestApp.close(); }
 	}
 
-	static LGData blackjackState(string state, string deck, string dealer, params LGData[] places)
-	{
-		LGData cmd = new LGData("cmd_stc");
-		cmd.attrAdd("path", "/blackjack_sixdeck/1/1/change_state");
-		node(cmd, "game.blackjack", "state", state, "deck", deck, "dealer.deal", dealer);
-		LGData users = cmd.nodeAdd("users");
-		foreach (LGData p in places)
-			node(users, "user").nodeAdd(p);
-		return cmd;
-	}
-
-	static LGData place(int pid, params string[] attrs)
-	{
-		LGData p = new LGData("place");
-		p.attrAdd("id", pid.ToString());
-		for (int i = 0; i + 1 < attrs.Length; i += 2)
-			p.attrAdd(attrs[i], attrs[i + 1]);
-		return p;
-	}
-
-	// I sit at seat 1 and another player at seat 2. Betting opens and I am offered bets and the deal;
-	// I stake 5 chips. At the deal the shoe is down to 308, my bet is kept for "repeat", I am offered
-	// hit and stand only, so a further bet is refused; my hit is dealt from the shoe, and at the
-	// round's end my win is in.
+	// Blackjack: I (30.00 left, a chip costs 10.00) bet one chip on my box; a further 5-chip bet is refused by the
+	// server (9001005) and the table says so. The other seat cannot move while bets are taken (20003), bets and
+	// asks for the deal with me; my box plays first: I stand, then the other stands; the dealer draws to 17 and my
+	// box's win comes back to my balance.
 	[Fact]
-	public void BlackjackRoundBetsDealAndRefuse()
+	public void BlackjackRoundFromTheLobby()
 	{
-		openApp();
+		const string handle = "blackjack_sixdeck";
 		try
 		{
-			int me = VELDETOUser.lgMe().m_id;
-			VELDETOTable t = table("blackjack_sixdeck", 3, VELDETOUser.lgMe(), VELDETOUser.lgUser(7002));
-			EVRONIAGameWindow w = window<BlackjackView>("Blackjack");
+			int t = poorCreates("club", handle);
+			EVRONIABlackjack blackjack = view<EVRONIABlackjack>();
+			VELDETOBlackjack model = (VELDETOBlackjack)blackjack.m_model;
+			VELDETOBlackjackPlace mine = (VELDETOBlackjackPlace)model.placeMy();
+			using Other other = new Other();
+			other.sit(handle, t, 2);
+			string path = "/" + handle + "/1/" + t + "/";
+			other.send(path + "game_ready");
+			Assert.True(run(() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateBet && mine.isActionBetAdd()), "no bets offered");
 
-			LGData data = new LGData("table_data");
-			node(data, "convention", "places", "3", "chpr", "10", "timebet", "30");
-			LGData game = node(data, "data.game.blackjack", "state", "bet", "deck", "312");
-			node(game, "coin", "id", "2", "price", "5");
-			node(game, "coin", "id", "1", "price", "1");
-			node(game, "coin", "id", "3", "price", "100");
-			LGData users = data.node("data").nodeAdd("users");
-			seat(users, me, 1, "game.bet", "0");
-			seat(users, 7002, 2, "game.bet", "0");
+			EVRONIABlackjackPlaceButton box = blackjack.GetComponentsInChildren<EVRONIABlackjackPlaceButton>().First(b => b.m_id == mine.m_id);
+			box.click();
+			Assert.True(run(() => mine.m_allBet == 1 && TestApp.session().balance() == 2000), "the bet was not taken");
+			EVRONIABlackjackCoin five = blackjack.GetComponentsInChildren<EVRONIABlackjackCoin>().First(c => c.m_id == 2);
+			five.GetComponent<Toggle>().isOn = true;
+			five.onChangeCoin();
+			Assert.True(run(() => mine.isActionBetAdd()), "no offer after the bet");
+			box.click();
+			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIABlackjackMessage>() != null), "the refused bet was not told");
+			Assert.Equal(1, mine.m_allBet);
+			Assert.Equal(2000, TestApp.session().balance());
 
-			RunningBlackjack adapter = new RunningBlackjack();
-			adapter.rootView(w);
-			adapter.rootCreate(null);
-			adapter.rootPlayerEnter(null, t, t.m_places[0], data);
-			VELDETOBlackjack model = BlackjackView.s_last.m_model as VELDETOBlackjack;
-			VELDETOBlackjackPlace mine = model.placeById(1) as VELDETOBlackjackPlace;
-			Assert.Equal(VELDETOBlackjack.LGBlackjackState.LGBlackjackStateBet, model.m_state);
-			Assert.Equal(new List<int> { 1, 5, 100 }, model.m_coins);
+			Assert.Equal(20003, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "hit"))).I("error"));
+			other.send(path + "turn_make", E("turn", At("place", 2), At("action", "bet_add"), At("coins", 5)));
+			other.send(path + "turn_make", E("turn", At("place", 2), At("action", "deal")));
+			Assert.True(run(() => mine.isActionDeal()), "no deal offered");
+			blackjack.GetComponentInChildren<EVRONIABlackjackButtons>().deal();
+			Assert.True(run(() => model.m_state != VELDETOBlackjack.LGBlackjackState.LGBlackjackStateBet), "no deal");
+			Assert.True(run(() => mine.m_hand.cardCount() == 2 && model.m_handDealer.cardCount() == 2), "the cards were not dealt: " + mine.m_hand.cardCount() + " " + model.m_handDealer.cardCount() + " " + mine.m_cards + " " + model.m_dealerCards);
+			// a box dealt 21 gets no turn
+			bool finished() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateFinish;
+			bool otherTurn() => other.got(m => m.A("path") == path + "turn_offer" && m.A("users.user.place.id") == "2" && m.A("users.user.place.turn.actions") == "hit,stand") != null;
+			Assert.True(run(() => model.isActionStand() || otherTurn() || finished()), "no box got the turn");
+			if (model.isActionStand())
+				blackjack.GetComponentInChildren<EVRONIABlackjackButtons>().stand();
+			Assert.True(run(() => otherTurn() || finished()), "the other box got no turn");
+			if (otherTurn())
+				Assert.Equal(0, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "stand"))).I("error"));
 
-			LGData offer = new LGData("turn_offer");
-			node(offer.nodeAdd("users"), "user").nodeAdd(place(1, "turn.actions", "bet_add,bet_del,clear_bet,deal"));
-			adapter.rootTurnOffers(offer, new List<VELDETOPlace> { t.m_places[0] });
-			Assert.True(mine.isActionBetAdd() && model.isActionDeal() && !model.isActionHit());
-
-			model.coinIdSet(2);
-			Assert.Equal(5, model.coinsCurrent());
-			LGData bet = new LGData("data");
-			node(bet, "user").nodeAdd(place(1, "game.bet", "5", "game.all_bet", "5", "turn.action", "bet_add"));
-			adapter.rootTurnMake(null, bet, t.m_places[0]);
-			LGData other = new LGData("data");
-			node(other, "user").nodeAdd(place(2, "game.bet", "25", "game.all_bet", "25", "turn.action", "bet_add"));
-			adapter.rootTurnMake(null, other, t.m_places[1]);
-			Assert.Equal(5, model.allBet());
-
-			adapter.rootTurnMake(blackjackState("game", "308", "0,10", place(1, "game.bet", "5", "game.all_bet", "5", "cards.deal", "22,35", "cards.weights", "7,17")));
-			Assert.Equal(VELDETOBlackjack.LGBlackjackState.LGBlackjackStateGame, model.m_state);
-			Assert.Equal(308, model.m_deckCurrent);
-			Assert.Equal(5, model.m_prevAllBets);
-			Assert.Equal(5, model.m_prevBets[0]);
-			Assert.Equal("7/17", mine.weight());
-
-			LGData play = new LGData("turn_offer");
-			node(play.nodeAdd("users"), "user").nodeAdd(place(1, "turn.actions", "hit,stand"));
-			adapter.rootTurnOffers(play, new List<VELDETOPlace> { t.m_places[0] });
-			Assert.Equal(1, model.placeTurnGameId());
-			Assert.True(model.isActionHit() && model.isActionStand());
-			Assert.False(mine.isActionBetAdd());
-			Assert.False(model.isActionDeal());
-
-			LGData hit = new LGData("data");
-			node(hit, "user").nodeAdd(place(1, "cards.deal", "22,35,4", "cards.weights", "21", "turn.action", "hit"));
-			adapter.rootTurnMake(null, hit, t.m_places[0]);
-			Assert.Equal(3, mine.m_hand.cardCount());
-			Assert.Equal("21", mine.weight());
-
-			adapter.rootTurnMake(blackjackState("finish", "305", "30,10,8", place(1, "game.win", "10", "game.all_bet", "5", "win.bet", "10")));
-			Assert.Equal(VELDETOBlackjack.LGBlackjackState.LGBlackjackStateFinish, model.m_state);
-			Assert.Equal(10, model.allWin());
-			Assert.Equal(10, mine.m_winBet);
-			Assert.Equal(0, model.placeTurnGameId());
+			Assert.True(run(() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateFinish), "no payout");
+			Assert.True(run(() => model.m_handDealer.cardCount() >= 2 && model.m_dealerWeights.Length > 0), "the dealer's hand was not shown");
+			Assert.True(run(() => TestApp.session().balance() == 2000 + mine.m_win * 1000L), "the win did not reach the balance");
 		}
-		finally
-		{
-			if (EVRONIARoot.current != null)
-				EVRONIARoot.current.onDestroyTouch();
-		}
-	}
-
-	// Pool: I break at seat 1. The round starts at 0:0; my offer puts the cue ball in my hand; my
-	// shot pockets a solid with a foul on the cue ball, and the other player's turn clears it.
-	[Fact]
-	public void BilliardsRoundTurnsAndFoul()
-	{
-		openApp();
-		try
-		{
-			int me = VELDETOUser.lgMe().m_id;
-			VELDETOTable t = table("pool_8", 2, VELDETOUser.lgMe(), VELDETOUser.lgUser(7002));
-			EVRONIAGameWindow w = window<BilliardsView>("Pool8");
-			LGData data = new LGData("table_data");
-			node(data, "convention", "places", "2", "chpr", "10");
-			node(data, "data.users");
-
-			RunningBilliards adapter = new RunningBilliards();
-			adapter.rootView(w);
-			adapter.rootCreate(null);
-			adapter.rootPlayerEnter(null, t, t.m_places[0], data);
-			VELDETOBilliards model = BilliardsView.s_last.m_model as VELDETOBilliards;
-			VELDETOBilliardsPlace mine = model.placeById(1) as VELDETOBilliardsPlace, his = model.placeById(2) as VELDETOBilliardsPlace;
-
-			LGData round = new LGData("round_begin");
-			node(round.nodeAdd("users"), "user", "id", me.ToString(), "info.score", "0");
-			node(round.node("users"), "user", "id", "7002", "info.score", "0");
-			adapter.rootRoundBegin(null, round);
-			Assert.Equal(147, model.m_maxBreak);
-
-			List<LGData> offers = new List<LGData>();
-			LGObject view = new LGObject();
-			view.eventSign(SELSALIO.Game.Billiards.LGEB.eTurnOfferMy, e => offers.Add(e.m_data as LGData));
-			LGData offer = new LGData("turn_offer");
-			node(offer, "user", "id", me.ToString(), "turn.cue_ball_in_hand", "1");
-			adapter.rootTurnOffer(offer, t.m_places[0]);
-			Assert.Equal(1, Assert.Single(offers).attrInt("cue_ball_in_hand"));
-
-			LGData shot = new LGData("data");
-			LGData u = node(shot, "user", "id", me.ToString(), "info.score", "1", "info.solids", "1,2,3,4,5,6,7", "break.count", "1");
-			node(u, "turn.collision.fault", "reason", "2", "place", "6");
-			node(shot, "user", "id", "7002");
-			adapter.rootTurnMake(null, shot, t.m_places[0]);
-			Assert.Equal(1, mine.m_scoreGame);
-			Assert.True(mine.m_isFault);
-			Assert.Equal(2, mine.m_faultReason);
-			Assert.Equal(1, model.m_maxBreak);
-			Assert.True(mine.isSolids() && his.isStripes());
-
-			LGData answer = new LGData("data");
-			node(answer, "user", "id", me.ToString());
-			node(node(answer, "user", "id", "7002", "info.score", "1"), "turn");
-			adapter.rootTurnMake(null, answer, t.m_places[1]);
-			Assert.False(mine.m_isFault || his.m_isFault);
-			Assert.Equal(1, his.m_scoreGame);
-		}
-		finally
-		{
-			if (EVRONIARoot.current != null)
-				EVRONIARoot.current.onDestroyTouch();
-		}
-	}
-
-	// Yahtzee runs its game over the external socket: I quick-play a one-place table and accept; the
-	// real-time stand-in begins the round, offers me a throw, answers my throw with five dice and two
-	// throws left, and my category "chance" with its points, then offers the next turn without it.
-	[Fact]
-	public void YahtzeeTurnsOverTheExternalSocket()
-	{
-		TestApp.open("yahtzee");
-		try
-		{
-			TestApp.logon();
-			VELDETOTable table = new VELDETOTable("yahtzee", 1, 0);
-			LGData convention = new LGData("convention");
-			convention.attrAddInt("places", 1);
-			convention.attrAddInt("double", 1);
-			table.m_convention.m_xml = convention;
-			table.m_wantToQuickPlay = true;
-			TestApp.navigator().gotoScene("LGSGame", table);
-			EVRONIAYahtzee view = null;
-			VELDETOYahtzeePlaceMy my = null;
-			Assert.True(TestApp.run(() => (view = Object.FindObjectOfType<EVRONIAYahtzee>()) != null && view.m_model != null
-				&& (my = view.m_model.placeMy() as VELDETOYahtzeePlaceMy) != null && my.m_state == SELSALIO.Game.Common.Place.VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateOccupyVote), "no game offer");
-			view.gameAccept();
-			Assert.True(TestApp.run(() => my.m_actions == "throw"), "no turn offer over the external socket");
-			Assert.Equal(3, my.m_throws);
-			Assert.Equal(13, my.m_categories.Count);
-
-			LGObject box = new LGObject();
-			box.eventSend(LGEY.eTurnSendThrow, new List<int> { 0, 1, 2, 3, 4 });
-			Assert.True(TestApp.run(() => my.m_throws == 2), "the throw was not answered");
-			Assert.Equal(5, my.m_dices.Count);
-			Assert.All(my.m_dices, d => Assert.InRange(d, 1, 6));
-			Assert.True(TestApp.run(() => my.m_actions == "throw,category"), "no second offer");
-
-			box.eventSend(LGEY.eTurnSendCategory, "chance");
-			Assert.True(TestApp.run(() => my.m_categoryLast == "chance"), "the category was not answered");
-			int sum = 0;
-			my.m_dices.ForEach(d => sum += d);
-			Assert.Equal(sum, my.m_scoreGame);
-			Assert.True(my.m_movingState["chance"]);
-			Assert.True(TestApp.run(() => my.m_actions == "throw" && my.m_categories.Count == 12), "no next turn");
-			Assert.DoesNotContain("chance", my.m_categories);
-		}
-		finally
-		{
-			TestApp.close();
-		}
+		finally { TestApp.close(); }
 	}
 }

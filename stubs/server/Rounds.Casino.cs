@@ -223,9 +223,9 @@ namespace StandInServer
         {
             bool shown = g.m_state == "finish";
             return E("blackjack", At("state", g.m_state.Length > 0 ? g.m_state : "bet"), At("deck", g.m_shoe.Count), At("deck_length", 312),
-                At("dealer.deal", string.Join(",", g.m_dealer.Select((c, i) => i == 0 && !shown ? 0 : c))),
-                At("dealer.weights", g.m_dealer.Count == 0 ? "" : weights(shown ? g.m_dealer : g.m_dealer.Skip(1).ToList())),
-                shown && blackjack(g.m_dealer) ? At("dealer.blackjack", 1) : null,
+                E("dealer", At("deal", string.Join(",", g.m_dealer.Select((c, i) => i == 0 && !shown ? 0 : c))),
+                    At("weights", g.m_dealer.Count == 0 ? "" : weights(shown ? g.m_dealer : g.m_dealer.Skip(1).ToList())),
+                    shown && blackjack(g.m_dealer) ? At("blackjack", 1) : null),
                 s_bjCoins.Select((price, i) => E("coin", At("id", i + 1), At("price", price))));
         }
 
