@@ -13,6 +13,24 @@ public static partial class PlayerScene
 
     static partial void casinoGames()
     {
+        // Poker: a table of six seats, mine at the bottom.
+        s_places["EVRONIAPoker"] = new[] { 6 };
+        s_seatAligns["EVRONIAPoker"] = new[] { "MY", "DL", "UL", "UP", "UR", "DR" };
+        // The view keeps only its controls when a role leaves it, so the card art lives in the table layout it
+        // instantiates on each enter: the cards' storage, the deck, the trash and the board; each seat has its hands.
+        s_layout["EVRONIAPoker_table"] = new[] { "Cards:SELSALIO.Game.Common.Card.EVRONIACardSpriteStorage", "Deck=100x140", "Deck/card=100x140",
+            "Trash=100x140", "Trash/card=100x140", "Field=500x140", "Field/card=100x140" };
+        // a seat's hands in their holder, its dealer button (moved to the table's when it comes) and its winnings' label in theirs
+        s_layout["EVRONIAPokerPlaceMy"] = s_layout["EVRONIAPokerPlaceOther"] = new[] { "Cards/Hand=200x140", "Cards/Hand/card=100x140", "Cards/HandOpen=200x140",
+            "Cards/HandOpen/card=100x140", "Button:EVRONIAObject", "Plus" };
+        s_nested["EVRONIAPokerPlaceOther"] = new[] { ("m_plusBalance", "Plus") };
+        // the raise slider is hidden until a raise is offered: it starts (and listens) when it first shows
+        s_art["EVRONIAPoker"] = view => ((Component)view.GetType().GetField("m_roll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(view)).gameObject.SetActive(false);
+        // a chip's five colours
+        s_values["EVRONIAPokerChip.m_colors"] = Array.ConvertAll(new int[5], i => Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero));
+        s_fieldPrefabs["EVRONIAPokerPlaceMy.placeTimerWaitPrefab"] = s_fieldPrefabs["EVRONIAPokerPlaceOther.placeTimerWaitPrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer";
+
         // Roulette: four seats round one table; the table holds the wheel, the board's bet spaces (one per spot the
         // server lists: spot n + 1 is number n), the chips to choose, the panels and the camera that films the wheel.
         s_seats["EVRONIARoulette"] = (typeof(SELSALIO.Game.Roulette.Place.EVRONIARoulettePlace), typeof(SELSALIO.Game.Roulette.Place.EVRONIARoulettePlace));

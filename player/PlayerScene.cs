@@ -134,6 +134,8 @@ public static partial class PlayerScene
         ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
     static readonly string[] s_aligns = { "MY", "UR", "UL", "DR" };
+    // What a prefab holds once its fields are filled (a control hidden until its view shows it): class, finisher.
+    static readonly Dictionary<string, Action<Component>> s_art = new Dictionary<string, Action<Component>>();
     // The modules of the default pack: a builder each, given the Modules object.
     static readonly List<Func<GameObject, LGModule>> s_modules = new List<Func<GameObject, LGModule>>();
     // What a view's table layout holds beyond named children (widgets with their own values): view class, builder.
@@ -463,6 +465,7 @@ public static partial class PlayerScene
                 foreach ((string child, string parent) nest in nests)
                     c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
         }
+        s_art.GetValueOrDefault(c.GetType().Name)?.Invoke(c);
     }
 
     // A view's named children (a board's cells) and a game's seats: a seat view prefab named for each

@@ -249,6 +249,7 @@ namespace StandInServer
         void tableLeave(Table t, int uid)
         {
             var others = t.everyone.Where(x => x != uid).ToList();
+            casinoLeave(t, uid);
             foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList())
             {
                 t.m_seats.Remove(place);
@@ -334,6 +335,7 @@ namespace StandInServer
                     tablePush(t, "table_update", others, E("waiter_del", E("user", At("id", uid))), E("watcher_add", E("user", At("id", uid))));
                     return E("ok", tableXml(t));
                 case "player_to_watcher":
+                    casinoLeave(t, uid);
                     foreach (int p in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList()) t.m_seats.Remove(p);
                     t.m_watchers.Add(uid);
                     t.m_ready.Clear();

@@ -31,6 +31,13 @@ namespace StandInServer
             public List<int> m_shoe = new List<int>(), m_dealer = new List<int>();
             public Dictionary<int, List<int>> m_hands = new Dictionary<int, List<int>>();
             public int m_turn;
+            // Poker: each seat's chips at the table, its bet in this betting round and in the hand, the seats still in
+            // the hand, folded or all in, the dealer's button, the board and who acted since the last raise.
+            public Dictionary<int, long> m_stack = new Dictionary<int, long>(), m_bet = new Dictionary<int, long>(), m_allBet = new Dictionary<int, long>();
+            public List<int> m_inHand = new List<int>(), m_board = new List<int>();
+            public HashSet<int> m_folded = new HashSet<int>(), m_allIn = new HashSet<int>(), m_acted = new HashSet<int>();
+            public int m_button, m_pokerRound;
+            public long m_bank;
         }
 
         readonly Dictionary<Table, Casino> m_casinos = new Dictionary<Table, Casino>();
@@ -55,6 +62,20 @@ namespace StandInServer
         {
             m_rounds["roulette"] = roulette;
             m_rounds["blackjack"] = blackjack;
+            m_rounds["pokers"] = poker;
+        }
+
+        // A player leaving a poker table takes its chips back to its balance.
+        void casinoLeave(Table t, int uid)
+        {
+            if (!t.m_handle.StartsWith("pokers") || !m_casinos.TryGetValue(t, out Casino g)) return;
+            foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList())
+            {
+                if (g.m_stack.GetValueOrDefault(place) > 0) balanceChange(user(uid), g.m_stack[place]);
+                g.m_stack.Remove(place);
+                g.m_folded.Add(place);
+                if (g.m_state == "shop" && g.m_turn == place) afterReply(() => pokerNext(t, g));
+            }
         }
 
         Casino casinoOf(Table t)
@@ -71,7 +92,7 @@ namespace StandInServer
         // The casino game node of the table's context (game.<name>), and a seat's game node.
         XElement casinoGame(Table t)
         {
-            if (t.m_handle.StartsWith("pokers")) return E("pokers", At("state", "nogame"));
+            if (t.m_handle.StartsWith("pokers")) return pokerGame(t, casinoOf(t));
             if (t.m_handle.StartsWith("blackjack")) return blackjackGame(casinoOf(t));
             return t.m_handle.StartsWith("roulette") ? rouletteGame(casinoOf(t)) : null;
         }
@@ -80,6 +101,7 @@ namespace StandInServer
         {
             if (!m_casinos.TryGetValue(t, out Casino g)) return E("game", At("stat", "nogame"));
             if (t.m_handle.StartsWith("blackjack")) return blackjackSeat(g, place);
+            if (t.m_handle.StartsWith("pokers")) return pokerSeat(g, place, 0);
             return rouletteSeat(g, place);
         }
 
@@ -408,6 +430,274 @@ namespace StandInServer
         {
             if (g.m_state != "game" || !t.m_seats.TryGetValue(g.m_turn, out int uid)) return;
             tablePush(t, "turn_offer", t.everyone, E("users", E("user", At("id", uid), E("place", At("id", g.m_turn), timer(t), E("turn", At("actions", "hit,stand"))))));
+        }
+
+        // ---- Poker (Texas hold'em, no limit): a seat buys chips in from its balance (add_coins); a hand begins when two
+        // seats have chips: the button moves, the blinds (a chip and two) are posted, two cards each; four betting rounds
+        // (preflop, flop, turn, river) of fold, check, call, bet, raise and all in, the pot to the best hand at the showdown
+        // or to the last seat standing; the next hand a few seconds later. A seat's cards are shown to its player only.
+
+        long blind(Table t) { return Math.Max(1, t.convInt("chpr")); }
+
+        XElement pokerGame(Table t, Casino g, bool reveal = false)
+        {
+            string state = g.m_state.Length > 0 ? g.m_state : "nogame";
+            return E("pokers", At("state", state), At("round", g.m_pokerRound), At("bank", g.m_bank), At("pot", g.m_bank + g.m_bet.Values.Sum()),
+                g.m_board.Count > 0 ? At("table_cards", string.Join(",", g.m_board)) : null);
+        }
+
+        // A seat's game and cards as viewer sees them: its own cards, the others' face down until the showdown.
+        object[] pokerSeat(Casino g, int place, int viewer, params object[] more)
+        {
+            var hand = g.m_hands.GetValueOrDefault(place) ?? new List<int>();
+            bool shown = place == viewer || (g.m_state == "finish" && !g.m_folded.Contains(place) && g.m_inHand.Count(p => !g.m_folded.Contains(p)) > 1);
+            XElement cards = E("cards", At("deal", hand.Count == 0 ? "" : shown ? string.Join(",", hand) : "0,0"));
+            if (shown && g.m_state == "finish" && hand.Count > 0)
+            {
+                (long score, List<int> best) = bestHand(hand.Concat(g.m_board).ToList());
+                int category = (int)((score >> 40) & 0xF);
+                cards.Add(At("combs", category > 0 ? category : (int)((score >> 16) & 0xF) + 7),   // a high card: three high (10) .. ace high (21) At("b5", string.Join(",", best)), At("bc", string.Join(",", best)),
+                    At("priority", g.m_win.GetValueOrDefault(place) > 0 ? 1 : 0));
+            }
+            return new object[] { pokerSeatGame(g, place), cards, more };
+        }
+
+        XElement pokerSeatGame(Casino g, int place)
+        {
+            bool inHand = g.m_state != "nogame" && g.m_state != "" && g.m_inHand.Contains(place);
+            string stat = !inHand ? "nogame" : g.m_folded.Contains(place) ? "fold" : g.m_allIn.Contains(place) ? "allin" : "game";
+            return E("game", At("stat", stat), At("balance", g.m_stack.GetValueOrDefault(place)), At("bet", g.m_bet.GetValueOrDefault(place)),
+                At("allbet", g.m_allBet.GetValueOrDefault(place)), At("win", g.m_win.GetValueOrDefault(place)),
+                g.m_button == place && inHand ? At("current", 1) : null, g.m_turn == place && g.m_state == "shop" ? At("turn", 1) : null);
+        }
+
+        // Each user gets the table with its own cards.
+        void pokerPush(Table t, Casino g, string what, Func<int, object[]> content)
+        {
+            foreach (int uid in t.everyone.ToList())
+            {
+                int viewer = t.m_seats.FirstOrDefault(s => s.Value == uid).Key;
+                push(user(uid), t.path + "/" + what, content(viewer));
+            }
+        }
+
+        void pokerState(Table t, Casino g)
+        {
+            pokerPush(t, g, "change_state", viewer => new object[] { E("game", pokerGame(t, g)),
+                E("users", t.m_seats.Select(s => E("user", At("id", s.Value), E("place", At("id", s.Key), timer(t), pokerSeat(g, s.Key, viewer))))) });
+        }
+
+        XElement poker(Conn c, Table t, string what, XElement cmd)
+        {
+            Casino g = casinoOf(t);
+            User u = me(c);
+            int mine = t.m_seats.FirstOrDefault(s => s.Value == u.m_id).Key;
+            if (what == "game_ready")
+            {
+                t.m_state = "round_run";   // the table runs its game from its first seat on: a new seat plays in it
+                if (mine > 0 && g.m_stack.GetValueOrDefault(mine) < 2 * blind(t))
+                    push(u, t.path + "/turn_offer", pokerOffer(t, g, mine, "add_coins"));
+                return E("ok");
+            }
+            if (what != "turn_make") return null;
+            XElement turn = cmd.Element("data")?.Element("turn") ?? cmd.Element("turn");
+            int place = turn?.I("place") ?? 0;
+            if (turn == null || place != mine || mine == 0) throw new Fail(20003);
+            string action = turn.A("action");
+            long coins = turn.L("coins");
+            if (action == "add_coins")
+            {
+                // the buy-in: the chips asked for, else the table's (the convention's bet), from the balance
+                long buy = coins > 0 ? coins : Math.Max(2 * blind(t), t.convInt("bet"));
+                if (g.m_inHand.Contains(place) && g.m_state == "shop") throw new Fail(20003);
+                if (buy > u.m_balance) throw new Fail(noMoney);
+                balanceChange(u, -buy);
+                g.m_stack[place] = g.m_stack.GetValueOrDefault(place) + buy;
+                pokerPush(t, g, "turn_make", viewer => new object[] { E("user", At("id", u.m_id), E("place", At("id", place), timer(t), pokerSeat(g, place, viewer, E("turn", At("action", action), At("coins", buy))))) });
+                if (g.m_state == "" || g.m_state == "nogame")
+                    afterReply(() => { if (g.m_state != "shop") pokerHand(t, g); });
+                return E("ok");
+            }
+            if (g.m_state != "shop" || g.m_turn != place) throw new Fail(20003);
+            long toCall = g.m_bet.Values.DefaultIfEmpty(0).Max() - g.m_bet.GetValueOrDefault(place), stack = g.m_stack[place];
+            long put = 0;
+            switch (action)
+            {
+                case "fold": g.m_folded.Add(place); break;
+                case "check": if (toCall > 0) throw new Fail(20003); break;
+                case "call": put = Math.Min(toCall, stack); break;
+                case "all_in": put = stack; break;
+                case "bet":
+                case "raise":
+                    if (action == "bet" ? toCall > 0 : toCall == 0) throw new Fail(20003);   // a bet when nothing is to call, else a raise
+                    if (coins > stack) throw new Fail(noMoney);   // more than the seat's chips
+                    if (coins < toCall + 2 * blind(t) && coins < stack) throw new Fail(20003);
+                    put = coins;
+                    break;
+                default: throw new Fail(20003);
+            }
+            if (put > 0)
+            {
+                g.m_stack[place] -= put;
+                g.m_bet[place] = g.m_bet.GetValueOrDefault(place) + put;
+                g.m_allBet[place] = g.m_allBet.GetValueOrDefault(place) + put;
+                if (g.m_stack[place] == 0) g.m_allIn.Add(place);
+                if (put > toCall) g.m_acted.Clear();   // a raise: the others act again
+            }
+            g.m_acted.Add(place);
+            pokerPush(t, g, "turn_make", viewer => new object[] { E("user", At("id", u.m_id), E("place", At("id", place), timer(t), pokerSeat(g, place, viewer, E("turn", At("action", action), At("coins", put))))) });
+            afterReply(() => pokerNext(t, g));
+            return E("ok");
+        }
+
+        XElement pokerOffer(Table t, Casino g, int place, string actions, params XAttribute[] amounts)
+        {
+            return E("users", E("user", At("id", t.m_seats[place]), E("place", At("id", place), timer(t), pokerSeatGame(g, place), E("turn", At("actions", actions), amounts))));
+        }
+
+        // A new hand, when two seats have chips for the big blind.
+        void pokerHand(Table t, Casino g)
+        {
+            var seats = t.m_seats.Keys.Where(p => g.m_stack.GetValueOrDefault(p) >= 2 * blind(t)).ToList();
+            if (seats.Count < 2) return;
+            g.m_round++;
+            g.m_state = "shop";
+            g.m_pokerRound = 1;
+            g.m_bank = 0;
+            g.m_inHand = seats;
+            g.m_folded.Clear();
+            g.m_allIn.Clear();
+            g.m_acted.Clear();
+            g.m_bet.Clear();
+            g.m_allBet.Clear();
+            g.m_win.Clear();
+            g.m_hands.Clear();
+            g.m_board.Clear();
+            t.m_state = "round_run";
+            int[] deck = Enumerable.Range(1, 52).ToArray();
+            RandomNumberGenerator.Shuffle<int>(deck);
+            g.m_shoe = deck.ToList();
+            g.m_button = seats.FirstOrDefault(p => p > g.m_button, seats[0]);
+            foreach (int p in seats) g.m_hands[p] = new List<int> { draw(g), draw(g) };
+            // heads up the button posts the small blind; else the two seats after it
+            int small = seats.Count == 2 ? g.m_button : after(seats, g.m_button), big = after(seats, small);
+            foreach ((int p, long amount) in new[] { (small, blind(t)), (big, 2 * blind(t)) })
+            {
+                g.m_bet[p] = g.m_allBet[p] = amount;
+                g.m_stack[p] -= amount;
+            }
+            g.m_turn = after(seats, big);
+            pokerState(t, g);
+            pokerOfferTurn(t, g);
+        }
+
+        static int after(List<int> seats, int place) { return seats.FirstOrDefault(p => p > place, seats[0]); }
+
+        void pokerOfferTurn(Table t, Casino g)
+        {
+            long top = g.m_bet.Values.DefaultIfEmpty(0).Max(), toCall = top - g.m_bet.GetValueOrDefault(g.m_turn), stack = g.m_stack[g.m_turn];
+            string actions = "fold," + (toCall > 0 ? "call" : "check") + (stack > toCall ? (toCall > 0 ? ",raise" : ",bet") : "") + ",all_in";
+            tablePush(t, "turn_offer", t.everyone, pokerOffer(t, g, g.m_turn, actions, At("call", Math.Min(toCall, stack)), At("max_raise", stack),
+                At("min_bet", 2 * blind(t)), At("max_bet", stack)));
+        }
+
+        // After a move: the next seat to act, or the next betting round, or the showdown.
+        void pokerNext(Table t, Casino g)
+        {
+            var live = g.m_inHand.Where(p => !g.m_folded.Contains(p) && t.m_seats.ContainsKey(p)).ToList();
+            var acting = live.Where(p => !g.m_allIn.Contains(p)).ToList();
+            long top = g.m_bet.Values.DefaultIfEmpty(0).Max();
+            if (live.Count > 1)
+            {
+                int next = acting.FirstOrDefault(p => p > g.m_turn && (!g.m_acted.Contains(p) || g.m_bet.GetValueOrDefault(p) < top), 0);
+                if (next == 0) next = acting.FirstOrDefault(p => !g.m_acted.Contains(p) || g.m_bet.GetValueOrDefault(p) < top, 0);
+                if (next > 0 && !(acting.Count == 1 && g.m_bet.GetValueOrDefault(next) >= top))
+                {
+                    g.m_turn = next;
+                    pokerOfferTurn(t, g);
+                    return;
+                }
+            }
+            // the betting round is over: its bets go to the bank
+            g.m_bank += g.m_bet.Values.Sum();
+            g.m_bet.Clear();
+            g.m_acted.Clear();
+            if (live.Count > 1 && g.m_pokerRound < 4)
+            {
+                g.m_pokerRound++;
+                g.m_board.AddRange(Enumerable.Range(0, g.m_pokerRound == 2 ? 3 : 1).Select(i => draw(g)));
+                if (acting.Count > 1)
+                {
+                    g.m_turn = after(acting, g.m_button);
+                    pokerState(t, g);
+                    pokerOfferTurn(t, g);
+                }
+                else
+                {
+                    pokerState(t, g);
+                    pokerNext(t, g);
+                }
+                return;
+            }
+            pokerShowdown(t, g, live);
+        }
+
+        // The bank to the best hand (split on a tie; the odd chip to the first), or to the last seat standing.
+        void pokerShowdown(Table t, Casino g, List<int> live)
+        {
+            while (g.m_board.Count < 5 && live.Count > 1) g.m_board.Add(draw(g));
+            var scores = live.ToDictionary(p => p, p => live.Count > 1 ? bestHand(g.m_hands[p].Concat(g.m_board).ToList()).score : 0);
+            long best = scores.Values.DefaultIfEmpty(0).Max();
+            var winners = live.Where(p => live.Count == 1 || scores[p] == best).ToList();
+            for (int i = 0; i < winners.Count; i++)
+            {
+                long share = g.m_bank / winners.Count + (i == 0 ? g.m_bank % winners.Count : 0);
+                g.m_win[winners[i]] = (int)share;
+                g.m_stack[winners[i]] += share;
+            }
+            g.m_state = "finish";
+            g.m_turn = 0;
+            pokerState(t, g);
+            later(t, g, 10, () =>
+            {
+                g.m_state = "nogame";
+                pokerHand(t, g);
+            });
+        }
+
+        // The best five of seven cards: a score (category 9 pair .. 1 royal flush, 0 high card, in bits 40 and up,
+        // then the ranks that break ties) and the five cards.
+        static (long score, List<int> best) bestHand(List<int> cards)
+        {
+            (long score, List<int> best) top = (-1, null);
+            for (int a = 0; a < cards.Count; a++)
+                for (int b = a + 1; b < cards.Count; b++)
+                {
+                    var five = cards.Where((c, i) => cards.Count <= 5 || (i != a && i != b)).Take(5).ToList();
+                    if (cards.Count > 5 && five.Count < 5) continue;
+                    long s = fiveScore(five);
+                    if (s > top.score) top = (s, five);
+                    if (cards.Count <= 5) return top;
+                }
+            return top;
+        }
+
+        static long fiveScore(List<int> five)
+        {
+            int rank(int c) => (c - 1) % 13 + 2;
+            var ranks = five.Select(rank).OrderByDescending(r => r).ToList();
+            bool flush = five.Select(c => (c - 1) / 13).Distinct().Count() == 1;
+            var distinct = ranks.Distinct().ToList();
+            int high = distinct.Count == 5 && ranks[0] - ranks[4] == 4 ? ranks[0] : distinct.SequenceEqual(new[] { 14, 5, 4, 3, 2 }) ? 5 : 0;
+            var groups = ranks.GroupBy(r => r).OrderByDescending(x => x.Count()).ThenByDescending(x => x.Key).ToList();
+            // the client's order: 1 royal flush .. 9 one pair; a high card has none (0)
+            int category = high > 0 && flush ? (high == 14 ? 1 : 2) : groups[0].Count() == 4 ? 3 : groups[0].Count() == 3 && groups[1].Count() == 2 ? 4
+                : flush ? 5 : high > 0 ? 6 : groups[0].Count() == 3 ? 7 : groups[0].Count() == 2 && groups[1].Count() == 2 ? 8 : groups[0].Count() == 2 ? 9 : 0;
+            long strength = category == 0 ? 0 : 10 - category;   // higher is better
+            long tie = 0;
+            foreach (int r in high > 0 ? new[] { high } : groups.Select(x => x.Key)) tie = tie * 16 + r;
+            for (int i = high > 0 ? 1 : groups.Count; i < 5; i++) tie *= 16;
+            return (strength << 44) | ((long)category << 40) | tie;
         }
     }
 }

@@ -681,10 +681,11 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy, ILGVPok
         }
     }
 	public void togglesShowWithDelay(float delay = 0.5f, bool toggleOff = false) {
-		// Invoke calls togglesShow with no arguments, so the default is used and toggleOff is
-		// always false on this path.
-		Invoke("togglesShow", delay);
+		m_togglesOff = toggleOff;
+		Invoke("togglesShowDelayed", delay);
 	}
+	private bool m_togglesOff;
+	private void togglesShowDelayed() { togglesShow(m_togglesOff); }
 	public void togglesShow(bool toggleOff = false) {
 		if (m_pokerPlace == null) { return; }
 		// Pre-select toggles are shown only to a seat still in the hand and waiting for its turn.
