@@ -4,6 +4,9 @@ using System.Xml.Linq;
 using SELSALIO.Common;
 using SELSALIO.Game.Blackjack;
 using SELSALIO.Game.Common;
+using SELSALIO.Game.Poker;
+using SELSALIO.Game.Poker.Modal;
+using SELSALIO.Game.Poker.Place;
 using SELSALIO.Game.Roulette;
 using SELSALIO.Game.Roulette.Content;
 using SELSALIO.Models;
@@ -29,20 +32,23 @@ public class CasinoTests
 			At("user_to", o.m_id), At("info", "")));
 	}
 
-	// A player who spent all but 3000 points (30.00) signs on, leaves the greeting for the lobby, opens the room by
-	// its tile and creates a table with the form's defaults, where it sits; the table's id.
-	static int poorCreates(string target, string handle)
+	// A player who spent all but left points (30.00 at most tables) signs on, leaves the greeting for the lobby, opens
+	// the room by its tile and creates a table with the form's defaults, where it sits; the table's id.
+	static int poorCreates(string target, string handle, long left = 3000)
 	{
 		TestApp.open(target);
 		string login;
 		using (Other poor = new Other())
 		{
-			spend(poor, 3000);
+			spend(poor, left);
 			login = poor.m_login;
 		}
 		Assert.True(run(() => TestApp.session().logonGalvira(login, "secret")), "logon was not taken");
-		Assert.True(run(() => TestApp.scene() is LGSHello), "no greeting");
-		TestApp.scene().backButtonPress();
+		if (left < 10000)
+		{
+			Assert.True(run(() => TestApp.scene() is LGSHello), "no greeting");   // a first launch with little money is greeted
+			TestApp.scene().backButtonPress();
+		}
 		Assert.True(run(() => TestApp.scene() is LGSLobby), "no lobby: " + TestApp.scene()?.GetType().Name);
 		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
 		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
@@ -155,6 +161,75 @@ public class CasinoTests
 			Assert.True(run(() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateFinish), "no payout");
 			Assert.True(run(() => model.m_handDealer.cardCount() >= 2 && model.m_dealerWeights.Length > 0), "the dealer's hand was not shown");
 			Assert.True(run(() => TestApp.session().balance() == 2000 + mine.m_win * 1000L), "the win did not reach the balance");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Poker, heads up: I (120.00 left) buy in for the table's 100.00 (blinds 2.00 and 4.00) from the rebuy dialog; the other seat buys in and may not
+	// call before its turn (20003). I post the small blind and call, the other checks and cannot raise more chips than
+	// it has (9001005); every later street is checked by both; at the showdown the pot goes to the best hand, and when
+	// I leave the table my chips come back to my balance.
+	[Fact]
+	public void PokerHandFromTheLobby()
+	{
+		const string handle = "pokers_texas";
+		try
+		{
+			int t = poorCreates("poker", handle, 12000);
+			EVRONIAPoker poker = view<EVRONIAPoker>();
+			VELDETOPoker model = (VELDETOPoker)poker.m_model;
+			VELDETOPokerPlaceMy mine = (VELDETOPokerPlaceMy)model.placeMy();
+			EVRONIAPokerRebuy rebuy = null;
+			Assert.True(run(() => (rebuy = UnityEngine.Object.FindObjectOfType<EVRONIAPokerRebuy>()) != null), "no buy-in offered");
+			rebuy.onRebuy();
+			Assert.True(run(() => mine.gameBalance() == 10000 && TestApp.session().balance() == 2000), "the buy-in did not move the chips");
+
+			using Other other = new Other();
+			other.sit(handle, t, 2);
+			string path = "/" + handle + "/1/" + t + "/";
+			other.send(path + "game_ready");
+			XElement turn(string action, long coins = 0) => other.send(path + "turn_make", E("turn", At("place", 2), At("action", action), coins > 0 ? At("coins", coins) : null));
+			int seen = 0;
+			bool otherTurn() => other.got(m => false) == null && other.m_got.Count(m => m.A("path") == path + "turn_offer" && m.A("users.user.place.id") == "2" && m.A("users.user.place.turn.actions").StartsWith("fold")) > seen;
+			Assert.Equal(0, turn("add_coins").I("error"));
+			Assert.True(run(() => model.m_state == VELDETOPoker.LGPokerState.LGPokerStateShop), "no hand");
+			Assert.Equal(20003, turn("call").I("error"));
+
+			// mine the button and the small blind, acting first before the flop; the other first after it
+			void press(string button)
+			{
+				Button b = null;
+				Assert.True(run(() => (b = poker.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name == button)) != null), "no " + button + " offered");
+				b.onClick.Invoke();
+			}
+			void otherMoves(string action)
+			{
+				Assert.True(run(() => otherTurn()), "the other seat got no turn");
+				seen++;
+				Assert.Equal(0, turn(action).I("error"));
+			}
+			press("m_button3");   // call
+			Assert.True(run(() => otherTurn()), "the other seat got no turn");
+			Assert.Equal(9001005, turn("bet", 1000000).I("error"));
+			seen++;
+			Assert.Equal(0, turn("check").I("error"));
+			for (int street = 2; street <= 4; street++)
+			{
+				Assert.True(run(() => model.m_round == street), "no street " + street);
+				otherMoves("check");
+				press("m_button2");   // check
+			}
+			Assert.True(run(() => model.m_state == VELDETOPoker.LGPokerState.LGPokerStateFinish), "no showdown");
+			Assert.Equal(5, model.m_tableCards.Split(',').Length);
+			Assert.Equal(800, model.m_bank);
+			long chips = mine.gameBalance();
+			Assert.Equal(9600 + mine.win(), chips);
+			Assert.Contains(chips, new long[] { 9600, 10000, 10400 });
+			TestApp.scene().backButtonPress();
+			SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit leave = null;
+			Assert.True(run(() => (leave = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit>()) != null), "no leave question");
+			leave.onButtonOkTouch();
+			Assert.True(run(() => TestApp.session().balance() == 2000 + chips), "the chips did not come back to the balance");
 		}
 		finally { TestApp.close(); }
 	}
