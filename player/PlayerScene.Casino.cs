@@ -41,6 +41,10 @@ public static partial class PlayerScene
         s_parts["EVRONIARouletteTimer.m_timer"] = typeof(Image);   // the time bar
         s_modules.Add(modules => module(modules, "LGRouletteCommonModule", typeof(SELSALIO.Game.Roulette.LGRouletteCommonModule)));
 
+        s_seats["EVRONIAYahtzee"] = (typeof(SELSALIO.Game.Yahtzee.Place.EVRONIAYahtzeePlaceMy), typeof(SELSALIO.Game.Yahtzee.Place.EVRONIAYahtzeePlace));
+        s_places["EVRONIAYahtzee"] = new[] { 1, 2, 3 };
+        s_tableArt["EVRONIAYahtzee"] = yahtzeeTable;
+
         // Blackjack: three boxes, each with its seat button, bet and insurance stacks, hand places and info; the
         // dealer's hand and info, the shoe ("Deck") and the chips to choose.
         s_seats["EVRONIABlackjack"] = (typeof(SELSALIO.Game.Blackjack.Place.EVRONIABlackjackPlace), typeof(SELSALIO.Game.Blackjack.Place.EVRONIABlackjackPlace));
@@ -55,6 +59,47 @@ public static partial class PlayerScene
     }
 
     const string s_blackjack = "SELSALIO.Game.Blackjack.";
+
+    // Yahtzee: a table of one to three seats: my box of five dice with its throw buttons (one per seat), a box for each
+    // other seat ("Box1", "Box2" in turn order after mine), and the score table of the thirteen categories with a
+    // column per seat.
+    static void yahtzeeTable(GameObject table)
+    {
+        var my = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxMy)child(table, "BoxMy", typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxMy));
+        fill(my, 0);
+        set(my, "m_dices", Array.ConvertAll(new int[5], i => dice((Toggle)child(my.gameObject, "Dice" + (my.transform.childCount + 1), typeof(Toggle)))));
+        set(my, "m_animators", Array.ConvertAll(new int[5], i => (Animator)child(my.gameObject, "Anim" + my.transform.childCount, typeof(Animator))));
+        set(my, "m_buttonThrows", Array.ConvertAll(new int[3], i => (Button)child(my.gameObject, "Throw" + my.transform.childCount, typeof(Button))));
+        for (int b = 1; b <= 2; b++)
+        {
+            var other = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxOther)child(table, "Box" + b, typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxOther));
+            fill(other, 0);
+            set(other, "m_dices", Array.ConvertAll(new int[5], i => (Image)child(other.gameObject, "Dice" + other.transform.childCount, typeof(Image))));
+            set(other, "m_locks", Array.ConvertAll(new int[5], i => (GameObject)child(other.gameObject, "Lock" + other.transform.childCount, null)));
+            set(other, "m_animators", Array.ConvertAll(new int[5], i => (Animator)child(other.gameObject, "Anim" + other.transform.childCount, typeof(Animator))));
+        }
+        var scores = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeScoreTable)child(table, "ScoreTable", typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeScoreTable));
+        fill(scores, 0);
+        set(scores, "m_textScoreTotal", Array.ConvertAll(new int[3], i => (Text)child(scores.gameObject, "Total" + scores.transform.childCount, typeof(Text))));
+        set(scores, "m_combinations", Array.ConvertAll(SELSALIO.Game.Yahtzee.VELDETOYahtzee.COMBINATIONS, category =>
+        {
+            var row = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeCombination)child(scores.gameObject, category, typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeCombination));
+            fill(row, 0);
+            row.m_textScore = Array.ConvertAll(new int[3], i => (Text)child(row.gameObject, "Score" + row.transform.childCount, typeof(Text)));
+            row.m_buttons = Array.ConvertAll(new int[3], i => (Button)child(row.gameObject, "Take" + row.transform.childCount, typeof(Button)));
+            row.m_textButtons = Array.ConvertAll(row.m_buttons, b => (Text)child(b.gameObject, "Text", typeof(Text)));
+            row.m_buttonEffects = Array.ConvertAll(row.m_buttons, b => b.gameObject.AddComponent<Image>());
+            row.m_backEffects = Array.ConvertAll(new int[3], i => (Image)child(row.gameObject, "Back" + row.transform.childCount, typeof(Image)));
+            return row;
+        }));
+    }
+
+    // A die of my box: a toggle with its face.
+    static Toggle dice(Toggle toggle)
+    {
+        toggle.image = toggle.gameObject.AddComponent<Image>();
+        return toggle;
+    }
 
     static void blackjackTable(GameObject table)
     {

@@ -20,7 +20,8 @@ namespace StandInServer
     // (start, game_join, turn_make, context, pong, table_leave, game_end, player_to_watcher), msg_stc
     // answers and cmd_stc pushes (game_begin, round_begin, turn_offer, turn_make, round_end). It follows
     // the lobby's table: once the lobby runs the game it announces round_begin there with the log id the
-    // seats join with. Yahtzee's scoring is the one rule it keeps, to answer a throw or a category.
+    // seats join with. Yahtzee's scoring is the one rule it keeps, to answer a throw or a category; after the last
+    // category it ends the lobby's game (game_end) with the stakes moved to the best total.
     public partial class World
     {
         public class ExConn
@@ -242,13 +243,37 @@ namespace StandInServer
                     else throw new Fail(20003);
                     exPush(t, g, "turn_make", E("places", exPlace(t, seat, made)));
                     if (g.m_seats.Values.All(s => s.m_score.Count == s_categories.Length))
+                    {
                         exPush(t, g, "round_end", E("places", g.m_seats.Values.Select(s => exPlace(t, s, E("result", At("score", s.m_total))))), E("game", At("log_id", g.m_log)));
+                        exGameEnd(t, g);
+                    }
                     else
                         exOffer(t, g);
                     return E("ok");
                 }
             }
             throw new Fail(1);
+        }
+
+        // The lobby ends the game: the best total wins the others' stakes (the convention's bet each; equal bests share
+        // them, all equal is a draw), the cash moves and every user at the table gets game_end with the results.
+        void exGameEnd(Table t, ExGame g)
+        {
+            long stake = t.convInt("bet");
+            int best = g.m_seats.Values.Max(s => s.m_total);
+            var winners = g.m_seats.Values.Where(s => s.m_total == best).Select(s => s.m_user).Distinct().ToList();
+            var losers = g.m_seats.Values.Select(s => s.m_user).Distinct().Except(winners).ToList();
+            var cash = new Dictionary<int, long>();
+            foreach (int uid in losers) cash[uid] = -stake;
+            foreach (int uid in winners) cash[uid] = losers.Count * stake / winners.Count;
+            foreach (var c in cash.Where(c => c.Value != 0)) balanceChange(user(c.Key), c.Value);
+            t.m_state = "user_wait";
+            t.m_ready.Clear();
+            t.m_accepted.Clear();
+            tablePush(t, "game_end", t.everyone, E("users", cash.Select(c => E("user", At("id", c.Key), E("result", At("cash", c.Value),
+                At("result", losers.Count == 0 ? (winners.Count > 1 ? "draw" : "finish") : winners.Contains(c.Key) ? "win" : "lose"),
+                At("rate_before", user(c.Key)?.m_rating ?? 0), At("rate_after", user(c.Key)?.m_rating ?? 0))))));
+            roomUpdate(t, "table_upd");
         }
 
         // The seat on turn is offered a throw, then (after one) a category, while throws are left.
