@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
 using SELSALIO.Game.Blackjack;
@@ -9,6 +14,8 @@ using SELSALIO.Game.Poker.Modal;
 using SELSALIO.Game.Poker.Place;
 using SELSALIO.Game.Roulette;
 using SELSALIO.Game.Roulette.Content;
+using SELSALIO.Game.Yahtzee;
+using SELSALIO.Game.Yahtzee.Place;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
 using UnityEngine;
@@ -230,6 +237,114 @@ public class CasinoTests
 			Assert.True(run(() => (leave = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit>()) != null), "no leave question");
 			leave.onButtonOkTouch();
 			Assert.True(run(() => TestApp.session().balance() == 2000 + chips), "the chips did not come back to the balance");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The other user's seat on the real-time server of the external games, on its own socket: it starts with its
+	// session, joins the round the lobby announced and plays its turns.
+	sealed class NodeSeat : IDisposable
+	{
+		readonly ClientWebSocket m_ws = new ClientWebSocket();
+		readonly List<byte> m_in = new List<byte>();
+		public readonly List<XElement> m_got = new List<XElement>();
+		readonly byte[] m_chunk = new byte[65536];
+		System.Threading.Tasks.Task<WebSocketReceiveResult> m_read;
+		int m_seq;
+
+		public NodeSeat(Other other, string handle, string path)
+		{
+			m_ws.ConnectAsync(new Uri("ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
+				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/node/" + handle)), CancellationToken.None).Wait();
+			send(path + "start", E("data", At("user_id", other.m_id), At("session_key", other.m_key)));
+		}
+
+		public XElement send(string path, params XElement[] data)
+		{
+			int id = ++m_seq;
+			m_ws.SendAsync(Pack(new[] { E("cmd_cts", At("id", id), At("path", path), data) }, id, null, null, null), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
+			XElement m = null;
+			SpinWait.SpinUntil(() => (m = got(x => x.Name.LocalName == "msg_stc" && x.I("id") == id)) != null, 20000);
+			return m;
+		}
+
+		public XElement got(Func<XElement, bool> which)
+		{
+			for (XElement m; (m = m_got.FirstOrDefault(which)) == null; m_read = null)
+			{
+				m_read ??= m_ws.ReceiveAsync(m_chunk, CancellationToken.None);
+				if (!m_read.IsCompleted)
+					return null;
+				m_in.AddRange(m_chunk.Take(m_read.Result.Count));
+				m_got.AddRange(Unpack(m_in).SelectMany(p => p.Elements()));
+			}
+			return m_got.First(which);
+		}
+
+		public void Dispose() { m_ws.Abort(); }
+	}
+
+	// Yahtzee for two: I open a table from the lobby tile, the other user sits and both accept the game; the lobby
+	// announces the round, the other joins it on the real-time server. Turn by turn I throw (my box's button) and take
+	// the first free category (its row's button), the other does the same on its socket, and may not throw in my turn
+	// (20003). After the thirteenth category the lobby ends the game: the better total takes the other's stake.
+	[Fact]
+	public void YahtzeeGameFromTheLobby()
+	{
+		const string handle = "yahtzee";
+		try
+		{
+			TestApp.open(handle);
+			TestApp.logon();
+			long start = TestApp.session().balance();
+			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
+			((LGSRoomQuick)TestApp.scene()).onCreateTouch();
+			Button create = null;
+			Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+			TestApp.run(() => false, 0.5);
+			create.onClick.Invoke();
+			Assert.True(run(() => view<EVRONIAYahtzee>()?.m_model?.placeMy() != null), "the creator was not seated");
+			int t = ((VELDETOTable)TestApp.scene().context()).m_id;
+			EVRONIAYahtzee yahtzee = view<EVRONIAYahtzee>();
+			VELDETOYahtzeePlaceMy mine = (VELDETOYahtzeePlaceMy)yahtzee.m_model.placeMy();
+			long stake = yahtzee.m_model.m_convention.m_bet;
+
+			using Other other = new Other();
+			string path = "/" + handle + "/1/" + t + "/";
+			other.sit(handle, t, 2);
+			other.send(path + "game_ready");
+			SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
+			Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
+			vote.onButtonOk();
+			other.send(path + "game_accept");
+			XElement round = other.push(path + "round_begin");
+			Assert.NotNull(round);
+			using NodeSeat seat = new NodeSeat(other, handle, path);
+			Assert.Equal(0, seat.send(path + "game_join", E("game", At("log_id", round.A("game.external.log_id")), At("place_id", 2))).I("error"));
+
+			EVRONIAYahtzeeBoxMy box = yahtzee.GetComponentInChildren<EVRONIAYahtzeeBoxMy>();
+			EVRONIAYahtzeeCombination[] rows = yahtzee.GetComponentsInChildren<EVRONIAYahtzeeCombination>();
+			VELDETOYahtzeePlace his = (VELDETOYahtzeePlace)yahtzee.m_model.placeById(2);
+			int offers = 0;
+			bool hisTurn() => seat.got(m => false) == null && seat.m_got.Count(m => m.A("path") == path + "turn_offer" && m.A("places.place.id") == "2" && m.A("places.place.turn.actions") == "throw") > offers;
+			for (int turn = 1; turn <= 13; turn++)
+			{
+				Assert.True(run(() => mine.m_actions == "throw"), "no throw offered in turn " + turn);
+				if (turn == 1)
+					Assert.Equal(20003, seat.send(path + "turn_make", E("turn", At("action", "throw"), At("dices", "0,1,2,3,4"))).I("error"));
+				box.sendTurnThrow();
+				Assert.True(run(() => mine.m_actions == "throw,category"), "the throw was not answered");
+				rows.First(r => !mine.m_movingState[r.m_category]).onClick();
+				Assert.True(run(() => hisTurn()), "the other got no turn");
+				offers++;
+				Assert.Equal(0, seat.send(path + "turn_make", E("turn", At("action", "throw"), At("dices", "0,1,2,3,4"))).I("error"));
+				Assert.Equal(0, seat.send(path + "turn_make", E("turn", At("action", "category"), At("category", VELDETOYahtzee.COMBINATIONS[turn - 1]))).I("error"));
+			}
+			Assert.True(run(() => TestApp.session().balance() != start || mine.m_scoreGame == his.m_scoreGame), "the game did not end with the stakes moved");
+			Assert.Equal(start + Math.Sign(mine.m_scoreGame - his.m_scoreGame) * stake, TestApp.session().balance());
+			Text[] totals = TestApp.get<Text[]>(yahtzee.GetComponentInChildren<EVRONIAYahtzeeScoreTable>(), "m_textScoreTotal");
+			Assert.Equal(new[] { mine.m_scoreGame.ToString(), his.m_scoreGame.ToString() }, new[] { totals[0].text, totals[1].text });
 		}
 		finally { TestApp.close(); }
 	}

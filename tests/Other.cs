@@ -23,6 +23,7 @@ public sealed class Other : IDisposable
 	public readonly int m_id;
 	public readonly string m_nick = "Other" + Guid.NewGuid().ToString("N").Substring(0, 8);
 	public string m_login => m_nick + "@example.org";
+	public string m_key => m_session.A("session.key");   // its session's key, as a real-time server's start asks it
 
 	public Other()
 	{
