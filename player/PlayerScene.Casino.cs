@@ -1,11 +1,12 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Modules.Prefab;
 
 /// <summary>
-/// The casino games' art (Poker, Roulette, Blackjack) and that of Yahtzee and Billiards: their seat views, table
-/// layouts with the widgets their views find, and the common modules of Roulette and Blackjack.
+/// The casino games' art (Poker, Roulette, Blackjack) and Yahtzee's: their seat views, table layouts with the widgets
+/// their views find, and the common modules of Roulette and Blackjack.
 /// </summary>
 public static partial class PlayerScene
 {
@@ -41,6 +42,7 @@ public static partial class PlayerScene
         s_parts["EVRONIARouletteTimer.m_timer"] = typeof(Image);   // the time bar
         s_modules.Add(modules => module(modules, "LGRouletteCommonModule", typeof(SELSALIO.Game.Roulette.LGRouletteCommonModule)));
 
+        // Yahtzee: tables of one to three seats (see yahtzeeTable).
         s_seats["EVRONIAYahtzee"] = (typeof(SELSALIO.Game.Yahtzee.Place.EVRONIAYahtzeePlaceMy), typeof(SELSALIO.Game.Yahtzee.Place.EVRONIAYahtzeePlace));
         s_places["EVRONIAYahtzee"] = new[] { 1, 2, 3 };
         s_tableArt["EVRONIAYahtzee"] = yahtzeeTable;
@@ -67,38 +69,43 @@ public static partial class PlayerScene
     {
         var my = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxMy)child(table, "BoxMy", typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxMy));
         fill(my, 0);
-        set(my, "m_dices", Array.ConvertAll(new int[5], i => dice((Toggle)child(my.gameObject, "Dice" + (my.transform.childCount + 1), typeof(Toggle)))));
-        set(my, "m_animators", Array.ConvertAll(new int[5], i => (Animator)child(my.gameObject, "Anim" + my.transform.childCount, typeof(Animator))));
-        set(my, "m_buttonThrows", Array.ConvertAll(new int[3], i => (Button)child(my.gameObject, "Throw" + my.transform.childCount, typeof(Button))));
+        set(my, "m_dices", children(my.gameObject, "Dice", 5, typeof(Toggle), c => ((Toggle)c).image = c.gameObject.AddComponent<Image>()).Cast<Toggle>().ToArray());
+        set(my, "m_animators", children(my.gameObject, "Anim", 5, typeof(Animator)).Cast<Animator>().ToArray());
+        set(my, "m_buttonThrows", children(my.gameObject, "Throw", 3, typeof(Button)).Cast<Button>().ToArray());   // one per seat
         for (int b = 1; b <= 2; b++)
         {
             var other = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxOther)child(table, "Box" + b, typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeBoxOther));
             fill(other, 0);
-            set(other, "m_dices", Array.ConvertAll(new int[5], i => (Image)child(other.gameObject, "Dice" + other.transform.childCount, typeof(Image))));
-            set(other, "m_locks", Array.ConvertAll(new int[5], i => (GameObject)child(other.gameObject, "Lock" + other.transform.childCount, null)));
-            set(other, "m_animators", Array.ConvertAll(new int[5], i => (Animator)child(other.gameObject, "Anim" + other.transform.childCount, typeof(Animator))));
+            set(other, "m_dices", children(other.gameObject, "Dice", 5, typeof(Image)).Cast<Image>().ToArray());
+            set(other, "m_locks", children(other.gameObject, "Lock", 5, typeof(Transform)).Select(c => c.gameObject).ToArray());
+            set(other, "m_animators", children(other.gameObject, "Anim", 5, typeof(Animator)).Cast<Animator>().ToArray());
         }
         var scores = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeScoreTable)child(table, "ScoreTable", typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeScoreTable));
         fill(scores, 0);
-        set(scores, "m_textScoreTotal", Array.ConvertAll(new int[3], i => (Text)child(scores.gameObject, "Total" + scores.transform.childCount, typeof(Text))));
+        set(scores, "m_textScoreTotal", children(scores.gameObject, "Total", 3, typeof(Text)).Cast<Text>().ToArray());   // a column per seat
         set(scores, "m_combinations", Array.ConvertAll(SELSALIO.Game.Yahtzee.VELDETOYahtzee.COMBINATIONS, category =>
         {
             var row = (SELSALIO.Game.Yahtzee.EVRONIAYahtzeeCombination)child(scores.gameObject, category, typeof(SELSALIO.Game.Yahtzee.EVRONIAYahtzeeCombination));
             fill(row, 0);
-            row.m_textScore = Array.ConvertAll(new int[3], i => (Text)child(row.gameObject, "Score" + row.transform.childCount, typeof(Text)));
-            row.m_buttons = Array.ConvertAll(new int[3], i => (Button)child(row.gameObject, "Take" + row.transform.childCount, typeof(Button)));
+            row.m_textScore = children(row.gameObject, "Score", 3, typeof(Text)).Cast<Text>().ToArray();
+            row.m_buttons = children(row.gameObject, "Take", 3, typeof(Button)).Cast<Button>().ToArray();
             row.m_textButtons = Array.ConvertAll(row.m_buttons, b => (Text)child(b.gameObject, "Text", typeof(Text)));
             row.m_buttonEffects = Array.ConvertAll(row.m_buttons, b => b.gameObject.AddComponent<Image>());
-            row.m_backEffects = Array.ConvertAll(new int[3], i => (Image)child(row.gameObject, "Back" + row.transform.childCount, typeof(Image)));
+            row.m_backEffects = children(row.gameObject, "Back", 3, typeof(Image)).Cast<Image>().ToArray();
             return row;
         }));
     }
 
-    // A die of my box: a toggle with its face.
-    static Toggle dice(Toggle toggle)
+    // count children named name1.. holding that component, each finished by then.
+    static Component[] children(GameObject parent, string name, int count, Type type, Action<Component> then = null)
     {
-        toggle.image = toggle.gameObject.AddComponent<Image>();
-        return toggle;
+        var list = new Component[count];
+        for (int i = 0; i < count; i++)
+        {
+            list[i] = (Component)child(parent, name + (i + 1), type);
+            then?.Invoke(list[i]);
+        }
+        return list;
     }
 
     static void blackjackTable(GameObject table)

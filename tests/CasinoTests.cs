@@ -71,7 +71,8 @@ public class CasinoTests
 	// Roulette: I (30.00 left, a chip costs 5.00) choose the 10-chip coin and tap number 17: the table refuses it with
 	// its no-money tip and sends nothing. With the 1-chip coin the stake is taken and paid. The other seat bets a red
 	// it cannot pay (refused by the server with 9001005), then one it can, and both ask to spin: the wheel turns to
-	// the server's number, the board shows it, and a win on 17 comes back to my balance.
+	// the server's number, a tap once the ball rolls stakes nothing, the board shows the number, and a win on 17 comes
+	// back to my balance.
 	[Fact]
 	public void RouletteRoundFromTheLobby()
 	{
@@ -108,9 +109,11 @@ public class CasinoTests
 			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateBetStop), "no spin");
 			int number = model.m_numberLastOnRoulette;
 			Assert.False(model.isActionAdd(true));
+			seventeen.OnMouseDown();   // no stake once the ball rolls
 			Assert.True(run(() => EVRONIARoulettePrefabs.resultText.text == number.ToString()), "the wheel did not show the number");
 			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateSpinStop), "no payout");
 			Assert.Equal(number == 17 ? 36 : 0, model.lastWin());
+			Assert.Equal(1, model.stakesMy(18));
 			Assert.True(run(() => TestApp.session().balance() == 2500 + model.lastWin() * 500L), "the win did not reach the balance");
 		}
 		finally { TestApp.close(); }

@@ -1,7 +1,8 @@
 // Part of the game server stand-in (see Program.cs): not the real server. The plainest rounds of the casino tables
-// (LGAdapterCasino: Roulette, Blackjack, Poker), pushed as change_state, turn_offer and turn_make, and the relay of the
-// billiards shots (LGAdapterStandard), whose physics the client computes. A stake is paid from the balance when it is
-// made; a stake or a raise above the balance is refused with error 9001005, as the client's adapters read it.
+// (LGAdapterCasino: Roulette, Blackjack, Poker), pushed as change_state, turn_offer and turn_make once a seat is ready:
+// real shuffles and random numbers, the rules' checks (a move out of turn is refused with 20003) and real balance moves.
+// A stake is paid from the balance when it is made; a stake or a raise above the balance (or the seat's chips) is refused
+// with error 9001005, as the client's adapters read it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,8 +15,8 @@ namespace StandInServer
 {
     public partial class World
     {
-        public const int noMoney = 9001005;
-        public static double s_spinSeconds = 12;   // from bet_stop to spin_stop: the wheel's turn
+        const int noMoney = 9001005;
+        const double spinSeconds = 12;   // from bet_stop to spin_stop: the wheel's turn
 
         // A casino table's round: its state, the seats' stakes (in chips) and what each seat was offered.
         public class Casino
@@ -50,13 +51,12 @@ namespace StandInServer
             .Concat(new[]
             {
                 s_red, Enumerable.Range(1, 36).Except(s_red).ToArray(),
-                Enumerable.Range(1, 18).Where(n => n % 2 == 0).Concat(Enumerable.Range(19, 18).Where(n => n % 2 == 0)).ToArray(),
+                Enumerable.Range(1, 36).Where(n => n % 2 == 0).ToArray(),
                 Enumerable.Range(1, 36).Where(n => n % 2 == 1).ToArray(), Enumerable.Range(1, 18).ToArray(), Enumerable.Range(19, 18).ToArray(),
                 Enumerable.Range(1, 12).ToArray(), Enumerable.Range(13, 12).ToArray(), Enumerable.Range(25, 12).ToArray(),
                 Enumerable.Range(0, 12).Select(i => 3 * i + 1).ToArray(), Enumerable.Range(0, 12).Select(i => 3 * i + 2).ToArray(),
                 Enumerable.Range(0, 12).Select(i => 3 * i + 3).ToArray(),
             }).ToList();
-        public static int spotCount => s_spots.Count;
 
         partial void casinoRounds()
         {
@@ -223,7 +223,7 @@ namespace StandInServer
             g.m_history.RemoveAt(g.m_history.Count - 1);
             tablePush(t, "change_state", t.everyone, E("game", rouletteGame(g)), casinoUsers(t, p => new object[] { rouletteSeat(g, p) }));
             g.m_round++;   // the betting time's end is past
-            later(t, g, s_spinSeconds, () =>
+            later(t, g, spinSeconds, () =>
             {
                 g.m_state = "spin_stop";
                 foreach (var seat in g.m_stakes)
