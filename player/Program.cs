@@ -19,9 +19,10 @@ using SELSALIO.Modules.Navigator;
 /// Input, one line at a time on standard input: `type <name> <text>` fills the InputField of the
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
-/// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
-/// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
-/// texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
+/// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
+/// taps the n-th active object of that name or model id (a card, a bone, a cell; a 3D object such as a bet space gets
+/// Unity's mouse messages); `show <class>` lists the active objects of that class with their ids and texts (a card
+/// also where it lies, and "active" when it takes a tap); `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -89,8 +90,11 @@ public static class Program
         foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
             if (!owners.Contains(c))
                 owners.Add(c);
+        // "object.handler" takes the handler of the object of that name only (a blackjack box's click)
+        string only = name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null;
+        name = name.Substring(name.LastIndexOf('.') + 1);
         foreach (Component c in owners)
-            if (c.GetType().GetMethod(name, Type.EmptyTypes) is MethodInfo m && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
+            if ((only == null || c.name == only) && c.GetType().GetMethod(name, Type.EmptyTypes) is MethodInfo m && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly)
                 found.Add((c, m));
         if (nth >= found.Count)
             return false;
@@ -123,6 +127,8 @@ public static class Program
             foreach (Component c in handlers) (c as IPointerClickHandler)?.OnPointerClick(pointer);
             return true;
         }
+        if (mouse(at))
+            return true;
         var touched = at.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>();
         if (touched == null)
             return false;
@@ -130,6 +136,21 @@ public static class Program
         touched.touchesBegan(touch);
         touched.touchesEnded(touch);
         return true;
+    }
+
+    // A click on an object of the 3D scene (a roulette bet space): Unity sends its scripts OnMouseDown, then
+    // OnMouseUpAsButton and OnMouseUp. False when none of its scripts takes them.
+    static bool mouse(GameObject at)
+    {
+        bool taken = false;
+        foreach (string message in new[] { "OnMouseDown", "OnMouseUpAsButton", "OnMouseUp" })
+            foreach (MonoBehaviour c in at.GetComponents<MonoBehaviour>())
+                if (c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) is MethodInfo m)
+                {
+                    m.Invoke(c, null);
+                    taken = true;
+                }
+        return taken;
     }
 
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),

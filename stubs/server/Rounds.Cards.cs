@@ -113,7 +113,7 @@ namespace StandInServer
                 foreach (int uid in m_t.everyone.ToList())
                 {
                     object[] c = content(Array.IndexOf(m_users, uid));
-                    m_world.m_later.Add(() => World.push(m_world.user(uid), m_t.path + "/" + what, c));
+                    m_world.afterReply(() => World.push(m_world.user(uid), m_t.path + "/" + what, c));
                 }
             }
 
@@ -160,12 +160,12 @@ namespace StandInServer
                 {
                     User u = world.user(m_users[i]);
                     long delta = cash[i];
-                    world.m_later.Add(() => world.balanceChange(u, delta));
+                    world.afterReply(() => world.balanceChange(u, delta));
                 }
                 t.m_state = "user_wait";
                 t.m_ready.Clear();
                 t.m_accepted.Clear();
-                world.m_later.Add(() => world.roomUpdate(t, "table_upd"));
+                world.afterReply(() => world.roomUpdate(t, "table_upd"));
             }
         }
 

@@ -72,8 +72,10 @@ namespace StandInServer
             if (!name.StartsWith("cmd_"))
                 return null;
             XElement ok;
+            List<Action> after = new List<Action>();
             lock (m_lock)
             {
+                m_afterReply = after;
                 try
                 {
                     Func<Conn, XElement, XElement> h;
@@ -84,34 +86,33 @@ namespace StandInServer
                 }
                 catch (Exception e)
                 {
+                    after.Clear();
                     int code = e is Fail f ? f.m_code : 1;
                     log(path + " -> error " + code + (e is Fail ? "" : " " + e));
                     XElement err = E(name == "cmd_cts" ? "msg_stc" : name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path),
-                        At("error", code), E("error", At("code", code)));
+                        At("error", code), E("error", At("code", code), At("id", code)));   // a game's turn error is read from error.id
                     conn?.send(err);
-                    flushLater();
                     return conn == null ? E("error", At("code", code)) : err;
                 }
+                finally { m_afterReply = null; }
             }
             log(path + " ok");
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
                 : E(name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path), ok);
             conn?.send(msg);
-            flushLater();
+            if (after.Count > 0)
+                lock (m_lock) after.ForEach(a => a());
             return conn == null ? ok : msg;
         }
 
-        // Pushes that follow a command's reply, as the server answers a move before it deals or offers the next
-        // (a client drops its turn offer when the reply to its own move comes after it).
-        readonly List<Action> m_later = new List<Action>();
+        // What a command sends once its reply has gone (a new turn offer: the client closes its offer when the turn's reply
+        // comes); null outside a command, where afterReply sends at once.
+        List<Action> m_afterReply;
 
-        void flushLater()
+        void afterReply(Action send)
         {
-            lock (m_lock)
-            {
-                foreach (Action push in m_later) push();
-                m_later.Clear();
-            }
+            if (m_afterReply != null) m_afterReply.Add(send);
+            else send();
         }
 
         // A server push; id 0 never matches a request the client waits for.
