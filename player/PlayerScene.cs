@@ -79,13 +79,6 @@ public static partial class PlayerScene
         ["EVRONIACardSpriteStorage.HandActivePrefab"] = s_card + "HandActive", ["EVRONIACardSpriteStorage.HandActiveClickPrefab"] = s_card + "HandActiveClick",
         ["EVRONIACardSpriteStorage.HandColumnActivePrefab"] = s_card + "HandColumnActive", ["EVRONIACardSpriteStorage.TrashPrefab"] = s_card + "Trash",
         ["EVRONIACardSpriteStorage.TrickPrefab"] = s_card + "Trick",
-        ["EVRONIAShashki.boardPrefab"] = s_shashki + "Board", ["EVRONIAShashki.panelPrefab"] = s_shashki + "Panel",
-        ["EVRONIAShashkiBoard.shashkiCellPrefab"] = s_shashki + "Cell", ["EVRONIAShashkiCell.shashkaPrefab"] = s_shashki + "Shashka",
-        ["EVRONIAShahmati.boardPrefab"] = s_shahmati + "Board", ["EVRONIAShahmati.panelPrefab"] = s_shahmati + "Panel",
-        ["EVRONIAShahmatiBoard.shahmatiCellPrefab"] = s_shahmati + "Cell", ["EVRONIAShahmatiCell.shashkaPrefab"] = s_shahmati + "Shahmata",
-        ["EVRONIANardi.boardPrefab"] = s_nardi + "Board", ["EVRONIANardi.panelPrefab"] = s_nardi + "Panel",
-        ["EVRONIANardi.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice", ["EVRONIANardiBoard.nardiCellPrefab"] = s_nardi + "Cell",
-        ["EVRONIANardiCell.shashkaPrefab"] = s_nardi + "Shashka",
         ["EVRONIAGamePlace.placeBasePrefab"] = s_place + "Base", ["EVRONIAGamePlace.placeTimerGamePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeTimerTurnPrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer", ["EVRONIAGamePlace.placeTimerSinglePrefab"] = "SELSALIO.Game.EVRONIAGamePlaceTimer",
         ["EVRONIAGamePlace.placeShinePrefab"] = s_place + "Shine", ["EVRONIAGamePlace.placeScorePrefab"] = "EVRONIAGamePlaceScore",
@@ -94,12 +87,9 @@ public static partial class PlayerScene
         ["EVRONIAPokerChipStorage.PokerChipPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChip", ["EVRONIAPokerChipStorage.PokerChipStackPrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack",
         ["EVRONIAPokerChipStorage.PokerChipStackPlacePrefab"] = "SELSALIO.Game.Poker.EVRONIAPokerChipStack", ["EVRONIAGame.gameChatModalPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameChatModal",
         ["EVRONIAGame.modalGameRoundResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameRoundResult", ["EVRONIAGame.modalGameResultPrefab"] = "SELSALIO.Game.Common.Modal.EVRONIAGameResult",
-        ["EVRONIABoneSpriteStorage.BonePrefab"] = s_bone, ["EVRONIABoneSpriteStorage.DeckPrefab"] = s_bone + "Deck",
-        ["EVRONIABoneSpriteStorage.FieldPrefab"] = s_bone + "Field", ["EVRONIABoneSpriteStorage.HandFanPrefab"] = s_bone + "HandFan",
-        ["EVRONIABoneSpriteStorage.HandActivePrefab"] = s_bone + "HandActive", ["EVRONIABoneSpriteStorage.HandActiveClickPrefab"] = s_bone + "HandActiveClick",
     };
-    const string s_shashki = "SELSALIO.Game.Shashki.EVRONIAShashki", s_shahmati = "SELSALIO.Game.Shahmati.EVRONIAShahmati",
-        s_nardi = "SELSALIO.Game.Nardi.EVRONIANardi", s_bone = "SELSALIO.Game.Common.Bone.EVRONIABone", s_place = "SELSALIO.Game.Common.Place.EVRONIAGamePlace";
+
+    const string s_place = "SELSALIO.Game.Common.Place.EVRONIAGamePlace";
 
     // Arrays the code indexes by a length of its own: class, field, entries the prefab holds.
     static readonly List<(string type, string field, int length)> s_lengths = new List<(string, string, int)>
@@ -110,13 +100,6 @@ public static partial class PlayerScene
     // Named children a view's layout holds for the code to find: class, paths ("a/b" nests b in a).
     static readonly Dictionary<string, string[]> s_layout = new Dictionary<string, string[]>
     {
-        ["EVRONIAShashki"] = new[] { "BoardGroup", "Board", "NPanel" },
-        ["EVRONIAShashkiBoard"] = names("Desk/{0}-{1}", 8, 8),
-        ["EVRONIAShahmati"] = new[] { "BoardGroup", "Board", "NPanel" },
-        ["EVRONIAShahmatiBoard"] = names("Desk/{0}-{1}", 8, 8),
-        ["EVRONIANardi"] = new[] { "BoardGroup", "Board", "NPanel", "Dice1", "Dice2", "razmetka" },
-        ["EVRONIANardiBoard"] = names("Desk/Cell {1}", 1, 28, "Desk/RevCell {1}"),
-        ["EVRONIADomino"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80", "HeapPanel", "Bones:" + s_bone + "SpriteStorage" },
         ["EVRONIAGamePlaceBase"] = new[] { "Label - Nick" },
         ["EVRONIAPoker"] = new[] { "Chips:SELSALIO.Game.Poker.EVRONIAPokerChipStorage", "Button", "Tips" },
         ["EVRONIAPref"] = new[] { "RoundField=600x400", "RoundField/card=100x140", "LineField=600x140", "LineField/card=100x140", "Prikup=200x140", "Prikup/card=100x140",
@@ -126,10 +109,6 @@ public static partial class PlayerScene
     // The seats of a board game view: class, seat view of my place, seat view of the others'.
     static readonly Dictionary<string, (Type my, Type other)> s_seats = new Dictionary<string, (Type, Type)>
     {
-        ["EVRONIAShashki"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
-        ["EVRONIAShahmati"] = (typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
-        ["EVRONIANardi"] = (typeof(SELSALIO.Game.Nardi.Place.EVRONIANardiPlaceMy), typeof(SELSALIO.Game.Common.Place.EVRONIAGamePlace)),
-        ["EVRONIADomino"] = (typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlaceMy), typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlace)),
         ["EVRONIAPref"] = (typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlaceMy), typeof(SELSALIO.Game.Pref.Place.EVRONIAPrefPlace)),
         ["EVRONIAPoker"] = (typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceMy), typeof(SELSALIO.Game.Poker.Place.EVRONIAPokerPlaceOther)),
     };
@@ -459,7 +438,12 @@ public static partial class PlayerScene
                 foreach ((string child, string parent) nest in nests)
                     c.transform.Find(nest.child).SetParent(c.transform.Find(nest.parent), false);
         }
+        if (s_wiring.TryGetValue(c.GetType().Name, out Action<Component> wire))
+            wire(c);
     }
+
+    // What a prefab wires beyond its fields' placeholders, once they are filled: class, the wiring.
+    static readonly Dictionary<string, Action<Component>> s_wiring = new Dictionary<string, Action<Component>>();
 
     // A view's named children (a board's cells) and a game's seats: a seat view prefab named for each
     // alignment, and the table layouts with a template per seat.
@@ -493,8 +477,8 @@ public static partial class PlayerScene
         set(c, "placeWPrefabs", tables.ToArray());
     }
 
-    // Named children under a prefab object: "a/b" nests b in a, "name:class" holds that component, filled, as
-    // the bone art does, and "name=WxH" has that size.
+    // Named children under a prefab object: "a/b" nests b in a, "name:class" holds that component (a game class
+    // filled, as the bone art does, or a UI one), "name=WxH" has that size and "name=WxH@X,Y" that place too.
     static void build(GameObject root, string[] paths, int depth)
     {
         foreach (string path in paths)
@@ -506,12 +490,15 @@ public static partial class PlayerScene
                 Transform t = at.transform.Find(name);
                 at = t != null ? t.gameObject : (GameObject)child(at, name, null);
             }
-            if (sized[0].Contains(":"))
-                fill(at.AddComponent(s_game.GetType(sized[0].Split(':')[1])), depth + 1);
+            if (sized[0].Contains(":") && s_game.GetType(sized[0].Split(':')[1]) is Type own)
+                fill(at.AddComponent(own), depth + 1);
+            else if (sized[0].Contains(":"))
+                at.AddComponent(typeof(Text).Assembly.GetType(sized[0].Split(':')[1], true));
             if (sized.Length > 1)
             {
-                string[] wh = sized[1].Split('x');
+                string[] wh = sized[1].Split('@')[0].Split('x'), xy = (sized[1] + "@0,0").Split('@')[1].Split(',');
                 ((RectTransform)at.transform).sizeDelta = new Vector2(int.Parse(wh[0]), int.Parse(wh[1]));
+                ((RectTransform)at.transform).anchoredPosition = new Vector2(int.Parse(xy[0]), int.Parse(xy[1]));
             }
         }
     }

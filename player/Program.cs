@@ -20,8 +20,8 @@ using SELSALIO.Modules.Navigator;
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
-/// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
-/// texts; `scene` prints the scene.
+/// id (a card, a bone, a cell: its own pointer handlers or its nearest parent's take the touch);
+/// `show <class>` lists the active objects of that class with their ids and texts; `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -115,12 +115,20 @@ public static class Program
         GameObject at = found[nth];
         Vector2 position = at.transform.position;
         var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
-        var handlers = at.GetComponents<Component>();
-        if (Array.Exists(handlers, c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler))
+        // the pointer's handlers are the object's, else its nearest parent's, as Unity passes a press up
+        Func<Component, bool> pointed = c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler;
+        Transform holder = at.transform;
+        while (holder != null && !Array.Exists(holder.GetComponents<Component>(), c => pointed(c)))
+            holder = holder.parent;
+        var handlers = (holder ?? at.transform).GetComponents<Component>();
+        if (holder != null)
         {
+            // a touch enters the object, presses, releases and leaves it
+            foreach (Component c in handlers) (c as IPointerEnterHandler)?.OnPointerEnter(pointer);
             foreach (Component c in handlers) (c as IPointerDownHandler)?.OnPointerDown(pointer);
             foreach (Component c in handlers) (c as IPointerUpHandler)?.OnPointerUp(pointer);
             foreach (Component c in handlers) (c as IPointerClickHandler)?.OnPointerClick(pointer);
+            foreach (Component c in handlers) (c as IPointerExitHandler)?.OnPointerExit(pointer);
             return true;
         }
         var touched = at.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>();
@@ -154,9 +162,15 @@ public static class Program
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
+        object model = member(c, "m_model") ?? member(c, "m_room") ?? member(c, "m_context");
+        return (model == null ? null : member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
+    }
+
+    // A field's or a property's value, by name.
+    static object member(object o, string name)
+    {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
-            ?? c.GetType().GetField("m_context", all)?.GetValue(c);
-        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString();
+        return o.GetType().GetField(name, all)?.GetValue(o)
+            ?? Array.Find(o.GetType().GetProperties(all), p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(o);
     }
 }

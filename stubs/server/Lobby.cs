@@ -127,7 +127,7 @@ namespace StandInServer
                 string.Join(",", t.m_watchers), t.convInt("bet").ToString(), t.convInt("chpr").ToString(), t.convInt("chcn").ToString(),
                 isPrivate(t) ? "1" : "0", t.conv("observe") == "0" ? "0" : "1", t.convInt("turntime", "ttm").ToString(),
                 t.convInt("roundtime", "rtm").ToString(), string.Join(",", players.Select(p => user(p)?.m_rating ?? 0)), "",
-                string.Join(",", players.Select(p => 0)), "",
+                string.Join(",", players.Select(p => 0)), custom(t),
             });
             return E("table", At("id", t.m_id), At("desc", desc), At("status", "0"));
         }
@@ -144,7 +144,7 @@ namespace StandInServer
             XElement x = E("table", At("id", t.m_id), At("places", t.m_places), At("players", t.m_seats.Count), At("bet", t.convInt("bet")),
                 At("chpr", t.convInt("chpr")), At("chcn", t.convInt("chcn")), At("fee", t.convInt("fee")), At("private", isPrivate(t) ? 1 : 0),
                 At("observe", t.conv("observe") == "0" ? 0 : 1), At("ttm", t.convInt("turntime", "ttm")), At("rtm", t.convInt("roundtime", "rtm")),
-                At("custom", t.conv("custom")), info == null ? null : At("info", string.Join(":", info)),
+                At("custom", custom(t)), info == null ? null : At("info", string.Join(":", info)),
                 E("users", t.m_seats.GroupBy(s => s.Value).Select(g => seatXml(t, g.Key))),
                 E("watchers", t.m_watchers.Select(w => E("user", At("id", w)))),
                 E("game", At("state", t.m_state), E("exit"), t.m_handle.StartsWith("pokers") ? E("pokers", At("state", "nogame")) : null), t.m_saved == null ? null : new XElement(t.m_saved));
@@ -158,7 +158,22 @@ namespace StandInServer
             User u = user(uid);
             return E("user", At("id", uid), At("places", string.Join(",", t.m_seats.Where(s => s.Value == uid).Select(s => s.Key))),
                 At("rating_total", u?.m_rating ?? 0), At("rating_game", 0), At("nick", Enc(u?.m_nick)), casino(t.m_handle)
-                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), E("game", At("stat", "nogame")))) : timer(t));   // a casino seat has its own clock and game
+                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), E("game", At("stat", "nogame")))) : timer(t),   // a casino seat has its own clock and game
+                seatGame(t, uid));
+        }
+
+        // The convention's summary a table row shows, as the client's table list reads it per game (VELDETOConvention): the
+        // convention's own custom, else the fields that game's summary is made of, a flag as 1 or 0.
+        static readonly Dictionary<string, string[]> s_customs = new Dictionary<string, string[]>
+        {
+            ["domino"] = new[] { "dobor", "max_score" }, ["nardid"] = new[] { "mars" }, ["nardik"] = new[] { "maxscore", "upstake", "type" },
+        };
+
+        static string custom(Table t)
+        {
+            string[] fields = s_customs.FirstOrDefault(c => t.m_handle.StartsWith(c.Key)).Value;
+            if (t.conv("custom").Length > 0 || fields == null) return t.conv("custom");
+            return string.Join(",", fields.Select(f => t.conv(f) == "true" ? "1" : t.conv(f) == "false" || t.conv(f).Length == 0 ? "0" : t.conv(f)));
         }
 
         static XElement timer(Table t)

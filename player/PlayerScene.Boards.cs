@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStandIn;
+using SELSALIO.Game.Common.Place;
+
+/// <summary>
+/// The art of the board games' views as their prefabs hold it: Shashki (with poddavki and ugolki),
+/// Shahmati, Nardi and Domino: the boards with their squares laid out, the pieces, the seats and the
+/// table layouts, the pointer wiring of the cells and the views, the convention forms' options.
+/// </summary>
+public static partial class PlayerScene
+{
+    const string s_shashki = "SELSALIO.Game.Shashki.EVRONIAShashki", s_shahmati = "SELSALIO.Game.Shahmati.EVRONIAShahmati",
+        s_nardi = "SELSALIO.Game.Nardi.EVRONIANardi", s_bone = "SELSALIO.Game.Common.Bone.EVRONIABone";
+
+    static partial void boardGames()
+    {
+        foreach (var art in new Dictionary<string, string>
+        {
+            ["EVRONIAShashki.boardPrefab"] = s_shashki + "Board", ["EVRONIAShashki.panelPrefab"] = s_shashki + "Panel",
+            ["EVRONIAShashkiBoard.shashkiCellPrefab"] = s_shashki + "Cell", ["EVRONIAShashkiCell.shashkaPrefab"] = s_shashki + "Shashka",
+            ["EVRONIAShahmati.boardPrefab"] = s_shahmati + "Board", ["EVRONIAShahmati.panelPrefab"] = s_shahmati + "Panel",
+            ["EVRONIAShahmatiBoard.shahmatiCellPrefab"] = s_shahmati + "Cell", ["EVRONIAShahmatiCell.shashkaPrefab"] = s_shahmati + "Shahmata",
+            ["EVRONIAShahmati.m_modalChangeFigurePrefab"] = "SELSALIO.Game.Shahmati.Modal.EVRONIAShahmatiShahmatiChangeFigure",
+            ["EVRONIANardi.boardPrefab"] = s_nardi + "Board", ["EVRONIANardi.panelPrefab"] = s_nardi + "Panel",
+            ["EVRONIANardi.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice", ["EVRONIANardiBoard.nardiCellPrefab"] = s_nardi + "Cell",
+            ["EVRONIANardiCell.shashkaPrefab"] = s_nardi + "Shashka", ["EVRONIANardiFirstDice.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice",
+            ["EVRONIANardi.modalNardiFirstDicePrefab"] = s_nardi + "FirstDice",
+            ["EVRONIABoneSpriteStorage.BonePrefab"] = s_bone, ["EVRONIABoneSpriteStorage.DeckPrefab"] = s_bone + "Deck",
+            ["EVRONIABoneSpriteStorage.FieldPrefab"] = s_bone + "Field", ["EVRONIABoneSpriteStorage.HandFanPrefab"] = s_bone + "HandFan",
+            ["EVRONIABoneSpriteStorage.HandActivePrefab"] = s_bone + "HandActive", ["EVRONIABoneSpriteStorage.HandActiveClickPrefab"] = s_bone + "HandActiveClick",
+        })
+            s_fieldPrefabs[art.Key] = art.Value;
+
+        // The boards: 8x8 squares of 80 and Nardi's points, 1-12 along the top, 13-24 along the bottom, the bars
+        // between the halves and the bear-off cells beside them (RevCell: the places of a board turned to black).
+        var squares = new List<string> { "BoardGroup=640x640", "Board", "NPanel" };
+        for (int cell = 0; cell < 64; cell++)
+            squares.Add("Desk/" + cell / 8 + "-" + cell % 8 + "=80x80@" + (cell % 8 * 80 - 280) + "," + (280 - cell / 8 * 80));
+        s_layout["EVRONIAShashkiBoard"] = s_layout["EVRONIAShahmatiBoard"] = squares.GetRange(3, 64).ToArray();
+        s_layout["EVRONIAShashki"] = s_layout["EVRONIAShahmati"] = squares.GetRange(0, 3).ToArray();
+        var points = new List<string>();
+        for (int cell = 0; cell < 28; cell++)
+        {
+            (int x, int y) at = cell == 0 ? (400, 150) : cell == 25 ? (400, -150) : cell == 26 ? (0, 150) : cell == 27 ? (0, -150)
+                : cell <= 12 ? (325 - (cell - 1) * 50 - (cell > 6 ? 50 : 0), 150) : (-325 + (cell - 13) * 50 + (cell > 18 ? 50 : 0), -150);
+            points.Add("Desk/Cell " + cell + "=50x250@" + at.x + "," + at.y);
+            points.Add("Desk/RevCell " + cell + "=50x250@" + -at.x + "," + -at.y);
+        }
+        s_layout["EVRONIANardiBoard"] = points.ToArray();
+        s_layout["EVRONIANardi"] = new[] { "BoardGroup=900x600", "Board", "NPanel", "Dice1", "Dice2", "razmetka" };
+        s_layout["EVRONIANardiCell"] = new[] { "Count:UnityEngine.UI.Text" };
+        // Domino's view loses its children when a table is left (EVRONIADomino.onDestroy), so its table is in the table
+        // layout it is rebuilt from: the stock, the field, my hand's row, the stock panel, the bone art and each seat's
+        // bone frame; an opponent's fan opens around the avatar of the seat.
+        s_layout["EVRONIADomino"] = new string[0];
+        s_layout["EVRONIADomino_table"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80",
+            "HeapPanel", "Bones:" + s_bone + "SpriteStorage", "Place0/card=40x80", "Place1/card=40x80", "Place2/card=40x80", "Place3/card=40x80" };
+        s_layout["EVRONIADominoPlace"] = s_layout["EVRONIADominoPlaceMy"] = new[] { "View - avatar" };
+
+        s_seats["EVRONIAShashki"] = (typeof(EVRONIAGamePlaceMy), typeof(EVRONIAGamePlace));
+        s_seats["EVRONIAShahmati"] = (typeof(EVRONIAGamePlaceMy), typeof(EVRONIAGamePlace));
+        s_seats["EVRONIANardi"] = (typeof(SELSALIO.Game.Nardi.Place.EVRONIANardiPlaceMy), typeof(EVRONIAGamePlace));
+        s_seats["EVRONIADomino"] = (typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlaceMy), typeof(SELSALIO.Game.Domino.Place.EVRONIADominoPlace));
+
+        // Touches: the squares and pieces of Shashki and Shahmati have their own pointer entries; on Nardi's and
+        // Domino's views the view takes the pointer and passes it to the piece under it.
+        foreach (string pointed in new[] { "EVRONIAShashkiCell", "EVRONIAShashkiShashka", "EVRONIAShahmatiCell", "EVRONIAShahmatiShahmata", "EVRONIANardi", "EVRONIADomino" })
+            s_parts[pointed] = typeof(BoardPointerEntries);
+        foreach (string view in new[] { "EVRONIAShashki", "EVRONIAShahmati", "EVRONIANardi", "EVRONIADomino" })
+            s_wiring[view] = c => ((SELSALIO.Game.Common.EVRONIAGame)c).m_gameLayer = (RectTransform)c.transform;   // the view is its game layer
+        foreach (string piece in new[] { "EVRONIAShashkiShashka", "EVRONIAShahmatiShahmata", "EVRONIANardiShashka" })
+            s_wiring[piece] = c => { var rt = (RectTransform)c.transform; rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; };   // a piece covers its square
+        // my Nardi seat's nick plate is the board games' one
+        s_wiring["EVRONIANardiPlaceMy"] = c =>
+        {
+            FieldInfo f = typeof(EVRONIAGamePlace).GetField("placeBasePrefab", BindingFlags.Instance | BindingFlags.NonPublic);
+            GameObject plate = UnityEngine.Object.Instantiate((GameObject)f.GetValue(c));
+            plate.name = "GameBasePlaceBoardMY";
+            StandInPlayer.MarkAsset(plate);
+            f.SetValue(c, plate);
+        };
+
+        // The convention forms' options, valued as the conventions' codes.
+        s_options["EVRONIAShashkiConvention.m_limitationSelectable"] = new[] { "0", "1" };
+        s_options["EVRONIANardikConvention.m_maxscoreSelectable"] = new[] { "1", "3", "5", "7" };
+        s_options["EVRONIADominoConvention.m_maxscoreSelectable"] = new[] { "50", "100", "150" };
+        s_options["EVRONIADominoConvention.m_doborSelectable"] = new[] { "1", "2" };
+    }
+
+    /// <summary>
+    /// An EventTrigger as a board prefab sets it: each pointer event calls the handler its entry names on the
+    /// object's own view (pointerEnter, pointerExit, onPointerDown and onPointerUp with the event), where the view
+    /// has one.
+    /// </summary>
+    public sealed class BoardPointerEntries : EventTrigger
+    {
+        public override void OnPointerEnter(PointerEventData e) { call("pointerEnter"); }
+        public override void OnPointerExit(PointerEventData e) { call("pointerExit"); }
+        public override void OnPointerDown(PointerEventData e) { call("onPointerDown", e); }
+        public override void OnPointerUp(PointerEventData e) { call("onPointerUp", e); }
+
+        void call(string handler, params object[] args)
+        {
+            foreach (MonoBehaviour view in GetComponents<EVRONIAObject>())
+                view.GetType().GetMethod(handler, Array.ConvertAll(args, a => typeof(BaseEventData)))?.Invoke(view, args);
+        }
+    }
+}
