@@ -52,7 +52,19 @@ public static partial class PlayerScene
         }
         s_layout["EVRONIANardiBoard"] = points.ToArray();
         s_layout["EVRONIANardi"] = new[] { "BoardGroup=900x600", "Board", "NPanel", "Dice1", "Dice2", "razmetka" };
-        s_layout["EVRONIANardiCell"] = new[] { "Count:UnityEngine.UI.Text" };
+        // the skins the cells and pieces light by their state (skinFind), under the pieces standing there
+        Func<string[], string[]> skins = names => Array.ConvertAll(names, n => n + ":UnityEngine.UI.Image");
+        s_layout["EVRONIAShashkiCell"] = s_layout["EVRONIAShahmatiCell"] = skins(new[] { "skin_select", "skin_path", "skin_path_select" });
+        s_layout["EVRONIANardiCell"] = skins(new[] { "XWhite", "XRed", "Count" });
+        s_layout["EVRONIANardiCell"][2] = "Count:UnityEngine.UI.Text";   // the stack's count
+        s_layout["EVRONIAShashkiShashka"] = skins(new[] { "skin_white_back", "skin_black_back", "skin_white", "skin_black", "skin_white_king", "skin_black_king",
+            "skin_select", "skin_white_active", "skin_black_active", "skin_white_king_active", "skin_black_king_active" });
+        var figures = new List<string>();
+        foreach (string colour in new[] { "white", "black" })
+            foreach (string figure in new[] { "pawn", "knight", "bishop", "rook", "queen", "king" })
+                figures.AddRange(new[] { "skin_" + colour + "_" + figure, "skin_" + colour + "_" + figure + "_select" });
+        s_layout["EVRONIAShahmatiShahmata"] = skins(figures.ToArray());
+        s_layout["EVRONIANardiShashka"] = skins(new[] { "FishkaWhite", "FishkaRed", "PlaceWhite", "PlaceRed", "SvetWhite", "SvetRed" });
         // Domino's view loses its children when a table is left (EVRONIADomino.onDestroy), so its table is in the table
         // layout it is rebuilt from: the stock, the field, my hand's row, the stock panel, the bone art and each seat's
         // bone frame; an opponent's fan opens around the avatar of the seat.

@@ -95,6 +95,7 @@ public static partial class PlayerScene
     static readonly List<(string type, string field, int length)> s_lengths = new List<(string, string, int)>
     {
         ("LGSHelpTopic", "topics", 7),   // one label per entry of m_helps
+        ("EVRONIAGameResult", "Player", 6), ("EVRONIAGameRoundResult", "Player", 6),   // a standings row per seat, six as the code blanks them
     };
 
     // Named children a view's layout holds for the code to find: class, paths ("a/b" nests b in a).
@@ -379,7 +380,11 @@ public static partial class PlayerScene
                         // as many blank children as the code indexes
                         Array a = Array.CreateInstance(ft.GetElementType(), length);
                         for (int i = 0; i < length; i++)
+                        {
                             a.SetValue(child(c.gameObject, f.Name + i, ft.GetElementType()), i);
+                            if (a.GetValue(i) is Component row && row.GetType().Assembly == s_game)
+                                fill(row, depth + 1);   // a row of the game's own with its labels
+                        }
                         f.SetValue(c, a);
                     }
                     else if (unset)
