@@ -27,8 +27,9 @@ public static partial class PlayerScene
             ["EVRONIAShahmati.m_modalChangeFigurePrefab"] = "SELSALIO.Game.Shahmati.Modal.EVRONIAShahmatiShahmatiChangeFigure",
             ["EVRONIANardi.boardPrefab"] = s_nardi + "Board", ["EVRONIANardi.panelPrefab"] = s_nardi + "Panel",
             ["EVRONIANardi.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice", ["EVRONIANardiBoard.nardiCellPrefab"] = s_nardi + "Cell",
-            ["EVRONIANardiCell.shashkaPrefab"] = s_nardi + "Shashka", ["EVRONIANardiFirstDice.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice",
-            ["EVRONIANardi.modalNardiFirstDicePrefab"] = s_nardi + "FirstDice",
+            ["EVRONIANardiCell.shashkaPrefab"] = s_nardi + "Shashka",
+            ["EVRONIANardiFirstDice.dicePrefab"] = "SELSALIO.Game.Common.Board.EVRONIABoardDice", ["EVRONIANardi.modalNardiConfirmStepPrefab"] = s_nardi + "Vote",
+            ["EVRONIANardi.modalNardikRequestDoubledStakesPrefab"] = s_nardi + "Vote", ["EVRONIANardi.modalNardikMessagePrefab"] = s_nardi + "Vote",
             ["EVRONIABoneSpriteStorage.BonePrefab"] = s_bone, ["EVRONIABoneSpriteStorage.DeckPrefab"] = s_bone + "Deck",
             ["EVRONIABoneSpriteStorage.FieldPrefab"] = s_bone + "Field", ["EVRONIABoneSpriteStorage.HandFanPrefab"] = s_bone + "HandFan",
             ["EVRONIABoneSpriteStorage.HandActivePrefab"] = s_bone + "HandActive", ["EVRONIABoneSpriteStorage.HandActiveClickPrefab"] = s_bone + "HandActiveClick",
@@ -84,8 +85,10 @@ public static partial class PlayerScene
             s_parts[pointed] = typeof(BoardPointerEntries);
         foreach (string view in new[] { "EVRONIAShashki", "EVRONIAShahmati", "EVRONIANardi", "EVRONIADomino" })
             s_wiring[view] = c => ((SELSALIO.Game.Common.EVRONIAGame)c).m_gameLayer = (RectTransform)c.transform;   // the view is its game layer
-        foreach (string piece in new[] { "EVRONIAShashkiShashka", "EVRONIAShahmatiShahmata", "EVRONIANardiShashka" })
+        foreach (string piece in new[] { "EVRONIAShashkiShashka", "EVRONIAShahmatiShahmata" })
             s_wiring[piece] = c => { var rt = (RectTransform)c.transform; rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; };   // a piece covers its square
+        // a checker is as wide as its point and as tall as wide, stacked from the point's edge
+        s_wiring["EVRONIANardiShashka"] = c => { var rt = (RectTransform)c.transform; rt.anchorMin = new Vector2(0, 0.4f); rt.anchorMax = new Vector2(1, 0.6f); };
         // my Nardi seat's nick plate is the board games' one
         s_wiring["EVRONIANardiPlaceMy"] = c =>
         {
@@ -95,6 +98,8 @@ public static partial class PlayerScene
             StandInPlayer.MarkAsset(plate);
             f.SetValue(c, plate);
         };
+
+        s_values["EVRONIANardi.m_firstDice"] = null;   // the first-roll window is a modal the view opens, not a child of its own
 
         // The convention forms' options, valued as the conventions' codes.
         s_options["EVRONIAShashkiConvention.m_limitationSelectable"] = new[] { "0", "1" };

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -103,17 +104,20 @@ public static class Program
 
     // A tap on the n-th active object of that name or of that model id (a card, a bone, a board cell, a ball):
     // its pointer handlers get a press and a release where it stands, else the game piece gets the touch
-    // that begins and ends there, as its game passes a tap on.
+    // that begins and ends there, as its game passes a tap on. Of the objects of one id (a point and the
+    // checkers on it), those the game has lit come first; a finger lands a little off an object's middle.
     static bool tap(string name, int nth)
     {
         var found = new List<GameObject>();
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
             if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
                 found.Add(go);
+        if (!found.Exists(go => go.name == name))
+            found = found.OrderBy(go => member(go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>(), "m_model") is object m && member(m, "m_active") is true ? 0 : 1).ToList();
         if (nth >= found.Count)
             return false;
         GameObject at = found[nth];
-        Vector2 position = at.transform.position;
+        Vector2 position = (Vector2)at.transform.position + Vector2.one;
         var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
         // the pointer's handlers are the object's, else its nearest parent's, as Unity passes a press up
         Func<Component, bool> pointed = c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler;

@@ -24,8 +24,8 @@ namespace StandInServer
             foreach (string handle in new[] { "shashki", "poddavki", "ugolki" })
                 m_rounds[handle] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Checkers(this, t));
             m_rounds["shahmati"] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Chess(this, t));
-            //m_rounds["nardi"] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Nardi(this, t));
-            //m_rounds["domino"] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Domino(this, t));
+            m_rounds["nardi"] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Nardi(this, t));
+            m_rounds["domino"] = (c, t, what, cmd) => boardRound(c, t, what, cmd, () => new Domino(this, t));
         }
 
         XElement boardRound(Conn c, Table t, string what, XElement cmd, Func<Board> create)
@@ -79,21 +79,24 @@ namespace StandInServer
         void boardEnd(Table t, Board b, int winner)
         {
             long bet = t.convInt("bet");
-            var users = new List<XElement>();
-            foreach (int uid in b.m_users)
-            {
-                long cash = winner == 0 ? 0 : uid == winner ? bet : -bet;
-                User u = user(uid);
-                if (u != null && cash != 0) balanceChange(u, cash);
-                users.Add(E("user", At("id", uid), E("result", At("cash", cash), At("result", winner == 0 ? "draw" : uid == winner ? "win" : "lose"),
-                    At("rate_after", u?.m_rating ?? 0))));
-            }
             m_boards.Remove(t.m_id);
             t.m_state = "user_wait";
             t.m_ready.Clear();
             t.m_accepted.Clear();
-            tablePush(t, "game_end", t.everyone, E("users", users));
-            roomUpdate(t, "table_upd");
+            afterReply(() =>   // after the last move's pushes
+            {
+                var users = new List<XElement>();
+                foreach (int uid in b.m_users)
+                {
+                    long cash = winner == 0 ? 0 : uid == winner ? bet : -bet;
+                    User u = user(uid);
+                    if (u != null && cash != 0) balanceChange(u, cash);
+                    users.Add(E("user", At("id", uid), E("result", At("cash", cash), At("result", winner == 0 ? "draw" : uid == winner ? "win" : "lose"),
+                        At("rate_after", u?.m_rating ?? 0))));
+                }
+                tablePush(t, "game_end", t.everyone, E("users", users));
+                roomUpdate(t, "table_upd");
+            });
         }
 
         // A board game's round: the players in place order, whose turn it is, the pushes every game sends.
@@ -132,7 +135,14 @@ namespace StandInServer
                 return E("user", At("id", uid), timer(m_table), E("game", At("color", color(uid)), At("scoreraund", 0)), content);
             }
 
-            protected void push(string what, params object[] content) { m_world.tablePush(m_table, what, m_table.everyone, content); }
+            // A push goes out once the command that made it has its reply, as the clients' adapters expect.
+            protected void push(string what, params object[] content) { push(m_table.everyone, what, content); }
+
+            protected void push(IEnumerable<int> to, string what, params object[] content)
+            {
+                var users = to.ToList();
+                m_world.afterReply(() => m_world.tablePush(m_table, what, users, content));
+            }
 
             protected void roundBegin(params object[] game) { push("round_begin", E("users", m_users.Select(u => user(u))), E("game", game)); }
 
@@ -478,6 +488,307 @@ namespace StandInServer
                         }
                 }
                 return all.Where(m => { int[] after = play(m_cells, m); return !attacked(after, Array.IndexOf(after, s * 10 + 6), 3 - s); }).ToList();
+            }
+        }
+
+        // Nardi, both colours counted along their own way (progress 0-23 from the start, 24 borne off) and shown on the
+        // client's points 1-24, white from 24 down to 1: nardik (short, backgammon: black from 1 up to 24, a lone checker
+        // is hit to the bar, server cell 25) and nardid (long: black from 12 down to 1 and on from 24 to 13, no
+        // hitting, one checker off the head a turn, two on a double of the first turn). First each player rolls a die for the first move, then the mover
+        // rolls two, moves a checker a die at a time (each step offered from the dice left, a double four times) and
+        // commits when no step is left; the first to bear off all fifteen wins.
+        class Nardi : Board
+        {
+            readonly bool m_long;
+            readonly int[][] m_at = { new int[25], new int[25] };   // each colour's checkers by progress, [24] borne off
+            readonly int[] m_bar = new int[2];
+            readonly int[] m_first = new int[2];                   // the first-move dice, by player index
+            readonly List<int> m_dice = new List<int>();
+            readonly List<(int from, int to, int die, bool hit)> m_steps = new List<(int, int, int, bool)>();
+            readonly int[] m_turns = new int[2];                    // turns played, by colour
+            List<(int from, int to, int die, bool hit)> m_moves = new List<(int, int, int, bool)>();
+
+            public Nardi(World world, Table t) : base(world, t)
+            {
+                m_long = t.m_handle == "nardid";
+                foreach (int c in new[] { 0, 1 })
+                    if (m_long) m_at[c][0] = 15;
+                    else { m_at[c][0] = 2; m_at[c][11] = 5; m_at[c][16] = 3; m_at[c][18] = 5; }
+            }
+
+            // The client's point of a colour's progress (0 for borne off, 25 for the bar), and back.
+            int point(int c, int progress)
+            {
+                if (progress >= 24) return 0;
+                if (progress < 0) return 25;
+                return c == 1 || !m_long ? (c == 1 ? 24 - progress : progress + 1) : ((11 - progress) % 24 + 24) % 24 + 1;
+            }
+
+            int progress(int c, int at) { return at == 25 ? -1 : at == 0 ? 24 : Enumerable.Range(0, 24).First(p => point(c, p) == at); }
+
+            // The checkers of colour c on a client point (c 1 white, 2 black).
+            int on(int c, int at) { return at < 1 || at > 24 ? 0 : m_at[c - 1][progress(c, at)]; }
+
+            public override void begin()
+            {
+                roundBegin(E("board", At("stake", 1), At("white", board(1)), At("black", board(2))));
+                foreach (int u in m_users) offer(u, E("turn", At("firstbrick", 1)));
+            }
+
+            string board(int c)
+            {
+                return string.Join(",", Enumerable.Range(0, 24).Where(p => m_at[c - 1][p] > 0).Select(p => point(c, p) + ":" + m_at[c - 1][p]));
+            }
+
+            static int die() { return RandomNumberGenerator.GetInt32(1, 7); }
+
+            public override void turn(int uid, XElement turn)
+            {
+                int i = m_users.IndexOf(uid), c = color(uid);
+                if (turn.Attribute("firstbrick") != null)
+                {
+                    if (m_first[i] != 0 || m_dice.Count > 0 || m_turns.Sum() > 0) throw new Fail(20003);
+                    m_first[i] = die();
+                    bool tie = m_first[1 - i] != 0 && m_first[1 - i] == m_first[i];
+                    made(uid, E("turn", At("firstbrick", m_first[i]), tie ? At("retry", 1) : null));
+                    if (tie)
+                    {
+                        m_first[0] = m_first[1] = 0;
+                        foreach (int u in m_users) offer(u, E("turn", At("firstbrick", 1)));
+                    }
+                    else if (m_first[1 - i] != 0)
+                    {
+                        m_turn = m_first[0] > m_first[1] ? 0 : 1;
+                        offer(mover, E("turn", At("brick", 1)));
+                    }
+                    return;
+                }
+                mine(uid);
+                if (turn.Attribute("brick") != null)
+                {
+                    if (m_dice.Count > 0 || m_steps.Count > 0) throw new Fail(20003);
+                    int d1 = die(), d2 = die();
+                    m_dice.AddRange(d1 == d2 ? new[] { d1, d1, d1, d1 } : new[] { d1, d2 });
+                    made(uid, E("turn", At("brick", d1 * 10 + d2)));
+                    offerSteps(c);
+                }
+                else if (turn.Attribute("begin") != null)
+                {
+                    var m = m_moves.FirstOrDefault(x => x.from == turn.I("begin") && x.to == turn.I("end"));
+                    if (m.die == 0) throw new Fail(20003);
+                    play(c, m.from, m.to, m.hit, 1);
+                    m_dice.Remove(m.die);
+                    m_steps.Add(m);
+                    made(uid, E("turn", At("step", m.from + "," + m.to)));
+                    if (m_at[c - 1][24] == 15) end(uid);
+                    else offerSteps(c);
+                }
+                else if (turn.Attribute("commit") != null)
+                {
+                    if (m_moves.Count > 0 || (m_dice.Count == 0 && m_steps.Count == 0)) throw new Fail(20003);
+                    made(uid, E("turn", At("commit", 1), m_steps.Count > 0 ? At("set", string.Join(";", m_steps.Select(x => x.from + "," + x.to))) : null,
+                        m_steps.Any(x => x.hit) ? At("del", string.Join(",", m_steps.Where(x => x.hit).Select(x => x.to))) : null));
+                    m_steps.Clear();
+                    m_dice.Clear();
+                    m_turns[c - 1]++;
+                    m_turn = 1 - m_turn;
+                    offer(mover, E("turn", At("brick", 1)));
+                }
+                else if ((turn.Attribute("back") != null || turn.Attribute("rollback") != null) && m_steps.Count > 0)
+                {
+                    // the last step taken back, or all of this turn's: each moves back from where it went, the
+                    // checker it hit back off the bar
+                    var undone = m_steps.AsEnumerable().Reverse().Take(turn.Attribute("back") != null ? 1 : m_steps.Count).ToList();
+                    foreach (var m in undone)
+                    {
+                        play(c, m.from, m.to, m.hit, -1);
+                        m_dice.Add(m.die);
+                        m_steps.Remove(m);
+                    }
+                    made(uid, E("turn", At(turn.Attribute("back") != null ? "back" : "rollback", string.Join(";", undone.Select(m => m.to + "," + m.from + (m_long ? "" : ":" + (m.hit ? 1 : 0)))))));
+                    offerSteps(c);
+                }
+                else
+                    throw new Fail(20003);
+            }
+
+            // Moves a checker of colour c (by -1: back), a hit checker to its bar and back.
+            void play(int c, int from, int to, bool hit, int by)
+            {
+                int p = progress(c, from), q = progress(c, to);
+                if (p < 0) m_bar[c - 1] -= by; else m_at[c - 1][p] -= by;
+                m_at[c - 1][Math.Min(q, 24)] += by;
+                if (hit)
+                {
+                    m_at[2 - c][progress(3 - c, to)] -= by;
+                    m_bar[2 - c] += by;
+                }
+            }
+
+            void offerSteps(int c)
+            {
+                m_moves = moves(c);
+                if (m_moves.Count == 0)
+                    offer(mover, E("turn", At("nostep", 1)));
+                else
+                    offer(mover, E("turn", At("step", string.Join(";", m_moves.GroupBy(m => m.from).Select(g => g.Key + "," + string.Join(",",
+                        g.Select(m => m_long ? m.to.ToString() : m.to + ":" + (m.hit ? 1 : 0))))))));
+            }
+
+            // Each step one die of those left allows: a checker off the bar first (nardik), onto a point the other
+            // colour doesn't hold (a lone one it hits, nardik), or off the board once all are home, with a higher die
+            // only from the farthest point.
+            List<(int, int, int, bool)> moves(int c)
+            {
+                var all = new List<(int, int, int, bool)>();
+                int[] mine = m_at[c - 1];
+                bool home = m_bar[c - 1] == 0 && Enumerable.Range(0, 18).All(p => mine[p] == 0);
+                int farthest = Enumerable.Range(18, 6).FirstOrDefault(p => mine[p] > 0, 24);
+                bool headUsed = m_steps.Count(x => progress(c, x.from) == 0) >= (m_long && m_turns[c - 1] == 0 && m_dice.Concat(m_steps.Select(x => 0)).Count() == 4 ? 2 : 1);
+                foreach (int d in m_dice.Distinct())
+                    for (int p = -1; p < 24; p++)
+                    {
+                        if (p < 0 ? m_bar[c - 1] == 0 : mine[p] == 0 || m_bar[c - 1] > 0) continue;
+                        if (m_long && p == 0 && headUsed) continue;
+                        int q = p + d;
+                        if (q >= 24)
+                        {
+                            if (home && (q == 24 || p == farthest)) all.Add((point(c, p), 0, d, false));
+                            continue;
+                        }
+                        int theirs = on(3 - c, point(c, q));
+                        if (theirs == 0 || (!m_long && theirs == 1)) all.Add((point(c, p), point(c, q), d, theirs == 1));
+                    }
+                // one step a pair of cells (the smaller die first)
+                return all.GroupBy(m => (m.Item1, m.Item2)).Select(g => g.OrderBy(m => m.Item3).First()).ToList();
+            }
+        }
+
+        // Dominoes: 28 bones named by their pips ("06"), seven dealt to each of two players (five to each of more), the
+        // rest the stock. The holder of the lowest double begins; a bone goes on an end that shows one of its pips
+        // (the first bone's first pip is end 1, its second end 2; in domino_osel a double first makes a cross of
+        // four ends); who can't go draws from the stock (when the convention draws) until he can, else passes. The
+        // first to lay his last bone wins; when no one can go, the lightest hand.
+        class Domino : Board
+        {
+            readonly Dictionary<int, List<string>> m_hands = new Dictionary<int, List<string>>();
+            readonly List<string> m_stock = new List<string>();
+            readonly Dictionary<int, int> m_ends = new Dictionary<int, int>();   // end -> the pips it shows (-1 locked)
+            readonly bool m_draws;
+            int m_passes;
+
+            public Domino(World world, Table t) : base(world, t)
+            {
+                m_draws = t.m_handle != "domino_classical" || t.convInt("dobor") != 0;
+                var bones = new List<string>();
+                for (int a = 0; a < 7; a++)
+                    for (int b = a; b < 7; b++) bones.Add(a + "" + b);
+                string[] deck = bones.ToArray();
+                RandomNumberGenerator.Shuffle<string>(deck);
+                int each = m_users.Count == 2 ? 7 : 5;
+                for (int i = 0; i < m_users.Count; i++) m_hands[m_users[i]] = deck.Skip(i * each).Take(each).ToList();
+                m_stock.AddRange(deck.Skip(m_users.Count * each));
+            }
+
+            public override int color(int uid) { return 0; }
+
+            static int pips(string bone) { return (bone[0] - '0') + (bone[1] - '0'); }
+
+            public override void begin()
+            {
+                // each player sees his own bones; the others' are faced down, as many 00s
+                foreach (int to in m_table.everyone)
+                    push(new[] { to }, "round_begin", E("users", m_users.Select(u => user(u, E("cards", At("deal", string.Join(",", u == to ? m_hands[u] : m_hands[u].Select(b => "00"))))))), E("game"));
+                string low = m_hands.Values.SelectMany(h => h).Where(b => b[0] == b[1]).OrderBy(b => b).FirstOrDefault();
+                m_turn = low == null ? 0 : m_users.FindIndex(u => m_hands[u].Contains(low));
+                offerNext();
+            }
+
+            // The ends a bone fits: end -> the pips left open on it.
+            Dictionary<int, List<string>> fits(List<string> hand)
+            {
+                if (m_ends.Count == 0) return new Dictionary<int, List<string>> { [1] = hand.ToList() };
+                return m_ends.Where(e => e.Value >= 0).ToDictionary(e => e.Key, e => hand.Where(b => b[0] - '0' == e.Value || b[1] - '0' == e.Value).ToList())
+                    .Where(e => e.Value.Count > 0).ToDictionary(e => e.Key, e => e.Value);
+            }
+
+            void offerNext()
+            {
+                List<string> hand = m_hands[mover];
+                var drawn = new List<string>();
+                while (fits(hand).Count == 0 && m_draws && m_stock.Count > 0)
+                {
+                    drawn.Add(m_stock[0]);
+                    hand.Add(m_stock[0]);
+                    m_stock.RemoveAt(0);
+                }
+                var sets = fits(hand);
+                if (sets.Count == 0 && drawn.Count == 0)
+                {
+                    // nothing to lay and nothing to draw: the turn passes, and when it has gone round, the game is blocked
+                    if (++m_passes >= m_users.Count) { blocked(); return; }
+                    m_turn = (m_turn + 1) % m_users.Count;
+                    offerNext();
+                    return;
+                }
+                foreach (int to in m_table.everyone)
+                    push(new[] { to }, "turn_offer", user(mover, to != mover ? E("turn", drawn.Count > 0 ? At("countadd", drawn.Count) : null)
+                        : E("turn", drawn.Count > 0 ? At("add", string.Join(",", drawn)) : null, sets.Select(e => At("set" + e.Key, string.Join(",", e.Value))))));
+            }
+
+            public override void turn(int uid, XElement turn)
+            {
+                mine(uid);
+                List<string> hand = m_hands[uid];
+                var laid = turn.Attributes().Where(a => a.Name.LocalName.StartsWith("end")).ToList();
+                if (laid.Count == 0)
+                {
+                    // a pass, when nothing fits
+                    if (fits(hand).Count > 0) throw new Fail(20003);
+                    made(uid, E("turn"));
+                    if (++m_passes >= m_users.Count) { blocked(); return; }
+                    m_turn = (m_turn + 1) % m_users.Count;
+                    offerNext();
+                    return;
+                }
+                var sets = fits(hand);
+                foreach (XAttribute a in laid)
+                {
+                    int end = int.Parse(a.Name.LocalName.Substring(3));
+                    if (!sets.TryGetValue(end, out List<string> fit) || !fit.Contains(a.Value)) throw new Fail(20003);
+                }
+                foreach (XAttribute a in laid)
+                {
+                    int end = int.Parse(a.Name.LocalName.Substring(3));
+                    string bone = a.Value;
+                    hand.Remove(bone);
+                    int x = bone[0] - '0', y = bone[1] - '0';
+                    if (m_ends.Count == 0)
+                    {
+                        m_ends[1] = x;
+                        m_ends[2] = y;
+                        if (x == y && m_table.m_handle == "domino_osel") m_ends[3] = m_ends[4] = x;
+                    }
+                    else
+                    {
+                        m_ends[end] = m_ends[end] == x ? y : x;
+                        if (turn.Attribute("cross") != null && x == y && !m_ends.ContainsKey(3)) m_ends[3] = m_ends[4] = x;
+                    }
+                    if (turn.Attribute("lock" + end) != null) m_ends[end] = -1;
+                }
+                m_passes = 0;
+                made(uid, E("turn", laid.Select(a => new XAttribute(a)), turn.Attributes().Where(a => a.Name.LocalName.StartsWith("lock") || a.Name.LocalName == "cross").Select(a => new XAttribute(a))));
+                if (hand.Count == 0) { end(uid); return; }
+                m_turn = (m_turn + 1) % m_users.Count;
+                offerNext();
+            }
+
+            // No one can go: the lightest hand wins, two equally light ones draw.
+            void blocked()
+            {
+                int least = m_users.Min(u => m_hands[u].Sum(pips));
+                var lightest = m_users.Where(u => m_hands[u].Sum(pips) == least).ToList();
+                end(lightest.Count == 1 ? lightest[0] : 0);
             }
         }
     }

@@ -72,6 +72,7 @@ namespace StandInServer
             if (!name.StartsWith("cmd_"))
                 return null;
             XElement ok;
+            List<Action> after;
             lock (m_lock)
             {
                 try
@@ -89,15 +90,26 @@ namespace StandInServer
                     XElement err = E(name == "cmd_cts" ? "msg_stc" : name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path),
                         At("error", code), E("error", At("code", code)));
                     conn?.send(err);
+                    m_afterReply.Clear();
                     return conn == null ? E("error", At("code", code)) : err;
                 }
+                after = new List<Action>(m_afterReply);
+                m_afterReply.Clear();
             }
             log(path + " ok");
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
                 : E(name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path), ok);
             conn?.send(msg);
+            if (after.Count > 0)
+                lock (m_lock)
+                    foreach (Action a in after) a();
             return conn == null ? ok : msg;
         }
+
+        // What a command sets going that the client must see after its reply (the next offer of a game's round).
+        readonly List<Action> m_afterReply = new List<Action>();
+
+        public void afterReply(Action a) { m_afterReply.Add(a); }
 
         // A server push; id 0 never matches a request the client waits for.
         public static void push(User u, string path, params object[] content)
