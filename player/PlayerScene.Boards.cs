@@ -67,12 +67,13 @@ public static partial class PlayerScene
         s_layout["EVRONIAShahmatiShahmata"] = skins(figures.ToArray());
         s_layout["EVRONIANardiShashka"] = skins(new[] { "FishkaWhite", "FishkaRed", "PlaceWhite", "PlaceRed", "SvetWhite", "SvetRed" });
         // Domino's view loses its children when a table is left (EVRONIADomino.onDestroy), so its table is in the table
-        // layout it is rebuilt from: the stock, the field, my hand's row, the stock panel, the bone art and each seat's
-        // bone frame; an opponent's fan opens around the avatar of the seat.
+        // layouts it is rebuilt from (two to four places): the stock, the field, my hand's row, the stock panel, the bone
+        // art, the table's conditions and each seat's bone frame; an opponent's fan opens around the avatar of the seat.
         s_layout["EVRONIADomino"] = new string[0];
         s_layout["EVRONIADomino_table"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80",
-            "HeapPanel", "Bones:" + s_bone + "SpriteStorage", "Place0/card=40x80", "Place1/card=40x80", "Place2/card=40x80", "Place3/card=40x80" };
+            "HeapPanel", "Bones:" + s_bone + "SpriteStorage", "Conditions/Grid:SELSALIO.Game.Common.EVRONIAGrid", "Place0/card=40x80", "Place1/card=40x80", "Place2/card=40x80", "Place3/card=40x80" };
         s_layout["EVRONIADominoPlace"] = s_layout["EVRONIADominoPlaceMy"] = new[] { "View - avatar" };
+        s_places["EVRONIADomino"] = new[] { 2, 3, 4 };
 
         s_seats["EVRONIAShashki"] = (typeof(EVRONIAGamePlaceMy), typeof(EVRONIAGamePlace));
         s_seats["EVRONIAShahmati"] = (typeof(EVRONIAGamePlaceMy), typeof(EVRONIAGamePlace));
@@ -99,7 +100,9 @@ public static partial class PlayerScene
             f.SetValue(c, plate);
         };
 
-        s_values["EVRONIANardi.m_firstDice"] = null;   // the first-roll window is a modal the view opens, not a child of its own
+        // references the views set while they run, none in the prefab: the first-roll window (a modal the view opens), the
+        // bone the field last froze
+        s_values["EVRONIANardi.m_firstDice"] = s_values["EVRONIABoneField.m_wasFreeze"] = null;
 
         // The convention forms' options, valued as the conventions' codes.
         s_options["EVRONIAShashkiConvention.m_limitationSelectable"] = new[] { "0", "1" };
