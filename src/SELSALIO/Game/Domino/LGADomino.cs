@@ -394,6 +394,8 @@ namespace SELSALIO.Game.Domino
         
         protected sealed override void onTurnMake(LGError error, LGData data, VELDETOPlace place)
         {
+            if(data == null)
+                return;
             for(int i = 0; i < data.nodeCount(); i++)
             {
                 LGData user = data.node(i);

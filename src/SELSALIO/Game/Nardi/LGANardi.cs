@@ -280,6 +280,8 @@ namespace SELSALIO.Game.Nardi
 
 		protected sealed override void onTurnMake( LGError error, LGData data, VELDETOPlace place )
 		{
+			if( data == null )
+				return;
 			for( int i = 0; i < data.nodeCount(); i++ )
 			{
 				LGData data_place = data.node( i );

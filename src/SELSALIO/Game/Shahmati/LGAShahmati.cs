@@ -256,6 +256,8 @@ namespace SELSALIO.Game.Shahmati
         //--------------------------------------------------------------------------
         protected sealed override void onTurnMake(LGError error, LGData data, Models.VELDETOPlace place)
         {
+            if (data == null) return;
+
             //логика с игроками
             for (int j = 0; j < data.nodeCount(); j++)
             {
