@@ -91,10 +91,11 @@ public class BoardGameTests
 		return seat;
 	}
 
-	// A tap as player/Program.cs gives one, a little off the middle of what is tapped: the pointer handlers of the
-	// object or of its nearest parent get it, else the piece gets the touch itself.
+	// A tap as player/Program.cs gives one, a moment after the last, a little off the middle of what is tapped: the
+	// pointer handlers of the object or of its nearest parent get it, else the piece gets the touch itself.
 	static void tap(Component at)
 	{
+		TestApp.run(() => false, 0.3);   // a finger takes a moment: what the last tap lit shows
 		Vector2 p = (Vector2)at.transform.position + Vector2.one;
 		var e = new PointerEventData(EventSystem.current) { position = p, pressPosition = p };
 		Transform holder = at.transform;
@@ -195,6 +196,94 @@ public class BoardGameTests
 			Assert.NotNull(other.push(seat.m_path + "draw_request"));
 			seat.send("draw_accept");
 			ended(balance, 0);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The next push of that path the other user sees whose node fits, taken off the list.
+	static XElement seen(Seat seat, string what, Func<XElement, bool> which)
+	{
+		XElement m = null;
+		Func<XElement, bool> fits = x => x.A("path") == seat.m_path + what && which(x);
+		TestApp.run(() => (m = seat.m_other.got(fits)) != null, 30);
+		Assert.True(m != null, "no such " + what + " came");
+		seat.m_other.m_got.Remove(m);
+		return m;
+	}
+
+	// The next offer the other user sees whose turn fits (to it or to the program).
+	static XElement offerSeen(Seat seat, Func<XElement, bool> turn)
+	{
+		return seen(seat, "turn_offer", x => x.Element("user")?.Element("turn") is XElement t && turn(t)).Element("user");
+	}
+
+	// The other's turn of Nardi once it is offered the roll: it rolls, makes each step the first one offered, and
+	// commits once none is left.
+	static void nardiTurn(Seat seat)
+	{
+		seat.turn(At("brick", 1));
+		Func<XElement, bool> mine = x => x.Parent.I("id") == seat.m_other.m_id && (x.Attribute("step") != null || x.Attribute("nostep") != null);
+		for (XElement t; (t = offerSeen(seat, mine).Element("turn")).Attribute("step") != null; )
+		{
+			string[] step = t.A("step").Split(';')[0].Split(',');
+			seat.turn(At("begin", step[0]), At("end", step[1].Split(':')[0]));
+		}
+		seat.turn(At("commit", 1));
+	}
+
+	// Nardi's checkers of a colour on the program's board, by cell.
+	static int[] checkers(VELDETOBoard b, int colour) { return b.m_cells.Select(c => c.m_shashkas.Cast<VELDETOShashka>().Count(x => x.m_color == colour)).ToArray(); }
+
+	// Nardik, the program white: after the first roll, whoever starts, the program's turn: the other's checker and a
+	// point its checker isn't offered are refused, each offered step is played by a tap on the checker and the point,
+	// and the confirm window commits; the other's turn comes back onto the board; the other surrenders.
+	[Fact]
+	public void NardiIsPlayedFromTheLobby()
+	{
+		TestApp.open("nardi");
+		using Other other = new Other();
+		try
+		{
+			Seat seat = begin("nardik", other);
+			long balance = TestApp.session().balance(), bet = game().m_model.m_convention.m_bet;
+			XElement first = offerSeen(seat, t => t.Attribute("firstbrick") != null && t.Parent.I("id") == other.m_id);
+			while (first.Element("turn").Attribute("firstbrick") != null)
+			{
+				seat.turn(At("firstbrick", 1));   // again after a tie
+				first = offerSeen(seat, t => t.Attribute("brick") != null || (t.Attribute("firstbrick") != null && t.Parent.I("id") == other.m_id));
+			}
+			VELDETOBoard b = board();
+			if (first.I("id") == other.m_id)
+			{
+				int[] before = checkers(b, 2);
+				nardiTurn(seat);
+				Assert.True(run(() => !checkers(b, 2).SequenceEqual(before)), "the other's turn did not come to the board");
+			}
+			Assert.True(run(() => b.m_paths.Count > 0 && ((VELDETONardi)game().m_model).m_animate == 0, 30), "no steps offered to the program");
+			int from = int.Parse(b.m_paths.Keys.First());
+			tap(piece(b.m_cells.First(c => c.shashka()?.m_color == 2).m_id));
+			Assert.Empty(b.m_path);
+			tap(piece(from));
+			tap(cell(Enumerable.Range(1, 24).First(x => x != from && !b.m_paths[from.ToString()].Contains(x))));
+			Assert.Empty(b.m_path);
+			VELDETONardi nardi = (VELDETONardi)game().m_model;
+			while (run(() => (b.m_paths.Count > 0 && nardi.m_animate == 0) || modal<EVRONIANardiVote>() != null, 30) && modal<EVRONIANardiVote>() == null)
+			{
+				from = int.Parse(b.m_paths.Keys.First());
+				int to = b.m_paths[from.ToString()][0], whites = checkers(b, 1)[to];
+				tap(piece(from));
+				tap(cell(to));
+				Assert.True(run(() => checkers(b, 1)[to] == whites + 1), "the step was not played");
+			}
+			shown<EVRONIANardiVote>().onButton2Touch();
+			seen(seat, "turn_make", x => x.Descendants("turn").Any(t => t.Attribute("set") != null));
+			int[] mine = checkers(b, 2);
+			offerSeen(seat, t => t.Attribute("brick") != null && t.Parent.I("id") == other.m_id);
+			nardiTurn(seat);
+			Assert.True(run(() => !checkers(b, 2).SequenceEqual(mine)), "the other's turn did not come back");
+
+			seat.send("surrender_request2");
+			ended(balance, bet);
 		}
 		finally { TestApp.close(); }
 	}
