@@ -287,4 +287,56 @@ public class BoardGameTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// The other's turn of Domino: the first bone offered on the first end offered to it, else a pass.
+	static void dominoTurn(Seat seat, XElement offer = null)
+	{
+		XElement t = (offer ?? offerSeen(seat, x => x.Parent.I("id") == seat.m_other.m_id)).Element("turn");
+		XAttribute set = t.Attributes().FirstOrDefault(a => a.Name.LocalName.StartsWith("set"));
+		if (set == null) seat.turn();
+		else seat.turn(At("end" + set.Name.LocalName.Substring(3), set.Value.Split(',')[0]));
+	}
+
+	// Domino, whoever holds the lowest double begins: on the program's turn an offered bone is tapped and laid (a
+	// second tap, or a tap on the place it may go); a bone tapped while the other is to go stays in the hand; the
+	// other's bone comes onto the field; the other offers a draw and the program agrees in the dialog.
+	[Fact]
+	public void DominoIsPlayedFromTheLobby()
+	{
+		TestApp.open("domino");
+		using Other other = new Other();
+		try
+		{
+			Seat seat = begin("domino_classical", other);
+			long balance = TestApp.session().balance();
+			VELDETODomino domino = (VELDETODomino)game().m_model;
+			VELDETODominoPlaceMy my = (VELDETODominoPlaceMy)domino.placeMy();
+			EVRONIABoneHandActive hand = ((EVRONIADominoPlaceMy)my.m_view).m_hand;
+			int laid() => domino.m_field.bones().Count(b => b.m_id > 10);
+			XElement first = offerSeen(seat, t => true);
+			if (first.I("id") == other.m_id)
+			{
+				dominoTurn(seat, first);
+				Assert.True(run(() => laid() == 1), "the other's bone did not come onto the field");
+			}
+			VELDETOBone bone = null;
+			Assert.True(run(() => (bone = my.m_hand.bones().FirstOrDefault(b => b.m_possibleMoves > 0)) != null), "no bone offered to the program");
+			int field = laid(), bones = my.m_hand.boneCount();
+			tap((Component)bone.m_view);
+			tap(hand.m_availBones.Count > 0 ? hand.m_availBones[0] : (Component)bone.m_view);
+			Assert.True(run(() => my.m_hand.boneCount() == bones - 1 && laid() == field + 1), "the bone was not laid");
+
+			tap((Component)my.m_hand.boneAt(0).m_view);
+			tap((Component)my.m_hand.boneAt(0).m_view);
+			TestApp.run(() => false, 1);
+			Assert.Equal(bones - 1, my.m_hand.boneCount());
+			dominoTurn(seat);
+			Assert.True(run(() => laid() == field + 2 || domino.m_stock.boneCount() < 14), "the other's turn did not come back");
+
+			seat.send("draw_request");
+			shown<EVRONIAGameVoteDrawAccept>().onButtonOk();
+			ended(balance, 0);
+		}
+		finally { TestApp.close(); }
+	}
 }
