@@ -72,7 +72,9 @@ public class BoardGameTests
 	static Seat begin(string handle, Other other)
 	{
 		TestApp.logon();
-		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+		EVRONIACategoryCollectionRoomCell tile = null;
+		Assert.True(run(() => (tile = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().FirstOrDefault(c => c.m_room.m_handle == handle)) != null), "no lobby tile");
+		tile.onButtonPress();
 		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
 		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
 		Button create = null;
@@ -122,10 +124,13 @@ public class BoardGameTests
 
 	static VELDETOBoard board() { return ((EVRONIABoard)game().GetComponentsInChildren<EVRONIABoard>().First()).m_model; }
 
-	// The game ended: the result dialog shows, and the program's balance has moved by cash.
+	// The game ended: the result dialog shows the program's cash in its standings, and the program's balance has
+	// moved by it.
 	static void ended(long balance, long cash)
 	{
-		shown<EVRONIAGameResult>();
+		EVRONIAGameResult result = shown<EVRONIAGameResult>();
+		string won = (cash / 100.0).ToString("0.00", System.Globalization.CultureInfo.CurrentCulture);
+		Assert.True(run(() => result.GetComponentsInChildren<Text>(true).Any(t => t.text == won)), "the standings do not show " + won);
 		Assert.True(run(() => TestApp.session().balance() == balance + cash), "the balance did not move by " + cash);
 	}
 
@@ -336,6 +341,136 @@ public class BoardGameTests
 			seat.send("draw_request");
 			shown<EVRONIAGameVoteDrawAccept>().onButtonOk();
 			ended(balance, 0);
+		}
+		finally { TestApp.close(); }
+	}
+
+	// The rules the stand-in offers, between two other users at a table of that handle (the first at place 1 with the
+	// convention): both are ready and accept.
+	static Seat[] seats(string handle, Other first, Other second, params XAttribute[] convention)
+	{
+		int t = first.table(handle, convention);
+		second.sit(handle, t, 2);
+		Seat[] both = { new Seat(first, "/" + handle + "/1/" + t + "/"), new Seat(second, "/" + handle + "/1/" + t + "/") };
+		foreach (Seat seat in both) seat.send("game_ready");
+		foreach (Seat seat in both) seat.send("game_accept");
+		return both;
+	}
+
+	static string error(XElement reply) { return reply.A("error"); }
+
+	// Checkers: once black can take, the take is all it is offered (white 42-35, black 19-28, white 44-37: 28 takes 35
+	// to 42); a step not offered is refused, the take is played with the piece it took.
+	[Fact]
+	public void CheckersTakeIsAMust()
+	{
+		TestApp.open("shashki");
+		using Other a = new Other(), c = new Other();
+		try
+		{
+			Seat[] s = seats("shashki", a, c, At("color", 1));
+			Seat white = s[0], black = s[1];
+			white.next("turn_offer");
+			white.turn(At("set", "42,35"));
+			black.next("turn_offer");
+			black.turn(At("set", "19,28"));
+			white.next("turn_offer");
+			white.turn(At("set", "44,37"));
+			Assert.Equal(new[] { "28>42 x35" }, black.next("turn_offer").Elements("step").Select(x => x.A("begin") + ">" + x.A("end") + " x" + x.A("del")));
+			Assert.Equal("20003", error(black.turn(At("set", "17,24"))));
+			Assert.Equal("", error(black.turn(At("set", "28,42"))));
+			Assert.Equal("35", seen(black, "turn_make", x => x.Descendants("turn").Any(t => t.Attribute("set")?.Value == "28,42")).Descendants("turn").Single().A("beat"));
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Chess: a pawn three squares ahead is refused; the fool's mate (f3, e5, g4, Qh4) ends the game, black winning
+	// the bet from white.
+	[Fact]
+	public void ChessMateEndsTheGame()
+	{
+		TestApp.open("shahmati");
+		using Other a = new Other(), c = new Other();
+		try
+		{
+			Seat[] s = seats("shahmati", a, c, At("color", 1), At("bet", 300));
+			Seat white = s[0], black = s[1];
+			void move(Seat seat, int from, int to)
+			{
+				seat.next("turn_offer");
+				Assert.Equal("", error(seat.turn(At("id", from), At("begin", from), At("end", to))));
+			}
+			white.next("turn_offer");
+			Assert.Equal("20003", error(white.turn(At("id", 52), At("begin", 52), At("end", 28))));
+			Assert.Equal("", error(white.turn(At("id", 53), At("begin", 53), At("end", 45))));
+			move(black, 12, 28);
+			move(white, 54, 38);
+			move(black, 3, 39);
+			XElement end = seen(white, "game_end", x => true);
+			Assert.Equal(new[] { "lose -300", "win 300" }, end.Descendants("user").Select(u => u.A("result.result") + " " + u.A("result.cash")));
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Long nardi: after the first roll the starter's steps are its dice from the head, a step the dice don't give is
+	// refused, and (but for a double) no second checker leaves the head in that turn.
+	[Fact]
+	public void NardiStepsFollowTheDice()
+	{
+		TestApp.open("nardi");
+		using Other a = new Other(), c = new Other();
+		try
+		{
+			Seat[] s = seats("nardid", a, c, At("color", 1));
+			bool tie = true;
+			while (tie)
+			{
+				foreach (Seat seat in s)
+				{
+					seat.next("turn_offer");
+					seat.turn(At("firstbrick", 1));
+				}
+				tie = s.Select(seat => seat.next("turn_make")).ToList().Any(u => u.Element("turn").Attribute("retry") != null);
+			}
+			int id = offerSeen(s[0], t => t.Attribute("brick") != null).I("id");
+			Seat starter = s.First(x => x.m_other.m_id == id);
+			starter.turn(At("brick", 1));
+			int brick = starter.next("turn_make").Element("turn").I("brick"), head = starter == s[0] ? 24 : 12;
+			int[] dice = { brick / 10, brick % 10 };
+			string[] steps = offerSeen(starter, t => t.Parent.I("id") == starter.m_other.m_id && t.Attribute("step") != null).Element("turn").A("step").Split(';');
+			Assert.Equal(new[] { head + "," + string.Join(",", dice.Distinct().Select(d => head - d)) }, steps);
+			Assert.Equal("20003", error(starter.turn(At("begin", head), At("end", head - 7))));
+			Assert.Equal("", error(starter.turn(At("begin", head), At("end", head - dice[0]))));
+			string after = offerSeen(starter, t => t.Parent.I("id") == starter.m_other.m_id && (t.Attribute("step") != null || t.Attribute("nostep") != null)).Element("turn").A("step");
+			Assert.Equal(dice[0] == dice[1], after.Split(';').Any(x => x.StartsWith(head + ",")));
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Dominoes: the holder of the lowest double is offered all his bones on the empty field; after his first bone
+	// the other is offered only bones showing a pip of an open end (or draws from the stock), and a bone not offered
+	// is refused.
+	[Fact]
+	public void DominoBonesFitTheEnds()
+	{
+		TestApp.open("domino");
+		using Other a = new Other(), c = new Other();
+		try
+		{
+			Seat[] s = seats("domino_classical", a, c, At("dobor", 1), At("max_score", 100));
+			XElement first = offerSeen(s[0], t => true);   // the offer to whoever begins, as the first player sees it
+			Seat starter = s.First(x => x.m_other.m_id == first.I("id")), other = s.First(x => x != starter);
+			if (starter != s[0])
+				first = offerSeen(starter, t => t.Parent.I("id") == first.I("id"));
+			string bone = first.Element("turn").A("set1").Split(',')[0];
+			Assert.Equal(7, first.Element("turn").A("set1").Split(',').Length);
+			Assert.Equal("", error(starter.turn(At("end1", bone))));
+			XElement offer = offerSeen(other, t => t.Parent.I("id") == other.m_other.m_id && t.Attributes().Any(x => x.Name.LocalName.StartsWith("set"))).Element("turn");
+			foreach (XAttribute set in offer.Attributes().Where(x => x.Name.LocalName.StartsWith("set")))
+				Assert.All(set.Value.Split(','), b => Assert.Contains(set.Name.LocalName == "set1" ? bone[0] : bone[1], b));
+			string[] offered = offer.Attributes().Where(x => x.Name.LocalName.StartsWith("set")).SelectMany(x => x.Value.Split(',')).ToArray();
+			string refused = Enumerable.Range(0, 7).SelectMany(x => Enumerable.Range(x, 7 - x).Select(y => x + "" + y)).First(b => b != bone && !offered.Contains(b));
+			Assert.Equal("20003", error(other.turn(At("end1", refused))));
 		}
 		finally { TestApp.close(); }
 	}
