@@ -3,8 +3,9 @@
 // after game_begin a round_begin (the players with their clock and colour, the start position or the deal), a
 // turn_offer holding the moves the rules allow, a turn_make checked against the offer, applied and pushed to everyone,
 // then the next offer; the game ends when a side has won, or by a surrender or an agreed draw, with the bet moved.
-// Not rebuilt: the clocks (the convention's times are only shown), the doubling cube, ugolki's house rule, the
-// fifty-move and repetition draws.
+// Not rebuilt: the clocks (the convention's times are only shown), Nardi's doubling cube and its rules of using both
+// dice and of six blocking points, ugolki's house rule, chess's fifty-move and repetition draws, and Domino's scores
+// over rounds (a game is one round).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,7 +68,7 @@ namespace StandInServer
 
         static readonly string[] s_boardHandles = { "shashki", "poddavki", "ugolki", "shahmati", "nardi", "domino" };
 
-        // What a seat of a board game holds beside the user: its colour once the game has one (Nardi's seats read it).
+        // What a seat of a board game holds beside the user: its colour in the running game, else 0 (Nardi's seats read it).
         XElement seatGame(Table t, int uid)
         {
             if (!s_boardHandles.Any(h => t.m_handle.StartsWith(h)))
