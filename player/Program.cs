@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -20,9 +21,10 @@ using SELSALIO.Modules.Navigator;
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
-/// taps the n-th active object of that name or model id (a card, a bone, a cell; a 3D object such as a bet space gets
-/// Unity's mouse messages); `show <class>` lists the active objects of that class with their ids and texts (a card
-/// also where it lies, and "active" when it takes a tap); `scene` prints the scene.
+/// taps the n-th active object of that name or model id (a card, a bone, a cell: its own pointer handlers or its nearest
+/// parent's take the touch; a 3D object such as a bet space gets Unity's mouse messages); `show <class>` lists the active
+/// objects of that class with their ids and texts (a card also where it lies, and "active" when it takes a tap); `scene`
+/// prints the scene.
 /// </summary>
 public static class Program
 {
@@ -107,24 +109,35 @@ public static class Program
 
     // A tap on the n-th active object of that name or of that model id (a card, a bone, a board cell, a ball):
     // its pointer handlers get a press and a release where it stands, else the game piece gets the touch
-    // that begins and ends there, as its game passes a tap on.
+    // that begins and ends there, as its game passes a tap on. Of the objects of one id (a point and the
+    // checkers on it), those the game has lit come first; a finger lands a little off an object's middle.
     static bool tap(string name, int nth)
     {
         var found = new List<GameObject>();
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
             if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
                 found.Add(go);
+        if (!found.Exists(go => go.name == name))
+            found = found.OrderBy(go => member(go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>(), "m_model") is object m && member(m, "m_active") is true ? 0 : 1).ToList();
         if (nth >= found.Count)
             return false;
         GameObject at = found[nth];
-        Vector2 position = at.transform.position;
+        Vector2 position = (Vector2)at.transform.position + Vector2.one;
         var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
-        var handlers = at.GetComponents<Component>();
-        if (Array.Exists(handlers, c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler))
+        // the pointer's handlers are the object's, else its nearest parent's, as Unity passes a press up
+        Func<Component, bool> pointed = c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler;
+        Transform holder = at.transform;
+        while (holder != null && !Array.Exists(holder.GetComponents<Component>(), c => pointed(c)))
+            holder = holder.parent;
+        var handlers = (holder ?? at.transform).GetComponents<Component>();
+        if (holder != null)
         {
+            // a touch enters the object, presses, releases and leaves it
+            foreach (Component c in handlers) (c as IPointerEnterHandler)?.OnPointerEnter(pointer);
             foreach (Component c in handlers) (c as IPointerDownHandler)?.OnPointerDown(pointer);
             foreach (Component c in handlers) (c as IPointerUpHandler)?.OnPointerUp(pointer);
             foreach (Component c in handlers) (c as IPointerClickHandler)?.OnPointerClick(pointer);
+            foreach (Component c in handlers) (c as IPointerExitHandler)?.OnPointerExit(pointer);
             return true;
         }
         if (mouse(at))
@@ -186,10 +199,15 @@ public static class Program
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
+        object model = member(c, "m_model") ?? member(c, "m_room") ?? member(c, "m_context");
+        return (model == null ? null : member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
+    }
+
+    // A field's or a property's value, by name.
+    static object member(object o, string name)
+    {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetProperty("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
-            ?? c.GetType().GetField("m_context", all)?.GetValue(c);
-        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString()
-            ?? model?.GetType().GetProperty("m_id", all)?.GetValue(model)?.ToString();   // a card's id
+        return o.GetType().GetField(name, all)?.GetValue(o)
+            ?? Array.Find(o.GetType().GetProperties(all), p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(o);
     }
 }
