@@ -176,6 +176,7 @@ public static partial class PlayerScene
         if (LGConfig.application(target) == null)
             throw new ArgumentException("unknown target '" + target + "'");
         s_prefabs.Clear();
+        s_namedPrefabs.Clear();
 
         GameObject root = new GameObject("Canvas");
         root.SetActive(false);
@@ -413,7 +414,7 @@ public static partial class PlayerScene
                     // a template prefab (a board's cell) is the blank prefab of its view, else a blank child
                     string owner = s_fieldPrefabs.ContainsKey(c.GetType().Name + "." + f.Name) ? c.GetType().Name : t.Name;   // a subclass's own art first
                     EVRONIAObject template = s_fieldPrefabs.ContainsKey(owner + "." + f.Name) ? prefabOf(f.Name, owner, c.GetType()) : null;
-                    f.SetValue(c, template != null ? template.gameObject : child(c.gameObject, f.Name, null));
+                    f.SetValue(c, template != null ? template.gameObject : child(c.gameObject, s_names.GetValueOrDefault(t.Name + "." + f.Name) ?? f.Name, null));
                 }
                 else if (ft == typeof(EVRONIAObject))
                 {
@@ -559,6 +560,7 @@ public static partial class PlayerScene
     };
 
     static readonly Dictionary<Type, EVRONIAObject> s_prefabs = new Dictionary<Type, EVRONIAObject>();
+    static readonly Dictionary<string, EVRONIAObject> s_namedPrefabs = new Dictionary<string, EVRONIAObject>();
     static readonly List<(Component, FieldInfo, string)> s_sceneRefs = new List<(Component, FieldInfo, string)>();
 
     /// <summary>
@@ -573,13 +575,16 @@ public static partial class PlayerScene
         Type type = s_game.GetType(name, false, true) ?? nearest(name, near);
         if (type == null || type.IsAbstract || !type.IsSubclassOf(typeof(EVRONIAObject)))
             return null;
-        if (!s_prefabs.TryGetValue(type, out EVRONIAObject p))
+        // a prefab of the view under a name of its own (a game's own seat plate) is a prefab apart
+        string named = s_names.GetValueOrDefault(owner + "." + field);
+        if (named != null ? !s_namedPrefabs.TryGetValue(named, out EVRONIAObject p) : !s_prefabs.TryGetValue(type, out p))
         {
             // A referenced prefab is a whole prefab: filled from its top, cached first so references back to it end.
-            GameObject go = new GameObject(s_names.GetValueOrDefault(type.Name) ?? type.Name);
+            GameObject go = new GameObject(named ?? s_names.GetValueOrDefault(type.Name) ?? type.Name);
             StandInPlayer.MarkAsset(go);
             go.AddComponent<RectTransform>();
-            s_prefabs[type] = p = (EVRONIAObject)go.AddComponent(type);
+            p = (EVRONIAObject)go.AddComponent(type);
+            if (named != null) s_namedPrefabs[named] = p; else s_prefabs[type] = p;
             fill(p, 0);
         }
         return p;

@@ -20,8 +20,10 @@ using SELSALIO.Modules.Navigator;
 /// active object with that name; `press <name> [n]` clicks the n-th active Button of that name or calls
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
-/// id (a card, a bone, a cell); `show <class>` lists the active objects of that class with their ids and
-/// texts; `scene` prints the scene.
+/// id (a card, a bone, a cell); `touch <name or id> [n]` touches the table where that object lies, through
+/// the game view's pointer handlers (a free place the field offers a chosen card); `show <class>` lists the
+/// active objects of that class with their ids, texts and, for a game piece, where it lies; `scene` prints
+/// the scene.
 /// </summary>
 public static class Program
 {
@@ -66,6 +68,8 @@ public static class Program
             return;
         else if (w.Length > 1 && w[0] == "tap" && tap(what, nth))
             return;
+        else if (w.Length > 1 && w[0] == "touch" && touch(what, nth))
+            return;
         else if (w.Length > 1 && w[0] == "show")
             show(what);
         else if (line.Length > 0)
@@ -106,10 +110,7 @@ public static class Program
     // that begins and ends there, as its game passes a tap on.
     static bool tap(string name, int nth)
     {
-        var found = new List<GameObject>();
-        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
-            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
-                found.Add(go);
+        List<GameObject> found = objects(name);
         if (nth >= found.Count)
             return false;
         GameObject at = found[nth];
@@ -132,6 +133,32 @@ public static class Program
         return true;
     }
 
+    // The active objects of that name or of that model id.
+    static List<GameObject> objects(string name)
+    {
+        var found = new List<GameObject>();
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
+                found.Add(go);
+        return found;
+    }
+
+    // A touch on the table where the n-th active object of that name or model id lies (a free place the field
+    // offers a chosen card): the game view's pointer handlers get a press and a release there, as the table
+    // passes a touch on to whatever lies on top at that point.
+    static bool touch(string name, int nth)
+    {
+        List<GameObject> found = objects(name);
+        var game = nth < found.Count ? found[nth].GetComponentInParent<SELSALIO.Game.Common.EVRONIAGame>() : null;
+        if (game == null)
+            return false;
+        Vector2 position = found[nth].transform.position;
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerId = -1, position = position, pressPosition = position };
+        game.onPointerDown(pointer);
+        game.onPointerUp(pointer);
+        return true;
+    }
+
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
     // one line each: its number for press or tap, its name, its model's id and the text it shows.
     static void show(string kind)
@@ -146,7 +173,10 @@ public static class Program
             foreach (Text t in go.GetComponentsInChildren<Text>())
                 if (!string.IsNullOrEmpty(t.text))
                     texts.Add(t.text);
-            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+            // a game piece says where it lies: the view of the collection its model is in (a hand in its place, the field)
+            Transform at = (member(member(member(c, "m_model"), "m_location"), "m_view") as Component)?.transform ?? go.transform.parent;
+            string where = c is SELSALIO.Game.Common.EVRONIAGameObject && at != null ? " in " + (at.parent != null ? at.parent.name + "/" : "") + at.name : "";
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + where + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
     }
@@ -154,9 +184,18 @@ public static class Program
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
+        object model = member(c, "m_model") ?? member(c, "m_room") ?? member(c, "m_context");
+        return (member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
+    }
+
+    // The value of a field or a property of that name (a card's model and its id are properties), or null.
+    static object member(object o, string name)
+    {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        object model = c.GetType().GetField("m_model", all)?.GetValue(c) ?? c.GetType().GetField("m_room", all)?.GetValue(c)
-            ?? c.GetType().GetField("m_context", all)?.GetValue(c);
-        return (model?.GetType().GetField("m_handle", all) ?? model?.GetType().GetField("m_id", all))?.GetValue(model)?.ToString();
+        if (o == null)
+            return null;
+        if (o.GetType().GetField(name, all) is FieldInfo f)
+            return f.GetValue(o);
+        return Array.Find(o.GetType().GetProperties(all), p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(o);
     }
 }

@@ -9,7 +9,8 @@ using static StandInServer.X;
 namespace StandInServer
 {
     // Rooms and tables: who waits, plays and watches where; the table flow up to game_begin and, for the
-    // games whose rules run in the client (Durak, Bura), the relay of their packets, random, shuffle, save and load.
+    // games whose rules run in the client (Durak, Bura), the relay of their packets, random, shuffle, save and load
+    // (their votings are in Rounds.Relay.cs).
     public partial class World
     {
         public class Table
@@ -388,12 +389,6 @@ namespace StandInServer
                 case "load":
                     if (t.m_saved == null) throw new Fail(20005);
                     return E("ok", new XElement(t.m_saved));
-                case "voting_request":
-                case "voting_accept":
-                case "voting_decline":
-                case "voting_drop":
-                    tablePush(t, what, others, E("user", At("id", uid)), cmd.Elements());
-                    return E("ok");
             }
             return rounds(handle)?.Invoke(c, t, what, cmd) ?? throw new Fail(1);
         }
