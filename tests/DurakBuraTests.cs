@@ -1,0 +1,339 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using SELSALIO.Common;
+using SELSALIO.Game.Bura;
+using SELSALIO.Game.Bura.Place;
+using SELSALIO.Game.Common;
+using SELSALIO.Game.Common.Card;
+using SELSALIO.Game.Common.Modal;
+using SELSALIO.Game.Durak;
+using SELSALIO.Game.Durak.Convention;
+using SELSALIO.Game.Durak.Place;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static StandInServer.X;
+
+// Durak and Bura from the program's start: the lobby tile, the room's create or join, the begin vote, and the game
+// through the program's own table view, seat views and card views, to its end. The rules run in each client and the
+// server stand-in relays the packets, so the other seat is another user on its own socket that sends what a client
+// would: the moves the program's own rules list for that seat (its cards come through the relayed deal).
+[Collection("LGEventManager")]
+public class DurakBuraTests
+{
+	static bool run(Func<bool> until, double seconds = 20) { return TestApp.run(until, seconds); }
+
+	static T game<T>() where T : EVRONIAGame { return TestApp.scene() is LGSGame ? TestApp.scene().GetComponentInChildren<T>(true) : null; }
+
+	// The room of that handle, from its lobby tile.
+	static LGSRoomQuick room(string handle)
+	{
+		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.m_room?.m_handle == handle), "the room did not open");
+		return (LGSRoomQuick)TestApp.scene();
+	}
+
+	// Create in the room, the form's create button: the program sits at place 1 of the table it opened.
+	static T create<T>(string handle, Action<SELSALIO.Game.Common.Convention.EVRONIAGameConvention> choose = null) where T : EVRONIAGame
+	{
+		room(handle).onCreateTouch();
+		Button button = null;
+		Assert.True(run(() => (button = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+		TestApp.run(() => false, 0.5);   // the form wires its button when it starts
+		choose?.Invoke(TestApp.scene().GetComponentInChildren<SELSALIO.Game.Common.Convention.EVRONIAGameConvention>(true));
+		button.onClick.Invoke();
+		Assert.True(run(() => game<T>()?.m_model?.placeMy() != null), "the creator was not seated");
+		return game<T>();
+	}
+
+	// The other user sits at place 2, both are offered the game and accept it: the program through the begin vote's OK.
+	static Seat begin(EVRONIAGame view, Other other)
+	{
+		var table = (SELSALIO.Models.VELDETOTable)TestApp.scene().context();
+		var seat = new Seat(other, table.m_handle, table.m_id, 2);
+		EVRONIAGameVoteBegin vote = null;
+		Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<EVRONIAGameVoteBegin>()) != null), "no begin vote");
+		vote.onButtonOk();
+		seat.table("game_accept");
+		Assert.True(run(() => view.m_model.isGameRun()), "the game did not begin");
+		return seat;
+	}
+
+	// The other seat: a user on its own socket that sends its game packets and answers the program's votings.
+	sealed class Seat
+	{
+		public readonly Other m_other;
+		public readonly string m_path;
+		public readonly int m_place;
+
+		public Seat(Other other, string handle, int id, int place)
+		{
+			m_other = other;
+			m_place = place;
+			m_path = "/" + handle + "/1/" + id + "/";
+			other.sit(handle, id, place);
+			table("game_ready");
+		}
+
+		public XElement table(string what, params XElement[] data) { return m_other.send(m_path + what, data); }
+
+		public void send(XElement packet) { table("game", E("data", packet)); }
+
+		// The program's voting reaches this seat; it accepts, as its own rules would (they are the program's).
+		public void accept(string subject)
+		{
+			XElement request = m_other.push(m_path + "voting_request");
+			Assert.True(request != null && request.A("user.data.subject") == subject, "no " + subject + " voting came");
+			Assert.Null(table("voting_accept", E("data", At("subject", subject))).Element("error"));
+		}
+
+		// Whether the program sent a packet of that name since the last look (a name no packet has: none).
+		public bool sent(string name, Func<XElement, bool> which = null)
+		{
+			XElement m = m_other.got(x => x.A("path") == m_path + "game" && x.Element("data")?.Elements().FirstOrDefault(p => p.Name.LocalName == name && (which == null || which(p))) != null);
+			m_other.m_got.RemoveAll(x => x.A("path") == m_path + "game");
+			return m != null;
+		}
+	}
+
+	// What a user does on a card: a tap where it lies, as player/Program.cs tap passes it to the piece.
+	static void tap(VELDETOCard card)
+	{
+		EVRONIACard v = (EVRONIACard)card.m_view;
+		Vector2 at = (Vector2)v.transform.position / LGApplication.app().scale();
+		v.touchesBegan(at);
+		v.touchesEnded(at);
+	}
+
+	// A touch on the table where a free place lies, through the game view's pointer handlers (Program.cs touch).
+	static void touch(EVRONIAGame view, Component place)
+	{
+		var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerId = -1, position = place.transform.position };
+		view.onPointerDown(pointer);
+		view.onPointerUp(pointer);
+	}
+
+	// The seat's button of that name when it shows.
+	static Button button(EVRONIAGame view, string name)
+	{
+		return view.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy);
+	}
+
+	// Runs the program until what the table shows stays the same for a moment (packets and the seats' own answers
+	// come and go), and tells whether it changed.
+	static bool settle(Func<string> state)
+	{
+		string first = state(), last = first;
+		DateTime quiet = DateTime.Now;
+		TestApp.run(() =>
+		{
+			string now = state();
+			if (now != last) { last = now; quiet = DateTime.Now; }
+			return (DateTime.Now - quiet).TotalSeconds > 0.4;
+		}, 15);
+		return last != first;
+	}
+
+	static List<int> hand(VELDETODurak durak, int place) { return ((VELDETODurakPlace)durak.placeById(place)).m_hand.cards().Select(c => c.m_id).ToList(); }
+
+	static bool gap(VELDETODurak durak) { return durak.m_field.cards().Any(c => c == null || c.m_gap); }
+
+	// A podkidnoy table of 24 cards created from the lobby and played to its end by the program's table: the
+	// deal, attacks by a tap (twice: choose, then play on the one free place), a card tapped out of turn that
+	// stays in the hand, beats (a tap on the card, a touch on its free place), takes by the red button, passes by
+	// the green one, each bout's end (the trash or the taker's hand, hands topped up from the deck), the last
+	// pass, the finish voting the other seat accepts, the result dialog and the bet paid out of the balance.
+	[Fact]
+	public void DurakIsPlayedFromTheLobbyToItsResult()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			long balance = TestApp.session().balance();
+			EVRONIADurak view = create<EVRONIADurak>("durak2_podkidnoy", form =>
+			{
+				// the 24-card deck: its option, and the handler the form's prefab wires to it
+				TestApp.get<EVRONIASelectableGroup>(form, "m_gameTypeSelectable").setSelected("2");
+				((EVRONIADurakConvention)form).onGameTypeChange(true);
+			});
+			Seat seat = begin(view, other);
+			var durak = (VELDETODurak)view.m_model;
+			int me = durak.placeMy().m_id, it = seat.m_place;
+			Assert.True(run(() => hand(durak, me).Count == 6 && hand(durak, it).Count == 6), "no deal");
+			Assert.Equal(11, durak.m_deck.cardCount());
+			Assert.True(seat.sent("ShuffleDeck"), "the deck was not relayed");
+
+			Func<string> state = () => string.Join(";", durak.current(), durak.next(), durak.takes(), string.Join(",", hand(durak, me)), string.Join(",", hand(durak, it)),
+				string.Join(",", durak.m_field.cards().Select(c => c == null || c.m_gap ? 0 : c.m_id)), durak.m_deck.cardCount(), durak.m_trash.cardCount(), durak.isGameRun());
+			var done = new HashSet<string>();
+			bool refused = false;
+			var adapter = (LGADurak)durak.m_adapterHelper;
+			VELDETOCardHand held = ((VELDETODurakPlace)durak.placeById(me)).m_hand;
+			// a move is done once the table shows it (the packet went round through the server)
+			Action<string, Func<bool>> seen = (what, shown) => { if (run(shown, 5)) done.Add(what); };
+			for (int step = 0; step < 300 && adapter.m_state != LGADurak.LGADurakState.LGADurakStateAfterEnd; step++)
+			{
+				settle(state);
+				Dictionary<int, List<int>> avail = durak.getAvail();
+				bool field = durak.m_field.cardCount() > 0;
+				List<int> mine = hand(durak, me).Where(avail.ContainsKey).ToList(), its = hand(durak, it).Where(avail.ContainsKey).ToList();
+				if (durak.next() == me && !field && !refused)
+				{
+					// out of turn: my cards are not active while the other seat is to attack, so a tap plays nothing
+					seat.sent("-");
+					tap(held.cardAt(0));
+					Assert.False(settle(state), "a card tapped out of turn was played");
+					Assert.False(seat.sent("Turn"), "a card tapped out of turn was sent");
+					refused = true;
+				}
+				if (durak.next() == me && gap(durak) && durak.takes() == 0)
+				{
+					// defending: the red button once, then beats where I can (the red shows once my answers are in)
+					int beat = mine.FirstOrDefault();
+					if ((beat == 0 || !done.Contains("take")) && button(view, "m_buttonRed") is Button red)
+					{
+						red.onClick.Invoke();
+						seen("take", () => durak.takes() == 1);
+					}
+					else if (beat != 0 && done.Contains("take"))
+					{
+						tap(held.cardFind(beat));
+						if (avail[beat].Count == 1)
+							tap(held.cardFind(beat));
+						else
+							touch(view, ((EVRONIADurakPlaceMy)durak.placeMy().m_view).m_hand.m_availCards[0]);
+						seen("beat", () => durak.m_field.cardFind(beat) != null);
+					}
+				}
+				else if (durak.next() != me && durak.current() == me && !field && mine.Count > 0)
+				{
+					// attacking: choose the card, play it on its one place
+					tap(held.cardFind(mine[0]));
+					tap(held.cardFind(mine[0]));
+					seen("attack", () => durak.m_field.cardFind(mine[0]) != null);
+				}
+				else if (durak.next() != me && field && (!gap(durak) || durak.takes() == 1) && button(view, "m_buttonGreen") is Button green)
+				{
+					// the other seat beat all or takes: I pass rather than throw in, and the bout ends
+					green.onClick.Invoke();
+					seen("pass", () => durak.m_field.cardCount() == 0);
+				}
+				else
+				{
+					if (durak.next() == it && gap(durak) && durak.takes() == 0)
+						seat.send(its.Count > 0 ? turn(avail, its[0], it) : E("Take", At("player", it - 1)));
+					else if (durak.next() != it && durak.current() == it && !field && its.Count > 0)
+						seat.send(turn(avail, its[0], it));
+					else if (durak.next() != it && field && (!gap(durak) || durak.takes() == 1))
+						seat.send(E("Pass", At("player", it - 1)));
+					else
+						continue;
+					string before = state();
+					run(() => state() != before, 5);
+				}
+			}
+			Assert.True(new[] { "attack", "beat", "take", "pass" }.All(done.Contains), "not every move came up: " + string.Join(",", done));
+			Assert.True(refused, "no card was tapped out of turn");
+
+			// the last pass ends the game: the finish voting, the result, the bet paid out
+			seat.accept("finish");
+			EVRONIAGameResult result = null;
+			Assert.True(run(() => (result = UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>()) != null), "no result dialog");
+			// two players: the winner takes both bets, a draw gives each his own back
+			int bet = durak.m_convention.m_bet;
+			Assert.True(run(() => new long[] { bet, -bet }.Contains(TestApp.session().balance() - balance), 3) || TestApp.session().balance() == balance, "the bet was not paid out");
+		}
+		finally { TestApp.close(); }
+	}
+
+	// A Turn packet as the client writes it: the first place the rules list for the card, even places below 11 adding.
+	static XElement turn(Dictionary<int, List<int>> avail, int card, int place)
+	{
+		int at = avail[card][0];
+		return E("Turn", At("card", card), At("place", at), At("player", place - 1), at < 11 && at % 2 == 0 ? At("adding", "yes") : null);
+	}
+
+	static List<int> hand(VELDETOBura bura, int place) { return ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(place)).m_hand.cards().Select(c => c.m_id).ToList(); }
+
+	// A Bura table created from the lobby: the deal, the lead by taps (choose, play) and the answer, the trick to
+	// its winner's pile and the hands topped up; a card sent out of turn is refused (the program reloads the saved
+	// game); then the program claims Bura with the green button on its lead, the rules count the claim (no more
+	// than 30 points in the tricks: four penalty points, past the table's maximum) and the game ends with the
+	// finish voting, the result dialog and the bet lost.
+	[Fact]
+	public void BuraIsPlayedFromTheLobbyToAClaimedEnd()
+	{
+		TestApp.open("bura");
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			long balance = TestApp.session().balance();
+			EVRONIABura view = create<EVRONIABura>("bura");
+			Seat seat = begin(view, other);
+			var bura = (VELDETOBura)view.m_model;
+			int me = bura.placeMy().m_id, it = seat.m_place;
+			Assert.True(run(() => hand(bura, me).Count == 3 && hand(bura, it).Count == 3), "no deal");
+			Assert.Equal(29, bura.m_deck.cardCount());
+			Func<string> state = () => string.Join(";", bura.current(), bura.next(), string.Join(",", hand(bura, me)), string.Join(",", hand(bura, it)),
+				bura.m_field.cardCountNoGap(), bura.m_deck.cardCount(), bura.isGameRun());
+
+			// out of turn: the other seat's card while I lead
+			Assert.Equal(me, bura.next());
+			int wrong = hand(bura, it)[0];
+			seat.sent("TimerAsk");
+			seat.send(E("Turn", At("cards", wrong), At("player", it - 1)));
+			Assert.True(run(() => seat.sent("TimerAsk")), "the program did not reload the saved game");
+			Assert.Equal(0, bura.m_field.cardCountNoGap());
+			Assert.Contains(wrong, hand(bura, it));
+
+			// the tricks until I lead after one of mine: a lead and an answer each
+			int tricks = 0;
+			for (; tricks == 0 || bura.next() != me || bura.m_field.cardCountNoGap() != 0; tricks++)
+			{
+				Assert.True(tricks < 12, "no lead came back to me");
+				foreach (int place in bura.next() == me ? new[] { me, it } : new[] { it, me })
+				{
+					List<int> move = bura.getAvail().First(m => m.Count <= 4 && m.All(hand(bura, place).Contains) && (bura.m_field.cardCountNoGap() == 0 ? m.Count == 1 : true));
+					if (place == it)
+						seat.send(E("Turn", At("cards", string.Join(",", move)), At("player", it - 1)));
+					else
+					{
+						VELDETOCard card = ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(me)).m_hand.cardFind(move[0]);
+						tap(card);
+						tap(card);
+						if (!run(() => bura.m_field.cardFind(move[0]) != null, 2))
+							button(view, "m_buttonGreen").onClick.Invoke();   // the chosen cards could grow into a longer move: turn
+					}
+					Assert.True(run(() => !hand(bura, place).Contains(move[0])), "the move did not come back");
+				}
+				// the trick goes to its winner and both hands are topped up from the deck
+				Assert.True(run(() => bura.m_field.cardCountNoGap() == 0 && hand(bura, me).Count == 3 && hand(bura, it).Count == 3), "the trick was not taken");
+				settle(state);
+			}
+			Assert.Equal(29 - 2 * tricks, bura.m_deck.cardCount());
+			var piles = new[] { me, it }.Select(p => ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(p)).m_trick.cardCount()).ToList();
+			Assert.Equal(2 * tricks, piles.Sum());
+
+			// the claim: the green button on my lead, counted by the rules
+			Button green = button(view, "m_buttonGreen");
+			Assert.NotNull(green);
+			int points = bura.placeMy().m_scoreRound;
+			green.onClick.Invoke();
+			Assert.True(run(() => bura.buraClaim() == me - 1), "the claim did not come back");
+			Assert.Equal(points > 30 ? 0 : 4, bura.placeMy().m_scoreGame);
+			Assert.Equal(points > 30 ? 2 : 0, bura.placeById(it).m_scoreGame);
+
+			seat.accept("finish");
+			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>() != null), "no result dialog");
+			int bet = bura.m_convention.m_bet;
+			Assert.True(run(() => TestApp.session().balance() == balance + (points > 30 ? bet : -bet)), "the bet was not paid out");
+		}
+		finally { TestApp.close(); }
+	}
+}
