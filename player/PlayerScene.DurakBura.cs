@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// The art of the Durak and Bura tables, as their prefabs hold it: the seat views of my place and of the
@@ -18,14 +20,22 @@ public static partial class PlayerScene
         s_seatAligns["EVRONIADurak"] = new[] { "MY", "UR", "UL", "DR", "DL", "UC" };
 
         // The view's onDestroy takes every child of the view away (Durak keeps its team backs), so the card
-        // places and the join grid come with the table layout each enter instantiates.
-        foreach ((string view, string[] places) in new[] { ("EVRONIADurak", new[] { "Trump", "Suit", "Deck", "Trash", "Field", "Player 0 Field=800x140" }),
-            ("EVRONIABura", new[] { "Trump", "Suit", "Deck", "Trash", "Field", "Turner", "Player 0 Field=800x140" }) })
+        // places and the join grid come with the table layout each enter instantiates. A table of 1000x700: the
+        // field in the middle, the deck, trump and trash beside it, my hand below (Bura's chosen cards above it),
+        // the seats round the table.
+        var field = new[] { "Field=600x240@0,80", "Deck=100x140@-420,40", "Trump=100x140@-420,-120", "Suit=60x60@-420,200", "Trash=100x140@420,40", "Player 0 Field=800x140@0,-280" };
+        foreach ((string view, string[] places) in new[] { ("EVRONIADurak", field), ("EVRONIABura", field.Append("Turner=400x140@0,-130").ToArray()) })
             foreach (int count in s_places[view])
             {
                 var table = new List<string>(cardPlaces(places));
-                for (int i = 0; i < (count == 22 ? 4 : count); i++)
-                    table.Add("Place" + i + "/card=60x84");   // the frame the others' fans and tricks take their size from
+                int seats = count == 22 ? 4 : count;
+                for (int i = 0; i < seats; i++)
+                {
+                    // my seat first, at the bottom; in each the card frame the others' fans and tricks take their size from
+                    double a = -Math.PI / 2 + 2 * Math.PI * i / seats;
+                    table.Add("Place" + i + "=200x120@" + (int)(450 * Math.Cos(a)) + "," + (int)(280 * Math.Sin(a)));
+                    table.Add("Place" + i + "/card=60x84");
+                }
                 table.Add("Conditions/Grid:SELSALIO.Game.Common.EVRONIAGrid");
                 s_layout[view + "_" + count] = table.ToArray();
             }
@@ -39,18 +49,20 @@ public static partial class PlayerScene
         // The team tables' backs, named as the view's onDestroy keeps them.
         s_names["EVRONIADurak.back22P"] = "Back22P";
         s_names["EVRONIADurak.back22W"] = "Back22W";
+        // The game's result and round result show a row per place, six at most.
+        s_lengths.Add(("EVRONIAGameResult", "Player", 6));
+        s_lengths.Add(("EVRONIAGameRoundResult", "Player", 6));
         // Bura's maximum score is the convention's code (2, 6 or 12 points).
         s_options["EVRONIABuraConvention.m_maxscoreSelectable"] = new[] { "2", "6", "12" };
     }
 
-    // Card places of a table, each with the card frame its collection scales the cards to ("name=WxH" sizes the place).
-    static IEnumerable<string> cardPlaces(params string[] places)
+    // Card places of a table, each with the card frame its collection scales the cards to.
+    static IEnumerable<string> cardPlaces(string[] places)
     {
         foreach (string place in places)
         {
-            string name = place.Split('=')[0];
-            yield return place.Contains("=") ? place : name + "=100x140";
-            yield return name + "/card=100x140";
+            yield return place;
+            yield return place.Split('=')[0] + "/card=100x140";
         }
     }
 }

@@ -401,7 +401,12 @@ public static partial class PlayerScene
                         // as many blank children as the code indexes
                         Array a = Array.CreateInstance(ft.GetElementType(), length);
                         for (int i = 0; i < length; i++)
-                            a.SetValue(child(c.gameObject, f.Name + i, ft.GetElementType()), i);
+                        {
+                            object row = child(c.gameObject, f.Name + i, ft.GetElementType());
+                            if (row is Component part && part.GetType().Assembly == s_game)
+                                fill(part, depth + 1);   // a row of the game's own art holds its labels
+                            a.SetValue(row, i);
+                        }
                         f.SetValue(c, a);
                     }
                     else if (unset)
@@ -495,7 +500,7 @@ public static partial class PlayerScene
     }
 
     // Named children under a prefab object: "a/b" nests b in a, "name:class" holds that component, filled, as
-    // the bone art does, and "name=WxH" has that size.
+    // the bone art does, "name=WxH" has that size and "name=WxH@X,Y" stands there in its parent.
     static void build(GameObject root, string[] paths, int depth)
     {
         foreach (string path in paths)
@@ -511,8 +516,13 @@ public static partial class PlayerScene
                 fill(at.AddComponent(s_game.GetType(sized[0].Split(':')[1])), depth + 1);
             if (sized.Length > 1)
             {
-                string[] wh = sized[1].Split('x');
+                string[] wh = sized[1].Split('@')[0].Split('x');
                 ((RectTransform)at.transform).sizeDelta = new Vector2(int.Parse(wh[0]), int.Parse(wh[1]));
+            }
+            if (sized.Length > 1 && sized[1].Contains("@"))
+            {
+                string[] xy = sized[1].Split('@')[1].Split(',');
+                ((RectTransform)at.transform).anchoredPosition = new Vector2(int.Parse(xy[0]), int.Parse(xy[1]));
             }
         }
     }

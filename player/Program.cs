@@ -22,8 +22,8 @@ using SELSALIO.Modules.Navigator;
 /// screen (a cell's, a dialog's); `tap <name or id> [n]` taps the n-th active object of that name or model
 /// id (a card, a bone, a cell); `touch <name or id> [n]` touches the table where that object lies, through
 /// the game view's pointer handlers (a free place the field offers a chosen card); `show <class>` lists the
-/// active objects of that class with their ids, texts and, for a game piece, where it lies; `scene` prints
-/// the scene.
+/// active objects of that class with their ids, texts and, for a game piece, where it lies and whether it
+/// takes a touch now; `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -176,7 +176,8 @@ public static class Program
             // a game piece says where it lies: the view of the collection its model is in (a hand in its place, the field)
             Transform at = (member(member(member(c, "m_model"), "m_location"), "m_view") as Component)?.transform ?? go.transform.parent;
             string where = c is SELSALIO.Game.Common.EVRONIAGameObject && at != null ? " in " + (at.parent != null ? at.parent.name + "/" : "") + at.name : "";
-            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + where + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+            string active = c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "";   // a piece that takes a touch now
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + where + active + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
     }

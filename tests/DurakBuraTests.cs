@@ -242,14 +242,114 @@ public class DurakBuraTests
 
 			// the last pass ends the game: the finish voting, the result, the bet paid out
 			seat.accept("finish");
-			EVRONIAGameResult result = null;
-			Assert.True(run(() => (result = UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>()) != null), "no result dialog");
+			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>() != null), "no result dialog");
 			// two players: the winner takes both bets, a draw gives each his own back
 			int bet = durak.m_convention.m_bet;
 			Assert.True(run(() => new long[] { bet, -bet }.Contains(TestApp.session().balance() - balance), 3) || TestApp.session().balance() == balance, "the bet was not paid out");
+			long cash = TestApp.session().balance() - balance;
+			Assert.Equal(new[] { money(Math.Abs(cash)), money(-Math.Abs(cash)) }, won());
 		}
 		finally { TestApp.close(); }
 	}
+
+	// A team table (durak2_teams) created from the lobby seats four: the table layout of a team game (key 22) with its
+	// four seat templates and the team backs, my seat view at the bottom and a seat view at each of the others', the
+	// begin vote of four and the deal of six cards each that the program, at place 1, shuffles for all.
+	[Fact]
+	public void DurakTeamTableSeatsFourFromTheLobby()
+	{
+		TestApp.open("durak");
+		var others = new[] { new Other(), new Other(), new Other() };
+		try
+		{
+			TestApp.logon();
+			EVRONIADurak view = create<EVRONIADurak>("durak2_teams");
+			Assert.Equal(4, view.m_model.placeCount());
+			Assert.True(view.m_model.m_convention.m_teamplay);
+			var table = (SELSALIO.Models.VELDETOTable)TestApp.scene().context();
+			var seats = new List<Seat>();
+			for (int i = 0; i < 3; i++)
+				seats.Add(new Seat(others[i], table.m_handle, table.m_id, i + 2));
+			EVRONIAGameVoteBegin vote = null;
+			Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<EVRONIAGameVoteBegin>()) != null), "no begin vote");
+			vote.onButtonOk();
+			foreach (Seat seat in seats)
+				seat.table("game_accept");
+			var durak = (VELDETODurak)view.m_model;
+			Assert.True(run(() => Enumerable.Range(1, 4).All(p => hand(durak, p).Count == 6)), "no deal of six each");
+			Assert.Equal(11, durak.m_deck.cardCount());   // and the trump under it
+
+			Transform layout = view.transform.Find("Table_22(Clone)");
+			Assert.NotNull(layout);
+			Assert.True(TestApp.get<GameObject>(view, "back22P").activeSelf, "the team back is not shown");
+			for (int i = 0; i < 4; i++)
+			{
+				SELSALIO.Views.UI.EVRONIATemplate template = layout.Find("Place" + i).GetComponent<SELSALIO.Views.UI.EVRONIATemplate>();
+				Assert.NotNull(template);
+			}
+			Assert.IsType<EVRONIADurakPlaceMy>(durak.placeMy().m_view);
+			Assert.Equal(3, Enumerable.Range(1, 4).Count(p => durak.placeById(p).m_view is EVRONIADurakPlace));
+		}
+		finally
+		{
+			TestApp.close();
+			foreach (Other other in others)
+				other.Dispose();
+		}
+	}
+
+	// The other seat's packets go through the program's rules as its own do: a card it plays out of turn stays in
+	// its hand and off the table, and a claim that the game is over while it runs is declined (the voting closes
+	// without a result, the game and the balance stay as they were).
+	[Fact]
+	public void DurakChecksTheOtherSeatsMovesAndClaims()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			TestApp.logon();
+			long balance = TestApp.session().balance();
+			EVRONIADurak view = create<EVRONIADurak>("durak2_perevodnoy");
+			Seat seat = begin(view, other);
+			var durak = (VELDETODurak)view.m_model;
+			int me = durak.placeMy().m_id, it = seat.m_place;
+			Assert.True(run(() => hand(durak, it).Count == 6), "no deal");
+			Func<string> state = () => string.Join(";", durak.current(), durak.next(), string.Join(",", hand(durak, me)), string.Join(",", hand(durak, it)), durak.m_field.cardCount());
+			settle(state);
+
+			// the attacker is to play first: a card of the other seat's at the attack's place, out of turn if I attack
+			int card = hand(durak, it)[0], attacker = durak.current();
+			string before = state();
+			seat.send(E("Turn", At("card", card), At("place", attacker == it ? 1 : 0), At("player", it - 1)));
+			settle(state);
+			Assert.Equal(before, state());
+			Assert.Contains(card, hand(durak, it));
+			Assert.Equal(0, durak.m_field.cardCount());
+
+			// the end claimed by the other seat: all the pot for it
+			int bet = durak.m_convention.m_bet;
+			seat.table("voting_request", E("data", At("subject", "finish"), E("result",
+				E("user", At("id", other.m_id), At("score", 1), At("win", 2 * bet)), E("user", At("id", TestApp.session().id()), At("score", 0), At("win", 0)))));
+			Assert.NotNull(other.push(seat.m_path + "voting_decline"));
+			XElement close = other.push(seat.m_path + "voting_close");
+			Assert.Equal(0, close.I("data.result"));
+			settle(state);
+			Assert.True(durak.isGameRun());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>());
+			Assert.Equal(balance, TestApp.session().balance());
+		}
+		finally { TestApp.close(); }
+	}
+
+	// What the result dialog's rows show each player won, highest first (cash in hundredths as "0.00").
+	static string[] won()
+	{
+		EVRONIAGameResult result = UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>();
+		return TestApp.get<EVRONIAGameResultElement[]>(result, "Player").Where(r => r.gameObject.activeSelf).Select(r => r.GameResult.text).ToArray();
+	}
+
+	static string money(long cash) { return (cash / 100.0).ToString("0.00"); }
 
 	// A Turn packet as the client writes it: the first place the rules list for the card, even places below 11 adding.
 	static XElement turn(Dictionary<int, List<int>> avail, int card, int place)
@@ -307,7 +407,7 @@ public class DurakBuraTests
 						VELDETOCard card = ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(me)).m_hand.cardFind(move[0]);
 						tap(card);
 						tap(card);
-						if (!run(() => bura.m_field.cardFind(move[0]) != null, 2))
+						if (!run(() => !hand(bura, me).Contains(move[0]), 2))
 							button(view, "m_buttonGreen").onClick.Invoke();   // the chosen cards could grow into a longer move: turn
 					}
 					Assert.True(run(() => !hand(bura, place).Contains(move[0])), "the move did not come back");
@@ -333,6 +433,7 @@ public class DurakBuraTests
 			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>() != null), "no result dialog");
 			int bet = bura.m_convention.m_bet;
 			Assert.True(run(() => TestApp.session().balance() == balance + (points > 30 ? bet : -bet)), "the bet was not paid out");
+			Assert.Equal(new[] { money(bet), money(-bet) }, won());
 		}
 		finally { TestApp.close(); }
 	}

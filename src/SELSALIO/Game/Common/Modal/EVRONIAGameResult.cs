@@ -99,8 +99,7 @@ namespace SELSALIO.Game.Common.Modal {
 		    update(m_offer);
 
 		    int p = 0;
-            // Fixed at six seats. Unused slots keep cash 0, so a result with negative cash sorts
-            // below the empty slots.
+            // Fixed at six seats; unused slots keep cash 0 and stay after the filled ones.
             int[] cash = new int[6];
             int[] temporders = {0, 1, 2, 3, 4, 5};
 		    for (; p < m_results.count(); p++) {
@@ -113,11 +112,11 @@ namespace SELSALIO.Game.Common.Modal {
 		    }
 
 		    int tempval = 0;
-		    // Descending bubble sort over six slots that moves the result indices along with the
+		    // Descending bubble sort over the filled slots that moves the result indices along with the
 		    // cash. The strict < keeps ties in their original order. Example: cash {50, 200, -30}
-		    // gives the order {1, 0, 3, 4, 5, 2}.
-		    for (p = 0; p < 5; p++) {
-		        for (int p2 = 0; p2 < 5 - p; p2++) {
+		    // gives the order {1, 0, 2, 3, 4, 5}.
+		    for (p = 0; p < m_results.count() - 1; p++) {
+		        for (int p2 = 0; p2 < m_results.count() - 1 - p; p2++) {
 		            if (cash[p2] < cash[p2 + 1]) {
 		                tempval = cash[p2];
 		                cash[p2] = cash[p2 + 1];
