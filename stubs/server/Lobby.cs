@@ -249,6 +249,7 @@ namespace StandInServer
 
         void tableLeave(Table t, int uid)
         {
+            if (relayLeave(t, uid)) return;   // a player of a running Durak or Bura game stays in it (Rounds.Relay.cs)
             var others = t.everyone.Where(x => x != uid).ToList();
             foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList())
             {

@@ -27,6 +27,7 @@ namespace StandInServer
             public List<int> m_players;
             public long m_bet;
             public Dictionary<int, long> m_paid = new Dictionary<int, long>();
+            public HashSet<int> m_left = new HashSet<int>();   // who left the table while the game ran
             public Voting m_voting;
         }
 
@@ -63,8 +64,10 @@ namespace StandInServer
                     string subject = data?.A("subject") ?? "";
                     if (!s_subjects.Contains(subject)) throw new Fail(9011002);   // errorGameVotingIncorrectSubject
                     if (subject != "round_end" && subject != "place_drop" && !payable(g, data.Elements().FirstOrDefault())) throw new Fail(9011001);   // errorGameVotingIncorrectSuggestion
-                    g.m_voting = new Voting { m_subject = subject, m_data = data, m_voters = new HashSet<int>(g.m_players.Where(p => p != uid && t.m_seats.ContainsValue(p))) };
+                    g.m_voting = new Voting { m_subject = subject, m_data = data, m_voters = new HashSet<int>(g.m_players.Where(p => p != uid && !g.m_left.Contains(p))) };
                     tablePush(t, "voting_request", g.m_voting.m_voters, E("user", At("id", uid), new XElement(data), E("votes")));
+                    if (g.m_voting.m_voters.Count == 0)
+                        votingClose(t, g, true);   // no one left to ask
                     return E("ok");
                 }
                 case "voting_accept":
@@ -112,10 +115,22 @@ namespace StandInServer
             switch (v.m_subject)
             {
                 case "voting_miss":
-                case "player_drop":
-                    // a player out before the game's end (one who finished, one whose clock ran out) gets his win now
+                    // a player out before the game's end, one who finished, gets his win now
                     pay(g, results);
                     break;
+                case "player_drop":
+                {
+                    // one whose clock ran out gets his win now; with one player left the game ends, the rest of the pot his
+                    pay(g, results);
+                    g.m_left.Add(results.I("id"));
+                    var staying = g.m_players.Where(p => !g.m_paid.ContainsKey(p)).ToList();
+                    if (staying.Count > 1)
+                        break;
+                    foreach (int p in staying)
+                        pay(g, E("user", At("id", p), At("win", g.m_bet * g.m_players.Count - g.m_paid.Values.Sum(cash => cash + g.m_bet))));
+                    gameEnd(t, g);
+                    break;
+                }
                 case "round_end":
                 {
                     // the server asks every player for the next round
@@ -132,6 +147,19 @@ namespace StandInServer
                     gameEnd(t, g);
                     break;
             }
+        }
+
+        // A player who leaves the table while its game runs keeps his place in the game until it ends: the
+        // others' clocks and rules still count him (his clock runs out, they vote him out).
+        bool relayLeave(Table t, int uid)
+        {
+            RelayGame g = t.m_state == "round_run" ? m_relayGames.GetValueOrDefault(t) : null;
+            if (g == null || !g.m_players.Contains(uid) || g.m_paid.ContainsKey(uid) || !t.m_seats.ContainsValue(uid))
+                return false;
+            g.m_left.Add(uid);
+            if (g.m_voting != null && g.m_voting.m_voters.Remove(uid) && g.m_voting.m_voters.All(g.m_voting.m_yes.Contains))
+                votingClose(t, g, true);
+            return true;
         }
 
         // A player's win out of the pot: his bet goes, the win comes.
@@ -159,6 +187,8 @@ namespace StandInServer
             t.m_state = "user_wait";
             t.m_ready.Clear();
             t.m_accepted.Clear();
+            foreach (int uid in g.m_left.Where(t.m_seats.ContainsValue).ToList())
+                tableLeave(t, uid);
             if (t.m_seats.Count == t.m_places)
             {
                 t.m_state = "game_wait";
