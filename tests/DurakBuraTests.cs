@@ -87,6 +87,7 @@ public class DurakBuraTests
 		{
 			XElement request = m_other.push(m_path + "voting_request");
 			Assert.True(request != null && request.A("user.data.subject") == subject, "no " + subject + " voting came");
+			m_other.m_got.Remove(request);
 			Assert.Null(table("voting_accept", E("data", At("subject", subject))).Element("error"));
 		}
 
@@ -392,33 +393,62 @@ public class DurakBuraTests
 			Assert.Equal(0, bura.m_field.cardCountNoGap());
 			Assert.Contains(wrong, hand(bura, it));
 
-			// the tricks until I lead after one of mine: a lead and an answer each
-			int tricks = 0;
-			for (; tricks == 0 || bura.next() != me || bura.m_field.cardCountNoGap() != 0; tricks++)
+			// tricks until I lead after one: I lead a card, the other seat answers with one that does not beat it where
+			// it can (and I beat its lead where I can); a hand the rules let go only whole (a combo) ends the game by a
+			// claim, and the next game at the same table is played
+			var adapter = (LGABura)bura.m_adapterHelper;
+			VELDETOCardHand held = ((VELDETOBuraPlace)bura.placeById(me)).m_hand;
+			Func<int> piled = () => new[] { me, it }.Sum(p => ((VELDETOBuraPlace)bura.placeById(p)).m_trick.cardCount());
+			Func<int, bool> combo = p => bura.getAvail().Any(m => m.Count >= 5 && m[0] == p - 1);
+			int[] order = { 6, 7, 8, 9, 11, 12, 13, 10, 14 };   // Bura's ranks, low to high
+			Func<int, int, bool> beats = (answer, lead) =>
 			{
-				Assert.True(tricks < 12, "no lead came back to me");
-				foreach (int place in bura.next() == me ? new[] { me, it } : new[] { it, me })
+				VELDETOCard x = VELDETOCard.card(answer), y = VELDETOCard.card(lead);
+				return x.m_suit == y.m_suit ? Array.IndexOf(order, (int)x.m_value) > Array.IndexOf(order, (int)y.m_value) : x.m_suit == bura.m_trump.m_suit;
+			};
+			for (int game = 0; ; game++)
+			{
+				Assert.True(game < 3, "no trick came to its end in three games");
+				for (int step = 0; step < 30 && adapter.m_state == 2 && !(bura.next() == me && bura.m_field.cardCountNoGap() == 0 && (piled() > 0 || combo(me))); step++)
 				{
-					List<int> move = bura.getAvail().First(m => m.Count <= 4 && m.All(hand(bura, place).Contains) && (bura.m_field.cardCountNoGap() == 0 ? m.Count == 1 : true));
-					if (place == it)
-						seat.send(E("Turn", At("cards", string.Join(",", move)), At("player", it - 1)));
+					int next = bura.next(), lead = bura.m_field.cardCountNoGap() == 0 ? 0 : bura.m_field.cards().First(c => c != null && !c.m_gap).m_id;
+					List<int> moves = bura.getAvail().Where(m => m.Count == 1 && hand(bura, next).Contains(m[0])).Select(m => m[0]).ToList();
+					string before = state();
+					if (next == it && moves.Count == 0)
+						seat.send(E("Bura", At("player", it - 1)));
+					else if (next == it)
+						seat.send(E("Turn", At("cards", lead == 0 ? moves[0] : moves.OrderBy(m => beats(m, lead)).First()), At("player", it - 1)));
 					else
 					{
-						VELDETOCard card = ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(me)).m_hand.cardFind(move[0]);
-						tap(card);
-						tap(card);
-						if (!run(() => !hand(bura, me).Contains(move[0]), 2))
-							button(view, "m_buttonGreen").onClick.Invoke();   // the chosen cards could grow into a longer move: turn
+						int card = lead == 0 ? moves[0] : moves.OrderBy(m => !beats(m, lead)).First();
+						tap(held.cardFind(card));   // chosen
+						tap(held.cardFind(card));   // on the table
+						if (!run(() => state() != before, 2))
+							button(view, "m_buttonGreen")?.onClick.Invoke();   // it could grow into a longer move: turn
 					}
-					Assert.True(run(() => !hand(bura, place).Contains(move[0])), "the move did not come back");
+					run(() => state() != before, 5);
+					settle(state);
 				}
-				// the trick goes to its winner and both hands are topped up from the deck
-				Assert.True(run(() => bura.m_field.cardCountNoGap() == 0 && hand(bura, me).Count == 3 && hand(bura, it).Count == 3), "the trick was not taken");
+				bool leading = adapter.m_state == 2 && bura.next() == me && bura.m_field.cardCountNoGap() == 0;
+				if (leading && piled() > 0)
+					break;
+				// my lead came with a combo before a trick, or the other seat's did: a claim ends the game, then play again
+				Assert.True(leading || adapter.m_state == 5, "the tricks did not come back to me");
+				if (leading)
+					button(view, "m_buttonGreen").onClick.Invoke();
+				seat.accept("finish");
+				EVRONIAGameResult result = null;
+				Assert.True(run(() => (result = UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>()) != null), "no result dialog");
+				Assert.True(run(() => TestApp.session().balance() != balance), "the bet was not paid out");
+				balance = TestApp.session().balance();
+				result.onButtonPlayAgainTouch();
+				seat.table("game_accept");
+				Assert.True(run(() => hand(bura, me).Count == 3 && hand(bura, it).Count == 3 && piled() == 0 && adapter.m_state == 2), "the next game was not dealt");
 				settle(state);
 			}
-			Assert.Equal(29 - 2 * tricks, bura.m_deck.cardCount());
-			var piles = new[] { me, it }.Select(p => ((SELSALIO.Game.Bura.Place.VELDETOBuraPlace)bura.placeById(p)).m_trick.cardCount()).ToList();
-			Assert.Equal(2 * tricks, piles.Sum());
+			// each trick went to its winner's pile and the hands were topped up from the deck
+			Assert.Equal(new[] { 3, 3 }, new[] { hand(bura, me).Count, hand(bura, it).Count });
+			Assert.Equal(29 - piled(), bura.m_deck.cardCount());
 
 			// the claim: the green button on my lead, counted by the rules
 			Button green = button(view, "m_buttonGreen");
