@@ -22,9 +22,10 @@ using SELSALIO.Modules.Navigator;
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
 /// taps the n-th active object of that name or model id (a card, a bone, a cell: its own pointer handlers or its nearest
-/// parent's take the touch; a 3D object such as a bet space gets Unity's mouse messages); `show <class>` lists the active
-/// objects of that class with their ids and texts (a card also where it lies, and "active" when it takes a tap); `scene`
-/// prints the scene.
+/// parent's take the touch; a 3D object such as a bet space gets Unity's mouse messages); `touch <name or id> [n]`
+/// touches the table where that object lies, through the game view's pointer handlers (a free place the field offers a
+/// chosen card); `show <class>` lists the active objects of that class with their ids, texts and, for a game piece,
+/// where it lies and whether it takes a touch now; `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -68,6 +69,8 @@ public static class Program
         else if (w.Length > 1 && w[0] == "press" && press(scene, what, nth))
             return;
         else if (w.Length > 1 && w[0] == "tap" && tap(what, nth))
+            return;
+        else if (w.Length > 1 && w[0] == "touch" && touch(what, nth))
             return;
         else if (w.Length > 1 && w[0] == "show")
             show(what);
@@ -113,10 +116,7 @@ public static class Program
     // checkers on it), those the game has lit come first; a finger lands a little off an object's middle.
     static bool tap(string name, int nth)
     {
-        var found = new List<GameObject>();
-        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
-            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
-                found.Add(go);
+        List<GameObject> found = objects(name);
         if (!found.Exists(go => go.name == name))
             found = found.OrderBy(go => member(go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>(), "m_model") is object m && member(m, "m_active") is true ? 0 : 1).ToList();
         if (nth >= found.Count)
@@ -166,6 +166,32 @@ public static class Program
         return taken;
     }
 
+    // The active objects of that name or of that model id.
+    static List<GameObject> objects(string name)
+    {
+        var found = new List<GameObject>();
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
+                found.Add(go);
+        return found;
+    }
+
+    // A touch on the table where the n-th active object of that name or model id lies (a free place the field
+    // offers a chosen card): the game view's pointer handlers get a press and a release there, as the table
+    // passes a touch on to whatever lies on top at that point.
+    static bool touch(string name, int nth)
+    {
+        List<GameObject> found = objects(name);
+        var game = nth < found.Count ? found[nth].GetComponentInParent<SELSALIO.Game.Common.EVRONIAGame>() : null;
+        if (game == null)
+            return false;
+        Vector2 position = found[nth].transform.position;
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerId = -1, position = position, pressPosition = position };
+        game.onPointerDown(pointer);
+        game.onPointerUp(pointer);
+        return true;
+    }
+
     // The active objects of a kind (a component class, such as EVRONIACard, Button or EVRONIAQuickTableCell),
     // one line each: its number for press or tap, its name, its model's id, where a card lies, "active" for a piece that
     // takes a tap (a card offered) and the text it shows.
@@ -181,33 +207,30 @@ public static class Program
             foreach (Text t in go.GetComponentsInChildren<Text>())
                 if (!string.IsNullOrEmpty(t.text))
                     texts.Add(t.text);
-            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "")
-                + where(c) + (c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "") + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
+            // a game piece says where it lies: the view of the collection its model is in (a hand in its place, the field)
+            Transform at = (member(member(member(c, "m_model"), "m_location"), "m_view") as Component)?.transform ?? go.transform.parent;
+            string where = c is SELSALIO.Game.Common.EVRONIAGameObject && at != null ? " in " + (at.parent != null ? at.parent.name + "/" : "") + at.name : "";
+            string active = c is SELSALIO.Game.Common.EVRONIAActiveObject piece && piece.m_active ? " active" : "";   // a piece that takes a touch now
+            Console.WriteLine("show: " + ++i + " " + go.name + (id(c) != null ? " id=" + id(c) : "") + where + active + (texts.Count > 0 ? " \"" + string.Join(" | ", texts) + "\"" : ""));
         }
         Console.WriteLine("show: " + i + " " + kind);
-    }
-
-    // Where a card lies (" hand", " field", " trick", " deck"...), as a laid card keeps the active flag it had in the hand.
-    static string where(Component c)
-    {
-        Type at = c is SELSALIO.Game.Common.Card.EVRONIACard card ? card.m_model?.location()?.GetType() : null;
-        while (at != null && at.Namespace != typeof(SELSALIO.Game.Common.Card.VELDETOCardHand).Namespace)
-            at = at.BaseType;   // a game's own hand is a hand
-        return at != null ? " " + at.Name.Replace("VELDETOCard", "").ToLower() : "";
     }
 
     // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
         object model = member(c, "m_model") ?? member(c, "m_room") ?? member(c, "m_context");
-        return (model == null ? null : member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
+        return (member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
     }
 
-    // A field's or a property's value, by name.
+    // The value of a field or a property of that name (a card's model and its id are properties), or null.
     static object member(object o, string name)
     {
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        return o.GetType().GetField(name, all)?.GetValue(o)
-            ?? Array.Find(o.GetType().GetProperties(all), p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(o);
+        if (o == null)
+            return null;
+        if (o.GetType().GetField(name, all) is FieldInfo f)
+            return f.GetValue(o);
+        return Array.Find(o.GetType().GetProperties(all), p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(o);
     }
 }
