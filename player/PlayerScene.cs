@@ -25,6 +25,7 @@ public static partial class PlayerScene
         trickGames();
         boardGames();
         casinoGames();
+        billiardsGames();
         slotGames();
     }
 
@@ -32,6 +33,7 @@ public static partial class PlayerScene
     static partial void trickGames();
     static partial void boardGames();
     static partial void casinoGames();
+    static partial void billiardsGames();
     static partial void slotGames();
 
     static readonly Assembly s_game = typeof(EVRONIARoot).Assembly;

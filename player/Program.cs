@@ -21,8 +21,11 @@ using SELSALIO.Modules.Navigator;
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
 /// taps the n-th active object of that name or model id (a card, a bone, a cell; a 3D object such as a bet space gets
-/// Unity's mouse messages); `show <class>` lists the active objects of that class with their ids and texts (a card
-/// also where it lies, and "active" when it takes a tap); `scene` prints the scene.
+/// Unity's mouse messages); `tap <name> at <name or id> [m]` taps that object where the m-th object of that name or id
+/// shows (the billiards table where a ball lies: `tap AngleTable at Ball1`); `drag <name> [n] <dx> <dy>` drags the n-th active object of that
+/// name by dx, dy pixels (y up): it gets the drag's begin, one move and its end (a billiards cue's strength bar pulled
+/// down and let go: `drag StrengthHit 0 -60`); `show <class>` lists the active objects of that class with their ids
+/// and texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
 /// </summary>
 public static class Program
 {
@@ -65,7 +68,9 @@ public static class Program
             GameObject.Find(what).GetComponent<InputField>().text = w.Length > 2 ? w[2] : "";
         else if (w.Length > 1 && w[0] == "press" && press(scene, what, nth))
             return;
-        else if (w.Length > 1 && w[0] == "tap" && tap(what, nth))
+        else if (w.Length > 1 && w[0] == "tap" && tap(what, nth, line))
+            return;
+        else if (w.Length > 1 && w[0] == "drag" && drag(what, line))
             return;
         else if (w.Length > 1 && w[0] == "show")
             show(what);
@@ -108,17 +113,18 @@ public static class Program
     // A tap on the n-th active object of that name or of that model id (a card, a bone, a board cell, a ball):
     // its pointer handlers get a press and a release where it stands, else the game piece gets the touch
     // that begins and ends there, as its game passes a tap on.
-    static bool tap(string name, int nth)
+    // With "at <name or id> [m]" the tap lands where the m-th such object shows on the screen.
+    static bool tap(string name, int nth, string line)
     {
-        var found = new List<GameObject>();
-        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
-            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
-                found.Add(go);
-        if (nth >= found.Count)
+        GameObject at = find(name, nth);
+        string[] where = line.Split(" at ", 2)[1..];
+        string[] to = where.Length > 0 ? where[0].Split(' ', StringSplitOptions.RemoveEmptyEntries) : null;
+        GameObject spot = to?.Length > 0 ? find(to[0], to.Length > 1 && int.TryParse(to[1], out int m) && m > 0 ? m - 1 : 0) : at;
+        if (at == null || spot == null)
             return false;
-        GameObject at = found[nth];
-        Vector2 position = at.transform.position;
-        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
+        Vector2 position = screen(spot);
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position,
+            pointerCurrentRaycast = new RaycastResult { screenPosition = position } };
         var handlers = at.GetComponents<Component>();
         if (Array.Exists(handlers, c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler))
         {
@@ -135,6 +141,48 @@ public static class Program
         Vector2 touch = position / LGApplication.app().scale();
         touched.touchesBegan(touch);
         touched.touchesEnded(touch);
+        return true;
+    }
+
+    // The n-th active object of that name or of that model id, or null.
+    static GameObject find(string name, int nth)
+    {
+        var found = new List<GameObject>();
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+            if (go.name == name || (go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>() is Component piece && id(piece) == name))
+                found.Add(go);
+        return nth < found.Count ? found[nth] : null;
+    }
+
+    // Where an object shows on the screen: a UI object where it stands, an object of the 3D scene (a ball) where the
+    // camera shows it.
+    static Vector2 screen(GameObject go)
+    {
+        return go.transform is RectTransform || Camera.main == null ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    // A drag of the n-th active object of that name by dx, dy pixels from where it stands: its drag handlers get the
+    // drag's begin, one move and its end. False when it takes no drag.
+    static bool drag(string name, string line)
+    {
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int nth = w.Length > 4 && int.TryParse(w[2], out int n) && n > 0 ? n - 1 : 0;
+        GameObject at = find(name, nth);
+        if (at == null || w.Length < 4 || !float.TryParse(w[^2], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
+            || !float.TryParse(w[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+            return false;
+        var handlers = at.GetComponents<Component>();
+        if (!Array.Exists(handlers, c => c is IDragHandler))
+            return false;
+        Vector2 from = at.transform.position, to = from + new Vector2(dx, dy);
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from,
+            pointerCurrentRaycast = new RaycastResult { screenPosition = from } };
+        foreach (Component c in handlers) (c as IBeginDragHandler)?.OnBeginDrag(pointer);
+        pointer.delta = to - from;
+        pointer.position = to;
+        pointer.pointerCurrentRaycast = new RaycastResult { screenPosition = to };
+        foreach (Component c in handlers) (c as IDragHandler)?.OnDrag(pointer);
+        foreach (Component c in handlers) (c as IEndDragHandler)?.OnEndDrag(pointer);
         return true;
     }
 

@@ -55,6 +55,7 @@ namespace StandInServer
             cardRounds();
             boardRounds();
             casinoRounds();
+            billiardsRounds();
             slotRounds();
         }
 
@@ -62,6 +63,7 @@ namespace StandInServer
         partial void cardRounds();
         partial void boardRounds();
         partial void casinoRounds();
+        partial void billiardsRounds();
         partial void slotRounds();
 
         // One command from a socket (conn set) or the proxy HTTP URL (conn null); the reply goes back
