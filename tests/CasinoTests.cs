@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,8 @@ using System.Net.WebSockets;
 using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
+using SELSALIO.Game.Billiards;
+using SELSALIO.Game.Billiards.Place;
 using SELSALIO.Game.Blackjack;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Poker;
@@ -19,6 +22,7 @@ using SELSALIO.Game.Yahtzee.Place;
 using SELSALIO.Models;
 using SELSALIO.Modules.Navigator;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static StandInServer.X;
@@ -348,6 +352,95 @@ public class CasinoTests
 			Assert.Equal(start + Math.Sign(mine.m_scoreGame - his.m_scoreGame) * stake, TestApp.session().balance());
 			Text[] totals = TestApp.get<Text[]>(yahtzee.GetComponentInChildren<EVRONIAYahtzeeScoreTable>(), "m_textScoreTotal");
 			Assert.Equal(new[] { mine.m_scoreGame.ToString(), his.m_scoreGame.ToString() }, new[] { totals[0].text, totals[1].text });
+		}
+		finally { TestApp.close(); }
+	}
+
+	// Eight-ball for two: I open a table from the pool_8 tile, the other user sits and both accept. The other may not
+	// shoot in my turn (9002025). I aim the cue at the rack's apex by a tap on the table where ball 1 shows and strike
+	// softly with the strength bar: my cue ball rolls short of the rack, my seat tells the foul (no ball hit) and the turn
+	// passes. The other breaks hard: my view draws its balls to where the server's paths stop them, and the turn goes
+	// to the other when it pocketed a ball, else to me. The other then surrenders (or lost by the 8): its stake is mine.
+	[Fact]
+	public void BilliardsGameFromTheLobby()
+	{
+		const string handle = "pool_8";
+		try
+		{
+			TestApp.open("pool");
+			TestApp.logon();
+			long start = TestApp.session().balance();
+			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
+			Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
+			((LGSRoomQuick)TestApp.scene()).onCreateTouch();
+			Button create = null;
+			Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+			TestApp.run(() => false, 0.5);
+			create.onClick.Invoke();
+			Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
+			int t = ((VELDETOTable)TestApp.scene().context()).m_id;
+			EVRONIABilliards billiards = view<EVRONIABilliards>();
+			long stake = billiards.m_model.m_convention.m_bet;
+
+			using Other other = new Other();
+			string path = "/" + handle + "/1/" + t + "/";
+			other.sit(handle, t, 2);
+			other.send(path + "game_ready");
+			SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
+			Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
+			vote.onButtonOk();
+			other.send(path + "game_accept");
+			EVRONIAKiy kiy = billiards.GetComponentInChildren<EVRONIAKiy>(true);
+			EVRONIABallMovement moves = billiards.GetComponentInChildren<EVRONIABallMovement>();
+			Assert.True(run(() => kiy.m_isSight), "no cue offered");
+			XElement shot(int speed) => other.send(path + "turn_make", E("turn", At("id", 16), At("velocity", speed), At("angle", "180")));
+			Assert.Equal(9002025, shot(100).I("error"));
+
+			EVRONIABall cue = moves.m_balls[15];
+			float from = cue.x;
+			Vector2 apex = moves.m_camera.WorldToScreenPoint(moves.m_balls[0].transform.position);
+			var pointer = new PointerEventData(EventSystem.current) { position = apex, pointerCurrentRaycast = new RaycastResult { screenPosition = apex } };
+			EVRONIAAngleTable table = billiards.GetComponentInChildren<EVRONIAAngleTable>();
+			table.OnPointerDown(pointer);
+			table.OnPointerUp(pointer);
+			Assert.Equal(180, kiy.m_angle * Mathf.Rad2Deg, 1);
+			EVRONIAStrengthHit bar = billiards.GetComponentInChildren<EVRONIAStrengthHit>();
+			bar.OnBeginDrag(pointer);
+			pointer.delta = new Vector2(0, -2);   // the least strength but one: the cue ball rolls 23 cm
+			bar.OnDrag(pointer);
+			bar.OnEndDrag(pointer);
+			Assert.True(run(() => moves.m_isDrawHitAnKiy), "my shot was not drawn");
+			Assert.True(run(() => !moves.m_isDrawHitAnKiy), "my shot's drawing did not end");
+			Assert.InRange(from - cue.x, 20, 25);
+			EVRONIABilliardsPlace mine = billiards.GetComponentsInChildren<EVRONIABilliardsPlace>().First(p => p.m_model == billiards.m_model.placeMy());
+			Assert.True(run(() => mine.m_message.text.Contains("fault_turn_no_collision")), "my seat did not tell the foul");
+			Assert.NotNull(other.wait(m => m.A("path") == path + "turn_offer" && m.I("user.id") == other.m_id));
+
+			int offers = other.m_got.Count(m => m.A("path") == path + "turn_offer");
+			Assert.Equal(0, shot(500).I("error"));
+			XElement made = other.wait(m => m.A("path") == path + "turn_make" && m.Elements("user").Any(u => u.I("id") == other.m_id && u.Element("turn") != null));
+			string[] paths = made.Elements("user").First(u => u.Element("turn") != null).Element("turn").Element("collision").Attribute("data0").Value.Split(';');
+			Assert.True(run(() => moves.m_isDrawHitAnKiy), "the other's shot was not drawn");
+			Assert.True(run(() => !moves.m_isDrawHitAnKiy), "the other's shot's drawing did not end");
+			var stops = new Dictionary<int, (float, float)>();
+			var pocketed = new List<int>();
+			foreach (string[] w in paths.Select(p => p.Split('=')[1].Split(',')))
+				for (int i = 0; i < w.Length; i++)
+					if (w[i] == "a")
+						stops[int.Parse(w[i + 1])] = (float.Parse(w[i + 2], CultureInfo.InvariantCulture), float.Parse(w[i + 3], CultureInfo.InvariantCulture));
+					else if (w[i] == "p")
+						pocketed.Add(int.Parse(w[i + 1]));
+			foreach (var (id, at) in stops.Where(s => !pocketed.Contains(s.Key)))
+				Assert.Equal(at, (moves.m_balls[id - 1].x, moves.m_balls[id - 1].y));
+			Assert.All(pocketed.Where(id => id != 16), id => Assert.False(moves.m_balls[id - 1].m_isGame));   // the cue ball goes back on its spot
+			if (!pocketed.Contains(8))
+			{
+				Assert.True(run(() => other.got(m => false) == null && other.m_got.Count(m => m.A("path") == path + "turn_offer") > offers), "no seat got the turn");
+				XElement next = other.m_got.Last(m => m.A("path") == path + "turn_offer");
+				Assert.Equal(pocketed.Count > 0 && !pocketed.Contains(16) ? other.m_id : billiards.m_model.placeMy().m_user.m_id, next.I("user.id"));
+				other.send(path + "surrender_request2");
+			}
+			Assert.True(run(() => TestApp.session().balance() == start + stake), "the stake did not come to my balance");
 		}
 		finally { TestApp.close(); }
 	}
