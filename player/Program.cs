@@ -22,10 +22,10 @@ using SELSALIO.Modules.Navigator;
 /// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
 /// taps the n-th active object of that name or model id (a card, a bone, a cell; a 3D object such as a bet space gets
 /// Unity's mouse messages); `tap <name> at <name or id> [m]` taps that object where the m-th object of that name or id
-/// shows (the billiards table where a ball lies: `tap AngleTable at Ball1`); `drag <name> [n] <dx> <dy>` drags the n-th active object of that
-/// name by dx, dy pixels (y up): it gets the drag's begin, one move and its end (a billiards cue's strength bar pulled
-/// down and let go: `drag StrengthHit 0 -60`); `show <class>` lists the active objects of that class with their ids
-/// and texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
+/// shows (the billiards table where a ball lies: `tap AngleTable at Ball1`); `drag <name> [n] <dx> <dy>` drags the
+/// n-th active object of that name by dx, dy pixels (y up): it gets the drag's begin, one move and its end (a billiards
+/// cue's strength bar pulled down and let go: `drag StrengthHit 0 -60`); `show <class>` lists the active objects of that
+/// class with their ids and texts (a card also where it lies, and "active" when it takes a tap); `scene` prints the scene.
 /// </summary>
 public static class Program
 {
