@@ -22,10 +22,14 @@ using SELSALIO.Modules.Navigator;
 /// the n-th handler of that name: the current scene's, its layout's, then any active component's on the
 /// screen (a cell's, a dialog's), or with `object.handler` that of the object of that name only; `tap <name or id> [n]`
 /// taps the n-th active object of that name or model id (a card, a bone, a cell: its own pointer handlers or its nearest
-/// parent's take the touch; a 3D object such as a bet space gets Unity's mouse messages); `touch <name or id> [n]`
-/// touches the table where that object lies, through the game view's pointer handlers (a free place the field offers a
-/// chosen card); `show <class>` lists the active objects of that class with their ids, texts and, for a game piece,
-/// where it lies and whether it takes a touch now; `scene` prints the scene.
+/// parent's take the touch; a 3D object such as a bet space gets Unity's mouse messages); `tap <name> at <name or id> [m]`
+/// taps that object where the m-th object of that name or id shows (the billiards table where a ball lies:
+/// `tap AngleTable at Ball1`); `drag <name> [n] <dx> <dy>` drags the n-th active object of that name by dx, dy pixels
+/// (y up): it gets the drag's begin, one move and its end (a cue's strength bar pulled down and let go:
+/// `drag StrengthHit 0 -60`); `touch <name or id> [n]` touches the table where that object lies, through the game
+/// view's pointer handlers (a free place the field offers a chosen card); `show <class>` lists the active objects of
+/// that class with their ids, texts and, for a game piece, where it lies and whether it takes a touch now; `scene`
+/// prints the scene.
 /// </summary>
 public static class Program
 {
@@ -68,7 +72,9 @@ public static class Program
             GameObject.Find(what).GetComponent<InputField>().text = w.Length > 2 ? w[2] : "";
         else if (w.Length > 1 && w[0] == "press" && press(scene, what, nth))
             return;
-        else if (w.Length > 1 && w[0] == "tap" && tap(what, nth))
+        else if (w.Length > 1 && w[0] == "tap" && tap(what, nth, line))
+            return;
+        else if (w.Length > 1 && w[0] == "drag" && drag(what, line))
             return;
         else if (w.Length > 1 && w[0] == "touch" && touch(what, nth))
             return;
@@ -114,16 +120,18 @@ public static class Program
     // its pointer handlers get a press and a release where it stands, else the game piece gets the touch
     // that begins and ends there, as its game passes a tap on. Of the objects of one id (a point and the
     // checkers on it), those the game has lit come first; a finger lands a little off an object's middle.
-    static bool tap(string name, int nth)
+    // With "at <name or id> [m]" the tap lands where the m-th such object shows on the screen.
+    static bool tap(string name, int nth, string line)
     {
-        List<GameObject> found = objects(name);
-        if (!found.Exists(go => go.name == name))
-            found = found.OrderBy(go => member(go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>(), "m_model") is object m && member(m, "m_active") is true ? 0 : 1).ToList();
-        if (nth >= found.Count)
+        GameObject at = find(name, nth);
+        string[] where = line.Split(" at ", 2)[1..];
+        string[] to = where.Length > 0 ? where[0].Split(' ', StringSplitOptions.RemoveEmptyEntries) : null;
+        GameObject spot = to?.Length > 0 ? find(to[0], to.Length > 1 && int.TryParse(to[1], out int m) && m > 0 ? m - 1 : 0) : at;
+        if (at == null || spot == null)
             return false;
-        GameObject at = found[nth];
-        Vector2 position = (Vector2)at.transform.position + Vector2.one;
-        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position };
+        Vector2 position = screen(spot) + (spot == at ? Vector2.one : Vector2.zero);
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = position, pressPosition = position,
+            pointerCurrentRaycast = new RaycastResult { screenPosition = position } };
         // the pointer's handlers are the object's, else its nearest parent's, as Unity passes a press up
         Func<Component, bool> pointed = c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler;
         Transform holder = at.transform;
@@ -148,6 +156,47 @@ public static class Program
         Vector2 touch = position / LGApplication.app().scale();
         touched.touchesBegan(touch);
         touched.touchesEnded(touch);
+        return true;
+    }
+
+    // The n-th active object of that name or of that model id, or null.
+    static GameObject find(string name, int nth)
+    {
+        List<GameObject> found = objects(name);
+        if (!found.Exists(go => go.name == name))
+            found = found.OrderBy(go => member(go.GetComponent<SELSALIO.Game.Common.EVRONIAGameObject>(), "m_model") is object m && member(m, "m_active") is true ? 0 : 1).ToList();
+        return nth < found.Count ? found[nth] : null;
+    }
+
+    // Where an object shows on the screen: a UI object where it stands, an object of the 3D scene (a ball) where the
+    // camera shows it.
+    static Vector2 screen(GameObject go)
+    {
+        return go.transform is RectTransform || Camera.main == null ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    // A drag of the n-th active object of that name by dx, dy pixels from where it stands: its drag handlers get the
+    // drag's begin, one move and its end. False when it takes no drag.
+    static bool drag(string name, string line)
+    {
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int nth = w.Length > 4 && int.TryParse(w[2], out int n) && n > 0 ? n - 1 : 0;
+        GameObject at = find(name, nth);
+        if (at == null || w.Length < 4 || !float.TryParse(w[^2], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
+            || !float.TryParse(w[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+            return false;
+        var handlers = at.GetComponents<Component>();
+        if (!Array.Exists(handlers, c => c is IDragHandler))
+            return false;
+        Vector2 from = at.transform.position, to = from + new Vector2(dx, dy);
+        var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from, pressPosition = from,
+            pointerCurrentRaycast = new RaycastResult { screenPosition = from } };
+        foreach (Component c in handlers) (c as IBeginDragHandler)?.OnBeginDrag(pointer);
+        pointer.delta = to - from;
+        pointer.position = to;
+        pointer.pointerCurrentRaycast = new RaycastResult { screenPosition = to };
+        foreach (Component c in handlers) (c as IDragHandler)?.OnDrag(pointer);
+        foreach (Component c in handlers) (c as IEndDragHandler)?.OnEndDrag(pointer);
         return true;
     }
 
