@@ -201,7 +201,7 @@ public static partial class PlayerScene
         LGModule pack = modules.AddComponent<LGModule>();
         pack.m_isDefaultPack = true;
         pack.m_specific = "";
-        pack.modules = new LGModule[0];
+        pack.modules = s_modules.ConvertAll(module => module(modules)).ToArray();
         pack.m_gameStorage = modules.AddComponent<PeltaTiatorage>();
         set(pack.m_gameStorage, "games", games(target));
         pack.m_spriteStorage = modules.AddComponent<EVRONIASpriteStorage>();
@@ -260,7 +260,7 @@ public static partial class PlayerScene
         ("pool", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"), ("piramida", "SELSALIO.Game.Billiards.LGABilliards", "EVRONIABilliards", "Pool8"),
         ("yahtzee", "SELSALIO.Game.Yahtzee.LGAYahtzee", "EVRONIAYahtzee", "Yahtzee"), ("slots_m3goldbag", "SELSALIO.Game.Match3.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
         ("slots_m3dragon", "SELSALIO.Game.Match3.LGAMatch3", "EVRONIAMatch3Template", "Match3"),
-        ("slots", "SELSALIO.Game.Slots.LGASlotTemplate", "EVRONIASlotTemplate", "Slot"),
+        ("slots", "SELSALIO.Game.Slots.LGASlotTemplate", "EVRONIASlotTemplate", "Match3"),   // a reel slot's fixed convention is match-3's
     };
 
     /// <summary>
@@ -286,7 +286,7 @@ public static partial class PlayerScene
             game.clientVersion = "1.0";
             game.m_gameAdapterName = g.adapter;
             game.GameWindow = window;
-            game.GameView = viewPrefab(g.view, typeof(SELSALIO.Game.Common.EVRONIAGame));
+            game.GameView = s_handleView?.Invoke(handle) ?? viewPrefab(g.view, typeof(SELSALIO.Game.Common.EVRONIAGame));
             gameArt(game.GameView, Array.IndexOf(s_cardGames, g.convention) >= 0);
             game.GameConventionView = viewPrefab("EVRONIA" + g.convention + "Convention", typeof(SELSALIO.Game.Common.Convention.EVRONIAGameConvention));
             game.GameQuickConventionView = viewPrefab("EVRONIA" + g.convention + "QuickConvention", typeof(SELSALIO.Game.Common.Convention.EVRONIAGameQuickConvention));
@@ -294,6 +294,12 @@ public static partial class PlayerScene
         }
         return list.ToArray();
     }
+
+    // The modules of the default pack (the games' common art), each made under the scene's Modules object.
+    static readonly List<Func<GameObject, LGModule>> s_modules = new List<Func<GameObject, LGModule>>();
+
+    // The game view of a handle whose own prefab holds other art than its view class's blank one (a slot's engine), else null.
+    static Func<string, EVRONIAObject> s_handleView;
 
     static readonly string[] s_cardGames = { "Durak", "Bura", "Debertz", "Devatka", "Joker", "Pref", "Tysacha", "Poker", "Blackjack" };
 
@@ -358,6 +364,8 @@ public static partial class PlayerScene
         if (type == typeof(RectTransform) || type == typeof(Transform))
             return rt;
         Component c = go.AddComponent(type);
+        if (c is Button button)
+            button.targetGraphic = go.AddComponent<Image>();   // a button's art is its image, as Unity's default button
         if (c is ScrollRect scroll)
             scroll.content = (RectTransform)child(go, "Content", typeof(RectTransform));   // a scroll view holds its content
         return c;

@@ -322,9 +322,10 @@ namespace StandInServer
                     t.m_watchers.Remove(uid);
                     t.m_seats[place] = uid;
                     t.m_intention[uid] = 0;
+                    if (slot(handle)) t.m_state = "round_run";   // a slot plays as soon as its one player sits
                     tablePush(t, "table_update", what == "waiter_to_player" ? t.everyone : others, E("player_add", seatXml(t, uid)));
                     roomUpdate(t, "table_upd");
-                    return what == "waiter_to_player" && !casino(handle) ? E("ok", seatXml(t, uid)) : E("ok", tableXml(t));   // LGAdapterCasino reads the table
+                    return what == "waiter_to_player" && !casino(handle) && !slot(handle) ? E("ok", seatXml(t, uid)) : E("ok", tableXml(t));   // LGAdapterCasino and LGAdapterSlot read the table
                 }
                 case "waiter_to_watcher":
                     if (t.conv("observe") == "0") throw new Fail(20002);
@@ -344,6 +345,7 @@ namespace StandInServer
                     return E("ok", tableXml(t));
                 case "game_ready":
                     if (!t.m_seats.ContainsValue(uid)) throw new Fail(20003);
+                    if (slot(handle)) return rounds(handle)(c, t, what, cmd);   // a slot offers its turns, not a game
                     t.m_ready.Add(uid);
                     if (t.m_state == "user_wait" && t.m_seats.Count == t.m_places && t.m_seats.Values.All(t.m_ready.Contains))
                     {

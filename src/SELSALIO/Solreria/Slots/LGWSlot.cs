@@ -1629,6 +1629,12 @@ namespace SELSALIO.Solreria.Slots
 			}
 		}
 
+		// The form Invoke calls, 1 s after a plain spin (Invoke takes no arguments).
+		public void balanceFromServerShowIfRise()
+		{
+			balanceFromServerShowIfRise("");
+		}
+
 		protected void onBonusStart(LGEvent e)
 		{
 			int bonusId = m_modelSlot.bonusId();
