@@ -82,7 +82,8 @@ public static partial class PlayerScene
         var sprites = new Sprite[s_slotSymbols];
         for (int i = 0; i < sprites.Length; i++)
             sprites[i] = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        set(slot, "m_symbols", sprites);
+        foreach (string art in new[] { "m_symbols", "m_symbolsSmall", "m_symbolsShadow", "m_symbolsExpanding" })
+            set(slot, art, sprites);   // a symbol's picture, small, shadowed and expanded
         set(slot, "m_materialSpriteReels", new Material((Shader)null));
         set(slot, "m_materialSpriteTint", new Material((Shader)null));
 

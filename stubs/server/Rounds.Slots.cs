@@ -101,7 +101,7 @@ namespace StandInServer
             long win = r.m_win;
             slotTurn(t, u, r, E("turn", At("action", "finish"), At("log_id", r.m_log), At("win", win),
                 r.m_reply == null ? null : At("context", Uri.EscapeDataString(r.m_reply.Xml()))));
-            balanceChange(u, win);
+            m_afterReply.Add(() => balanceChange(u, win));
             m_slotRounds[u.m_id] = new SlotRound { m_handle = t.m_handle };
             slotOffer(t, u);
             return E("ok");
@@ -118,12 +118,13 @@ namespace StandInServer
 
         void slotOfferPush(Table t, User u, params XElement[] offer)
         {
-            tablePush(t, "turn_offer", new[] { u.m_id }, E("users", E("user", At("id", u.m_id), At("rating_game", 0), slotPlace(t, u, offer))));
+            m_afterReply.Add(() => tablePush(t, "turn_offer", new[] { u.m_id }, E("users", E("user", At("id", u.m_id), At("rating_game", 0), slotPlace(t, u, offer)))));
         }
 
         void slotTurn(Table t, User u, SlotRound r, XElement turn, XElement game = null)
         {
-            tablePush(t, "turn_make", new[] { u.m_id }, E("user", At("id", u.m_id), slotPlace(t, u, game ?? E("game", At("win", r.m_win), At("bet", r.m_bet)), turn)));
+            XElement user = E("user", At("id", u.m_id), slotPlace(t, u, game ?? E("game", At("win", r.m_win), At("bet", r.m_bet)), turn));
+            m_afterReply.Add(() => tablePush(t, "turn_make", new[] { u.m_id }, user));
         }
 
         XElement slotPlace(Table t, User u, params XElement[] content)
@@ -145,12 +146,13 @@ namespace StandInServer
             long bet = (long)betline * lines;
             if (bet * 100 > u.m_balance) throw new Fail(20007);
             SlotDraw draw = slotDraw(t.m_handle, betline, lines);
-            balanceChange(u, -bet * 100);
+            u.m_balance -= bet * 100;
+            m_afterReply.Add(() => balanceChange(u, 0));
             XElement turn = E("turn", E("window", At("cells", string.Join(",", draw.m_window.Select((s, i) => (i + 1) + ":" + s)))),
                 E("rounds", E("round", E("combinations", draw.m_wins.Select(w => E("comb", At("id", w.id), At("position", w.line),
                     At("cells", string.Join(",", w.cells)), At("bet", betline), At("win", w.win)))))));
             slotTurn(t, u, r, turn, E("game", At("win", draw.win), At("bet", bet)));
-            balanceChange(u, (long)draw.win * 100);
+            m_afterReply.Add(() => balanceChange(u, (long)draw.win * 100));
             slotOffer(t, u, draw.win, bet);
             return E("ok");
         }

@@ -96,8 +96,16 @@ namespace StandInServer
             XElement msg = name == "cmd_cts" ? E("msg_stc", At("id", id), At("path", path), ok.Elements())
                 : E(name == "cmd_ctr" ? "msg_rtc" : "msg_ptc", At("id", id), At("path", path), ok);
             conn?.send(msg);
+            lock (m_lock)
+            {
+                foreach (Action push in m_afterReply) push();
+                m_afterReply.Clear();
+            }
             return conn == null ? ok : msg;
         }
+
+        // Pushes a command causes that its reply must come before (a slot's next offer after the turn it answers).
+        readonly List<Action> m_afterReply = new List<Action>();
 
         // A server push; id 0 never matches a request the client waits for.
         public static void push(User u, string path, params object[] content)
