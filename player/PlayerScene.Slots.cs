@@ -31,6 +31,7 @@ public static partial class PlayerScene
         {
             var common = (SELSALIO.Game.Slots.LGSlotCommonModule)child(modules, "SlotCommon", typeof(SELSALIO.Game.Slots.LGSlotCommonModule));
             fill(common, 1);
+            common.m_animBalance.gameObject.AddComponent<Animator>();   // the balance's rise animation
             common.m_lineMaterial = new Material((Shader)null);
             common.m_symbolMaterial = new Material((Shader)null);
             return common;
@@ -61,6 +62,14 @@ public static partial class PlayerScene
         fill(go.AddComponent(s_game.GetType(ns + "EVRONIASlotAnims")), 0);
         fill(go.AddComponent(s_game.GetType(solreria ? "SELSALIO.Solreria.Slots.EVRONIAAnimHandler" : "SELSALIO.Game.Slots.EVRONIAAnimHandler") ?? typeof(SELSALIO.Game.Slots.EVRONIAAnimHandler)), 0);
 
+        // the plain slot has no match-3 gamble or bonus
+        foreach (string part in new[] { "m_match3", "m_match3Bonus", "m_match3Gamble" })
+            if (engine.GetField(part)?.GetValue(slot) is Component match3)
+            {
+                UnityEngine.Object.DestroyImmediate(match3.gameObject);
+                set(slot, part, null);
+            }
+
         // five reels of three symbol images, the symbols' art
         var reels = new List<EVRONIAObject>();
         for (int r = 1; r <= 5; r++)
@@ -79,6 +88,15 @@ public static partial class PlayerScene
             reels.Add((EVRONIAObject)reel);
         }
         set(slot, "m_reels", reels);
+        // a win's animation over each window cell: an animator with the cell's image, in one animation layer
+        GameObject layer = (GameObject)child(go, "Anims", null);
+        var animators = new Animator[15];
+        for (int i = 0; i < animators.Length; i++)
+        {
+            animators[i] = (Animator)child(layer, "Cell" + (i + 1), typeof(Animator));
+            animators[i].gameObject.AddComponent<Image>();
+        }
+        set(go.GetComponent(s_game.GetType(ns + "EVRONIASlotAnims")), "m_animators", animators);
         var sprites = new Sprite[s_slotSymbols];
         for (int i = 0; i < sprites.Length; i++)
             sprites[i] = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
