@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using SELSALIO.Config;
+using SELSALIO.Game.Match3;
 
 /// <summary>
 /// The slot games' art: each handle's view holds the engine its game is written for (the Solreria reel slots, the
@@ -16,11 +18,12 @@ public static partial class PlayerScene
     // The handles the Solreria engine plays (its files name them); the match-3 ones have their own view; the other slots
     // are the older engine's.
     static readonly string[] s_solreriaSlots = { "slots_m3aladdin", "slots_m3modern", "slots_m3xmas", "slots_m3elixir", "slots_m3forest" };
+    static readonly string[] s_match3Slots = { "slots_m3goldbag", "slots_m3goldbag2", "slots_m3dragon" };
     const int s_slotSymbols = 12;   // the symbol art of a reel slot: ids 1..12, as its model's symbols count
 
     static partial void slotGames()
     {
-        s_handleView = handle => handle.StartsWith("slots_") && !handle.StartsWith("slots_m3goldbag") && handle != "slots_m3dragon" ? slotView(handle) : null;
+        s_handleView = handle => !handle.StartsWith("slots_") ? null : Array.IndexOf(s_match3Slots, handle) >= 0 ? match3View() : slotView(handle);
         foreach (string view in new[] { "EVRONIASlotTemplate", "EVRONIAMatch3Template" })
         {
             s_seats[view] = (typeof(SELSALIO.Game.Slots.Place.EVRONIASlotTemplatePlaceMy), typeof(SELSALIO.Game.Slots.Place.EVRONIASlotTemplatePlaceMy));
@@ -36,7 +39,6 @@ public static partial class PlayerScene
             common.m_symbolMaterial = new Material((Shader)null);
             return common;
         });
-        s_fieldPrefabs["EVRONIAMatch3Template.m_prefabMatch3Web"] = s_fieldPrefabs["EVRONIAMatch3Template.m_prefabMatch3Mobile"] = "SELSALIO.Game.Match3.LGWMatch3";
     }
 
     // A reel slot's view: the slot template whose mobile prefab is its engine's blank slot (one a build per engine).
@@ -46,8 +48,8 @@ public static partial class PlayerScene
         var view = (SELSALIO.Game.Slots.EVRONIASlotTemplate)prefab("EVRONIASlotTemplate", typeof(SELSALIO.Game.Slots.EVRONIASlotTemplate));
         if (!s_prefabs.TryGetValue(engine, out EVRONIAObject slot))
             s_prefabs[engine] = slot = slotEngine(engine);
-        set(view, "m_prefabSlotMobile", slot);
-        set(view, "m_prefabSlotWeb", slot);
+        prefabField(view, "m_prefabSlotMobile", slot);
+        prefabField(view, "m_prefabSlotWeb", slot);
         return view;
     }
 
@@ -114,16 +116,21 @@ public static partial class PlayerScene
         child(go, "balance_placer", typeof(RectTransform));
         toggles(go);
 
-        // what the slot's parts take for their slot is the slot itself
-        foreach (Component c in go.GetComponentsInChildren<Component>(true))
+        owner(slot);
+        return (EVRONIAObject)slot;
+    }
+
+    // What the parts of a game's window take for their window is the window itself (not a blank child of its own).
+    static void owner(Component window)
+    {
+        foreach (Component c in window.GetComponentsInChildren<Component>(true))
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.FieldType.IsAssignableFrom(engine) && f.FieldType != typeof(object) && f.GetValue(c) is Component wrong && wrong != slot)
+                    if (f.FieldType.IsAssignableFrom(window.GetType()) && f.GetValue(c) is Component wrong && wrong != window && wrong.GetType() == window.GetType())
                     {
                         UnityEngine.Object.DestroyImmediate(wrong.gameObject);
-                        f.SetValue(c, slot);
+                        f.SetValue(c, window);
                     }
-        return (EVRONIAObject)slot;
     }
 
     // A slot toggle's art: the Toggle, its Background image and the Checkmark image in it (LGGameToggle finds them).
@@ -157,5 +164,131 @@ public static partial class PlayerScene
                     f.SetValue(sounds, list);
                 }
             }
+    }
+
+    // The match-3 view: the template whose web and mobile prefabs are the match-3 window, one for the three handles.
+    static EVRONIAObject match3View()
+    {
+        if (s_prefabs.TryGetValue(typeof(EVRONIAMatch3Template), out EVRONIAObject view))
+            return view;
+        view = (EVRONIAObject)prefab("EVRONIAMatch3Template", typeof(EVRONIAMatch3Template));
+        EVRONIAObject window = match3Window();
+        prefabField(view, "m_prefabMatch3Web", window);
+        prefabField(view, "m_prefabMatch3Mobile", window);
+        return s_prefabs[typeof(EVRONIAMatch3Template)] = view;
+    }
+
+    // A view's field that holds the prefab it instantiates on entering (its game's window), not a blank child of its own.
+    static void prefabField(Component view, string name, EVRONIAObject prefab)
+    {
+        if (field<Component>(view, name) is Component blank)
+            UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        set(view, name, prefab);
+    }
+
+    // The match-3 window: its sounds, the field with the cell it clones, the score, titles, progress bars, balance and
+    // popup it finds in its children, the five bet toggles with the buttons over the locked ones, start and auto.
+    static EVRONIAObject match3Window()
+    {
+        var window = (LGWMatch3)prefab("LGWMatch3", typeof(LGWMatch3));
+        GameObject go = window.gameObject;
+        clips(go.AddComponent<EVRONIAMatch3Sounds>());
+        field<Component>(window, "m_buttonStart").gameObject.AddComponent<Outline>();   // the start button blinks by its outline
+
+        var field = (EVRONIAMatch3FieldCorner)child(go, "Field", typeof(EVRONIAMatch3FieldCorner));
+        field.gameObject.AddComponent<EVRONIAAnimHandler>();
+        fill(field, 1);
+        set(field, "m_boosters", null);   // the plain game has no boosters
+        foreach (MonoBehaviour boosters in field.GetComponentsInChildren<SELSALIO.Slot.Match3.EVRONIAMatch3Boosters>(true))
+            UnityEngine.Object.DestroyImmediate(boosters.gameObject);
+        // the cell: an animated piece whose art shows its colour, with its cursor, line and freezing marks
+        var cell = field.m_cell.gameObject.AddComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Cell>();
+        cell.gameObject.AddComponent<Animator>();
+        fill(cell, 1);
+        cell.m_obj = cell;
+        cell.m_line.AddComponent<Animator>();
+        cell.gameObject.AddComponent<Match3Art>().m_ends = new[] { "disappear", "lightning_disappear", "chest_open" };
+        child(cell.gameObject, "Label", typeof(Text));
+        // the flashes of a line, an explosion and a lightning's bullet
+        foreach (Image effect in new[] { field.m_lineHor, field.m_lineVert, field.m_explosion, field.m_bullet })
+            effect.gameObject.AddComponent<Animator>();
+        field.m_lineHor.gameObject.AddComponent<EVRONIAMatch3Line>();
+        field.m_lineVert.gameObject.AddComponent<EVRONIAMatch3Line>();
+        field.m_explosion.gameObject.AddComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Explosion>();
+        field.m_bullet.gameObject.AddComponent<EVRONIAObject>();
+        foreach (Image effect in new[] { field.m_lineHor, field.m_lineVert, field.m_explosion })
+            effect.gameObject.AddComponent<Match3Art>().m_ends = new[] { "hor", "vert", "explosion" };
+
+        // the score's flying text, the titles, the progress bars with their scalers, the balance, the popup
+        var score = (Component)child(go, "Score", typeof(EVRONIAMatch3Score));
+        ((Text)child(score.gameObject, "Text", typeof(Text))).gameObject.AddComponent<EVRONIAObject>();
+        var title = (Component)child(go, "Title", typeof(EVRONIAMatch3Title));
+        fill(title, 1);
+        foreach (string part in new[] { "m_shadow", "m_gamewin", "m_gameover", "m_youwin", "m_bigwin", "m_megawin", "m_totalclear", "m_chestisdown" })
+            set(title, part, child(title.gameObject, part, typeof(EVRONIAObject)));
+        foreach (Type part in new[] { typeof(EVRONIAMatch3Progress), typeof(EVRONIAMatch3ProgressWin), typeof(EVRONIAMatch3ProgressBet), typeof(EVRONIAMatch3Popup) })
+        {
+            var bar = (Component)child(go, part.Name.Substring(12), part);
+            fill(bar, 1);
+            if (part.GetField("m_scaler", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(bar) is Image scaler)
+                scaler.gameObject.AddComponent<EVRONIAObject>();
+        }
+        child(go, "Balance", typeof(EVRONIAMatch3Balance));
+        window.m_tfBalance.gameObject.AddComponent<EVRONIAObject>();
+
+        // the bets: a toggle group of five, each toggle with its label, and a button over each (shown while it is locked)
+        GameObject bets = (GameObject)child(go, "Bets", null);
+        ToggleGroup group = bets.AddComponent<ToggleGroup>();
+        window.m_togglesBet = new Toggle[s_match3Bets];
+        window.m_buttonsBet = new Button[s_match3Bets];
+        for (int i = 0; i < s_match3Bets; i++)
+        {
+            Toggle toggle = window.m_togglesBet[i] = (Toggle)child(bets, "Bet" + (i + 1), typeof(Toggle));
+            toggle.group = group;
+            toggle.isOn = false;
+            toggle.gameObject.AddComponent<SELSALIO.Game.Match3.LGGameToggle>();
+            child(toggle.gameObject, "Label", typeof(Text));
+            window.m_buttonsBet[i] = (Button)child(bets, "BetLocked" + (i + 1), typeof(Button));
+        }
+        toggles(go);
+        field<Component>(window, "m_checkAuto").GetComponent<Toggle>().isOn = false;   // auto play starts off
+        owner(window);
+        return window;
+    }
+    const int s_match3Bets = 5;   // the bets a match-3 game offers (the adapter's prices)
+
+    static T field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
+
+    /// <summary>
+    /// The placeholder clips of a match-3 piece (a cell, a line's or an explosion's flash): the clips the real art plays to
+    /// their end call the piece's destroy() there (a cell's disappearing or opening, a flash), as their clip events do. A
+    /// cell's label shows its place and the colour its animator is given (the real art picks its sprite by it), and a
+    /// click on the cell is the cell's click, as its button wires it.
+    /// </summary>
+    public class Match3Art : MonoBehaviour, IPointerClickHandler
+    {
+        public string[] m_ends;   // the states (or the int parameter) whose clip ends in destroy()
+        float m_end = -1;
+        const float s_clip = 0.3f;
+
+        public void OnPointerClick(PointerEventData pointer)
+        {
+            GetComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Cell>()?.click();
+        }
+
+        void Update()
+        {
+            Animator animator = GetComponent<Animator>();
+            if (GetComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Cell>() is SELSALIO.Slot.Match3.EVRONIAMatch3Cell cell)
+                GetComponentInChildren<Text>().text = cell.posX() + "," + cell.posY() + " " + animator.GetInteger("color");
+            AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+            if (m_end < 0 && Array.Exists(m_ends, end => state.IsName(end) || animator.GetInteger(end) > 0))
+                m_end = Time.time + s_clip;
+            if (m_end < 0 || Time.time < m_end)
+                return;
+            m_end = float.MaxValue;
+            foreach (MonoBehaviour piece in GetComponents<MonoBehaviour>())
+                piece.GetType().GetMethod("destroy", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null)?.Invoke(piece, null);
+        }
     }
 }

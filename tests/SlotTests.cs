@@ -2,8 +2,13 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using SELSALIO.Common;
+using LGWMatch3 = SELSALIO.Game.Match3.LGWMatch3;
+using MState = SELSALIO.Game.Match3.MState;
+using VELDETOMatch3Model = SELSALIO.Game.Match3.VELDETOMatch3Model;
 using SELSALIO.Game.Slots;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using Text = UnityEngine.UI.Text;
 using Xunit;
 using static StandInServer.X;
 using OldSlot = SELSALIO.Slot.Slots.LGWSlot;
@@ -33,12 +38,11 @@ public class SlotTests
 	}
 
 	// The slot the tile opened, once its spin button is on (its round is offered and, for Solreria, its script has answered).
-	static T slotReady<T>() where T : LGWSlotBase
+	static T slotReady<T>(string handle = "the slot") where T : LGWSlotBase
 	{
 		T slot = null;
-		Assert.True(run(() => (slot = find<T>()) != null && slot.isCreate()), "the slot did not open");
-		run(() => false, 1);   // its round's offers and its script's info
-		Assert.True(run(() => button(slot, "m_btnSpin").interactable, 10), "the slot is not ready to spin");
+		Assert.True(run(() => (slot = find<T>()) != null && slot.isCreate()), handle + " did not open");
+		Assert.True(run(() => button(slot, "m_btnSpin").interactable, 10), handle + " is not ready to spin");   // its round is offered
 		return slot;
 	}
 
@@ -68,6 +72,79 @@ public class SlotTests
 		}
 		Assert.True(win > 0, "no spin won in 40");
 		Assert.True(run(() => slot.m_txtBalance.text == VELDETOSlotUtil.points(balance / 100, true), 5), "the balance shown is " + slot.m_txtBalance.text);
+	}
+
+	// The match-3 window the tile opened, once its first offer has come (its start is open).
+	static LGWMatch3 match3Ready()
+	{
+		LGWMatch3 m3 = null;
+		Assert.True(run(() => (m3 = find<LGWMatch3>()) != null && m3.isCreate()), "the match-3 did not open");
+		Assert.True(run(() => m3.lgaMatch3().isActionStart() && m3.m_tfPoints.text.Length > 0, 10), "the match-3 is not ready to start");
+		return m3;
+	}
+
+	// A bet toggle as a tap takes it.
+	static void tap(UnityEngine.UI.Toggle toggle) { toggle.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }); }
+
+	// One move: two neighbour cells tapped whose swap makes a line of three (the next pair if the game swaps them back);
+	// true once the move's turn has ended.
+	static bool match3Move(LGWMatch3 m3)
+	{
+		VELDETOMatch3Model model = m3.model();
+		int step = model.step(), w = model.width(), h = model.height();
+		Func<int, int, int> color = (x, y) => x < 0 || y < 0 || x >= w || y >= h ? -1 : model.get(x, y).color();
+		for (int y = 0; y < h; y++)
+			for (int x = 0; x < w; x++)
+				foreach ((int dx, int dy) in new[] { (1, 0), (0, 1) })
+				{
+					if (x + dx >= w || y + dy >= h || color(x, y) <= 0 || color(x + dx, y + dy) <= 0)
+						continue;
+					Func<int, int, int> swapped = (cx, cy) => cx == x && cy == y ? color(x + dx, y + dy) : cx == x + dx && cy == y + dy ? color(x, y) : color(cx, cy);
+					bool line = false;
+					foreach ((int cx, int cy) in new[] { (x, y), (x + dx, y + dy) })
+						for (int k = -2; k <= 0; k++)
+							line |= swapped(cx + k, cy) == swapped(cx + k + 1, cy) && swapped(cx + k, cy) == swapped(cx + k + 2, cy)
+								|| swapped(cx, cy + k) == swapped(cx, cy + k + 1) && swapped(cx, cy + k) == swapped(cx, cy + k + 2);
+					if (!line || !run(() => MState.isWait(), 10))
+						continue;
+					m3.field().getCell(x, y).click();
+					m3.field().getCell(x + dx, y + dy).click();
+					if (run(() => !MState.isSwap(), 20) && model.step() != step)
+						return true;
+				}
+		return false;
+	}
+
+	// From the match-3 tile: the bet toggles lower and raise the bet, a game of five moves runs to its end and its win (the
+	// score times the coin's price once the score reaches the win line) is paid into the balance shown.
+	[Fact]
+	public void Match3GameRunsToItsEndFromItsTile()
+	{
+		try
+		{
+			openTile("slots_m3goldbag");
+			LGWMatch3 m3 = match3Ready();
+			tap(m3.m_togglesBet[0]);
+			Assert.Equal(50, m3.lgaMatch3().bet());
+			tap(m3.m_togglesBet[1]);
+			Assert.Equal(200, m3.lgaMatch3().bet());
+			tap(m3.m_togglesBet[0]);
+			Assert.Equal(50, m3.lgaMatch3().bet());
+			long balance = TestApp.session().balance() - 5000;
+			m3.gameStart();
+			Assert.True(run(() => MState.isWait() && TestApp.session().balance() == balance, 10), "the game did not start with its bet taken");
+			run(() => false, 0.5);   // the dealt board shows
+			for (int i = 0; i < 5; i++)
+				Assert.True(match3Move(m3), "move " + (i + 1) + " was not made");
+			int score = m3.model().score();
+			balance += score >= 100 ? score * 50 : 0;
+			Assert.True(run(() => TestApp.session().balance() == balance && m3.m_tfBalance.text == m3.points(balance / 100, true), 15),
+				"the balance is " + TestApp.session().balance() + " shown " + m3.m_tfBalance.text + ", not the bet less the win of score " + score);
+		}
+		finally
+		{
+			TestApp.close();
+		}
 	}
 
 	[Fact]
@@ -100,9 +177,10 @@ public class SlotTests
 		}
 	}
 
-	// A player with 100 points raises the bet to 250: the spin is refused before it goes out, and the balance stays.
+	// A player with 100 points: a reel slot refuses a spin above the balance before it goes out, and a match-3 game refuses a
+	// bet toggled above it (200): the popup says so, and no game starts. The balance stays.
 	[Fact]
-	public void SpinAboveTheBalanceIsRefused()
+	public void BetAboveTheBalanceIsRefused()
 	{
 		try
 		{
@@ -123,6 +201,18 @@ public class SlotTests
 			Assert.True(button(slot, "m_btnSpin").interactable, "the spin went out");
 			Assert.Equal(10000L, TestApp.session().balance());
 			Assert.Equal("100", slot.m_txtBalance.text);
+
+			TestApp.navigator().sceneBack(false);
+			Assert.True(run(() => TestApp.scene() is LGSLobby), "back did not reach the lobby");
+			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == "slots_m3goldbag").onButtonPress();
+			LGWMatch3 m3 = match3Ready();
+			Text popup = TestApp.get<Text>(TestApp.get<EVRONIAObject>(m3, "m_popup"), "m_txt");
+			tap(m3.m_togglesBet[1]);
+			Assert.True(popup.text.Length > 0, "the bet above the balance was taken");
+			m3.gameStart();
+			run(() => false, 2);
+			Assert.True(MState.isNoGame(), "the game started");
+			Assert.Equal(10000L, TestApp.session().balance());
 		}
 		finally
 		{
@@ -130,8 +220,9 @@ public class SlotTests
 		}
 	}
 
-	// Every reel slot tile opens its slot and spins (its bet is taken).
-	[Fact(Skip = "open: slots_aztecs (older engine) opens but its first spin takes no bet; the tiles before it pass")]
+	// Every tile of the lobby opens its game and plays once: a reel slot spins (its bet is taken and its win paid), a match-3
+	// game of steps starts (its bet is taken), the one-step match-3 makes a move (its bet is taken and its score paid).
+	[Fact]
 	public void EveryTileOpensAndSpins()
 	{
 		try
@@ -140,15 +231,33 @@ public class SlotTests
 			TestApp.logon();
 			string[] handles = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().Select(c => c.m_room.m_handle).ToArray();
 			Assert.Equal(34, handles.Length);
-			foreach (string handle in handles.Where(h => !h.StartsWith("slots_m3goldbag") && h != "slots_m3dragon"))
+			foreach (string handle in handles)
 			{
-				long balance = TestApp.session().balance();
 				TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-				LGWSlotBase slot = null;
-				Assert.True(run(() => (slot = (LGWSlotBase)find<SolreriaSlot>() ?? find<OldSlot>()) != null && slot.isCreate(), 20), handle + " did not open");
-				run(() => false, 1);
-				slot.GetType().GetMethod("spin", Type.EmptyTypes).Invoke(slot, null);
-				Assert.True(run(() => TestApp.session().balance() != balance, 10), handle + " did not spin");   // its bet is taken
+				Assert.True(run(() => find<LGWSlotBase>() != null || find<LGWMatch3>() != null, 20), handle + " did not open");
+				if (find<LGWMatch3>() == null)
+				{
+					LGWSlotBase slot = slotReady<LGWSlotBase>(handle);
+					long balance = TestApp.session().balance();
+					slot.GetType().GetMethod("spin", Type.EmptyTypes).Invoke(slot, null);
+					Assert.True(run(() => TestApp.session().balance() == balance - (slot.betCurrent() - slot.win()) * 100L, 10), handle + " did not spin");
+				}
+				else
+				{
+					LGWMatch3 m3 = match3Ready();
+					long balance = TestApp.session().balance();
+					long bet = (long)m3.lgaMatch3().bet() * 100 * (m3.lgaMatch3().isSupportSuperGame() ? 2 : 1);
+					m3.gameStart();
+					Assert.True(run(() => MState.isWait(), 10), handle + " did not start");
+					if (m3.lgaMatch3().isOneStep())
+					{
+						run(() => false, 0.5);   // the dealt board shows
+						Assert.True(match3Move(m3), handle + " made no move");
+						Assert.True(run(() => TestApp.session().balance() != balance, 10), handle + " took no bet");   // less its score's win
+					}
+					else
+						Assert.Equal(balance - bet, TestApp.session().balance());
+				}
 				TestApp.navigator().sceneBack(false);
 				Assert.True(run(() => TestApp.scene() is LGSLobby), handle + ": back did not reach the lobby");
 			}

@@ -9,7 +9,7 @@ namespace StandInServer
 {
     // The slot tables: one player, who plays as soon as he sits (no game offer). Each round is offered as the client's engine
     // plays it. A Solreria reel slot and a match-3: turn_offer "start", the client's start turn (a match-3 one takes the bet
-    // of its coin), turn_offer "finish" with the round's log id; the slot script (Slots.cs) draws the spin or deals the board;
+    // of its coin, but a one-step one at each move), turn_offer "finish" with the round's log id; the slot script (Slots.cs) draws the spin or deals the board;
     // the client's finish turn gets turn_make "finish" with the round's win and the script's reply, the win is paid and the
     // next round is offered. The older reel engine: turn_offer "bet"; its bet turn is drawn here from the model file and
     // answered with <game win bet/><turn><window/>, and the win is paid at once.
@@ -35,6 +35,8 @@ namespace StandInServer
         static bool slot(string handle) { return handle.StartsWith("slots_"); }
 
         static bool olderSlot(string handle) { return slot(handle) && !s_solreria.Contains(handle) && !s_match3.Contains(handle); }
+
+        static bool oneStep(string handle) { return handle == "slots_m3dragon"; }
 
         partial void slotRounds()
         {
@@ -65,28 +67,19 @@ namespace StandInServer
             {
                 if (s_match3.Contains(t.m_handle))
                 {
-                    // the coin's bet, twice for a double game; refused above the balance
+                    // the coin's bet, twice for a double game; refused above the balance. A one-step game takes it each move.
                     int coin = int.TryParse(turn.A("coins"), out int k) ? k : 0;
                     if (coin < 1 || coin > s_match3Bets.Length) throw new Fail(20006);
                     r.m_double = turn.A("double") == "1";
                     long bet = s_match3Bets[coin - 1] * (r.m_double ? 2 : 1);
                     if (bet > u.m_balance) throw new Fail(20007);
                     r.m_bet = bet;
-                    balanceChange(u, -bet);
+                    if (!oneStep(t.m_handle))
+                        balanceChange(u, -bet);
                 }
                 r.m_log = ++m_slotLogNext;
                 slotTurn(t, u, r, E("turn", At("action", "start"), At("log_id", r.m_log), r.m_double ? At("double", 1) : null));
                 slotOfferPush(t, u, E("turn", At("actions", "finish"), At("log_id", r.m_log), At("bet", r.m_bet)));
-                return E("ok");
-            }
-            if (action == "bet_add" && s_match3.Contains(t.m_handle) && r.m_log > 0 && !r.m_double)
-            {
-                long bet = r.m_bet;
-                if (bet > u.m_balance) throw new Fail(20007);
-                balanceChange(u, -bet);
-                r.m_bet += bet;
-                r.m_double = true;
-                slotTurn(t, u, r, E("turn", At("action", "bet_add"), At("log_id", r.m_log), At("double", 1)));
                 return E("ok");
             }
             // The finish closes the round: a spin must have been drawn; a bonus it started must have been played.
@@ -118,7 +111,8 @@ namespace StandInServer
 
         void slotOfferPush(Table t, User u, params XElement[] offer)
         {
-            m_afterReply.Add(() => tablePush(t, "turn_offer", new[] { u.m_id }, E("users", E("user", At("id", u.m_id), At("rating_game", 0), slotPlace(t, u, offer)))));
+            double rating = s_match3.Contains(t.m_handle) ? match3Rating(u, t.m_handle).m_rating : 0;
+            m_afterReply.Add(() => tablePush(t, "turn_offer", new[] { u.m_id }, E("users", E("user", At("id", u.m_id), At("rating_game", rating), slotPlace(t, u, offer)))));
         }
 
         void slotTurn(Table t, User u, SlotRound r, XElement turn, XElement game = null)

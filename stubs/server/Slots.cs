@@ -1,12 +1,14 @@
 // Stand-in for the slot scripts the client posts <data><user act=.. handle=../></data> to, at the locator's nodejs
 // host (https://<nodejs><handle>/): the Solreria slots' script (info, spin, jackpot, the Triplets bonus steps) and the
-// match-3 script (init, start, bet_add, step, round, finish, ping). The user is the one whose session key the request
+// match-3 script (init, start, step, round, finish, ping). The user is the one whose session key the request
 // carries, in the round its table offers (Rounds.Slots.cs). A spin is drawn plainly from the slot's model file (the
 // client's Resources/xml/slots/<handle>_model.xml): a random stop on each reel strip and the win of the lines the request
 // plays (pay x betline, hundredths as the client sends them); the bet is taken from the balance, and a combination the
 // model ties to a bonus game (its bonus symbols) leaves the round in that bonus. The Triplets bonus deals an 8x18 board of
 // ten colours and pays each played triplet its colour's factor x the bet. A match-3 game deals its board, its refill
-// colours and variants, and pays the score its finish reports (score x coin price). No free games, jackpots or gambles.
+// colours and variants; a game of steps pays the score its finish reports (score x coin price) once it reaches the win
+// line, a one-step game takes its bet and pays each move's score as the move's round comes (the moves are not replayed
+// here). No free games, jackpots or gambles.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,14 +45,13 @@ namespace StandInServer
                     case "bonus":
                         return tripletsStep(u, r, user)?.Xml() ?? E("error", At("id", 3)).Xml();
                     case "init":
-                        return E("data", E("info", At("state", "new"), At("bets", string.Join(",", s_match3Bets)))).Xml();
+                        return E("data", E("info", At("state", "new"), At("bets", string.Join(",", s_match3Bets))), match3Rate(u, handle)).Xml();
                     case "start":
                         return match3Deal(u, r)?.Xml() ?? E("error", At("id", 4)).Xml();
-                    case "bet_add":
-                        return E("data", E("info", At("bet", r.m_bet))).Xml();
                     case "round":
+                        return match3Round(u, r, user)?.Xml() ?? E("error", At("id", 5)).Xml();
                     case "finish":
-                        return match3Score(u, r, user)?.Xml() ?? E("error", At("id", 5)).Xml();
+                        return match3Finish(u, r, user)?.Xml() ?? E("error", At("id", 5)).Xml();
                 }
                 return E("data", At("ok", 1)).Xml();
             }
@@ -215,11 +216,12 @@ namespace StandInServer
         static readonly long[] s_match3Bets = { 5000, 20000, 100000, 500000, 5000000 };
         const int s_match3Size = 7, s_match3Colors = 4;
 
-        // act=start: a 7x7 board of four colours with no line of three and a move that makes one, the colours that fall in
-        // after each cascade and the step variants, ciphered with the game's log id and the user's id.
+        // act=start: a 7x7 board of four colours with no line of three and a move that makes
+        // one, with its colours.
         XElement match3Deal(User u, SlotRound r)
         {
             if (r.m_log == 0 || r.m_bet == 0 || r.m_drawn) return null;
+            r.m_drawn = true;
             int[,] b;
             do
             {
@@ -230,13 +232,19 @@ namespace StandInServer
                         while (x > 1 && b[y, x] == b[y, x - 1] && b[y, x] == b[y, x - 2] || y > 1 && b[y, x] == b[y - 1, x] && b[y, x] == b[y - 2, x]);
             }
             while (!match3Move(b));
-            r.m_drawn = true;
             string board = string.Join(";", Enumerable.Range(0, s_match3Size).Select(y => string.Concat(Enumerable.Range(0, s_match3Size).Select(x => b[y, x]))));
+            return match3Colors(u, r, E("info", At("board", board), At("bet", r.m_bet), At("log_id", r.m_log)));
+        }
+
+        // The colours that fall in after each cascade and the step variants, ciphered with the game's log id and the user's id.
+        static XElement match3Colors(User u, SlotRound r, XElement info)
+        {
             int[] colors = Enumerable.Range(0, 600).Select(i => 1 + RandomNumberGenerator.GetInt32(s_match3Colors)).ToArray();
             int[] variants = Enumerable.Range(0, 20).Select(i => RandomNumberGenerator.GetInt32(9)).ToArray();
             string ckey = cryptKey(r.m_log, u.m_id, colors.Length), vkey = cryptKey(r.m_log, u.m_id, variants.Length);
-            return E("data", E("info", At("board", board), At("cached_colors", string.Concat(colors.Select((c, i) => (c + ckey[i] - '0') % 10))),
-                At("variants", string.Join(",", variants.Select((v, i) => (v + vkey[i] - '0') % 10))), At("bet", r.m_bet), At("log_id", r.m_log)));
+            info.Add(At("cached_colors", string.Concat(colors.Select((c, i) => (c + ckey[i] - '0') % 10))),
+                At("variants", string.Join(",", variants.Select((v, i) => (v + vkey[i] - '0') % 10))));
+            return E("data", info);
         }
 
         // Whether one swap of neighbours makes a line of three.
@@ -263,20 +271,62 @@ namespace StandInServer
             return false;
         }
 
-        // act=round (one step of a one-step game) and act=finish: the game's score, paid at the finish turn as score x the
-        // coin's price (bet / 100 points a score point, hundredths here).
-        XElement match3Score(User u, SlotRound r, XElement user)
+        // act=round, one move of a one-step game (slots_m3dragon): its bet leaves the balance and its score x the coin's price
+        // (bet / 100 points a score point) comes back at once; the reply holds the colours that fall in after the next move.
+        // finish=1 (the player chose another bet) ends the game: the client closes it with its finish turn.
+        XElement match3Round(User u, SlotRound r, XElement user)
         {
-            if (r.m_log == 0 || r.m_bet == 0) return null;
+            if (r.m_log == 0 || !r.m_drawn || !oneStep(r.m_handle)) return null;
+            if (r.m_bet > u.m_balance) return E("error", At("id", 6));
             int score = Math.Max(0, user.I("score"));
-            r.m_win = score * r.m_bet / 100 / (r.m_double ? 2 : 1);
-            if (user.A("act") == "round" && user.A("finish") != "1")
+            balanceChange(u, score * r.m_bet / 100 - r.m_bet);
+            XElement next = match3Colors(u, r, E("info", At("finish", user.A("finish") == "1" ? 1 : 0)));
+            next.Add(match3Rate(u, r.m_handle));
+            return next;
+        }
+
+        // act=finish, the end of a game of steps (or its escape, score 0): a score that reached the win line (100) wins score x
+        // the coin's price, paid with the finish turn (Rounds.Slots.cs).
+        XElement match3Finish(User u, SlotRound r, XElement user)
+        {
+            if (r.m_log == 0 || !r.m_drawn || oneStep(r.m_handle)) return null;
+            int score = Math.Max(0, user.I("score"));
+            long bet = r.m_bet / (r.m_double ? 2 : 1);
+            r.m_win = score >= s_match3PointWin ? score * bet / 100 : 0;
+            return E("data", E("info", At("finish", 1), At("win", r.m_win)), match3Rate(u, r.m_handle, score));
+        }
+
+        // A player's match-3 rating, which unlocks the higher bets (the client's VELDETOMatch3Rating, 0 to 100000): a new player
+        // starts at the client's own starting skill (0.3 of the limit); each game of steps moves it by 100 a score point it
+        // made over or under the win line (a one-step game's moves leave it, as the client keeps it only for games of steps). proc_10 and proc_100 are the shares of the last 10 and 100 games that reached the line.
+        public class Match3Rating
+        {
+            public double m_rating = 0.3 * s_match3RatingLimit, m_max = 0.3 * s_match3RatingLimit, m_maxPrev = 0.3 * s_match3RatingLimit;
+            public List<bool> m_wins = new List<bool>();
+        }
+        readonly Dictionary<(int, string), Match3Rating> m_match3Ratings = new Dictionary<(int, string), Match3Rating>();
+        const int s_match3RatingLimit = 100000, s_match3PointWin = 100;
+
+        public Match3Rating match3Rating(User u, string handle)
+        {
+            if (!m_match3Ratings.TryGetValue((u.m_id, handle), out Match3Rating m))
+                m_match3Ratings[(u.m_id, handle)] = m = new Match3Rating();
+            return m;
+        }
+
+        XElement match3Rate(User u, string handle, int? score = null)
+        {
+            Match3Rating m = match3Rating(u, handle);
+            if (score != null)
             {
-                r.m_drawn = false;
-                XElement next = match3Deal(u, r);
-                return E("data", E("info", At("finish", 0), next.Element("info").Attribute("cached_colors"), next.Element("info").Attribute("variants")));
+                m.m_rating = Math.Clamp(m.m_rating + 100.0 * (score.Value - s_match3PointWin), 0, s_match3RatingLimit);
+                m.m_maxPrev = m.m_max;
+                m.m_max = Math.Max(m.m_max, m.m_rating);
+                m.m_wins.Add(score.Value >= s_match3PointWin);
             }
-            return E("data", E("info", At("finish", 1), At("win", r.m_win)));
+            Func<int, double> share = n => m.m_wins.Count == 0 ? 0 : m.m_wins.TakeLast(n).Count(w => w) / (double)Math.Min(n, m.m_wins.Count);
+            return E("rating", At("games", m.m_wins.Count), At("rating", m.m_rating), At("rating_max", m.m_max), At("rating_max_prev", m.m_maxPrev),
+                At("proc_10", share(10)), At("proc_100", share(100)), At("skills", m.m_rating));
         }
     }
 }
