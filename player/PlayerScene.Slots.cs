@@ -114,6 +114,8 @@ public static partial class PlayerScene
         child(popup.gameObject, "Button", typeof(Button));
         fill(popup, 1);
         child(go, "balance_placer", typeof(RectTransform));
+        if (solreria)
+            triplets(go);
         toggles(go);
 
         owner(slot);
@@ -132,6 +134,30 @@ public static partial class PlayerScene
                         f.SetValue(c, window);
                     }
     }
+
+    // The Triplets bonus of a Solreria slot: its popup with the start button, the texts of its score, timer and ten
+    // colour wins, and the field with the cell it clones (an animated piece with its cursor).
+    static void triplets(GameObject slot)
+    {
+        var bonus = (SELSALIO.Solreria.Triplets.LGWTriplets)child(slot, "Triplets", typeof(SELSALIO.Solreria.Triplets.LGWTriplets));
+        fill(bonus, 1);
+        bonus.m_txtWins = new Text[s_tripletColors];
+        for (int i = 0; i < s_tripletColors; i++)
+            bonus.m_txtWins[i] = (Text)child(bonus.gameObject, "Win" + (i + 1), typeof(Text));
+        var board = (SELSALIO.Solreria.Triplets.EVRONIATripletsField)child(bonus.gameObject, "Field", typeof(SELSALIO.Solreria.Triplets.EVRONIATripletsField));
+        fill(board, 1);
+        Image template = field<Image>(board, "m_cell");
+        var cell = template.gameObject.AddComponent<SELSALIO.Solreria.Triplets.EVRONIATripletsCell>();
+        fill(cell, 1);
+        foreach (Component blank in new Component[] { cell.m_animator, cell.m_field })
+            UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        cell.m_animator = template.gameObject.AddComponent<Animator>();   // the cell's own animator, its field and piece
+        cell.m_field = board;
+        cell.m_obj = cell;
+        template.gameObject.AddComponent<CellArt>().m_ends = new[] { "disappear" };
+        child(template.gameObject, "Label", typeof(Text));
+    }
+    const int s_tripletColors = 10;   // the Triplets board's colours, one win a colour
 
     // A slot toggle's art: the Toggle, its Background image and the Checkmark image in it (LGGameToggle finds them).
     static void toggles(GameObject root)
@@ -207,7 +233,7 @@ public static partial class PlayerScene
         fill(cell, 1);
         cell.m_obj = cell;
         cell.m_line.AddComponent<Animator>();
-        cell.gameObject.AddComponent<Match3Art>().m_ends = new[] { "disappear", "lightning_disappear", "chest_open" };
+        cell.gameObject.AddComponent<CellArt>().m_ends = new[] { "disappear", "lightning_disappear", "chest_open" };
         child(cell.gameObject, "Label", typeof(Text));
         // the flashes of a line, an explosion and a lightning's bullet
         foreach (Image effect in new[] { field.m_lineHor, field.m_lineVert, field.m_explosion, field.m_bullet })
@@ -217,7 +243,7 @@ public static partial class PlayerScene
         field.m_explosion.gameObject.AddComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Explosion>();
         field.m_bullet.gameObject.AddComponent<EVRONIAObject>();
         foreach (Image effect in new[] { field.m_lineHor, field.m_lineVert, field.m_explosion })
-            effect.gameObject.AddComponent<Match3Art>().m_ends = new[] { "hor", "vert", "explosion" };
+            effect.gameObject.AddComponent<CellArt>().m_ends = new[] { "hor", "vert", "explosion" };
 
         // the score's flying text, the titles, the progress bars with their scalers, the balance, the popup
         var score = (Component)child(go, "Score", typeof(EVRONIAMatch3Score));
@@ -260,12 +286,12 @@ public static partial class PlayerScene
     static T field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
 
     /// <summary>
-    /// The placeholder clips of a match-3 piece (a cell, a line's or an explosion's flash): the clips the real art plays to
-    /// their end call the piece's destroy() there (a cell's disappearing or opening, a flash), as their clip events do. A
-    /// cell's label shows its place and the colour its animator is given (the real art picks its sprite by it), and a
-    /// click on the cell is the cell's click, as its button wires it.
+    /// The placeholder clips of a board piece (a match-3 or Triplets cell, a line's or an explosion's flash): the clips the
+    /// real art plays to their end call the piece's destroy() there (a cell's disappearing or opening, a flash), as their
+    /// clip events do. A cell's label shows its place and the colour its animator is given (the real art picks its sprite
+    /// by it), and a click on the cell is the cell's click, as its button wires it.
     /// </summary>
-    public class Match3Art : MonoBehaviour, IPointerClickHandler
+    public class CellArt : MonoBehaviour, IPointerClickHandler
     {
         public string[] m_ends;   // the states (or the int parameter) whose clip ends in destroy()
         float m_end = -1;
@@ -274,6 +300,7 @@ public static partial class PlayerScene
         public void OnPointerClick(PointerEventData pointer)
         {
             GetComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Cell>()?.click();
+            GetComponent<SELSALIO.Solreria.Triplets.EVRONIATripletsCell>()?.click();
         }
 
         void Update()
@@ -281,6 +308,8 @@ public static partial class PlayerScene
             Animator animator = GetComponent<Animator>();
             if (GetComponent<SELSALIO.Slot.Match3.EVRONIAMatch3Cell>() is SELSALIO.Slot.Match3.EVRONIAMatch3Cell cell)
                 GetComponentInChildren<Text>().text = cell.posX() + "," + cell.posY() + " " + animator.GetInteger("color");
+            if (GetComponent<SELSALIO.Solreria.Triplets.EVRONIATripletsCell>() is SELSALIO.Solreria.Triplets.EVRONIATripletsCell triplet)
+                GetComponentInChildren<Text>().text = triplet.posX() + "," + triplet.posY() + " " + animator.GetInteger("color");
             AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
             if (m_end < 0 && Array.Exists(m_ends, end => state.IsName(end) || animator.GetInteger(end) > 0))
                 m_end = Time.time + s_clip;

@@ -109,7 +109,8 @@ public class SlotTests
 						continue;
 					m3.field().getCell(x, y).click();
 					m3.field().getCell(x + dx, y + dy).click();
-					if (run(() => !MState.isSwap(), 20) && model.step() != step)
+					bool made = model.step() != step;   // the model takes the move at once, or it swaps the cells back
+					if (run(() => !MState.isSwap(), 20) && made)
 						return true;
 				}
 		return false;
@@ -170,6 +171,47 @@ public class SlotTests
 			openTile("slots_wd");
 			OldSlot slot = slotReady<OldSlot>();
 			spinToWin(slot, slot.onBetPlus, slot.onBetMinus, slot.spin);
+		}
+		finally
+		{
+			TestApp.close();
+		}
+	}
+
+	// From the Aladdin tile, spins until three lamps start the Triplets bonus: it opens, its start deals the board, three
+	// cells of one colour tapped make a triplet that scores its colour's win x the bet, and when its time is up the round
+	// closes with the spin's and the bonus's wins paid into the balance shown.
+	[Fact]
+	public void TripletsBonusOpensFromASpinAndIsPlayed()
+	{
+		try
+		{
+			openTile("slots_m3aladdin");
+			SolreriaSlot slot = slotReady<SolreriaSlot>();
+			var triplets = slot.GetComponentInChildren<SELSALIO.Solreria.Triplets.LGWTriplets>(true);
+			for (int i = 0; i < 20 && !triplets.m_btnStart.gameObject.activeInHierarchy; i++)
+			{
+				Assert.True(run(() => button(slot, "m_btnSpin").interactable, 20), "the slot is not ready to spin");
+				slot.spin();
+				Assert.True(run(() => slot.m_state.isSpinOrStopping(), 5), "the spin did not start");
+				run(() => triplets.m_btnStart.gameObject.activeInHierarchy || !slot.m_state.isSpinOrStopping() && button(slot, "m_btnSpin").interactable, 30);
+			}
+			Assert.True(triplets.m_btnStart.gameObject.activeInHierarchy, "no spin in 20 started the bonus");
+			long balance = TestApp.session().balance() + slot.win() * 100L;   // the spin's win comes with the bonus's
+
+			triplets.onClickStart();
+			var field = TestApp.get<SELSALIO.Solreria.Triplets.EVRONIATripletsField>(triplets, "m_field");
+			SELSALIO.Solreria.Triplets.EVRONIATripletsCell[,] cells = null;
+			Assert.True(run(() => (cells = TestApp.get<SELSALIO.Solreria.Triplets.EVRONIATripletsCell[,]>(field, "m_cells")) != null, 10), "the board was not dealt");
+			run(() => false, 0.5);   // the dealt board shows
+			var three = cells.Cast<SELSALIO.Solreria.Triplets.EVRONIATripletsCell>().GroupBy(c => c.color()).First(g => g.Count() >= 3).Take(3).ToList();
+			foreach (var cell in three)
+				cell.click();
+			var model = TestApp.get<SELSALIO.Solreria.Triplets.VELDETOTripletsModel>(triplets, "m_model");
+			Assert.True(model.score() > 0, "the triplet did not score");
+			balance += (long)Math.Round(model.score() * 100);
+			Assert.True(run(() => TestApp.session().balance() == balance, 40), "the balance is not the spin's and the bonus's wins");
+			Assert.True(run(() => !triplets.isShow() && slot.m_txtBalance.text == VELDETOSlotUtil.points(balance / 100, true), 10), "the balance shown is " + slot.m_txtBalance.text);
 		}
 		finally
 		{
