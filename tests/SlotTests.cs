@@ -2,17 +2,17 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using SELSALIO.Common;
-using LGWMatch3 = SELSALIO.Game.Match3.LGWMatch3;
-using MState = SELSALIO.Game.Match3.MState;
-using VELDETOMatch3Model = SELSALIO.Game.Match3.VELDETOMatch3Model;
 using SELSALIO.Game.Slots;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Text = UnityEngine.UI.Text;
 using Xunit;
 using static StandInServer.X;
+using LGWMatch3 = SELSALIO.Game.Match3.LGWMatch3;
+using MState = SELSALIO.Game.Match3.MState;
 using OldSlot = SELSALIO.Slot.Slots.LGWSlot;
 using SolreriaSlot = SELSALIO.Solreria.Slots.LGWSlot;
+using Text = UnityEngine.UI.Text;
+using VELDETOMatch3Model = SELSALIO.Game.Match3.VELDETOMatch3Model;
 
 // The slot games from the slots lobby's tiles: a tile opens its slot table, the slot's own view plays it against the
 // server stand-in (the table's rounds and the slot script), and the balance shown follows the server's.

@@ -9,10 +9,10 @@ namespace StandInServer
 {
     // The slot tables: one player, who plays as soon as he sits (no game offer). Each round is offered as the client's engine
     // plays it. A Solreria reel slot and a match-3: turn_offer "start", the client's start turn (a match-3 one takes the bet
-    // of its coin, but a one-step one at each move), turn_offer "finish" with the round's log id; the slot script (Slots.cs) draws the spin or deals the board;
-    // the client's finish turn gets turn_make "finish" with the round's win and the script's reply, the win is paid and the
-    // next round is offered. The older reel engine: turn_offer "bet"; its bet turn is drawn here from the model file and
-    // answered with <game win bet/><turn><window/>, and the win is paid at once.
+    // of its coin, a one-step one at each move instead), turn_offer "finish" with the round's log id; the slot script
+    // (Slots.cs) draws the spin or deals the board; the client's finish turn gets turn_make "finish" with the round's win
+    // and the script's reply, the win is paid and the next round is offered. The older reel engine: turn_offer "bet"; its
+    // bet turn is drawn here from the model file and answered with <game win bet/><turn><window/>, and the win is paid at once.
     public partial class World
     {
         public class SlotRound

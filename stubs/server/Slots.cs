@@ -216,8 +216,7 @@ namespace StandInServer
         static readonly long[] s_match3Bets = { 5000, 20000, 100000, 500000, 5000000 };
         const int s_match3Size = 7, s_match3Colors = 4;
 
-        // act=start: a 7x7 board of four colours with no line of three and a move that makes
-        // one, with its colours.
+        // act=start: a 7x7 board of four colours with no line of three and a move that makes one, with its colours.
         XElement match3Deal(User u, SlotRound r)
         {
             if (r.m_log == 0 || r.m_bet == 0 || r.m_drawn) return null;
@@ -298,7 +297,8 @@ namespace StandInServer
 
         // A player's match-3 rating, which unlocks the higher bets (the client's VELDETOMatch3Rating, 0 to 100000): a new player
         // starts at the client's own starting skill (0.3 of the limit); each game of steps moves it by 100 a score point it
-        // made over or under the win line (a one-step game's moves leave it, as the client keeps it only for games of steps). proc_10 and proc_100 are the shares of the last 10 and 100 games that reached the line.
+        // made over or under the win line (a one-step game's moves leave it, as the client keeps it only for games of steps).
+        // proc_10 and proc_100 are the shares of the last 10 and 100 games that reached the line.
         public class Match3Rating
         {
             public double m_rating = 0.3 * s_match3RatingLimit, m_max = 0.3 * s_match3RatingLimit, m_maxPrev = 0.3 * s_match3RatingLimit;
