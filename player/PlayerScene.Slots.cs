@@ -10,8 +10,8 @@ using SELSALIO.Game.Match3;
 /// <summary>
 /// The slot games' art: each handle's view holds the engine its game is written for (the Solreria reel slots, the
 /// older reel engine SELSALIO.Slot, match-3), each engine's blank prefab with what it finds on itself and in its
-/// children (state, animations, sounds, five reels of three symbols, pay table, popup, the bonus games), and the
-/// one-seat table layout.
+/// children (state, animations, sounds, five reels of three symbols, pay table, popup, the Triplets bonus; the match-3
+/// window's field, score, titles, bars and bets), and the one-seat table layout.
 /// </summary>
 public static partial class PlayerScene
 {
