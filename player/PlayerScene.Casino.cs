@@ -90,7 +90,7 @@ public static partial class PlayerScene
             row.m_textScore = children(row.gameObject, "Score", 3, typeof(Text)).Cast<Text>().ToArray();
             row.m_buttons = children(row.gameObject, "Take", 3, typeof(Button)).Cast<Button>().ToArray();
             row.m_textButtons = Array.ConvertAll(row.m_buttons, b => (Text)child(b.gameObject, "Text", typeof(Text)));
-            row.m_buttonEffects = Array.ConvertAll(row.m_buttons, b => b.gameObject.AddComponent<Image>());
+            row.m_buttonEffects = Array.ConvertAll(row.m_buttons, b => (Image)child(b.gameObject, "Effect", typeof(Image)));   // the flash over a take button
             row.m_backEffects = children(row.gameObject, "Back", 3, typeof(Image)).Cast<Image>().ToArray();
             return row;
         }));

@@ -20,7 +20,7 @@ public static partial class PlayerScene
         s_seatAligns["EVRONIADurak"] = new[] { "MY", "UR", "UL", "DR", "DL", "UC" };
 
         // The view's onDestroy takes every child of the view away (Durak keeps its team backs), so the card
-        // places and the join grid come with the table layout each enter instantiates. A table of 1000x700: the
+        // places, the card art and the join grid come with the table layout each enter instantiates. A table of 1000x700: the
         // field in the middle, the deck, trump and trash beside it, my hand below (Bura's chosen cards above it),
         // the seats round the table.
         var field = new[] { "Field=600x240@0,80", "Deck=100x140@-420,40", "Trump=100x140@-420,-120", "Suit=60x60@-420,200", "Trash=100x140@420,40", "Player 0 Field=800x140@0,-280" };
@@ -37,6 +37,7 @@ public static partial class PlayerScene
                     table.Add("Place" + i + "/card=60x84");
                 }
                 table.Add("Conditions/Grid:SELSALIO.Game.Common.EVRONIAGrid");
+                table.Add("Cards:SELSALIO.Game.Common.Card.EVRONIACardSpriteStorage");
                 s_layout[view + "_" + count] = table.ToArray();
             }
         // The others' hands fan out from their avatars.
@@ -49,11 +50,13 @@ public static partial class PlayerScene
         // The team tables' backs, named as the view's onDestroy keeps them.
         s_names["EVRONIADurak.back22P"] = "Back22P";
         s_names["EVRONIADurak.back22W"] = "Back22W";
-        // The game's result and round result show a row per place, six at most.
-        s_lengths.Add(("EVRONIAGameResult", "Player", 6));
-        s_lengths.Add(("EVRONIAGameRoundResult", "Player", 6));
         // Bura's maximum score is the convention's code (2, 6 or 12 points).
         s_options["EVRONIABuraConvention.m_maxscoreSelectable"] = new[] { "2", "6", "12" };
+        // The forms' choices reach their conventions through the handlers the prefabs wire to their toggles.
+        foreach (string group in new[] { "GameType", "Priority", "Neighbours" })
+            s_handlers["EVRONIADurakConvention.m_" + char.ToLower(group[0]) + group.Substring(1) + "Selectable"] = "on" + group + "Change";
+        s_handlers["EVRONIABuraConvention.m_maxscoreSelectable"] = "onMaxscoreChange";
+        s_handlers["EVRONIABuraConvention.m_facedownSelectable"] = "onFacedownChange";
     }
 
     // Card places of a table, each with the card frame its collection scales the cards to.

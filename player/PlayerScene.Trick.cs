@@ -66,10 +66,6 @@ public static partial class PlayerScene
             panels.AddRange(new[] { ("m_jokerWantButtons" + i, "m_jokerPanel"), ("m_jokerTakeButtons" + i, "m_jokerPanel") });
         s_nested["EVRONIAJoker"] = panels.ToArray();
 
-        // the rows of the round's and the game's results, one per place a table may have
-        s_lengths.Add(("EVRONIAGameRoundResult", "Player", 6));
-        s_lengths.Add(("EVRONIAGameResult", "Player", 6));
-
         // the games' own modals, where the field does not name the class
         s_fieldPrefabs["EVRONIATysacha.m_modalTysachaBetMakePrefab"] = s_tysachaModal + "Bet";
         s_fieldPrefabs["EVRONIATysacha.m_modalTysachaBetChangePrefab"] = s_tysachaModal + "Bet";

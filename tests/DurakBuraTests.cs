@@ -158,9 +158,8 @@ public class DurakBuraTests
 			long balance = TestApp.session().balance();
 			EVRONIADurak view = create<EVRONIADurak>("durak2_podkidnoy", form =>
 			{
-				// the 24-card deck: its option, and the handler the form's prefab wires to it
+				// the 24-card deck: a tap on its option
 				TestApp.get<EVRONIASelectableGroup>(form, "m_gameTypeSelectable").setSelected("2");
-				((EVRONIADurakConvention)form).onGameTypeChange(true);
 			});
 			Seat seat = begin(view, other);
 			var durak = (VELDETODurak)view.m_model;
