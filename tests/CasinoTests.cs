@@ -350,6 +350,7 @@ public class CasinoTests
 			}
 			Assert.True(run(() => TestApp.session().balance() != start || mine.m_scoreGame == his.m_scoreGame), "the game did not end with the stakes moved");
 			Assert.Equal(start + Math.Sign(mine.m_scoreGame - his.m_scoreGame) * stake, TestApp.session().balance());
+			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameResult>() != null), "no result dialog");
 			Text[] totals = TestApp.get<Text[]>(yahtzee.GetComponentInChildren<EVRONIAYahtzeeScoreTable>(), "m_textScoreTotal");
 			Assert.Equal(new[] { mine.m_scoreGame.ToString(), his.m_scoreGame.ToString() }, new[] { totals[0].text, totals[1].text });
 		}

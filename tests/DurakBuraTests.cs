@@ -408,12 +408,12 @@ public class DurakBuraTests
 			for (int game = 0; ; game++)
 			{
 				Assert.True(game < 3, "no trick came to its end in three games");
-				for (int step = 0; step < 30 && adapter.m_state == 2 && !(bura.next() == me && bura.m_field.cardCountNoGap() == 0 && (piled() > 0 || combo(me))); step++)
+				for (int step = 0; step < 30 && adapter.m_state == 2 && !(bura.next() == me && bura.m_field.cardCountNoGap() == 0 && (piled() > 0 || combo(me)) && !combo(it)); step++)
 				{
 					int next = bura.next(), lead = bura.m_field.cardCountNoGap() == 0 ? 0 : bura.m_field.cards().First(c => c != null && !c.m_gap).m_id;
 					List<int> moves = bura.getAvail().Where(m => m.Count == 1 && hand(bura, next).Contains(m[0])).Select(m => m[0]).ToList();
 					string before = state();
-					if (next == it && moves.Count == 0)
+					if ((next == it && moves.Count == 0) || combo(it))   // the other seat's combo is claimed whoever leads
 						seat.send(E("Bura", At("player", it - 1)));
 					else if (next == it)
 						seat.send(E("Turn", At("cards", lead == 0 ? moves[0] : moves.OrderBy(m => beats(m, lead)).First()), At("player", it - 1)));

@@ -58,7 +58,7 @@ namespace StandInServer
             ["nardik"] = 6, ["nardid"] = 7, ["bura"] = 8, ["debertz"] = 9, ["devatka"] = 10, ["joker"] = 11, ["preference"] = 12,
             ["thousand"] = 13, ["domino_classical"] = 14, ["domino_kozel"] = 15, ["domino_osel"] = 17, ["shahmati"] = 18,
             ["shashki"] = 19, ["poddavki"] = 20, ["ugolki"] = 39, ["pokers_texas"] = 21, ["roulette_europe"] = 22,
-            ["blackjack_sixdeck"] = 23, ["pool_8"] = 24, ["pool_9"] = 25, ["snooker"] = 26, ["piramida_amer"] = 27,
+            ["blackjack_sixdeck"] = 23, ["pool_8"] = 24, ["pool_9"] = 25, ["snooker"] = 26, ["piramida_amer"] = 27, ["yahtzee"] = 28,
         };
 
         void lobbyHandlers()
