@@ -47,7 +47,7 @@ public static partial class PlayerScene
         for (int cell = 0; cell < 28; cell++)
         {
             (int x, int y) at = cell == 0 ? (400, 150) : cell == 25 ? (400, -150) : cell == 26 ? (0, 150) : cell == 27 ? (0, -150)
-                : cell <= 12 ? (325 - (cell - 1) * 50 - (cell > 6 ? 50 : 0), 150) : (-325 + (cell - 13) * 50 + (cell > 18 ? 50 : 0), -150);
+                : cell <= 12 ? (325 - (cell - 1) * 50 - (cell > 6 ? 100 : 0), 150) : (-325 + (cell - 13) * 50 + (cell > 18 ? 100 : 0), -150);
             points.Add("Desk/Cell " + cell + "=50x250@" + at.x + "," + at.y);
             points.Add("Desk/RevCell " + cell + "=50x250@" + -at.x + "," + -at.y);
         }
