@@ -216,6 +216,22 @@ namespace StandInServer
                 push(user(uid), t.path + "/" + what, content);
         }
 
+        // A server-run game's end: each seat's cash moves in its balance after the reply's pushes, and the table waits
+        // for its next game.
+        void gameSettle(Table t, int[] users, long[] cash)
+        {
+            for (int i = 0; i < users.Length; i++)
+            {
+                User u = user(users[i]);
+                long delta = cash[i];
+                afterReply(() => balanceChange(u, delta));
+            }
+            t.m_state = "user_wait";
+            t.m_ready.Clear();
+            t.m_accepted.Clear();
+            afterReply(() => roomUpdate(t, "table_upd"));
+        }
+
         XElement tableJoin(Conn c, XElement cmd)
         {
             Table t = table(cmd, "table.id");

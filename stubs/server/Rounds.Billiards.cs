@@ -152,18 +152,7 @@ namespace StandInServer
                 long[] cash = Enumerable.Range(0, 2).Select(s => winner < 0 ? 0 : s == winner ? bet : -bet).ToArray();
                 push("game_end", E("users", Enumerable.Range(0, 2).Select(s => E("user", At("id", m_users[s]),
                     E("result", At("cash", cash[s]), At("result", winner < 0 ? "draw" : s == winner ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))));
-                World world = m_world;
-                Table t = m_t;
-                for (int s = 0; s < 2; s++)
-                {
-                    User u = world.user(m_users[s]);
-                    long delta = cash[s];
-                    world.afterReply(() => world.balanceChange(u, delta));
-                }
-                t.m_state = "user_wait";
-                t.m_ready.Clear();
-                t.m_accepted.Clear();
-                world.afterReply(() => world.roomUpdate(t, "table_upd"));
+                m_world.gameSettle(m_t, m_users, cash);
             }
 
             // A triangle of balls with its apex at x, y and its rows toward the top cushion (x = 0).

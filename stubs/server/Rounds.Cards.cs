@@ -154,18 +154,7 @@ namespace StandInServer
                 long[] cash = Enumerable.Range(0, n).Select(s => winners.Length == n ? 0 : winners.Contains(s) ? pot / winners.Length : -bet).ToArray();
                 push("game_end", s => new object[] { E("users", Enumerable.Range(0, n).Select(i => E("user", At("id", m_users[i]),
                     E("result", At("cash", cash[i]), At("result", winners.Length == n ? "draw" : winners.Contains(i) ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))) });
-                World world = m_world;
-                Table t = m_t;
-                for (int i = 0; i < n; i++)
-                {
-                    User u = world.user(m_users[i]);
-                    long delta = cash[i];
-                    world.afterReply(() => world.balanceChange(u, delta));
-                }
-                t.m_state = "user_wait";
-                t.m_ready.Clear();
-                t.m_accepted.Clear();
-                world.afterReply(() => world.roomUpdate(t, "table_upd"));
+                m_world.gameSettle(m_t, m_users, cash);
             }
         }
 
