@@ -72,15 +72,7 @@ public class BoardGameTests
 	static Seat begin(string handle, Other other)
 	{
 		TestApp.logon();
-		EVRONIACategoryCollectionRoomCell tile = null;
-		Assert.True(run(() => (tile = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().FirstOrDefault(c => c.m_room.m_handle == handle)) != null), "no lobby tile");
-		tile.onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
-		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
-		Button create = null;
-		Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
-		TestApp.run(() => false, 0.5);   // the form wires its button when it starts
-		create.onClick.Invoke();
+		TestApp.createFromTile(handle);
 		Assert.True(run(() => game()?.m_model?.playerCount() == 1), "the creator was not seated");
 		VELDETOTable table = (VELDETOTable)TestApp.scene().context();
 		other.sit(handle, table.m_id, 2);

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.WebSockets;
-using System.Threading;
 using System.Xml.Linq;
 using SELSALIO.Common;
 using SELSALIO.Game.Billiards;
@@ -61,13 +57,7 @@ public class CasinoTests
 			TestApp.scene().backButtonPress();
 		}
 		Assert.True(run(() => TestApp.scene() is LGSLobby), "no lobby: " + TestApp.scene()?.GetType().Name);
-		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
-		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
-		Button create = null;
-		Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
-		TestApp.run(() => false, 0.5);   // the form wires its button when it starts
-		create.onClick.Invoke();
+		TestApp.createFromTile(handle);
 		Assert.True(run(() => view<EVRONIAGame>()?.m_model?.placeMy() != null), "the creator was not seated");
 		return ((VELDETOTable)TestApp.scene().context()).m_id;
 	}
@@ -250,45 +240,12 @@ public class CasinoTests
 
 	// The other user's seat on the real-time server of the external games, on its own socket: it starts with its
 	// session, joins the round the lobby announced and plays its turns.
-	sealed class NodeSeat : IDisposable
+	sealed class NodeSeat : StandInSocket
 	{
-		readonly ClientWebSocket m_ws = new ClientWebSocket();
-		readonly List<byte> m_in = new List<byte>();
-		public readonly List<XElement> m_got = new List<XElement>();
-		readonly byte[] m_chunk = new byte[65536];
-		System.Threading.Tasks.Task<WebSocketReceiveResult> m_read;
-		int m_seq;
-
-		public NodeSeat(Other other, string handle, string path)
+		public NodeSeat(Other other, string handle, string path) : base("/node/" + handle)
 		{
-			m_ws.ConnectAsync(new Uri("ws" + WebUtility.UrlDecode((string)XElement.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "app.global.config")))
-				.Element("gs").Element("g").Attribute("u")).Substring(4).Replace("/global", "/node/" + handle)), CancellationToken.None).Wait();
 			send(path + "start", E("data", At("user_id", other.m_id), At("session_key", other.m_key)));
 		}
-
-		public XElement send(string path, params XElement[] data)
-		{
-			int id = ++m_seq;
-			m_ws.SendAsync(Pack(new[] { E("cmd_cts", At("id", id), At("path", path), data) }, id, null, null, null), WebSocketMessageType.Binary, true, CancellationToken.None).Wait();
-			XElement m = null;
-			SpinWait.SpinUntil(() => (m = got(x => x.Name.LocalName == "msg_stc" && x.I("id") == id)) != null, 20000);
-			return m;
-		}
-
-		public XElement got(Func<XElement, bool> which)
-		{
-			for (XElement m; (m = m_got.FirstOrDefault(which)) == null; m_read = null)
-			{
-				m_read ??= m_ws.ReceiveAsync(m_chunk, CancellationToken.None);
-				if (!m_read.IsCompleted)
-					return null;
-				m_in.AddRange(m_chunk.Take(m_read.Result.Count));
-				m_got.AddRange(Unpack(m_in).SelectMany(p => p.Elements()));
-			}
-			return m_got.First(which);
-		}
-
-		public void Dispose() { m_ws.Abort(); }
 	}
 
 	// Yahtzee for two: I open a table from the lobby tile, the other user sits and both accept the game; the lobby
@@ -304,13 +261,7 @@ public class CasinoTests
 			TestApp.open(handle);
 			TestApp.logon();
 			long start = TestApp.session().balance();
-			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-			Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
-			((LGSRoomQuick)TestApp.scene()).onCreateTouch();
-			Button create = null;
-			Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
-			TestApp.run(() => false, 0.5);
-			create.onClick.Invoke();
+			TestApp.createFromTile(handle);
 			Assert.True(run(() => view<EVRONIAYahtzee>()?.m_model?.placeMy() != null), "the creator was not seated");
 			int t = ((VELDETOTable)TestApp.scene().context()).m_id;
 			EVRONIAYahtzee yahtzee = view<EVRONIAYahtzee>();
@@ -371,13 +322,7 @@ public class CasinoTests
 			TestApp.open("pool");
 			TestApp.logon();
 			long start = TestApp.session().balance();
-			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-			Assert.True(run(() => TestApp.scene() is LGSRoomQuick), "the tile did not open the room");
-			((LGSRoomQuick)TestApp.scene()).onCreateTouch();
-			Button create = null;
-			Assert.True(run(() => (create = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
-			TestApp.run(() => false, 0.5);
-			create.onClick.Invoke();
+			TestApp.createFromTile(handle);
 			Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
 			int t = ((VELDETOTable)TestApp.scene().context()).m_id;
 			EVRONIABilliards billiards = view<EVRONIABilliards>();

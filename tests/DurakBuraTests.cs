@@ -28,23 +28,10 @@ public class DurakBuraTests
 
 	static T game<T>() where T : EVRONIAGame { return TestApp.scene() is LGSGame ? TestApp.scene().GetComponentInChildren<T>(true) : null; }
 
-	// The room of that handle, from its lobby tile.
-	static LGSRoomQuick room(string handle)
-	{
-		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.m_room?.m_handle == handle), "the room did not open");
-		return (LGSRoomQuick)TestApp.scene();
-	}
-
-	// Create in the room, the form's create button: the program sits at place 1 of the table it opened.
+	// Create in the room of that handle, from its lobby tile: the program sits at place 1 of the table it opened.
 	static T create<T>(string handle, Action<SELSALIO.Game.Common.Convention.EVRONIAGameConvention> choose = null) where T : EVRONIAGame
 	{
-		room(handle).onCreateTouch();
-		Button button = null;
-		Assert.True(run(() => (button = TestApp.scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
-		TestApp.run(() => false, 0.5);   // the form wires its button when it starts
-		choose?.Invoke(TestApp.scene().GetComponentInChildren<SELSALIO.Game.Common.Convention.EVRONIAGameConvention>(true));
-		button.onClick.Invoke();
+		TestApp.createFromTile(handle, choose);
 		Assert.True(run(() => game<T>()?.m_model?.placeMy() != null), "the creator was not seated");
 		return game<T>();
 	}

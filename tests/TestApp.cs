@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using SELSALIO.Common;
+using SELSALIO.Game.Common.Convention;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Session;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
@@ -44,6 +47,23 @@ public static class TestApp
 		Assert.True(run(() => session().registrationGalvira(login, "secret", null)), "register was not taken");
 		Assert.True(run(() => session().isValid() && scene() is LGSLobby), "the lobby did not open after logon");
 		return login;
+	}
+
+	// The program opens the room of that handle from its lobby tile (once ready, if given, holds for the room) and creates a
+	// table there with the convention form, set by choose first; each caller looks for its own seat.
+	public static void createFromTile(string handle, Action<EVRONIAGameConvention> choose = null, Func<LGSRoomQuick, bool> ready = null)
+	{
+		EVRONIACategoryCollectionRoomCell tile = null;
+		Assert.True(run(() => (tile = scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().FirstOrDefault(c => c.m_room.m_handle == handle)) != null), "no lobby tile");
+		tile.onButtonPress();
+		LGSRoomQuick room = null;
+		Assert.True(run(() => (room = scene() as LGSRoomQuick) != null && room.m_room?.m_handle == handle && ready?.Invoke(room) != false), "the tile did not open the room");
+		room.onCreateTouch();
+		Button create = null;
+		Assert.True(run(() => (create = scene().GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "m_createButton")) != null), "no convention form");
+		run(() => false, 0.5);   // the form wires its button when it starts
+		choose?.Invoke(scene().GetComponentInChildren<EVRONIAGameConvention>(true));
+		create.onClick.Invoke();
 	}
 
 	// A field of a view, as its prefab holds it (most are protected or private).

@@ -67,14 +67,11 @@ public class TrickGameTests
 	static T table<T>(string handle, int places, List<Seat> seats, Func<Seat, XElement, XElement> answer, Action<EVRONIAGameConvention> form = null) where T : EVRONIAGame
 	{
 		TestApp.logon();
-		TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == handle).onButtonPress();
-		Assert.True(run(() => TestApp.scene() is LGSRoomQuick r && r.GetComponentInChildren<EVRONIACompetition>(true)?.m_competition != null), "the room did not open");
-		((LGSRoomQuick)TestApp.scene()).onCreateTouch();
-		EVRONIAGameConvention convention = null;
-		Assert.True(run(() => (convention = TestApp.scene().GetComponentInChildren<EVRONIAGameConvention>()) != null && convention.m_model != null), "no convention form");
-		TestApp.run(() => false, 0.5);   // the form wires its controls when it starts
-		form?.Invoke(convention);
-		TestApp.scene().GetComponentsInChildren<Button>().First(b => b.name == "m_createButton").onClick.Invoke();
+		TestApp.createFromTile(handle, convention =>   // the room entered (its competition came), the form's rules set
+		{
+			Assert.True(run(() => convention?.m_model != null), "no convention form");
+			form?.Invoke(convention);
+		}, room => room.GetComponentInChildren<EVRONIACompetition>(true)?.m_competition != null);
 		T view = null;
 		Assert.True(run(() => (view = TestApp.scene().GetComponentInChildren<T>()) != null && view.m_model?.placeMy() != null), "the program did not sit");
 		int id = ((VELDETOTable)TestApp.scene().context()).m_id;
@@ -87,6 +84,14 @@ public class TrickGameTests
 			seat.m_other.send(seat.m_path + "game_accept");
 		Assert.True(run(() => view.m_model.isGameRun()), "the game did not begin");
 		return view;
+	}
+
+	// The seats' users leave and the program closes, as each test ends.
+	static void close(List<Seat> seats)
+	{
+		foreach (Seat seat in seats)
+			seat.Dispose();
+		TestApp.close();
 	}
 
 	// A choice of the convention form, as a tap on its toggle.
@@ -183,12 +188,7 @@ public class TrickGameTests
 			playOut(view, seats, my.hand());
 			paid(balance, 2);
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 
 	// Joker, the short game of two: nine cards each, the program names trump in the trump dialog having seen three, both
@@ -237,12 +237,7 @@ public class TrickGameTests
 			Assert.Equal(9, model.m_places.Cast<SELSALIO.Game.Joker.Place.ILGMJokerPlace>().Sum(p => p.m_scoreRound));
 			paid(balance, 2);
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 
 	// Preference of three: ten cards each and two in the widow; the program bids six spades in the bid dialog, which keeps
@@ -288,12 +283,7 @@ public class TrickGameTests
 			Assert.True(my.m_scoreGame == 20 || my.m_scoreGame < 0, "score " + my.m_scoreGame);   // six made is worth 20, a trick short loses 2
 			paid(balance, 3);
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 
 	// Thousand of three: seven cards each and the talon; the program bids the 100 it must, the next raises to 105 and
@@ -333,12 +323,7 @@ public class TrickGameTests
 			Assert.Contains(my.m_scoreGame, new[] { 110, -110 });   // the bidder's bid made or lost
 			paid(balance, 3);
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 
 	// The stand-in's rules refuse what a seat was not offered: a move out of turn, a bid below the least one, a card laid
@@ -411,12 +396,7 @@ public class TrickGameTests
 			Assert.True(refused, "no card of another suit was tried");
 			Assert.NotNull(seats[0].m_other.wait(m => m.A("path").EndsWith("/game_end")));
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 
 	// Devatka of three: the whole 36-card deck dealt, the table showing its deck's label; the nine of diamonds opens and the
@@ -439,11 +419,6 @@ public class TrickGameTests
 			playOut(view, seats, my.m_hand);
 			paid(balance, 3);
 		}
-		finally
-		{
-			foreach (Seat seat in seats)
-				seat.Dispose();
-			TestApp.close();
-		}
+		finally { close(seats); }
 	}
 }
