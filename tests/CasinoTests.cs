@@ -248,6 +248,18 @@ public class CasinoTests
 		}
 	}
 
+	// The other user sits at place 2 of my table and is ready; I accept the begin vote, then the other does.
+	static void begin(Other other, string handle, int t)
+	{
+		string path = "/" + handle + "/1/" + t + "/";
+		other.sit(handle, t, 2);
+		other.send(path + "game_ready");
+		SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
+		Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
+		vote.onButtonOk();
+		other.send(path + "game_accept");
+	}
+
 	// Yahtzee for two: I open a table from the lobby tile, the other user sits and both accept the game; the lobby
 	// announces the round, the other joins it on the real-time server. Turn by turn I throw (my box's button) and take
 	// the first free category (its row's button), the other does the same on its socket, and may not throw in my turn
@@ -270,12 +282,7 @@ public class CasinoTests
 
 			using Other other = new Other();
 			string path = "/" + handle + "/1/" + t + "/";
-			other.sit(handle, t, 2);
-			other.send(path + "game_ready");
-			SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
-			Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
-			vote.onButtonOk();
-			other.send(path + "game_accept");
+			begin(other, handle, t);
 			XElement round = other.push(path + "round_begin");
 			Assert.NotNull(round);
 			using NodeSeat seat = new NodeSeat(other, handle, path);
@@ -330,12 +337,7 @@ public class CasinoTests
 
 			using Other other = new Other();
 			string path = "/" + handle + "/1/" + t + "/";
-			other.sit(handle, t, 2);
-			other.send(path + "game_ready");
-			SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
-			Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
-			vote.onButtonOk();
-			other.send(path + "game_accept");
+			begin(other, handle, t);
 			EVRONIAKiy kiy = billiards.GetComponentInChildren<EVRONIAKiy>(true);
 			EVRONIABallMovement moves = billiards.GetComponentInChildren<EVRONIABallMovement>();
 			Assert.True(run(() => kiy.m_isSight), "no cue offered");

@@ -400,9 +400,13 @@ public class DurakBuraTests
 					int next = bura.next(), lead = bura.m_field.cardCountNoGap() == 0 ? 0 : bura.m_field.cards().First(c => c != null && !c.m_gap).m_id;
 					List<int> moves = bura.getAvail().Where(m => m.Count == 1 && hand(bura, next).Contains(m[0])).Select(m => m[0]).ToList();
 					string before = state();
-					if ((next == it && moves.Count == 0) || combo(it))   // the other seat's combo is claimed whoever leads
+					if ((next == it && moves.Count == 0) || combo(it))   // the other seat's combo is claimed whoever leads: the game ends
+					{
 						seat.send(E("Bura", At("player", it - 1)));
-					else if (next == it)
+						Assert.True(run(() => adapter.m_state == 5), "the other seat's claim did not end the game");
+						break;
+					}
+					if (next == it)
 						seat.send(E("Turn", At("cards", lead == 0 ? moves[0] : moves.OrderBy(m => beats(m, lead)).First()), At("player", it - 1)));
 					else
 					{
