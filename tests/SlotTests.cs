@@ -87,8 +87,9 @@ public class SlotTests
 	static void tap(UnityEngine.UI.Toggle toggle) { toggle.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }); }
 
 	// One move: two neighbour cells tapped whose swap makes a line of three (the next pair if the game swaps them back);
-	// true once the move's turn has ended.
-	static bool match3Move(LGWMatch3 m3)
+	// true once the move's turn has ended. A refused move swaps two that make no line: true once they are back and the
+	// next tap is taken.
+	static bool match3Move(LGWMatch3 m3, bool refused = false)
 	{
 		VELDETOMatch3Model model = m3.model();
 		int step = model.step(), w = model.width(), h = model.height();
@@ -105,11 +106,13 @@ public class SlotTests
 						for (int k = -2; k <= 0; k++)
 							line |= swapped(cx + k, cy) == swapped(cx + k + 1, cy) && swapped(cx + k, cy) == swapped(cx + k + 2, cy)
 								|| swapped(cx, cy + k) == swapped(cx, cy + k + 1) && swapped(cx, cy + k) == swapped(cx, cy + k + 2);
-					if (!line || !run(() => MState.isWait(), 10))
+					if (line == refused || !run(() => MState.isWait(), 10))
 						continue;
 					m3.field().getCell(x, y).click();
 					m3.field().getCell(x + dx, y + dy).click();
 					bool made = model.step() != step;   // the model takes the move at once, or it swaps the cells back
+					if (refused)
+						return !made && run(() => MState.isWait(), 10);
 					if (run(() => !MState.isSwap(), 20) && made)
 						return true;
 				}
@@ -135,6 +138,7 @@ public class SlotTests
 			m3.gameStart();
 			Assert.True(run(() => MState.isWait() && TestApp.session().balance() == balance, 10), "the game did not start with its bet taken");
 			run(() => false, 0.5);   // the dealt board shows
+			Assert.True(match3Move(m3, true), "a swap that makes no line did not come back to waiting");
 			for (int i = 0; i < 5; i++)
 				Assert.True(match3Move(m3), "move " + (i + 1) + " was not made");
 			int score = m3.model().score();

@@ -474,7 +474,11 @@ namespace SELSALIO.Slot.Match3
         {
             setPosition(m_posNextX, m_posNextY);
             normal();
-            m_field.nbSwapIncrement();
+            // The match-3 game's field takes the way back as an unswap and goes back to waiting itself.
+            if (m_field is SELSALIO.Game.Match3.ILGVMatch3Field gameField)
+                gameField.nbSwapIncrement(true);
+            else
+                m_field.nbSwapIncrement();
             // Input is allowed again only once both pieces of the failed swap have come back,
             // which means two finished moves.
             if (m_field.nbSwaps() >= 2)
