@@ -157,9 +157,8 @@ public class EVRONIAUserPresentList : EVRONIAObject
         
 		clearGiftList();
 
-		// reloadData reads m_sender.m_presentList; it expects that list to exist once both users
-		// are set.
-		if (m_sender == null || m_user == null)
+		// reloadData reads m_sender.m_presentList; until that list has come onPresentList reloads.
+		if (m_sender == null || m_user == null || m_sender.m_presentList == null)
 			return;
 
 		for (int i = 0; i < m_sender.m_presentList.Count; i++)
