@@ -97,7 +97,7 @@ public static class Program
         if (scene != null)
             owners.Add(scene);
         if (scene?.m_layout != null)
-            owners.AddRange(scene.m_layout.GetComponentsInChildren<MonoBehaviour>(true));
+            owners.AddRange(scene.m_layout.GetComponentsInChildren<MonoBehaviour>());
         foreach (MonoBehaviour c in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
             if (!owners.Contains(c))
                 owners.Add(c);
@@ -265,11 +265,11 @@ public static class Program
         Console.WriteLine("show: " + i + " " + kind);
     }
 
-    // The id of what a view shows (a card's or a cell's model, a table cell's table, a room tile's room: its handle), or null.
+    // The id of what a view shows (a card's or a cell's model, a board piece's square, a table cell's table, a room tile's room: its handle), or null.
     static string id(Component c)
     {
         object model = member(c, "m_model") ?? member(c, "m_room") ?? member(c, "m_context");
-        return (member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
+        return (member(member(model, "m_cell"), "m_id") ?? member(model, "m_handle") ?? member(model, "m_id"))?.ToString();
     }
 
     // The value of a field or a property of that name (a card's model and its id are properties), or null.
