@@ -421,4 +421,39 @@ public class TrickGameTests
 		}
 		finally { close(seats); }
 	}
+
+	// Devatka joined from the room: the program takes the second place of a table the others opened, and the third user sits
+	// as soon as the creator hears of the program's seat, so its seat's push comes with the program's own reply, before the
+	// table's seat views start; each seat is entered once, and the game is played to its result dialog.
+	[Fact]
+	public void DevatkaJoinedAsTheLastSeatSits()
+	{
+		TestApp.open("devatka");
+		Other a = new Other(), b = new Other();
+		var seats = new List<Seat>();
+		Func<Seat, XElement, XElement> answer = (seat, user) => E("turn", At("set", ids(user.A("turn.set"))[0]));
+		try
+		{
+			int t = a.table("devatka", At("places", 3), At("bet", 2500), At("turntime", 20), At("roundtime", 60), At("deck", 0));
+			TestApp.logon();
+			TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>().First(c => c.m_room.m_handle == "devatka").onButtonPress();
+			LGSRoomQuick room = null;
+			Assert.True(run(() => (room = TestApp.scene() as LGSRoomQuick) != null && room.m_room.m_tables.ContainsKey(t)), "the room did not list the table");
+			room.GetComponentsInChildren<EVRONIAQuickTableCell>().First(c => (c.getItem() as VELDETOTable)?.m_id == t).onCellTouch();
+			room.onJoin();
+			Assert.True(run(() => a.got(m => m.A("path").EndsWith("/table_update") && m.I("player_add.user.id") is int id && id != 0 && id != a.m_id) != null), "the program did not sit");
+			b.sit("devatka", t, 3);
+			seats.Add(new Seat("devatka", t, 1, answer, a));
+			seats.Add(new Seat("devatka", t, 3, answer, b));
+			modal<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>(seats).onButtonOk();
+			foreach (Seat seat in seats)
+				seat.m_other.send(seat.m_path + "game_accept");
+			var view = TestApp.scene().GetComponentInChildren<SELSALIO.Game.Devatka.EVRONIADevatka>();
+			var my = (SELSALIO.Game.Devatka.Place.VELDETODevatkaPlaceMy)view.m_model.placeMy();
+			Assert.True(run(() => view.m_model.isGameRun() && my.m_hand.cardCount() == 12), "no deal");
+			playOut(view, seats, my.m_hand);
+			modal<SELSALIO.Game.Common.Modal.EVRONIAGameResult>(seats);
+		}
+		finally { close(seats); a.Dispose(); b.Dispose(); }
+	}
 }

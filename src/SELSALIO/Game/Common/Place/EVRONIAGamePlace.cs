@@ -351,6 +351,11 @@ namespace SELSALIO.Game.Common.Place
 		/// </summary>
 		public void playerEnter()
 		{
+			// Before start the seat is entered by onStart, which finds the user set.
+			if (!this.isStarted ()) {
+				return;
+			}
+
 			m_game.playerAdd (m_model);
 
 			mainViewCanvasGroup.alpha = 1;
