@@ -997,7 +997,7 @@ namespace SELSALIO.Game.Bura
 
             cardset.cardAdd(VELDETOCard.card(LGCommon.stringToInt(s[0])));
             cardset.cardAdd(VELDETOCard.card(LGCommon.stringToInt(s[1])));
-            if (!checkAvail(cardset.cards()))
+            if (!checkAvail(cardset.cardsUse().cards()))
             {
                 logMsg("Fail - Unable to place a card to this position");                
                 return (false);
