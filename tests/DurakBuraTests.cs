@@ -232,8 +232,9 @@ public class DurakBuraTests
 			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>() != null), "no result dialog");
 			// two players: the winner takes both bets, a draw gives each his own back
 			int bet = durak.m_convention.m_bet;
-			Assert.True(run(() => new long[] { bet, -bet }.Contains(TestApp.session().balance() - balance), 3) || TestApp.session().balance() == balance, "the bet was not paid out");
+			Assert.True(run(() => won().Contains(money(TestApp.session().balance() - balance))), "the bet was not paid out as the result shows");
 			long cash = TestApp.session().balance() - balance;
+			Assert.Contains(cash, new long[] { 0, bet, -bet });
 			Assert.Equal(new[] { money(Math.Abs(cash)), money(-Math.Abs(cash)) }, won());
 		}
 		finally { TestApp.close(); }
@@ -349,9 +350,10 @@ public class DurakBuraTests
 
 	// A Bura table created from the lobby: the deal, the lead by taps (choose, play) and the answer, the trick to
 	// its winner's pile and the hands topped up; a card sent out of turn is refused (the program reloads the saved
-	// game); then the program claims Bura with the green button on its lead, the rules count the claim (no more
-	// than 30 points in the tricks: four penalty points, past the table's maximum) and the game ends with the
-	// finish voting, the result dialog and the bet lost.
+	// game); games are played again at the same table until the program's hand comes whole as a combo, which it
+	// sends by itself and the rules play on both sides; then the program claims Bura with the green button on its
+	// lead, the rules count the claim (no more than 30 points in the tricks: four penalty points, past the table's
+	// maximum) and the game ends with the finish voting, the result dialog and the bet paid out.
 	[Fact]
 	public void BuraIsPlayedFromTheLobbyToAClaimedEnd()
 	{
@@ -379,12 +381,16 @@ public class DurakBuraTests
 			Assert.Equal(0, bura.m_field.cardCountNoGap());
 			Assert.Contains(wrong, hand(bura, it));
 
-			// tricks until I lead after one: I lead a card, the other seat answers with one that does not beat it where
-			// it can (and I beat its lead where I can); a hand the rules let go only whole (a combo) ends the game by a
-			// claim, and the next game at the same table is played
+			// tricks until the program has played a combo of its own and I lead after a trick: I lead a card, the other
+			// seat answers with one that does not beat it where it can (and I beat its lead where I can); a hand that
+			// comes whole as a combo goes out by itself once the trick's end is shown (three trumps: Bura, the game
+			// ends; else the other seat answers its three cards and the trick's points go to its winner); the other
+			// seat's combo goes out as its client sends it (I answer it with all my cards). A game that ends is followed
+			// by the next at the same table
 			var adapter = (LGABura)bura.m_adapterHelper;
 			VELDETOCardHand held = ((VELDETOBuraPlace)bura.placeById(me)).m_hand;
 			Func<int> piled = () => new[] { me, it }.Sum(p => ((VELDETOBuraPlace)bura.placeById(p)).m_trick.cardCount());
+			Func<int> counted = () => new[] { me, it }.Sum(p => bura.placeById(p).m_scoreRound);
 			Func<int, bool> combo = p => bura.getAvail().Any(m => m.Count >= 5 && m[0] == p - 1);
 			int[] order = { 6, 7, 8, 9, 11, 12, 13, 10, 14 };   // Bura's ranks, low to high
 			Func<int, int, bool> beats = (answer, lead) =>
@@ -392,40 +398,76 @@ public class DurakBuraTests
 				VELDETOCard x = VELDETOCard.card(answer), y = VELDETOCard.card(lead);
 				return x.m_suit == y.m_suit ? Array.IndexOf(order, (int)x.m_value) > Array.IndexOf(order, (int)y.m_value) : x.m_suit == bura.m_trump.m_suit;
 			};
+			Func<int, int> worth = c => new[] { 0, 0, 0, 0, 0, 0, 0, 0, 10, 2, 3, 4, 11 }[(c - 1) % 13];   // 10, J, Q, K, A
+			List<int> mine = null;   // the combo my hand came to at a trick's end
+			int score = 0;           // the other seat's game score then
+			bool played = false;
 			for (int game = 0; ; game++)
 			{
-				Assert.True(game < 3, "no trick came to its end in three games");
-				for (int step = 0; step < 30 && adapter.m_state == 2 && !(bura.next() == me && bura.m_field.cardCountNoGap() == 0 && (piled() > 0 || combo(me)) && !combo(it)); step++)
+				Assert.True(game < 12, "the program held no combo in twelve games");
+				for (int step = 0; step < 60 && (adapter.m_state == 2 || mine != null) && !(played && mine == null && bura.next() == me && bura.m_field.cardCountNoGap() == 0 && piled() > 0 && bura.m_deck.cardCount() > 0 && !combo(it)); step++)
 				{
 					int next = bura.next(), lead = bura.m_field.cardCountNoGap() == 0 ? 0 : bura.m_field.cards().First(c => c != null && !c.m_gap).m_id;
 					List<int> moves = bura.getAvail().Where(m => m.Count == 1 && hand(bura, next).Contains(m[0])).Select(m => m[0]).ToList();
 					string before = state();
-					if ((next == it && moves.Count == 0) || combo(it))   // the other seat's combo is claimed whoever leads: the game ends
+					if (mine != null)
+					{
+						int pile = piled(), sum = counted();
+						Assert.True(run(() => seat.sent("Combo", p => p.A("cards") == string.Join(",", mine) && p.I("combo") == mine[1])), "the program did not send its combo");
+						if (mine[1] == 1)
+						{
+							Assert.True(run(() => adapter.m_state == 5), "three trumps did not end the game");
+							Assert.Equal(me - 1, bura.buraClaim());
+							Assert.Equal(score + 4, bura.placeById(it).m_scoreGame);
+						}
+						else
+						{
+							Assert.True(run(() => bura.m_field.cardCountNoGap() == 3 && bura.next() == it), "the combo was not played");
+							List<int> answer = bura.getAvail().First();
+							seat.send(E("Turn", At("cards", string.Join(",", answer)), At("player", it - 1)));
+							Assert.True(run(() => piled() == pile + 6), "the combo's trick did not end");
+							Assert.Equal(sum + mine.Skip(2).Select(c => -c).Concat(answer).Sum(worth), counted());
+						}
+						mine = null;
+						played = true;
+						settle(state);
+						continue;
+					}
+					if (combo(it))   // the other seat's combo goes out as its client sends it, whoever leads
+					{
+						List<int> its = bura.getAvail().First(m => m.Count >= 5 && m[0] == it - 1);
+						seat.send(E("Combo", At("cards", string.Join(",", its)), At("combo", its[1]), At("player", it - 1)));
+					}
+					else if (next == it && moves.Count == 0)   // nothing to answer with: the other seat claims, the game ends
 					{
 						seat.send(E("Bura", At("player", it - 1)));
 						Assert.True(run(() => adapter.m_state == 5), "the other seat's claim did not end the game");
 						break;
 					}
-					if (next == it)
+					else if (next == it)
 						seat.send(E("Turn", At("cards", lead == 0 ? moves[0] : moves.OrderBy(m => beats(m, lead)).First()), At("player", it - 1)));
+					else if (moves.Count == 0)   // its combo on the table: all my cards answer it
+					{
+						Button all = null;
+						Assert.True(run(() => (all = button(view, "m_buttonRed")) != null), "no red button for the answer");
+						all.onClick.Invoke();
+					}
 					else
 					{
 						int card = lead == 0 ? moves[0] : moves.OrderBy(m => !beats(m, lead)).First();
 						tap(held.cardFind(card));   // chosen
 						tap(held.cardFind(card));   // on the table
-						if (!run(() => state() != before, 2))
-							button(view, "m_buttonGreen")?.onClick.Invoke();   // it could grow into a longer move: turn
+						button(view, "m_buttonGreen")?.onClick.Invoke();   // it could grow into a longer move: turn (a move that went out hid it)
 					}
 					run(() => state() != before, 5);
+					if ((mine = bura.getAvail().FirstOrDefault(m => m.Count >= 5 && m[0] == me - 1)) != null)
+						score = bura.placeById(it).m_scoreGame;
 					settle(state);
 				}
-				bool leading = adapter.m_state == 2 && bura.next() == me && bura.m_field.cardCountNoGap() == 0;
-				if (leading && piled() > 0)
+				if (adapter.m_state == 2 && played && bura.next() == me && bura.m_field.cardCountNoGap() == 0 && piled() > 0 && bura.m_deck.cardCount() > 0)
 					break;
-				// my lead came with a combo before a trick, or the other seat's did: a claim ends the game, then play again
-				Assert.True(leading || adapter.m_state == 5, "the tricks did not come back to me");
-				if (leading)
-					button(view, "m_buttonGreen").onClick.Invoke();
+				// a claim or the last trick ended the game: play again
+				Assert.True(adapter.m_state == 5, "the game neither ended nor came back to my lead");
 				seat.accept("finish");
 				EVRONIAGameResult result = null;
 				Assert.True(run(() => (result = UnityEngine.Object.FindObjectOfType<EVRONIAGameResult>()) != null), "no result dialog");
@@ -441,8 +483,8 @@ public class DurakBuraTests
 			Assert.Equal(29 - piled(), bura.m_deck.cardCount());
 
 			// the claim: the green button on my lead, counted by the rules
-			Button green = button(view, "m_buttonGreen");
-			Assert.NotNull(green);
+			Button green = null;
+			Assert.True(run(() => (green = button(view, "m_buttonGreen")) != null), "no green button on my lead");
 			int points = bura.placeMy().m_scoreRound;
 			green.onClick.Invoke();
 			Assert.True(run(() => bura.buraClaim() == me - 1), "the claim did not come back");
