@@ -283,13 +283,15 @@ namespace SELSALIO.Game.Roulette
             }
 
             Debug.LogWarning("########## m_directionLight=" + m_directionLight.name);
-            // Announces the game start to balance listeners before subscribing to the stake and
-            // wheel events below.
+            // Announces the game start to balance listeners, shows them the balance, then subscribes
+            // to the stake, state and wheel events below.
             eventSend("LG_EVENT_BALANCE_GAME_START");
+            eventSend("LG_EVENT_BALANCE_GAME", -1L);
 
 
             eventSign("/event/roulette/stake/add/my", onStakeAddMy);
             eventSign("/event/roulette/stake/add/other", onStakeAddOther);
+            eventSign("/event/roulette/change/state", onChangeState);
             eventSign("/event/roulette/wheel/stop", onWheelStop);
         }
 
@@ -309,6 +311,7 @@ namespace SELSALIO.Game.Roulette
 
             eventUnsign("/event/roulette/stake/add/my", onStakeAddMy);
             eventUnsign("/event/roulette/stake/add/other", onStakeAddOther);
+            eventUnsign("/event/roulette/change/state", onChangeState);
             eventUnsign("/event/roulette/wheel/stop", onWheelStop);
 
             if (m_timer != null)
@@ -352,12 +355,21 @@ namespace SELSALIO.Game.Roulette
         {
             int idSpace = (int)e.m_data;
             EVRONIARoulettePrefabs.spaces[idSpace].addStakeForMyPlace();
+            eventSend("LG_EVENT_BALANCE_GAME", -1L);
         }
 
         protected void onStakeAddOther(LGEvent e)
         {
             int idSpace = (int)e.m_data;
             EVRONIARoulettePrefabs.spaces[idSpace].addStakeForOtherPlace();
+        }
+
+        /// <summary>
+        /// A spin's payout (spin_stop) reaches the balance before its state, so each state shows the balance.
+        /// </summary>
+        protected void onChangeState(LGEvent e)
+        {
+            eventSend("LG_EVENT_BALANCE_GAME", -1L);
         }
 
         /// <summary>
