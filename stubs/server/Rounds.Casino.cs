@@ -65,10 +65,16 @@ namespace StandInServer
             m_rounds["pokers"] = poker;
         }
 
-        // A player leaving a poker table takes its chips back to its balance.
+        // A player leaving a poker table takes its chips back to its balance. One leaving the roulette takes its stakes
+        // back while bets are taken, and once the wheel turns (the number drawn) its winning stakes are paid.
         void casinoLeave(Table t, int uid)
         {
-            if (!t.m_handle.StartsWith("pokers") || !m_casinos.TryGetValue(t, out Casino g)) return;
+            if (!m_casinos.TryGetValue(t, out Casino g)) return;
+            if (t.m_handle.StartsWith("roulette"))
+                foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key))
+                    if (g.m_stakes.Remove(place, out var stakes) && (g.m_state == "bet_start" || g.m_state == "bet_stop"))
+                        balanceChange(user(uid), Math.Max(1, t.convInt("bet", "chpr")) * (g.m_state == "bet_start" ? stakes.Values.Sum() : rouletteWin(g, stakes)));
+            if (!t.m_handle.StartsWith("pokers")) return;
             foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList())
             {
                 if (g.m_stack.GetValueOrDefault(place) > 0) balanceChange(user(uid), g.m_stack[place]);
@@ -214,6 +220,12 @@ namespace StandInServer
             later(t, g, Math.Max(10, t.convInt("timebet")), () => rouletteSpin(t, g));
         }
 
+        // The chips a seat's stakes win on the drawn number.
+        static int rouletteWin(Casino g, Dictionary<int, int> stakes)
+        {
+            return stakes.Where(s => s_spots[s.Key - 1].Contains(g.m_number)).Sum(s => s.Value * (36 / s_spots[s.Key - 1].Length));
+        }
+
         // bet_stop draws the number; spin_stop, when the wheel has stopped, pays the winning spots.
         void rouletteSpin(Table t, Casino g)
         {
@@ -227,7 +239,7 @@ namespace StandInServer
             {
                 g.m_state = "spin_stop";
                 foreach (var seat in g.m_stakes)
-                    g.m_win[seat.Key] = seat.Value.Where(s => s_spots[s.Key - 1].Contains(g.m_number)).Sum(s => s.Value * (36 / s_spots[s.Key - 1].Length));
+                    g.m_win[seat.Key] = rouletteWin(g, seat.Value);
                 long price = Math.Max(1, t.convInt("bet", "chpr"));
                 foreach (var seat in t.m_seats)
                     if (g.m_win.GetValueOrDefault(seat.Key) > 0) balanceChange(user(seat.Value), g.m_win[seat.Key] * price);
