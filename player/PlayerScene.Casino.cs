@@ -25,6 +25,9 @@ public static partial class PlayerScene
         s_layout["EVRONIAPokerPlaceMy"] = s_layout["EVRONIAPokerPlaceOther"] = new[] { "Cards/Hand=200x140", "Cards/Hand/card=100x140", "Cards/HandOpen=200x140",
             "Cards/HandOpen/card=100x140", "Button:EVRONIAObject", "Plus" };
         s_nested["EVRONIAPokerPlaceOther"] = new[] { ("m_plusBalance", "Plus") };
+        // the field's chip places, where the bets' and the wins' chips fly, are "Chips" containers, which the view keeps
+        // when a role leaves it (its creator enters again as player)
+        s_names["EVRONIAPokerChipStorage.m_field"] = s_names["EVRONIAPokerChipStorage.m_fieldChips"] = "Chips";
         // the raise slider is hidden until a raise is offered: it starts (and listens) when it first shows
         s_art["EVRONIAPoker"] = view => ((Component)view.GetType().GetField("m_roll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .GetValue(view)).gameObject.SetActive(false);

@@ -1000,11 +1000,11 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy, ILGVPok
 		m_isBet = true;
 
 		VELDETOPokerConvention conv = (VELDETOPokerConvention) m_model.m_game.m_convention;
+		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).gameObject.SetActive(true);
 		// The slider step is half an ante in chip price units.
 		EVRONIAPoker.roll().adjust(minBet, maxBet, conv.m_chipPrice * conv.m_ante / 2);
 		EVRONIAPoker.roll().setActive(true);
 
-		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).gameObject.SetActive(true);
 		EVRONIAPoker.buttonText(EVRONIAPoker.BUTTON_RAISE).text = "BET (" + LGCommon.moneyFormattedPokerShort(m_curBet / 100) + ")";
 		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).onClick.RemoveAllListeners(); EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).onClick.AddListener(onButtonBet);
 	}
@@ -1038,10 +1038,10 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy, ILGVPok
 		m_isRaise = true;
 
 		VELDETOPokerConvention conv = (VELDETOPokerConvention) m_model.m_game.m_convention;
+		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).gameObject.SetActive(true);
 		EVRONIAPoker.roll().adjust(minRaise, maxRaise, conv.m_chipPrice * conv.m_ante / 2);
 		EVRONIAPoker.roll().setActive(true);
 
-		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).gameObject.SetActive(true);
 		EVRONIAPoker.buttonText(EVRONIAPoker.BUTTON_RAISE).text = "RAISE (" + LGCommon.moneyFormattedPokerShort(m_curRaise / 100) + ")";
 		EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).onClick.RemoveAllListeners(); EVRONIAPoker.button(EVRONIAPoker.BUTTON_RAISE).onClick.AddListener(onButtonRaise);
 	}
