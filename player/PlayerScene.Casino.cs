@@ -117,14 +117,7 @@ public static partial class PlayerScene
             "EVRONIABlackjackBalance", "EVRONIABlackjackDealerInfo" })
             fill((Component)child(table, widget, s_game.GetType(s_blackjack + widget)), 0);
         fill((Component)child(table, "AudioManager", typeof(SELSALIO.Game.Blackjack.Common.AudioManager)), 0);
-        GameObject coins = (GameObject)child(table, "Coins", null);
-        for (int i = 1; i <= 3; i++)
-        {
-            var coin = (SELSALIO.Game.Blackjack.EVRONIABlackjackCoin)child(coins, "Coin" + i, typeof(SELSALIO.Game.Blackjack.EVRONIABlackjackCoin));
-            coin.gameObject.AddComponent<Toggle>();
-            fill(coin, 0);
-            coin.m_id = i;
-        }
+        coins(table, typeof(SELSALIO.Game.Blackjack.EVRONIABlackjackCoin), typeof(SELSALIO.Game.Blackjack.Common.LGGameToggleGroup), 3);
         var prefabs = (SELSALIO.Game.Blackjack.EVRONIABlackjackPrefabs)child(table, "Prefabs", typeof(SELSALIO.Game.Blackjack.EVRONIABlackjackPrefabs));
         fill(prefabs, 0);
         prefabs.m_chipPrefabs = new GameObject[3];
@@ -142,6 +135,26 @@ public static partial class PlayerScene
                 seatWidget(table, widget + (i + 1), s_game.GetType(s_blackjack + widget), i + 1);
         }
         prefabs.m_handDealer = slot(table, "HandDealer");
+    }
+
+    // The chips to choose, "Coin1".. of that class: each a toggle that calls its onChangeCoin, the coins' toggles one
+    // radio group (their m_group).
+    static void coins(GameObject table, Type type, Type groupType, int count)
+    {
+        GameObject coins = (GameObject)child(table, "Coins", null);
+        Component group = coins.AddComponent(groupType);
+        var toggles = new Toggle[count];
+        for (int i = 1; i <= count; i++)
+        {
+            Component coin = (Component)child(coins, "Coin" + i, type);
+            toggles[i - 1] = coin.gameObject.AddComponent<Toggle>();
+            fill(coin, 0);
+            UnityEngine.Object.DestroyImmediate(((Component)type.GetField("m_group").GetValue(coin)).gameObject);
+            type.GetField("m_group").SetValue(coin, group);
+            type.GetField("m_id").SetValue(coin, i);
+            coin.gameObject.AddComponent<ToggleHandler>().wire(coin, "onChangeCoin");
+        }
+        groupType.GetField("m_toggles").SetValue(group, toggles);
     }
 
     // A hand's place on the table, with the card frame its cards are drawn to.
@@ -184,14 +197,7 @@ public static partial class PlayerScene
         fill((Component)child(table, "WinSequence", typeof(SELSALIO.Game.Roulette.Content.WinSequence)), 0);   // found by its name
         table.transform.Find("CameraManager").gameObject.AddComponent<Camera>();
         table.transform.Find("AudioManager").gameObject.AddComponent<AudioSource>();
-        GameObject coins = (GameObject)child(table, "Coins", null);
-        for (int i = 1; i <= 5; i++)
-        {
-            var coin = (SELSALIO.Game.Roulette.EVRONIARouletteCoin)child(coins, "Coin" + i, typeof(SELSALIO.Game.Roulette.EVRONIARouletteCoin));
-            coin.gameObject.AddComponent<Toggle>();
-            fill(coin, 0);
-            coin.m_id = i;
-        }
+        coins(table, typeof(SELSALIO.Game.Roulette.EVRONIARouletteCoin), typeof(SELSALIO.Game.Roulette.Common.LGGameToggleGroup), 5);
         var prefabs = (SELSALIO.Game.Roulette.EVRONIARoulettePrefabs)child(table, "Prefabs", typeof(SELSALIO.Game.Roulette.EVRONIARoulettePrefabs));
         fill(prefabs, 0);
         // the table's chip of each coin and of each seat, with its label

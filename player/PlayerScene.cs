@@ -644,6 +644,13 @@ public class ToggleHandler : MonoBehaviour
     void Awake()
     {
         foreach (Toggle t in GetComponentsInChildren<Toggle>(true))
-            t.onValueChanged.AddListener(on => m_owner.GetType().GetMethod(m_handler, new[] { typeof(bool) }).Invoke(m_owner, new object[] { on }));
+            t.onValueChanged.AddListener(on =>
+            {
+                MethodInfo m = m_owner.GetType().GetMethod(m_handler, new[] { typeof(bool) });
+                if (m != null)
+                    m.Invoke(m_owner, new object[] { on });
+                else
+                    m_owner.GetType().GetMethod(m_handler, Type.EmptyTypes).Invoke(m_owner, null);   // a handler that reads the toggle itself (a casino coin's)
+            });
     }
 }
