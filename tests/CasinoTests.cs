@@ -62,11 +62,12 @@ public class CasinoTests
 		return ((VELDETOTable)TestApp.scene().context()).m_id;
 	}
 
-	// Roulette: I (30.00 left, a chip costs 5.00) choose the 10-chip coin and tap number 17: the table refuses it with
-	// its no-money tip and sends nothing. With the 1-chip coin the stake is taken and paid. The other seat bets a red
-	// it cannot pay (refused by the server with 9001005), then one it can, and both ask to spin: the wheel turns to
-	// the server's number, a tap once the ball rolls stakes nothing, the board shows the number, and a win on 17 comes
-	// back to my balance.
+	// Roulette: the table shows my balance (30.00 left, a chip costs 5.00). I tap number 17 with the 10-chip coin the
+	// table opens with: it refuses it with its no-money tip and sends nothing. With the 1-chip coin chosen the stake is
+	// taken, the table shows the balance, and the stake is paid. The other seat bets a red it cannot pay (refused by the
+	// server with 9001005), then red and black, and both ask to spin: the wheel turns to the server's number, the other
+	// leaves and is paid its win at once, a tap once the ball rolls stakes nothing, the board shows the number, and a
+	// win on 17 comes back to my balance and the table's.
 	[Fact]
 	public void RouletteRoundFromTheLobby()
 	{
@@ -76,6 +77,8 @@ public class CasinoTests
 			int t = poorCreates("club", handle);
 			EVRONIARoulette roulette = view<EVRONIARoulette>();
 			VELDETORoulette model = (VELDETORoulette)roulette.m_model;
+			Text balance = roulette.GetComponentInChildren<EVRONIARouletteBalance>().m_txtBalance;
+			Assert.True(run(() => balance.text == LGCommon.moneyFormatted3(3000)), "the table did not show the balance");
 			using Other other = new Other();
 			spend(other, 3000);
 			other.sit(handle, t, 2);
@@ -84,39 +87,40 @@ public class CasinoTests
 			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateBetStart && model.isActionAdd(true)), "no bets offered");
 
 			EVRONIARouletteCoin[] coins = roulette.GetComponentsInChildren<EVRONIARouletteCoin>();
-			void coin(int id) { EVRONIARouletteCoin c = coins.First(x => x.m_id == id); c.GetComponent<Toggle>().isOn = true; c.onChangeCoin(); }
 			EVRONIARouletteBetSpace seventeen = roulette.GetComponentsInChildren<EVRONIARouletteBetSpace>().First(s => s.m_id == 18);
-			coin(3);
 			seventeen.OnMouseDown();
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<EVRONIARouletteMinMaxTip>());
 			Assert.True(model.isActionAdd(true), "the refused stake was sent");
-			coin(1);
+			coins.First(x => x.m_id == 1).GetComponent<Toggle>().isOn = true;   // the coin's toggle chooses it
 			seventeen.OnMouseDown();
-			Assert.True(run(() => model.stakesMy(18) == 1 && TestApp.session().balance() == 2500), "the stake was not taken");
+			Assert.True(run(() => model.stakesMy(18) == 1 && TestApp.session().balance() == 2500 && balance.text == LGCommon.moneyFormatted3(2500)), "the stake was not taken");
 
 			Assert.Equal(9001005, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "add"), At("stakes", "38:7"))).I("error"));
-			Assert.Equal(0, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "add"), At("stakes", "38:1"))).I("error"));
+			Assert.Equal(0, other.send(path + "turn_make", E("turn", At("place", 2), At("action", "add"), At("stakes", "38:1,39:1"))).I("error"));
 			Assert.True(run(() => model.stakesOther(38) == 1), "the other stake was not shown");
 			other.send(path + "turn_make", E("turn", At("place", 2), At("action", "spin")));
 			roulette.GetComponentInChildren<EVRONIARouletteButtons>().Spin();
 
 			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateBetStop), "no spin");
 			int number = model.m_numberLastOnRoulette;
+			other.send("/lobby/table_leave", E("table", At("id", t)));   // 20.00 left, 10.00 more on any number but zero
+			Assert.Equal(number == 0 ? "2000" : "3000", XorDecode3(other.send("/bankerfun/balance_get").A("user.balance"), other.m_key));
 			Assert.False(model.isActionAdd(true));
 			seventeen.OnMouseDown();   // no stake once the ball rolls
 			Assert.True(run(() => EVRONIARoulettePrefabs.resultText.text == number.ToString()), "the wheel did not show the number");
 			Assert.True(run(() => model.m_state == VELDETORoulette.LGRouletteState.LGRouletteStateSpinStop), "no payout");
 			Assert.Equal(number == 17 ? 36 : 0, model.lastWin());
 			Assert.Equal(1, model.stakesMy(18));
-			Assert.True(run(() => TestApp.session().balance() == 2500 + model.lastWin() * 500L), "the win did not reach the balance");
+			Assert.True(run(() => TestApp.session().balance() == 2500 + model.lastWin() * 500L && balance.text == LGCommon.moneyFormatted3(2500 + model.lastWin() * 500L)),
+				"the win did not reach the balance");
 		}
 		finally { TestApp.close(); }
 	}
 
-	// Blackjack: I (30.00 left, a chip costs 10.00) bet one chip on my box; a further 5-chip bet is refused by the
-	// server (9001005) and the table says so. The other seat cannot move while bets are taken (20003), bets and
-	// asks for the deal with me; my box plays first: I stand, then the other stands; the dealer draws to 17 and my
-	// box's win comes back to my balance.
+	// Blackjack: I (30.00 left, a chip costs 10.00) choose the 1-chip coin instead of the 100-chip one the table opens
+	// with and bet it on my box; a further bet of the 5-chip coin is refused by the server (9001005) and the table says
+	// so. The other seat cannot move while bets are taken (20003), bets and asks for the deal with me; my box plays
+	// first: I stand, then the other stands; the dealer draws to 17 and my box's win comes back to my balance.
 	[Fact]
 	public void BlackjackRoundFromTheLobby()
 	{
@@ -134,11 +138,11 @@ public class CasinoTests
 			Assert.True(run(() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateBet && mine.isActionBetAdd()), "no bets offered");
 
 			EVRONIABlackjackPlaceButton box = blackjack.GetComponentsInChildren<EVRONIABlackjackPlaceButton>().First(b => b.m_id == mine.m_id);
+			void coin(int id) => blackjack.GetComponentsInChildren<EVRONIABlackjackCoin>().First(c => c.m_id == id).GetComponent<Toggle>().isOn = true;
+			coin(1);
 			box.click();
 			Assert.True(run(() => mine.m_allBet == 1 && TestApp.session().balance() == 2000), "the bet was not taken");
-			EVRONIABlackjackCoin five = blackjack.GetComponentsInChildren<EVRONIABlackjackCoin>().First(c => c.m_id == 2);
-			five.GetComponent<Toggle>().isOn = true;
-			five.onChangeCoin();
+			coin(2);
 			Assert.True(run(() => mine.isActionBetAdd()), "no offer after the bet");
 			box.click();
 			Assert.True(run(() => UnityEngine.Object.FindObjectOfType<EVRONIABlackjackMessage>() != null), "the refused bet was not told");
@@ -171,8 +175,9 @@ public class CasinoTests
 
 	// Poker, heads up: I (120.00 left) buy in for the table's 100.00 (blinds 2.00 and 4.00) from the rebuy dialog; the other seat buys in and may not
 	// call before its turn (20003). I post the small blind and call, the other checks and cannot raise more chips than
-	// it has (9001005); every later street is checked by both; at the showdown the pot goes to the best hand, and when
-	// I leave the table my chips come back to my balance.
+	// it has (9001005); every later street is checked by both, my bet button showing its least bet; at the showdown the
+	// pot goes to the best hand, whose chips fly to its seat before the next hand, and when I leave the table my chips
+	// come back to my balance.
 	[Fact]
 	public void PokerHandFromTheLobby()
 	{
@@ -221,9 +226,16 @@ public class CasinoTests
 			{
 				Assert.True(run(() => model.m_round == street), "no street " + street);
 				otherMoves("check");
+				Assert.True(run(() => poker.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name == "m_button4")?.GetComponentInChildren<Text>().text == "BET (4)"), "no bet offered");
 				press("m_button2");   // check
 			}
 			Assert.True(run(() => model.m_state == VELDETOPoker.LGPokerState.LGPokerStateFinish), "no showdown");
+			VELDETOPokerPlaceOther his = (VELDETOPokerPlaceOther)model.placeById(2);
+			Text myLabel = poker.GetComponentInChildren<EVRONIAPokerPlaceMy>().m_gameBalance;
+			Text hisLabel = poker.GetComponentsInChildren<EVRONIAPokerPlaceOther>().First(p => p.m_model == his).m_gameBalance;
+			Assert.True(run(() => model.m_state != VELDETOPoker.LGPokerState.LGPokerStateFinish || (myLabel.isActiveAndEnabled && hisLabel.isActiveAndEnabled
+				&& myLabel.text == LGCommon.moneyFormatted3(mine.gameBalance()) && hisLabel.text == LGCommon.moneyFormatted3(his.gameBalance()))), "no seat's label");
+			Assert.Equal(VELDETOPoker.LGPokerState.LGPokerStateFinish, model.m_state);   // the win's chips flew before the next hand
 			Assert.Equal(5, model.m_tableCards.Split(',').Length);
 			Assert.Equal(800, model.m_bank);
 			long chips = mine.gameBalance();
