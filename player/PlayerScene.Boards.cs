@@ -67,10 +67,10 @@ public static partial class PlayerScene
         s_layout["EVRONIAShahmatiShahmata"] = skins(figures.ToArray());
         s_layout["EVRONIANardiShashka"] = skins(new[] { "FishkaWhite", "FishkaRed", "PlaceWhite", "PlaceRed", "SvetWhite", "SvetRed" });
         // Domino's view loses its children when a table is left (EVRONIADomino.onDestroy), so its table is in the table
-        // layouts it is rebuilt from (two to four places): the stock, the field, my hand's row, the stock panel, the bone
+        // layouts it is rebuilt from (two to four places): the stock, the field, my hand's row below it, the stock panel, the bone
         // art, the table's conditions and each seat's bone frame; an opponent's fan opens around the avatar of the seat.
         s_layout["EVRONIADomino"] = new string[0];
-        s_layout["EVRONIADomino_table"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100", "Player 0 Field/card=40x80",
+        s_layout["EVRONIADomino_table"] = new[] { "Deck/card=40x80", "Field=800x600", "Field/card=40x80", "Player 0 Field=800x100@0,-350", "Player 0 Field/card=40x80",
             "HeapPanel", "Bones:" + s_bone + "SpriteStorage", "Conditions/Grid:SELSALIO.Game.Common.EVRONIAGrid", "Place0/card=40x80", "Place1/card=40x80", "Place2/card=40x80", "Place3/card=40x80" };
         s_layout["EVRONIADominoPlace"] = s_layout["EVRONIADominoPlaceMy"] = new[] { "View - avatar" };
         s_places["EVRONIADomino"] = new[] { 2, 3, 4 };

@@ -267,13 +267,11 @@ namespace StandInServer
             foreach (int uid in losers) cash[uid] = -stake;
             foreach (int uid in winners) cash[uid] = losers.Count * stake / winners.Count;
             foreach (var c in cash.Where(c => c.Value != 0)) balanceChange(user(c.Key), c.Value);
-            t.m_state = "user_wait";
-            t.m_ready.Clear();
-            t.m_accepted.Clear();
             tablePush(t, "game_end", t.everyone, E("users", cash.Select(c => E("user", At("id", c.Key), E("result", At("cash", c.Value),
                 At("result", losers.Count == 0 ? (winners.Count > 1 ? "draw" : "finish") : winners.Contains(c.Key) ? "win" : "lose"),
                 At("rate_before", user(c.Key)?.m_rating ?? 0), At("rate_after", user(c.Key)?.m_rating ?? 0))))));
             roomUpdate(t, "table_upd");
+            gameNext(t);
         }
 
         // The seat on turn is offered a throw, then (after one) a category, while throws are left.

@@ -226,10 +226,18 @@ namespace StandInServer
                 long delta = cash[i];
                 afterReply(() => balanceChange(u, delta));
             }
-            t.m_state = "user_wait";
+            gameNext(t);
+            afterReply(() => roomUpdate(t, "table_upd"));
+        }
+
+        // The table after a game: one still full is offered the next game after the game's pushes (the result dialog's
+        // play again accepts it), else it waits for players.
+        void gameNext(Table t)
+        {
+            t.m_state = t.m_seats.Count == t.m_places ? "game_wait" : "user_wait";
             t.m_ready.Clear();
             t.m_accepted.Clear();
-            afterReply(() => roomUpdate(t, "table_upd"));
+            if (t.m_state == "game_wait") afterReply(() => tablePush(t, "game_offer", t.m_seats.Values.Distinct()));
         }
 
         XElement tableJoin(Conn c, XElement cmd)

@@ -81,9 +81,6 @@ namespace StandInServer
         {
             long bet = t.convInt("bet");
             m_boards.Remove(t.m_id);
-            t.m_state = "user_wait";
-            t.m_ready.Clear();
-            t.m_accepted.Clear();
             afterReply(() =>   // after the last move's pushes
             {
                 var users = new List<XElement>();
@@ -98,6 +95,7 @@ namespace StandInServer
                 tablePush(t, "game_end", t.everyone, E("users", users));
                 roomUpdate(t, "table_upd");
             });
+            gameNext(t);
         }
 
         // A board game's round: the players in place order, whose turn it is, the pushes every game sends.
