@@ -964,9 +964,10 @@ namespace SELSALIO.Game.Common.Bone
         }
 
         public override void removeBone(ILGVBone bone) {
-            // The bone must be in the list. IndexOf returns -1 otherwise, and indexing with -1
-            // throws.
-            m_bones[m_bones.IndexOf(bone)] = null;
+            // A bone no longer in the list (the cross tile of a rebuilt field took its slot) has no slot to clear.
+            int pos = m_bones.IndexOf(bone);
+            if (pos >= 0)
+                m_bones[pos] = null;
             var b = true;
             foreach (EVRONIABone b1 in m_bones) {
                 if (b1 != null && b1.m_model != null) {
