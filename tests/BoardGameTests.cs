@@ -296,7 +296,8 @@ public class BoardGameTests
 
 	// Domino, whoever holds the lowest double begins: on the program's turn an offered bone is tapped and laid (a
 	// second tap, or a tap on the place it may go); a bone tapped while the other is to go stays in the hand; the
-	// other's bone comes onto the field; the other offers a draw and the program agrees in the dialog.
+	// other's bone comes onto the field; the game is played to its end (a bone drawn from the stock is tapped from the
+	// hand below the field), the result paid, and play again in the result dialog begins the next game.
 	[Fact]
 	public void DominoIsPlayedFromTheLobby()
 	{
@@ -330,9 +331,37 @@ public class BoardGameTests
 			dominoTurn(seat);
 			Assert.True(run(() => laid() == field + 2 || domino.m_stock.boneCount() < 14), "the other's turn did not come back");
 
-			seat.send("draw_request");
-			shown<EVRONIAGameVoteDrawAccept>().onButtonOk();
-			ended(balance, 0);
+			// to the end: the program lays each bone its hand lights (one drawn from the stock too), the other answers
+			XElement end = null, offer = null;
+			for (int turns = 0; (end = other.got(x => x.A("path") == seat.m_path + "game_end")) == null; turns++)
+			{
+				Assert.True(turns < 60 && run(() => (bone = my.m_hand.bones().FirstOrDefault(b => ((EVRONIABone)b.m_view).m_active)) != null
+					|| (offer = other.got(x => x.A("path") == seat.m_path + "turn_offer" && x.Element("user").I("id") == other.m_id)) != null
+					|| other.got(x => x.A("path") == seat.m_path + "game_end") != null), "the game stalled");
+				if (offer != null)
+				{
+					other.m_got.Remove(offer);
+					dominoTurn(seat, offer.Element("user"));
+					offer = null;
+				}
+				else if (bone != null)
+				{
+					bones = my.m_hand.boneCount();
+					tap((Component)bone.m_view);
+					tap(hand.m_availBones.Count > 0 ? hand.m_availBones[0] : (Component)bone.m_view);
+					Assert.True(run(() => my.m_hand.boneCount() < bones), "the tap on bone " + bone.m_id + " was not taken");
+					bone = null;
+				}
+			}
+			long cash = long.Parse(end.Descendants("user").First(u => u.I("id") != other.m_id).A("result.cash"));
+			ended(balance, cash);
+
+			// play again: the program from the result dialog, the other on the table's offer; the next game is dealt
+			Assert.NotNull(other.push(seat.m_path + "game_offer"));
+			shown<EVRONIAGameResult>().onButtonPlayAgainTouch();
+			seat.send("game_accept");
+			Assert.True(run(() => game().m_model.isRoundRun() && ((VELDETODominoPlaceMy)game().m_model.placeMy()).m_hand.boneCount() == 7
+				&& ((VELDETODomino)game().m_model).m_field.bones().Count(b => b.m_id > 10) == 0), "the next game was not dealt");
 		}
 		finally { TestApp.close(); }
 	}
