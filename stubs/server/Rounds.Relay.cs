@@ -185,15 +185,9 @@ namespace StandInServer
                     E("result", At("cash", cash), At("result", cash > 0 ? "win" : cash < 0 ? "lose" : "draw"), At("rate_before", rating), At("rate_after", rating)));
             })));
             t.m_state = "user_wait";
-            t.m_ready.Clear();
-            t.m_accepted.Clear();
             foreach (int uid in g.m_left.Where(t.m_seats.ContainsValue).ToList())
                 tableLeave(t, uid);
-            if (t.m_seats.Count == t.m_places)
-            {
-                t.m_state = "game_wait";
-                tablePush(t, "game_offer", t.m_seats.Values.Distinct());
-            }
+            gameNext(t);
             roomUpdate(t, "table_upd");
         }
     }
