@@ -13,17 +13,17 @@ using static StandInServer.X;
 
 namespace StandInServer
 {
-    // The billiards rounds the client's views know (pool_8 and snooker; the client has no table sizes, cue ball or seat
-    // art for pool_9 and piramida_amer, so they get none). The client sends only its cue's angle and speed; the server
-    // rolls the balls and sends back what they did as the timeline EVRONIABallMovement draws: "t=entries;..." where an
-    // entry is "id,x,y" for a ball struck by a ball, "c,id,x,y" off a cushion, "a,id,x,y" where it stops and
-    // "p,id,x,y,-n" into pocket n. The balls roll in a Jitter2 world: spheres on the cloth's plane (no gravity, no
-    // friction between them) inside four static boxes for the cushions; each millisecond the server slows every ball
-    // by the cloth's rolling resistance, takes a ball whose velocity the step changed as struck, and a ball near a
-    // pocket's mouth as pocketed. Each game is the plainest of its rules: the first seat breaks, a foul (the cue ball
-    // pocketed or no ball hit; in snooker also the wrong ball first or a ball not on pocketed) passes the turn, a legal
-    // pot keeps it, a pocketed cue ball is spotted again; the game ends when the balls that decide it are down, or by a
-    // surrender, and the stake moves to the winner. There is no ball in hand and no clock.
+    // The billiards rounds: eight-ball and nine-ball (pool_8, pool_9), snooker and the American pyramid (piramida_amer).
+    // The client sends only its cue's angle and speed; the server rolls the balls and sends back what they did as the
+    // timeline EVRONIABallMovement draws: "t=entries;..." where an entry is "id,x,y" for a ball struck by a ball,
+    // "c,id,x,y" off a cushion, "a,id,x,y" where it stops and "p,id,x,y,-n" into pocket n. The balls roll in a Jitter2
+    // world: spheres on the cloth's plane (no gravity, no friction between them) inside four static boxes for the
+    // cushions; each millisecond the server slows every ball by the cloth's rolling resistance, takes a ball whose
+    // velocity the step changed as struck, and a ball near a pocket's mouth as pocketed. Each game is the plainest of its
+    // rules: the first seat breaks, a foul (the cue ball pocketed or no ball hit; in nine-ball and snooker also the wrong
+    // ball first, in snooker a ball not on pocketed) passes the turn, a legal pot keeps it, a pocketed cue ball is
+    // spotted again; the game ends when the balls that decide it are down, or by a surrender, and the stake moves to the
+    // winner. There is no ball in hand and no clock.
     public partial class World
     {
         readonly Dictionary<int, Billiards> m_billiards = new Dictionary<int, Billiards>();   // by table
@@ -32,6 +32,8 @@ namespace StandInServer
         {
             m_rounds["pool_8"] = (c, t, what, cmd) => billiardsRound(c, t, what, cmd, () => new Pool8());
             m_rounds["snooker"] = (c, t, what, cmd) => billiardsRound(c, t, what, cmd, () => new Snooker());
+            m_rounds["pool_9"] = (c, t, what, cmd) => billiardsRound(c, t, what, cmd, () => new Pool9());
+            m_rounds["piramida_amer"] = (c, t, what, cmd) => billiardsRound(c, t, what, cmd, () => new Pyramid());
         }
 
         XElement billiardsRound(Conn c, Table t, string what, XElement cmd, Func<Billiards> make)
@@ -208,6 +210,9 @@ namespace StandInServer
                 var events = new List<string>();
                 foreach (var (id, b) in bodies.ToList())
                 {
+                    // a ball stays on the cloth: the solver's lift would carry it over a cushion
+                    b.Position = new JVector(b.Position.X, 0, b.Position.Z);
+                    b.Velocity = new JVector(b.Velocity.X, 0, b.Velocity.Z);
                     if (before[id].LengthSquared() == 0 && b.Velocity.Length() < 2)
                     {
                         // a ball at rest stays so: the solver's nudges between balls in touch are no strokes
@@ -317,6 +322,70 @@ namespace StandInServer
                     m_group[1 - seat] = 3 - m_group[seat];
                 }
                 return (null, objects.Any(id => group(id) == m_group[seat]) ? seat : 1 - seat, -1);
+            }
+        }
+
+        // Nine-ball on eight-ball's table: the balls 1-9 in a diamond (the 1 at its apex, the 9 in its middle) and the cue
+        // ball 16. The cue ball must strike the lowest ball on the table first, else the shot is a foul (24, the wrong
+        // ball); the 9 pocketed by a legal shot wins the game, by a foul it goes back on its spot.
+        class Pool9 : Billiards
+        {
+            protected override void rack()
+            {
+                m_width = 233.68f;
+                m_height = 116.84f;
+                m_radius = 3.7973f;
+                m_cue = 16;
+                m_cueSpot = (m_width * 0.8f, m_height / 2);
+                int[] others = shuffled(2, 3, 4, 5, 6, 7, 8);
+                int[] ids = new[] { 1 }.Concat(others.Take(3)).Append(9).Concat(others.Skip(3)).ToArray();
+                float d = 2 * m_radius + 0.01f;
+                for (int row = 0, n = 0; row < 5; row++)
+                    for (int i = 0, size = 3 - Math.Abs(row - 2); i < size; i++)
+                        m_balls[ids[n++]] = (m_width / 4 - row * d * (float)Math.Sqrt(0.75), m_height / 2 + (i - (size - 1) / 2f) * d);
+            }
+
+            protected override (XElement fault, int next, int winner) judge(int seat, Shot shot)
+            {
+                int lowest = m_balls.Keys.Concat(shot.m_pocketed).Where(id => id != m_cue).Min();
+                int reason = shot.m_pocketed.Contains(m_cue) ? 21 : shot.m_first == 0 ? 22 : shot.m_first != lowest ? 24 : 0;
+                List<int> objects = shot.m_pocketed.Where(id => id != m_cue).ToList();
+                XElement fault = reason == 0 ? null : E("fault", At("reason", reason), At("data", 0), At("snooker", 0), At("place", ""));
+                if (objects.Contains(9) && reason == 0)
+                    return (null, -1, seat);
+                if (objects.Contains(9))
+                    spot(9, (m_width / 4, m_height / 2));
+                return (fault, reason == 0 && objects.Count > 0 ? seat : 1 - seat, -1);
+            }
+        }
+
+        // The American pyramid on snooker's table with 68 mm balls: 15 balls 1-15 in a triangle and the cue ball 16. Any
+        // ball may be struck and pocketed; a seat's legal pots count to its score, and the first seat to pocket 8 wins. The
+        // balls pocketed by a foul go back on the apex's spot.
+        class Pyramid : Billiards
+        {
+            protected override void rack()
+            {
+                m_width = 356.9f;
+                m_height = 177.8f;
+                m_radius = 5.78f;
+                m_cue = 16;
+                m_cueSpot = (m_width * 0.8f, m_height / 2);
+                triangle(m_width / 4, m_height / 2, Enumerable.Range(1, 15).ToArray());
+            }
+
+            protected override (XElement fault, int next, int winner) judge(int seat, Shot shot)
+            {
+                int reason = shot.m_pocketed.Contains(m_cue) ? 21 : shot.m_first == 0 ? 22 : 0;
+                List<int> objects = shot.m_pocketed.Where(id => id != m_cue).ToList();
+                if (reason != 0)
+                {
+                    foreach (int id in objects)
+                        spot(id, (m_width / 4, m_height / 2));
+                    return (E("fault", At("reason", reason), At("data", 0), At("snooker", 0), At("place", "")), 1 - seat, -1);
+                }
+                m_score[seat] += objects.Count;
+                return (null, m_score[seat] >= 8 ? -1 : objects.Count > 0 ? seat : 1 - seat, seat);
             }
         }
 

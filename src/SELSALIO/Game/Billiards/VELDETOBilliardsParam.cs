@@ -47,19 +47,28 @@ namespace SELSALIO.Game.Billiards
             // ゲーム別の設定
             if (m_handle == "snooker")
             {
-                // Both games use the same value here, so scale differs only through table width.
+                // Every game uses the same value here, so scale differs only through table width.
                 m_wh = 1.868f;
                 m_width = 356.9f;
                 m_height = 177.8f;
                 m_radiusBall = 4.4625f;
                 m_idCueBall = 22;
             }
-            else if (m_handle == "pool_8")
+            else if (m_handle == "pool_8" || m_handle == "pool_9")
             {
                 m_wh = 1.868f;
                 m_width = 233.68f;
                 m_height = 116.84f;
                 m_radiusBall = 3.7973f;
+                m_idCueBall = 16;
+            }
+            else if (m_handle == "piramida_amer")
+            {
+                // The snooker table with 68 mm balls, scaled as snooker's 52.5 mm ones: 3.4 * 1.7.
+                m_wh = 1.868f;
+                m_width = 356.9f;
+                m_height = 177.8f;
+                m_radiusBall = 5.78f;
                 m_idCueBall = 16;
             }
 
@@ -87,7 +96,7 @@ namespace SELSALIO.Game.Billiards
             get { return m_instance.m_handle == "pool_8"; }
         }
         /// <summary>
-        /// Also true for pool_9 and piramida_amer handles, although init sets no sizes for them.
+        /// True for pool_9 only; isGamePool counts it as pool too.
         /// </summary>
         public static bool isGamePool9
         {
