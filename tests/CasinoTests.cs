@@ -392,4 +392,84 @@ public class CasinoTests
 		}
 		finally { TestApp.close(); }
 	}
+
+	// Nine-ball (the pool_9 tile of the pool target) and the American pyramid (piramida_amer, the pyramid target) for two:
+	// each table draws the server's rack, the diamond of 1-9 or the pyramid's 15 on snooker's table, and its cue ball 16.
+	// In nine-ball my cue aims past the 1 at the diamond's outer ball, the sight shows that ball, and striking it first
+	// is a foul that passes the turn. In the pyramid I break: my seat scores the balls it pocketed by a legal shot, which
+	// keeps the turn. The other may surrender: the result dialog shows and its stake comes to me.
+	[Fact]
+	public void NineBallAndPyramidFromTheLobby()
+	{
+		foreach (var (target, handle) in new[] { ("pool", "pool_9"), ("pyramid", "piramida_amer") })
+			try
+			{
+				TestApp.open(target);
+				TestApp.logon();
+				long start = TestApp.session().balance();
+				TestApp.createFromTile(handle);
+				Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
+				int t = ((VELDETOTable)TestApp.scene().context()).m_id;
+				EVRONIABilliards billiards = view<EVRONIABilliards>();
+				long stake = billiards.m_model.m_convention.m_bet;
+
+				using Other other = new Other();
+				string path = "/" + handle + "/1/" + t + "/";
+				begin(other, handle, t);
+				EVRONIAKiy kiy = billiards.GetComponentInChildren<EVRONIAKiy>(true);
+				EVRONIABallMovement moves = billiards.GetComponentInChildren<EVRONIABallMovement>();
+				Assert.True(run(() => kiy.m_isSight), "no cue offered");
+				var rack = other.push(path + "round_begin").A("game.board.data").Split(';').Select(b => b.Split(','))
+					.ToDictionary(b => int.Parse(b[0]), b => (float.Parse(b[1], CultureInfo.InvariantCulture), float.Parse(b[2], CultureInfo.InvariantCulture)));
+				Assert.Equal(handle == "pool_9" ? 10 : 16, rack.Count);
+				Assert.Equal(rack.OrderBy(b => b.Key), moves.m_balls.Where(b => b.m_isGame).Select(b => KeyValuePair.Create(b.id, (b.x, b.y))));
+
+				// a tap on the table beside that ball (cm across the table, away from the cue ball's line), then the strength bar
+				EVRONIAStrengthHit bar = billiards.GetComponentInChildren<EVRONIAStrengthHit>();
+				EVRONIABall cue = moves.m_balls[15];
+				Vector2 screen(EVRONIABall b) => moves.m_camera.WorldToScreenPoint(b.transform.position);
+				int offers = 0;
+				XElement strike(EVRONIABall ball, float beside, float strength)
+				{
+					Vector2 at = screen(ball) + new Vector2(0, beside * Math.Sign(screen(ball).y - screen(cue).y) * (screen(ball) - screen(cue)).magnitude
+						/ new Vector2(ball.x - cue.x, ball.y - cue.y).magnitude);
+					var pointer = new PointerEventData(EventSystem.current) { position = at, pointerCurrentRaycast = new RaycastResult { screenPosition = at } };
+					EVRONIAAngleTable table = billiards.GetComponentInChildren<EVRONIAAngleTable>();
+					table.OnPointerDown(pointer);
+					table.OnPointerUp(pointer);
+					Assert.Equal(ball, moves.ballDirection(kiy.m_angle, 16));   // the sight shows the ball the cue ball strikes first
+					offers = other.m_got.Count(m => m.A("path") == path + "turn_offer");
+					bar.OnBeginDrag(pointer);
+					pointer.delta = new Vector2(0, -strength);
+					bar.OnDrag(pointer);
+					bar.OnEndDrag(pointer);
+					Assert.True(run(() => moves.m_isDrawHitAnKiy), "my shot was not drawn");
+					Assert.True(run(() => !moves.m_isDrawHitAnKiy), "my shot's drawing did not end");
+					Assert.True(run(() => other.got(m => false) == null && other.m_got.Count(m => m.A("path") == path + "turn_offer") > offers), "no seat got the turn");
+					return other.m_got.Last(m => m.A("path") == path + "turn_make").Elements("user").Single(u => u.Element("turn") != null).Element("turn");
+				}
+				EVRONIABilliardsPlace mine = billiards.GetComponentsInChildren<EVRONIABilliardsPlace>().First(p => p.m_model == billiards.m_model.placeMy());
+				int next() => other.m_got.Last(m => m.A("path") == path + "turn_offer").I("user.id");
+				if (handle == "pool_9")
+				{
+					EVRONIABall outer = moves.m_balls.Where(b => b.m_isGame && b.id != 16).OrderBy(b => b.y).First();   // a ball of the diamond's widest row
+					Assert.NotEqual(1, outer.id);
+					strike(outer, 6, 40);
+					Assert.True(run(() => mine.m_message.text.Contains("fault_wrong_ball_opponent")), "my seat did not tell the foul");
+					Assert.Equal(other.m_id, next());
+				}
+				else
+				{
+					XElement made = strike(moves.m_balls[0], 0, 200);
+					int pots = made.Element("collision").Element("fault") != null ? 0 : made.Element("collision").A("data0").Split(';', '=', ',').Count(w => w == "p");
+					Assert.True(run(() => ((VELDETOBilliardsPlace)billiards.m_model.placeMy()).m_scoreGame == pots), "my seat did not score my pots");
+					Assert.Equal(pots > 0 ? billiards.m_model.placeMy().m_user.m_id : other.m_id, next());
+				}
+
+				Assert.Equal(0, other.send(path + "surrender_request2").I("error"));
+				Assert.True(run(() => UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameResult>() != null), "no result dialog");
+				Assert.True(run(() => TestApp.session().balance() == start + stake), "the other's stake did not come to my balance");
+			}
+			finally { TestApp.close(); }
+	}
 }

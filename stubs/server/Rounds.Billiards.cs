@@ -233,8 +233,8 @@ namespace StandInServer
                     }
                     if ((b.Velocity - before[id]).Length() > 0.5f)
                     {
-                        // struck: by the nearest ball in touch, else by a cushion
-                        int by = bodies.Where(o => o.Key != id && (o.Value.Position - b.Position).Length() < 2 * r + 0.25f)
+                        // struck: by the nearest ball in touch (or parted from it by this step), else by a cushion
+                        int by = bodies.Where(o => o.Key != id && (o.Value.Position - b.Position).Length() < 2 * r + 0.25f + (o.Value.Velocity - b.Velocity).Length() * s_step)
                             .OrderBy(o => (o.Value.Position - b.Position).Length()).Select(o => o.Key).FirstOrDefault();
                         events.Add(by == 0 ? "c," + at : at);
                         if (shot.m_first == 0 && by != 0 && (id == cue || by == cue))
