@@ -7,9 +7,9 @@ using SELSALIO.Game.Billiards;
 using SELSALIO.Game.Billiards.Place;
 
 /// <summary>
-/// The billiards games' art (pool, snooker): their seat views, and the table layout with the cloth's 3D view (the
-/// balls and the camera that films them from above), the cue, the aiming and strength controls and the cue ball's
-/// marker, each wired to the others as the prefab wires them.
+/// The billiards games' art (eight-ball, nine-ball, snooker, the American pyramid): their seat views, and the table
+/// layout with the cloth's 3D view (the balls and the camera that films them from above), the cue, the aiming and
+/// strength controls and the cue ball's marker, each wired to the others as the prefab wires them.
 /// </summary>
 public static partial class PlayerScene
 {
@@ -30,11 +30,11 @@ public static partial class PlayerScene
     static readonly EVRONIABall.Color[] s_snookerColours = { EVRONIABall.Color.Yellow, EVRONIABall.Color.Green, EVRONIABall.Color.Brown,
         EVRONIABall.Color.Blue, EVRONIABall.Color.Pink, EVRONIABall.Color.Black, EVRONIABall.Color.White };
 
-    // The table: the cloth's view with its 22 balls ("Ball1".., as snooker numbers them: reds, colours, the cue ball; pool
-    // uses the first 16) and its camera, which films the cloth from above with the table's length across the screen
-    // (the cloth's local -z to the right, local x up); the cue over it; the controls that aim it ("AngleTable" takes a
-    // tap on the table, "AngleRegulator" a drag) and strike ("StrengthHit", dragged down and let go), the strength
-    // gauge, the cue ball's marker and the best break's label.
+    // The table: the cloth's view with its 22 balls ("Ball1".., as snooker numbers them: reds, colours, the cue ball;
+    // eight-ball and the pyramid use the first 16, nine-ball 1-9 and 16) and its camera, which films the cloth from above
+    // with the table's length across the screen (the cloth's local -z to the right, local x up); the cue over it; the
+    // controls that aim it ("AngleTable" takes a tap on the table, "AngleRegulator" a drag) and strike ("StrengthHit",
+    // dragged down and let go), the strength gauge, the cue ball's marker and the best break's label.
     static void billiardsTable(GameObject table)
     {
         var moves = (EVRONIABallMovement)child(table, "BallMovement", typeof(EVRONIABallMovement));
