@@ -260,14 +260,14 @@ public class CasinoTests
 		}
 	}
 
-	// The other user sits at place 2 of my table and is ready; I accept the begin vote, then the other does.
+	// The other user sits at place 2 of my table and is ready; I accept the begin vote once it shows, then the other does.
 	static void begin(Other other, string handle, int t)
 	{
 		string path = "/" + handle + "/1/" + t + "/";
 		other.sit(handle, t, 2);
 		other.send(path + "game_ready");
 		SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin vote = null;
-		Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null), "no begin vote");
+		Assert.True(run(() => (vote = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteBegin>()) != null && vote.isShowModal()), "no begin vote");
 		vote.onButtonOk();
 		other.send(path + "game_accept");
 	}
