@@ -272,6 +272,21 @@ public class CasinoTests
 		other.send(path + "game_accept");
 	}
 
+	// I sign in and open a table from the billiards tile, the other user sits and both accept: my table view, the table's
+	// path and my balance before it; my cue is offered.
+	static (EVRONIABilliards, string, long) billiardsBegin(string handle, Other other)
+	{
+		TestApp.logon();
+		long start = TestApp.session().balance();
+		TestApp.createFromTile(handle);
+		Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
+		int t = ((VELDETOTable)TestApp.scene().context()).m_id;
+		begin(other, handle, t);
+		EVRONIABilliards billiards = view<EVRONIABilliards>();
+		Assert.True(run(() => billiards.GetComponentInChildren<EVRONIAKiy>(true).m_isSight), "no cue offered");
+		return (billiards, "/" + handle + "/1/" + t + "/", start);
+	}
+
 	// Yahtzee for two: I open a table from the lobby tile, the other user sits and both accept the game; the lobby
 	// announces the round, the other joins it on the real-time server. Turn by turn I throw (my box's button) and take
 	// the first free category (its row's button), the other does the same on its socket, and may not throw in my turn
@@ -335,24 +350,14 @@ public class CasinoTests
 	[Fact]
 	public void BilliardsGameFromTheLobby()
 	{
-		const string handle = "pool_8";
 		try
 		{
 			TestApp.open("pool");
-			TestApp.logon();
-			long start = TestApp.session().balance();
-			TestApp.createFromTile(handle);
-			Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
-			int t = ((VELDETOTable)TestApp.scene().context()).m_id;
-			EVRONIABilliards billiards = view<EVRONIABilliards>();
-			long stake = billiards.m_model.m_convention.m_bet;
-
 			using Other other = new Other();
-			string path = "/" + handle + "/1/" + t + "/";
-			begin(other, handle, t);
+			var (billiards, path, start) = billiardsBegin("pool_8", other);
+			long stake = billiards.m_model.m_convention.m_bet;
 			EVRONIAKiy kiy = billiards.GetComponentInChildren<EVRONIAKiy>(true);
 			EVRONIABallMovement moves = billiards.GetComponentInChildren<EVRONIABallMovement>();
-			Assert.True(run(() => kiy.m_isSight), "no cue offered");
 			XElement shot(int speed) => other.send(path + "turn_make", E("turn", At("id", 16), At("velocity", speed), At("angle", "180")));
 			Assert.Equal(9002025, shot(100).I("error"));
 
@@ -417,20 +422,11 @@ public class CasinoTests
 			try
 			{
 				TestApp.open(target);
-				TestApp.logon();
-				long start = TestApp.session().balance();
-				TestApp.createFromTile(handle);
-				Assert.True(run(() => view<EVRONIABilliards>()?.m_model?.placeMy() != null), "the creator was not seated");
-				int t = ((VELDETOTable)TestApp.scene().context()).m_id;
-				EVRONIABilliards billiards = view<EVRONIABilliards>();
-				long stake = billiards.m_model.m_convention.m_bet;
-
 				using Other other = new Other();
-				string path = "/" + handle + "/1/" + t + "/";
-				begin(other, handle, t);
+				var (billiards, path, start) = billiardsBegin(handle, other);
+				long stake = billiards.m_model.m_convention.m_bet;
 				EVRONIAKiy kiy = billiards.GetComponentInChildren<EVRONIAKiy>(true);
 				EVRONIABallMovement moves = billiards.GetComponentInChildren<EVRONIABallMovement>();
-				Assert.True(run(() => kiy.m_isSight), "no cue offered");
 				var rack = other.push(path + "round_begin").A("game.board.data").Split(';').Select(b => b.Split(','))
 					.ToDictionary(b => int.Parse(b[0]), b => (float.Parse(b[1], CultureInfo.InvariantCulture), float.Parse(b[2], CultureInfo.InvariantCulture)));
 				Assert.Equal(handle == "pool_9" ? 10 : 16, rack.Count);

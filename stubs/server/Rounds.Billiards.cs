@@ -157,6 +157,19 @@ namespace StandInServer
                 m_world.gameSettle(m_t, m_users, cash);
             }
 
+            // The table's cloth and balls: its size, the balls' radius and the cue ball on its spot four fifths down the table.
+            protected void table(float width, float height, float radius, int cue)
+            {
+                m_width = width;
+                m_height = height;
+                m_radius = radius;
+                m_cue = cue;
+                m_cueSpot = (width * 0.8f, height / 2);
+            }
+
+            // A foul of that reason, with the penalty that goes to the other seat.
+            protected static XElement foul(int reason, int penalty) { return E("fault", At("reason", reason), At("data", penalty), At("snooker", 0), At("place", "")); }
+
             // A triangle of balls with its apex at x, y and its rows toward the top cushion (x = 0).
             protected void triangle(float x, float y, int[] ids)
             {
@@ -284,11 +297,7 @@ namespace StandInServer
 
             protected override void rack()
             {
-                m_width = 233.68f;
-                m_height = 116.84f;
-                m_radius = 3.7973f;
-                m_cue = 16;
-                m_cueSpot = (m_width * 0.8f, m_height / 2);
+                table(233.68f, 116.84f, 3.7973f, 16);
                 int[] others = shuffled(2, 3, 4, 5, 6, 7, 9, 10, 11, 12, 13, 14, 15);
                 triangle(m_width / 4, m_height / 2, new[] { 1 }.Concat(others.Take(3)).Append(8).Concat(others.Skip(3)).ToArray());
             }
@@ -308,7 +317,7 @@ namespace StandInServer
                 int reason = shot.m_pocketed.Contains(m_cue) ? 21 : shot.m_first == 0 ? 22 : 0;
                 List<int> objects = shot.m_pocketed.Where(id => id != m_cue).ToList();
                 m_down.AddRange(objects.Where(id => id != 8));
-                XElement fault = reason == 0 ? null : E("fault", At("reason", reason), At("data", 0), At("snooker", 0), At("place", ""));
+                XElement fault = reason == 0 ? null : foul(reason, 0);
                 if (objects.Contains(8))
                 {
                     bool cleared = m_group[seat] != 0 && !m_balls.Keys.Any(id => group(id) == m_group[seat]);
@@ -332,11 +341,7 @@ namespace StandInServer
         {
             protected override void rack()
             {
-                m_width = 233.68f;
-                m_height = 116.84f;
-                m_radius = 3.7973f;
-                m_cue = 16;
-                m_cueSpot = (m_width * 0.8f, m_height / 2);
+                table(233.68f, 116.84f, 3.7973f, 16);
                 int[] others = shuffled(2, 3, 4, 5, 6, 7, 8);
                 int[] ids = new[] { 1 }.Concat(others.Take(3)).Append(9).Concat(others.Skip(3)).ToArray();
                 float d = 2 * m_radius + 0.01f;
@@ -350,7 +355,7 @@ namespace StandInServer
                 int lowest = m_balls.Keys.Concat(shot.m_pocketed).Where(id => id != m_cue).Min();
                 int reason = shot.m_pocketed.Contains(m_cue) ? 21 : shot.m_first == 0 ? 22 : shot.m_first != lowest ? 24 : 0;
                 List<int> objects = shot.m_pocketed.Where(id => id != m_cue).ToList();
-                XElement fault = reason == 0 ? null : E("fault", At("reason", reason), At("data", 0), At("snooker", 0), At("place", ""));
+                XElement fault = reason == 0 ? null : foul(reason, 0);
                 if (objects.Contains(9) && reason == 0)
                     return (null, -1, seat);
                 if (objects.Contains(9))
@@ -366,11 +371,7 @@ namespace StandInServer
         {
             protected override void rack()
             {
-                m_width = 356.9f;
-                m_height = 177.8f;
-                m_radius = 5.78f;
-                m_cue = 16;
-                m_cueSpot = (m_width * 0.8f, m_height / 2);
+                table(356.9f, 177.8f, 5.78f, 16);
                 triangle(m_width / 4, m_height / 2, Enumerable.Range(1, 15).ToArray());
             }
 
@@ -382,7 +383,7 @@ namespace StandInServer
                 {
                     foreach (int id in objects)
                         spot(id, (m_width / 4, m_height / 2));
-                    return (E("fault", At("reason", reason), At("data", 0), At("snooker", 0), At("place", "")), 1 - seat, -1);
+                    return (foul(reason, 0), 1 - seat, -1);
                 }
                 m_score[seat] += objects.Count;
                 return (null, m_score[seat] >= 8 ? -1 : objects.Count > 0 ? seat : 1 - seat, seat);
@@ -405,10 +406,7 @@ namespace StandInServer
 
             protected override void rack()
             {
-                m_width = 356.9f;
-                m_height = 177.8f;
-                m_radius = 4.4625f;
-                m_cue = 22;
+                table(356.9f, 177.8f, 4.4625f, 22);
                 m_cueSpot = (m_width * 0.8f + 15, m_height / 2 + 12);   // in the D
                 float baulk = m_width * 0.8f, d = m_height / 6;
                 m_spots[16] = (baulk, m_height / 2 - d);
@@ -437,7 +435,7 @@ namespace StandInServer
                 {
                     int penalty = new[] { 4, m_on is > 1 and < 8 ? m_on : 0, shot.m_first > 0 ? value(shot.m_first) : 0 }.Concat(objects.Select(value)).Max();
                     m_score[1 - seat] += penalty;
-                    fault = E("fault", At("reason", reason), At("data", penalty), At("snooker", 0), At("place", ""));
+                    fault = foul(reason, penalty);
                     next = 1 - seat;
                 }
                 else if (objects.Count == 0)
