@@ -54,7 +54,8 @@ public class LobbyTests
 
 	static int players() { return game()?.m_model?.playerCount() ?? 0; }
 
-	// The lobby of durak lists the target's five rooms; the one where the other player waits counts one.
+	// The lobby of durak lists the target's five rooms, each tile named by the language table; the one where the other
+	// player waits counts one.
 	[Fact]
 	public void LobbyShowsTheTargetsRoomsWithCounts()
 	{
@@ -66,6 +67,7 @@ public class LobbyTests
 			TestApp.logon();
 			var cells = TestApp.scene().GetComponentsInChildren<EVRONIACategoryCollectionRoomCell>();
 			Assert.Equal(new[] { "durak2_podkidnoy", "durak2_perevodnoy", "durak2_dozavala", "durak2_teams", "durak2_teams_p" }, cells.Select(c => c.m_room.m_handle));
+			Assert.Equal("Durak Perevodnoy", TestApp.get<Text>(cells[1], "CaptionText").text);
 			Text count(string handle) => cells.First(c => c.m_room.m_handle == handle).GetComponentsInChildren<Text>(true).First(t => t.name == "count");
 			Assert.True(run(() => count("durak2_perevodnoy").text == "1"), "the room's count did not come from point_info");
 		}
