@@ -161,7 +161,8 @@ public class BoardGameTests
 	}
 
 	// Shahmati, the program white: a black pawn and a square its pawn isn't offered are refused, 52 to 36 is
-	// played, the other's first move comes back; the program offers a draw from the menu and the other agrees.
+	// played, the other's d5 comes back; e4 takes d5 and the other's queen takes back, each leaving only the taker on
+	// the square; the program plays on; it offers a draw from the menu and the other agrees.
 	[Fact]
 	public void ShahmatiIsPlayedFromTheLobby()
 	{
@@ -180,13 +181,24 @@ public class BoardGameTests
 			Assert.Empty(b.m_path);
 			tap(cell(52));
 			tap(cell(36));
-			XElement offered = seat.next("turn_offer").Element("turn");
-			int from = int.Parse(offered.A("id").Split(',')[0]), to = int.Parse(offered.A("end").Split(';')[0].Split(',')[0]);
+			seat.next("turn_offer");
 			Assert.True(run(() => b.cell(36).shashka()?.m_color == 1), "the program's move was not played");
-			seat.turn(At("id", from), At("begin", from), At("end", to));
-			Assert.True(run(() => b.cell(to).shashka()?.m_color == 2 && b.cell(from).shashka() == null), "the other's move did not come back");
+			seat.turn(At("id", 11), At("begin", 11), At("end", 27));
+			Assert.True(run(() => b.cell(27).shashka()?.m_color == 2 && b.cell(11).shashka() == null), "the other's move did not come back");
 
+			// The pieces shown on a square, by colour and kind.
+			string shown(int id) { return string.Join(";", cell(id).GetComponentsInChildren<EVRONIAShahmatiShahmata>().Select(v => v.m_model?.m_color * 10 + v.m_model?.m_id)); }
 			Assert.True(run(() => b.m_paths.Count > 0), "no second offer to the program");
+			tap(cell(36));
+			tap(cell(27));
+			seat.next("turn_offer");
+			Assert.True(run(() => shown(27) == "11" && shown(36) == ""), "e4 takes d5 shows " + shown(27));
+			seat.turn(At("id", 3), At("begin", 3), At("end", 27));
+			Assert.True(run(() => shown(27) == "25" && shown(3) == "" && b.m_paths.Count > 0), "the queen takes back shows " + shown(27));
+			tap(cell(51));
+			tap(cell(35));
+			seat.next("turn_offer");
+			Assert.True(run(() => shown(35) == "11"), "the program's move after the take was not played");
 			game().openGameMenu();
 			shown<EVRONIAGameMenu>().onButtonDrawTouch();
 			shown<EVRONIAGameVoteDraw>().onButtonOkTouch();

@@ -19,6 +19,7 @@ namespace SELSALIO.Game.Common.Board
                 m_cellFrom.shashkaDel(s);
                 s.m_active = false;
                 s.m_select = false;
+                if (m_cellFrom.m_view != null) m_cellFrom.m_view.update();
             }
             m_end = true;
         }
