@@ -187,18 +187,18 @@ public class BoardGameTests
 			Assert.True(run(() => b.cell(27).shashka()?.m_color == 2 && b.cell(11).shashka() == null), "the other's move did not come back");
 
 			// The pieces shown on a square, by colour and kind.
-			string shown(int id) { return string.Join(";", cell(id).GetComponentsInChildren<EVRONIAShahmatiShahmata>().Select(v => v.m_model?.m_color * 10 + v.m_model?.m_id)); }
+			string standing(int id) { return string.Join(";", cell(id).GetComponentsInChildren<EVRONIAShahmatiShahmata>().Select(v => v.m_model?.m_color * 10 + v.m_model?.m_id)); }
 			Assert.True(run(() => b.m_paths.Count > 0), "no second offer to the program");
 			tap(cell(36));
 			tap(cell(27));
 			seat.next("turn_offer");
-			Assert.True(run(() => shown(27) == "11" && shown(36) == ""), "e4 takes d5 shows " + shown(27));
+			Assert.True(run(() => standing(27) == "11" && standing(36) == ""), "e4 takes d5 shows " + standing(27));
 			seat.turn(At("id", 3), At("begin", 3), At("end", 27));
-			Assert.True(run(() => shown(27) == "25" && shown(3) == "" && b.m_paths.Count > 0), "the queen takes back shows " + shown(27));
+			Assert.True(run(() => standing(27) == "25" && standing(3) == "" && b.m_paths.Count > 0), "the queen takes back shows " + standing(27));
 			tap(cell(51));
 			tap(cell(35));
 			seat.next("turn_offer");
-			Assert.True(run(() => shown(35) == "11"), "the program's move after the take was not played");
+			Assert.True(run(() => standing(35) == "11"), "the program's move after the take was not played");
 			game().openGameMenu();
 			shown<EVRONIAGameMenu>().onButtonDrawTouch();
 			shown<EVRONIAGameVoteDraw>().onButtonOkTouch();
