@@ -176,6 +176,7 @@ public class EVRONIAGameModal : EVRONIAModal
 	protected void doHideModal ()
 	{
 	 if (!m_shows) {
+	  LGApplication.app ().modalmanager ().modalHide (this);
 	  return;
 	 }
 	 long now = LGCommon.now ();
