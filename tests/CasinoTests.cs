@@ -414,7 +414,8 @@ public class CasinoTests
 	// each table draws the server's rack, the diamond of 1-9 or the pyramid's 15 on snooker's table, and its cue ball 16.
 	// In nine-ball my cue aims past the 1 at the diamond's outer ball, the sight shows that ball, and striking it first
 	// is a foul that passes the turn. In the pyramid I break: my seat scores the balls it pocketed by a legal shot, which
-	// keeps the turn. The other may surrender: the result dialog shows and its stake comes to me.
+	// keeps the turn. The other may surrender: the result dialog shows and its stake comes to me. Both play again, and in
+	// the next game I surrender from the game menu: the result dialog shows again and my stake goes to the other.
 	[Fact]
 	public void NineBallAndPyramidFromTheLobby()
 	{
@@ -474,9 +475,24 @@ public class CasinoTests
 					Assert.Equal(pots > 0 ? billiards.m_model.placeMy().m_user.m_id : other.m_id, next());
 				}
 
+				T shown<T>() where T : SELSALIO.Game.Common.Modal.EVRONIAGameModal
+				{
+					T m = null;
+					Assert.True(run(() => (m = UnityEngine.Object.FindObjectOfType<T>()) != null && m.isShowModal()), "no " + typeof(T).Name);
+					return m;
+				}
 				Assert.Equal(0, other.send(path + "surrender_request2").I("error"));
-				Assert.True(run(() => UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameResult>() != null), "no result dialog");
+				shown<SELSALIO.Game.Common.Modal.EVRONIAGameResult>().onButtonPlayAgainTouch();
 				Assert.True(run(() => TestApp.session().balance() == start + stake), "the other's stake did not come to my balance");
+
+				// the game ended with round_end just before game_end; both play again and I surrender the next game from the menu
+				Assert.Equal(0, other.send(path + "game_accept").I("error"));
+				Assert.True(run(() => billiards.m_model.isGameRun()), "the next game did not begin");
+				billiards.openGameMenu();
+				shown<SELSALIO.Game.Common.Modal.EVRONIAGameMenu>().onButtonSurrenderTouch();
+				shown<SELSALIO.Game.Common.Modal.EVRONIAGameVoteSurrender>().onButtonOkTouch();
+				shown<SELSALIO.Game.Common.Modal.EVRONIAGameResult>();
+				Assert.True(run(() => TestApp.session().balance() == start), "my stake did not go to the other");
 			}
 			finally { TestApp.close(); }
 	}
