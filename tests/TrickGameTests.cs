@@ -424,7 +424,8 @@ public class TrickGameTests
 
 	// Devatka joined from the room: the program takes the second place of a table the others opened, and the third user sits
 	// as soon as the creator hears of the program's seat, so its seat's push comes with the program's own reply, before the
-	// table's seat views start; each seat is entered once, and the game is played to its result dialog.
+	// table's seat views start; each seat is entered once, and the game is played to its result dialog, which names each seat's
+	// player.
 	[Fact]
 	public void DevatkaJoinedAsTheLastSeatSits()
 	{
@@ -452,7 +453,11 @@ public class TrickGameTests
 			var my = (SELSALIO.Game.Devatka.Place.VELDETODevatkaPlaceMy)view.m_model.placeMy();
 			Assert.True(run(() => view.m_model.isGameRun() && my.m_hand.cardCount() == 12), "no deal");
 			playOut(view, seats, my.m_hand);
-			modal<SELSALIO.Game.Common.Modal.EVRONIAGameResult>(seats);
+			var result = modal<SELSALIO.Game.Common.Modal.EVRONIAGameResult>(seats);
+			// each row names its player: the one seated before the program, the program and the one after it
+			string[] nicks = { a.m_nick, VELDETOUser.lgMe().m_nick, b.m_nick };
+			Func<string[]> rows = () => TestApp.get<SELSALIO.Game.Common.Modal.EVRONIAGameResultElement[]>(result, "Player").Where(r => r.gameObject.activeSelf).Select(r => r.Nick.text).OrderBy(n => n).ToArray();
+			Assert.True(run(() => rows().SequenceEqual(nicks.OrderBy(n => n))), "the result names " + string.Join(",", rows()));
 		}
 		finally { close(seats); a.Dispose(); b.Dispose(); }
 	}

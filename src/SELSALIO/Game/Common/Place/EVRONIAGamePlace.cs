@@ -357,9 +357,11 @@ namespace SELSALIO.Game.Common.Place
 			}
 
 			m_game.playerAdd (m_model);
+			m_game.onAdd (m_model.m_user);
 
 			mainViewCanvasGroup.alpha = 1;
 			eventSign (m_model.m_user.m_user.eventPostUpdate, onUserEventUpdate);
+			eventSign (m_model.m_user.m_user.eventUpdate, onUserEventAdd);
 
 			m_placeBase.m_user.setModel (m_model.m_user);
 
@@ -380,6 +382,7 @@ namespace SELSALIO.Game.Common.Place
 		{
 			if (m_placeBase != null && m_placeBase.m_user != null && m_placeBase.m_user.m_model != null && m_placeBase.m_user.m_model.m_user != null) {
 				eventUnsign (m_placeBase.m_user.m_model.m_user.eventPostUpdate, onUserEventUpdate);
+				eventUnsign (m_placeBase.m_user.m_model.m_user.eventUpdate, onUserEventAdd);
 			}
 		}
 
@@ -409,6 +412,12 @@ namespace SELSALIO.Game.Common.Place
 
 		protected virtual void onUserUpdate()
 		{
+		}
+
+		// A nick the seat's user view asks for comes after the player entered: the game keeps it then.
+		protected void onUserEventAdd (LGEvent e)
+		{
+			m_game.onAdd (m_model.m_user);
 		}
 
 		public void gameBeginOffer()
