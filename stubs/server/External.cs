@@ -256,13 +256,14 @@ namespace StandInServer
         }
 
         // The lobby ends the game: the best total wins the others' stakes (the convention's bet each; equal bests share
-        // them, all equal is a draw), the cash moves and every user at the table gets game_end with the results.
-        void exGameEnd(Table t, ExGame g)
+        // them, all equal is a draw), or the seats still at the table share the stake of one who left; the cash moves and
+        // every user at the table gets game_end with the results.
+        void exGameEnd(Table t, ExGame g, int leaver = 0)
         {
             long stake = t.convInt("bet");
             int best = g.m_seats.Values.Max(s => s.m_total);
-            var winners = g.m_seats.Values.Where(s => s.m_total == best).Select(s => s.m_user).Distinct().ToList();
-            var losers = g.m_seats.Values.Select(s => s.m_user).Distinct().Except(winners).ToList();
+            var winners = leaver != 0 ? t.m_seats.Values.Distinct().ToList() : g.m_seats.Values.Where(s => s.m_total == best).Select(s => s.m_user).Distinct().ToList();
+            var losers = leaver != 0 ? new List<int> { leaver } : g.m_seats.Values.Select(s => s.m_user).Distinct().Except(winners).ToList();
             var cash = new Dictionary<int, long>();
             foreach (int uid in losers) cash[uid] = -stake;
             foreach (int uid in winners) cash[uid] = losers.Count * stake / winners.Count;

@@ -230,12 +230,20 @@ namespace StandInServer
             afterReply(() => roomUpdate(t, "table_upd"));
         }
 
+        // A seat that surrenders a server-run game, or leaves it while it runs, loses it.
+        void surrender(Table t, int uid)
+        {
+            if (m_boards.TryGetValue(t.m_id, out Board b)) b.end(b.other(uid));
+            else if (m_billiards.TryGetValue(t.m_id, out Billiards pool) && !pool.m_over) pool.end(1 - Array.IndexOf(pool.m_users, uid));
+            else if (m_cardRounds.TryGetValue(t.m_id, out CardRound round) && !round.m_over) round.surrender(Array.IndexOf(round.m_users, uid));
+            else if (m_exGames.TryGetValue(t, out ExGame g) && g.m_begun) exGameEnd(t, g, uid);
+        }
+
         // The table after a game: one still full is offered the next game after the game's pushes (the result dialog's
-        // play again accepts it), else it waits for players.
+        // play again accepts it), else it waits for players (those seated stay ready).
         void gameNext(Table t)
         {
             t.m_state = t.m_seats.Count == t.m_places ? "game_wait" : "user_wait";
-            t.m_ready.Clear();
             t.m_accepted.Clear();
             if (t.m_state == "game_wait") afterReply(() => tablePush(t, "game_offer", t.m_seats.Values.Distinct()));
         }
@@ -289,6 +297,7 @@ namespace StandInServer
         void tableLeave(Table t, int uid)
         {
             if (relayLeave(t, uid)) return;   // a player of a running Durak or Bura game stays in it (Rounds.Relay.cs)
+            bool running = t.m_state == "round_run" && t.m_seats.ContainsValue(uid);
             var others = t.everyone.Where(x => x != uid).ToList();
             casinoLeave(t, uid);
             foreach (int place in t.m_seats.Where(s => s.Value == uid).Select(s => s.Key).ToList())
@@ -300,8 +309,9 @@ namespace StandInServer
             if (t.m_waiters.Remove(uid)) tablePush(t, "table_update", others, E("waiter_del", E("user", At("id", uid))));
             if (t.m_watchers.Remove(uid)) tablePush(t, "table_update", others, E("watcher_del", E("user", At("id", uid))));
             t.m_intention.Remove(uid);
-            t.m_ready.Clear();
+            t.m_ready.Remove(uid);
             t.m_accepted.Clear();
+            if (running) surrender(t, uid);   // the others get game_end and the bet once the seat is free
             if (!t.everyone.Any())
             {
                 m_tables.Remove(t);

@@ -52,7 +52,7 @@ namespace StandInServer
             if (seat < 0 || (what == "turn_make" && seat != round.m_turn))
                 throw new Fail(9002025);   // not this seat's turn
             if (what == "surrender_request2")
-                round.end(1 - seat);
+                surrender(t, me(c).m_id);
             else
                 round.shot(seat, cmd.Element("turn") ?? cmd.Element("data")?.Element("turn") ?? throw new Fail(9001027));
             return E("ok");
@@ -143,13 +143,13 @@ namespace StandInServer
                 m_spotted.Add(id + "," + F(at.x) + "," + F(at.y));
             }
 
-            // The game's end: round_end, then game_end with the stake moved from the loser to the winner; the table waits
-            // for its next game.
+            // The game's end: round_end (none once a seat has left), then game_end with the stake moved from the loser to the
+            // winner; the table waits for its next game.
             public void end(int winner)
             {
                 m_over = true;
                 m_turn = -1;
-                push("round_end", E("users", Enumerable.Range(0, 2).Select(s => user(s))));
+                if (m_users.All(m_t.m_seats.ContainsValue)) push("round_end", E("users", Enumerable.Range(0, 2).Select(s => user(s))));
                 long bet = m_t.convInt("bet");
                 long[] cash = Enumerable.Range(0, 2).Select(s => winner < 0 ? 0 : s == winner ? bet : -bet).ToArray();
                 push("game_end", E("users", Enumerable.Range(0, 2).Select(s => E("user", At("id", m_users[s]),

@@ -46,7 +46,7 @@ namespace StandInServer
                     b.turn(uid, cmd.Element("turn") ?? throw new Fail(20003));
                     return E("ok");
                 case "surrender_request2":
-                    b.end(b.m_users.First(x => x != uid));
+                    surrender(t, uid);
                     return E("ok");
                 case "draw_request":
                     b.m_drawFrom = uid;

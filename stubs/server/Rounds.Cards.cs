@@ -141,13 +141,13 @@ namespace StandInServer
                 return m_trick.OrderByDescending(p => suit(p.card) == trump ? 2 : suit(p.card) == led ? 1 : 0).ThenByDescending(p => rank(p.card)).First().seat;
             }
 
-            // The round's end and the game's: round_end with each seat's node, then game_end, the highest score winning the
-            // others' bets, which move in the balance; the table waits for its next game.
+            // The round's end and the game's: round_end with each seat's node (none when a seat left), then game_end, the
+            // highest score winning the others' bets, which move in the balance; the table waits for its next game.
             protected void end(Func<int, object[]> round, int[] score)
             {
                 m_over = true;
                 m_turn = -1;
-                push("round_end", s => new object[] { E("users", users(round)) });
+                if (round != null) push("round_end", s => new object[] { E("users", users(round)) });
                 int best = score.Max();
                 int[] winners = Enumerable.Range(0, n).Where(s => score[s] == best).ToArray();
                 long bet = m_t.convInt("bet"), pot = winners.Length == n ? 0 : bet * (n - winners.Length);
@@ -156,6 +156,9 @@ namespace StandInServer
                     E("result", At("cash", cash[i]), At("result", winners.Length == n ? "draw" : winners.Contains(i) ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))) });
                 m_world.gameSettle(m_t, m_users, cash);
             }
+
+            // A seat that leaves loses the game: the others share its bet.
+            public void surrender(int seat) { end(null, Enumerable.Range(0, n).Select(s => s == seat ? 0 : 1).ToArray()); }
         }
 
         // Debertz: six cards each and the next card turned up; in turn each seat may take its suit for trump or pass, then,
