@@ -285,6 +285,29 @@ public class BoardGameTests
 		finally { TestApp.close(); }
 	}
 
+	// Shashki: the other leaves the table while the game runs and loses it as by a surrender: the program's result
+	// dialog shows the win and the bet comes into its balance; the table waits, and once the dialog is gone the other
+	// sitting down again brings the begin vote.
+	[Fact]
+	public void ALeaverLosesTheGame()
+	{
+		TestApp.open("shashki");
+		using Other other = new Other();
+		try
+		{
+			Seat seat = begin("shashki", other);
+			long balance = TestApp.session().balance(), bet = game().m_model.m_convention.m_bet;
+			int table = ((VELDETOTable)TestApp.scene().context()).m_id;
+			other.send("/lobby/table_leave", E("table", At("id", table)));
+			ended(balance, bet);
+			Assert.True(run(() => modal<EVRONIAGameResult>() == null), "the result dialog stayed");
+			other.sit("shashki", table, 2);
+			seat.send("game_ready");
+			shown<EVRONIAGameVoteBegin>();
+		}
+		finally { TestApp.close(); }
+	}
+
 	// The other's turn of Domino: the first bone offered on the first end offered to it, else a pass.
 	static void dominoTurn(Seat seat, XElement offer = null)
 	{
