@@ -432,7 +432,7 @@ namespace StandInServer
                 double pays = mine > 21 ? 0 : blackjack(box.Value) ? (blackjack(g.m_dealer) ? 1 : 2.5) : blackjack(g.m_dealer) ? 0
                     : dealer > 21 || mine > dealer ? 2 : mine == dealer ? 1 : 0;
                 g.m_win[box.Key] = (int)(bet * pays);
-                if (g.m_win[box.Key] > 0 && t.m_seats.TryGetValue(box.Key, out int uid)) balanceChange(user(uid), (long)(g.m_win[box.Key] * price));
+                if (g.m_win[box.Key] > 0 && t.m_seats.TryGetValue(box.Key, out int uid)) balanceChange(user(uid), (long)(bet * pays * price));
             }
             tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
             later(t, g, 6, () => blackjackBets(t, g));
