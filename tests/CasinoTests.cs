@@ -178,8 +178,8 @@ public class CasinoTests
 	// Poker, heads up: I (120.00 left) buy in for the table's 100.00 (blinds 2.00 and 4.00) from the rebuy dialog; the other seat buys in and may not
 	// call before its turn (20003). I post the small blind and call, the other checks and cannot raise more chips than
 	// it has (9001005); every later street is checked by both, my bet button showing its least bet; at the showdown the
-	// pot goes to the best hand, whose chips fly to its seat before the next hand, and when I leave the table my chips
-	// come back to my balance.
+	// pot goes to the best hand, whose chips fly to its seat before the next hand, and each seat's combination is among its
+	// cards and the table's; when I leave the table my chips come back to my balance.
 	[Fact]
 	public void PokerHandFromTheLobby()
 	{
@@ -243,6 +243,8 @@ public class CasinoTests
 			long chips = mine.gameBalance();
 			Assert.Equal(9600 + mine.win(), chips);
 			Assert.Contains(chips, new long[] { 9600, 10000, 10400 });
+			foreach ((string bc, string cards) in new[] { (mine.bc(), mine.cards()), (his.bc(), his.cards()) })
+				Assert.True(bc.Length > 0 && bc.Split(',').All((cards + "," + model.m_tableCards).Split(',').Contains), "no combination's cards: " + bc);
 			TestApp.scene().backButtonPress();
 			SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit leave = null;
 			Assert.True(run(() => (leave = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit>()) != null), "no leave question");

@@ -468,8 +468,10 @@ namespace StandInServer
             {
                 (long score, List<int> best) = bestHand(hand.Concat(g.m_board).ToList());
                 int category = (int)((score >> 40) & 0xF);
-                cards.Add(At("combs", category > 0 ? category : (int)((score >> 16) & 0xF) + 7),   // a high card: three high (10) .. ace high (21) At("b5", string.Join(",", best)), At("bc", string.Join(",", best)),
-                    At("priority", g.m_win.GetValueOrDefault(place) > 0 ? 1 : 0));
+                // the combination's cards (bc): all five of a straight or a flush, else those of its pairs, three or four of a kind, or the highest
+                var comb = category is 1 or 2 or 5 or 6 ? best : best.Where(c => best.Count(d => (d - 1) % 13 == (c - 1) % 13) > 1).DefaultIfEmpty(best.MaxBy(c => (c - 1) % 13));
+                cards.Add(At("combs", category > 0 ? category : (int)((score >> 16) & 0xF) + 7),   // a high card: three high (10) .. ace high (21)
+                    At("b5", string.Join(",", best)), At("bc", string.Join(",", comb)), At("priority", g.m_win.GetValueOrDefault(place) > 0 ? 1 : 0));
             }
             return new object[] { pokerSeatGame(g, place), cards, more };
         }
