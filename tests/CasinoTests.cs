@@ -175,11 +175,13 @@ public class CasinoTests
 		finally { TestApp.close(); }
 	}
 
-	// Poker, heads up: I (120.00 left) buy in for the table's 100.00 (blinds 2.00 and 4.00) from the rebuy dialog; the other seat buys in and may not
+	// Poker, heads up: I (120.00 left) buy in for the table's 100.00 (blinds 2.00 and 4.00) from the rebuy dialog; the other seat buys in 200.00 and may not
 	// call before its turn (20003). I post the small blind and call, the other checks and cannot raise more chips than
 	// it has (9001005); every later street is checked by both, my bet button showing its least bet; at the showdown the
 	// pot goes to the best hand, whose chips fly to its seat before the next hand, and each seat's combination is among its
-	// cards and the table's; when I leave the table my chips come back to my balance.
+	// cards and the table's. In the next hand the other raises so that my call leaves me 1.00, bets on the flop and I fold:
+	// short of the big blind I am offered the buy-in again, the rest of my balance buys in and the next hand is dealt;
+	// when I leave the table my chips come back to my balance.
 	[Fact]
 	public void PokerHandFromTheLobby()
 	{
@@ -202,7 +204,7 @@ public class CasinoTests
 			XElement turn(string action, long coins = 0) => other.send(path + "turn_make", E("turn", At("place", 2), At("action", action), coins > 0 ? At("coins", coins) : null));
 			int seen = 0;
 			bool otherTurn() => other.got(m => false) == null && other.m_got.Count(m => m.A("path") == path + "turn_offer" && m.A("users.user.place.id") == "2" && m.A("users.user.place.turn.actions").StartsWith("fold")) > seen;
-			Assert.Equal(0, turn("add_coins").I("error"));
+			Assert.Equal(0, turn("add_coins", 20000).I("error"));
 			Assert.True(run(() => model.m_state == VELDETOPoker.LGPokerState.LGPokerStateShop), "no hand");
 			Assert.Equal(20003, turn("call").I("error"));
 
@@ -213,11 +215,11 @@ public class CasinoTests
 				Assert.True(run(() => (b = poker.GetComponentsInChildren<Button>().FirstOrDefault(x => x.name == button)) != null), "no " + button + " offered");
 				b.onClick.Invoke();
 			}
-			void otherMoves(string action)
+			void otherMoves(string action, long coins = 0)
 			{
 				Assert.True(run(() => otherTurn()), "the other seat got no turn");
 				seen++;
-				Assert.Equal(0, turn(action).I("error"));
+				Assert.Equal(0, turn(action, coins).I("error"));
 			}
 			press("m_button3");   // call
 			Assert.True(run(() => otherTurn()), "the other seat got no turn");
@@ -245,11 +247,22 @@ public class CasinoTests
 			Assert.Contains(chips, new long[] { 9600, 10000, 10400 });
 			foreach ((string bc, string cards) in new[] { (mine.bc(), mine.cards()), (his.bc(), his.cards()) })
 				Assert.True(bc.Length > 0 && bc.Split(',').All((cards + "," + model.m_tableCards).Split(',').Contains), "no combination's cards: " + bc);
+
+			otherMoves("raise", chips - 300);   // the next hand: the other on the button raises to all my chips but 1.00, I call
+			press("m_button3");
+			press("m_button2");   // check on the flop
+			otherMoves("bet", 400);
+			press("m_button1");   // fold
+			rebuy = null;
+			Assert.True(run(() => (rebuy = UnityEngine.Object.FindObjectOfType<EVRONIAPokerRebuy>()) != null), "no buy-in offered after the hand");
+			rebuy.onRebuy();
+			Assert.True(run(() => model.m_state == VELDETOPoker.LGPokerState.LGPokerStateShop && mine.gameBalance() == 1900 && TestApp.session().balance() == 0),
+				"no hand after the buy-in");   // 1.00 and 20.00 less my small blind
 			TestApp.scene().backButtonPress();
 			SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit leave = null;
 			Assert.True(run(() => (leave = UnityEngine.Object.FindObjectOfType<SELSALIO.Game.Common.Modal.EVRONIAGameVoteExit>()) != null), "no leave question");
 			leave.onButtonOkTouch();
-			Assert.True(run(() => TestApp.session().balance() == 2000 + chips), "the chips did not come back to the balance");
+			Assert.True(run(() => TestApp.session().balance() == 1900), "the chips did not come back to the balance");
 		}
 		finally { TestApp.close(); }
 	}

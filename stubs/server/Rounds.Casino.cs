@@ -675,6 +675,9 @@ namespace StandInServer
             later(t, g, 10, () =>
             {
                 g.m_state = "nogame";
+                // a seat short of the big blind is offered the buy-in again
+                foreach (int p in t.m_seats.Keys.Where(p => g.m_stack.GetValueOrDefault(p) < 2 * blind(t)).ToList())
+                    push(user(t.m_seats[p]), t.path + "/turn_offer", pokerOffer(t, g, p, "add_coins"));
                 pokerHand(t, g);
             });
         }
