@@ -432,7 +432,7 @@ namespace StandInServer
                 double pays = mine > 21 ? 0 : blackjack(box.Value) ? (blackjack(g.m_dealer) ? 1 : 2.5) : blackjack(g.m_dealer) ? 0
                     : dealer > 21 || mine > dealer ? 2 : mine == dealer ? 1 : 0;
                 g.m_win[box.Key] = (int)(bet * pays);
-                if (g.m_win[box.Key] > 0 && t.m_seats.TryGetValue(box.Key, out int uid)) balanceChange(user(uid), (long)(g.m_win[box.Key] * price));
+                if (g.m_win[box.Key] > 0 && t.m_seats.TryGetValue(box.Key, out int uid)) balanceChange(user(uid), (long)(bet * pays * price));
             }
             tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
             later(t, g, 6, () => blackjackBets(t, g));
@@ -468,8 +468,10 @@ namespace StandInServer
             {
                 (long score, List<int> best) = bestHand(hand.Concat(g.m_board).ToList());
                 int category = (int)((score >> 40) & 0xF);
-                cards.Add(At("combs", category > 0 ? category : (int)((score >> 16) & 0xF) + 7),   // a high card: three high (10) .. ace high (21) At("b5", string.Join(",", best)), At("bc", string.Join(",", best)),
-                    At("priority", g.m_win.GetValueOrDefault(place) > 0 ? 1 : 0));
+                // the combination's cards (bc): all five of a straight or a flush, else those of its pairs, three or four of a kind, or the highest
+                var comb = category is 1 or 2 or 5 or 6 ? best : best.Where(c => best.Count(d => (d - 1) % 13 == (c - 1) % 13) > 1).DefaultIfEmpty(best.MaxBy(c => (c - 1) % 13));
+                cards.Add(At("combs", category > 0 ? category : (int)((score >> 16) & 0xF) + 7),   // a high card: three high (10) .. ace high (21)
+                    At("b5", string.Join(",", best)), At("bc", string.Join(",", comb)), At("priority", g.m_win.GetValueOrDefault(place) > 0 ? 1 : 0));
             }
             return new object[] { pokerSeatGame(g, place), cards, more };
         }
@@ -673,6 +675,9 @@ namespace StandInServer
             later(t, g, 10, () =>
             {
                 g.m_state = "nogame";
+                // a seat short of the big blind is offered the buy-in again
+                foreach (int p in t.m_seats.Keys.Where(p => g.m_stack.GetValueOrDefault(p) < 2 * blind(t)).ToList())
+                    push(user(t.m_seats[p]), t.path + "/turn_offer", pokerOffer(t, g, p, "add_coins"));
                 pokerHand(t, g);
             });
         }
