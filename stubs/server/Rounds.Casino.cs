@@ -464,7 +464,7 @@ namespace StandInServer
             var hand = g.m_hands.GetValueOrDefault(place) ?? new List<int>();
             bool shown = place == viewer || (g.m_state == "finish" && !g.m_folded.Contains(place) && g.m_inHand.Count(p => !g.m_folded.Contains(p)) > 1);
             XElement cards = E("cards", At("deal", hand.Count == 0 ? "" : shown ? string.Join(",", hand) : "0,0"));
-            if (shown && g.m_state == "finish" && hand.Count > 0)
+            if (shown && g.m_state == "finish" && hand.Count > 0 && g.m_board.Count == 5)   // not for a hand won by folds before the river
             {
                 (long score, List<int> best) = bestHand(hand.Concat(g.m_board).ToList());
                 int category = (int)((score >> 40) & 0xF);
