@@ -121,7 +121,7 @@ public class CasinoTests
 	// with and bet it on my box; a further bet of the 5-chip coin is refused by the server (9001005) and the table says
 	// so. The other seat cannot move while bets are taken (20003), bets and asks for the deal with me; my box plays
 	// first: I stand, then the other stands; the dealer draws to 17 and my box's win comes back to my balance, a
-	// blackjack's 3:2 to the hundredth (25.00 for the chip).
+	// blackjack's 3:2 to the hundredth (25.00 for the chip), and the table shows it before the next bets open.
 	[Fact]
 	public void BlackjackRoundFromTheLobby()
 	{
@@ -171,6 +171,9 @@ public class CasinoTests
 			Assert.True(run(() => model.m_handDealer.cardCount() >= 2 && model.m_dealerWeights.Length > 0), "the dealer's hand was not shown");
 			Assert.True(run(() => TestApp.session().balance() == 2000 + (mine.m_weightBlackjack > 0 && model.m_weightBlackjack == 0 ? 2500 : mine.m_win * 1000L)),
 				"the win did not reach the balance");
+			Text text = blackjack.GetComponentInChildren<EVRONIABlackjackBalance>(true).m_txtBalance;
+			Assert.True(run(() => model.m_state == VELDETOBlackjack.LGBlackjackState.LGBlackjackStateBet), "no next bets");
+			Assert.Equal(LGCommon.moneyFormatted3(TestApp.session().balance()), text.text);
 		}
 		finally { TestApp.close(); }
 	}
