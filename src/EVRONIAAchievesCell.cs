@@ -107,6 +107,10 @@ public class EVRONIAAchievesCell : EVRONIAObject
                 if (asset != null)
                 {
                     m_game.overrideSprite = asset;
+                    if (m_livegames != null)
+                    {
+                        m_livegames.gameObject.SetActive(false);
+                    }
                     m_game.color = Color.white;
                     var color = m_game.color;
                     color.a = 0.7f;
@@ -145,8 +149,12 @@ public class EVRONIAAchievesCell : EVRONIAObject
         int awardSize = m_achievementPrefab.GetComponent<EVRONIAUserAchievementCell>().m_capacity +
             m_achievementPrefab.GetComponent<EVRONIAUserAchievementCell>().m_textSize;
 
-        // m_stat is read here without a null check, so a null stat throws even though the branch
-        // above allows it.
+        // m_stat may be null, as the branch above allows, in which case no awards are shown.
+        if ( m_stat == null )
+        {
+            return;
+        }
+
         foreach ( VELDETOUserAwardStatElement element in m_stat.m_awards )
         {
             count += 1 + Mathf.Min(element.m_count, awardSize);
