@@ -11,6 +11,7 @@ using UnityEngine.UI;
 public class EVRONIAAwardIcon : EVRONIAImage
 {
 	protected VELDETOAward m_award;
+	private VELDETOAward m_downloadAward;
     
 	protected EVRONIAAwardIcon()
 	{
@@ -38,6 +39,7 @@ public class EVRONIAAwardIcon : EVRONIAImage
         
         m_image = new LGImage();
         m_image.create();
+        m_downloadAward = award;
 		m_image.fromHttp(path, onImageDownload);
 	}
 
@@ -45,9 +47,11 @@ public class EVRONIAAwardIcon : EVRONIAImage
     {
         LGFileImage file = new LGFileImage();
         file.contentImageSet(ima.image());
-        // Uses m_award, so a second call before the download ends saves the image under the newer
-        // award's id.
-        file.save("awards/award_" + m_award.m_id.ToString() + ".png");
+        // Saves only the current request's image, under the award that request was made for.
+        if (ima == m_image)
+        {
+            file.save("awards/award_" + m_downloadAward.m_id.ToString() + ".png");
+        }
 
         base.onImageDownloaded(ima);
     }
