@@ -114,7 +114,7 @@ public class EVRONIABankFreeCell : EVRONIABankCell
                     (m_time % 60).ToString("00");
                 }
 
-                eventSign("EVRONIABankBuyCellUpdate" + m_model.m_id.ToString(), onTimer);
+                eventSign("EVRONIABankBuyCellUpdate" + m_model.m_id.ToString(), onTick);
                 // The event repeats every 1000 ms, and each step removes one second from m_time.
                 eventSchedule("EVRONIABankBuyCellUpdate" + m_model.m_id.ToString(), 0, 1000, 1000, this);
             }
@@ -130,15 +130,18 @@ public class EVRONIABankFreeCell : EVRONIABankCell
         
     }
 
+    private void onTick(LGEvent e)
+    {
+        m_time--;
+        onTimer(e);
+    }
+
     /// <summary>
     /// Runs once per tick or balance update. The balance check comes first, so a high balance stops
     /// the countdown even with time left.
     /// </summary>
     private void onTimer(LGEvent e)
     {
-        // m_time counts down on balance events as well as on ticks.
-        m_time--;
-
         if (model().m_info.attrInt("min_balance") <= LGApplication.app().session().balance())
         {
             model().m_available = false;
