@@ -52,8 +52,8 @@ public class EVRONIABigTable : EVRONIAObject
     [SerializeField] protected Sprite SpriteInfo_down;
     /// <summary>
     /// Indexed by seat count minus 2, so places[0] holds 2 seats and places[8] holds 10. Either 5
-    /// or 9 groups are expected, because setTableModel indexes 0..3 unconditionally and 4..8 only
-    /// when Length &gt; 5.
+    /// or 9 groups are expected, because setTableModel indexes 0..3 unconditionally, 4 when
+    /// Length &gt; 4, and 5..8 only when Length &gt; 5.
     /// </summary>
     [SerializeField] protected placeGroup[] places;
 
@@ -549,9 +549,10 @@ public class EVRONIABigTable : EVRONIAObject
         places[1].placeGroupParent.SetActive(false);
         places[2].placeGroupParent.SetActive(false);
         places[3].placeGroupParent.SetActive(false);
+        if (places.Length > 4)
+            places[4].placeGroupParent.SetActive(false);
         if (places.Length > 5)
         {
-            places[4].placeGroupParent.SetActive(false);
             places[5].placeGroupParent.SetActive(false);
             places[6].placeGroupParent.SetActive(false);
             places[7].placeGroupParent.SetActive(false);
