@@ -36,6 +36,10 @@ public class EVRONIABlackjackConvention : EVRONIAGameConvention
 		base.onStart();
 
 		VELDETOBlackjackConvention convention = m_model as VELDETOBlackjackConvention;
+		if (convention == null)
+		{
+			return;
+		}
 		m_timeBetTitle.text = localizable("blackjack.convention.time_bet");
 		m_timeBetDropdown.ClearOptions();
 		m_timeBetDropdown.AddOptions(m_timesList);
@@ -45,9 +49,9 @@ public class EVRONIABlackjackConvention : EVRONIAGameConvention
 		m_timeGame.text = localizable("blackjack.convention.time_round");
 		m_timeGameDropdown.ClearOptions();
 		m_timeGameDropdown.AddOptions(m_timesList);
-		// The position is looked up in the bet time list, not the game time list; onTimeGameChange
-		// writes from m_timeGameList, so both must match in order.
-		m_timeGameDropdown.value = convention.m_timeBetList.IndexOf(convention.m_timeGame);
+		// The position is looked up in the game time list; onTimeGameChange
+		// writes from m_timeGameList, so both match in order.
+		m_timeGameDropdown.value = convention.m_timeGameList.IndexOf(convention.m_timeGame);
 		
 		m_hideBetTitle.text = localizable("blackjack.convention.hidebet");
 		m_hideBetSelectable.getSelectable(0).text = localizable("blackjack.convention.hidebet_0");
