@@ -105,6 +105,14 @@ public class EVRONIAButtonDoubleClick : Button
     }
 
     /// <summary>
+    /// Одиночный клик вызывается из OnPointerDown и Update; при отпускании кнопки только в режиме clickOnPointerUp.
+    /// </summary>
+    public override void OnPointerClick(PointerEventData eventData)
+    {
+        if (clickOnPointerUp) base.OnPointerClick(eventData);
+    }
+
+    /// <summary>
     /// Fires the pending single click once the double-click window has passed with no second press.
     /// </summary>
     protected void Update()
