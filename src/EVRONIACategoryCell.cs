@@ -110,7 +110,7 @@ public class EVRONIACategoryCell : EVRONIAObject
     public void download(string img, bool mask)
     {
         this.buttonIconMask.enabled = mask;
-        string htp = Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf("/"));
+        string htp = Application.absoluteURL.Substring(0, Math.Max(0, Application.absoluteURL.LastIndexOf("/")));
         if (LGApplication.app().isWeb())
         {
             if(LGWebBridge.m_targetPath.Length>0)
