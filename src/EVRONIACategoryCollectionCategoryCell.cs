@@ -80,7 +80,8 @@ public class EVRONIACategoryCollectionCategoryCell : EVRONIACategoryCell
             count.gameObject.SetActive(false);
             //счетчика
             iconCount.SetActive(false);
-            button.targetGraphic.GetComponent<Image>().color = Color.clear;
+            if (button != null)
+                button.targetGraphic.GetComponent<Image>().color = Color.clear;
         }
     }
 
