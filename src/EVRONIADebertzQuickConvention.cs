@@ -158,9 +158,9 @@ public class EVRONIADebertzQuickConvention : EVRONIAGameQuickConvention
 		// Single
 		if (list.Count == 1) {
 			(m_model as VELDETODebertzConvention).m_placeCount = LGCommon.stringToInt(list[0]);
-		} else {
-			// Reads list[1], so an empty selection would fail here; at least one item must stay
-			// selected.
+		} else if (list.Count >= 2) {
+			// Reads list[1], so this branch runs only with two or more items selected; with none
+			// selected the previous count stays.
 			if (m_preferMulti) {
 				(m_model as VELDETODebertzConvention).m_placeCount = Mathf.Max(LGCommon.stringToInt(list[0]), LGCommon.stringToInt(list[1]));
 			} else {
