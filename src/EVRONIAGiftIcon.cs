@@ -11,6 +11,9 @@ public class EVRONIAGiftIcon : EVRONIAImage {
 
     protected VELDETOGift m_gift;
 
+    // Image of the download started for m_gift; null when no download is pending for it.
+    private LGImage m_giftImage;
+
 	/// <summary>
 	/// Конструктор (защищен)
 	/// </summary>
@@ -26,6 +29,7 @@ public class EVRONIAGiftIcon : EVRONIAImage {
         // Kept so that onImageDownloaded can build the cache file name after the download
         // finishes.
         m_gift = gift;
+        m_giftImage = null;
         string url = gift.m_icon;
         // A gift with no icon shows the default image and neither loads nor downloads anything.
         if (url == null || url.Length < 1)
@@ -44,6 +48,7 @@ public class EVRONIAGiftIcon : EVRONIAImage {
         {
             m_image = new LGImage();
             m_image.create();
+            m_giftImage = m_image;
             m_image.fromHttp(url, onImageDownload);
         }
     }
@@ -54,9 +59,12 @@ public class EVRONIAGiftIcon : EVRONIAImage {
     /// </summary>
     protected override void onImageDownloaded(LGImage ima)
     {
-        LGFileImage file = new LGFileImage();
-        file.contentImageSet(ima.image());
-        file.save("presents/gift_" + m_gift.m_id.ToString() + ".png");
+        if (ima == m_giftImage)
+        {
+            LGFileImage file = new LGFileImage();
+            file.contentImageSet(ima.image());
+            file.save("presents/gift_" + m_gift.m_id.ToString() + ".png");
+        }
         base.onImageDownloaded(ima);
     }
 }
