@@ -66,13 +66,12 @@ public class EVRONIAHistoryAltCell : EVRONIAObject
         base.onRetire();
     }
     /// <summary>
-    /// The user is set before the null check on m_stat, so a null stat throws here.
+    /// The user is set only when a stat is given.
     /// </summary>
     public void setStat(VELDETOUserHistoryAlt stat, int index)
     {
         m_stat = stat;
 
-        m_user.setUser(stat.m_user, false);
         {
             Image image = GetComponent<Image>();
             if ( image)
@@ -92,6 +91,7 @@ public class EVRONIAHistoryAltCell : EVRONIAObject
         }
         if (m_stat != null)
         {
+            m_user.setUser(m_stat.m_user, false);
             if ( m_place )
             {
                 m_place.text = index.ToString() + ".";
