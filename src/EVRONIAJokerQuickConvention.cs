@@ -58,7 +58,7 @@ public class EVRONIAJokerQuickConvention : SELSALIO.Game.Common.Convention.EVRON
 
         SELSALIO.Game.Joker.Convention.VELDETOJokerConvention convention = new SELSALIO.Game.Joker.Convention.VELDETOJokerConvention(m_table.m_handle);
         // On a failed load m_model stays unset and the preference flags keep their defaults, so
-        // onStart would then fail when it reads the model.
+        // onStart then skips restoring the selections.
         bool loaded = convention.loadQuick(m_key);
 
         if (!loaded)
@@ -78,6 +78,8 @@ public class EVRONIAJokerQuickConvention : SELSALIO.Game.Common.Convention.EVRON
         // Restores the saved selections, then runs each change handler once so the model values
         // match them.
         SELSALIO.Game.Joker.Convention.VELDETOJokerConvention convention = m_model as SELSALIO.Game.Joker.Convention.VELDETOJokerConvention;
+        if (convention == null)
+            return;
         if (m_placesSelectable != null)
             m_placesSelectable.setSelected(convention.m_filters["places"]);
         if (m_timeSelectable != null)
@@ -158,9 +160,9 @@ public class EVRONIAJokerQuickConvention : SELSALIO.Game.Common.Convention.EVRON
             (m_model as SELSALIO.Game.Joker.Convention.VELDETOJokerConvention).m_gameType = 7;
         else if (values.Contains("6") && m_key == "classic")
             (m_model as SELSALIO.Game.Joker.Convention.VELDETOJokerConvention).m_gameType = 6;
-        else if (m_preferMini)
+        else if (values.Count==2 && m_preferMini)
             (m_model as SELSALIO.Game.Joker.Convention.VELDETOJokerConvention).m_gameType = Mathf.Max(values[0].stringToInt(), values[1].stringToInt());
-        else
+        else if (values.Count==2)
             (m_model as SELSALIO.Game.Joker.Convention.VELDETOJokerConvention).m_gameType = Mathf.Min(values[0].stringToInt(), values[1].stringToInt());     
     }
 }
