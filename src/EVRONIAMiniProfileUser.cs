@@ -774,15 +774,18 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		m_genderId = m_user.m_gender;
 		// A cached avatar image is used directly. Otherwise the image is downloaded, and
 		// onAvatarDownload drops its own subscription on every path it takes.
-		if (m_user.m_avatarImage != null)
+		if (m_avatar != null)
 		{
-			m_avatar.setImage(m_user.m_avatarImage.image());
-		}
-		else
-		{
-			eventSign(m_user.eventAvatarDownloaded, onAvatarDownload);
-			m_avatar.showIndicator();
-			m_user.avatarDownload(true);
+			if (m_user.m_avatarImage != null)
+			{
+				m_avatar.setImage(m_user.m_avatarImage.image());
+			}
+			else
+			{
+				eventSign(m_user.eventAvatarDownloaded, onAvatarDownload);
+				m_avatar.showIndicator();
+				m_user.avatarDownload(true);
+			}
 		}
 		if (m_flag != null)
 		{
