@@ -336,7 +336,9 @@ public class EVRONIAModalBank: EVRONIAModal
         // empty list.
         m_puchaseInProgress = false;
         m_wait.SetActive(false);
-        // DetachChildren only unparents the old cells; it does not destroy them.
+        // Old cells are destroyed, and DetachChildren unparents them at once so new cells index from 0.
+        for (int c = ItemsPlace.childCount - 1; c >= 0; c--)
+            GameObject.Destroy(ItemsPlace.GetChild(c).gameObject);
         ItemsPlace.DetachChildren();
         if(e.m_error != 0)
             return;
@@ -363,9 +365,8 @@ public class EVRONIAModalBank: EVRONIAModal
 
         for (int i=0; i < m_buys.Count; i++)
             createItemCvs(m_buys[i]);
-        // Indexes children by the offer count, but createItemCvs skips some offers, so GetChild
-        // can go past the last child.
-        for (int i=0; i < m_buys.Count; i++)
+        // Indexes children by the child count, since createItemCvs skips some offers.
+        for (int i=0; i < ItemsPlace.childCount; i++)
         {
             EVRONIABankCell bankTime = ItemsPlace.GetChild(i).GetComponent<EVRONIABankCell>();
 
