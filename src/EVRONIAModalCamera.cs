@@ -129,13 +129,14 @@ public class EVRONIAModalCamera: EVRONIAModal
         int rotate = -webcamTexture.videoRotationAngle;
         while (rotate < 0) rotate += 360;
         while (rotate > 360) rotate -= 360;
-        // Rows are copied flipped top to bottom; angles 90 and 270 move each row or column into a
-        // single column or row instead.
+        // For 180 rows are copied flipped top to bottom and reversed; angles 90 and 270 move each
+        // row or column into a single column or row instead.
         if (rotate == 180)
         {
             for (int y = 0; y < size; y++)
             {
                 Color[] content = webcamTexture.GetPixels(dx, dy + y, size, 1);
+                System.Array.Reverse(content);
                 thumb.SetPixels(0, size - 1 - y, size, 1, content);
             }
         }
@@ -187,6 +188,10 @@ public class EVRONIAModalCamera: EVRONIAModal
             while (rotate > 360) rotate -= 360;
             Quaternion rotatioon = Quaternion.Euler(0, 0, rotate);
             cameraImage.rectTransform.rotation = rotatioon;
+            if (webcamTexture.didUpdateThisFrame)
+            {
+                cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+            }
         }
     }
 }

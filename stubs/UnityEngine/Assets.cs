@@ -109,6 +109,7 @@ namespace UnityEngine
         public static WebCamDevice[] devices => new WebCamDevice[0];
         public string deviceName { get; set; }
         public bool isPlaying { get; private set; }
+        public bool didUpdateThisFrame => isPlaying;
         public int videoRotationAngle => 0;
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
