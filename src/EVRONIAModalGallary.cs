@@ -39,12 +39,12 @@ public class EVRONIAModalGallary: EVRONIAModal
         {
             yield break;
         }
-        // Square crop of side equal to the height, centred across the width. Example: 1200x800
+        // Square crop of side equal to the shorter edge, centred along the longer one. Example: 1200x800
         // gives x 200 and side 800.
-        int newSize = thumb.height;
+        int newSize = Mathf.Min(thumb.width, thumb.height);
         capturedSprite = Sprite.Create(
             thumb,
-            new Rect((thumb.width - thumb.height) / 2, 0, newSize, newSize),
+            new Rect((thumb.width - newSize) / 2, (thumb.height - newSize) / 2, newSize, newSize),
             Vector2.zero);
         onAcceptButtonPress();
     }
