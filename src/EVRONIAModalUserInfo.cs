@@ -95,16 +95,25 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 	[SerializeField]
 	protected Text m_title;
 
+	private static void clearChildren(RectTransform place)
+	{
+		foreach (Transform child in place)
+		{
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+		place.DetachChildren();
+	}
+
 	/// <summary>
-	/// Rebuilds every panel for the given user. DetachChildren only unparents earlier content, so
-	/// opening the modal again leaves the old panels alive but outside the tab containers.
+	/// Rebuilds every panel for the given user. Earlier content is destroyed and unparented, so
+	/// opening the modal again leaves no old panels behind.
 	/// </summary>
 	public void startProfile(VELDETOUser context)
 	{
-		infoPlace.DetachChildren();
-		awardPlace.DetachChildren();
-		giftPlace.DetachChildren();
-		photoPlace.DetachChildren();
+		clearChildren(infoPlace);
+		clearChildren(awardPlace);
+		clearChildren(giftPlace);
+		clearChildren(photoPlace);
 		m_context = context;
 		m_content = infoPrefab.instantiate<EVRONIABaseProfile>(infoPlace);
 		m_content.m_user = context;
