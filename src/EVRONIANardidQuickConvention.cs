@@ -79,7 +79,7 @@ public class EVRONIANardidQuickConvention : EVRONIAGameQuickConvention
 		
 		if (m_key == "nomars")
 		{
-			m_preferMars = true;
+			m_preferMars = false;
 			m_preferQuick = true;
 		}
 		
