@@ -450,7 +450,6 @@ public class EVRONIANavBarLobby : EVRONIANavBarBase
             if (contactsButtonSimple)
             {
                 contactsButtonSimple.gameObject.SetActive(true);
-                contactsButtonSimple.interactable = true;
             }
         }
     }
