@@ -69,7 +69,7 @@ public class EVRONIANews : EVRONIAObject {
 				
 				return 0;
 			}
-			catch(UnityException e) 
+			catch(Exception e) 
 			{
 				Debug.Log("!?");
 				if (x.m_id > y.m_id) return -1;
