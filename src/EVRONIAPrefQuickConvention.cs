@@ -132,6 +132,9 @@ public class EVRONIAPrefQuickConvention : EVRONIAGameQuickConvention {
 	protected override void onStart() {
 		base.onStart();
 		VELDETOPrefConvention m = m_model as VELDETOPrefConvention;
+		if (m == null) {
+			return;
+		}
 		if (m_raspasyProgressSelectable != null) {
 			m_raspasyProgressSelectable.setSelected(m.m_filters["progress"]);
 		}
