@@ -45,6 +45,9 @@ public class EVRONIAPresentCell : EVRONIAScrollCell
 	protected override void onRetire()
 	{
 		clear();
+		if (m_gift != null)
+			eventUnsign(m_gift.eventInfoName(), onDataUpdate);
+		m_gift = null;
 		base.onRetire();
 	}
 	
