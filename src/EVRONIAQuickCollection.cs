@@ -100,13 +100,14 @@ public class EVRONIAQuickCollection : EVRONIAObject
     {
         EVRONIAScrollCellHolder     cellHolder = null;
         
-        // Existing holders are cleared and hidden, then removeAllTables empties places. Every
-        // table below is therefore created as a new holder.
+        // Existing holders are cleared, hidden and destroyed, then removeAllTables empties places.
+        // Every table below is therefore created as a new holder.
         for (int i = 0; i < places.Count; i++) 
         {
             cellHolder = places[i].GetComponent<EVRONIAScrollCellHolder>();
             cellHolder.setItem(null);
             cellHolder.gameObject.SetActive(false);
+            Destroy(cellHolder.gameObject);
         }
         removeAllTables();
         
