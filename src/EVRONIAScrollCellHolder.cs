@@ -44,7 +44,7 @@ public class EVRONIAScrollCellHolder : EVRONIAObject {
         m_scroll.GetWorldCorners(scrollRect);
         // The viewport rectangle is taken once here, so later moves or resizes of the scroll view
         // are not tracked.
-        m_scrollRect = new Rect(scrollRect[0], m_scroll.rect.size);
+        m_scrollRect = new Rect(scrollRect[0], scrollRect[2] - scrollRect[0]);
     }
 
     protected virtual void onSetItem(object context)
