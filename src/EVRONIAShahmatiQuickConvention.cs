@@ -144,8 +144,8 @@ public class EVRONIAShahmatiQuickConvention : EVRONIAGameQuickConvention {
 		// values the smaller or larger raw value is kept unflipped.
 		if (colors.Count == 1) {
 			(m_model as VELDETOShahmatiConvention).m_color = 3 - LGCommon.stringToInt(colors[0]);
-		} else {
-			// Entered with an empty selection, colors[0] throws ArgumentOutOfRangeException.
+		} else if (colors.Count >= 2) {
+			// With an empty selection m_color keeps its previous value.
 			if (m_preferColor) (m_model as VELDETOShahmatiConvention).m_color = Mathf.Max(LGCommon.stringToInt(colors[0]), LGCommon.stringToInt(colors[1]));
 			else (m_model as VELDETOShahmatiConvention).m_color = Mathf.Min(LGCommon.stringToInt(colors[0]), LGCommon.stringToInt(colors[1]));
 		}
