@@ -199,8 +199,8 @@ public class EVRONIAShashkiQuickConvention : EVRONIAGameQuickConvention {
         {
             (m_model as VELDETOShashkiConvention).m_color = 3 - LGCommon.stringToInt(colors[0]);
         }
-        else {
-            // Entered with no colour ticked, colors[0] throws ArgumentOutOfRangeException.
+        else if (colors.Count >= 2) {
+            // With no colour ticked, m_color keeps its previous value.
             if (m_preferColor) (m_model as VELDETOShashkiConvention).m_color = Mathf.Max(LGCommon.stringToInt(colors[0]), LGCommon.stringToInt(colors[1]));
             else (m_model as VELDETOShashkiConvention).m_color = Mathf.Min(LGCommon.stringToInt(colors[0]), LGCommon.stringToInt(colors[1]));
         }
