@@ -26,10 +26,11 @@ public class EVRONIASimpleImage : EVRONIAObject {
         setImage(ima.image());
     }
     /// <summary>
-    /// The this!=null check covers a callback arriving after the Unity object was destroyed.
+    /// The this==null check covers a callback arriving after the Unity object was destroyed.
     /// </summary>
     protected void onImageDownload(LGEvent e) {
-        if(this!=null && !e.isError() && e.m_data!=null) {
+        if(this==null) return;
+        if(!e.isError() && e.m_data!=null) {
             LGImage im= e.m_data as LGImage;
             if(im!=null && im.image()!=null) {
                 onImageDownloaded(im);
