@@ -222,6 +222,10 @@ public class EVRONIATableInfo : EVRONIAObject {
 			return;
 		}
 		SELSALIO.Models.VELDETOTable table = e.m_data as SELSALIO.Models.VELDETOTable;
+		if (table.m_id != this.m_table.m_id)
+		{
+			return;
+		}
 		this.m_table.m_status = table.m_status;
 		this.m_convention = this.m_table.m_convention.toDictionary(this.m_table.m_handle);
 		this.m_isInTableInfo = true;
