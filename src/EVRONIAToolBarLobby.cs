@@ -541,6 +541,7 @@ public class EVRONIAToolBarLobby : EVRONIAToolBarBase {
 
     void OnDisable() {
         eventUnsignAll();
+        m_balanceFromGame = false;
     }
 
     /// <summary>
