@@ -237,9 +237,15 @@ public class EVRONIATop : EVRONIAObject {
 	
     public void onTopInfo(LGEvent e) {
         eventUnsign(m_winTop?m_top.eventInfoWinName:m_top.eventInfoName, onTopInfo);
-        // On error the user list stays empty, but m_top is kept so a retry of the same name
-        // returns early.
-        if(e.m_error>0) { return; }
+        // On error the user list stays empty and m_top is dropped, so a retry of the same name
+        // queries again.
+        if(e.m_error>0) {
+            m_top = null;
+            if(m_owner!=null) {
+                m_owner.destroyCompetition();
+            }
+            return;
+        }
         m_top = e.m_data as VELDETOTop;
         addUsers(m_winTop?m_top.usersWinGet():m_top.usersGet());
     }
