@@ -61,7 +61,7 @@ public class EVRONIATopCell : EVRONIAScrollCell {
 	}
 
 	public void download (string img) {
-		string download = Application.absoluteURL.Substring (0, Application.absoluteURL.LastIndexOf ("/"));
+		string download = Application.absoluteURL.Substring (0, Math.Max (0, Application.absoluteURL.LastIndexOf ("/")));
 		if (LGApplication.app ().isWeb ()) {
 			if (LGWebBridge.m_targetPath.Length > 0) {
 				download = LGWebBridge.m_targetPath + "Resources/img/" + img;
