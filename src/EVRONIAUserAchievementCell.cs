@@ -40,7 +40,9 @@ public class EVRONIAUserAchievementCell : EVRONIAScrollCell
         foreach(var i in m_AwardIcon)
         {
             i.setImage(null);
+            Destroy(i.gameObject);
         }
+        m_AwardIcon.Clear();
 
         awardDateLabel.text = "";
         awardDateLabel.transform.parent.gameObject.SetActive(false);
@@ -56,9 +58,8 @@ public class EVRONIAUserAchievementCell : EVRONIAScrollCell
     protected void setUserAward(VELDETOUserAwardStatElement award)
     {
         clear();
-        // This returns only when both are null; a null award with a non-null previous one goes on
-        // and fails reading m_count.
-        if (m_award == null && award == null)
+        // This returns when there is no award to show.
+        if (award == null)
         {
             return;
         }
@@ -76,7 +77,9 @@ public class EVRONIAUserAchievementCell : EVRONIAScrollCell
         {
             var go = AwardIconPrefab.instantiate();
             go.transform.SetParent(AwardIconPlace, false);
-            go.GetComponent<EVRONIAAwardIcon>().awardDownloadfromHttp(m_award.m_award);
+            var icon = go.GetComponent<EVRONIAAwardIcon>();
+            m_AwardIcon.Add(icon);
+            icon.awardDownloadfromHttp(m_award.m_award);
         }
 
     }
