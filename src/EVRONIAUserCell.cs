@@ -14,8 +14,8 @@ public class EVRONIAUserCell : EVRONIAScrollCell
     {
         if (UserView)
         {
-			// Drops the reference on retire so a pooled cell keeps no stale view.
-			UserView = null;
+			// Clears the shown user on retire so a pooled cell keeps no stale data.
+			UserView.setUser(null);
         }
         base.onRetire();
     }
