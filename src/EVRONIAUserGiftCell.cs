@@ -157,7 +157,7 @@ public class EVRONIAUserGiftCell : EVRONIAScrollCell
 		if ((m_gift.m_info != null) && (m_gift.m_info.Length > 0))
 		{
 			// A message from an ignored sender is hidden and shown as empty.
-			textLabel.text = ((m_gift.m_userFrom.m_ignore) ? localizable("gifts.text_empty", "...no message from sender...") : m_gift.m_info);
+			textLabel.text = (((m_gift.m_userFrom != null) && m_gift.m_userFrom.m_ignore) ? localizable("gifts.text_empty", "...no message from sender...") : m_gift.m_info);
 		}
 		else
 		{
