@@ -264,25 +264,25 @@ public class EVRONIAUserGiftPresent : EVRONIAUserPresentList
             NoGifts.text = "";
         }
         
-		// The count is childCount, which includes the retained first child.
+		// The count is the number of gift cells created above.
 		string total_total = localizable("profile.total_total"); 
-        total_total += GiftsPlace.childCount.ToString();
+        total_total += index.ToString();
         // Plural form by number: 11 to 14 take form 3; otherwise a last digit of 1 takes form 1, 2
         // to 4 take form 2, and the rest take form 3. For example 21 takes form 1, 12 takes form 3
         // and 23 takes form 2.
-        if (GiftsPlace.childCount == 11 || GiftsPlace.childCount == 12 || GiftsPlace.childCount == 13 || GiftsPlace.childCount == 14)
+        if (index == 11 || index == 12 || index == 13 || index == 14)
         {
 			total_total += localizable("profile.total_gift3");
         }
         else
         {
-            if (GiftsPlace.childCount % 10 == 1)
+            if (index % 10 == 1)
 			{
 				total_total += localizable("profile.total_gift1"); 
         	}
             else
             {
-                if (GiftsPlace.childCount % 10 == 2 || GiftsPlace.childCount % 10 == 3 || GiftsPlace.childCount % 10 == 4)
+                if (index % 10 == 2 || index % 10 == 3 || index % 10 == 4)
 				{
 					total_total += localizable("profile.total_gift2"); 
 				}
