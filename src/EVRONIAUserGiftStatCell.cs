@@ -45,6 +45,7 @@ public class EVRONIAUserGiftStatCell : EVRONIAScrollCell
 	{
 		foreach(EVRONIAGiftIcon g in m_giftIcon) {
 			g.setImage(null);
+			g.gameObject.SetActive(false);
 		}
 		giftLabel.text = "";
 		giftLabel.transform.parent.gameObject.SetActive(false);
@@ -79,11 +80,21 @@ public class EVRONIAUserGiftStatCell : EVRONIAScrollCell
 			giftLabel.text = m_gift.m_count.ToString();
 			giftLabel.transform.parent.gameObject.SetActive(true);
 		}
-		// Icons are added on every set, and clear only blanks the images of those listed in
-		// m_giftIcon, which are never added here.
+		// Icons listed in m_giftIcon are reused, new ones are created and listed only when more
+		// are needed, and clear blanks and hides those listed.
 		for (int i = 0; i < count; i++)
 		{
-			EVRONIAGiftIcon giftIcon = GiftIconPrefab.instantiate<EVRONIAGiftIcon>(GiftIconPlace);
+			EVRONIAGiftIcon giftIcon;
+			if (i < m_giftIcon.Count)
+			{
+				giftIcon = m_giftIcon[i];
+			}
+			else
+			{
+				giftIcon = GiftIconPrefab.instantiate<EVRONIAGiftIcon>(GiftIconPlace);
+				m_giftIcon.Add(giftIcon);
+			}
+			giftIcon.gameObject.SetActive(true);
 			giftIcon.presentDownloadfromHttp(m_gift.m_gift);
 		}
 	}
