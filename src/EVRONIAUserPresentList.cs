@@ -121,7 +121,7 @@ public class EVRONIAUserPresentList : EVRONIAObject
 		if (m_user != null)
 		{
 			// An empty cached list is treated like a missing one and requested again.
-			if (m_user.m_presentList == null || m_user.m_presentList.Count == 0)
+			if (m_sender.m_presentList == null || m_sender.m_presentList.Count == 0)
 			{
 				m_scene.m_layout.waitShow("wait.Waiting");
 				eventSign(m_sender.eventPresentList, onPresentList);
@@ -169,10 +169,6 @@ public class EVRONIAUserPresentList : EVRONIAObject
 	
 	public void onPresentList(LGEvent e)
 	{
-		// On error the wait indicators stay up.
-		if (e.m_error > 0)
-			return;
-		
 		LGApplication.app().modalmanager().modalWaitHide(false);
 		
 		if (m_scene != null)
@@ -283,9 +279,9 @@ public class EVRONIAUserPresentList : EVRONIAObject
 		days.Add(182);
 		days.Add(365);
 
-		// The days list above is never copied in, so m_presentPeriod stays empty and onPriceChange
-		// returns early.
+		// The days list above becomes the set of selectable periods for onPriceChange.
 		m_presentPeriod.Clear();
+		m_presentPeriod.AddRange(days);
 		
 	    presentPriceLabel.text = (m_selectedGift.m_unitDef * m_selectedGift.m_unitPrice / 100).ToString();
         m_presentPeriodSelected = m_selectedGift.m_unitDef;
