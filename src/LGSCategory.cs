@@ -52,7 +52,7 @@ public class LGSCategory : EVRONIASceneBase
     protected VELDETORoom m_downloadRoom;
     protected string m_externalPath;
     /// <summary>
-    /// Static, so the last category scene created overwrites it for every instance.
+    /// Static, so the last category scene created or opened overwrites it for every instance.
     /// </summary>
     public static VELDETOCategory m_category;
 
@@ -137,6 +137,7 @@ public class LGSCategory : EVRONIASceneBase
     {
         base.OnLGSceneOpen();
 
+        m_category = m_context as VELDETOCategory;
         gameList();
         eventSign("/game/quick/apply_quick_convention", onApplyQuickConvention);
         
@@ -269,13 +270,14 @@ public class LGSCategory : EVRONIASceneBase
     protected virtual void updateInfo( string[] rooms )
     {
         int users = 0;
+        VELDETOCategory category = m_context as VELDETOCategory;
         foreach (string str in rooms)
         {
             if (!str.Contains(":"))
                 continue;
 
             string key = str.Substring(0, str.IndexOf(':'));
-            foreach (VELDETORoom r in m_category.allRooms())
+            foreach (VELDETORoom r in category.allRooms())
             {
                 if (key.Equals("contact") && r.m_handle.Equals("contact"))
                 {
@@ -288,7 +290,7 @@ public class LGSCategory : EVRONIASceneBase
                 r.m_userCount = LGCommon.stringToInt(str.Substring(str.IndexOf(':') + 1).Split(',')[0]);
             }
 
-            foreach (VELDETORoom r in m_category.allQuicks())
+            foreach (VELDETORoom r in category.allQuicks())
             {
                 
                 if (r.path(".") != key)
@@ -344,7 +346,7 @@ public class LGSCategory : EVRONIASceneBase
 
         if(m_playersCount!=null)
         {
-            // m_context equals m_category only in the latest scene, because m_category is static.
+            // m_context equals m_category only in the scene opened last, because m_category is static.
             if (m_context == m_category &&(m_category.m_type == "pointOther" || m_category.m_name == "other"))
                 m_playersCount.text = localizable("lobby.other_games");
             else
