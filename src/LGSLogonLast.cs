@@ -58,7 +58,7 @@ public class LGSLogonLast: EVRONIASceneBase
             }
         }
         // The avatar is created only when a last account exists; otherwise m_avatar stays null and
-        // OnLGSceneOpen and OnLGSceneClose use it unchecked.
+        // OnLGSceneOpen and OnLGSceneClose skip it.
         if (LGApplication.app().isLast())
         {
             logMsg("onLogonLast");
@@ -107,20 +107,20 @@ public class LGSLogonLast: EVRONIASceneBase
         // when an image is cached.
         if (LGApplication.app().lastImage() == null)
         {
-            m_avatar.DownloadImageFromHttp(LGApplication.app().lastAvatar());
+            m_avatar?.DownloadImageFromHttp(LGApplication.app().lastAvatar());
         }
         else
         {
             if (LGApplication.app().isWeb())
             {
-                m_avatar.DownloadImageFromHttp(LGApplication.app().lastAvatar());
+                m_avatar?.DownloadImageFromHttp(LGApplication.app().lastAvatar());
             }
             else
             {
                 // Clearing first makes the avatar drop its previous image before the cached one is
                 // set.
-                m_avatar.setImage(null);
-                m_avatar.setImage(LGApplication.app().lastImage().image());
+                m_avatar?.setImage(null);
+                m_avatar?.setImage(LGApplication.app().lastImage().image());
             }
         }
         enableBackButton();
@@ -129,7 +129,10 @@ public class LGSLogonLast: EVRONIASceneBase
     protected override void OnLGSceneClose()
     {
         // Releases the avatar image while the scene is closed; it is set again on the next open.
-        m_avatar.setImage(null);
+        if (m_avatar != null)
+        {
+            m_avatar.setImage(null);
+        }
 
         base.OnLGSceneClose();
     }
