@@ -1109,7 +1109,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
         VELDETOTable table = m_proom.tableSelect();
         if (table == null)
             return;
-        if (!table.m_observe)
+        if (table.m_placeFree == 0)
             return;
         if (!table.m_private)
             updateLocationPlay();
