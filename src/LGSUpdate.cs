@@ -17,8 +17,8 @@ public class LGSUpdate : EVRONIASceneBase
     
     protected void openUpdateUrl()
     {
-        // Only the call is made here; its returned URL is not used.
-        LGApplication.app().projectUpdateUrl();
+        // Opens the update URL in the platform's default handler.
+        Application.OpenURL(LGApplication.app().projectUpdateUrl());
     }
 
     protected override void OnLGSceneCreate()
