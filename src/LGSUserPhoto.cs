@@ -54,8 +54,12 @@ public class LGSUserPhoto : EVRONIASceneBase
 
 	public void del()
 	{
-		// Uses m_currentSelected without a range check, so it expects a photo to be centred (it
-		// starts at -1). An empty URL sends nothing and leaves the modal open.
+		// Does nothing unless a photo is centred (m_currentSelected starts at -1). An empty URL
+		// sends nothing and leaves the modal open.
+		if (m_currentSelected < 0 || m_currentSelected >= m_user.m_photoList.Count)
+		{
+			return;
+		}
 		string text = LGApplication.app().session().photoUrlDel(m_user.m_photoList[m_currentSelected].m_id + string.Empty);
 		if (text != null && text.Length != 0)
 		{
@@ -224,6 +228,10 @@ public class LGSUserPhoto : EVRONIASceneBase
 			LGApplication.app().storage().userPhotoInfo(photo.m_id);
 		}
 		photocounter = 0;
+		if (m_user.m_photoList.Count == 0)
+		{
+			onReady();
+		}
 	}
 
 	public void onPhotoList(LGEvent e)
