@@ -170,12 +170,14 @@ public class LGSWheel : EVRONIASceneBase {
 
         string resp = (e.m_data as LGHttpString).responseString();
         if (resp.Length < 1) {
+            m_rotate.interactable = true;
             logMsg("Turn Failed");
             return;
         }
 
         Dictionary<string, object> root = MiniJson.JsonDecode(resp) as Dictionary<string, object>;
         if (root == null) {
+            m_rotate.interactable = true;
             logMsg("Turn Failed");
             return;
         }
@@ -189,10 +191,12 @@ public class LGSWheel : EVRONIASceneBase {
             int win = Convert.ToInt32(data["win_position"]);
             m_wheel.m_win = win;
 
-            // The turn response shows no failure branch, so the button stays disabled when the
-            // result is not "ok".
             m_wheel.spin();
 
+        } else {
+            // When the result is not "ok" the button is enabled again so the spin can be retried.
+            m_rotate.interactable = true;
+            logMsg("Turn Failed");
         }
     }
 
