@@ -453,7 +453,7 @@ namespace SELSALIO.Common.Asset
 			}
 			else
 			{
-				url = Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf("/"));
+				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
 			string uri = url + "/win/" + BundleURL + "_" + VERSION;
 			logMsg("DownloadAndCacheAsset path=" + uri + "  version=" + VERSION);
@@ -471,7 +471,7 @@ namespace SELSALIO.Common.Asset
 			foreach (string asset in AssetName)
 			{
 				object ao = bundle.LoadAsset(asset);
-				m_assets.Add(asset, ao);
+				m_assets[asset] = ao;
 			}
 			bundle.Unload(false);
 			eventSend(eventLoad, BundleURL, 0);
@@ -492,7 +492,7 @@ namespace SELSALIO.Common.Asset
 			}
 			else
 			{
-				url = Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf("/"));
+				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
 			string uri = url + "/win/" + BundleURL + "_" + VERSION;
 			logMsg("DownloadAndCacheModule path=" + uri + " version=" + VERSION);
@@ -514,7 +514,7 @@ namespace SELSALIO.Common.Asset
 				LGAssetPack pack = moduleObj.GetComponent<LGAssetPack>();
 				// first activate pack config there
 				pack.load();
-				m_assets.Add(moduleObj.name, pack);
+				m_assets[moduleObj.name] = pack;
 				for (int i = 0; i < AssetName.Count; i++)
 				{
 					string name = AssetName[i];
@@ -551,7 +551,7 @@ namespace SELSALIO.Common.Asset
 			}
 			else
 			{
-				url = Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf("/"));
+				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
 			string uri = url + "/win/" + BundleURL + "_" + VERSION;
 			UnityWebRequest www = UnityWebRequest.Head(uri);
@@ -579,7 +579,7 @@ namespace SELSALIO.Common.Asset
 			}
 			else
 			{
-				url = Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf("/"));
+				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
 			string uri = url + "/win/" + BundleURL + "_" + VERSION;
 
