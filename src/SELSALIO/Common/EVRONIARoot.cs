@@ -347,7 +347,7 @@ namespace SELSALIO.Common {
 
     private IEnumerator rotate() {
       LGCommon.log("EVRONIARoot", "rotate...");
-      startPixelDragThreshold = UnityEngine.EventSystems.EventSystem.current.pixelDragThreshold;
+      startPixelDragThreshold = Mathf.FloorToInt(UnityEngine.EventSystems.EventSystem.current.pixelDragThreshold / m_scale);
 
       // Layout 0 toggles. Portrait becomes landscape, a landscape pad becomes a portrait phone,
       // and otherwise the device is detected again. Layouts 1 to 3 force a fixed type and
@@ -800,11 +800,15 @@ namespace SELSALIO.Common {
           gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, 0);
           
           RenderTexture tempRT = new RenderTexture(sizeX, sizeY, 24, RenderTextureFormat.ARGB32, RenderTextureReadWrite.sRGB);
+          RenderTexture previousTarget = CameraRenderer.worldCamera.targetTexture;
           CameraRenderer.worldCamera.targetTexture = tempRT; RenderTexture.active = tempRT;
           CameraRenderer.worldCamera.Render();
           // The pixels are read while the new texture is still the active target, before the
           // yield.
           Texture2D virtualPhoto = new Texture2D(sizeX, sizeY, TextureFormat.ARGB32, false); virtualPhoto.ReadPixels(new Rect(0, 0, sizeX, sizeY), 0, 0);
+          virtualPhoto.Apply();
+          CameraRenderer.worldCamera.targetTexture = previousTarget;
+          UnityEngine.Object.Destroy(gameObject);
           yield return new WaitForEndOfFrame();
           
           destination.sprite = Sprite.Create(virtualPhoto, new Rect(0, 0, sizeX, sizeY), new Vector2(0, 0));
