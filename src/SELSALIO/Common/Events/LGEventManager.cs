@@ -241,6 +241,7 @@ namespace SELSALIO.Common.Events
 					// Reinicia a execução do evento
 					schedule.m_countAll = count;
 					schedule.m_count = 0;
+					schedule.m_last = 0;
 					schedule.m_period = period;
 					schedule.m_build = LGCommon.now();
 					schedule.m_delay = delay;
