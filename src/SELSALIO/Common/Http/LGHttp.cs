@@ -376,7 +376,12 @@ namespace SELSALIO.Common.Http
 		void receive(HTTPRequest request, HTTPResponse response)
 		{
 			// This runs on the library's callback, so the handling is moved to onReceive through
-			// callbackDelay.
+			// callbackDelay. Answers for a request that a newer query replaced are ignored.
+			if (request != m_httpRequest)
+			{
+				return;
+			}
+
 			m_httpResponse = response;
 
 			callbackDelay(onReceive, LGEvent.lgEvent(eventCallback, 0, this, this));
