@@ -47,7 +47,7 @@ namespace SELSALIO.Common
 				return false;
 			}
 			// Fires every step counts from left, e.g. left 2, step 3 fires at counts 2, 5, 8.
-			if (m_step > 0 && (m_count - m_left) % m_step != 0)
+			if (m_step > 0 && (m_count - (m_left < 0 ? 0 : m_left)) % m_step != 0)
 			{
 				return false;
 			}
