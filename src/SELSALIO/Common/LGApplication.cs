@@ -1687,10 +1687,7 @@ namespace SELSALIO.Common
             if (machine.pathIsRun(m_ptClose))
                 return;
 
-            if (e.isError())
-            {
-                eventSend(eventClose, null, e.m_error);
-            }
+            eventSend(eventClose, null, e.m_error);
         }
 
         protected void onEventAssetStorage(LGEvent e)
