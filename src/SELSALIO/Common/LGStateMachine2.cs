@@ -8,6 +8,7 @@ public class LGStateMachine2 : LGObject
     private String m_name;
 
     private static int g_stateMachineId = 0;
+    private int     m_stateMachineId;
     private long    m_timeOut;
 
     private LGState               m_stateDefault;
@@ -35,8 +36,10 @@ public class LGStateMachine2 : LGObject
         m_name = name;
 
         // The counter is shared by all instances and is read later when event names are built, so
-        // names made after another machine is created use the new value.
+        // names made after another machine is created use the new value. Condition timer names use
+        // the value kept by this machine.
         g_stateMachineId++;
+        m_stateMachineId = g_stateMachineId;
 
         m_statesLibrary = new List<LGState>();
         m_conditionsLibrary = new List<LGCondition>();
@@ -295,6 +298,9 @@ public class LGStateMachine2 : LGObject
 
         m_stateCurrent = iState;
 
+        eventUnsignAll();
+        eventUnscheduleAll();
+
         clear();
 
         return true;
@@ -529,7 +535,7 @@ public class LGStateMachine2 : LGObject
 
             if (condition.m_timeOut >= 0)
             {
-                String conditionTimeoutEvent = string.Format("{0}_{1}_{2}_condition_timeout", m_name, g_stateMachineId, condition.m_name);
+                String conditionTimeoutEvent = string.Format("{0}_{1}_{2}_condition_timeout", m_name, m_stateMachineId, condition.m_name);
                 eventSign(conditionTimeoutEvent, conditionTimeout);
                 eventSchedule(conditionTimeoutEvent, 1, condition.m_timeOut, condition.m_timeOut, condition);
             }
@@ -545,7 +551,7 @@ public class LGStateMachine2 : LGObject
             {
                 if (condition.m_delay1 > 0)
                 {
-                    String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay1", m_name, g_stateMachineId, condition.m_name);
+                    String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay1", m_name, m_stateMachineId, condition.m_name);
                     eventSign(conditionDelayEvent, conditionRun);
                     eventSchedule(conditionDelayEvent, 1, condition.m_delay1, condition.m_delay1, condition);
                 }
@@ -558,7 +564,7 @@ public class LGStateMachine2 : LGObject
             {
                 if (condition.m_delay2 > 0)
                 {
-                    String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay2", m_name, g_stateMachineId, condition.m_name);
+                    String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay2", m_name, m_stateMachineId, condition.m_name);
                     eventSign(conditionDelayEvent, conditionRun);
                     eventSchedule(conditionDelayEvent, 1, condition.m_delay1, condition.m_delay2, condition);
                 }
@@ -815,15 +821,15 @@ public class LGStateMachine2 : LGObject
 
     private void conditionUnsign(LGCondition condition)
     {
-        String conditionTimeoutEvent = string.Format("{0}_{1}_{2}_condition_timeout", m_name, g_stateMachineId, condition.m_name);
+        String conditionTimeoutEvent = string.Format("{0}_{1}_{2}_condition_timeout", m_name, m_stateMachineId, condition.m_name);
         eventUnsign(conditionTimeoutEvent, conditionTimeout);
         eventUnschedule(conditionTimeoutEvent);
 
-        String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay1", m_name, g_stateMachineId, condition.m_name);
+        String conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay1", m_name, m_stateMachineId, condition.m_name);
         eventUnsign(conditionDelayEvent, conditionRun);
         eventUnschedule(conditionDelayEvent);
 
-        conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay2", m_name, g_stateMachineId, condition.m_name);
+        conditionDelayEvent = string.Format("{0}_{1}_{2}_condition_delay2", m_name, m_stateMachineId, condition.m_name);
         eventUnsign(conditionDelayEvent, conditionRun);
         eventUnschedule(conditionDelayEvent);
     }
