@@ -918,14 +918,14 @@ namespace SELSALIO.Common
                     "USER DETAILS:\n" + "\n" +
                     "[userID=" + uid + "]\n" +
                     LGApplication.app().local() + "\n\n" +
-                    "LOG:\n" + "\n" + info;
+                    "LOG:\n" + "\n" + log;
 
                 // The string replacements expect toString to produce exactly "<data>" and
                 // "<log/>". If the format differs, the log attribute and content are silently left
                 // out.
                 var contentLog = "<log><![CDATA[" + LGCommon.urlEncodeStd(hardwareDesc) + "]]></log>";
-                // The log text is put into an XML attribute without escaping.
-                var headerLog = "<data log=\"" + log + "\">";
+                // The log text is put into an XML attribute with XML escaping.
+                var headerLog = "<data log=\"" + System.Security.SecurityElement.Escape(log) + "\">";
 
                 data = data.Replace("<data>", headerLog);
                 data = data.Replace("<log/>", contentLog);
