@@ -86,7 +86,11 @@ namespace SELSALIO.Common {
 
             UnityWebRequest www = UnityWebRequestTexture.GetTexture(url);
             yield return www.SendWebRequest();
-            // The texture is read without checking the request result.
+            // The texture is read only after the request has finished without an error.
+            if (!string.IsNullOrEmpty(www.error)) {
+                logWrn("Load image failed: " + www.error);
+                yield break;
+            }
             Texture2D 	tx = ((DownloadHandlerTexture)www.downloadHandler).texture;
 
             logMsg("Loaded  image  size: " + tx.width + "x" + tx.height);
