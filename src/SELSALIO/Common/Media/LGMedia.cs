@@ -244,6 +244,7 @@ namespace SELSALIO.Common.Media
                 for (int i = 0; i < cropSize; i++)
                 {
                     var tmpArr = texture.GetPixels(cropX, cropY + i, cropSize, 1);
+                    System.Array.Reverse(tmpArr);
                     tmp.SetPixels(0, cropSize - 1 - i, cropSize, 1, tmpArr);
                 }
 
