@@ -300,7 +300,10 @@ namespace SELSALIO.Common.Photo
                 return;
             }
             updatePhotos(true);
-            
+            if (m_user.m_photoList.Count == 0)
+            {
+                onReady();
+            }
             
         }
         /// <summary>
