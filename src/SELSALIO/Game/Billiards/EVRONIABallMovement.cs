@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Random = UnityEngine.Random;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
@@ -1017,7 +1018,7 @@ namespace SELSALIO.Game.Billiards
                     string s = ss[j];
                     string[] sss = s.Split('=');
                     float t = toFloat(sss[0]);
-                    string s2 = sss[1];
+                    string s2 = sss.Length > 1 ? sss[1] : "";
                     // Prefixing "=," and searching for ",id," with LastIndexOf keeps id 1 from
                     // matching inside 11 or 21 and ensures a match is never at position 0, so
                     // index > 0 means the ball is in this step.
@@ -1310,9 +1311,9 @@ namespace SELSALIO.Game.Billiards
             try
             {
                 double d;
-                // Tries the current culture first, then with '.' replaced by ',' for cultures
-                // using a comma decimal mark. Empty or unreadable text gives 0.
-                if (Double.TryParse(str, out d) ||
+                // Tries the invariant culture first, then the current culture with '.' replaced
+                // by ','. Empty or unreadable text gives 0.
+                if (Double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ||
                      Double.TryParse(str.Replace(".", ","), out d))
                 {
                     return (float)d;
