@@ -85,7 +85,9 @@ namespace SELSALIO.Game.Billiards {
             // This is a one-shot subscription. It is removed first so a later edge change cannot
             // reopen placement.
             eventUnsign("/event/billiards/change/table/edge/kiy", onChangeTableEdgeAndKiy);
-            checkCueBallInHand();
+            if (m_isTurn == true && m_turn != null) {
+                checkCueBallInHand();
+            }
         }
 
 
