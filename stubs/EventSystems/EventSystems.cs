@@ -34,6 +34,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
+        public bool dragging { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public Camera pressEventCamera { get; set; }
     }

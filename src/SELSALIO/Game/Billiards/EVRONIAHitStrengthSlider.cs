@@ -37,9 +37,9 @@ namespace SELSALIO.Game.Billiards
             base.OnPointerUp(eventData);
             m_timeUp = Time.time;
 
-            // A press shorter than 0.35 seconds counts as a tap, so a quick press can fire
-            // alongside a drag release.
-            if (m_timeUp - m_timeDown < 0.35f)
+            // A press shorter than 0.35 seconds counts as a tap, unless it was a drag, which
+            // reports through its own release instead.
+            if (!eventData.dragging && m_timeUp - m_timeDown < 0.35f)
             {
                 onClick.Invoke();
             }
