@@ -366,12 +366,12 @@ namespace SELSALIO.Game.Billiards {
 			// Ids are 1-based into m_balls; an id of 0 or past the end throws before the null
 			// check.
 			EVRONIABall ball = m_ballMovement.m_balls[id-1];
-			logMsg("placeKiyNearBall ball x:y=" + ball.x + " :: " + ball.y);
 			
 			if(ball == null) 
 			{
 				return;
 			}
+			logMsg("placeKiyNearBall ball x:y=" + ball.x + " :: " + ball.y);
 			transform.position = m_ballMovement.serverToScreenPoint(ball.x, ball.y);
 			
 			float r = m_ballMovement.radiusInScreenPoint();
@@ -843,7 +843,7 @@ namespace SELSALIO.Game.Billiards {
 			
 			try {
 				double d = 0;
-				if (!double.TryParse(str, out d))
+				if (!double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
 					if (!double.TryParse(str.Replace(".", ","), out d)) {
 						return 0;
 					}
