@@ -49,13 +49,13 @@ namespace SELSALIO.Game.Billiards
         }
 
         /// <summary>
-        /// The ball-move subscription is not removed here, so onBallMoveStart can still be called
-        /// after retire.
+        /// Removes the event subscriptions made in onCreate.
         /// </summary>
         protected override void onRetire()
         {
             eventUnsign("/event/billiards/strength/set", onStrengthSet);
             eventUnsign("/event/billiards/strength/set/other", onStrengthSetOther);
+            eventUnsign("/event/billiards/draw/ball/move", onBallMoveStart);
         }
 
         /// <summary>
