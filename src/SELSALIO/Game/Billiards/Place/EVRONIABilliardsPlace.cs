@@ -26,6 +26,7 @@ namespace SELSALIO.Game.Billiards.Place {
         public Text m_message;
 
         // Derivations
+        private LGData m_freeBallOffer;
         protected LGData m_userTurnOffer;  
         /// <summary>
         /// Set between the draw/hit start and end events. While it is set, score and ball refreshes
@@ -154,7 +155,10 @@ namespace SELSALIO.Game.Billiards.Place {
                     // After a snooker following a foul, a turn with free_ball=0 is sent
                     // automatically after 3s.
                     if (turn.isAttr("snooker_after_foul")) {  
-                        Invoke("turnSendFreeBall", 3f);
+                        if (m_freeBallOffer != m_userTurnOffer) {
+                            m_freeBallOffer = m_userTurnOffer;
+                            Invoke("turnSendFreeBall", 3f);
+                        }
                     }
                 } else {
                     m_ball.sprite = m_sprites[0];
