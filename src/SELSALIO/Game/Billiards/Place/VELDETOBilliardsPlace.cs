@@ -88,7 +88,7 @@ namespace SELSALIO.Game.Billiards.Place
                 string[] ss = data.attrStr("info.stripes").Split(",");
                 // When a player is newly given stripes after holding solids, the solids move to
                 // the other seat. The last seat with a different user wins, and if there is none
-                // pl is null and this throws.
+                // the solids are not moved.
                 if (m_solids.Count > 0)
                 {
                     VELDETOBilliardsPlace pl = null;
@@ -100,8 +100,11 @@ namespace SELSALIO.Game.Billiards.Place
                         }
                     }
 
-                    pl.m_solids.Clear();
-                    pl.m_solids.AddRange(m_solids);
+                    if (pl != null)
+                    {
+                        pl.m_solids.Clear();
+                        pl.m_solids.AddRange(m_solids);
+                    }
                 }
                 // Both lists are cleared, so a seat holds only one group at a time.
                 m_stripes.Clear();
@@ -128,8 +131,11 @@ namespace SELSALIO.Game.Billiards.Place
                         }
                     }
 
-                    pl.m_stripes.Clear();
-                    pl.m_stripes.AddRange(m_stripes);
+                    if (pl != null)
+                    {
+                        pl.m_stripes.Clear();
+                        pl.m_stripes.AddRange(m_stripes);
+                    }
                 }
                 m_stripes.Clear();
                 m_solids.Clear();
