@@ -169,10 +169,12 @@ namespace SELSALIO.Game.Blackjack.Common
         //----------------------------------------------------------------------------
         public void clear()
         {
-            // clear does not empty m_listAnimEnd, and it does not unsubscribe a step that is still
-            // waiting, so that step's event can still call next() later.
+            // clear does not empty m_listAnimEnd. It unsubscribes a step that is still waiting, so
+            // that step's event cannot call next() later.
             if (m_listAnim != null)
                 m_listAnim.Clear();
+            if (m_isWaitEvent == true && m_current != null)
+                m_current.eventUnsign(onEventNext);
             m_isWaitEvent = false;
             m_current = null;
             m_pauseId = 0;
