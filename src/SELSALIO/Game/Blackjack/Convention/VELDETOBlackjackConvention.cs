@@ -118,7 +118,7 @@ namespace SELSALIO.Game.Blackjack.Convention
             m_chipPrice = 1000;
             m_bet = m_chipPrice*m_chipCount;
             m_timeTurn = 0;
-            m_timeGame = 3;
+            m_timeGame = 30;
             m_onePlay = 0;
             m_hideBet=0;
             m_timeBet=30;
