@@ -408,8 +408,8 @@ namespace SELSALIO.Game.Blackjack
         }
 
         /// <summary>
-        /// Unlike stand, double, insurance and split, there is no break here, so every seat that
-        /// can hit sends a hit; the check also skips the isMyPlace test.
+        /// Like stand, double, insurance and split, only the first seat, in id order, that can hit
+        /// sends a hit; the check also skips the isMyPlace test.
         /// </summary>
         public void hit()
         {
@@ -424,6 +424,7 @@ namespace SELSALIO.Game.Blackjack
                     data.attrAdd("action", "hit");
                     data.attrAddInt("place", placeId);
                     eventSend("/event/Blackjack/turn/send", data);
+                    break;
                 }
             }
         }
