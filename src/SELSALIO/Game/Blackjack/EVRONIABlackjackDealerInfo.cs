@@ -23,6 +23,7 @@ namespace SELSALIO.Game.Blackjack {
 		protected override void onRetire() {
 			CancelInvoke();
 			eventUnsign("/event/Blackjack/change/state", new System.Action<LGEvent>(onChangeState));
+			eventUnsign("/event/Blackjack/Finish/show/dealer/end", new System.Action<LGEvent>(onFinishShowDealerEnd));
 			base.onRetire();
 		}
 		protected void onChangeState(LGEvent e) {
