@@ -758,6 +758,10 @@ namespace SELSALIO.Game.Bura
                         {
                             if (m_deck.cardCount() == 0)
                             {
+                                if (m_empty)
+                                {
+                                    break;
+                                }
                                 m_empty = true;
                                 m_trumpPiece.move(m_deck);
                             }
@@ -1005,7 +1009,7 @@ namespace SELSALIO.Game.Bura
 
             cardset.cardDel(cardset.cardFind(LGCommon.stringToInt(s[0])));
             cardset.cardDel(cardset.cardFind(LGCommon.stringToInt(s[1])));
-            for (i = 0; i < cards.Split().Length; i++)
+            for (i = 2; i < s.Length; i++)
             {
                 m_field.cardAdd(VELDETOCard.gap());
             }
