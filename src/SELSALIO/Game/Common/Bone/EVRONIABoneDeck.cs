@@ -169,7 +169,7 @@ namespace SELSALIO.Game.Common.Bone {
         boneView.highlightedRed   = false;
         boneView.onAlphaEnd = onDestroyBone;
         boneView.transform.SetParent(transform);
-        boneView.moveTo(m_boneTemplate.transform.position.x, m_boneTemplate.transform.position.y, boneView.m_animationDuration, 0.0f, EVRONIATweenBase.Method.EaseInOut);
+        boneView.moveTo(m_boneTemplate.transform.localPosition.x, m_boneTemplate.transform.localPosition.y, boneView.m_animationDuration, 0.0f, EVRONIATweenBase.Method.EaseInOut);
         boneView.scaleTo(m_boneTemplate.rect.width / boneView.GetComponent<RectTransform>().rect.width, m_boneTemplate.rect.height / boneView.GetComponent<RectTransform>().rect.height, boneView.m_animationDuration, 0.0f, EVRONIATweenBase.Method.EaseInOut);
         boneView.alphaTo(0.0f, boneView.m_animationDuration, 0.0f);
         return;
