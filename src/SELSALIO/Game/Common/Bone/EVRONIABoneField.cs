@@ -264,7 +264,7 @@ namespace SELSALIO.Game.Common.Bone
             for (var i = 1; i < pieceArray.Count; i++)
             {
                 // A null still uses up its arm's turn, which keeps the i-to-arm mapping fixed.
-                if (pieceArray[i] == null)
+                if (pieceArray[i] == null || pieceArray[i].m_model == null)
                 {
                     num++;
                     if (num == 4)
@@ -298,7 +298,7 @@ namespace SELSALIO.Game.Common.Bone
                 if (i > 8)
                 {
                     var pieceO = pieceArray[i - 4];
-                    if (pieceO.m_model.m_value1 == pieceO.m_model.m_value2)
+                    if (pieceO != null && pieceO.m_model != null && pieceO.m_model.m_value1 == pieceO.m_model.m_value2)
                         isDualLast = true;
                 }
 
@@ -866,7 +866,8 @@ namespace SELSALIO.Game.Common.Bone
                     if (bone != null)
                     {
                         bone.destroy();
-                        bone.m_model.m_id = 1;
+                        if (bone.m_model != null)
+                            bone.m_model.m_id = 1;
                     }
                 }
                 m_availBones.Clear();
