@@ -344,6 +344,9 @@ namespace SELSALIO.Game.Common.Bone
 
 			m_owner.onSwipe( m_currentBone, 3 );
 
+			if ( m_currentBone == null || m_currentBone.m_model == null )
+				return;
+
 			if ( m_currentBone.m_model.location( ) != location ) {
 				m_currentBone = null;
 				return;
@@ -358,6 +361,9 @@ namespace SELSALIO.Game.Common.Bone
 			VELDETOBoneCollection location = m_currentBone.m_model.location(  );
 
 			m_owner.onSwipe( m_currentBone, 4 );
+
+			if ( m_currentBone == null || m_currentBone.m_model == null )
+				return;
 
 			if ( m_currentBone.m_model.location( ) != location ) {
 				m_currentBone = null;
