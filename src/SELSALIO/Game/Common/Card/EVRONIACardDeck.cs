@@ -145,8 +145,8 @@ public class EVRONIACardDeck : EVRONIACardCollection, ILGVCardDeck
 			// model's link to it.
 			c.onAlphaEnd = onDestroyCard;
 			c.transform.SetParent(this.transform);
-			c.moveTo(m_cardTemplate.transform.position.x,
-					 m_cardTemplate.transform.position.y,
+			c.moveTo(m_cardTemplate.transform.localPosition.x,
+					 m_cardTemplate.transform.localPosition.y,
 					 c.m_animationDuration,
 					 0.0f,
 					 EVRONIATweenBase.Method.EaseInOut);
