@@ -93,7 +93,7 @@ namespace SELSALIO.Game.Common.Card {
 			// a card that left this collection is forgotten, and one that stayed is put back.
 			VELDETOCardCollection c = m_currentCard.m_model.location();
 			m_owner.onSwipe(m_currentCard, 2);
-			// Unlike the other swipe handlers this one checks again, because onSwipe can clear
+			// Each swipe handler checks again, because onSwipe can clear
 			// m_currentCard by re-laying out this field.
 			if (m_currentCard == null) {
 				return;
@@ -110,6 +110,9 @@ namespace SELSALIO.Game.Common.Card {
 			}
 			VELDETOCardCollection c = m_currentCard.m_model.location();
 			m_owner.onSwipe(m_currentCard, 1);
+			if (m_currentCard == null) {
+				return;
+			}
 			if (m_currentCard.m_model.location() != c) {
 				m_currentCard = null;
 				return;
@@ -122,6 +125,9 @@ namespace SELSALIO.Game.Common.Card {
 			}
 			VELDETOCardCollection c = m_currentCard.m_model.location();
 			m_owner.onSwipe(m_currentCard, 3);
+			if (m_currentCard == null) {
+				return;
+			}
 			if (m_currentCard.m_model.location() != c) {
 				m_currentCard = null;
 				return;
@@ -134,6 +140,9 @@ namespace SELSALIO.Game.Common.Card {
 			}
 			VELDETOCardCollection c = m_currentCard.m_model.location();
 			m_owner.onSwipe(m_currentCard, 4);
+			if (m_currentCard == null) {
+				return;
+			}
 			if (m_currentCard.m_model.location() != c) {
 				m_currentCard = null;
 				return;
