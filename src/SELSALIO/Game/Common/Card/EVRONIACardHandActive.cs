@@ -216,7 +216,12 @@ namespace SELSALIO.Game.Common.Card
 			
 			m_owner.onSwipe ( m_currentCard, 3 );
 			
-			// Unlike up/down, the model is not null-checked after onSwipe here.
+			// As with up/down, the model is null-checked after onSwipe here.
+			if ( m_currentCard == null || m_currentCard.m_model == null )
+			{
+				return;
+			}
+			
 			if( m_currentCard.m_model.location() != location )
 			{
 				m_currentIsSelected = false;
@@ -239,6 +244,11 @@ namespace SELSALIO.Game.Common.Card
 			VELDETOCardCollection location = m_currentCard.m_model.location ();   
 			
 			m_owner.onSwipe ( m_currentCard, 4 );
+			
+			if ( m_currentCard == null || m_currentCard.m_model == null )
+			{
+				return;
+			}
 			
 			if( m_currentCard.m_model.location() != location )
 			{
