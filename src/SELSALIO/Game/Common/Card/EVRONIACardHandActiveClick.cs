@@ -244,6 +244,8 @@ namespace SELSALIO.Game.Common.Card
 					deselectCard ( m_selectedCard );
 				}
 			}
+			
+			m_currentCard = null;
 		}
 		
 		public override void touchesCancelled( Vector2 touch ) // was: CGPoint
@@ -261,6 +263,8 @@ namespace SELSALIO.Game.Common.Card
 					deselectCard ( m_selectedCard );
 				}
 			}
+			
+			m_currentCard = null;
 		}
 	}
 }
