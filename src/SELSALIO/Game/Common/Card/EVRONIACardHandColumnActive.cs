@@ -226,8 +226,11 @@ namespace SELSALIO.Game.Common.Card
             }
             VELDETOCardCollection prev = m_currentCard.m_model.location();
             m_owner.onSwipe(m_currentCard, (int)LGViewCardSwipeDirection.LGViewCardSwipeGestureTypeLeft);
-            // Unlike up and down, the left and right swipes do not check for a null current card
-            // or model after the callback.
+            // The callback may clear the current card or its model, so both are checked again.
+            if (m_currentCard == null || m_currentCard.m_model == null)
+            {
+                return;
+            }
             if (m_currentCard.m_model.location() != prev)
             {
                 m_currentIsSelected = false;
@@ -246,6 +249,10 @@ namespace SELSALIO.Game.Common.Card
             }
             VELDETOCardCollection prev = m_currentCard.m_model.location();
             m_owner.onSwipe(m_currentCard, (int)LGViewCardSwipeDirection.LGViewCardSwipeGestureTypeRight);
+            if (m_currentCard == null || m_currentCard.m_model == null)
+            {
+                return;
+            }
             if (m_currentCard.m_model.location() != prev)
             {
                 m_currentIsSelected = false;
@@ -390,14 +397,14 @@ namespace SELSALIO.Game.Common.Card
                     if ((m_row1.IndexOf(m_currentCard) == m_row1.Count - 1 && m_row1.Count>0) ||
                         (m_row2.IndexOf(m_currentCard) == m_row2.Count - 1 && m_row2.Count>0))
                     {
-                        if (m_currentCard.y() + m_currentCard.GetComponent<RectTransform>().rect.height/2 < coords.y)
+                        if (m_currentCard.y() + m_currentCard.GetComponent<RectTransform>().rect.height/2 < t.y)
                         {
                             return;
                         }
                     }
                     if ((m_row1.IndexOf(m_currentCard) == 0 || m_row2.IndexOf(m_currentCard) == 0))
                     {
-                        if (m_currentCard.y() + m_currentCard.GetComponent<RectTransform>().rect.height/2 > coords.y)
+                        if (m_currentCard.y() + m_currentCard.GetComponent<RectTransform>().rect.height/2 > t.y)
                         {
                             return;
                         }
