@@ -54,7 +54,7 @@ namespace SELSALIO.Game.Common.Card {
           v.highlighted = false;
           v.onAlphaEnd = onDestroyCard;
           v.moveTo(m_cardTemplate.transform.localPosition.x + transform.localPosition.x,
-            m_cardTemplate.transform.position.y + transform.position.y
+            m_cardTemplate.transform.localPosition.y + transform.localPosition.y
             , v.m_animationDuration
             , 0
             , EVRONIATweenBase.Method.EaseInOut
