@@ -575,14 +575,13 @@ namespace SELSALIO.Game.Common
 
         /// <summary>
         /// For "pokers_texas", the join grid is hidden as soon as a second player sits down,
-        /// because a hand can then start. m_grid must not be null here, since it is dereferenced
-        /// without a check.
+        /// because a hand can then start.
         /// </summary>
         public void playerEnter(VELDETOGameUser user, VELDETOGamePlace place)
         {
             onPlayerEnter(user, place);
 
-            if (m_grid.gameObject.transform.parent.gameObject.activeSelf
+            if (m_grid != null && m_grid.gameObject.transform.parent.gameObject.activeSelf
                 && m_adapterHelper.gameHandle() == "pokers_texas"
                 && m_model.playerCount() > 1)
             {
@@ -604,7 +603,7 @@ namespace SELSALIO.Game.Common
         {
             onPlayerLeave(user, place);
 
-            if (! m_grid.gameObject.transform.parent.gameObject.activeSelf)
+            if (m_grid != null && ! m_grid.gameObject.transform.parent.gameObject.activeSelf)
             {
                 if ( ! m_model.isGameRun()
                     || (m_adapterHelper.gameHandle() == "pokers_texas"
@@ -769,7 +768,7 @@ namespace SELSALIO.Game.Common
             }
 
             // If a seat is free after the game, the join grid comes back so someone can sit down.
-            if ( ! m_grid.gameObject.transform.parent.gameObject.activeSelf
+            if (m_grid != null && ! m_grid.gameObject.transform.parent.gameObject.activeSelf
                 && m_players.Count < m_places.Count)
             {
                 m_grid.gameObject.transform.parent.gameObject.SetActive(true);
