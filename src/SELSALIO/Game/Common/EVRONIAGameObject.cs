@@ -236,12 +236,12 @@ public void skinAdd (string name, string state)
 	}
 	UnityEngine.UI.Graphic s = (m_skins[name] as UnityEngine.UI.Graphic);
 	(m_states[state] as IDictionary).Add (name, s);
-	// Binding to the current state hides the skin and binding to any other state shows it; binding
+	// Binding to the current state shows the skin and binding to any other state hides it; binding
 	// the same skin twice to one state throws on the duplicate key.
 	if (m_state == state) {
-	 s.setAlpha (0.0f);
-	} else {
 	 s.setAlpha (1.0f);
+	} else {
+	 s.setAlpha (0.0f);
 	}
 }
 // <summary>
@@ -275,8 +275,8 @@ public void skinDel (string name, string state)
 // <param name="name">Name</param>
 public bool isSkin (string name)
 {
-	// Throws if no skin was ever added, since m_skins is still null then.
-	return m_skins.ContainsKey (name);
+	// Returns false if no skin was ever added, since m_skins is still null then.
+	return m_skins != null && m_skins.ContainsKey (name);
 }
 // <summary>
 // Determines whether the skin  [is skin show] the specified name.
@@ -287,7 +287,7 @@ public bool isSkinShow (string name)
 {
 	// Checks the GameObject's active flag, not the alpha that the state logic sets, so a hidden
 	// skin still counts as shown.
-	return m_skins.ContainsKey (name) && (m_skins[name] as UnityEngine.UI.Graphic).gameObject.activeSelf;
+	return m_skins != null && m_skins.ContainsKey (name) && (m_skins[name] as UnityEngine.UI.Graphic).gameObject.activeSelf;
 }
 // <summary>
 // Adjust the position of the skin
