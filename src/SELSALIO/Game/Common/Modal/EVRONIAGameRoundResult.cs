@@ -64,15 +64,17 @@ namespace SELSALIO.Game.Common.Modal {
 		    int p = 0;
             int[] won = new int[6];
             int[] temporders = {0, 1, 2, 3, 4, 5};
-            // Empty slots get a value one below the lowest final score, so they sort last. In an
-            // intermediate result the floor stays at -1, and negative scores can then sort below
-            // empty slots. Example: scores {3, -4} with the rest empty give -5 for each empty
+            // Empty slots get a value one below the lowest score, intermediate or final, so they
+            // sort last. Example: scores {3, -4} with the rest empty give -5 for each empty
             // slot.
             int minusval = 0;
 
 		    for (; p < m_results.count(); p++) {
                 if (m_results.m_isIntermediate) {
                     won[p] = m_results.roundScore(p);
+                    if (won[p] < minusval) {
+                        minusval = won[p];
+                    }
                 } else {
                     won[p] = m_results.roundScore(p);
                     if (won[p] < minusval) {
