@@ -127,6 +127,8 @@ namespace SELSALIO.Game.Debertz {
         }
 
         protected override void onEnterAsPlayer() {
+            // Views built while waiting are destroyed before they are built again.
+            onDestroy();
             if (LGApplication.app().isPortrait()) {
                 m_field = EVRONIACardFieldRound.field(m_debertz.m_field, this, "Field", 1);    
             } else {
