@@ -161,7 +161,7 @@ namespace SELSALIO.Game.Debertz {
                         // Table cards are laid out relative to the turn seat. Example with 3
                         // seats, co = 0 and 2 cards on the table: offset (0+3-2)%3 = 1, so the
                         // cards get positions 1 and 2.
-                        card.move(null, m_field, cards.IndexOf(card) + (co + placeCount() - cards.Count) % placeCount());
+                        card.move(null, m_field, (cards.IndexOf(card) + co + placeCount() - cards.Count) % placeCount());
                     }
 
                     (placeById(cp) as ILGMDebertzPlace).trump().m_suit = m_trumpSuit.m_suit;
