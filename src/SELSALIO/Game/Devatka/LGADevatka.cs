@@ -208,6 +208,11 @@ namespace SELSALIO.Game.Devatka
                 return;
             }
 
+            if (placeMy == null)
+            {
+                return;
+            }
+
             // When the hand has no view yet, the playable set is saved in m_tmpset so it can be
             // applied once the view exists.
             if (placeMy.m_hand.m_view != null)
