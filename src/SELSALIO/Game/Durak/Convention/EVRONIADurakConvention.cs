@@ -67,6 +67,7 @@ public class EVRONIADurakConvention : SELSALIO.Game.Common.Convention.EVRONIAGam
 		base.onStart();
 
 		VELDETODurakConvention	c = m_model as VELDETODurakConvention;
+		if(c == null) return;
 		if(c.m_teamplay)
 		{
 			m_model.m_placeCount = 4;
