@@ -396,7 +396,7 @@ namespace SELSALIO.Game
 						{
 							// With priority passing, a holder of priority who has no legal card
 							// moves the game on to the next phase automatically.
-							if ((m_priorityPass) && (0 == m_avail.Count) && (m_priority == (m_adapterHelper.m_myPlace - 1)))
+							if ((m_priorityPass) && (m_gameInfo) && (0 == m_avail.Count) && (m_priority == (m_adapterHelper.m_myPlace - 1)))
 							{
 								phase();
 								return;
@@ -2655,6 +2655,13 @@ namespace SELSALIO.Game
 			public override void onSendSurrenderAfter(VELDETOGamePlace place)
 			{
 				m_winners = new List<int> ();
+				for (int i = 0; i < 6; ++i)
+				{
+					if (placeAt(i) != null)
+					{
+						placeAt(i).m_scoreGame = 0;
+					}
+				}
 				for (int i = 0; i < m_backup.Count; i += 2)
 				{
 					m_winners.Add (m_backup [i]);
