@@ -50,7 +50,8 @@ namespace SELSALIO.Game.Joker.Convention
             VELDETOJokerConvention lm = m_model as VELDETOJokerConvention;
             // The selectable is keyed by the game type written as a string, so the stored integer
             // is turned into text here.
-            m_gameTypeSelectable.setSelected("" + lm.m_gameType);
+            if (lm != null)
+                m_gameTypeSelectable.setSelected("" + lm.m_gameType);
         }
 
         /// <summary>
