@@ -271,7 +271,10 @@ namespace SELSALIO.Game.Joker.Place
         public void getCards(float delay, VELDETOCardSet cards)
         {
             cards.move(m_gameJoker.m_deck, m_hand, delay);
-            m_hand.m_view.cardsPropertyActive(null, false, false);
+            if (m_hand.m_view != null) 
+            {
+                m_hand.m_view.cardsPropertyActive(null, false, false);
+            }
         }
 
         public void turnCard(float delay, VELDETOCard card)
