@@ -277,7 +277,7 @@ namespace SELSALIO.Game
     
         public bool isDestroyed()
         {
-            return m_adapterMachine.checkState(state_adapter_game_drop);
+            return (m_adapterMachine == null) || m_adapterMachine.checkState(state_adapter_game_drop);
         }
     
         /// <summary>
@@ -1122,8 +1122,8 @@ namespace SELSALIO.Game
             LGSessionRequest r = e.m_data as LGSessionRequest;
             logMsg("<color=green><b>receiveMsgWaiterToPlayer</b></color> " + r.msg().toPrettyString());
     
-            // The place is looked up before the reply is parsed, so it reflects the table model as
-            // it was before this seat was granted.
+            // This lookup serves the error path, before the reply is parsed. On success the place
+            // is looked up again after the reply updates the table model.
             VELDETOPlace p = m_table.lastPlaceForPlayerWithId(m_selfId);
             if (r.isError())
             {
@@ -1147,6 +1147,7 @@ namespace SELSALIO.Game
             m_connectionMachine.goToState(state_user_player_enter);
             m_intention = 0;
             parseTableData(r.msg());
+            p = m_table.lastPlaceForPlayerWithId(m_selfId);
             m_game.rootPlayerEnter(null, m_table, p, tableData());
             // Entering game_ready sends game_ready, telling the server this player's game is
             // prepared.
@@ -1571,6 +1572,7 @@ namespace SELSALIO.Game
             int pid = cmd.attrInt("user.place.id");
             VELDETOPlace p = m_table.placeById(pid);
             m_game.rootPlayerDelFromPlace(p, null);
+            m_table.playerDelFromPlace(userId, p);
         }
 
         private void sendPlaceJoin(LGData place)
