@@ -1348,7 +1348,7 @@ namespace SELSALIO.Game
             this.logMsg("<color=green><b>receiveMsgWaiterToPlayer</b></color> " + request.msg().toPrettyString());
 
             // The place is looked up before the reply is parsed, so it reflects the seat held
-            // before this request.
+            // before this request. On success it is looked up again after parsing.
             VELDETOPlace place = m_table.lastPlaceForPlayerWithId(m_selfId);
 
 			if (request.isError())
@@ -1377,6 +1377,7 @@ namespace SELSALIO.Game
 			// The return value is ignored here, because the seat change has already been applied
 			// above.
 			this.parseTableData(request.msg());
+			place = m_table.lastPlaceForPlayerWithId(m_selfId);
             m_game.rootPlayerEnter(null, m_table, place, tableData());
 
 			// Adding game ready sends game_ready to the server once the seat is taken.
