@@ -85,6 +85,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
     private static int watcherIntention           = 2;
     
     public static long g_time;
+    private long m_time;
        
     public LGAdapterStandard()
     {
@@ -154,9 +155,9 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         // elapsed time, so a late tick still reduces the timers by the right amount.
         eventSchedule("adapter_game_timer", 0, 250, 250, this);
         
-        // g_time is static and shared by every adapter instance. It is reset here so the first
-        // tick does not count time from before this game was created.
-        g_time = LGCommon.now();
+        // The reference time is reset here so the first tick does not count time from before this
+        // game was created.
+        m_time = g_time = LGCommon.now();
         
         m_game.rootCreate(this);
         // Adding client_ready runs sendClientReady through the state callback. This is the first
@@ -217,7 +218,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         // The reference time is reset after sleeping, so the time spent asleep is not subtracted
         // from the place timers on the first tick.
-        g_time = LGCommon.now();
+        m_time = g_time = LGCommon.now();
         
         m_game.rootCreate(this);
         m_adapterMachine.addState(state_adapter_client_ready);
@@ -351,8 +352,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_table     = null;
         m_view      = null;
         
-        // The machines are released last. isDestroyed and the other guards must not be called
-        // after this point.
+        // The machines are released last. The other guards must not be called after this point.
         m_adapterMachine    = null;
         m_connectionMachine = null;
          
@@ -364,7 +364,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
     
     public bool isDestroyed() 
     {
-        return m_adapterMachine.checkState(state_adapter_game_drop);
+        return (m_adapterMachine == null) || m_adapterMachine.checkState(state_adapter_game_drop);
     }
     
     private void clearAllTimers()
@@ -1361,12 +1361,12 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
     private void onTimer(LGEvent data)
     {
         // Elapsed milliseconds since the previous tick are taken before any early return, so
-        // g_time always advances. If it did not, the first tick after a pause would subtract the
+        // m_time always advances. If it did not, the first tick after a pause would subtract the
         // whole pause from the running timers. With a 250 ms schedule, now is normally about 250.
-        int now = (int)(LGCommon.now() - g_time);
+        int now = (int)(LGCommon.now() - m_time);
         // Resetting the reference point on every tick keeps each reduction to one tick's worth of
         // time, never the total since the game started.
-        g_time = LGCommon.now();
+        m_time = g_time = LGCommon.now();
         
         if (m_adapterMachine.checkState(state_adapter_game_drop))
             return;
