@@ -365,6 +365,7 @@ namespace SELSALIO.Game
         onServerCmd(r);
       } else if (r.isMsg()) {
         LGExternalRequest q = (LGExternalRequest)m_srvRequest[r.m_index]; // NB find by index
+        if (q == null) { onServerMsg(null); return; }
         q.msgSet(r.msg()); // NB set msg to request
 
         q.m_timeMsg = LGCommon.now();
