@@ -286,7 +286,7 @@ namespace SELSALIO.Game
     public bool cmdSet(LGData cmd)
     {
       m_id = cmd.attrInt("id");
-      m_name = cmd.attrStr("name");
+      m_name = cmd.name();
       m_path = cmd.attrStr("path");
       m_cmd = cmd;
       return true;
