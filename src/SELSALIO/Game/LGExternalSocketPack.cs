@@ -385,8 +385,9 @@ namespace SELSALIO.Game
 
         // NB save content
 
-        str = LGCommon.bytesToString(m_response);
-        m_response = new byte[0];
+        byte[] packData = new byte[packLength];
+        System.Array.Copy(m_response, packData, packLength);
+        str = LGCommon.bytesToString(packData);
 
         // import data
 
@@ -414,13 +415,15 @@ namespace SELSALIO.Game
 
         if (m_response.Length - 1 > packLength)
         {
-          System.Array.Copy(m_response, packLength + 1, m_response, 0, m_response.Length - packLength); // NB shif on one character
-          System.Array.Resize(ref m_response, m_response.Length - packLength);
+          int restLength = m_response.Length - packLength - 1;
+          System.Array.Copy(m_response, packLength + 1, m_response, 0, restLength); // NB shif on one character
+          System.Array.Resize(ref m_response, restLength);
         }
         else 
         {
           m_response = new byte[0];
         }
+        str = LGCommon.bytesToString(m_response);
       }
     }
   }
