@@ -152,9 +152,14 @@ namespace SELSALIO.Game
       onTurnMake(error, data, place);
 
       // commit turn in model
+      // A turn response without a place commits the turn without a place, as rootTurnMake(data)
+      // does.
+      if (place == null)
+      {
+        m_model.turnMake(error == null);
+        return;
+      }
       VELDETOGamePlace mx = m_model.placeById(place.m_id);
-      // Unlike the casino and slot versions, place is not null-checked here, so a turn response
-      // without a place fails on place.m_id.
       m_model.turnMake(error == null, mx);
     }
 
