@@ -73,8 +73,8 @@ namespace SELSALIO.Game
           LGData pd = user.node("place");
           if (pd != null)
           {
-            // Assumes the n-th child of users matches places[n]; a non-user child or a shorter
-            // places list shifts this pairing or overflows the index.
+            // The n-th child of users matches places[n]: the adapter builds places from every
+            // child of users, in order.
             VELDETOPlace place = places[n];
             VELDETOGamePlace mx = m_model.placeById(place.m_id);
             if (mx != null)
@@ -145,7 +145,7 @@ namespace SELSALIO.Game
               VELDETOGamePlace mx = m_model.placeAt(id-1); // server counts places from 1
               // Only the entry for the responding place is forwarded; other users' turn nodes are
               // ignored.
-              if (mx != null && mx.m_id == place.m_id)
+              if (mx != null && place != null && mx.m_id == place.m_id)
               {
                 if (mx.isMyPlace())
                 {
