@@ -153,7 +153,7 @@ namespace SELSALIO.Game.Match3
 
 
         /// <summary>
-        /// The deferred list is left as is, and a step already waiting stays subscribed to its
+        /// The deferred list is left as is, and a step already waiting is unsubscribed from its
         /// event.
         /// </summary>
         public void clear()
@@ -161,6 +161,10 @@ namespace SELSALIO.Game.Match3
             if(m_listAnim != null)
             {
                 m_listAnim.Clear();
+            }
+            if(m_isWaitEvent && m_current != null)
+            {
+                m_current.eventUnsign(onEventNext);
             }
             m_isWaitEvent = false;
             m_current = null;
