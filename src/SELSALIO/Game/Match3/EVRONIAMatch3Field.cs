@@ -143,6 +143,7 @@ namespace SELSALIO.Game.Match3
 
         override protected void onRetire ()
         {
+            eventUnsign ("/event/m3/eModelSwap", onModelSwap);
             eventUnsign ("/event/m3/eModelCascadeResultFirst", onModelCascadeResultFirst);
             eventUnsign ("/event/m3/eModelCascadeResult", onModelCascadeResult);
             eventUnsign ("/event/m3/eModelTurnEnd", onModelTurnEnd);
