@@ -225,6 +225,7 @@ namespace SELSALIO.Game.Match3
 
 			m_points = 0;
 
+			eventUnsign("/event/m3/model/fill/board", onModelFillBoard);
 			eventUnsign("/event/m3/eModelSwap", onModelSwap);
 			eventUnsign("/event/m3/eModelCascadeResultFirst", onModelCascadeResultFirst);
 			eventUnsign("/event/m3/eModelCascadeResult", onModelCascadeResult);
@@ -245,6 +246,7 @@ namespace SELSALIO.Game.Match3
 
 		protected override void onRetire()
 		{
+			eventUnsign("/event/m3/model/fill/board", onModelFillBoard);
 			eventUnsign("/event/m3/eModelSwap", onModelSwap);
 			eventUnsign("/event/m3/eModelCascadeResultFirst", onModelCascadeResultFirst);
 			eventUnsign("/event/m3/eModelCascadeResult", onModelCascadeResult);
@@ -1426,6 +1428,7 @@ namespace SELSALIO.Game.Match3
 			while (m_cellsNearLightning.Count > m_cellsFarLightning.Count)
 			{
 				cell = m_cellsNearLightning[m_cellsNearLightning.Count - 1];
+				oCell = cell.GetComponent<EVRONIAObject>();
 
 				dist = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(cellToDisappear.posX(), cellToDisappear.posY()));
 
