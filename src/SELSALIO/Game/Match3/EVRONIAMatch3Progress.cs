@@ -147,8 +147,8 @@ namespace SELSALIO.Game.Match3
                 // The scaler stretches by multi - 1, and the marker moves one bar width per step
                 // above 2. For example, multi 3 gives scale 2 and the marker at m_upPosX +
                 // m_width.
-                m_scaler.GetComponent<EVRONIAObject>().scaleTo(multi-1, 1);
-                m_up.rectTransform.anchoredPosition = new Vector2(m_upPosX + m_width * (multi - 2), 0);
+                m_scaler.GetComponent<EVRONIAObject>().scaleTo(m_multi-1, 1);
+                m_up.rectTransform.anchoredPosition = new Vector2(m_upPosX + m_width * (m_multi - 2), 0);
             }
             
             int multor = (int)m_multi;
