@@ -233,8 +233,9 @@ namespace SELSALIO.Game.Match3
         protected void onScriptInit(LGEvent e)
         {
             LGData data = (e.m_data as LGHttpData).responseData();
-            logMsg("onScriptInit=" + data.toString());
+            logMsg("onScriptInit=" + (data != null ? data.toString() : "null"));
 
+            if (data != null)
             {
                 LGData info = data.node("rating");
                 if (info != null)
@@ -244,7 +245,7 @@ namespace SELSALIO.Game.Match3
             }
             m_steps = "";
 
-            m_initInfo = data.node("info");
+            m_initInfo = data != null ? data.node("info") : null;
             VELDETOCachedColors.m_userId = LGApplication.app().session().id();
 
             VELDETOCalcIndex.userIdSet(LGApplication.app().session().id());
