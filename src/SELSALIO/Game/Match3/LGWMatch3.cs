@@ -162,6 +162,7 @@ namespace SELSALIO.Game.Match3
             
             eventUnsign("/event/m3/script/round/end", onScriptRoundEnd);
             eventUnsign("/event/m3/server/finish/end", onServerFinishEnd);
+            eventUnsign("/event/m3/server/turn/offer", onServerTurnOfferOnce);
 			
             CancelInvoke("ping");
             
@@ -751,7 +752,8 @@ namespace SELSALIO.Game.Match3
 			if(m_checkAuto != null)
 				m_checkAuto.enable(true);
 
-            m_progressWin.pointsSet();
+            if(m_progressWin != null)
+                m_progressWin.pointsSet();
             
             // A restored game with no steps left goes straight to the pre-start flow instead of
             // waiting for a move.
@@ -793,7 +795,8 @@ namespace SELSALIO.Game.Match3
             CancelInvoke("animButtonStart");
             CancelInvoke("animButtonStartStep");
             
-            m_progressWin.reset();
+            if(m_progressWin != null)
+                m_progressWin.reset();
 			
             // With too little money, auto-play is switched off so it cannot loop, and the start
             // button is turned back on only when no game is running.
@@ -1110,7 +1113,8 @@ namespace SELSALIO.Game.Match3
 			
 			m_tfRating.text = ratingString();
 				
-            m_progressWin.reset();
+            if(m_progressWin != null)
+                m_progressWin.reset();
 
 			m_scores = 0;
 			
