@@ -224,8 +224,8 @@ namespace SELSALIO.Game.Nardi.Convention
                 m_filters["mars"] = filter;
             }
 
-            // This group runs after the mars group and always resets colour and side swap, so a
-            // "mars" key ends with swap off.
+            // This group runs after the mars group and resets colour; its default branch keeps
+            // the side swap chosen by the mars group.
             if (key == "dave" || key == "qdave")
             {
                 m_color = 1;
@@ -251,7 +251,7 @@ namespace SELSALIO.Game.Nardi.Convention
             else
             {
                 m_color = 1;
-                m_colorChange = false;
+                m_colorChange = m_mars;
                 m_winsNumber = 1;
                 m_dave = false;
                 filter = new List<string>(); filter.Add("0");
