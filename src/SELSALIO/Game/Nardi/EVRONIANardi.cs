@@ -124,7 +124,6 @@ namespace SELSALIO.Game.Nardi
 				if (l > 0 && r > 0)
 				{
 					// Ничего не делать, а ждать от сервера сообщения первым
-					return;
 				}
 				else if (l > 0)
 				{
