@@ -66,7 +66,9 @@ namespace SELSALIO.Game.Nardi
                     equals = equalsTwoShashkasArray();
                 if(!equals)
                 {
-                    // Clear drops the old references without destroying the old views.
+                    // The old views are destroyed before their references are dropped.
+                    foreach(EVRONIANardiShashka item in m_shashkas)
+                        item.destroy();
                     m_shashkas.Clear();
                     for(int i = 0; i < m_model.m_shashkas.Count; i++)
                     {
@@ -192,6 +194,8 @@ namespace SELSALIO.Game.Nardi
             if(m_shashkas == null)
                 m_shashkas = new ArrayList();
             
+            foreach(EVRONIANardiShashka item in m_shashkas)
+                item.destroy();
             m_shashkas.Clear();
             for(int i = 0; i < m_model.m_shashkas.Count; i++)
             {
@@ -235,23 +239,19 @@ namespace SELSALIO.Game.Nardi
         }
 
         /// <summary>
-        /// This is true only when every view id equals every model id, so it holds just when all
-        /// ids in both lists are the same. Two or more distinct ids always give false and force a
-        /// rebuild.
+        /// This is true only when each view id equals the model id at the same index. Any
+        /// difference gives false and forces a rebuild.
         /// </summary>
         private bool equalsTwoShashkasArray()
         {
             for(int i = 0; i < m_shashkas.Count; i++)
             {
                 EVRONIAShashka view = m_shashkas[i] as EVRONIAShashka;
-                for(int j = 0; j < m_model.m_shashkas.Count; j++)
-                {
-                    VELDETOShashka model = m_model.m_shashkas[j] as VELDETOShashka;
-                    if(view.m_model == null || model == null)
-                        return false;
-                    if(view.m_model.m_id != model.m_id)
-                        return false;
-                }
+                VELDETOShashka model = m_model.m_shashkas[i] as VELDETOShashka;
+                if(view.m_model == null || model == null)
+                    return false;
+                if(view.m_model.m_id != model.m_id)
+                    return false;
             }
 
             return true;
