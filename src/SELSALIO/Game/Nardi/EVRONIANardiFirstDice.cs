@@ -90,6 +90,7 @@ namespace SELSALIO.Game.Nardi
 
             eventUnsign("LG_EVENT_ROLL_DICE_START", startRollingDice);
             eventUnsign("LG_EVENT_ROLL_DICE_STOP", stopRollingDice);
+            eventUnsign("EVRONIANardiFirstDice"+gameObject.name, onTimer2);
             
             m_states.Clear();
             m_dice1.destroy();
@@ -281,9 +282,9 @@ namespace SELSALIO.Game.Nardi
         public void setLowPriorityDiceWithValue(int value, VELDETOGamePlace place)
         {
             
-            // This shows the low-priority player as due to roll. Since it replaces the last entry,
-            // calling it after setHighPriorityDiceWithValue drops the Dice1Stopped flag.
-            setLastState(LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
+            // This shows the low-priority player as due to roll. It adds to the last entry, so
+            // calling it after setHighPriorityDiceWithValue keeps the Dice1Stopped flag.
+            addToLastState(LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
             m_place2 = place;
             m_dice2Values.Add(value);
 
