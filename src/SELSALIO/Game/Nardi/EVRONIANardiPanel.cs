@@ -20,7 +20,7 @@ public class EVRONIANardiPanel : EVRONIAGameObject, ILGVNardiPanel
     [NonSerialized]
     private VELDETONardiPanel      _m_model;
     /// <summary>
-    /// Setting a new model tears down the previous binding first, then links the new model back to
+    /// Setting a new model links the new model back to
     /// this view and builds it. Assigning the same model again does nothing, and assigning null
     /// only destroys.
     /// </summary>
@@ -30,7 +30,7 @@ public class EVRONIANardiPanel : EVRONIAGameObject, ILGVNardiPanel
     		if (_m_model == value) return;
     		VELDETONardiPanel old = _m_model;
     		_m_model = value;
-    		if (old != null) {
+    		if (old != null && _m_model == null) {
              	destroy();
             }
     		if (_m_model != null) {
