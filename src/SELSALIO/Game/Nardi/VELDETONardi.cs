@@ -169,7 +169,7 @@ namespace SELSALIO.Game.Nardi
 						{
 								VELDETONardiPlaceMy nardiPlaceMy = gp as VELDETONardiPlaceMy;
 
-								if (davenPlace != 0)
+								if (davenPlace == 0)
 								{
 									nardiPlaceMy.m_doublingCube = true;
 								}
@@ -182,7 +182,7 @@ namespace SELSALIO.Game.Nardi
 						{
 								VELDETONardiPlace nardiPlace = gp as VELDETONardiPlace;
 
-								if (davenPlace != 0)
+								if (davenPlace == 0)
 								{
 									nardiPlace.m_doublingCube = true;
 								}
@@ -277,8 +277,8 @@ namespace SELSALIO.Game.Nardi
 				m_board.m_color = 1;
 			}
 
-			// The colour setter ignores 0, so this leaves the panel colours as they are.
-			m_panel.m_colorLeft = 0;
+			// The panel takes the board colour on the left; the setter fills in the right.
+			m_panel.m_colorLeft = m_board.m_color;
 
 			LGData boardData = nardiContext.m_dataGame.node("board");
 			if (boardData != null)
@@ -613,7 +613,7 @@ namespace SELSALIO.Game.Nardi
 					else
 						cTo = m_board.blackBarCell() as VELDETONardiCell;
 
-					move = new VELDETOBoardMove(shashka);
+					move = new VELDETOBoardMove(cTo.shashka() as VELDETONardiShashka);
 					move.m_cellFrom = cTo;
 					move.m_cellTo = cFrom;
 					m_board.m_steps.Add(move);
@@ -710,7 +710,7 @@ namespace SELSALIO.Game.Nardi
 					{
 						VELDETONardiCell cFrom = m_board.cell(from) as VELDETONardiCell;
 						VELDETONardiCell cTo = null;
-						if (shashka.isBlack())
+						if (placeMy.m_color == 2)
 							cTo = m_board.whiteBarCell() as VELDETONardiCell;
 						else
 							cTo = m_board.blackBarCell() as VELDETONardiCell;
