@@ -75,7 +75,15 @@ namespace SELSALIO.Game.Nardi
 		protected sealed override void onShashkaDel(string path) 
 		{
 			// The long variant has no hitting, so nothing is removed.
-			if ((m_model as VELDETONardi).isLong()) return;
+			if ((m_model as VELDETONardi).isLong())
+			{
+				// Still takes one animation hold for the queued steps.
+				if (m_steps.Count > 0)
+				{
+					(m_model as VELDETONardi).m_animate ++;
+				}
+				return;
+			}
 
 			List<int> p = m_path;
 
