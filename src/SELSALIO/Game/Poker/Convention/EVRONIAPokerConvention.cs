@@ -15,7 +15,7 @@ namespace SELSALIO.Game.Poker.Convention {
             base.onCreate();
 
             VELDETOPokerConvention model = new VELDETOPokerConvention(m_adapter.gameHandle());
-            // If defaults fail to load, m_model stays unset and onStart will use it as it is.
+            // If defaults fail to load, m_model stays unset and onStart leaves the screen unfilled.
             if(!model.loadDefault()) {
                 return;
             }
@@ -25,6 +25,9 @@ namespace SELSALIO.Game.Poker.Convention {
         protected override void onStart() {
             base.onStart();
             VELDETOPokerConvention model = m_model as VELDETOPokerConvention;
+            if(model == null) {
+                return;
+            }
 
             m_typeBetTitle.text = localizable("poker.poker_type");
             m_betTitle.text = localizable("poker.poker_blind");
