@@ -164,7 +164,7 @@ namespace SELSALIO.Game.Poker
         }
 
         /// <summary>
-        /// m_listAnimEnd is kept. The current step's event subscription is not removed here.
+        /// m_listAnimEnd is kept. The current step's event subscription is removed here.
         /// </summary>
         public void
             clear()
@@ -172,6 +172,11 @@ namespace SELSALIO.Game.Poker
             if (m_listAnim != null)
             {
                 m_listAnim.Clear();
+            }
+
+            if (m_isWaitEvent && m_current != null)
+            {
+                m_current.eventUnsign(onEventNext);
             }
             
             m_animPause = null;
