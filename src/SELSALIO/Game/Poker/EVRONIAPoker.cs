@@ -392,7 +392,7 @@ namespace SELSALIO.Game.Poker
 			else
 			{
 				
-				m_stackBank.chipSum(m_poker.m_bank);
+				m_stackBank.chipSum(m_poker.m_bank/100);
 				m_pot.text="";
 			}
 
@@ -570,7 +570,7 @@ namespace SELSALIO.Game.Poker
 			}
 			else
 			{
-				m_stackBank.chipSum(m_poker.m_bank);
+				m_stackBank.chipSum(m_poker.m_bank/100);
 				m_pot.text="";
 			}
 
