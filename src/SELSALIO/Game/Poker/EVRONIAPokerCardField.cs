@@ -164,9 +164,9 @@ namespace SELSALIO.Game.Poker
                 // Sets how many columns fit in the width. With full_x 300, size_x 80 and delta_y
                 // 80, (300-80)/80 = 2, plus 1 gives 3 columns. Integer division has already
                 // floored the value before Mathf.Floor is called.
-                x_visible = (int)Mathf.Floor(
+                x_visible = Mathf.Max((int)Mathf.Floor(
                     (full_x - size_x) / delta_y
-                ) + 1;
+                ) + 1, 1);
             }
             else
             {
