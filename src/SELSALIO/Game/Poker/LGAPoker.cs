@@ -273,7 +273,7 @@ public class LGAPoker : LGGameCentralizedCasino {
             }
             VELDETOPlace mplace = places[i];
             VELDETOGamePlace _place = m_model.placeById(mplace.m_id) as VELDETOGamePlace;
-            if(_place is ILGMPokerPlace place) {
+            if(_place is ILGMPokerPlace place && nuser.node("turn") != null) {
 
                 // offers
                 if(place.isMy()) {
