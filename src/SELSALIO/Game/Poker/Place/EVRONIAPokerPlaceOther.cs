@@ -161,10 +161,12 @@ public class EVRONIAPokerPlaceOther : EVRONIAGamePlace, ILGVPokerPlace {
 
         EVRONIAGame      aGame = m_game as EVRONIAGame;
         
-        // A new tip clone is instantiated on every init call, not only the first.
-        var tipPref = m_tip.instantiate();
-        m_tipClone = tipPref.GetComponent<EVRONIAPokerTip>();
-        m_tipClone.create();
+        // A tip clone is instantiated only on the first init call.
+        if (m_tipClone == null) {
+            var tipPref = m_tip.instantiate();
+            m_tipClone = tipPref.GetComponent<EVRONIAPokerTip>();
+            m_tipClone.create();
+        }
 
         Transform tipCloneParent = aGame.transform.Find("Tips");
         if (tipCloneParent)
@@ -563,14 +565,14 @@ public class EVRONIAPokerPlaceOther : EVRONIAGamePlace, ILGVPokerPlace {
         m_combination.text = "";
         m_timerWait.gameObject.SetActive(true);
         m_break.gameObject.SetActive(true);
-        // The model's remaining time is reset only if it has run out. The view timer below is
-        // always restarted with the full initial time.
+        // The model's remaining time is reset only if it has run out. The view timer below
+        // continues from the model's remaining time.
         if (m_pokerPlace.m_currentWaitTime <= 0)
         {
             m_pokerPlace.m_currentWaitTime = m_initialWaitTime;
         }
         m_timerWait.setTime(m_initialWaitTime);
-        m_timerWait.setCurrentTime(m_initialWaitTime);
+        m_timerWait.setCurrentTime(m_pokerPlace.m_currentWaitTime);
         m_timerWait.start();
     }
 
