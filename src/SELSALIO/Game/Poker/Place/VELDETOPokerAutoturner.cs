@@ -70,7 +70,7 @@ namespace SELSALIO.Game.Poker.Place
 			m_autoTurn = LGPokerAutoTurn.AUTO_CALL_FOLD;
 			m_autoTurnSelected = true;
 			// Captured when chosen: with betMax 200 and own bet 50 the limit is 150, and a later
-			// bet level above it folds instead of calling.
+			// amount to call above it folds instead of calling.
 			m_callLimit = m_model.m_poker.betMax() - m_model.bet();
 		}
 
@@ -158,7 +158,7 @@ namespace SELSALIO.Game.Poker.Place
 
 		public void autoCallFold()
 		{
-			if (m_lastBet > m_callLimit)
+			if (m_lastBet - m_model.bet() > m_callLimit)
 			{
 				m_model.turnFold();
 				return;
@@ -180,7 +180,7 @@ namespace SELSALIO.Game.Poker.Place
 
 		public void autoCheckFold()
 		{
-			if (m_lastBet > 0)
+			if (m_lastBet > 0 && m_lastBet > m_model.m_bet)
 			{
 				m_model.turnFold();
 				return;
