@@ -355,6 +355,9 @@ namespace SELSALIO.Game.Pref {
             EVRONIACard card = obj as EVRONIACard;
 
             logMsg ("<color=red><b>EVRONIAPref::onClick</b></color> " + card.m_model.m_id);
+            if (placeMy == null) {
+                return base.onClick(obj);
+            }
             logMsg ("card.m_model.location ().m_id == placeMy.hand ().m_id " + (card.m_model.location ().m_id == placeMy.hand ().m_id));
             logMsg ("placeMy.hand ().cardFind (card.m_model.location ().m_id) != null " + (placeMy.hand ().cardFind (card.m_model.location ().m_id) != null));
             // Line-field cards are checked before hand cards, so a tap on a discarded card returns
