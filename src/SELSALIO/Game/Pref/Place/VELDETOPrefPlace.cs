@@ -241,7 +241,7 @@ namespace SELSALIO.Game.Pref.Place
     {
       if (begin)
       {
-        m_placePref.updateHandView();
+        if (m_placePref != null) m_placePref.updateHandView();
       }
 
     }
