@@ -186,6 +186,10 @@ namespace SELSALIO.Game.Roulette.Common
             {
                 m_listAnim.Clear();
             }
+            if (m_isWaitEvent && m_current != null)
+            {
+                m_current.eventUnsign(onEventNext);
+            }
             m_isWaitEvent = false;
             m_current = null;
             m_pauseId = 0;
