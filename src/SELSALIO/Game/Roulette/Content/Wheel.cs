@@ -330,7 +330,7 @@ namespace SELSALIO.Game.Roulette.Content
                         
                         // Every fourth stored frame is printed, in the same x:y:z; and angle;
                         // layout as the recordings.
-                        for(int i=0; i<m_ballPositionForSave.Length; i+=4)
+                        for(int i=0; i<m_countSpinning; i+=4)
                         {
                             ballStr += m_ballPositionForSave[i].x.ToString("F2")+":"+m_ballPositionForSave[i].y.ToString("F3")+":"+m_ballPositionForSave[i].z.ToString("F3")+";"; 
                             wheelStr += m_wheelAngleForSave[i].ToString("F2")+";";
