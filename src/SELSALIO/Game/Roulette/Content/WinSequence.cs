@@ -59,7 +59,7 @@ namespace SELSALIO.Game.Roulette.Content
             
             // Up to 8 history entries plus index 0; the loop reads from count down to start, so
             // m_history needs count + 1 entries.
-            int count = Mathf.Min(m_model.m_history.Count + 1, 8);
+            int count = Mathf.Min(m_model.m_history.Count - 1, 8);
             int start = 0;
             
             // During bet stop index 0 is skipped, so the upcoming result is not shown yet.
