@@ -92,10 +92,15 @@ namespace SELSALIO.Game.Roulette
 
 
         /// <summary>
-        /// There is no null check on m_model here, unlike onChangeCoin.
+        /// Like onChangeCoin, callbacks are ignored until onCreate has set the model.
         /// </summary>
         public void onSelectClear()
         {
+            if (m_model == null)
+            {
+                return;
+            }
+
             if (m_selfToggle.isOn)
             {
                 Debug.LogWarning($"onSelectClear  id={m_id.ToString()}");
