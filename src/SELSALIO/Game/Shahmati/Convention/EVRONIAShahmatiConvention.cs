@@ -85,8 +85,10 @@ namespace SELSALIO.Game.Shahmati.Convention
 			// which tests for 1.
 			m_changeColorSelectable.setSelected(m.m_colorChange ? "1" : "2");
 
-			m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
-			m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+			if (m_timeTurnDropdownShahmati != null && m_timeGameDropdownShahmati != null) {
+				m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+				m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+			}
 		}
 
 		public void onTimeChangeShahmati(int num)
