@@ -77,7 +77,10 @@ namespace SELSALIO.Game.Shahmati
             // Piece views are rebuilt only when the count or ids differ from the model.
             if (!(m_model.m_shashkas.Count == m_shashkas.Count && equalsTwoShashkasArray()))
             {
-                // The list is cleared without destroying the old views.
+                // The old views are destroyed before the list is cleared.
+                foreach (var item in m_shashkas)
+                    (item as EVRONIAShahmatiShahmata).destroy();
+
                 m_shashkas.Clear();
 
                 for (int i = 0; i < m_model.m_shashkas.Count; i++)
@@ -112,6 +115,9 @@ namespace SELSALIO.Game.Shahmati
 
             if (m_shashkas == null)
                 m_shashkas = new System.Collections.ArrayList();
+
+            foreach (var item in m_shashkas)
+                (item as EVRONIAShahmatiShahmata).destroy();
 
             m_shashkas.Clear();
 
