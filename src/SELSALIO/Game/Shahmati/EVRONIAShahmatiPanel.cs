@@ -22,15 +22,15 @@ namespace SELSALIO.Game.Shahmati
 		{
 			set
 			{
-				// Setting the same model again does nothing; a new model destroys the old view
-				// state before creating again.
+				// Setting the same model again does nothing; null destroys the view, and a new model
+				// is created again on the same view.
 				if (_m_model == value)
 					return;
 
 				VELDETOShahmatiPanel block = _m_model;
 				_m_model = value;
 
-				if (block != null)
+				if (block != null && _m_model == null)
 					destroy();
 
 				if (_m_model != null)
