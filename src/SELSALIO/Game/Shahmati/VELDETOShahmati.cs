@@ -100,8 +100,8 @@ namespace SELSALIO.Game.Shahmati
             {
                 m_board.m_color = 1;
             }
-            // Setting 0 is ignored by the panel setter, so the panel colours stay as they were.
-            m_panel.m_colorLeft = 0;
+            // The panel takes the board colour on the left; the setter fills in the right.
+            m_panel.m_colorLeft = m_board.m_color;
 
             //расстановка фигур
             LGData shashki = c.m_dataShahmati;
