@@ -112,9 +112,9 @@ namespace SELSALIO.Game.Shahmati
         //--------------------------------------------------------------------------
         public void clean()
         {
-            // Because of that pairing, clearing left sets right to true and the next line clears
-            // it again; the result depends on the starting state.
-            m_selectLeft = false; m_selectRight = false;
+            // Because of that pairing, both selections are cleared through their fields directly,
+            // so neither setter turns the other back on.
+            _m_selectLeft = false; _m_selectRight = false;
             if (m_view != null) m_view.update();
         }
         //--------------------------------------------------------------------------
