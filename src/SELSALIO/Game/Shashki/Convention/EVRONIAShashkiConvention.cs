@@ -96,9 +96,12 @@ namespace SELSALIO.Game.Shashki.Convention
             m_vyborCvetaSelectable.setSelected(m.m_color.ToString());               // VIEW
             // Swap on maps to "1" and off to "2", matching the check in onChangeColorChange.
             m_changeColorSelectable.setSelected(m.m_colorChange ? "1" : "2");       // VIEW
-            // These lines run even when the dropdowns are null.
-            m_timeGameDropdownShashki.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);        // VIEW
-            m_timeTurnDropdownShashki.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);        // VIEW
+            // These lines run only when the dropdowns are assigned.
+            if (m_timeTurnDropdownShashki != null && m_timeGameDropdownShashki != null)
+            {
+                m_timeGameDropdownShashki.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);        // VIEW
+                m_timeTurnDropdownShashki.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);        // VIEW
+            }
 
             if (m_layoutTitle != null)
             {
