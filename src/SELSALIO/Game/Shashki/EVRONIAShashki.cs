@@ -230,7 +230,7 @@ namespace SELSALIO.Game.Shashki
             m_doesShowToolbar = false;
 
             // показываем уголки доски по раскладке
-            if (m_shashki.isRoundRun() && m_model.m_adapterHelper.gameId() == 39)
+            if (m_board != null && m_shashki.isRoundRun() && m_model.m_adapterHelper.gameId() == 39)
             {
                 if ((m_model.m_convention as VELDETOShashkiConvention).m_layout == 1)
                     m_board.m_corners1.SetActive(true);
