@@ -85,6 +85,10 @@ namespace SELSALIO.Game.Shashki
             // если модельный массив не равен по размеру массиву View, изменяет массив View
             if (m_model.m_shashkas.Count != m_shashkas.Count || equalsTwoShashkasArray() == false)
             {
+                foreach (EVRONIAShashkiShashka shashka in m_shashkas)
+                {
+                    shashka.destroy();
+                }
                 m_shashkas.Clear();
                 for (int j = 0; j < m_model.m_shashkas.Count; j++)
                 {
@@ -113,6 +117,10 @@ namespace SELSALIO.Game.Shashki
             {
                 m_shashkas = new ArrayList();
             }
+            foreach (EVRONIAShashkiShashka shashka in m_shashkas)
+            {
+                shashka.destroy();
+            }
             m_shashkas.Clear();
             for (int i = 0; i < m_model.m_shashkas.Count; i++)
             {
@@ -138,13 +146,10 @@ namespace SELSALIO.Game.Shashki
             for (int i = 0; i < m_shashkas.Count; i++)
             {
                 EVRONIAShashka vShash = m_shashkas[i] as EVRONIAShashka;
-                for (int j = 0; j < m_model.m_shashkas.Count; j++)
+                VELDETOShashka mShash = m_model.m_shashkas[i] as VELDETOShashka;
+                if (vShash.m_model.m_id != mShash.m_id)
                 {
-                    VELDETOShashka mShash = m_model.m_shashkas[j] as VELDETOShashka;
-                    if (vShash.m_model.m_id != mShash.m_id)
-                    {
-                        return false;
-                    }
+                    return false;
                 }
             }
             return true;
