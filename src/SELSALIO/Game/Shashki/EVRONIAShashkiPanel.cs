@@ -43,7 +43,7 @@ namespace SELSALIO.Game.Shashki
                 }
                 VELDETOShashkiPanel old = _m_model;
                 _m_model = value;
-                if (old != null)
+                if (old != null && _m_model == null)
                 {
                     destroy();
                 }
