@@ -167,14 +167,18 @@ namespace SELSALIO.Game.Slots
         }
 
         /// <summary>
-        /// Does not empty the end list, and does not unsubscribe a step that is currently waiting;
-        /// if its event fires later it still calls next().
+        /// Does not empty the end list; a step that is currently waiting is unsubscribed from its
+        /// event, so it no longer calls next().
         /// </summary>
         public void clear()
         {
             if(m_listAnim!=null)
             { 
                 m_listAnim.Clear();
+            }
+            if (m_current != null && m_isWaitEvent)
+            {
+                m_current.eventUnsign(onEventNext);
             }
             m_isWaitEvent = false;
             m_current = null;
