@@ -125,6 +125,10 @@ namespace SELSALIO.Game.Tysacha
 
         protected override void onEnterAsPlayer()
         {
+            if (m_field != null) { m_field.destroy(); m_field = null; }
+            if (m_deck != null) { m_deck.destroy(); m_deck = null; }
+            if (m_trash != null) { m_trash.destroy(); m_trash = null; }
+            if (m_trump != null) { m_trump.destroy(); m_trump = null; }
             m_field = EVRONIACardFieldRound.field(m_tysacha.m_field, this, "Field");
             m_deck = EVRONIACardDeck.deck(m_tysacha.m_deck, this, "Deck");
             m_trump = EVRONIACardTrump.trump(m_tysacha.m_trump, this, "Trump", "Suit");
