@@ -370,7 +370,7 @@ namespace SELSALIO.Game.Tysacha.Place
                 {
                     // An opponent of the local player gets the hidden card when one exists, so
                     // visible cards do not end up in hands this client should not see.
-                    if (c1.m_id > 0) c2.move(p1.hand(), delay); else c1.move(p1.hand(), delay);
+                    if (c1.m_id > 0 && p2.isMyPlace()) c2.move(p1.hand(), delay); else c1.move(p1.hand(), delay);
                 }
                 if (p2.isMyPlace())
                 {
