@@ -278,9 +278,9 @@ namespace SELSALIO.Game.Yahtzee
 
             string act = dataturn.attrStr("action");
 
-            // moving_score is only parsed if it contains ';'. A single entry with no ';' is
-            // ignored. Entries take the form "category,value", and existing keys are overwritten.
-            if (dataturn.isAttr("moving_score") && dataturn.attrStr("moving_score").Contains(";"))
+            // moving_score is only parsed if it contains ','. Entries are separated by ';' and
+            // take the form "category,value", and existing keys are overwritten.
+            if (dataturn.isAttr("moving_score") && dataturn.attrStr("moving_score").Contains(","))
             {
                 foreach (string str in dataturn.attrStr("moving_score").Split(';'))
                 {
@@ -290,7 +290,7 @@ namespace SELSALIO.Game.Yahtzee
             }
             
             // moving_state uses the same format, with a boolean value in each entry.
-            if (dataturn.isAttr("moving_state") && dataturn.attrStr("moving_state").Contains(";"))
+            if (dataturn.isAttr("moving_state") && dataturn.attrStr("moving_state").Contains(","))
             {
                 foreach (string str in dataturn.attrStr("moving_state").Split(';'))
                 {
@@ -337,7 +337,7 @@ namespace SELSALIO.Game.Yahtzee
             string act = dataturn.attrStr("action");
 
             // Same parsing as for the local seat. Only the event names differ.
-            if (dataturn.isAttr("moving_score") && dataturn.attrStr("moving_score").Contains(";"))
+            if (dataturn.isAttr("moving_score") && dataturn.attrStr("moving_score").Contains(","))
             {
                 foreach (string str in dataturn.attrStr("moving_score").Split(';'))
                 {
@@ -346,7 +346,7 @@ namespace SELSALIO.Game.Yahtzee
                 }
             }
             
-            if (dataturn.isAttr("moving_state") && dataturn.attrStr("moving_state").Contains(";"))
+            if (dataturn.isAttr("moving_state") && dataturn.attrStr("moving_state").Contains(","))
             {
                 foreach (string str in dataturn.attrStr("moving_state").Split(';'))
                 {
@@ -402,8 +402,8 @@ namespace SELSALIO.Game.Yahtzee
 
                     string[] listocc = state.attrStr("dices").Split(',');
 
-                    string[] lscore = state.attrStr("moving_score").Split(';');
-                    string[] lstate = state.attrStr("moving_state").Split(';');
+                    string[] lscore = state.attrStr("moving_score").Split(new char[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
+                    string[] lstate = state.attrStr("moving_state").Split(new char[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
 
                     // A seat id that is not in the model makes placeById return null, which fails
                     // here.
