@@ -2080,7 +2080,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 
 	private void receiveCmdDrawRequest(LGEvent e)
 	{
-		LGData cmd = (e.m_data as LGExternalRequest).cmd();
+		LGData cmd = (e.m_data is LGSessionRequest) ? (e.m_data as LGSessionRequest).cmd() : (e.m_data as LGExternalRequest).cmd();
 		if(!cmd.isName("cmd_stc")) return;
 
 		this.logMsg("<color=green><b>receiveCmdDrawRequest</b></color> " +  cmd.toPrettyString());
@@ -2127,7 +2127,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 
 	private void receiveCmdDrawAccept(LGEvent e)
 	{
-		LGData cmd = (e.m_data as LGExternalRequest).cmd();
+		LGData cmd = (e.m_data is LGSessionRequest) ? (e.m_data as LGSessionRequest).cmd() : (e.m_data as LGExternalRequest).cmd();
 		if(!cmd.isName("cmd_stc")) return;
 
 		this.logMsg("<color=green><b>receiveCmdDrawAccept</b></color> " +  cmd.toPrettyString());
@@ -2173,7 +2173,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 
 	private void receiveCmdDrawDecline(LGEvent e)
 	{
-		LGData cmd = (e.m_data as LGExternalRequest).cmd();
+		LGData cmd = (e.m_data is LGSessionRequest) ? (e.m_data as LGSessionRequest).cmd() : (e.m_data as LGExternalRequest).cmd();
 		if(!cmd.isName("cmd_stc")) return;
 
 		this.logMsg("<color=green><b>receiveCmdDrawDecline</b></color> " +  cmd.toPrettyString());
