@@ -92,7 +92,7 @@ namespace SELSALIO.Models
 			double userValue = comp.attrDouble("user_value");
 			string userProgress_str = comp.attrStr("user_progress");
 			string[] userProgress_array = userProgress_str.Split(':');
-			int userComplete = LGCommon.stringToInt(userProgress_array[2]);
+			int userComplete = (userProgress_array.Length >= 3) ? LGCommon.stringToInt(userProgress_array[2]) : 0;
 			// Turns "a:b:..." into "a/b" for display. A value without a colon is kept as it is.
 			userProgress_str = (userProgress_array.Length >= 2) ? userProgress_array[0] + "/" + userProgress_array[1] : userProgress_str;
 			string duration_str = comp.attrStr("duration");
@@ -326,7 +326,7 @@ namespace SELSALIO.Models
 			double userValue = (comp.isAttr("user_value")) ? comp.attrDouble("user_value") : comp.attrDouble("value");
 			string userProgress_str = (comp.isAttr("user_progress")) ? comp.attrStr("user_progress") : comp.attrStr("progress");
 			string[] userProgress_array = userProgress_str.Split(':');
-			int userComplete = LGCommon.stringToInt(userProgress_array[2]);
+			int userComplete = (userProgress_array.Length >= 3) ? LGCommon.stringToInt(userProgress_array[2]) : 0;
 			userProgress_str = (userProgress_array.Length >= 2) ? userProgress_array[0] + "/" + userProgress_array[1] : userProgress_str;
 			string duration_str = comp.attrStr("duration");
 			int duration = LGCommon.stringToInt(duration_str.Split(':')[1]) - LGCommon.stringToInt(duration_str.Split(':')[0]);
