@@ -24,7 +24,7 @@ namespace SELSALIO.Models
 		public VELDETOConvention( LGData convention )
 		{
 			m_table = null;
-			m_xml = convention;
+			_m_xml = convention;
 			m_data = new Dictionary< string, string >();
 			// Each attribute name becomes a key. A name that appears twice makes Add throw, so
 			// attribute names must be unique.
@@ -1470,9 +1470,8 @@ namespace SELSALIO.Models
 			else if ( m_table.m_handle == "nardid" )
 			{
 				custom = splitsCustom[ 0 ];
-				// int.Parse throws on text that is not numeric. Any non-zero number shows "M", and
-				// 0 shows "-".
-				if ( int.Parse( custom ) != 0 )
+				// Any non-zero number shows "M", and 0 shows "-".
+				if ( LGCommon.stringToInt( custom ) != 0 )
 				{
 					custom = "M";
 				}
@@ -1861,8 +1860,8 @@ namespace SELSALIO.Models
 					color = splitsCustom[ 1 ];
 				}
 
-				// int.Parse throws on text that is not numeric. Only 1 means yes.
-				if ( int.Parse( mars ) == 1 )
+				// Only 1 means yes.
+				if ( LGCommon.stringToInt( mars ) == 1 )
 				{
 					mars = localizable( "nardi.nardi_info_yes", "yes" );
 				}
