@@ -400,6 +400,7 @@ namespace SELSALIO.Models
 			for (int i = 0; i < player_rating.Length; ++i)
 			{
 				VELDETOUser p = player (i);
+				if (p == null) continue;
 				p.m_online = true;
 				p.m_rating = (int)LGCommon.stringToDouble (player_rating[i]);
 			}
@@ -412,6 +413,7 @@ namespace SELSALIO.Models
 			for (int i = 0; i < player_rate_game.Length; ++i)
 			{
 				VELDETOUser p = player (i);
+				if (p == null) continue;
 				p.m_online = true;
 				p.stat (gameId).m_rate = LGCommon.stringToDouble (player_rate_game[i]);
 			}
@@ -432,7 +434,7 @@ namespace SELSALIO.Models
 	{
 		m_status = status;
 		
-		string[] playersStatus = users.Split (';');
+		string[] playersStatus = users.Split (new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 		Dictionary<int, int> dic = new Dictionary<int, int>();
 		foreach (string ch in playersStatus) {
 			string[] it = ch.Split (',');
