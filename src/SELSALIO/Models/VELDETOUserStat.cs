@@ -111,8 +111,8 @@ namespace SELSALIO.Models
             }
             
             int gameId = data.attrInt("game_id");
-            // Ignores data for another game once m_id is set, and any game id below 1.
-            if (((m_id > 0) && (gameId > 0) && (m_id != gameId)) || gameId < 1)
+            // Ignores data for another game once m_gameId is set, and any game id below 1.
+            if (((m_gameId > 0) && (gameId > 0) && (m_gameId != gameId)) || gameId < 1)
             {
                 return;
             }
