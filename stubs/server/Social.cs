@@ -261,7 +261,7 @@ namespace StandInServer
             if (to.m_contacts.GetValueOrDefault(u.m_id) == "ignore") throw new Fail(11009);
             push(to, "/contact/message", E("contact", At("guid", ""), At("userFrom", u.m_id), At("userTo", to.m_id), At("message", cmd.A("contact.message")),
                 At("context", cmd.A("contact.context")), At("message_date", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss")), At("message_new", 1)));
-            return E("ok", E("contact", At("id", u.m_id), At("user", to.m_id), At("message", cmd.U("contact.message")), At("context", cmd.U("contact.context")),
+            return E("ok", E("contact", At("id", u.m_id), At("user", to.m_id), At("message", cmd.A("contact.message")), At("context", cmd.A("contact.context")),
                 At("type", u.m_contacts.GetValueOrDefault(to.m_id, "neutral"))));
         }
 

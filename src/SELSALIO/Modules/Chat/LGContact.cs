@@ -1231,7 +1231,7 @@ namespace SELSALIO.Modules.Chat
                 return false;
             }
             // ignoreLoad runs before the obtain request, so the ignore map is filled by the time
-            // the reply is processed. The reply handler clears it again, though.
+            // the reply is processed. The reply handler clears and reloads it.
             m_infoRun = true;
             ignoreLoad();
             LGData cmd = LGData.lgData("data");
@@ -1267,10 +1267,12 @@ namespace SELSALIO.Modules.Chat
             // This message is built with m_user.ToString() as its key, while every other
             // session-level message uses the numeric id string.
             LGContactMessage message = LGContactMessage.message(m_user.ToString(), 3, guid, session, null, "", "");
-            // The contact and ignore maps and the current user are cleared before the error check,
-            // so a failed obtain still leaves an empty list until the next info() call.
+            // The contact map and the current user are cleared before the error check, so a failed
+            // obtain still leaves an empty list until the next info() call. The ignore map is
+            // cleared and reloaded from the stored list.
             m_usersContact.Clear();
             m_usersIgnore.Clear();
+            ignoreLoad();
             m_userCurrent = null;
             if (!r.isError())
             {
@@ -1335,8 +1337,7 @@ namespace SELSALIO.Modules.Chat
                         }
                     }
                 }
-                // m_usersIgnore was just cleared above, so this loop only sees entries if
-                // ignoreLoad or an ignore send refilled it before the reply arrived.
+                // m_usersIgnore was just reloaded above from the stored ignore list.
                 var enumerator = m_usersIgnore.GetEnumerator();
                 VELDETOUser ignored = null;
                 while (enumerator.MoveNext())
@@ -1560,9 +1561,8 @@ namespace SELSALIO.Modules.Chat
 
         protected void onOffline(LGEvent e)
         {
-            // This reply is only handled after m_online has been cleared by some other path. The
-            // guard returns while the contact is still online.
-            if (!isOpen() || isOnline())
+            // The reply is ignored if the contact was closed or went offline meanwhile.
+            if (!isOpen() || !isOnline())
             {
                 return;
             }
@@ -1583,9 +1583,8 @@ namespace SELSALIO.Modules.Chat
             if (!r.isError())
             {
                 messageToHistory(message);
-                // All subscriptions are dropped when going offline, including the session events
-                // from open.
-                eventUnsignAll();
+                // The subscriptions stay until close(), so a later online() still has the session
+                // events signed in open.
                 m_online = false;
                 m_info = false;
             }
@@ -1770,9 +1769,9 @@ namespace SELSALIO.Modules.Chat
             int sid = msg.attrInt("contact.id");
             int mid = sid;
             int uid = msg.attrInt("contact.user");
-            // The reply's text fields are URL-encoded here, while incoming messages are decoded.
-            string text = LGCommon.urlEncode(msg.attrStr("contact.message"));
-            string context = LGCommon.urlEncode(msg.attrStr("contact.context"));
+            // The reply's text fields are URL-decoded here, the same as incoming messages.
+            string text = LGCommon.urlDecode(msg.attrStr("contact.message"));
+            string context = LGCommon.urlDecode(msg.attrStr("contact.context"));
             int relation = LGContact.relationInt(msg.attrStr("contact.type"));
             VELDETOUser session = VELDETOUser.lgUser(sid);
             if (session == null)
