@@ -31,7 +31,7 @@ namespace SELSALIO.Modules.Chat
 				case typeUserMessage: c= "contact.message"; break;
 				case typeUserAward: c= "contact.award"; break;
 				case typeUserGift: c= "contact.gift"; break;
-				case typeUserCompetition: c= "contact.ompetition"; break;
+				case typeUserCompetition: c= "contact.competition"; break;
 			}
 
 			return c;
