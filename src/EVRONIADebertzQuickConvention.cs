@@ -68,7 +68,7 @@ public class EVRONIADebertzQuickConvention : EVRONIAGameQuickConvention
 
 		var model = new VELDETODebertzConvention(m_table.m_handle);	
 		// If loading fails the model is never assigned, so m_model stays as the base left it and
-		// onStart casts it as is.
+		// onStart then skips restoring the selections.
 		if (!model.loadQuick(m_key)) {
 			return;
 		}
@@ -91,6 +91,9 @@ public class EVRONIADebertzQuickConvention : EVRONIAGameQuickConvention
 		base.onStart();
 
 		var model = m_model as VELDETODebertzConvention;
+		if (model == null) {
+			return;
+		}
 
 		// Selectable update [2-3 places, to 301-501]
 		if (m_placesSelectable != null) {
