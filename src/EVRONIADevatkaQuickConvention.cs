@@ -85,6 +85,9 @@ public class EVRONIADevatkaQuickConvention : EVRONIAGameQuickConvention
 		base.onStart();
 
 		var model = m_model as VELDETODevatkaConvention;
+		if (model == null) {
+			return;
+		}
 
 		// Selectable update [2-3 places, 1.20 3.50]
 		if (m_placesSelectable != null) {
@@ -129,11 +132,9 @@ public class EVRONIADevatkaQuickConvention : EVRONIAGameQuickConvention
 		if (list.Count == 1) {
 			// Single choice is taken as the seat count directly.
 			m_model.m_placeCount = LGCommon.stringToInt(list[0]);
-		} else {
-			// Double
+		} else if (list.Count >= 2) {
+			// Double; with none selected the previous count stays.
 			if (m_preferMulti) {
-				// Reads list[1], so an empty selection would fail here; at least one item must
-				// stay selected.
 				m_model.m_placeCount = Mathf.Max(LGCommon.stringToInt(list[0]), LGCommon.stringToInt(list[1]));
 			} else {
 				m_model.m_placeCount = Mathf.Min(LGCommon.stringToInt(list[0]), LGCommon.stringToInt(list[1]));
