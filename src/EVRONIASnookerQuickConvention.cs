@@ -68,8 +68,7 @@ public class EVRONIASnookerQuickConvention : EVRONIAGameQuickConvention
 		base.onCreate();
 
 		VELDETOBilliardsConvention convention = new VELDETOBilliardsConvention(m_table.m_handle);
-		// Without quick filters the model stays unset and onStart would fail on the cast and the
-		// filter lookups.
+		// Without quick filters the model stays unset and onStart skips the filter lookups.
 		if (convention.loadQuick(m_key) == false)
 		{
 			return;
@@ -86,6 +85,10 @@ public class EVRONIASnookerQuickConvention : EVRONIAGameQuickConvention
 	{
 		base.onStart();
 		VELDETOBilliardsConvention convention = m_model as VELDETOBilliardsConvention;
+		if (convention == null)
+		{
+			return;
+		}
 		if (m_timeSelectable != null)
 		{
 			m_timeSelectable.setSelected(convention.m_filters["times"]);
@@ -159,10 +162,10 @@ public class EVRONIASnookerQuickConvention : EVRONIAGameQuickConvention
 		{
 			(m_model as VELDETOBilliardsConvention).m_safety = ls[0].stringToInt();
 		}
-		else
+		else if (ls.Count >= 2)
 		{
-			// More than one selection uses only the first two values; an empty list would throw on
-			// ls[0].
+			// More than one selection uses only the first two values; with none selected the
+			// previous safety stays.
 			if (m_preferSafety == true)
 			{
 				(m_model as VELDETOBilliardsConvention).m_safety = Mathf.Max(ls[0].stringToInt(), ls[1].stringToInt());
