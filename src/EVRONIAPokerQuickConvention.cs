@@ -57,6 +57,9 @@ public class EVRONIAPokerQuickConvention : EVRONIAGameQuickConvention {
 		m_betTitle.text = "Max Buy-in";
 
 		VELDETOPokerConvention m = m_model as VELDETOPokerConvention;
+		if (m == null) {
+			return;
+		}
 		if (m_placesSelectable != null) {
 			m_placesSelectable.setSelected(m.m_filters["places"]);
 		}
@@ -108,7 +111,7 @@ public class EVRONIAPokerQuickConvention : EVRONIAGameQuickConvention {
 
 	/// <summary>
 	/// With three or more selected, only the first three values are read. With none selected,
-	/// arr[0] is read.
+	/// the previous type stays.
 	/// </summary>
 	public void onTypeChange(bool b) {
 		List<string> arr = m_typeSelectable.selectedValues();
@@ -126,7 +129,7 @@ public class EVRONIAPokerQuickConvention : EVRONIAGameQuickConvention {
 					model.m_typeBet = Mathf.Min(LGCommon.stringToInt(arr[0]), LGCommon.stringToInt(arr[1]));
 				}
 			}		
-			else {
+			else if (arr.Count >= 3) {
 				// m_preferMini selects the largest type code, not the smallest.
 				if (m_preferMini) {
 					model.m_typeBet = Mathf.Max(LGCommon.stringToInt(arr[0]), Mathf.Max(LGCommon.stringToInt(arr[1]), LGCommon.stringToInt(arr[2])));
