@@ -67,6 +67,8 @@ public class EVRONIAPool8QuickConvention : EVRONIAGameQuickConvention
     base.onStart();
 
     VELDETOBilliardsConvention model = m_model as VELDETOBilliardsConvention;
+    if (model == null)
+      return;
     if (m_timeSelectable != null)
     {
       m_timeSelectable.setSelected(model.m_filters["times"]);
