@@ -123,6 +123,9 @@ public class EVRONIANardikQuickConvention : EVRONIAGameQuickConvention {
 	protected override void onStart() {
 		base.onStart();
 		VELDETONardiConvention m = m_model as VELDETONardiConvention;
+		if (m == null) {
+			return;
+		}
 		if (m_timeSelectable != null) {
 			m_timeSelectable.setSelected(m.m_filters["times"]);
 		}
