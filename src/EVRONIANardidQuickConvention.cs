@@ -91,6 +91,7 @@ public class EVRONIANardidQuickConvention : EVRONIAGameQuickConvention
 		base.onStart();
 				
 		VELDETONardiConvention model = m_model as VELDETONardiConvention;
+		if (model == null) return;
 		
 		if (m_timeSelectable != null)
 		{
