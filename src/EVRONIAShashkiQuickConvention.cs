@@ -104,6 +104,7 @@ public class EVRONIAShashkiQuickConvention : EVRONIAGameQuickConvention {
     {
         base.onStart();
         VELDETOShashkiConvention model = m_model as VELDETOShashkiConvention;
+        if (model == null) return;
         // Here "times" and "config" are checked with ContainsKey, but "color" and "swapsides" are
         // indexed directly and throw if they are missing.
         if (m_timeSelectable != null && model.m_filters.ContainsKey("times"))
