@@ -74,6 +74,7 @@ public class EVRONIAShahmatiQuickConvention : EVRONIAGameQuickConvention {
 	protected override void onStart() {
 		base.onStart();
 		VELDETOShahmatiConvention model = m_model as VELDETOShahmatiConvention;
+		if (model == null) return;
         if (m_timeSelectable != null) {
 			// The filter keys are read without ContainsKey, so a model whose filters lack "times",
 			// "color" or "swapsides" throws KeyNotFoundException here.
