@@ -32,7 +32,7 @@ public class EVRONIAPool8Convention : EVRONIAGameConvention
     // Default Model
     VELDETOBilliardsConvention model = new VELDETOBilliardsConvention(m_adapter.gameHandle());
     // m_model is replaced only when the defaults load; otherwise it keeps whatever the base
-    // onCreate left, and onStart casts that value.
+    // onCreate left, and onStart then leaves the choice as it is.
     if (!model.loadDefault())
       return;
 
@@ -45,6 +45,8 @@ public class EVRONIAPool8Convention : EVRONIAGameConvention
 
     // Fill Extend Values
     VELDETOBilliardsConvention model = m_model as VELDETOBilliardsConvention;
+    if (model == null)
+      return;
     // Selection value "1" means yes and "2" means no; onSwapChange treats only "1" as swapping.
     m_swapSidesSelectable.setSelected(model.m_swapSides ? "1" : "2");
   }
