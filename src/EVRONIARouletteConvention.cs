@@ -21,8 +21,9 @@ public class EVRONIARouletteConvention : EVRONIAGameConvention {
     protected override void onCreate() {
 		base.onCreate();
 		VELDETORouletteConvention model = new VELDETORouletteConvention(m_adapter.gameHandle());
-        // If the defaults fail to load, m_model stays as the base class left it, so onStart and
-        // the change handlers cast it to VELDETORouletteConvention without a result they can rely on.
+        // If the defaults fail to load, m_model stays as the base class left it; onStart then
+        // returns early, and the change handlers cast it to VELDETORouletteConvention without a
+        // result they can rely on.
         if (!model.loadDefault()) return;
 		m_model = model;
     }
@@ -31,6 +32,9 @@ public class EVRONIARouletteConvention : EVRONIAGameConvention {
 		base.onStart();
 
 		VELDETORouletteConvention model = m_model as VELDETORouletteConvention;
+		if (model == null) {
+			return;
+		}
 
 		m_gameTypeTitle.text = this.localizable("roulette.convention.game_type", "");
 		m_gameTypeSelectable.getSelectable(0).text = this.localizable("roulette.convention.game_type_0", "");
