@@ -55,6 +55,10 @@ public class EVRONIASnookerConvention : EVRONIAGameConvention
 	{
 		base.onStart();
 		VELDETOBilliardsConvention convention = m_model as VELDETOBilliardsConvention;
+		if (convention == null)
+		{
+			return;
+		}
 		// Selectable values are "1" for yes and "2" for no; the model's bool and 0/1 safety are
 		// mapped onto them.
 		m_swapSidesSelectable.setSelected(convention.m_swapSides ? "1" : "2");
