@@ -293,6 +293,10 @@ namespace SELSALIO.Game.Bura.Convention
     {
       base.onStart();
       VELDETOBuraConvention c = m_model as VELDETOBuraConvention;
+      if (c == null)
+      {
+        return;
+      }
 
       m_maxscoreSelectable.setSelected(c.m_maxScore.ToString());
       m_facedownSelectable.setSelected((c.m_facedown == 2) ? "2" : "1");
