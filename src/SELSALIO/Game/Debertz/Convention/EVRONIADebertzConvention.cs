@@ -64,8 +64,8 @@ namespace SELSALIO.Game.Debertz.Convention
             base.onCreate();
 
             VELDETODebertzConvention m = new VELDETODebertzConvention(m_adapter.gameHandle());
-            // On a failed default load m_model stays as the base left it, and onStart then casts
-            // whatever that is.
+            // On a failed default load m_model stays as the base left it, and onStart then leaves
+            // the choices as they are.
             if (!m.loadDefault())
                 return;
             m_model = m;
@@ -75,6 +75,8 @@ namespace SELSALIO.Game.Debertz.Convention
         {
             base.onStart();
             VELDETODebertzConvention m = m_model as VELDETODebertzConvention;
+            if (m == null)
+                return;
             // Any score other than 301 selects the second option.
             m_score.setSelected(m.m_score == 301 ? 0 : 1);
             m_kharkov.setSelected(m.m_kharkov ? 0 : 1);
