@@ -33,6 +33,8 @@ namespace SELSALIO.Game.Devatka.Convention {
         protected override void onStart() {
             base.onStart();
             VELDETODevatkaConvention c = m_model as VELDETODevatkaConvention;
+            if (c == null)
+                return;
             m_deckSelectable.setSelected(c.m_deck.ToString());
         }
 
