@@ -34,8 +34,8 @@ namespace SELSALIO.Game.Domino.Convention
         {
             base.onCreate();
             VELDETODominoConvention convention = new VELDETODominoConvention(this.m_adapter.gameHandle());
-            // If loading the defaults fails, no model is assigned, and onStart would then fail on
-            // the null convention.
+            // If loading the defaults fails, no model is assigned, and onStart then leaves the
+            // choices as they are.
             if (!convention.loadDefault())
             {
                 return;
@@ -47,6 +47,10 @@ namespace SELSALIO.Game.Domino.Convention
         {
             base.onStart();
             VELDETODominoConvention convention = this.m_model as VELDETODominoConvention;
+            if (convention == null)
+            {
+                return;
+            }
 
             this.m_maxscoreSelectable.setSelected(convention.m_maxScore.ToString());
             // The values differ from the model: dobor 1 selects value "2", and anything else
