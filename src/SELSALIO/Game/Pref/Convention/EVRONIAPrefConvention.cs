@@ -233,8 +233,8 @@ public class EVRONIAPrefConvention : EVRONIAGameConvention
 
       // Load model
       VELDETOPrefConvention model = new VELDETOPrefConvention( m_adapter.gameHandle() );
-      // If the defaults fail to load, m_model is left unassigned and every change handler returns
-      // early on the null check. onStart still casts and reads m_model, though.
+      // If the defaults fail to load, m_model is left unassigned and onStart and every change
+      // handler return early on the null check.
       if( !model.loadDefault() )
          return;
       m_model = model;
@@ -248,6 +248,8 @@ public class EVRONIAPrefConvention : EVRONIAGameConvention
       base.onStart();
 
       VELDETOPrefConvention model = m_model as VELDETOPrefConvention;
+      if( model == null )
+         return;
 
       // Fill bets
       m_whistPriceList = new List<string>();
