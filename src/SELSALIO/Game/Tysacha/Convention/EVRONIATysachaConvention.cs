@@ -103,8 +103,8 @@ public class EVRONIATysachaConvention : EVRONIAGameConvention
 	{
 		base.onCreate();
 
-		// If loadDefault fails, m_model is left unassigned and onStart's cast would give null, so
-		// the view depends on the default load succeeding.
+		// If loadDefault fails, m_model is left unassigned and onStart's cast gives null, so the
+		// view then keeps its choices as they are.
 		VELDETOTysachaConvention model = new VELDETOTysachaConvention(m_adapter.gameHandle());
 
 		if(!model.loadDefault())
@@ -116,9 +116,10 @@ public class EVRONIATysachaConvention : EVRONIAGameConvention
 	override protected void	onStart()
 	{
 		base.onStart();
-		// The cast yields null if m_model is not an VELDETOTysachaConvention, and every field read
-		// below would then throw.
+		// The cast yields null if m_model is not an VELDETOTysachaConvention, and nothing is shown.
 		VELDETOTysachaConvention model = m_model as VELDETOTysachaConvention;
+		if(model == null)
+			return;
 		m_tysovy.setSelected(model.m_tysovy ? 0 : 1);
 		m_raspisat.setSelected(model.m_raspisat ? 0 : 1);
 		m_shtraf.setSelected(model.m_shtraf ? 0 : 1);
