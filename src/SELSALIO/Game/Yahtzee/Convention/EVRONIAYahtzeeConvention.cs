@@ -27,8 +27,8 @@ namespace SELSALIO.Game.Yahtzee.Convention
         {
             base.onCreate();
             VELDETOYahtzeeConvention model = new VELDETOYahtzeeConvention(m_adapter.gameHandle());
-            // If defaults fail to load, m_model is not set, and onStart then fails when it reads
-            // convention.m_double.
+            // If defaults fail to load, m_model is not set, and onStart then leaves the choice as
+            // it is.
             if (!model.loadDefault())
             {
                 return;
@@ -39,6 +39,10 @@ namespace SELSALIO.Game.Yahtzee.Convention
         {
             base.onStart();
             VELDETOYahtzeeConvention convention = m_model as VELDETOYahtzeeConvention;
+            if (convention == null)
+            {
+                return;
+            }
             m_double.setSelected(convention.m_double ? 0 : 1);
         }
 
