@@ -64,6 +64,9 @@ namespace SELSALIO.Game.Shahmati.Convention
 		{
 			base.onStart();
 			VELDETOShahmatiConvention m = m_model as VELDETOShahmatiConvention;
+			if (m == null) {
+				return;
+			}
 
 			if (m_timeTurnDropdownShahmati != null && m_timeGameDropdownShahmati != null) {
 				m_timeGameShahmati.text = (m_model.m_timeGame / 60).ToString() + ":" + (m_model.m_timeGame % 60).ToString("00"); //352 seconds to 5m 52s
