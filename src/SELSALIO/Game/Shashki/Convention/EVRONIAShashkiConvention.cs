@@ -73,6 +73,10 @@ namespace SELSALIO.Game.Shashki.Convention
         {
             base.onStart();
             var m = m_model as Shashki.Convention.VELDETOShashkiConvention;
+            if (m == null)
+            {
+                return;
+            }
             
             if (m_timeTurnDropdownShashki != null && m_timeGameDropdownShashki != null)
             {
