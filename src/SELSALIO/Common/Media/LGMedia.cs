@@ -306,6 +306,10 @@ namespace SELSALIO.Common.Media
                 Quaternion rotation = Quaternion.Euler(0.0f, 0.0f, angle);
 
                 cameraImage.transform.rotation = rotation;
+                if (webcamTexture.didUpdateThisFrame)
+                {
+                    cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+                }
             }
         }
     }
