@@ -68,17 +68,25 @@ public class EVRONIAModalProfile : LGMM.EVRONIAModal {
     [SerializeField]
     protected Text m_title;
 
+    private static void clearChildren(RectTransform place)
+    {
+        foreach (Transform child in place)
+        {
+            Destroy(child.gameObject);
+        }
+        place.DetachChildren();
+    }
+
     /// <summary>
     /// Rebuilds every tab from scratch for the local user; the four places are emptied first so a
     /// repeat call does not stack a second set of views.
     /// </summary>
     public void startProfile()
     {
-        // DetachChildren only unparents the old views; it does not destroy them.
-        profilePlace.DetachChildren();
-        awardPlace.DetachChildren();
-        giftPlace.DetachChildren();
-        photoPlace.DetachChildren();
+        clearChildren(profilePlace);
+        clearChildren(awardPlace);
+        clearChildren(giftPlace);
+        clearChildren(photoPlace);
         // The content view is instantiated with no null check, so profilePlace and profilePrefab
         // must be assigned; the later null check on m_content comes too late to help.
         m_content = profilePrefab.instantiate<EVRONIABaseProfile>(profilePlace);
