@@ -26,8 +26,8 @@ public class EconomyHelpTests
 	}
 
 	// The low-balance notice's top-up opens LGSBank with the store's items; a paid item answers unpaid (the fail notice,
-	// the balance kept), the free points are granted and the navbar follows the balance_update push; pressing
-	// the claimed free item again sends nothing.
+	// the balance kept), the free points are granted and the navbar follows the balance_update push; a store reload
+	// destroys the cells it replaces; pressing the claimed free item again sends nothing.
 	[Fact]
 	public void BankListsTheStoreAPurchaseStaysUnpaidAndFreePointsArrive()
 	{
@@ -56,6 +56,7 @@ public class EconomyHelpTests
 				"the balance_update push did not reach the navbar");
 
 			Assert.True(TestApp.run(() => cells<EVRONIABankFreeCell>().Length == 1 && !cells<EVRONIABankFreeCell>()[0].model().m_available));
+			Assert.True(paid == null, "the store reload left the old cells alive");
 			cells<EVRONIABankFreeCell>()[0].onButtonPress();
 			TestApp.run(() => false, 2);
 			Assert.Equal(start + 50000, TestApp.session().balance());
