@@ -141,11 +141,11 @@ public class EVRONIAUserAwardCell : EVRONIAScrollCell
         if (m_award.m_info != null && m_award.m_info.Length > 0) {
             // Text priority is the sender's message, then the award description, then its name; an
             // ignored sender always gets the placeholder.
-            awardTextLabel.text = m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_info;
+            awardTextLabel.text = m_award.m_userFrom != null && m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_info;
         } else if (m_award.m_award.m_desc != null && m_award.m_award.m_desc.Length > 0) {
-            awardTextLabel.text = m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_award.m_desc;
+            awardTextLabel.text = m_award.m_userFrom != null && m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_award.m_desc;
         } else {
-            awardTextLabel.text = m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_award.m_name;
+            awardTextLabel.text = m_award.m_userFrom != null && m_award.m_userFrom.m_ignore ? localizable("gifts.text_empty", "...no message from sender...") : m_award.m_award.m_name;
 		}
 		awardDateLabel.text = m_award.m_ownTill;
         awardDateTitleLabel.text = localizable("awards.award_till", "valid till:");
