@@ -162,7 +162,7 @@ public class EVRONIAUserGiftPresent : EVRONIAUserPresentList
 			// again further down.
 			eventUnsign(m_user.eventGiftList, onGiftList);
             
-			if (m_user.m_presentList == null || m_user.m_presentList.Count == 0)
+			if (m_sender.m_presentList == null || m_sender.m_presentList.Count == 0)
 			{
 				// In modal mode the scene wait indicator is not shown.
 				if(!m_modal)
