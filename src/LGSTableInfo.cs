@@ -390,7 +390,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
     }
 
     /// <summary>
-    /// Needs m_observe like onJoin; m_wantToWatch tells the game scene whether to seat the user or
+    /// Needs m_observe; m_wantToWatch tells the game scene whether to seat the user or
     /// let them watch.
     /// </summary>
     public void onWatch()
@@ -414,8 +414,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
     public void onJoin()
     {
         if (m_table == null) return; // таблица отсутствует -- выходим
-        // Join is checked against m_observe too, not against free seats.
-        if (!m_table.m_observe) return;
+        if (m_table.m_placeFree == 0) return;
 
         if (!m_table.m_private)
         {
