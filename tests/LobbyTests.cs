@@ -142,6 +142,26 @@ public class LobbyTests
 		finally { TestApp.close(); }
 	}
 
+	// A table that allows no watchers still takes a player: Join seats the program beside its player.
+	[Fact]
+	public void JoinATableThatAllowsNoWatchers()
+	{
+		TestApp.open("durak");
+		using Other other = new Other();
+		try
+		{
+			int t = other.table(Handle, At("gametype", 1), At("observe", 0));
+			TestApp.logon();
+			LGSRoomQuick room = enterRoom(Handle, t);
+			Assert.False(room.m_room.m_tables[t].m_observe);
+			choose(room, t);
+			room.onJoin();
+			Assert.True(run(() => players() == 2), "Join did not seat the player at a table that allows no watchers");
+			leave(room);
+		}
+		finally { TestApp.close(); }
+	}
+
 	// Quick play takes the free place at the waiting table.
 	[Fact]
 	public void QuickPlayFindsTheFreePlace()
