@@ -63,6 +63,7 @@ namespace SELSALIO.Common.Photo
         /// </summary>
         public void del()
         {
+            if (m_currentSelected < 0 || m_currentSelected >= m_user.m_photoList.Count) return;
             string s = LGApplication.app().session().photoUrlDel(((long)m_user.m_photoList[m_currentSelected].m_id).ToString());
 
             if ((s == null) || (s.Length == 0)) return;
