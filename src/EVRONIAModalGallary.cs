@@ -32,6 +32,10 @@ public class EVRONIAModalGallary: EVRONIAModal
         // Loads the picked file as a texture through a file URL.
         var www = UnityEngine.Networking.UnityWebRequestTexture.GetTexture("file://" + url);
         yield return www.SendWebRequest();
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            yield break;
+        }
         Texture2D thumb = ((UnityEngine.Networking.DownloadHandlerTexture)www.downloadHandler).texture;
         // Images narrower than 16 pixels are dropped without sending anything, and the dialog
         // stays open.
