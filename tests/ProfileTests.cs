@@ -239,7 +239,7 @@ public class ProfileTests
 
 	// The profile's photo tab: /user/photo/list answers none (0/0); a picked image posts to tools/adduserpic.php and
 	// shows 1/1; the profile opened again reads it back through /user/photo/info (the cell shows its title); deleting
-	// it leaves 0/0, and a cancelled file dialog adds nothing.
+	// it leaves 0/0 (a second delete does nothing), and a cancelled file dialog adds nothing.
 	[Fact]
 	public void PhotoAddedReadBackAndDeleted()
 	{
@@ -268,6 +268,8 @@ public class ProfileTests
 
 			album.del();
 			Assert.True(TestApp.run(() => VELDETOUser.lgMe().m_photoList.Count == 0 && counter.text.EndsWith("0/0")), "the photo was not deleted");
+			album.del();   // again, with no photo left
+			Assert.EndsWith("0/0", counter.text);
 			album.add();
 			TestApp.run(() => false, 1);
 			Assert.Empty(VELDETOUser.lgMe().m_photoList);
