@@ -50,9 +50,9 @@ namespace SELSALIO.Common.Media
             var www = UnityEngine.Networking.UnityWebRequestTexture.GetTexture(url);
             yield return www.SendWebRequest();
 
-            // The texture is read without checking the request result; a null texture sends the
-            // close event instead.
-            Texture2D texture = ((UnityEngine.Networking.DownloadHandlerTexture)www.downloadHandler).texture;
+            // The texture is read only after a request without an error; a failed request or a null
+            // texture sends the close event instead.
+            Texture2D texture = string.IsNullOrEmpty(www.error) ? ((UnityEngine.Networking.DownloadHandlerTexture)www.downloadHandler).texture : null;
             if (texture == null)
             {
                 Debug.Log("Couldn't load texture from " + url);
