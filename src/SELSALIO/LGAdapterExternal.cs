@@ -22,11 +22,12 @@ namespace Game{
 public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdapterExternal
 {
 	/// <summary>
-	/// A single timestamp shared by every instance. createGame and wakeGame reset it just before
-	/// they schedule the timer, so the first tick measures from that moment and not from an older
-	/// adapter's last tick.
+	/// A single timestamp shared by every instance. The timer measures from m_time, this adapter's
+	/// own stamp; createGame and wakeGame reset both just before they schedule the timer, so the
+	/// first tick measures from that moment and not from another adapter's last tick.
 	/// </summary>
 	public static long g_time = 0;
+	private long m_time;
 
 	protected LGAGame m_game;
 	protected int m_gameId;
@@ -106,7 +107,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		this.eventSign("adapter_game_timer", this.onTimer);
 		// The timer ticks every 250 ms and drives onTimer.
 		this.eventSchedule("adapter_game_timer", 0, 250, 250, this);
-		LGAdapterExternal.g_time = LGCommon.now();
+		this.m_time = LGAdapterExternal.g_time = LGCommon.now();
 		// rootCreate is expected to call back gameLoaded, which starts the socket connect chain.
 		this.m_game.rootCreate(this);
 		return true;
@@ -150,7 +151,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 
 		this.eventSign("adapter_game_timer", this.onTimer);
 		this.eventSchedule("adapter_game_timer", 0, 250, 250, this);
-		LGAdapterExternal.g_time = LGCommon.now();
+		this.m_time = LGAdapterExternal.g_time = LGCommon.now();
 		this.m_game.rootCreate(this);
 		// Waking skips the socket connect and start steps and goes straight to client_ready. This
 		// assumes the real-time connection is still open.
@@ -299,7 +300,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 
 	public bool isDestroyed()
 	{
-		return this.m_adapterMachine.checkState(LGAdapterExternal.state_adapter_game_drop);
+		return (this.m_adapterMachine == null) || this.m_adapterMachine.checkState(LGAdapterExternal.state_adapter_game_drop);
 	}
 
 	private void clearAllTimers()
@@ -802,13 +803,13 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 	//Game.Local.Time
 	private void onTimer(LGEvent data)
 	{
-		// The elapsed time is measured against the static g_time stamp and the stamp is reset
+		// The elapsed time is measured against this adapter's m_time stamp and the stamp is reset
 		// before any early return. That way a tick that skips work (game not running, or dropped)
 		// still moves the baseline forward, and the next running tick never subtracts a long idle
 		// gap from the clocks. With a 250 ms schedule, each tick normally subtracts about 250 from
 		// the running place's turn timer.
-		int timeDiffer = (int)(LGCommon.now() - LGAdapterExternal.g_time);
-		LGAdapterExternal.g_time = LGCommon.now();
+		int timeDiffer = (int)(LGCommon.now() - this.m_time);
+		this.m_time = LGAdapterExternal.g_time = LGCommon.now();
 		if(this.m_adapterMachine.checkState(LGAdapterExternal.state_adapter_game_drop)) {
 			return;
 		}
