@@ -13,10 +13,11 @@ namespace SELSALIO.Game
     {
         /// <summary>
         /// Shared by every instance: it holds the time of the last timer tick, and createGame,
-        /// wakeGame and onTimer overwrite it. Two live adapters would each measure their tick
-        /// interval against the other's last tick.
+        /// wakeGame and onTimer overwrite it. Each adapter measures its tick interval against its
+        /// own m_time.
         /// </summary>
         public static long g_ctime = 0;
+        private long m_time;
     
         protected LGAGame m_game;
         protected int m_gameId;
@@ -76,10 +77,10 @@ namespace SELSALIO.Game
             clearAllTimers();
     
             eventSign("adapter_game_timer", onTimer);
-            // Ticks every 250 ms after an initial delay of 0. onTimer relies on g_ctime being set
+            // Ticks every 250 ms after an initial delay of 0. onTimer relies on m_time being set
             // right after this, so the first dt is measured from creation.
             eventSchedule("adapter_game_timer", 0, 250, 250, this);
-            g_ctime = LGCommon.now();
+            m_time = g_ctime = LGCommon.now();
             
             // rootCreate runs before client_ready is added. The game is built before the adapter
             // contacts the server.
@@ -137,7 +138,7 @@ namespace SELSALIO.Game
     
             eventSign("adapter_game_timer", onTimer);
             eventSchedule("adapter_game_timer", 0, 250, 250, this);
-            g_ctime = LGCommon.now();
+            m_time = g_ctime = LGCommon.now();
             
             // Waking repeats the creation handshake but keeps the same game object and table.
             // client_ready is sent again, so the server re-sends user, convention and context.
@@ -775,12 +776,12 @@ namespace SELSALIO.Game
     
         private void onTimer(LGEvent data)
         {
-            // The elapsed time is measured and g_ctime is reset before the drop and run checks.
+            // The elapsed time is measured and m_time is reset before the drop and run checks.
             // Ticks that return early still move the reference forward, so time spent outside a
             // running game is never charged to a place later. With the 250 ms schedule, dt is
             // normally about 250.
-            int dt = (int)(LGCommon.now() - g_ctime);
-            g_ctime = LGCommon.now();
+            int dt = (int)(LGCommon.now() - m_time);
+            m_time = g_ctime = LGCommon.now();
             if (m_adapterMachine.checkState(state_adapter_game_drop))
                 return;
             if (!m_adapterMachine.findState(state_adapter_game_run))
