@@ -18,9 +18,10 @@ namespace SELSALIO.Game
 	{
         /// <summary>
         /// Timestamp of the last timer tick, set by createGame, wakeGame and each onTimer call. It
-        /// is static, so all adapters share it.
+        /// is static, so all adapters share it; each adapter measures against its own m_time.
         /// </summary>
         public static long g_stime = 0;
+        private long m_time;
 
         protected LGAGame m_game;
         protected int m_gameId;
@@ -168,7 +169,7 @@ namespace SELSALIO.Game
             // Ticks every 250 ms to drive the per-place turn and game countdowns. The stamp is
             // reset at the same time so the first delta is not measured from a stale value.
             this.eventSchedule("adapter_game_timer", 0, 250, 250, this);
-            g_stime = LGCommon.now();
+            m_time = g_stime = LGCommon.now();
 
             // Create
             m_game.rootCreate(this);
@@ -244,7 +245,7 @@ namespace SELSALIO.Game
             // Timer event for place time counters
             this.eventSign("adapter_game_timer", this.onTimer);
             this.eventSchedule("adapter_game_timer", 0, 250, 250, this);
-            g_stime = LGCommon.now();
+            m_time = g_stime = LGCommon.now();
             
             // Create
             m_game.rootCreate(this);
@@ -963,12 +964,12 @@ namespace SELSALIO.Game
 
         private void onTimer(LGEvent data)
         {
-            // The delta is measured against the static g_stime, so it is shared by every adapter
-            // instance and reset by createGame and wakeGame. With g_stime at 1000 and now at 1260,
-            // dt is 260 and g_stime becomes 1260. The stamp is refreshed before the state checks,
-            // so time spent outside the run state is never counted on the next tick.
-            int dt = (int)(LGCommon.now() - LGAdapterSlot.g_stime);
-            LGAdapterSlot.g_stime = LGCommon.now();
+            // The delta is measured against this adapter's m_time, reset by createGame and
+            // wakeGame. With m_time at 1000 and now at 1260, dt is 260 and m_time becomes 1260.
+            // The stamp is refreshed before the state checks, so time spent outside the run state
+            // is never counted on the next tick.
+            int dt = (int)(LGCommon.now() - m_time);
+            m_time = LGAdapterSlot.g_stime = LGCommon.now();
 
             if (m_adapterMachine.checkState(state_adapter_game_drop)) {
                 return;
