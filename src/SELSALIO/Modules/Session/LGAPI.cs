@@ -763,7 +763,7 @@ namespace SELSALIO.Modules.Session
 		{
 			//便利のためにケアしておく
 			m_id = cmd.attrInt("id");
-			m_name = cmd.attrStr("name");
+			m_name = cmd.name();
 			m_path = cmd.attrStr("path");
 			m_cmd = cmd;
 			return true;
