@@ -1331,6 +1331,7 @@ namespace SELSALIO.Slot.Match3
 				// animation to the last cell
 				//
 				cell = m_cellsNearLightning[m_cellsNearLightning.Count - 1];
+				cellObj	= cell.GetComponent<EVRONIAObject>();
 				//
 				dist = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(lightedCell.posX(), lightedCell.posY()));
 				
