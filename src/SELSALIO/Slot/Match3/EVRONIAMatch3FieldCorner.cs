@@ -1131,6 +1131,7 @@ namespace SELSALIO.Slot.Match3
 			while(m_cellsNearLightning.Count > m_cellsFarLightning.Count)
 			{
 				cell = m_cellsNearLightning[m_cellsNearLightning.Count-1];
+				cellcch = cell.GetComponent<EVRONIAObject>();
 				dis = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(cell0.posX(), cell0.posY()));
 				
 				Image line = Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
