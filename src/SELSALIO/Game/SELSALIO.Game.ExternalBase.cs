@@ -103,6 +103,13 @@ namespace SELSALIO.Game
         {
             onTurnMake(error, data, place);
 
+            // A turn response without a place commits the turn without a place, as
+            // rootTurnMake(data) does.
+            if (place == null)
+            {
+                m_model.turnMake(error == null);
+                return;
+            }
             VELDETOGamePlace p = m_model.placeById(place.m_id);
             // A failed move still reaches the model, with false, so the model can undo any pending
             // state.
