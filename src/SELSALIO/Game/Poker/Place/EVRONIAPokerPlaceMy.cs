@@ -609,14 +609,14 @@ public class EVRONIAPokerPlaceMy : EVRONIAGamePlaceMy, ILGVPokerPlaceMy, ILGVPok
 		m_timerWait.gameObject.SetActive(true);
 		m_break.gameObject.SetActive(true);
 
-		// A spent or unset remaining wait is refilled to the full duration. The visible timer,
-		// though, always restarts from the full duration.
+		// A spent or unset remaining wait is refilled to the full duration. The visible timer
+		// continues from the remaining wait.
 		if (m_pokerPlace.m_currentWaitTime <= 0) {
 			m_pokerPlace.m_currentWaitTime = m_initialWaitTime;
 		}
 
 		m_timerWait.setTime(m_initialWaitTime);
-		m_timerWait.setCurrentTime(m_initialWaitTime);
+		m_timerWait.setCurrentTime(m_pokerPlace.m_currentWaitTime);
 		m_timerWait.start();
 	}
 	public EVRONIAGamePlaceTimer timerWait() { return m_timerWait; }
