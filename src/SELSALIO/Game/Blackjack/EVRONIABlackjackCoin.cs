@@ -39,6 +39,7 @@ namespace SELSALIO.Game.Blackjack {
 			AudioManager.instance().toggleBet();
 		}
 		public void onSelectClear() {
+			if (m_model == null) return;
 			if (m_selfToggle.isOn == true) {
 				Debug.LogWarning("onSelectClear  id=" + m_id);
 				// Selecting the clear toggle switches the model into removing positions instead of
