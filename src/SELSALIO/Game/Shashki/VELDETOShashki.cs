@@ -133,8 +133,8 @@ namespace SELSALIO.Game.Shashki
             {
                 m_board.m_color = (int)SELSALIO.Common.Events.LGEventShashki.eStatus.WHITES;
             }
-			// The m_colorLeft setter ignores NONE, so this only takes effect if 0 is not NONE.
-			m_panel.m_colorLeft = 0;
+			// The panel takes the board colour on the left; the setter fills in the right.
+			m_panel.m_colorLeft = m_board.m_color;
             LGData boardData = uncontext.m_dataGame.node("board");
 
             if (boardData != null)
