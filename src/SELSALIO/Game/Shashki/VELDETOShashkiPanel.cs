@@ -132,13 +132,13 @@ namespace SELSALIO.Game.Shashki
         }
 
         /// <summary>
-        /// Setting both to false leaves right true afterwards, because each setter flips the other
+        /// Both selections are cleared through their fields, because each setter flips the other
         /// side.
         /// </summary>
         public void clean()
         {
-            m_selectLeft = false;
-            m_selectRight = false;
+            _m_selectLeft = false;
+            _m_selectRight = false;
 
             if (m_view != null) m_view.update();
         }
