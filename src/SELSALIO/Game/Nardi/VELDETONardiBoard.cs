@@ -357,8 +357,8 @@ namespace SELSALIO.Game.Nardi
 		//----------------------------------------
 		public void clean()
 		{
-			m_selectLeft = false;
-			m_selectRight = false;
+			_m_selectLeft = false;
+			_m_selectRight = false;
 
 			if (m_view != null)
 			{
