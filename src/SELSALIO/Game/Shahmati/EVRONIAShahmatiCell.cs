@@ -143,12 +143,9 @@ namespace SELSALIO.Game.Shahmati
             {
                 EVRONIAShashka s = m_shashkas[i] as EVRONIAShashka;
 
-                for (int j = 0; j < m_model.m_shashkas.Count; j++)
-                {
-                    VELDETOShashka m = m_model.m_shashkas[j] as VELDETOShashka;
-                    if (s.m_model.m_id != m.m_id)
-                        return false;
-                }
+                VELDETOShashka m = m_model.m_shashkas[i] as VELDETOShashka;
+                if (s.m_model.m_id != m.m_id)
+                    return false;
             }
 
             return true;
