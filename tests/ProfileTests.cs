@@ -107,6 +107,34 @@ public class ProfileTests
 		finally { TestApp.close(); }
 	}
 
+	// A friend opened in LGSCommunication: the line the program sends goes into the talk's history as it was typed.
+	[Fact]
+	public void ContactMessageShowsAsTyped()
+	{
+		TestApp.open();
+		using Other peer = new Other();
+		try
+		{
+			TestApp.logon();
+			VELDETOUser user = VELDETOUser.lgUser(peer.m_id);
+			TestApp.navigator().gotoScene("LGSUserInfo", user);
+			EVRONIAMiniProfileUser info = null;
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSUserInfo && (info = get<EVRONIABaseProfile>(TestApp.scene(), "m_content") as EVRONIAMiniProfileUser) != null
+				&& TestApp.app().contact().isOnline()));
+			info.onAddFriendTouch();
+			Assert.True(TestApp.run(() => user.isFriend()), "the friend was not added");
+			TestApp.navigator().gotoScene("LGSCommunication", user);
+			EVRONIAContacts contacts = null;
+			Assert.True(TestApp.run(() => TestApp.scene() is LGSCommunication && (contacts = get<EVRONIAContacts>(TestApp.scene(), "m_contactView")) != null
+				&& get<VELDETOUser>(contacts, "m_userCurrent")?.m_id == peer.m_id), "the contact was not opened");
+			get<InputField>(contacts, "m_input").text = "hello there";
+			contacts.onTextEditEnd();
+			Assert.True(TestApp.run(() => TestApp.app().contact().m_historyUser.TryGetValue(peer.m_id, out var talk) && talk.Any(m => m.m_text == "hello there")),
+				"the sent line is not in the talk as typed");
+		}
+		finally { TestApp.close(); }
+	}
+
 	// LGNews loads the stand-in's news list and each item's text; the news panel shows a cell per item and
 	// a pressed cell opens EVRONIAModalNews with that text.
 	[Fact]
