@@ -71,6 +71,7 @@ public class EVRONIANardidConvention : EVRONIANardiConvention
 		base.onStart();
 				
 		VELDETONardiConvention model = m_model as VELDETONardiConvention;
+		if (model == null) return;
 		
 		m_vyborCvetaSelectable.setSelected(model.m_color.ToString());
 		// In these groups "1" means on and "2" means off. The change handlers map back with == 1.
