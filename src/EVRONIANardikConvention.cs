@@ -93,6 +93,7 @@ public class EVRONIANardikConvention : EVRONIANardiConvention
 		base.onStart();
 				
 		VELDETONardiConvention model = m_model as VELDETONardiConvention;
+		if (model == null) return;
 		
 		m_vyborCvetaSelectable.setSelected(model.m_color.ToString());
 		m_changeColorSelectable.setSelected(model.m_colorChange ? "1" : "2");
