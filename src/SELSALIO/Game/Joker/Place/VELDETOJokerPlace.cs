@@ -273,7 +273,10 @@ namespace SELSALIO.Game.Joker.Place
             // Dealt cards come from the shared deck; the new hand starts with no card active, and
             // the owner offers which ones may be played.
             cards.move(m_gameJoker.m_deck, m_hand, delay);
-            m_hand.m_view.cardsPropertyActive(null, false, false);
+            if (m_hand.m_view != null) 
+            {
+                m_hand.m_view.cardsPropertyActive(null, false, false);
+            }
         }
 
         public void turnCard(float delay, VELDETOCard card)
