@@ -399,7 +399,7 @@ namespace SELSALIO.Game.Common.Card
 					if( m_row1.IndexOf( m_currentCard ) == m_row1.Count - 1 && m_row1.Count > 0 ||
 					    m_row2.IndexOf( m_currentCard ) == m_row2.Count - 1 && m_row2.Count > 0 )
 					{
-						if( m_currentCard.x() + m_currentCard.GetComponent<RectTransform>().rect.width / 2.0f < coords.x )
+						if( m_currentCard.x() + m_currentCard.GetComponent<RectTransform>().rect.width / 2.0f < f_pos.x )
 						{
 							return;
 						}
@@ -408,7 +408,7 @@ namespace SELSALIO.Game.Common.Card
 					if( m_row1.IndexOf( m_currentCard ) == 0 ||
 					    m_row2.IndexOf( m_currentCard ) == 0 )
 					{
-						if( m_currentCard.x() + m_currentCard.GetComponent<RectTransform>().rect.width / 2.0f > coords.x )
+						if( m_currentCard.x() + m_currentCard.GetComponent<RectTransform>().rect.width / 2.0f > f_pos.x )
 						{
 							return;
 						}
