@@ -162,8 +162,10 @@ namespace SELSALIO.Game.Common.Card {
 
 			if (card != null && m_cards.Contains(card)) {
 				card.touchesEnded(touch);
+				m_currentCard = null;
 				return;
 			}
+			m_currentCard = null;
 			if (m_selectedCard != null) {
 				deselectCard(m_selectedCard);
 			}
@@ -173,8 +175,10 @@ namespace SELSALIO.Game.Common.Card {
 
 			if (card != null && m_cards.Contains(card)) {
 				card.touchesEnded(touch);
+				m_currentCard = null;
 				return;
 			}
+			m_currentCard = null;
 			if (m_selectedCard != null) {
 				deselectCard(m_selectedCard);
 			}
