@@ -104,6 +104,13 @@ public class DurakBuraTests
 		view.onPointerUp(pointer);
 	}
 
+	// A press on one object let go over another, through the game view's pointer handlers.
+	static void slide(EVRONIAGame view, Component from, Component to)
+	{
+		view.onPointerDown(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerId = -1, position = from.transform.position });
+		view.onPointerUp(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerId = -1, position = to.transform.position });
+	}
+
 	// The seat's button of that name when it shows.
 	static Button button(EVRONIAGame view, string name)
 	{
@@ -199,6 +206,20 @@ public class DurakBuraTests
 				}
 				else if (durak.next() != me && durak.current() == me && !field && mine.Count > 0)
 				{
+					if (!done.Contains("slide") && mine.Count > 1 && mine.Count == held.cardCount())
+					{
+						// a press on my top card let go over my first is no tap, and the hand still takes the taps that follow:
+						// two on the first card play it
+						var cards = held.cards().Select(c => (EVRONIACard)c.m_view).OrderBy(v => v.transform.GetSiblingIndex()).ToList();
+						int first = cards.First().m_model.m_id;
+						slide(view, cards.Last(), cards.First());
+						touch(view, cards.First());
+						touch(view, cards.First());
+						seen("attack", () => durak.m_field.cardFind(first) != null);
+						Assert.True(done.Contains("attack"), "the hand took no tap after a press let go over another card");
+						done.Add("slide");
+						continue;
+					}
 					// attacking: choose the card, play it on its one place
 					tap(held.cardFind(mine[0]));
 					tap(held.cardFind(mine[0]));
