@@ -34,8 +34,8 @@ public class EVRONIABankFreeCell : EVRONIABankCell
     {
         base.setModel(model);
 
-        // Subscribing to balance updates means a change in balance runs the timer step even when
-        // no countdown is scheduled.
+        // Subscribing to balance updates re-runs the balance check and display (onTimer) even when
+        // no countdown is scheduled; only the scheduled tick (onTick) counts m_time down.
         eventSign("/event/session/balance/update", onTimer);
 
         m_name.text = m_model.m_title;

@@ -280,8 +280,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		}
 		// Teardown order: first the game is destroyed, then the real-time socket is closed, then
 		// every reference is cleared. The state machines are set to null, so any later call that
-		// dereferences them will fail. This means destroy must be the last call made on this
-		// instance.
+		// dereferences them will fail. Only isDestroyed() may still be called; it returns true.
 		this.m_game.rootDestroy(down);
 		this.m_connection.socketClose();
 		this.m_connection.destroy();

@@ -436,7 +436,7 @@ namespace StandInServer
             }
             tablePush(t, "change_state", t.everyone, E("game", blackjackGame(g)), casinoUsers(t, p => blackjackSeat(g, p)));
             // the next bets once the client's win show has ended (it refreshes the table's balance only while the round is
-            // finished): 0.25 s, the dealer's cards (0.8 s, from a third card on 0.3 s a card), 1.3 s, then 1.5 s for each
+            // finished): 0.25 s, the dealer's cards (0.8 s; from three cards on, 0.8 s and 0.3 s for each card after the first), 1.3 s, then 1.5 s for each
             // box it pays (a bet with a hard total of 21 or less), and a second to spare
             int paid = g.m_hands.Values.Count(h => h.Sum(value) <= 21);
             double cards = g.m_dealer.Count > 2 ? 0.8 + 0.3 * (g.m_dealer.Count - 1) : 0.8;

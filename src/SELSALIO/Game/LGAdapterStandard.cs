@@ -352,7 +352,8 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         m_table     = null;
         m_view      = null;
         
-        // The machines are released last. The other guards must not be called after this point.
+        // The machines are released last. isDestroyed then returns true, but isGameRun and
+        // isRoundRun read m_adapterMachine unchecked and must not be called after this point.
         m_adapterMachine    = null;
         m_connectionMachine = null;
          

@@ -131,8 +131,8 @@ namespace SELSALIO.Common.Media
             }
 
             currentCameraNumber = 0;
-            // Asks for 256x256 at 12 fps; the device may choose another size, so the aspect ratio
-            // is read after Play.
+            // Asks for 256x256 at 12 fps; the device may choose another size, so Update sets the
+            // aspect ratio again once real frames arrive.
             webcamTexture = new WebCamTexture(cameraDevices[currentCameraNumber].name, 256, 256, 12);
             cameraImage.material.mainTexture = webcamTexture;
 
@@ -285,7 +285,8 @@ namespace SELSALIO.Common.Media
         }
 
         /// <summary>
-        /// Every frame the preview is rotated by the negated camera angle so it appears upright.
+        /// Every frame the preview is rotated by the negated camera angle so it appears upright; on a
+        /// frame with new camera data the aspect ratio is refit to the texture size.
         /// </summary>
         private void Update()
         {

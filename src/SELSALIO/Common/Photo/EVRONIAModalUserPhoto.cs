@@ -43,8 +43,8 @@ namespace SELSALIO.Common.Photo
 
         }
         /// <summary>
-        /// Deletes the photo at m_currentSelected; requires a photo to have been centred first,
-        /// since the index starts at -1.
+        /// Deletes the photo at m_currentSelected; does nothing until a photo has been centred (the
+        /// index starts at -1) or when the index is past the list end.
         /// </summary>
         public void del()
         {

@@ -58,8 +58,8 @@ namespace SELSALIO.Common.Photo
 
         }
         /// <summary>
-        /// Requires m_currentSelected to be set by a centred photo. The wait indicator shows only
-        /// when a request was actually sent, and onPhotoDel hides it.
+        /// Does nothing unless m_currentSelected, set by a centred photo, is inside the list. The
+        /// wait indicator shows only when a request was actually sent, and onPhotoDel hides it.
         /// </summary>
         public void del()
         {
@@ -229,8 +229,8 @@ namespace SELSALIO.Common.Photo
 
         }
         /// <summary>
-        /// Called when every info reply is in. It also closes the wait indicator that sceneCreate
-        /// opened.
+        /// Called when every info reply is in, or from onPhotoList when the list is empty. It also
+        /// closes the wait indicator that sceneCreate opened.
         /// </summary>
         protected void onReady()
         {

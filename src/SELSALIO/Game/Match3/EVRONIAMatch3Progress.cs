@@ -144,7 +144,7 @@ namespace SELSALIO.Game.Match3
             }
             else
             {
-                // The scaler stretches by multi - 1, and the marker moves one bar width per step
+                // The scaler stretches by the capped m_multi - 1, and the marker moves one bar width per step
                 // above 2. For example, multi 3 gives scale 2 and the marker at m_upPosX +
                 // m_width.
                 m_scaler.GetComponent<EVRONIAObject>().scaleTo(m_multi-1, 1);

@@ -20,9 +20,8 @@ public class EVRONIANardiPanel : EVRONIAGameObject, ILGVNardiPanel
     [NonSerialized]
     private VELDETONardiPanel      _m_model;
     /// <summary>
-    /// Setting a new model links the new model back to
-    /// this view and builds it. Assigning the same model again does nothing, and assigning null
-    /// only destroys.
+    /// Setting a new model links it back to this view and builds it. Assigning the same model
+    /// again does nothing, and assigning null only destroys.
     /// </summary>
     public VELDETONardiPanel      m_model {
     	get { return _m_model; }

@@ -397,7 +397,7 @@ namespace SELSALIO.Game.Yahtzee
                     int id = dataplace.attrInt("id");
 
                     // Unlike turn parsing, the context requires state, dices, moving_score and
-                    // moving_state on every seat, and splits them without the ';' check.
+                    // moving_state on every seat; empty entries are dropped when they are split.
                     LGData state = dataplace.node("state");
 
                     string[] listocc = state.attrStr("dices").Split(',');

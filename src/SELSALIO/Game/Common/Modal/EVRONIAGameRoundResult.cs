@@ -64,8 +64,8 @@ namespace SELSALIO.Game.Common.Modal {
 		    int p = 0;
             int[] won = new int[6];
             int[] temporders = {0, 1, 2, 3, 4, 5};
-            // Empty slots get a value one below the lowest score, intermediate or final, so they
-            // sort last. Example: scores {3, -4} with the rest empty give -5 for each empty
+            // Empty slots get a value one below the lowest score (-1 when no score is negative),
+            // intermediate or final, so they sort last. Example: scores {3, -4} with the rest empty give -5 for each empty
             // slot.
             int minusval = 0;
 

@@ -233,8 +233,8 @@ public class EVRONIAPrefConvention : EVRONIAGameConvention
 
       // Load model
       VELDETOPrefConvention model = new VELDETOPrefConvention( m_adapter.gameHandle() );
-      // If the defaults fail to load, m_model is left unassigned and onStart and every change
-      // handler return early on the null check.
+      // If the defaults fail to load, m_model is left unassigned; onStart and the toggle change
+      // handlers return early on the null check (the dropdown handlers do not check).
       if( !model.loadDefault() )
          return;
       m_model = model;
