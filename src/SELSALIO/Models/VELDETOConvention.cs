@@ -1875,7 +1875,7 @@ namespace SELSALIO.Models
 				if ( splitsCustom.Length == 2 )
 				{
 
-					if ( int.Parse( color ) == 1 )
+					if ( LGCommon.stringToInt( color ) == 1 )
 					{
 						color = localizable( "nardi.nardi_info_white", "white" );
 					}
