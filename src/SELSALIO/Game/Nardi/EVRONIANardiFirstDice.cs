@@ -91,6 +91,7 @@ namespace SELSALIO.Game.Nardi
             eventUnsign("LG_EVENT_ROLL_DICE_START", startRollingDice);
             eventUnsign("LG_EVENT_ROLL_DICE_STOP", stopRollingDice);
             eventUnsign("EVRONIANardiFirstDice"+gameObject.name, onTimer2);
+            eventUnschedule("EVRONIANardiFirstDice"+gameObject.name);
             
             m_states.Clear();
             m_dice1.destroy();
