@@ -68,25 +68,16 @@ public class EVRONIAModalProfile : LGMM.EVRONIAModal {
     [SerializeField]
     protected Text m_title;
 
-    private static void clearChildren(RectTransform place)
-    {
-        foreach (Transform child in place)
-        {
-            Destroy(child.gameObject);
-        }
-        place.DetachChildren();
-    }
-
     /// <summary>
     /// Rebuilds every tab from scratch for the local user; the four places are emptied first so a
     /// repeat call does not stack a second set of views.
     /// </summary>
     public void startProfile()
     {
-        clearChildren(profilePlace);
-        clearChildren(awardPlace);
-        clearChildren(giftPlace);
-        clearChildren(photoPlace);
+        EVRONIAModalUserInfo.clearChildren(profilePlace);
+        EVRONIAModalUserInfo.clearChildren(awardPlace);
+        EVRONIAModalUserInfo.clearChildren(giftPlace);
+        EVRONIAModalUserInfo.clearChildren(photoPlace);
         // The content view is instantiated with no null check, so profilePlace and profilePrefab
         // must be assigned; the later null check on m_content comes too late to help.
         m_content = profilePrefab.instantiate<EVRONIABaseProfile>(profilePlace);

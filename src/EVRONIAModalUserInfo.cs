@@ -95,7 +95,7 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 	[SerializeField]
 	protected Text m_title;
 
-	private static void clearChildren(RectTransform place)
+	public static void clearChildren(RectTransform place)
 	{
 		foreach (Transform child in place)
 		{

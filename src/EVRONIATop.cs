@@ -240,10 +240,7 @@ public class EVRONIATop : EVRONIAObject {
         // On error the user list stays empty and m_top is dropped, so a retry of the same name
         // queries again.
         if(e.m_error>0) {
-            m_top = null;
-            if(m_owner!=null) {
-                m_owner.destroyCompetition();
-            }
+            topClose();
             return;
         }
         m_top = e.m_data as VELDETOTop;

@@ -385,9 +385,7 @@ namespace SELSALIO.Game
 
         // NB save content
 
-        byte[] packData = new byte[packLength];
-        System.Array.Copy(m_response, packData, packLength);
-        str = LGCommon.bytesToString(packData);
+        str = LGCommon.bytesToString(m_response, packLength);
 
         // import data
 
