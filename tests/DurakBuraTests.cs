@@ -215,8 +215,8 @@ public class DurakBuraTests
 						slide(view, cards.Last(), cards.First());
 						touch(view, cards.First());
 						touch(view, cards.First());
-						seen("attack", () => durak.m_field.cardFind(first) != null);
-						Assert.True(done.Contains("attack"), "the hand took no tap after a press let go over another card");
+						Assert.True(run(() => durak.m_field.cardFind(first) != null, 5), "the hand took no tap after a press let go over another card");
+						done.Add("attack");
 						done.Add("slide");
 						continue;
 					}
