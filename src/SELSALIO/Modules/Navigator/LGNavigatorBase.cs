@@ -259,8 +259,8 @@ namespace SELSALIO.Modules.Navigator
 
         /// <summary>
         /// Does nothing unless a window with this name, compared case-insensitively, is on the
-        /// stack. Windows popped on the way lose their saved contexts; a non-null context replaces
-        /// the target's saved one.
+        /// stack below the top window. Windows popped on the way lose their saved contexts; a
+        /// non-null context replaces the target's saved one.
         /// </summary>
         public void windowPopTo (string name, string context)
         {
@@ -268,8 +268,14 @@ namespace SELSALIO.Modules.Navigator
                 return;
 
             bool canDoPop = false;
+            bool isTopWindow = true;
             foreach(LGWindowBase item in m_windows)
             {
+                if (isTopWindow)
+                {
+                    isTopWindow = false;
+                    continue;
+                }
                 if (item.gameObject.name.ToLower() == name.ToLower())
                 {
                     canDoPop = true;
@@ -644,7 +650,7 @@ namespace SELSALIO.Modules.Navigator
                 ret = backSceneInternal (typeof(EVRONIAAnimNoAnim), typeof(EVRONIAAnimFromCenterToRight), AnimDuration);
             }
 
-            while (LastSceneInStack().isNeedsRemove())
+            while (m_layouts.Count > 1 && LastSceneInStack().isNeedsRemove())
             {
                 ret = backSceneNoAnimInternal ();
             }
