@@ -262,13 +262,18 @@ namespace SELSALIO.Modules.Prefab
 			}
 			if (type.ToLower() == "game")
 			{
-				// A name that is already an asset value is returned unchanged; otherwise the key
-				// must exist or the indexer throws.
+				// A name that is already an asset value is returned unchanged; otherwise the name
+				// itself, else its key normalised as hasAvailableGame builds it, must exist or the
+				// indexer throws.
 				if (m_availableGames.ContainsValue(name))
 				{
 					return name;
 				}
-				return m_availableGames[name];
+				if (m_availableGames.ContainsKey(name))
+				{
+					return m_availableGames[name];
+				}
+				return m_availableGames["lg" + name.ToLower().Replace ("_","") + "description"];
 			}
 			if (type.ToLower() == "scene")
 			{
@@ -816,8 +821,8 @@ namespace SELSALIO.Modules.Prefab
 			return "";
 		}
 		/// <summary>
-		/// Only desktop players and editors are recognised; on any other platform this returns an
-		/// empty string.
+		/// Desktop players and editors, Android, iOS and WebGL are recognised; on any other
+		/// platform this returns an empty string.
 		/// </summary>
 		public string currentPlatformSpecifier()
 		{
@@ -832,6 +837,18 @@ namespace SELSALIO.Modules.Prefab
 			if (Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.LinuxEditor)
 			{
 				return "lnx";
+			}
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				return "and";
+			}
+			if (Application.platform == RuntimePlatform.IPhonePlayer)
+			{
+				return "ios";
+			}
+			if (Application.platform == RuntimePlatform.WebGLPlayer)
+			{
+				return "web";
 			}
 			return "";
 		}
