@@ -66,7 +66,8 @@ public class SignInTests
 		Assert.True(TestApp.run(() => TestApp.session().isValid() && TestApp.scene() is LGSLobby), why);
 	}
 
-	// A wrong password gets the stand-in's error answer and the screen stays; the right one opens the lobby.
+	// A wrong password gets the stand-in's error answer, told to the listeners as the client's own code, and the
+	// screen stays; the right one opens the lobby.
 	[Fact]
 	public void LogonFromLGSLogonOpensTheLobby()
 	{
@@ -81,6 +82,7 @@ public class SignInTests
 			s.onLogonButtonPress();
 			Assert.True(TestApp.run(() => r.last(LGSession.eventLogon) != null && !TestApp.session().isOpen()), "no logon answer");
 			Assert.NotEqual(0L, r.last(LGSession.eventLogon));
+			Assert.Equal(LGError.errorSessionLoginPassword, r.last(LGSession.eventLogon));
 			Assert.IsType<LGSLogon>(TestApp.scene());
 
 			s.password.text = "secret";

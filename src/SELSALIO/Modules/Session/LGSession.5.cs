@@ -481,6 +481,9 @@ namespace SELSALIO.Modules.Session
 						req.error(10012);
 					}
 
+                    if (req.isError())
+                        e.m_error = req.error();
+
                     LGApplication.app().tracker().trackEvent("auth", "login_guest", "", e.m_error);
 					
         		    eventSend(eventLogonGuest, this, (int)e.m_error);
@@ -507,6 +510,9 @@ namespace SELSALIO.Modules.Session
 					{
 						req.error(11011);
 					}
+
+                    if (req.isError())
+                        e.m_error = req.error();
 
                     LGApplication.app().tracker().trackEvent("auth", "login_quick", "", e.m_error);
 					
@@ -535,6 +541,9 @@ namespace SELSALIO.Modules.Session
 						req.error(11011);
 					}
 
+                    if (req.isError())
+                        e.m_error = req.error();
+
                     LGApplication.app().tracker().trackEvent("auth", "login_gamecenter", "", e.m_error);
                     
                     eventSend(eventLogonGamecenter, this, (int)e.m_error);
@@ -561,6 +570,9 @@ namespace SELSALIO.Modules.Session
 					{
 						req.error(11011);
 					}
+
+                    if (req.isError())
+                        e.m_error = req.error();
 
                     LGApplication.app().tracker().trackEvent("auth", "login_galvira", "", e.m_error);
 					
@@ -589,6 +601,9 @@ namespace SELSALIO.Modules.Session
 						req.error(11011);
 					}
 
+                    if (req.isError())
+                        e.m_error = req.error();
+
                     LGApplication.app().tracker().trackEvent("auth", "login_last", "", e.m_error);
 					
         		    eventSend(eventLogonLast, this, (int)e.m_error);
@@ -616,6 +631,9 @@ namespace SELSALIO.Modules.Session
 						req.error(11011);
 					}
 
+                    if (req.isError())
+                        e.m_error = req.error();
+
                     LGApplication.app().tracker().trackEvent("auth", "logon_external", "", e.m_error);
 					
         		    eventSend(eventLogonExternal, this, (int)e.m_error);
@@ -642,6 +660,9 @@ namespace SELSALIO.Modules.Session
 					{
 						req.error(11011);
 					}
+
+                    if (req.isError())
+                        e.m_error = req.error();
 
                     LGApplication.app().tracker().trackEvent("auth", "logon_session", "", e.m_error);
 					
