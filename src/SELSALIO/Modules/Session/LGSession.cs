@@ -567,11 +567,25 @@ namespace SELSALIO.Modules.Session
 		/// </summary>
 		public Boolean versionUpToDate()
 		{
-			// String.CompareTo compares the versions as text under the current culture, not as
-			// numbers. So "1.10" sorts before "1.9" and counts as older. A null m_versionUpdate
-			// always counts as up to date, because any string compares greater than null. A null
-			// m_versionClient throws NullReferenceException.
-			return m_versionClient.CompareTo(m_versionUpdate) >= 0;
+			// The versions are compared part by part between the dots, as numbers where both parts
+			// are numeric, so "1.10" counts as later than "1.9". A missing part counts as "0". A null
+			// m_versionUpdate always counts as up to date. A null m_versionClient throws
+			// NullReferenceException.
+			String[] client = m_versionClient.Split('.');
+			if (m_versionUpdate == null)
+				return true;
+			String[] update = m_versionUpdate.Split('.');
+			Int32 count = Math.Max(client.Length, update.Length);
+			for (Int32 i = 0; i < count; i++)
+			{
+				String c = i < client.Length ? client[i] : "0";
+				String u = i < update.Length ? update[i] : "0";
+				Int64 cn, un;
+				Int32 r = (Int64.TryParse(c, out cn) && Int64.TryParse(u, out un)) ? cn.CompareTo(un) : c.CompareTo(u);
+				if (r != 0)
+					return r > 0;
+			}
+			return true;
 		}
 
 		#endregion
