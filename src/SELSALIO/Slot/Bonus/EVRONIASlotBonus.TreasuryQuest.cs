@@ -192,7 +192,7 @@ namespace SELSALIO.Slot.Bonus
 				// Set before animCell so that afterHit, running about three seconds later, leaves
 				// the buttons disabled and the gun stays still.
 				m_isLastHit = true;
-				btnEnable();
+				btnEnable(false);
 				animCell();
 				sendEnd();
 			}
