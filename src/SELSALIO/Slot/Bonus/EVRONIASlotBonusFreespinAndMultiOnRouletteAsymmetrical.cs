@@ -157,7 +157,7 @@ namespace SELSALIO.Slot.Bonus
 			speed = 2;
 			speed_in = 2;
 
-			m_btnSpin.enable (true);
+			m_btnSpin.enable (false);
 			m_btnStop.enable (false);
 
 			if (m_bgBonus != null) {
