@@ -362,9 +362,11 @@ namespace SELSALIO.Slot.Bonus
 					}
 					m_win.text = VELDETOSlotUtil.points( m_winSize, false );
 					// "end" in the offered actions means this was the last spin, so the end is
-					// sent instead of asking for another turn.
+					// sent instead of asking for another turn, unless a resumed round already sent it.
 					if (m_actions=="end") {
-						Invoke("sendEnd", 1.5f);
+						if (!m_isGameEnd) {
+							Invoke("sendEnd", 1.5f);
+						}
 					}
 					else {
 						Invoke("callNextSpin", 2.0f);
@@ -460,10 +462,10 @@ namespace SELSALIO.Slot.Bonus
 					m_winSize = win*m_betCurrent;
 					
 					
-					m_valueOnReelOut = multi;
-					m_valueOnReelIn = points;
-					m_currentMulti=points;
-					m_currentPoints = multi;
+					m_valueOnReelOut = points;
+					m_valueOnReelIn = multi;
+					m_currentMulti=multi;
+					m_currentPoints = points;
 				}
 				Debug.LogWarning("GOTO SPIN!!!! m_attemptCurrent=" + m_historyPoints.Count.ToString() );
 			}
@@ -541,10 +543,10 @@ namespace SELSALIO.Slot.Bonus
 					m_winSize = win*m_betCurrent;
 					
 					
-					m_valueOnReelOut = multi;
-					m_valueOnReelIn = points;
-					m_currentMulti=points;
-					m_currentPoints = multi;
+					m_valueOnReelOut = points;
+					m_valueOnReelIn = multi;
+					m_currentMulti=multi;
+					m_currentPoints = points;
 				}
 				// The wheels replay the last history entry, so a resumed round shows its latest
 				// result.
