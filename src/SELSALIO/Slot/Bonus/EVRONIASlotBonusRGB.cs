@@ -247,6 +247,7 @@ namespace SELSALIO.Slot.Bonus
             m_currentMulti = 0;
             m_isGameEnd = false;
             m_isActionBet = false;
+            m_isReplace = false;
             m_attemptCurrent = 0;
             m_LightSpeedCount = 0;
             m_LightSpeed = 20;
