@@ -138,7 +138,7 @@ namespace SELSALIO.Slot.Bonus
 				{
 					// Each history entry is "steps:..." and counts one used attempt; e.g.
 					// "3:..,2:.." leaves m_attempts - 2 attempts and puts the chip on cell 1+3+2 =
-					// 6, with no clamp to m_count.
+					// 6, clamped to m_count.
 					string[] history = m_bonus.attrStr("turn.history").Split(',');
 					Debug.LogWarning("onBonusTurnOfferFirst " + m_attempts.ToString() + " :: " + history.Length.ToString());
 					m_attemptsCurrent = m_attempts - history.Length;
@@ -149,6 +149,10 @@ namespace SELSALIO.Slot.Bonus
 						Debug.LogWarning("dd=" + chipH.ToString());
 
 						m_chipCurrent = m_chipCurrent + chipH;
+					}
+					if (m_chipCurrent > m_count)
+					{
+						m_chipCurrent = m_count;
 					}
 				}
 				
@@ -289,10 +293,9 @@ namespace SELSALIO.Slot.Bonus
 
 		public void wayAnim(int plus)
 		{
-			for (int i = 0; i < plus; i++)
+			for (int i = 0; i < plus && m_chipCurrent - 1 + i < m_wayAnimator.Length; i++)
 			{
-				// Highlights the cells the chip will pass; with m_chipCurrent + plus - 1 past the
-				// array end this index would go out of range.
+				// Highlights the cells the chip will pass; the loop stops at the array end.
 				m_wayAnimator[m_chipCurrent - 1 + i].gameObject.SetActive(true);
 				m_wayAnimator[m_chipCurrent - 1 + i].Play("way_anim");
 			}
@@ -300,7 +303,7 @@ namespace SELSALIO.Slot.Bonus
 
 		public void wayStop(int plus)
 		{
-			for (int i = 0; i < plus; i++)
+			for (int i = 0; i < plus && m_chipCurrent - 1 + i < m_wayAnimator.Length; i++)
 			{
 				m_wayAnimator[m_chipCurrent - 1 + i].StopPlayback();
 				m_wayAnimator[m_chipCurrent - 1 + i].gameObject.SetActive(false);
@@ -316,6 +319,12 @@ namespace SELSALIO.Slot.Bonus
 			if (m_chipEnd > m_count)
 			{
 				m_chipEnd = m_count;
+			}
+			if (m_chipEnd <= m_chipCurrent)
+			{
+				m_isMove = false;
+				scoreAnim();
+				return;
 			}
 			m_slot.m_sounds.playBonusTurn(false);
 		}
