@@ -186,6 +186,8 @@ namespace SELSALIO.Slot.Bonus
                 {
                     int pos = LGCommon.stringToInt(history[i].Split(':')[0]);
                     int win = LGCommon.stringToInt(history[i].Split(':')[2]);
+                    // Set before animCell, which picks the cell's tier from m_win.
+                    m_win = win;
                     // A normalizedTime of 1 jumps straight to the end of the open animation and
                     // shows the score at once, so a resumed game shows its past results without
                     // replaying them.
