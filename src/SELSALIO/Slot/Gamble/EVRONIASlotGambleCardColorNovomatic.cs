@@ -384,6 +384,7 @@ namespace SELSALIO.Slot.Gamble
 			VELDETOSlotBonusOrGambleResult result = new VELDETOSlotBonusOrGambleResult(m_id, m_lastWin, null);
 			eventSend("/event/slot/gamble/end", result, 0);
 			m_actions = null;
+			m_lastWin = 0;
 			hide();
 		}
 	}
