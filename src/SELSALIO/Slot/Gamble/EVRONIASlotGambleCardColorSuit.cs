@@ -91,6 +91,7 @@ namespace SELSALIO.Slot.Gamble
 			// history.
 			m_last_card = 0;
 			m_cards_count = 0;
+			m_lastWin = 0;
 			if (m_actions != null && m_actions.Length > 1)
 			{
 				if (m_actions.IndexOf("deal") >= 0)
