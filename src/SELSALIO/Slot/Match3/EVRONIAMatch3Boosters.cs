@@ -90,9 +90,9 @@ namespace SELSALIO.Slot.Match3
                 m_line.color = Color.black;
             }
 
-            // The bomb toggle reads its stock from boosterLineCount, not from a bomb count of its
-            // own, so line and bomb show the same number here.
-            boosterLineCount = m_match3Model.boosterLineCount();
+            // The bomb toggle reads its own stock through boosterCount with its number 3; the
+            // local variable is reused to hold it.
+            boosterLineCount = m_match3Model.boosterCount(3);
             if (boosterLineCount > 0 && coinCurrent>=3)
             {
                 m_toggleBomb.text = boosterLineCount.ToString();
