@@ -68,10 +68,10 @@ namespace SELSALIO.Slot.Match3
                 return;
             }
 
-            // Events for any cell other than the one being dragged are ignored.
-            if (m_cell != null 
-                && m_cellDrag != null
-                && m_cell.uniqueName() != m_cellDrag.uniqueName()
+            // Events are ignored unless this cell is the one being dragged (none is once a swap
+            // has started).
+            if (m_cellDrag == null
+                || m_cell.uniqueName() != m_cellDrag.uniqueName()
                 )
             {
                 return;
@@ -155,6 +155,7 @@ namespace SELSALIO.Slot.Match3
 
             if (m_cell.isFeatureFreezing())
             {
+                m_cell.transform.position = m_cellPositionBegin;
                 return;
             }
             else
