@@ -63,6 +63,12 @@ namespace SELSALIO.Slot.Match3
                 m_txt1.text = "Your winnings are";
                 m_txt2.text = VELDETOSlotUtil.points(m_match3.model().win(), false);
                 m_txt3.text = "points!";
+
+				if (m_backWin != null)
+                    m_backWin.SetActive(true);
+
+				if (m_backLose != null)
+                    m_backLose.SetActive(false);
 			}
 			// Checked after the bonus branch rather than as an else, so if both flags are set the
 			// gamble texts replace the bonus texts.
