@@ -127,15 +127,16 @@ namespace SELSALIO.Slot.Match3 {
     }
 
     /// <summary>
-    /// A value with exactly one zero digit is read as colour, zero, feature: 304 gives colour 3,
-    /// feature 4. Any other value is taken as a plain colour with no feature.
+    /// A value with exactly one zero digit, not its last, is read as colour, zero, feature: 304
+    /// gives colour 3, feature 4. Any other value (10 too) is taken as a plain colour with no
+    /// feature.
     /// </summary>
     public void setColumn( int x, int[] col ) {
       int tc = 0;
       int tf = 0;
       // Entry i goes to row i, so col.Length must not exceed the board height.
       for( int i = 0; i < col.Length; ++i ) {
-        if (col[ i ].ToString().Split('0').Length == 2)
+        if (col[ i ].ToString().Split('0').Length == 2 && col[ i ].ToString().Split('0')[ 1 ].Length > 0)
         {
           tc = int.Parse(col[ i ].ToString().Split('0')[ 0 ]);
           tf = int.Parse(col[ i ].ToString().Split('0')[ 1 ]);
@@ -155,7 +156,7 @@ namespace SELSALIO.Slot.Match3 {
       int tc = 0;
       int tf = 0;
       for( int i = 0; i < col.Length; ++i ) {
-        if (col[ i ].ToString().Split('0').Length == 2)
+        if (col[ i ].ToString().Split('0').Length == 2 && col[ i ].ToString().Split('0')[ 1 ].Length > 0)
         {
           tc = int.Parse(col[ i ].ToString().Split('0')[ 0 ]);
           tf = int.Parse(col[ i ].ToString().Split('0')[ 1 ]);
