@@ -18,10 +18,11 @@ namespace SELSALIO.Slot.Slots
         private void Awake() {
             m_image = GetComponent<Image>();
             m_animator = GetComponent<Animator>();
-            m_isDonor = false;
+            // A donor set before Awake is kept.
+            m_isDonor = m_donor != null;
             // Assumes an Animator on the object; without one this line throws, while the later
             // methods check for null.
-            m_animator.enabled = false;
+            m_animator.enabled = !m_isDonor;
         }
 
 
