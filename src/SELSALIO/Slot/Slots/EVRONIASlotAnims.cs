@@ -529,10 +529,10 @@ public class EVRONIASlotAnims : EVRONIAObject {
             m_lines.showLineActive(pos.id());
         }
 
-        // From the second combination on, m_rCombLast holds the previously shown one. Every path
-        // that returns after showing sets it, except the "no change" return below, which leaves it
-        // unchanged.
-        if (index > 0) {
+        // From the second combination on, m_rCombLast holds the previously shown one, or null when
+        // the combinations before were skipped. Every path that returns after showing sets it,
+        // except the "no change" return below, which leaves it unchanged.
+        if (index > 0 && m_rCombLast != null) {
             VELDETOSlotSpinResultComb rCombPrev = m_rCombLast;
 
             // not change
@@ -842,6 +842,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
     }
 
     protected void onAnimBigwinEnd(LGEvent e) {
+        eventUnsign("/event/slot/anim/bigwin/end", onAnimBigwinEnd);
         continueWinPassive();
     }
 
@@ -1039,6 +1040,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
     protected void onFreeze(LGEvent e) {
         LGES.LogWarning("### EVRONIASlotAnim onFreeze ###");
         animOff(true);
+        m_animatorDouble = null;
 
         if (m_lightning != null) {
             RectTransform r2 = m_lightning.transform as RectTransform;
@@ -1055,8 +1057,8 @@ public class EVRONIASlotAnims : EVRONIAObject {
             r2.offsetMax = r.offsetMax;
             m_lightning.gameObject.SetActive(true);
 
-            // The double animator is set here only if showWinLine has not already set it for a
-            // multisymbol win.
+            // Any earlier double animator was hidden and cleared above, so the one at the frozen
+            // cell is taken.
             if (m_animatorDouble == null) {
                 int symbol = m_result.symbol(coord);
                 m_animatorDouble = m_animatorsDouble[coord-1];
