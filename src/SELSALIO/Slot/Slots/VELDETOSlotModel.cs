@@ -751,9 +751,18 @@ namespace SELSALIO.Slot.Slots
             }
             if (id > 0)
             {
-                // A substring search, so an id such as 2 also matches "20" or "12" anywhere in the
-                // action string.
-                return m_actions.IndexOf(id.ToString()) >= 0;
+                // Each comma-separated entry is compared as a whole number.
+                string[] ids = m_actions.Split(',');
+                for (int i = 0; i < ids.Length; i++)
+                {
+                    int sid = 0;
+                    int.TryParse(ids[i], out sid);
+                    if (sid == id)
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
             string[] splits = m_actions.Split(',');
             for (int i = 0; i < splits.Length; i++)
