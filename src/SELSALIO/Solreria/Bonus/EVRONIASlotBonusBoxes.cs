@@ -212,9 +212,9 @@ namespace SELSALIO.Solreria.Bonus
                     int symbol = LGCommon.stringToInt(history_index[1]);
                     int index_win = LGCommon.stringToInt(history_index[2]);
 
-                    // This sums the second field, not the third. Each entry needs at least three
+                    // This sums the third field. Each entry needs at least three
                     // fields or the indexing throws.
-                    win += symbol;
+                    win += index_win;
 
                     m_boxesContent[index - 1].Play("end_" + index);
 

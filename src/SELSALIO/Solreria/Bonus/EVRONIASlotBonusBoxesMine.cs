@@ -222,7 +222,7 @@ namespace SELSALIO.Solreria.Bonus
             {
                 m_step = m_infoData.attrInt("step"); 
 
-                // History entries are "cell:symbol:win" with 1-based cells. Unlike the plain
+                // History entries are "cell:symbol:win" with 1-based cells. As in the plain
                 // variant, the third field is summed. Empty entries are skipped.
                 string[] h = m_infoData.attrStr("history").Split(",");
 
