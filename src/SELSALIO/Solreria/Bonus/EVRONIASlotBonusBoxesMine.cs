@@ -256,6 +256,7 @@ namespace SELSALIO.Solreria.Bonus
                     m_buttons[cell - 1].enable(false);
                     // Take is offered only when at least one cell has already been opened.
                     m_btnTake.setActive(true);
+                    m_btnTake.enable(true);
 
                     m_historyPos.Add(cell);
                     m_points[cell-1] = cur_win;
