@@ -491,8 +491,9 @@ namespace SELSALIO.Solreria.Bonus
 			m_txtAttempts.text = "0" + "/" + (m_colors - m_done).ToString();
 			m_txtWin.text = "";
 			
-			// InvokeRepeating every 0.6 s; CancelInvoke in onRetire, bonusExit or the server
-			// result stops it.
+			// InvokeRepeating every 0.6 s; a new state, onRetire, bonusExit or the server result
+			// stops it.
+			CancelInvoke("buttonDownAnimate");
 			if (m_listColors.Count > 1)
 			{
 				m_indexAnimDownButton = 0;
@@ -789,9 +790,8 @@ namespace SELSALIO.Solreria.Bonus
 
 			CancelInvoke();
 
-			// m_win is already in whole units after playShelf, and it is divided by 100 again
-			// here; 350 becomes 3.
-			VELDETOSlotBonusOrGambleResult info = new VELDETOSlotBonusOrGambleResult(m_id, m_win / 100);
+			// m_win is already in whole units after playShelf.
+			VELDETOSlotBonusOrGambleResult info = new VELDETOSlotBonusOrGambleResult(m_id, m_win);
 			
 			eventSend("/event/slot/bonus/end", info);
 			eventSend("/event/slot/bonus/accum/show", m_bonusData);
