@@ -5,6 +5,7 @@ using SELSALIO.Game.Slots;
 using SELSALIO.Models;
 using SELSALIO.Solreria.Slots;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -344,7 +345,8 @@ namespace SELSALIO.Solreria.Bonus
                 }
                 else
                 {
-                    m_pointer.localEulerAngles = new Vector3(0, 0, 0);
+                    if (m_pointer != null)
+                        m_pointer.localEulerAngles = new Vector3(0, 0, 0);
                     // Snaps exactly onto the winning sector, which removes any overshoot from the
                     // last frame.
                     angleWheel = (360 / m_sectorCount) * m_reelIndex;
@@ -360,7 +362,8 @@ namespace SELSALIO.Solreria.Bonus
                     {
                         // Coins scale with the prize relative to the largest one, 10 to 40; for
                         // example 8/20*40 = 16.
-                        int count = (int)((m_points[m_reelIndex] / m_pointMax) * 40);
+                        double pointMax = m_pointMax > 0 ? m_pointMax : m_points.Max();
+                        int count = pointMax > 0 ? (int)((m_points[m_reelIndex] / pointMax) * 40) : 10;
                         if (count < 10)
                             count = 10;
 
