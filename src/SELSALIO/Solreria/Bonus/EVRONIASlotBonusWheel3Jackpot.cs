@@ -437,7 +437,8 @@ namespace SELSALIO.Solreria.Bonus
 
             m_reelIndex = LGCommon.arrayToListInt(arrIndex).ToArray();
 
-            m_model.bonusWinSet(m_infoData.attrLong("win"));
+            m_win = m_infoData.attrLong("win");
+            m_model.bonusWinSet(m_win);
 
             if (m_infoData != null)
             {
