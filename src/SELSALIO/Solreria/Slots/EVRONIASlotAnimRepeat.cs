@@ -17,8 +17,8 @@ public class EVRONIASlotAnimRepeat : MonoBehaviour {
     m_image = GetComponent<Image> ();
     m_animator = GetComponent<Animator> ();
 
-    m_isDonor = false;
-    m_animator.enabled = false;
+    m_isDonor = m_donor != null;
+    m_animator.enabled = !m_isDonor;
   }
 	
   /// <summary>
