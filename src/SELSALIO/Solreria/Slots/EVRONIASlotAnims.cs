@@ -669,7 +669,7 @@ namespace SELSALIO.Solreria.Slots {
             }
 
             //delete last
-            if (index > 0)
+            if (index > 0 && m_rCombLast != null)
             {
                 VELDETOSlotSpinResultComb rComb1Last = m_rCombLast;
                 if (rComb1Last.cellCount() == rComb.cellCount())
@@ -1352,6 +1352,7 @@ namespace SELSALIO.Solreria.Slots {
             LGES.LogWarning("### EVRONIASlotAnim onFreeze ###");
 
             animOff();
+            m_animatorDouble = null;
 
             if (m_lightning != null)
             {
@@ -1369,8 +1370,8 @@ namespace SELSALIO.Solreria.Slots {
 
                 m_lightning.gameObject.SetActive(true);
 
-                // If a multi-symbol line has already set a double animator, that one is kept and
-                // no new one is taken.
+                // Any earlier double animator was hidden and cleared above, so the one at the
+                // frozen cell is taken.
                 if (m_animatorDouble == null)
                 {
                     int pSymbol = m_result.symbol(pValue);
