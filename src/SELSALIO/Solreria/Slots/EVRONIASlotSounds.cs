@@ -210,7 +210,10 @@ namespace SELSALIO.Solreria.Slots
                     for (int j = 1; j < splits.Length; j++)
                     {
                         int id = LGCommon.stringToInt(splits[j]);
-                        m_combinationsRepeat.Add(id, clip);
+                        if(!m_combinationsRepeat.ContainsKey(id))
+                        {
+                            m_combinationsRepeat.Add(id, clip);
+                        }
                     }
                 }
             }
@@ -1257,9 +1260,14 @@ namespace SELSALIO.Solreria.Slots
 
         public void playCombination(int c)
         {
-            if(c >= m_combinations.Length)
+            if(c > m_combinations.Length)
             {
-                c = m_combinations.Length - 1;
+                c = m_combinations.Length;
+            }
+
+            if(c < 1)
+            {
+                return;
             }
 
             playOneShot(m_combinations[c - 1]);
