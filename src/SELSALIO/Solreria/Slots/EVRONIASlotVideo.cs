@@ -71,6 +71,7 @@ namespace SELSALIO.Solreria.Slots
 		{
 			// Alpha 0 hides the image while the texture stays assigned.
 			m_image.color = new Color(1, 1, 1, 0);
+			m_reel.gameObject.SetActive(true);
 			m_videoPlayer.Pause();
 		}
 
