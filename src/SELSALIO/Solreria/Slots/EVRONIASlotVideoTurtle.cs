@@ -19,6 +19,7 @@ namespace SELSALIO.Solreria.Slots
 		private long m_frameStart = 0;
 		private long m_frameEnd = 0;
 		private int m_count = 0;
+		private bool m_repeating = false;
 		private VELDETOSlotSpinResult m_result = null;
 
 		private void Awake()
@@ -46,8 +47,13 @@ namespace SELSALIO.Solreria.Slots
 		{
 			// Checked every frame, so a segment end can be overshot by a few frames before the
 			// jump back.
-			if (m_videoPlayer.isPlaying && m_videoPlayer.frame >= m_frameEnd)
+			if (m_repeating && m_videoPlayer.frame < m_frameEnd)
 			{
+				m_repeating = false;
+			}
+			if (!m_repeating && m_videoPlayer.isPlaying && m_videoPlayer.frame >= m_frameEnd)
+			{
+				m_repeating = true;
 				Debug.Log("Update frame: " + m_videoPlayer.frame);
 				StartCoroutine("repeat");
 			}
