@@ -115,8 +115,9 @@ namespace SELSALIO.Solreria.Slots.Elixir {
             m_animatorRedProgress.enabled = true;
 
             // Green fill is current over remaining colors, e.g. 2 of (7 - 3) gives 0.5; equal
-            // colors and done divides by zero.
-            m_animGreenEnd = (float)m_current / (float)(m_colors - m_done);
+            // colors and done gives an empty fill.
+            int needColors = m_colors - m_done;
+            m_animGreenEnd = needColors != 0 ? (float)m_current / (float)needColors : 0f;
             m_animRedEnd = m_percentNorm;
 
             m_animatorGreenProgress.Play("progress", 0, m_animGreenEnd);
@@ -152,7 +153,8 @@ namespace SELSALIO.Solreria.Slots.Elixir {
             m_animatorGreenProgress.enabled = true;
             m_animatorRedProgress.enabled = true;
 
-            m_animGreenEnd = (float)m_current / (float)(m_colors - m_done);
+            int needColors = m_colors - m_done;
+            m_animGreenEnd = needColors != 0 ? (float)m_current / (float)needColors : 0f;
             m_animRedEnd = m_percentNorm;
 
             m_animatorGreenProgress.Play("progress", 0, m_animGreenEnd);
