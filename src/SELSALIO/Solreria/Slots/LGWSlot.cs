@@ -810,7 +810,7 @@ namespace SELSALIO.Solreria.Slots
 					this.m_btnLinesMinus.enable(false);
 				}
 			}
-			else if (this.m_modelSlot.groupCurrent() < this.m_modelSlot.groupCount() && this.m_btnLinesPlus != null)
+			if (this.m_modelSlot.groupCurrent() < this.m_modelSlot.groupCount() && this.m_btnLinesPlus != null)
 			{
 				this.m_btnLinesPlus.enable(true);
 			}
@@ -829,7 +829,7 @@ namespace SELSALIO.Solreria.Slots
 					this.m_btnLinesPlus.enable(false);
 				}
 			}
-			else if (this.m_modelSlot.groupCurrent() > 1 && this.m_btnLinesMinus != null)
+			if (this.m_modelSlot.groupCurrent() > 1 && this.m_btnLinesMinus != null)
 			{
 				this.m_btnLinesMinus.enable(true);
 			}
