@@ -1396,7 +1396,8 @@ namespace SELSALIO.Solreria.Slots
 			            {
 			                LGData n = lvl.node(i);
 			                int n_id = n.attrInt("id");
-			                if (bonusParamFromId(n_id).isAccum())
+			                VELDETOSlotBonusParam p = bonusParamFromId(n_id);
+			                if (p != null && p.isAccum())
 			                {
 			                    eventSend("/event/slot/bonus/accum/update", n);
 			                }
@@ -1971,7 +1972,7 @@ namespace SELSALIO.Solreria.Slots
 		{
 			LGData data = (e.m_data as LGHttpData).responseData();
 
-			Debug.LogWarning("VELDETOModel::onScriptSpin  data=" + data.toString() + " actionsFromServer()="+actionsFromServer());
+			Debug.LogWarning("VELDETOModel::onScriptSpin  data=" + (data != null ? data.toString() : "") + " actionsFromServer()="+actionsFromServer());
 
 			if (actionsFromServer() == "finish")
 			{
