@@ -191,7 +191,7 @@ public class LGWTriplets : EVRONIAObject, ILGVSlotBonus {
 
         // The score is stored times 100 in the slot's bonus win, while bonusExit reports it
         // unscaled.
-        m_modelSlot.bonusWinSet((long)m_model.score() * 100);
+        m_modelSlot.bonusWinSet((long)Math.Round(m_model.score() * 100));
         m_btnStart.gameObject.SetActive(false);
         m_slot.m_sounds.playBonusWin(0, false);
         
