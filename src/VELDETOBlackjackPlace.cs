@@ -96,7 +96,7 @@ public class VELDETOBlackjackPlace : VELDETOGamePlace
 		//m_handSplit
 		m_handSplit = VELDETOCardHand.hand();
 		m_handSplit.m_nullify = false;
-		m_handSplit.m_id = m_id * 10 + 1;
+		m_handSplit.m_id = m_id * 10 + 2;
 		m_handSplit.m_sort = VELDETOCardHand.CardSort.CardSortNone;
 		m_trick = new VELDETOCardTrick();
 		// Suit and value order are static, so every place sets the same global order.
