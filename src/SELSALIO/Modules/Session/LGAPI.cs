@@ -120,7 +120,7 @@ namespace SELSALIO.Modules.Session
 			LGSessionRequest request = (LGSessionRequest)e.m_data;
 			if(request.cmd().isAttr("ok.user.avatar"))
 			{
-				int setAvatar = request.cmd().attrInt("user.avatar");
+				int setAvatar = request.cmd().attrInt("ok.user.avatar");
 				VELDETOUser me = VELDETOUser.lgMe();
 				m_avatar = setAvatar;
 				me.m_avatar = m_avatar;
@@ -394,7 +394,7 @@ namespace SELSALIO.Modules.Session
 			if(m_request.Count < 1)
 				return false;
 
-			// XMLにしてからの長さを取得（XMLを作るためバイト作成後に埋め直し）
+			// XMLにしてからのバイト長を取得（XMLを作るためバイト作成後に埋め直し）
 			LGData pack = new LGData("pack");
 			pack.attrAdd("len", "00000000");
 			pack.attrAdd("seq", "00000000");
@@ -405,12 +405,12 @@ namespace SELSALIO.Modules.Session
 				LGSessionRequest req = (LGSessionRequest)m_request[i];
 				pack.nodeAdd(req.cmd());
 			}
-			string xml = pack.toString();
+			int byteLen = pack.toBytes().Length;
 			
-			string sLen = xml.Length.ToString("00000000");
+			string sLen = byteLen.ToString("00000000");
 			string sSeq = m_id.ToString("00000000");
 			string sHsh = (m_session.hsh()!=null && m_session.hsh().Length==8) ? m_session.hsh() : "00000000";
-			string sSgn = signMake(xml.Length, m_id, m_session.sid(), m_session.key());
+			string sSgn = signMake(byteLen, m_id, m_session.sid(), m_session.key());
 			
 			hash = new Hashtable();
 			hash.Add("len", sLen);
@@ -749,7 +749,7 @@ namespace SELSALIO.Modules.Session
 		public LGData msg()
 		{
 			// 注意！通知系は状態通知を返す
-			if(isProxy() && isOk() && m_cmd!=null)
+			if(isProxy() && isOk() && m_cmd!=null && m_msg!=null)
 				return m_msg.node("ok");
 			return m_msg;
 		}
