@@ -178,7 +178,7 @@ namespace SELSALIO.Game
       
       // calculate length
       
-      string len = r.toString().Length.ToString("00000000");
+      string len = r.toBytes().Length.ToString("00000000");
       string seq = m_id.ToString("00000000");
 
       r.attrSet("len", len);
