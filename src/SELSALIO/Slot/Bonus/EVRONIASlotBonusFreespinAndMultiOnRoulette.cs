@@ -143,7 +143,7 @@ namespace SELSALIO.Slot.Bonus
             m_reelMin.localEulerAngles = new Vector3(0f, 0f, angle_in);
             speed = 2;
             speed_in = 2;
-            m_btnSpin.enable(true);
+            m_btnSpin.enable(false);
             m_btnStop.enable(false);
             if (m_bgBonus != null)
                 m_bgBonus.gameObject.SetActive(true);
