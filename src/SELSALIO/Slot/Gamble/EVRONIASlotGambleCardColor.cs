@@ -351,6 +351,7 @@ namespace SELSALIO.Slot.Gamble
             eventSend("/event/slot/gamble/end", r);
             // Actions are cleared so the next initGamble starts with all buttons off.
             m_actions = null;
+            m_lastWin = 0;
             hide();
         }
 
