@@ -143,8 +143,8 @@ namespace SELSALIO.Game.Match3
             for(int j=0; j<col.Length; j++)
             {
                 // Cell codes pack colour, a zero, then feature: 305 means colour 3, feature 5.
-                // Codes with no zero or several zeros are taken as a plain colour.
-                if(col[j].ToString().Split('0').Length == 2)
+                // Codes with no zero, several zeros or a last-digit zero (10) are taken as a plain colour.
+                if(col[j].ToString().Split('0').Length == 2 && col[j].ToString().Split('0')[1].Length > 0)
                 {
                     cell    = int.Parse(col[j].ToString().Split('0')[0]);
                     feature = int.Parse(col[j].ToString().Split('0')[1]);
@@ -163,7 +163,7 @@ namespace SELSALIO.Game.Match3
             int feature = 0;
             for(int i=0; i<col.Length; i++)
             {
-                if(col[i].ToString().Split('0').Length == 2)
+                if(col[i].ToString().Split('0').Length == 2 && col[i].ToString().Split('0')[1].Length > 0)
                 {
                     cell    = int.Parse(col[i].ToString().Split('0')[0]);
                     feature = int.Parse(col[i].ToString().Split('0')[1]);
