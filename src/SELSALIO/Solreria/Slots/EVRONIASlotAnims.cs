@@ -1102,6 +1102,7 @@ namespace SELSALIO.Solreria.Slots {
 
         protected void onAnimBigwinEnd(LGEvent e)
         {
+            eventUnsign("/event/slot/anim/bigwin/end", onAnimBigwinEnd);
             continueWinPassive();
         }
 
