@@ -149,9 +149,10 @@ public class EVRONIASlotSounds : EVRONIAObject {
 				string[] arrayIds = combinationName.Split ('_');
 				for (int j = 1; j < arrayIds.Length; j++) {
 					int id = arrayIds [j].stringToInt ();
-					// Add throws on a duplicate id, so two repeat clips must never share an id;
-					// play-once ids may repeat.
-					m_combinationsRepeat.Add (id, clip);
+					// An id keeps its first repeat clip; a later clip with the same id is skipped.
+					if (!m_combinationsRepeat.ContainsKey (id)) {
+						m_combinationsRepeat.Add (id, clip);
+					}
 				}
 			}
 		}
