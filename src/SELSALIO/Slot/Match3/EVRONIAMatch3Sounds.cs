@@ -115,7 +115,7 @@ namespace SELSALIO.Slot.Match3
 		public void playCombination(int c)
 		{
 			// Clamps to the last clip; c must be at least 1 because clip c-1 is played.
-			if (c >= m_combinations.Length) c =  m_combinations.Length - 1;
+			if (c > m_combinations.Length) c =  m_combinations.Length;
 			playOneShot(m_combinations[c - 1]);
 		}
 
