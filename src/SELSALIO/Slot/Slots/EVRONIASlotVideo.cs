@@ -75,10 +75,11 @@ namespace SELSALIO.Slot.Slots {
 
         /// <summary>
         /// Alpha 0 hides the image while the player is paused, so the last frame stays in the
-        /// texture without showing.
+        /// texture without showing; the reel is shown again.
         /// </summary>
         public void clean() {
             m_image.color = new Color(1f, 1f, 1f, 0f);
+            m_reel.gameObject.SetActive(true);
             //
             m_videoPlayer.Pause();
         }
