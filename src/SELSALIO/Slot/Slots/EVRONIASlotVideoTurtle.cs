@@ -14,6 +14,7 @@ namespace SELSALIO.Slot.Slots {
         private long m_frameStart;
         private long m_frameEnd;
         private int m_count;
+        private bool m_repeating;
 
         private VELDETOSlotSpinResult m_result;
 
@@ -42,10 +43,13 @@ namespace SELSALIO.Slot.Slots {
         //
 
         private void Update() {
-            if (m_videoPlayer.isPlaying) {
-                // Update keeps firing while frame is at or past m_frameEnd, so repeat may be
-                // started more than once before the jump back lands.
+            // One repeat per segment end: the flag clears once the jump back has landed.
+            if (m_repeating && m_videoPlayer.frame < m_frameEnd) {
+                m_repeating = false;
+            }
+            if (m_videoPlayer.isPlaying && !m_repeating) {
                 if (m_videoPlayer.frame >= m_frameEnd) {
+                    m_repeating = true;
                     Debug.Log("Update frame: " + m_videoPlayer.frame);
                     StartCoroutine("repeat");
                 }
