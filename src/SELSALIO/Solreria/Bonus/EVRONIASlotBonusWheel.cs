@@ -429,6 +429,7 @@ namespace SELSALIO.Solreria.Bonus
                 m_step = m_infoData.attrInt("step");
                 m_steps = m_infoData.attrInt("steps");
                 long win = m_infoData.attrLong("win");
+                m_win = (int)win;
 
                 m_model.bonusWinSet(win);
             }
@@ -472,7 +473,6 @@ namespace SELSALIO.Solreria.Bonus
             if (m_bgBonus != null)
                 m_bgBonus.gameObject.SetActive(false);
 
-            // m_win is never assigned in this class, so the result always reports 0 here.
             VELDETOSlotBonusOrGambleResult r = new VELDETOSlotBonusOrGambleResult(m_id, m_win / 100, null);
 
             eventSend("/event/slot/bonus/end", r);
