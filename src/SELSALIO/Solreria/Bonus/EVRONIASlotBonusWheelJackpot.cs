@@ -492,8 +492,7 @@ namespace SELSALIO.Solreria.Bonus
 				}
 				else
 				{
-					// Unlike the branches above, this line does not null-check m_pointer.
-					m_pointer.localEulerAngles = new Vector3(0f, 0f, 0f);
+					if (m_pointer != null) m_pointer.localEulerAngles = new Vector3(0f, 0f, 0f);
 					// The outer wheel turns with a negative angle, so index k sits at (count − k)
 					// sectors. For example, k = 3 with 12 sectors gives 270°.
 					angleWheelOut = 360f / m_sectorCountOut * ((m_sectorCountOut - m_reelIndexOut) % m_sectorCountOut);
