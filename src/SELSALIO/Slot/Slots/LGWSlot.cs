@@ -953,7 +953,7 @@ namespace SELSALIO.Slot.Slots
                 if (m_btnLinesMinus != null)
                     m_btnLinesMinus.enable(false);
             }            
-            else if (m_modelSlot.groupCurrent() < m_modelSlot.groupCount())
+            if (m_modelSlot.groupCurrent() < m_modelSlot.groupCount())
             {
                 if (m_btnLinesPlus != null)
                     m_btnLinesPlus.enable(true);
@@ -971,7 +971,7 @@ namespace SELSALIO.Slot.Slots
                 if (m_btnLinesPlus != null)
                     m_btnLinesPlus.enable(false);
             }
-            else if (m_modelSlot.groupCurrent() > 1)
+            if (m_modelSlot.groupCurrent() > 1)
             { 
                 if (m_btnLinesMinus != null)
                     m_btnLinesMinus.enable(true);
