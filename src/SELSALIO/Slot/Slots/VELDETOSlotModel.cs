@@ -751,18 +751,9 @@ namespace SELSALIO.Slot.Slots
             }
             if (id > 0)
             {
-                // Each comma-separated entry is compared as a whole number.
-                string[] ids = m_actions.Split(',');
-                for (int i = 0; i < ids.Length; i++)
-                {
-                    int sid = 0;
-                    int.TryParse(ids[i], out sid);
-                    if (sid == id)
-                    {
-                        return true;
-                    }
-                }
-                return false;
+                // Each comma-separated entry is compared as a whole number, as isActionBonus(id)
+                // does for any id.
+                return isActionBonus(id);
             }
             string[] splits = m_actions.Split(',');
             for (int i = 0; i < splits.Length; i++)
