@@ -148,7 +148,7 @@ public class EVRONIAHistoryCell : EVRONIAObject
             }
             if (m_rate)
             {
-                m_rate.text = ((double)m_history.m_rate_after).ToString("F2");
+                m_rate.text = m_history.m_rate_after.ToString("F2");
             }
             if (m_rateWin)
             {

@@ -903,8 +903,8 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		List<int> statArray = m_user.m_statList.Keys.OfType<int>().ToList();
 		statArray.Sort(delegate(int lx, int ly)
 		    {
-				VELDETOUserStat x = m_user.stat(lx) as VELDETOUserStat;
-				VELDETOUserStat y = m_user.stat(ly) as VELDETOUserStat;
+				VELDETOUserStat x = m_user.stat(lx);
+				VELDETOUserStat y = m_user.stat(ly);
 				if ((x == null) && (y == null))
 				{
 					return 0;
@@ -950,7 +950,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 				i++;
 				EVRONIAStatCell statcell = statPrefab[(i) % statPrefab.Length].instantiate<EVRONIAStatCell>(statPlace);
 				m_statCell.Add(statcell);
-				VELDETOUserStat lgstat = m_user.stat(c) as VELDETOUserStat;
+				VELDETOUserStat lgstat = m_user.stat(c);
 				statcell.setStat(lgstat, i);
 				if (!tab.Contains(LGConfig.handle(lgstat.m_gameId)))
 				{
@@ -972,7 +972,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		i = 0;
 		for (int row = 0; row < gameStatArray.Count; row++)
 		{
-			VELDETOUserGameStat c = gameStatArray.ElementAt(row) as VELDETOUserGameStat;
+			VELDETOUserGameStat c = gameStatArray.ElementAt(row);
 			i++;
 			PeltaTiatatCell statcell = gameStatPrefab[(i) % gameStatPrefab.Length].instantiate<PeltaTiatatCell>(gameStatPlace);
 			m_gameStatCell.Add(statcell);
@@ -989,7 +989,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 			statDictionary = new Dictionary<string, string>();
 			for (int row = 0; row < tab.Count; row++)
 			{
-				string t = tab[row] as string;
+				string t = tab[row];
 				if (t == "all")
 				{
 					Dropdown.OptionData option = new Dropdown.OptionData(localizable("profile.history_all"), EVRONIASpriteStorage.getInstance().getSprite("gameicon", "ui_game_icon_small_all"));
@@ -1232,7 +1232,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 			historyDictionary = new Dictionary<string, string>();
 			for (int row = 0; row < tab.Count; row++)
 			{
-				string t = tab[row] as string;
+				string t = tab[row];
 				if (t == "all")
 				{
 					buttons.Add(new Dropdown.OptionData(localizable("profile.history_all"), EVRONIASpriteStorage.getInstance().getSprite("gameicon", "ui_game_icon_small_all")));
@@ -1426,8 +1426,8 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		List<int> statArray = m_user.m_statList.Keys.OfType<int>().ToList();
 		statArray.Sort(delegate(int lx, int ly)
 		    {
-				VELDETOUserStat x = m_user.stat(lx) as VELDETOUserStat;
-				VELDETOUserStat y = m_user.stat(ly) as VELDETOUserStat;
+				VELDETOUserStat x = m_user.stat(lx);
+				VELDETOUserStat y = m_user.stat(ly);
 				if ((x == null) && (y == null))
 				{
 					return 0;
@@ -1469,7 +1469,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 				i++;
 				EVRONIAStatCell statcell = statPrefab[(i) % statPrefab.Length].instantiate<EVRONIAStatCell>(statPlace);
 				m_statCell.Add(statcell);
-				VELDETOUserStat lgstat = m_user.stat(c) as VELDETOUserStat;
+				VELDETOUserStat lgstat = m_user.stat(c);
 				statcell.setStat(lgstat, i);
 			}
 		}
@@ -1496,7 +1496,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		List<VELDETOUserGameStat> gameStatArray = m_user.gameStats(gameId);
 		for (int row = 0; row < gameStatArray.Count; row++)
 		{
-			VELDETOUserGameStat c = gameStatArray.ElementAt(row) as VELDETOUserGameStat;
+			VELDETOUserGameStat c = gameStatArray.ElementAt(row);
 			if ((c.m_games.ContainsKey(gameId))||(gameId == 0))
 			{
 				i++;

@@ -354,8 +354,8 @@ public class EVRONIAModalBank: EVRONIAModal
                 // other types use type*100 plus order. Example: type 5 with order 3 gives 503,
                 // which sorts before type 11 (550), and type 6 with order 0 gives 600, which sorts
                 // after it.
-                int xfindex = (x.m_type == 11)?550:(x.m_type == 10?-1:(x.m_type == 8?0:((int)(x.m_type)*100)+x.m_order)); 
-                int yfindex = (y.m_type == 11)?550:(y.m_type == 10?-1:(y.m_type == 8?0:((int)(y.m_type)*100)+y.m_order));
+                int xfindex = (x.m_type == 11)?550:(x.m_type == 10?-1:(x.m_type == 8?0:(x.m_type * 100)+x.m_order)); 
+                int yfindex = (y.m_type == 11)?550:(y.m_type == 10?-1:(y.m_type == 8?0:(y.m_type * 100)+y.m_order));
                 if (xfindex < yfindex ) return -1; 
                 if (xfindex > yfindex ) return 1; 
                 // List.Sort is not stable, so offers with equal keys may swap between loads.

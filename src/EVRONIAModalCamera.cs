@@ -52,7 +52,7 @@ public class EVRONIAModalCamera: EVRONIAModal
         webcamTexture = new WebCamTexture(devices[currentCameraNumber].name, 256, 256, 12);
         cameraImage.material.mainTexture = webcamTexture;
         webcamTexture.Play();
-        cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+        cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
     }
     private void  OnDisable()
     {
@@ -98,7 +98,7 @@ public class EVRONIAModalCamera: EVRONIAModal
         yield return new WaitForEndOfFrame();
         // Reads the size again after a frame, because the new device may report a different
         // resolution.
-        cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+        cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
     }
     public void onTakePhotoPress()
     {
@@ -190,7 +190,7 @@ public class EVRONIAModalCamera: EVRONIAModal
             cameraImage.rectTransform.rotation = rotatioon;
             if (webcamTexture.didUpdateThisFrame)
             {
-                cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+                cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
             }
         }
     }

@@ -128,7 +128,7 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 			(m_content as EVRONIAMiniProfileUser).awardButton.onClick.AddListener(awardTabPress);
 		}
 		m_title.text = m_content.m_user.m_nick;
-		if ((UnityEngine.Object)awardPlace != (UnityEngine.Object)null && (UnityEngine.Object)awardPrefab != (UnityEngine.Object)null)
+		if (awardPlace != null && awardPrefab != null)
 		{
 			EVRONIAUserAwardList awardList = awardPrefab.instantiate<EVRONIAUserAwardList>(awardPlace);
 			VELDETOUser user = m_content.m_user;
@@ -141,7 +141,7 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 			}
 			awardList.setUser(user, LGApplication.app().navigator().LastSceneInStack());
 		}
-		if ((UnityEngine.Object)giftPlace != (UnityEngine.Object)null && (UnityEngine.Object)giftPrefab != (UnityEngine.Object)null)
+		if (giftPlace != null && giftPrefab != null)
 		{
 			m_list = giftPrefab.instantiate<EVRONIAUserPresentList>(giftPlace);
 			VELDETOUser m_user = m_content.m_user;
@@ -150,37 +150,37 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 			m_list.onGiftPresented = onBuyFin;
 			m_list.setUser(m_user, LGApplication.app().navigator().LastSceneInStack());
 		}
-		if ((UnityEngine.Object)photoPlace != (UnityEngine.Object)null && (UnityEngine.Object)photoPrefab != (UnityEngine.Object)null)
+		if (photoPlace != null && photoPrefab != null)
 		{
 			EVRONIAUserPhoto userPhoto = photoPrefab.instantiate<EVRONIAUserPhoto>(photoPlace);
 			VELDETOUser photoUser = m_content.m_user;
 			userPhoto.sceneCreate(photoUser, LGApplication.app().navigator().LastSceneInStack().m_layout);
 		}
-		if ((UnityEngine.Object)profileLabel != (UnityEngine.Object)null)
+		if (profileLabel != null)
 		{
 			profileLabel.text = localizable("profile.tab_profile", "Profile");
 		}
-		if ((UnityEngine.Object)giftLabel != (UnityEngine.Object)null)
+		if (giftLabel != null)
 		{
 			giftLabel.text = localizable("profile.tab_gift", "Profile");
 		}
-		if ((UnityEngine.Object)awardLabel != (UnityEngine.Object)null)
+		if (awardLabel != null)
 		{
 			awardLabel.text = localizable("profile.tab_award", "Profile");
 		}
-		if ((UnityEngine.Object)photoLabel != (UnityEngine.Object)null)
+		if (photoLabel != null)
 		{
 			photoLabel.text = localizable("profile.tab_photo", "Profile");
 		}
-		if ((UnityEngine.Object)statLabel != (UnityEngine.Object)null)
+		if (statLabel != null)
 		{
 			statLabel.text = localizable("profile.tab_stat", "Profile");
 		}
-		if ((UnityEngine.Object)historyLabel != (UnityEngine.Object)null)
+		if (historyLabel != null)
 		{
 			historyLabel.text = localizable("profile.tab_history", "Profile");
 		}
-		if ((UnityEngine.Object)m_content != (UnityEngine.Object)null)
+		if (m_content != null)
 		{
 			m_content.open();
 		}

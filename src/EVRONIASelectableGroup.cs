@@ -22,7 +22,7 @@ public class EVRONIASelectableGroup : ToggleGroup {
     }
     public void setText(string text,int i) { m_toggles[i].text= text; }
     public void setText(string text,string value) { m_toggleDictionary[value].text= text; }
-    public void setInteractable(bool interactable) { foreach(var t in m_toggles) ((Selectable)t.m_toggle).interactable= interactable; }
+    public void setInteractable(bool interactable) { foreach(var t in m_toggles) t.m_toggle.interactable= interactable; }
     public int getSelectableCount() { return m_toggles.Count;}
     public EVRONIASelection getSelectable(int i) { return m_toggles[i];}
     public EVRONIASelection getSelectable(string value) { return m_toggleDictionary[value];}

@@ -60,14 +60,14 @@ public class EVRONIAStatCell : EVRONIAObject
 		}
 		if (m_stat != null)
 		{
-			if (m_game != (UnityEngine.Object)null)
+			if (m_game != null)
 			{
 				string key = "ui_game_icon_small_" + m_stat.m_gameId;
-				if (EVRONIASpriteStorage.getInstance().getSprite("gameicon", key) != (UnityEngine.Object)null)
+				if (EVRONIASpriteStorage.getInstance().getSprite("gameicon", key) != null)
 				{
 					m_game.overrideSprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", key);
 					m_game.color = Color.white;
-					if (m_name != (UnityEngine.Object)null)
+					if (m_name != null)
 					{
 						// The game name is set only when an icon sprite exists. Without an icon,
 						// m_name keeps whatever text it had before.

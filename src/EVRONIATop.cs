@@ -136,7 +136,7 @@ public class EVRONIATop : EVRONIAObject {
         m_topUserLayout1.constraintCount = n;
     }
     protected EVRONIATopCellHolder createTopCell(VELDETORoom room) {
-        GameObject hgo = (GameObject) m_topCellHolderPrefab.instantiate();
+        GameObject hgo = m_topCellHolderPrefab.instantiate();
         hgo.transform.SetParent(m_topPlace, false);
         EVRONIATopCellHolder c = hgo.GetComponent<EVRONIATopCellHolder>();
         c.Prefab =  m_topCellPrefab;
@@ -266,7 +266,7 @@ public class EVRONIATop : EVRONIAObject {
     }
 
 	protected EVRONIAScrollCellHolder createTopUserCell(VELDETOTopUser user, int index, bool alt = false) {
-        GameObject ugo = (GameObject) m_topUserCellHolderPrefab.instantiate();
+        GameObject ugo = m_topUserCellHolderPrefab.instantiate();
         ugo.transform.SetParent(alt ? m_topUsersPlace1 : m_topUsersPlace, false);
         EVRONIATopUserCellHolder c = ugo.GetComponent<EVRONIATopUserCellHolder>();
 		GridLayoutGroup layout = alt? m_topUserLayout1 : m_topUserLayout;

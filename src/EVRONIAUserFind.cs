@@ -123,7 +123,7 @@ public class EVRONIAUserFind : EVRONIAObject
 
 	public void onCountryChange(string value, string num)
 	{
-		m_countryId = (int)LGCommon.stringToInt(num);
+		m_countryId = LGCommon.stringToInt(num);
 		countryLabel.text = value;
 		m_countrySelected = num;
 		// The flag is set from the stored string, not from the label text. It shows the same id
@@ -143,7 +143,7 @@ public class EVRONIAUserFind : EVRONIAObject
 
 	public void onLocCountryChange(string value, string num)
 	{
-		m_glonasId = (int)LGCommon.stringToInt(num);
+		m_glonasId = LGCommon.stringToInt(num);
 		locCountryLabel.text = value;
 		m_glonasSelected = num;
 		locCountryFlag.setFlag(LGCommon.stringToInt(m_glonasSelected));
@@ -157,7 +157,7 @@ public class EVRONIAUserFind : EVRONIAObject
 
 	public void onGenderChange(string value, string num)
 	{
-		m_genderId = (int)LGCommon.stringToInt(num);
+		m_genderId = LGCommon.stringToInt(num);
 		genderLabel.text = value;
 		m_genderSelected = num;
 	}

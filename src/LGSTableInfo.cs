@@ -214,7 +214,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 		// A modal wait is shown only if the layout wait is not already visible, so the user never
 		// sees two spinners.
 		if (!m_layout.isWait())
-            LGApplication.app().modalmanager().modalWaitShow((object)"wait.Waiting");
+            LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
 
         setCaption(localizable("tableinfo.title", "") + " " + m_table.m_id);		
 		reloadTitle();
@@ -296,7 +296,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 	protected override void onWake()
 	{
         // The wait modal raised here is hidden by the next room or table update.
-        LGApplication.app().modalmanager().modalWaitShow((object)"wait.SessionWake");
+        LGApplication.app().modalmanager().modalWaitShow("wait.SessionWake");
 
         reloadTitle();
 		updateButtonsStatus();

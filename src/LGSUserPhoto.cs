@@ -79,7 +79,7 @@ public class LGSUserPhoto : EVRONIASceneBase
 	{
 		logMsg("<color=green><b>onImagePicked</b></color>");
 		Texture2D picked = e.m_data as Texture2D;
-		if (picked != (UnityEngine.Object)null)
+		if (picked != null)
 		{
 			Texture2D image = picked;
 			string text = LGApplication.app().session().photoUrlUpload();
@@ -317,20 +317,20 @@ public class LGSUserPhoto : EVRONIASceneBase
 		{
 			width *= image.width * image.width / (image.height * image.height);
 		}
-		float ratio = (float)image.width / (float)image.height;
-		width = ((ratio >= 1f) ? width : Mathf.FloorToInt((float)height * ratio));
-		height = ((ratio < 1f) ? height : Mathf.FloorToInt((float)height * ratio));
+		float ratio = image.width / (float)image.height;
+		width = ((ratio >= 1f) ? width : Mathf.FloorToInt(height * ratio));
+		height = ((ratio < 1f) ? height : Mathf.FloorToInt(height * ratio));
 		width *= 2;
 		height *= 2;
 		Color[] pixels = new Color[width * height];
 		int index = 0;
-		float stepX = 1f / (float)width;
-		float stepY = 1f / (float)height;
+		float stepX = 1f / width;
+		float stepY = 1f / height;
 		for (int i = 0; i < height; i++)
 		{
 			for (int j = 0; j < width; j++)
 			{
-				pixels[index] = image.GetPixelBilinear((float)j * stepX, (float)i * stepY);
+				pixels[index] = image.GetPixelBilinear(j * stepX, i * stepY);
 				index++;
 			}
 		}

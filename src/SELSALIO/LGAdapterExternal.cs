@@ -1999,7 +1999,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		this.logMsg("<color=green><b>receiveCmdTurnMake</b></color> place = " + (place != null ? place.m_id.ToString() : ""));
 		if((this.m_game as ILGGameExternal1) != null) {
 			if(place != null) {
-				(this.m_game as ILGGameExternal1).rootTurnMake((LGError)null, data, place);
+				(this.m_game as ILGGameExternal1).rootTurnMake(null, data, place);
 			}
 			else {
 				(this.m_game as ILGGameExternal1).rootTurnMake(data);
@@ -2740,7 +2740,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		this.logMsg("<color=green><b>receiveCmdTurnMake</b></color> place = " + (place != null ? place.m_id.ToString() : ""));
 		if((this.m_game as ILGGameExternal1) != null) {
 			if(place != null) {
-				(this.m_game as ILGGameExternal1).rootTurnMake((LGError)null, data, place);
+				(this.m_game as ILGGameExternal1).rootTurnMake(null, data, place);
 			}
 			else {
 				(this.m_game as ILGGameExternal1).rootTurnMake(data);

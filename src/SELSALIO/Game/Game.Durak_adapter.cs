@@ -875,7 +875,7 @@ namespace SELSALIO.Game
 					switch (plc + place.m_scoreGame * 10 + n * 100)
 					{
 						case 112:
-							return (int)(plc * bet);
+							return plc * bet;
 						case 212:
 							return (int)(plc * bet * 0.5);
 						case 113:

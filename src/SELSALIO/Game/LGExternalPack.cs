@@ -61,25 +61,25 @@ namespace SELSALIO.Game
 
       // NB sid
 
-      int last = (int)sseq[countSeq - 1];
+      int last = sseq[countSeq - 1];
       for(int i = 0; i < countSid; i++)
-        r[i] = (int)sid[i] ^ last;
+        r[i] = sid[i] ^ last;
 
       int max;
       if (countLen > 0)
       {
         max = countLen > countSid ? countLen : countSid;
-        for(int i = 0; i < max; i++) r[i % countSid] ^= (int)slen[i % countLen];
+        for(int i = 0; i < max; i++) r[i % countSid] ^= slen[i % countLen];
       }
       if (countSeq > 0)
       {
         max = countSeq > countSid ? countSeq : countSid;
-        for(int i = 0; i < max; i++) r[i % countSid] ^= (int)sseq[i % countSeq];
+        for(int i = 0; i < max; i++) r[i % countSid] ^= sseq[i % countSeq];
       }
       if (countKey > 0)
       {
         max = countKey > countSid ? countKey : countSid;
-        for(int i = 0; i < max; i++) r[i % countSid] ^= (int)key[i % countKey];
+        for(int i = 0; i < max; i++) r[i % countSid] ^= key[i % countKey];
       }
 
       // convert hexadecimal value

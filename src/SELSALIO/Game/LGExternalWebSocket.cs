@@ -274,7 +274,7 @@ namespace SELSALIO.Game {
             m_error = errorNone;
             m_state = stateConnected;
             logMsg("connect ok", "blue");
-            eventDelay(eventConnect, this, (long)errorNone);
+            eventDelay(eventConnect, this, errorNone);
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace SELSALIO.Game {
                     logMsg("read " + text.Length+ "b", "yellow");
                     logMsg("read: " + text);
 
-                    eventSend(eventRead, text, (long)errorNone);
+                    eventSend(eventRead, text, errorNone);
                     m_readQueue.Enqueue(data);
                 }
             }
@@ -365,7 +365,7 @@ namespace SELSALIO.Game {
             // Only code 1000, a normal closure, leaves m_error at none. Any other code makes
             // isLost() true after disconnect().
             if (m_state == stateConnected) {
-                if (code != (ushort)1000) {
+                if (code != 1000) {
                     m_error = errorUnknown;
                 }
 

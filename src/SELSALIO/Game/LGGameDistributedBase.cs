@@ -936,7 +936,7 @@ namespace SELSALIO.Game
 				// The win is cut by the table fee percent, or 11 percent when the fee is not
 				// positive. Example: win 1000 with fee 5 gives 1000 * 0.95 = 950; with fee 0 it
 				// gives 890. The cast truncates toward zero.
-				win = (int)((float)win * (commission ? 1f - ((root.gameFee() > 0 ? root.gameFee() : 11f) * 0.01f) : 1f));
+				win = (int)(win * (commission ? 1f - ((root.gameFee() > 0 ? root.gameFee() : 11f) * 0.01f) : 1f));
 
 				uResult.attrAddInt("win", win);
 
@@ -969,7 +969,7 @@ namespace SELSALIO.Game
 
 				int win = m_model.getWinForPlace(place);
 				// Same fee rule as in makeResultsData: win 200 with fee 0 becomes 178.
-				win = (int)((float)win * (commission ? 1f - ((root.gameFee() > 0 ? root.gameFee() : 11f) * 0.01f) : 1f));
+				win = (int)(win * (commission ? 1f - ((root.gameFee() > 0 ? root.gameFee() : 11f) * 0.01f) : 1f));
 
 				uResult.attrAddInt("win", win);
 

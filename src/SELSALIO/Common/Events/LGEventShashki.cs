@@ -8,8 +8,8 @@ namespace SELSALIO.Common.Events
 		public enum eStatus
 		{
 			NONE = 0,
-			WHITES = (int)LGCommon.ShashkiColor.WHITE,
-			BLACKS = (int)LGCommon.ShashkiColor.BLACK,
+			WHITES = LGCommon.ShashkiColor.WHITE,
+			BLACKS = LGCommon.ShashkiColor.BLACK,
 		}
 	}
 }

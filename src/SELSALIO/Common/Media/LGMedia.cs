@@ -138,7 +138,7 @@ namespace SELSALIO.Common.Media
 
             webcamTexture.Play();
 
-            cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+            cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
         }
         private void OnDisable()
         {
@@ -191,7 +191,7 @@ namespace SELSALIO.Common.Media
             // size.
             yield return new WaitForEndOfFrame();
 
-            cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+            cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
         }
     
         public void onTakePhotoPress()
@@ -309,7 +309,7 @@ namespace SELSALIO.Common.Media
                 cameraImage.transform.rotation = rotation;
                 if (webcamTexture.didUpdateThisFrame)
                 {
-                    cameraFitter.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
+                    cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
                 }
             }
         }

@@ -382,7 +382,7 @@ namespace SELSALIO.Common.Photo
             }
             
 
-            float fImageRatio = (float)image.width / (float)image.height;
+            float fImageRatio = image.width / (float)image.height;
             newPhotoWidth = (fImageRatio >= 1.0) ? newPhotoWidth : Mathf.FloorToInt((float)(newPhotoHeight * fImageRatio));
             newPhotoHeight = (fImageRatio < 1.0) ? newPhotoHeight : Mathf.FloorToInt((float)(newPhotoHeight * fImageRatio));
 

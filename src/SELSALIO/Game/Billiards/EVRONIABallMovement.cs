@@ -230,7 +230,7 @@ namespace SELSALIO.Game.Billiards
             {
                 m_screenWidth = Screen.width;
                 m_screenHeight = Screen.height;
-                m_ratio = (float)m_screenWidth / (float)m_screenHeight;
+                m_ratio = m_screenWidth / (float)m_screenHeight;
                 // rr below 1 means a screen narrower than the standard 16:9. The horizontal view
                 // angle is kept by widening the vertical one: tan(fov'/2) = tan(fov/2) / rr.
                 // Example: 4:3 gives rr 0.75.

@@ -147,7 +147,7 @@ namespace SELSALIO.Game.Billiards
 			m_angleTable = GetComponentInChildren<IAngleTable>();
 			// Compared through UnityEngine.Object so a destroyed component counts as null, which a
 			// plain interface check would miss.
-			if( ( m_angleTable as UnityEngine.Object ) != null )
+			if(  m_angleTable  != null )
 				m_angleTable.create(new Vector2Int(kiyMin, kiyMax));
 
 			m_angleRegulator = GetComponentInChildren<EVRONIAAngleRegulator>();

@@ -66,13 +66,13 @@ namespace SELSALIO.Game.Billiards
             float height = (m_slider.transform as RectTransform).rect.height;
             // The masks cover the unreachable ends of a 0-100 scale; with min 6 and a 200-pixel
             // slider, h1 is 5/100*200 = 10 pixels.
-            float h1 = ((float)(m_strengthMin-1))/100.0f * height;
-            float h2 = ((float)(100 - m_strengthMax -1))/100.0f * height;
+            float h1 = (m_strengthMin - 1) /100.0f * height;
+            float h2 = (100 - m_strengthMax - 1) /100.0f * height;
             m_limitMin.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, h1);
             m_limitMax.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, h2);
             // Resting value is one below the minimum, so the player cannot fire without raising it
             // first.
-            m_slider.SetValueWithoutNotify((float)(m_strengthMin - 1));
+            m_slider.SetValueWithoutNotify(m_strengthMin - 1);
             m_slider.onValueChanged.AddListener((float a) => { onValue(); });
             m_slider.onEndDrag.AddListener(() => { onEndDrag(); });
             m_slider.onClick.AddListener(() => { onClick(); });
@@ -92,7 +92,7 @@ namespace SELSALIO.Game.Billiards
             // once it finishes.
             if(!m_ballMovement.m_isDrawHitAnKiy && m_turn.attrInt("id")>0){
                 m_slider.enabled = true;
-                m_slider.SetValueWithoutNotify((float)(m_strengthMin - 1));
+                m_slider.SetValueWithoutNotify(m_strengthMin - 1);
                 m_text.text = (m_strengthMin - 1).ToString();
             }
         }
@@ -114,13 +114,13 @@ namespace SELSALIO.Game.Billiards
                 if (m_turn.attrInt("id") > 0)
                 {
                     m_slider.enabled = true;    
-                    m_slider.SetValueWithoutNotify((float)(m_strengthMin - 1));
+                    m_slider.SetValueWithoutNotify(m_strengthMin - 1);
                     m_text.text = (m_strengthMin - 1).ToString();
                 }
             }
             else
             {
-                m_slider.SetValueWithoutNotify((float)(m_strengthMin - 1));
+                m_slider.SetValueWithoutNotify(m_strengthMin - 1);
                 m_text.text = "";
             }
         }
@@ -133,11 +133,11 @@ namespace SELSALIO.Game.Billiards
             // still receives that value.
             if(m_slider.value < m_strengthMin)
             {
-                m_slider.SetValueWithoutNotify((float)(m_strengthMin-1)) ;
+                m_slider.SetValueWithoutNotify(m_strengthMin - 1) ;
             }
             if(m_slider.value > m_strengthMax)
             {
-                m_slider.SetValueWithoutNotify((float)(m_strengthMax));
+                m_slider.SetValueWithoutNotify(m_strengthMax);
             }
             m_text.text = m_slider.value.ToString();
             m_kiy.strengthSet((int)m_slider.value);
@@ -164,7 +164,7 @@ namespace SELSALIO.Game.Billiards
             // A tap below the minimum raises power to exactly the minimum so a tap always fires.
             if (m_slider.value < m_strengthMin){
                 //최소 충격량으로 키우고 당구큐 쏨
-                m_slider.SetValueWithoutNotify((float)m_strengthMin);
+                m_slider.SetValueWithoutNotify(m_strengthMin);
                 m_kiy.strengthSet(m_strengthMin);
                 m_text.text = m_strengthMin.ToString();
                 m_kiy.hit();

@@ -827,7 +827,7 @@ namespace SELSALIO.Game.Billiards {
 			}
 			
 			if(m_hit <= 5) {
-				m_wide.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (float)m_sizeWideSight);
+				m_wide.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_sizeWideSight);
 			}
 			
 		}

@@ -287,7 +287,7 @@ namespace SELSALIO.Game.Blackjack
             GameObject ob = null;
             while (value2 > 0)
             {
-                int diff = value2 - (int)m_model.m_coins[chipType];
+                int diff = value2 - m_model.m_coins[chipType];
                 if (diff < 0 && chipType > 0)
                 {
                     chipType--;

@@ -139,11 +139,11 @@ namespace SELSALIO.Game.Blackjack {
 						remainingValue = chipValue;
 					}
 					if (isMy) {
-						chip = (GameObject)Instantiate(EVRONIABlackjackPrefabs.chipPrefabs[index]);
+						chip = Instantiate(EVRONIABlackjackPrefabs.chipPrefabs[index]);
 					} else {
 						// Other players' chips all use one per-place prefab indexed from 1, so
 						// m_placeId must be at least 1.
-						chip = (GameObject)Instantiate(EVRONIABlackjackPrefabs.chipOtherPrefabs[m_placeId - 1]);
+						chip = Instantiate(EVRONIABlackjackPrefabs.chipOtherPrefabs[m_placeId - 1]);
 					}
 					chip.transform.SetParent(transform);
 					RectTransform rect = (RectTransform)chip.transform;

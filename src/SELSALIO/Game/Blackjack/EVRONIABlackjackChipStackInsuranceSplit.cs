@@ -122,9 +122,9 @@ namespace SELSALIO.Game.Blackjack {
 						remainingValue = chipValue;
 					}
 					if (isMy) {
-						chip = (GameObject)Instantiate(EVRONIABlackjackPrefabs.chipPrefabs[index]);
+						chip = Instantiate(EVRONIABlackjackPrefabs.chipPrefabs[index]);
 					} else {
-						chip = (GameObject)Instantiate(EVRONIABlackjackPrefabs.chipOtherPrefabs[m_placeId - 1]);
+						chip = Instantiate(EVRONIABlackjackPrefabs.chipOtherPrefabs[m_placeId - 1]);
 					}
 					chip.transform.SetParent(transform);
 					RectTransform rect = (RectTransform)chip.transform;

@@ -37,7 +37,7 @@ namespace SELSALIO.Game.Blackjack {
 				RectTransform rt = (RectTransform)cardPrefab.transform;
 				// Each card is shifted one 25th of the template width, so 39 cards span about 1.5
 				// template widths.
-				rt.localPosition = new Vector3(deck.m_cardTemplate.rect.width / 25f * (float)i, 0, 0);
+				rt.localPosition = new Vector3(deck.m_cardTemplate.rect.width / 25f * i, 0, 0);
 				// Scales each card to the template card's size, whatever the prefab's native size.
 				@card.scaleTo(deck.m_cardTemplate.rect.width / rt.rect.width, deck.m_cardTemplate.rect.height / rt.rect.height);
 			}

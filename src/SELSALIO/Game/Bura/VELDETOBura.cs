@@ -637,7 +637,7 @@ namespace SELSALIO.Game.Bura
                             sum = sum + ((VELDETOBuraConvention)(m_convention)).m_maxScore - placeAt(i).m_scoreGame;
                         }
                     }
-                    return (int) (m_convention.m_placeCount * (m_convention.m_bet) * (((float)(((VELDETOBuraConvention)(m_convention)).m_maxScore - place.m_scoreGame)) / (float)sum));
+                    return (int) (m_convention.m_placeCount * (m_convention.m_bet) * ((((VELDETOBuraConvention)(m_convention)).m_maxScore - place.m_scoreGame) / (float)sum));
                 }
             }
             return 0;

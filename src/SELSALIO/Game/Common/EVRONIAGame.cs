@@ -645,7 +645,7 @@ namespace SELSALIO.Game.Common
         /// </summary>
         public virtual ILGVGamePlace place(int pid)
         {
-            return (ILGVGamePlace)m_places[pid];
+            return m_places[pid];
         }
 
         /// <summary>

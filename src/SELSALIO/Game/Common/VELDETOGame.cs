@@ -558,7 +558,7 @@ namespace SELSALIO.Game.Common
                 foreach (int uid in order.Keys)
                 {
                     int i = order[uid];
-                    int pid = (int)uid;
+                    int pid = uid;
 
                     // Lookup uses ids from before the reorder, because m_places is still the old
                     // list here.

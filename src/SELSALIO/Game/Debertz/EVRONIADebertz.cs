@@ -242,7 +242,7 @@ namespace SELSALIO.Game.Debertz {
             EVRONIADebertzBet vgmd;
             
             vgmd = modalCreate(m_modalDebertzBetMakePrefab, this, true) as EVRONIADebertzBet;
-            vgmd.m_data = place as VELDETODebertzPlaceMy;
+            vgmd.m_data = place;
             vgmd.update(s1, s2, s3);
             // The dialog timeout is the player's remaining time, capped at 60 seconds.
             vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
@@ -252,7 +252,7 @@ namespace SELSALIO.Game.Debertz {
             EVRONIADebertzBet vgmd;
             
             vgmd = modalCreate(m_modalDebertzBetPassPrefab, this, true) as EVRONIADebertzBet;
-            vgmd.m_data = place as VELDETODebertzPlaceMy;
+            vgmd.m_data = place;
             vgmd.update(s1, s2, s3);
             vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
         }
@@ -261,7 +261,7 @@ namespace SELSALIO.Game.Debertz {
             EVRONIADebertzReplace vgmd;
             
             vgmd = modalCreate(m_modalDebertzReplacePrefab, this, true) as EVRONIADebertzReplace;
-            vgmd.m_data = place as VELDETODebertzPlaceMy;
+            vgmd.m_data = place;
             vgmd.update();
             vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
         }

@@ -43,7 +43,7 @@ namespace SELSALIO.Game.Debertz
         #region context
         protected override VELDETOGameContext onContextReceive(LGData data)
         {
-            return new VELDETODebertzContext((VELDETOTable)null, data);
+            return new VELDETODebertzContext(null, data);
         }
         protected override void onAnalyseTableData(LGData data) { base.onAnalyseTableData(data); }
         protected override int onIntention(int intention) { return base.onIntention(intention); }

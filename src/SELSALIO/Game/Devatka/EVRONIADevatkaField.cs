@@ -74,7 +74,7 @@ namespace SELSALIO.Game.Devatka {
             // If all columns do not fit even at the minimum step, perRow is how many do fit; for
             // example width 500, card 60, step 40 gives (440 / 40) + 1 = 12.
             if (fieldWidth < cardWidth + (columns - 1) * minStep)
-                perRow = (int)Mathf.Floor((float)((fieldWidth - cardWidth) / minStep)) + 1;
+                perRow = (int)Mathf.Floor((fieldWidth - cardWidth) / minStep) + 1;
             else
                 perRow = columns;
             int stepX;
@@ -145,7 +145,7 @@ namespace SELSALIO.Game.Devatka {
                                     // animation.
                                     card.rotateTo(m_rotationTemplate.rotation());
                                     card.scaleTo(cardWidth / rt.rect.width, cardHeight / rt.rect.height);
-                                    card.moveTo((float)x, (float)y);
+                                    card.moveTo(x, y);
                                     card.alphaTo(1f, 0f, 0f);
                                 }
                             }

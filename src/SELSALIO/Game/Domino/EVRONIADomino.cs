@@ -194,7 +194,7 @@ public class EVRONIADomino : EVRONIAGame, ILGVDomino
     public override bool onDrag(EVRONIAGameObject obj, int place, EVRONIAGameObject dst)
     {
         EVRONIABone bone = obj as EVRONIABone;
-        EVRONIABoneField fie = m_field as EVRONIABoneField;
+        EVRONIABoneField fie = m_field;
         // Drop-target markers are removed before the move, and their ids are set to 1 so their
         // slots read as empty placeholders.
         if (fie.m_availBones.Count > 0)
@@ -323,7 +323,7 @@ public class EVRONIADomino : EVRONIAGame, ILGVDomino
     
     public override void restoreField()
     {
-        EVRONIABoneField fie = m_field as EVRONIABoneField;
+        EVRONIABoneField fie = m_field;
 		if (fie.m_availBones.Count > 0)
         {
             for (int i = 0; i < fie.m_availBones.Count; i++)

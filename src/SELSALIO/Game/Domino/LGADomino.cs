@@ -335,7 +335,7 @@ namespace SELSALIO.Game.Domino
                     for(int i = 0; i < set.boneCount(); i++)
                     {
                         VELDETOBone bone = set.boneAt(i);
-                        bone.m_possibleMoves += (int)(1 << k);
+                        bone.m_possibleMoves += 1 << k;
                         // Only in domino_osel are playable doubles collected. They drive the
                         // multi-double and lock logic in turnMakeSelf.
                         if(gameHandle() == "domino_osel" && bone.m_value1 == bone.m_value2 && !m_doubles.Contains(bone))

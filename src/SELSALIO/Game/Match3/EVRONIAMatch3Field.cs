@@ -80,7 +80,7 @@ namespace SELSALIO.Game.Match3
                     // Each cell is cloned from the m_cell template under the same parent, then
                     // placed on a grid where x grows right and y grows downward. The template is
                     // switched on only while cloning and hidden afterwards.
-                    Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+                    Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
                     cell.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x, -m_cellHeight * y);
                     EVRONIAMatch3Cell cellField = cell.GetComponent <EVRONIAMatch3Cell> ();
                     VELDETOMatch3Cell cellModel = m_model.get (x, y);
@@ -190,7 +190,7 @@ namespace SELSALIO.Game.Match3
         
         public EVRONIAMatch3Cell createCell (int color, int feature, int posX, int posY)
         {
-            Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+            Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
             cell.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * posX, -m_cellHeight * posY);
             EVRONIAMatch3Cell cellField = cell.GetComponent <EVRONIAMatch3Cell> ();
             cellField.setContent (color, feature);
@@ -200,7 +200,7 @@ namespace SELSALIO.Game.Match3
         
         public EVRONIAMatch3Cell createAndSetCell (int color, int feature, int x, int y)
         {
-            Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+            Image cell = Instantiate (m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
             cell.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x, -m_cellHeight * y);
             EVRONIAMatch3Cell cellField = cell.GetComponent <EVRONIAMatch3Cell> ();
             cellField.setContent (color, feature);
@@ -778,7 +778,7 @@ namespace SELSALIO.Game.Match3
         
         protected void animHorLine (int y, VELDETOMatch3Combination comb)
         {
-            Image line = Instantiate (m_lineHor, m_lineHor.transform.position, m_lineHor.transform.rotation, m_lineHor.transform.parent) as Image;
+            Image line = Instantiate (m_lineHor, m_lineHor.transform.position, m_lineHor.transform.rotation, m_lineHor.transform.parent);
             line.rectTransform.anchoredPosition = new Vector2 (line.rectTransform.anchoredPosition.x, -m_cellHeight * y);
             line.gameObject.SetActive (true);
             EVRONIAMatch3Line lineHor = line.GetComponent <EVRONIAMatch3Line> ();
@@ -789,7 +789,7 @@ namespace SELSALIO.Game.Match3
         
         protected void animVertLine (int x, VELDETOMatch3Combination comb)
         {
-            Image line = Instantiate (m_lineVert, m_lineVert.transform.position, m_lineVert.transform.rotation, m_lineVert.transform.parent) as Image;
+            Image line = Instantiate (m_lineVert, m_lineVert.transform.position, m_lineVert.transform.rotation, m_lineVert.transform.parent);
             line.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x, line.rectTransform.anchoredPosition.y);
             line.gameObject.SetActive (true);
             EVRONIAMatch3Line lineVert = line.GetComponent <EVRONIAMatch3Line> ();
@@ -840,7 +840,7 @@ namespace SELSALIO.Game.Match3
         
         protected void animExplosion (int x, int y, VELDETOMatch3Combination comb)
         {
-            Image explosion = Instantiate (m_explosion, m_explosion.transform.position, m_explosion.transform.rotation, m_explosion.transform.parent) as Image;
+            Image explosion = Instantiate (m_explosion, m_explosion.transform.position, m_explosion.transform.rotation, m_explosion.transform.parent);
             explosion.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x, -m_cellHeight * y);
             explosion.gameObject.SetActive (true);
             EVRONIAMatch3Explosion expl = explosion.GetComponent <EVRONIAMatch3Explosion> ();
@@ -896,7 +896,7 @@ namespace SELSALIO.Game.Match3
                 // Cells more than 2 cells away get their own bullet from the centre. Cells further
                 // than 4 are placed first, so they sit at the front of the list.
                 if (dist > 2) {
-                    Image bullet = Instantiate (m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent) as Image;
+                    Image bullet = Instantiate (m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
                     bullet.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x2, -m_cellHeight * y2);
                     bullet.gameObject.SetActive (true);
                     float dx = centerCell.posX () - cell.posX ();
@@ -931,7 +931,7 @@ namespace SELSALIO.Game.Match3
                 cell = m_cellsNearLightning [m_cellsNearLightning.Count - 1];
                 cellObj = cell.GetComponent <EVRONIAObject> ();
                 dist = Vector2.Distance (new Vector2 (cell.posX (), cell.posY ()), new Vector2 (centerCell.posX (), centerCell.posY ()));
-                Image bullet = Instantiate (m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent) as Image;
+                Image bullet = Instantiate (m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
                 bullet.rectTransform.anchoredPosition = new Vector2 (m_cellWidth * x2, -m_cellHeight * y2);
                 bullet.gameObject.SetActive (true);
                 float dx = centerCell.posX () - cell.posX ();

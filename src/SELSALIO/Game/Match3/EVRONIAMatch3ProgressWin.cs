@@ -170,7 +170,7 @@ namespace SELSALIO.Game.Match3
             // The ratio to the threshold is capped at 3, 2.41 or 2 depending on mode. The cursor
             // rises by half the ratio in anchor units, so the threshold sits at half height. For
             // example, a ratio of 1 lifts it by 0.5.
-            float scaleToChange = (float)m_points / (float)(m_pointwin * m_model.price());
+            float scaleToChange = m_points / (float)(m_pointwin * m_model.price());
             if (m_lgaMatch3.isOneStep())
             {
                 if (scaleToChange > 3) scaleToChange = 3;

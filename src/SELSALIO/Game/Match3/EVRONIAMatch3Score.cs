@@ -42,9 +42,9 @@ namespace SELSALIO.Game.Match3
 		/// </summary>
 		protected Color colorConvert(string col)
 		{
-			float r = (float)int.Parse(col.Substring(2, 2), NumberStyles.HexNumber) / 255.0f;
-			float g = (float)int.Parse(col.Substring(4, 2), NumberStyles.HexNumber) / 255.0f;
-			float b = (float)int.Parse(col.Substring(6, 2), NumberStyles.HexNumber) / 255.0f;
+			float r = int.Parse(col.Substring(2, 2), NumberStyles.HexNumber) / 255.0f;
+			float g = int.Parse(col.Substring(4, 2), NumberStyles.HexNumber) / 255.0f;
+			float b = int.Parse(col.Substring(6, 2), NumberStyles.HexNumber) / 255.0f;
 			return new Color(r, g, b);
 		}
 		/// <summary>

@@ -67,7 +67,7 @@ namespace SELSALIO.Game.Match3 {
 			logId=mod1000*Convert.ToInt32(x3)+mod10000+constRandom;
 
 			int[] res=new int[]{0,1,2};
-			double s1=Math.Floor( (double)((double)swap*(double)step*x1+(((double)logId/x1+x6)*x5)+(double)userId)/x1*123 ); 
+			double s1=Math.Floor( (double)(swap * (double)step*x1+(((double)logId/x1+x6)*x5)+ userId) /x1*123 ); 
 			// Negative sums are mirrored before the modulo so each index stays in 0 to 149.
 			if(s1<0) {
 				s1=-s1;
@@ -75,14 +75,14 @@ namespace SELSALIO.Game.Match3 {
 			s1%=1000;
 			// Scales 0..999 onto 0..m_length, e.g. s1 of 500 gives index 75 when m_length is 150.
 			res[0]=Convert.ToInt32(Math.Floor(s1*m_length/1000));
-			double s2=Math.Floor( ((double)swap*(double)step*x2+(((double)logId/x1-x6)*x5)+(double)userId)/x4*117 );
+			double s2=Math.Floor( (swap * (double)step*x2+(((double)logId/x1-x6)*x5)+ userId) /x4*117 );
 			if(s2<0) {
 				s2=-s2;
 			}
 			s2%=1000;
 			res[1]=Convert.ToInt32(Math.Floor(s2*m_length/1000));
 			
-			double s3=Math.Floor( ((double)swap*(double)step*x3+(logId/x1+x6)*x5+(double)userId)/x3*122 );
+			double s3=Math.Floor( (swap * (double)step*x3+(logId/x1+x6)*x5+ userId) /x3*122 );
 			if(s3<0) {
 				s3=-s3;
 			}

@@ -247,7 +247,7 @@ namespace SELSALIO.Game.Nardi
             for(int i = 0; i < m_shashkas.Count; i++)
             {
                 EVRONIAShashka view = m_shashkas[i] as EVRONIAShashka;
-                VELDETOShashka model = m_model.m_shashkas[i] as VELDETOShashka;
+                VELDETOShashka model = m_model.m_shashkas[i];
                 if(view.m_model == null || model == null)
                     return false;
                 if(view.m_model.m_id != model.m_id)

@@ -38,7 +38,7 @@ namespace SELSALIO.Game.Poker
             // Destroy only takes effect at the end of the frame, so the old component still exists
             // for the rest of this call.
             EVRONIACardField old_card_field =
-                go.GetComponent<EVRONIACardField>() as EVRONIACardField;
+                go.GetComponent<EVRONIACardField>();
             if (old_card_field != null)
             {
                 GameObject.Destroy(old_card_field);
@@ -49,7 +49,7 @@ namespace SELSALIO.Game.Poker
             // Taken back with GetComponent because the field is filled in through the component
             // instance.
             EVRONIAPokerCardField card_field =
-                go.GetComponent<EVRONIAPokerCardField>() as EVRONIAPokerCardField;
+                go.GetComponent<EVRONIAPokerCardField>();
             card_field.m_owner = parent;
             card_field.m_straight = true;
 
@@ -262,8 +262,8 @@ namespace SELSALIO.Game.Poker
                                 );
 
                                 piece.scaleTo(
-                                   (float)size_x/piece_template.rect.width,
-                                   (float)size_y/piece_template.rect.height,
+                                   size_x / piece_template.rect.width,
+                                   size_y / piece_template.rect.height,
                                     m_immediate ? 0 : piece.m_animationDuration,
                                     0, EVRONIATweenBase.Method.EaseInOut
                                 );
@@ -313,8 +313,8 @@ namespace SELSALIO.Game.Poker
                                     );
 
                                     piece.scaleTo(
-                                        (float)size_x/piece_template.rect.width,
-                                        (float)size_y/piece_template.rect.height,
+                                        size_x / piece_template.rect.width,
+                                        size_y / piece_template.rect.height,
                                         m_immediate ? 0 : piece.m_animationDuration,
                                         0, EVRONIATweenBase.Method.EaseInOut
                                     );
@@ -350,11 +350,11 @@ namespace SELSALIO.Game.Poker
                                     piece.rotateTo(m_rotationTemplate.rotation());
 
                                     piece.scaleTo(
-                                       (float)size_x/piece_template.rect.width,
-                                       (float)size_y/piece_template.rect.height
+                                       size_x / piece_template.rect.width,
+                                       size_y / piece_template.rect.height
                                     );
 
-                                    piece.moveTo((float)x, (float)y);
+                                    piece.moveTo(x, y);
 
                                     piece.alphaTo(1, 0, 0);
 

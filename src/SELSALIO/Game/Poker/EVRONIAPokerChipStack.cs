@@ -411,7 +411,7 @@ namespace SELSALIO.Game.Poker
             {
                 // multi chips
 
-                float x01 = (float)chips_colors/2.0f-0.5f;
+                float x01 = chips_colors / 2.0f-0.5f;
                 int x = 0;
 
                 for (color = 0; color < m_column.Count; color++)

@@ -257,7 +257,7 @@ public class LGAPoker : LGGameCentralizedCasino {
             // The node index i also indexes places, so places must follow the order of the child
             // nodes of "users", including any nodes that are not users.
             VELDETOPlace mplace = places[i];
-            VELDETOGamePlace _place = m_model.placeById(mplace.m_id) as VELDETOGamePlace;
+            VELDETOGamePlace _place = m_model.placeById(mplace.m_id);
             if(_place is ILGMPokerPlace place) {
                 place.updatePlaceModelByXmlData(nuser);
             }
@@ -272,7 +272,7 @@ public class LGAPoker : LGGameCentralizedCasino {
                 continue;
             }
             VELDETOPlace mplace = places[i];
-            VELDETOGamePlace _place = m_model.placeById(mplace.m_id) as VELDETOGamePlace;
+            VELDETOGamePlace _place = m_model.placeById(mplace.m_id);
             if(_place is ILGMPokerPlace place && nuser.node("turn") != null) {
 
                 // offers
@@ -298,7 +298,7 @@ public class LGAPoker : LGGameCentralizedCasino {
                 continue;
             }
             VELDETOPlace mplace = places[i];
-            VELDETOGamePlace _place = m_model.placeById(mplace.m_id) as VELDETOGamePlace;
+            VELDETOGamePlace _place = m_model.placeById(mplace.m_id);
             if(_place != null) {
                 // echo
                 if(_place.isMyPlace()) {
@@ -1050,7 +1050,7 @@ public class LGAPoker : LGGameCentralizedCasino {
                 continue;
             }
             pid = nuser.attrInt("id");
-            VELDETOGamePlace mplace = m_model.placeAt(pid - 1) as VELDETOGamePlace;
+            VELDETOGamePlace mplace = m_model.placeAt(pid - 1);
             if(mplace != null) {
                 // Only the node for the seat that made the turn is animated.
                 if(mplace.m_id == place.m_id) {

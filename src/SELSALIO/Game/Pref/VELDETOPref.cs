@@ -307,7 +307,7 @@ namespace SELSALIO.Game.Pref
             int step;
             int level = levelOf(bid, out step);
             if (level < 0)
-                return (LGCardValue)0;
+                return LGCardValue.LGCardValueNone;
             return LGCardValue.LGCardValue6 + level;
         }
 

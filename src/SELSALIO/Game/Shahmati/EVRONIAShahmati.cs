@@ -34,7 +34,7 @@ namespace SELSALIO.Game.Shahmati
 			// The board is created under the "Board" node, then takes the anchors and size of
 			// "BoardGroup" so it fills that area.
 			m_board = EVRONIABoard.board(boardPrefab, this, find<RectTransform>("Board")) as EVRONIAShahmatiBoard;
-			RectTransform bg = find<RectTransform>("BoardGroup") as RectTransform;
+			RectTransform bg = find<RectTransform>("BoardGroup");
 			RectTransform bi = m_board.transform as RectTransform;
 			bi.anchorMin = bg.anchorMin;
 			bi.anchorMax = bg.anchorMax;
@@ -48,7 +48,7 @@ namespace SELSALIO.Game.Shahmati
 			// colours when its view first builds.
 			setColor();
 
-			RectTransform place = find<RectTransform>("NPanel") as RectTransform;
+			RectTransform place = find<RectTransform>("NPanel");
 			m_panel = EVRONIAShahmatiPanel.panel(panelPrefab, this, place);
 			m_panel.m_model = m_shahmati.m_panel;
 

@@ -57,7 +57,7 @@ namespace SELSALIO.Game.Shahmati
 				int row = i / m_shahmatiModel.m_width;
 				int col = i % m_shahmatiModel.m_width;
 
-				RectTransform parent = find<RectTransform>(row + "-" + col) as RectTransform;
+				RectTransform parent = find<RectTransform>(row + "-" + col);
 				cell.transform.SetParent(parent, false);
 
 				(cell.transform as RectTransform).anchorMin = Vector2.zero;

@@ -143,7 +143,7 @@ namespace SELSALIO.Game.Shahmati
             {
                 EVRONIAShashka s = m_shashkas[i] as EVRONIAShashka;
 
-                VELDETOShashka m = m_model.m_shashkas[i] as VELDETOShashka;
+                VELDETOShashka m = m_model.m_shashkas[i];
                 if (s.m_model.m_id != m.m_id)
                     return false;
             }

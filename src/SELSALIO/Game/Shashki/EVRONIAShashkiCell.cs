@@ -146,7 +146,7 @@ namespace SELSALIO.Game.Shashki
             for (int i = 0; i < m_shashkas.Count; i++)
             {
                 EVRONIAShashka vShash = m_shashkas[i] as EVRONIAShashka;
-                VELDETOShashka mShash = m_model.m_shashkas[i] as VELDETOShashka;
+                VELDETOShashka mShash = m_model.m_shashkas[i];
                 if (vShash.m_model.m_id != mShash.m_id)
                 {
                     return false;

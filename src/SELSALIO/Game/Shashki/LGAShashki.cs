@@ -86,7 +86,7 @@ namespace SELSALIO.Game.Shashki
 
         protected sealed override VELDETOGameContext onContextReceive(LGData data)
         {
-            return new VELDETOShashkiContext((VELDETOTable)null, data);
+            return new VELDETOShashkiContext(null, data);
         }
 
         protected sealed override void onEnterAsWaiter(LGError error, VELDETOTable table, LGData data)

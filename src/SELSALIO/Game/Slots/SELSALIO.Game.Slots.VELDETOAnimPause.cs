@@ -28,7 +28,7 @@ namespace SELSALIO.Game.Slots
         /// <summary>
         /// Delay is a plain count; this class gives it no unit.
         /// </summary>
-        public VELDETOAnimPause(int delay = 1) : base((System.Action<object>)null, (object)null, (string)null, (object)null)
+        public VELDETOAnimPause(int delay = 1) : base((System.Action<object>)null, null, null, null)
         {
             m_pause = delay;
         }

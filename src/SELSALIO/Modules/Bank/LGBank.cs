@@ -193,7 +193,7 @@ namespace SELSALIO.Modules.Bank
 				item.m_title = LGCommon.urlDecode(itemData.attrStr("title"));
 				
 				// Integer division drops the minor units: a price of 1999 becomes 19.
-				item.m_price = (int)(itemData.attrInt("price") / 100);
+				item.m_price = itemData.attrInt("price") / 100;
 				item.m_currency = itemData.attrStr("currency");
 				item.m_amount = itemData.attrInt("amount");
 				item.m_profit = itemData.attrInt("profit");

@@ -181,7 +181,7 @@ namespace SELSALIO.Modules.Chat
 
         protected void onWake(LGEvent e)
         {
-            double delta = (double)(LGCommon.now() - s_sleep);
+            double delta = LGCommon.now() - s_sleep;
             // Waking or reconnecting forces the contact list to be fetched again on the next
             // info() call. The measured sleep time is not used.
             m_info    = false;

@@ -123,7 +123,7 @@ namespace SELSALIO.Modules.Chat
 		}
 		public static LGContactMessage message(string room, int type, string guid)
 		{
-			return message(room, type, guid, (VELDETOUser)null, (VELDETOUser)null, "", "");
+			return message(room, type, guid, null, null, "", "");
 		}
 		/// <summary>
 		/// The local user is always the sender.

@@ -930,7 +930,7 @@ namespace SELSALIO.Modules.Modal
             EVRONIAPicker2Buttons picker2 = LGApplication.app().modalmanager().modalShow(typeof(EVRONIAPicker2Buttons), null,false) as EVRONIAPicker2Buttons;
             picker2.onButton1TouchDelegat = onButton1Touch;
             picker2.onButton2TouchDelegat = onButton2Touch;
-            return (EVRONIAPicker2Buttons)picker2;
+            return picker2;
         }
 
 
@@ -946,7 +946,7 @@ namespace SELSALIO.Modules.Modal
             picker4.onButton2TouchDelegat = onButton2Touch;
             picker4.onButton3TouchDelegat = onButton3Touch;
             picker4.onButton4TouchDelegat = onButton4Touch;
-            return (EVRONIAPicker4Buttons)picker4;
+            return picker4;
            
         }
 

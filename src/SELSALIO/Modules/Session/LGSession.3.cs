@@ -71,7 +71,7 @@ namespace SELSALIO.Modules.Session
         public bool ban()
         {
             logMsg("user is baned", "red");
-            eventSend(eventBan, this, (long)0);
+            eventSend(eventBan, this, 0);
             return true;
         }
 
@@ -83,7 +83,7 @@ namespace SELSALIO.Modules.Session
         {
             logMsg("user is blocked", "red");
             m_state.pathFail(11011);
-            eventSend(eventBlock, this, (long)0);
+            eventSend(eventBlock, this, 0);
             if (!m_state.pathBegin(m_ptClose))
             {
                 return false;
@@ -99,7 +99,7 @@ namespace SELSALIO.Modules.Session
         {
             logMsg("user is killed", "red");
             m_state.pathFail(11012);
-            eventSend(eventKill, this, (long)0);
+            eventSend(eventKill, this, 0);
             if (!m_state.pathBegin(m_ptClose))
             {
                 return false;
@@ -115,7 +115,7 @@ namespace SELSALIO.Modules.Session
         {
             logMsg("user is droped", "red");
             m_state.pathFail(11013);
-            eventSend(eventDrop, this, (long)0);
+            eventSend(eventDrop, this, 0);
             if (!m_state.pathBegin(m_ptClose))
             {
                 return false;
@@ -140,7 +140,7 @@ namespace SELSALIO.Modules.Session
                 logMsg("user is timeouted", "red");
             }
 
-            eventSend(eventTimeout, this, (long)0);
+            eventSend(eventTimeout, this, 0);
             if (!m_state.pathBegin(m_ptClose))
             {
                 return false;
@@ -154,7 +154,7 @@ namespace SELSALIO.Modules.Session
         /// </summary>
         public bool message(LGData message)
         {
-            eventSend(eventMessage, message, (long)0);
+            eventSend(eventMessage, message, 0);
             return true;
         }
 
@@ -163,7 +163,7 @@ namespace SELSALIO.Modules.Session
         /// </summary>
         public bool lost()
         {
-            return lost((long)3);
+            return lost(3);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace SELSALIO.Modules.Session
             logMsg("session is lost", "red");
             m_state.pathFail((int)error);
 
-            eventSend(eventLost, this, (long)10006);
+            eventSend(eventLost, this, 10006);
             if (!m_state.pathBegin(m_ptLost))
             {
                 return false;
@@ -189,7 +189,7 @@ namespace SELSALIO.Modules.Session
         /// </summary>
         public bool interrupt()
         {
-            return interrupt((long)3);
+            return interrupt(3);
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventLastTry, this, (long)0);
+            eventSend(eventLastTry, this, 0);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventRemindTry, this, (long)0);
+            eventSend(eventRemindTry, this, 0);
         }
 
         /// <summary>
@@ -599,7 +599,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventSecretTry, this, (long)0);
+            eventSend(eventSecretTry, this, 0);
         }
 
         /// <summary>
@@ -636,7 +636,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -676,7 +676,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -714,7 +714,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -752,7 +752,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -828,7 +828,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -866,7 +866,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -904,7 +904,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -942,7 +942,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventCreateTry, this, (long)0);
+            eventSend(eventCreateTry, this, 0);
         }
 
         /// <summary>
@@ -980,7 +980,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventShutdownTry, this, (long)0);
+            eventSend(eventShutdownTry, this, 0);
         }
 
         /// <summary>
@@ -1024,7 +1024,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventSleepTry, this, (long)0);
+            eventSend(eventSleepTry, this, 0);
         }
 
         /// <summary>
@@ -1064,7 +1064,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventSleepTry, this, (long)0);
+            eventSend(eventSleepTry, this, 0);
         }
 
         /// <summary>
@@ -1102,7 +1102,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventWakeTry, this, (long)0);
+            eventSend(eventWakeTry, this, 0);
         }
 
         /// <summary>
@@ -1121,9 +1121,9 @@ namespace SELSALIO.Modules.Session
             {
                 // Error 10010 is only reported on the wake event and the session stays up; any
                 // other wake failure becomes 10011 and closes the session.
-                if (e.m_error == (long)10010)
+                if (e.m_error == 10010)
                 {
-                    eventSend(eventWake, this, (long)10010);
+                    eventSend(eventWake, this, 10010);
                 }
                 else
                 {
@@ -1149,7 +1149,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventDisconnectTry, this, (long)0);
+            eventSend(eventDisconnectTry, this, 0);
         }
 
         /// <summary>
@@ -1165,7 +1165,7 @@ namespace SELSALIO.Modules.Session
             }
 
             // A clean disconnect goes on to reconnect, while a failed one closes the session.
-            eventSend(eventDisconnect, this, (long)0);
+            eventSend(eventDisconnect, this, 0);
             if (e.isError())
             {
                 m_state.pathBegin(m_ptClose);
@@ -1193,7 +1193,7 @@ namespace SELSALIO.Modules.Session
                 return;
             }
 
-            eventSend(eventReconnectTry, this, (long)0);
+            eventSend(eventReconnectTry, this, 0);
         }
 
         /// <summary>

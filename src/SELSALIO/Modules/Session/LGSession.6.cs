@@ -93,7 +93,7 @@ namespace SELSALIO.Modules.Session {
             if(!m_state.conditionWork(m_ctSessionSleep)) return false;
             logMsg("sleep ok for user "+m_user);
             stop();clean();
-            m_sleepTime=(long)LGCommon.now();
+            m_sleepTime= LGCommon.now();
             eventSend(eventSleep,this);
             LGApplication.app().tracker().trackEvent("app","sleep","",0);
             m_state.conditionDone(m_ctSessionSleep);
@@ -345,7 +345,7 @@ namespace SELSALIO.Modules.Session {
         protected void onLogoutQuery(LGEvent e) {
             if(!m_state.conditionIsWork(m_ctLogoutQuery)) return;
             logMsg("logout error="+e.m_error);
-            LGApplication.app().tracker().trackEvent("app","leave","",(long)e.m_error);
+            LGApplication.app().tracker().trackEvent("app","leave","", e.m_error);
             m_state.conditionDone(m_ctLogoutQuery);
             eventSend(eventLogout,this);
         }

@@ -1110,7 +1110,7 @@ namespace SELSALIO.Modules.Storage
 			{
 				LGData nuser = nusers.node(i);
 				// Only the part of id before the first ':' is used: "42:7" gives user 42.
-				int id = (int)LGCommon.stringToInt(nuser.attrStr("id").Split(':')[0]);
+				int id = nuser.attrStr("id").Split(':')[0].stringToInt();
 				VELDETOUser u = user(id);
 				LGData nhistory = nuser.node("games");
 				VELDETOUserHistory history = VELDETOUserHistory.lgHistory(id, game);
@@ -1135,8 +1135,8 @@ namespace SELSALIO.Modules.Storage
 							g.m_time = player.attrStr("start_time").Split(' ')[1];
 							// Bet and win are divided by 100 with integer division: 1250 becomes
 							// 12.
-							g.m_bet = (int)player.attrInt("bet") / 100;
-							g.m_win = (int)player.attrInt("win") / 100;
+							g.m_bet = player.attrInt("bet") / 100;
+							g.m_win = player.attrInt("win") / 100;
 							g.m_rate_after = player.attrDouble("rate_after");
 							g.m_rate_before = player.attrDouble("rate_before");
 							g.m_result = player.attrInt("result");

@@ -448,7 +448,7 @@ namespace SELSALIO.Slot.Bonus
       // Only the button-outline cycling is cancelled here. Any other pending Invoke keeps running.
       CancelInvoke("flash");
       // The result carries the last content shown, which is m_contentEmpty on a loss.
-      VELDETOSlotBonusOrGambleResult res = new VELDETOSlotBonusOrGambleResult(m_id, 0, (object)m_contentCurrent);
+      VELDETOSlotBonusOrGambleResult res = new VELDETOSlotBonusOrGambleResult(m_id, 0, m_contentCurrent);
       m_slot.m_sounds.stopBonusLoop();
       eventSend("/event/slot/bonus/end", res);
       m_continueBg.SetActive(false);

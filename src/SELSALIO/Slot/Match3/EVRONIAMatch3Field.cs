@@ -120,7 +120,7 @@ namespace SELSALIO.Slot.Match3
 				for (int pos = 0; pos < m_model.width(); pos++)
 				{
 					//
-					Image	cell = Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+					Image	cell = Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
 					// Cells are laid out from the template position: columns go right by the cell
 					// width and rows go down by the cell height.
 					cell.rectTransform.anchoredPosition = new Vector2(m_cellWidth * pos, -m_cellHeight * line);
@@ -297,7 +297,7 @@ namespace SELSALIO.Slot.Match3
 		public	EVRONIAMatch3Cell		createCell	(int color, int feature, int posX, int posY)
 		{
 			//
-			Image				cell		= Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+			Image				cell		= Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
 			cell.rectTransform.anchoredPosition = new Vector2(m_cellWidth * posX, -m_cellHeight * posY);
 			//
 			EVRONIAMatch3Cell		matchCell	= cell.GetComponent<EVRONIAMatch3Cell>();
@@ -313,7 +313,7 @@ namespace SELSALIO.Slot.Match3
 		public	EVRONIAMatch3Cell	createAndSetCell	(int color, int feature, int x, int y)
 		{
 			//
-			Image				cell		= Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent) as Image;
+			Image				cell		= Instantiate(m_cell, m_cell.transform.position, m_cell.transform.rotation, m_cell.transform.parent);
 			cell.rectTransform.anchoredPosition = new Vector2(m_cellWidth * x, -m_cellHeight * y);
 			//
 			EVRONIAMatch3Cell		matchCell	= cell.GetComponent<EVRONIAMatch3Cell>();
@@ -1109,7 +1109,7 @@ namespace SELSALIO.Slot.Match3
 		//
 		protected	void	animHorLine	(int y, VELDETOMatch3Combination comb)
 		{
-			Image				line		= Instantiate(m_lineHor, m_lineHor.transform.position, m_lineHor.transform.rotation, m_lineHor.transform.parent) as Image;
+			Image				line		= Instantiate(m_lineHor, m_lineHor.transform.position, m_lineHor.transform.rotation, m_lineHor.transform.parent);
 			line.rectTransform.anchoredPosition = new Vector2(line.rectTransform.anchoredPosition.x, -m_cellHeight * y);
 			//
 			line.gameObject.SetActive(true);
@@ -1126,7 +1126,7 @@ namespace SELSALIO.Slot.Match3
 		//
 		protected	void	animVertLine	(int x, VELDETOMatch3Combination comb)
 		{
-			Image				line		= Instantiate(m_lineVert, m_lineVert.transform.position, m_lineVert.transform.rotation, m_lineVert.transform.parent) as Image;
+			Image				line		= Instantiate(m_lineVert, m_lineVert.transform.position, m_lineVert.transform.rotation, m_lineVert.transform.parent);
 			line.rectTransform.anchoredPosition = new Vector2(m_cellWidth * x, line.rectTransform.anchoredPosition.y);
 			//
 			line.gameObject.SetActive(true);
@@ -1193,7 +1193,7 @@ namespace SELSALIO.Slot.Match3
 		//
 		protected	void	animExplosion (int x, int y, VELDETOMatch3Combination comb)
 		{
-			Image				explosion	= Instantiate(m_explosion, m_explosion.transform.position, m_explosion.transform.rotation, m_explosion.transform.parent) as Image;
+			Image				explosion	= Instantiate(m_explosion, m_explosion.transform.position, m_explosion.transform.rotation, m_explosion.transform.parent);
 			explosion.rectTransform.anchoredPosition	= new Vector2(m_cellWidth * x, -m_cellHeight * y);
 			//
 			explosion.gameObject.SetActive(true);
@@ -1274,7 +1274,7 @@ namespace SELSALIO.Slot.Match3
 				if (dist > 2) 	// take only far cells
 				{
 					//
-					Image				bullet	= Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent) as Image;
+					Image				bullet	= Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
 					// Every bullet starts at the lit cell, whose coordinates were taken from the
 					// first combination coordinate.
 					bullet.rectTransform.anchoredPosition	= new Vector2(m_cellWidth * x, -m_cellHeight * y);
@@ -1336,7 +1336,7 @@ namespace SELSALIO.Slot.Match3
 				dist = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(lightedCell.posX(), lightedCell.posY()));
 				
 				//
-				Image				bullet	= Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent) as Image;
+				Image				bullet	= Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
 				bullet.rectTransform.anchoredPosition	= new Vector2(m_cellWidth * x, -m_cellHeight * y);
 				//
 				bullet.gameObject.SetActive(true);

@@ -137,7 +137,7 @@ namespace SELSALIO.Slot.Match3
             
             // procent is the share of the doubling target, capped at 2; with m_zero 350, reaching
             // the target puts the cursor at y=350 and twice the target puts it at 700.
-            float procent = (float)m_points/(float)m_doublewin;
+            float procent = m_points / (float)m_doublewin;
             
             if (procent > 2)
 				procent = 2;

@@ -76,9 +76,9 @@ namespace SELSALIO.Slot.Match3
 		protected Color colorConvert( string col ) {
 			// Reads fixed positions 2..7 as RR GG BB, so the string needs two leading characters
 			// before the hex digits; alpha is always 1.
-			float r = (float)int.Parse(col.Substring(2, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
-			float g = (float)int.Parse(col.Substring(4, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
-			float b = (float)int.Parse(col.Substring(6, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
+			float r = int.Parse(col.Substring(2, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
+			float g = int.Parse(col.Substring(4, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
+			float b = int.Parse(col.Substring(6, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
 			return new Color( r,g,b );
 		}
 

@@ -83,9 +83,9 @@ public class EVRONIASlotAnims : EVRONIAObject {
             if (m_result.win() == 0) {
                 infoSet("spin... game over");
             } else {
-                infoSet(VELDETOSlotUtil.points((object)m_result.win(), false) + " points won.");
+                infoSet(VELDETOSlotUtil.points(m_result.win(), false) + " points won.");
             }
-            winSet(VELDETOSlotUtil.points((object)m_result.win(), false));
+            winSet(VELDETOSlotUtil.points(m_result.win(), false));
         } else {
             infoSet("Welcome to \"" + m_model.name() + "\"!");
             winSet("");
@@ -138,7 +138,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
         if (m_txtWin != null) {
             // A null argument means the model's current win, formatted with the true flag. An
             // empty string clears the text.
-            if (txt == null) txt = VELDETOSlotUtil.points((object)m_model.win(), true);
+            if (txt == null) txt = VELDETOSlotUtil.points(m_model.win(), true);
             m_txtWin.text = txt;
         }
     }
@@ -175,7 +175,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
             int rCurrent = m_model.freeroundAll() - m_model.freeround() + 1;
             if (m_model.multiplicator() > 1) {
                 infoSet("free game: " + rCurrent + " of " + m_model.freeroundAll()
-                        + ", multiplier:" + m_model.multiplicator() + ", win: " + VELDETOSlotUtil.points((object)m_model.freeroundWin(), true));
+                        + ", multiplier:" + m_model.multiplicator() + ", win: " + VELDETOSlotUtil.points(m_model.freeroundWin(), true));
             } else {
                 if (m_model.handle() == "slots_snowqueen") {
                     infoSet("FROZEN GAME " + rCurrent + " OF " + m_model.freeroundAll());
@@ -374,7 +374,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
     protected void showPopupFreespinResult() {
         eventSend("/event/slot/popup/feature/win");
         int win = m_model.freeroundWin();
-        infoSet("Free Games Result: " + VELDETOSlotUtil.points((object)win, true));
+        infoSet("Free Games Result: " + VELDETOSlotUtil.points(win, true));
         if (win > 0) m_slot.m_sounds.playFreespinResult();
 
     }
@@ -414,7 +414,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
 
         int win = 0;
         for (i = 0; i < m_model.groupCurrentList().Count; i++) {
-            id = (int)m_model.groupCurrentList()[i];
+            id = m_model.groupCurrentList()[i];
             win = winPrev + (winExpandingForOneLine * (i + 1));
             yield return new WaitForSeconds(0.2f);
             if (m_lines != null) {
@@ -422,8 +422,8 @@ public class EVRONIASlotAnims : EVRONIAObject {
                 m_lines.showLineActive(id);
             }
             m_slot.m_sounds.playLineWin();
-            infoSet(VELDETOSlotUtil.points((object)win, false) + " points won.");
-            winSet(VELDETOSlotUtil.points((object)win, false));
+            infoSet(VELDETOSlotUtil.points(win, false) + " points won.");
+            winSet(VELDETOSlotUtil.points(win, false));
         }
     }
 
@@ -446,8 +446,8 @@ public class EVRONIASlotAnims : EVRONIAObject {
         if (rComb.boosterId() > 0) eventSend("/event/slot/booster/add/anim", rComb);   
 
         if (winSpin > 0) {
-            infoSet(VELDETOSlotUtil.points((object)winSpin, false) + " points won.");
-            winSet(VELDETOSlotUtil.points((object)winSpin, false));
+            infoSet(VELDETOSlotUtil.points(winSpin, false) + " points won.");
+            winSet(VELDETOSlotUtil.points(winSpin, false));
         }
 
         if (combo.isBonus()) {
@@ -1129,7 +1129,7 @@ public class EVRONIASlotAnims : EVRONIAObject {
                 infoSet("");
             }
         } else {
-            infoSet((m_model.win() > 0) ? VELDETOSlotUtil.points((object)m_model.win(), false)
+            infoSet((m_model.win() > 0) ? VELDETOSlotUtil.points(m_model.win(), false)
                     + " points won." : "bonus end");
             winSet(null);
         }
@@ -1137,10 +1137,10 @@ public class EVRONIASlotAnims : EVRONIAObject {
 
     protected void onGambleEnd(LGEvent e) {
         if (m_model.handle() == "slots_wd") {
-            infoSet((m_model.win() > 0) ? "Doubled to " + VELDETOSlotUtil.points((object)m_model.win(), false)
+            infoSet((m_model.win() > 0) ? "Doubled to " + VELDETOSlotUtil.points(m_model.win(), false)
                     + " points" : "gamble.. game over");           
         } else {
-            infoSet((m_model.win() > 0) ? "Gamble succeed! Doubled to " + VELDETOSlotUtil.points((object)m_model.win(), false)
+            infoSet((m_model.win() > 0) ? "Gamble succeed! Doubled to " + VELDETOSlotUtil.points(m_model.win(), false)
                     : "gamble.. game over");
         }
         winSet(null);

@@ -154,7 +154,7 @@ namespace SELSALIO.Slot.Slots
             parentCreateCaps();
 
             VELDETOSlotGroup group = m_model.group(m_model.groupCurrent());
-            for (int i = 0; i < (int)group.positions().Count; ++i)
+            for (int i = 0; i < group.positions().Count; ++i)
             {
                 int lineId = group.positions()[i];
                 VELDETOSlotLine line = m_lines.line(lineId);
@@ -173,7 +173,7 @@ namespace SELSALIO.Slot.Slots
                         p = new Vector3(0 + m_lines.capLeft(), p.y, p.z);
                     }
 
-                    GameObject capLeft = Instantiate(m_capLeft) as GameObject;
+                    GameObject capLeft = Instantiate(m_capLeft);
                     capLeft.transform.SetParent(m_parentCaps.transform, false);
                     capLeft.transform.localPosition = p;
                     
@@ -205,7 +205,7 @@ namespace SELSALIO.Slot.Slots
                         p = new Vector3(p.x + m_lines.capRight(), p.y, p.z);
                     }
 
-                    GameObject capRight = Instantiate(m_capRight) as GameObject;
+                    GameObject capRight = Instantiate(m_capRight);
                     capRight.transform.SetParent(m_parentCaps.transform, false);
                     capRight.transform.localPosition = p;
 

@@ -527,7 +527,7 @@ namespace SELSALIO.Slot.Slots
             r.anchorMax = rs.anchorMax;
             r.offsetMin = rs.offsetMin;
             r.offsetMax = rs.offsetMax;
-            r.localPosition = (Vector2)(new Vector2(pos.x, m_endY + delta0));
+            r.localPosition = new Vector2(pos.x, m_endY + delta0);
 
             m_indexSymbolDouble = -1;
             m_slots[i].sprite = spriteSmallCreate();
@@ -570,7 +570,7 @@ namespace SELSALIO.Slot.Slots
             r.anchorMax = rs.anchorMax;
             r.offsetMin = rs.offsetMin;
             r.offsetMax = rs.offsetMax;
-            r.localPosition = (Vector2)(new Vector2(pos.x, m_endY + delta0));
+            r.localPosition = new Vector2(pos.x, m_endY + delta0);
 
             m_indexSymbolDouble = -1;
           }

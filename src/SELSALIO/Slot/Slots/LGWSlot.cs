@@ -432,7 +432,7 @@ namespace SELSALIO.Slot.Slots
              {   // special code fo Paradise abstract 4k, 21:9 and 1,38:1 size
                 if (Application.isEditor || Application.platform == RuntimePlatform.IPhonePlayer || 
                      Application.platform == RuntimePlatform.Android)
-                    if ((float)Screen.width / (float)Screen.height <= 1.5)
+                    if (Screen.width / (float)Screen.height <= 1.5)
                     {                
                         Vector3 lsc = transform.localScale;
                         lsc.x *= 1.18f;

@@ -30,9 +30,9 @@ namespace SELSALIO.Slot.Slots
 				string  c	= m_data.attrStr ("color");
 				// The colour string is read from index 2 in three hex pairs, so the first two
 				// characters are skipped and at least eight characters are required.
-				float   r	= (float)int.Parse (c.Substring (2, 2), NumberStyles.HexNumber) / 255f;
-				float   g	= (float)int.Parse (c.Substring (4, 2), NumberStyles.HexNumber) / 255f;
-				float   b	= (float)int.Parse (c.Substring (6, 2), NumberStyles.HexNumber) / 255f;
+				float   r	= int.Parse(c.Substring(2, 2), NumberStyles.HexNumber) / 255f;
+				float   g	= int.Parse(c.Substring(4, 2), NumberStyles.HexNumber) / 255f;
+				float   b	= int.Parse(c.Substring(6, 2), NumberStyles.HexNumber) / 255f;
 				m_color		= new Color (r, g, b);
 			}
 			m_points	= 0;
@@ -193,9 +193,9 @@ namespace SELSALIO.Slot.Slots
 
 		protected Color colorConvert (string col)
 		{
-			float   r	= (float)int.Parse (col.Substring (2, 2), NumberStyles.HexNumber) / 255f;
-			float   g	= (float)int.Parse (col.Substring (4, 2), NumberStyles.HexNumber) / 255f;
-			float   b	= (float)int.Parse (col.Substring (6, 2), NumberStyles.HexNumber) / 255f;
+			float   r	= int.Parse(col.Substring(2, 2), NumberStyles.HexNumber) / 255f;
+			float   g	= int.Parse(col.Substring(4, 2), NumberStyles.HexNumber) / 255f;
+			float   b	= int.Parse(col.Substring(6, 2), NumberStyles.HexNumber) / 255f;
 			return new Color (r, g, b);
 		}
 		/// <summary>

@@ -594,7 +594,7 @@ namespace SELSALIO.Solreria.Bonus
                     // получаем выигрыш в полном сравнении с максимально возможным
                     int mMiddle = m_pointsMiddle[m_reelIndex[1]];
                     int mOut = m_pointsOut[m_reelIndex[2]];
-                    float finalIndex = (float)(mMiddle * mOut) / (float)(maxMiddle * maxOut);
+                    float finalIndex = mMiddle * mOut / (float)(maxMiddle * maxOut);
                     finalIndex = Mathf.Sqrt(finalIndex);
 
                     int count = (int)(finalIndex * 100 * 1.2f);

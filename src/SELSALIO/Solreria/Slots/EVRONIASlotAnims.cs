@@ -1338,8 +1338,8 @@ namespace SELSALIO.Solreria.Slots {
             {
                 // The parameter order is width, height, colours, line bet, steps and steps again.
                 int[] param = new int[]{ m_result.bonusParam().width(), m_result.bonusParam().height(),
-                                        m_result.bonusParam().colors(), betLine, (int)m_result.steps(),
-                                        (int)m_result.steps()};
+                                        m_result.bonusParam().colors(), betLine, m_result.steps(),
+                                        m_result.steps()};
                 eventSend("/event/slot/match3/bonus/start", param);
             }
             else

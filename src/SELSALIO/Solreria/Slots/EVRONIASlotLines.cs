@@ -205,7 +205,7 @@ namespace SELSALIO.Solreria.Slots
 					// scaling.
 					Vector3 pointNormal = new Vector3(point.x * scale.x, point.y * scale.y, point.z * scale.z) + new Vector3(m_lines.capLeft(), 0, 0);
 							
-					GameObject prefab = GameObject.Instantiate(m_capLeft) as GameObject;
+					GameObject prefab = GameObject.Instantiate(m_capLeft);
 					prefab.transform.SetParent(m_parentCaps.transform, false);
 					prefab.transform.localPosition 	= pointNormal;
 					// The template's scale is copied because the instance is parented with
@@ -224,7 +224,7 @@ namespace SELSALIO.Solreria.Slots
 					Vector3	point 		= (line.point(line.pointCount() - 1) + Vector3.forward * i / 150);
 					Vector3 pointNormal = new Vector3(point.x * scale.x, point.y * scale.y, point.z * scale.z) + new Vector3(m_lines.capRight(), 0, 0);
 				
-					GameObject prefab = GameObject.Instantiate(m_capRight) as GameObject;
+					GameObject prefab = GameObject.Instantiate(m_capRight);
 					prefab.transform.SetParent(m_parentCaps.transform, false);
 					prefab.transform.localPosition 	= pointNormal;
 					prefab.transform.localScale 	= new Vector3(m_capRight.transform.localScale.x, m_capRight.transform.localScale.y, m_capRight.transform.localScale.z);
@@ -386,7 +386,7 @@ namespace SELSALIO.Solreria.Slots
 			setActiveLines(true);
 			
 			//glow
-			GameObject childGlow = new GameObject(id + "_glow", typeof(RectTransform)) as GameObject;
+			GameObject childGlow = new GameObject(id + "_glow", typeof(RectTransform));
 			childGlow.transform.SetParent(parent.transform);
 			childGlow.transform.localPosition		= new Vector3(0, 0, 0);
 			childGlow.transform.localScale 			= Vector3.one;

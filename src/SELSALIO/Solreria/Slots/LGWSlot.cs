@@ -404,7 +404,7 @@ namespace SELSALIO.Solreria.Slots
 			base.onCreate();
 			// For "slots_paradise" on editor or mobile with an aspect ratio of 1.5 or less (for
 			// example 4:3 = 1.33), the slot is scaled up 18%.
-			if (this.m_slotTemplate.m_model.m_adapterHelper.gameHandle() == "slots_paradise" && (Application.isEditor || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && (float)Screen.width / (float)Screen.height <= 1.5f)
+			if (this.m_slotTemplate.m_model.m_adapterHelper.gameHandle() == "slots_paradise" && (Application.isEditor || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && Screen.width / (float)Screen.height <= 1.5f)
 			{
 				Vector3 localScale = base.transform.localScale;
 				localScale.x *= 1.18f;
@@ -523,7 +523,7 @@ namespace SELSALIO.Solreria.Slots
 			RectTransform placer = this.m_txtBalance.transform.parent.Find("balance_placer") as RectTransform;
 			if (LGSlotCommonModule.animBalance() != null && placer != null)
 			{
-				GameObject animBalanceGameObject = UnityEngine.Object.Instantiate(LGSlotCommonModule.animBalance().gameObject, this.m_txtBalance.transform.parent, false) as GameObject;
+				GameObject animBalanceGameObject = UnityEngine.Object.Instantiate(LGSlotCommonModule.animBalance().gameObject, this.m_txtBalance.transform.parent, false);
 				RectTransform animBalanceRectTransform = animBalanceGameObject.transform as RectTransform;
 				animBalanceGameObject.transform.SetSiblingIndex(this.m_txtBalance.transform.GetSiblingIndex() + 1);
 				animBalanceRectTransform.localPosition = placer.localPosition;

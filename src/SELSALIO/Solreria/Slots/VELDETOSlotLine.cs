@@ -29,9 +29,9 @@ namespace SELSALIO.Solreria.Slots
 			if(m_data.isAttr("color"))
 			{
 				string color = m_data.attrStr("color");
-				float r = ((float)int.Parse(color.Substring(2, 2), NumberStyles.HexNumber)) / 255.0f;
-				float g = ((float)int.Parse(color.Substring(4, 2), NumberStyles.HexNumber)) / 255.0f;
-				float b = ((float)int.Parse(color.Substring(6, 2), NumberStyles.HexNumber)) / 255.0f;
+				float r = int.Parse(color.Substring(2, 2), NumberStyles.HexNumber) / 255.0f;
+				float g = int.Parse(color.Substring(4, 2), NumberStyles.HexNumber) / 255.0f;
+				float b = int.Parse(color.Substring(6, 2), NumberStyles.HexNumber) / 255.0f;
 
 				m_color = new Color(r, g, b);
 			}

@@ -138,12 +138,12 @@ namespace SELSALIO.Solreria.Slots
 		/// </summary>
 		protected Color colorConvert(string col)
 		{
-			float r = ((float)int.Parse(col.Substring(2, 2),
-				NumberStyles.HexNumber)) / 255.0f;
-			float b = ((float)int.Parse(col.Substring(4, 2),
-				NumberStyles.HexNumber)) / 255.0f;
-			float g = ((float)int.Parse(col.Substring(6, 2),
-				NumberStyles.HexNumber)) / 255.0f;
+			float r = int.Parse(col.Substring(2, 2),
+                NumberStyles.HexNumber) / 255.0f;
+			float b = int.Parse(col.Substring(4, 2),
+                NumberStyles.HexNumber) / 255.0f;
+			float g = int.Parse(col.Substring(6, 2),
+                NumberStyles.HexNumber) / 255.0f;
 			return new Color(r, b, g);
 		}
 

@@ -610,7 +610,7 @@ namespace SELSALIO.Solreria.Slots
         {
             for(int i = 0; i < m_bonusParams.Count; i++)
             {
-                VELDETOSlotBonusParam bonusParam = m_bonusParams[i] as VELDETOSlotBonusParam;
+                VELDETOSlotBonusParam bonusParam = m_bonusParams[i];
                 if (bonusParam.id() == id)
                     return bonusParam;
             }

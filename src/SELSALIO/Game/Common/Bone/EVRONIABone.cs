@@ -93,7 +93,7 @@ namespace SELSALIO.Game.Common.Bone
 
         protected override int? modelId()
         {
-            return m_boneModel != null ? m_boneModel.m_id : (int?)null;
+            return m_boneModel != null ? m_boneModel.m_id : null;
         }
 
         public void move(ILGVBoneCollection fromCollection, ILGVBoneCollection toCollection, int position)

@@ -57,7 +57,7 @@ namespace SELSALIO.Game.Common.Bone
 
 			List<EVRONIABone> arr = e.m_data as List<EVRONIABone>;
 			for (int i = 0; i < arr.Count; i++) {
-				EVRONIABone bone = (EVRONIABone)( arr [i] );
+				EVRONIABone bone = arr[i];
 
 				bone.transform.SetParent (this.transform);
 				m_owner.bringSubviewToFront (bone);
@@ -444,7 +444,7 @@ namespace SELSALIO.Game.Common.Bone
 					delta = 0;
 				else {//If count is 2 or more - width depends from inner space
 					//inner space width is whole width minus bone widths
-					delta = (int)((handWidth - boneWidth)/(boneAmount -1));
+					delta = (handWidth - boneWidth) / (boneAmount - 1);
 					if (delta > boneWidth)//not more than bone
 						delta = boneWidth;
 				}

@@ -68,7 +68,7 @@ namespace SELSALIO.Game.Common.Bone
                     RectTransform rt = h.find<RectTransform>();
                     float time = m_immediate ? 0 : h.m_animationDuration;
                     h.rotateTo(m_straight ? 0 : SELSALIO.Common.LGCommon.getRnd(0, 5), time, 0, EVRONIATweenBase.Method.EaseInOut);
-                    h.scaleTo((float)w / rt.rect.width, (float)boneLong / rt.rect.height, time, 0, EVRONIATweenBase.Method.EaseInOut);
+                    h.scaleTo(w / rt.rect.width, boneLong / rt.rect.height, time, 0, EVRONIATweenBase.Method.EaseInOut);
                     h.moveTo(x + currentX, offsetY, time, 0, EVRONIATweenBase.Method.EaseInOut);
                     h.alphaTo(1.0f, time, 0);
                 }

@@ -67,7 +67,7 @@ namespace SELSALIO.Game.Common.Card
 
         protected override int? modelId()
         {
-            return m_cardModel != null ? m_cardModel.m_id : (int?)null;
+            return m_cardModel != null ? m_cardModel.m_id : null;
         }
 
         /// <summary>

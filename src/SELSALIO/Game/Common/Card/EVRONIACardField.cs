@@ -92,7 +92,7 @@ public class EVRONIACardField : EVRONIACardCollection
 		// If the columns don't fit the view width, the column count is cut down to what fits, e.g.
 		// width 300, card 80 and min step 40 give floor(220/40)+1 = 6.
 		if (newHw < xoffmax + (cardsPerRow - 1) * xoffmin) {
-			newCardsPerRow = Mathf.Max((int) Mathf.Floor((float)((newHw - xoffmax) / xoffmin)) + 1, 1);
+			newCardsPerRow = Mathf.Max((int) Mathf.Floor((newHw - xoffmax) / xoffmin) + 1, 1);
 		} else {
 			newCardsPerRow = cardsPerRow;
 		}

@@ -643,7 +643,7 @@ namespace SELSALIO.Game.Common.Card
 				
 				if( card != null )
 				{
-					if( Mathf.Abs( card.x() - (float)point1.x ) < card.GetComponent<RectTransform>().rect.width * 2.0f )
+					if( Mathf.Abs( card.x() - point1.x) < card.GetComponent<RectTransform>().rect.width * 2.0f )
 					{
 						logMsg ( "New card in sequence began" );
 						card.touchesBegan( touch );

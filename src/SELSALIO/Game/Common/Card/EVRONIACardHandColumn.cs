@@ -217,10 +217,10 @@ namespace SELSALIO.Game.Common.Card
             int dx = 0;
             // Starts at the bottom of the view, measured from its centre. DOWN moves the start to
             // the top edge.
-            int dy = -(int)(th - h) / 2;
+            int dy = -(th - h) / 2;
             if ((m_nextCardInColumnPosition & EVRONIACardHandColumn.NEXT_CARD_DOWN) > 0)
             {
-                dy += (int)(th - h);
+                dy += th - h;
             }
             // Column step is half the short side. Its sign follows NEXT_COLUMN_LEFT, and positionX
             // subtracts it, so LEFT moves later columns to the left.
@@ -284,11 +284,11 @@ namespace SELSALIO.Game.Common.Card
                     {
                         qq++;
                     }
-                    delta = (int)(th - h) / (picturesInAColumn - 2 + qq);
+                    delta = (th - h) / (picturesInAColumn - 2 + qq);
                 }
                 else
                 {
-                    delta = (int)(th - h) / (picturesInAColumn - 1);
+                    delta = (th - h) / (picturesInAColumn - 1);
                 }
 
                 int maxDif;

@@ -64,8 +64,8 @@ namespace SELSALIO.Game.Common.Card {
         // mismatch triggers a rescale to the template size.
         j.placed = j.x() == x && j.y() == y && jim.rect.height == cardHeight;
         if (!j.placed) {
-          j.scaleTo((float) w / jim.rect.width
-            , (float) cardHeight / jim.rect.height
+          j.scaleTo(w / jim.rect.width
+            , cardHeight / jim.rect.height
             , j.m_animationDuration
             , 0
             , EVRONIATweenBase.Method.EaseInOut

@@ -173,8 +173,8 @@ namespace SELSALIO.Game.Common.Card {
             var jim = h.find<RectTransform>();
             // A card already in position is only rescaled and faded in, so it is not moved again.
             if (h.transform.localPosition.x == x + currentX && h.transform.localPosition.y == y + offsetY) {
-              h.scaleTo(((float) w / jim.rect.width)
-                , (float) cardWidth / jim.rect.height
+              h.scaleTo((w / jim.rect.width)
+                , cardWidth / jim.rect.height
                 , m_immediate
                   ? 0
                   : h.m_animationDuration
@@ -184,8 +184,8 @@ namespace SELSALIO.Game.Common.Card {
             else {
               if (m_straight) {
                 h.rotateTo(0, h.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
-                h.scaleTo(((float) w / jim.rect.width)
-                  , (float) cardWidth / jim.rect.height
+                h.scaleTo((w / jim.rect.width)
+                  , cardWidth / jim.rect.height
                   , m_immediate
                     ? 0
                     : h.m_animationDuration
@@ -202,8 +202,8 @@ namespace SELSALIO.Game.Common.Card {
                 var rotate = SELSALIO.Common.LGCommon.getRnd(0, 5);
                 h.rotateTo(rotate, h.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
                 h.scaleTo(
-                  ((float) w / jim.rect.width)
-                  , (float) cardWidth / jim.rect.height
+                  (w / jim.rect.width)
+                  , cardWidth / jim.rect.height
                   , m_immediate
                     ? 0
                     : h.m_animationDuration

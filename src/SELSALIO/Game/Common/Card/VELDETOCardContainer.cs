@@ -60,7 +60,7 @@ namespace SELSALIO.Game.Common.Card
                 logMsg("!ERROR! cardAt index out of bounds" + i.ToString() + " " + m_cards.Count.ToString());
                 return null;
             }
-            VELDETOCard card = (VELDETOCard)m_cards[i];
+            VELDETOCard card = m_cards[i];
             if (card == null)
             {
                 return null;
@@ -79,7 +79,7 @@ namespace SELSALIO.Game.Common.Card
                 logMsg("!ERROR! cardFirst index out of bounds");
                 return null;
             }
-            VELDETOCard card = (VELDETOCard)m_cards[0];
+            VELDETOCard card = m_cards[0];
             if (card == null)
             {
                 return null;
@@ -98,7 +98,7 @@ namespace SELSALIO.Game.Common.Card
                 logMsg("!ERROR! cardLast index out of bounds");
                 return null;
             }
-            VELDETOCard card = (VELDETOCard)m_cards[m_cards.Count - 1];
+            VELDETOCard card = m_cards[m_cards.Count - 1];
             if (card == null)
             {
                 return null;

@@ -262,7 +262,7 @@ namespace SELSALIO.Game.Common.Convention
 		/// </summary>
 		public bool checkBalance()
 		{
-			long need = System.Math.Max((long)m_bet, (long)m_chipCount * m_chipPrice);
+			long need = System.Math.Max(m_bet, (long)m_chipCount * m_chipPrice);
 			return LGApplication.app().session().balance() >= need;
 		}
 

@@ -95,7 +95,7 @@ namespace SELSALIO.Game.Common.Modal
 
                 // The modal is built from the prefab. Its chat child is marked as game chat and
                 // bound to the current table's game id before connecting.
-                Component prefab = (Component) LGApplication.app().modalmanager().modalShow(m_chatModalViewPrefab, m_chat, true);
+                Component prefab = LGApplication.app().modalmanager().modalShow(m_chatModalViewPrefab, m_chat, true);
                 EVRONIAChat chat = prefab.GetComponentInChildren<EVRONIAChat> ();
                 chat.m_chatGame = true;
                 chat.m_gameId = EVRONIAGameWindow.table.gameId();

@@ -23,7 +23,7 @@ namespace SELSALIO.Game.Devatka.Convention {
 
         protected override void onCreate() {
             base.onCreate();
-            VELDETODevatkaConvention c = new VELDETODevatkaConvention((string)m_adapter.gameHandle());
+            VELDETODevatkaConvention c = new VELDETODevatkaConvention(m_adapter.gameHandle());
             // If defaults fail to load, m_model is left unset.
             if (!c.loadDefault())
                 return;

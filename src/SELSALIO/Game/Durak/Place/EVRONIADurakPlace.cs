@@ -110,7 +110,7 @@ namespace SELSALIO.Game.Durak.Place
 			c.onMoveEnd	= showCard2;
 			c.disclosed	= false;
 			float	f	= 40;
-			(c as EVRONIAObject).move(-f*Mathf.Sin(c.rotation()*Mathf.Deg2Rad),f*Mathf.Cos(c.rotation()* Mathf.Deg2Rad),0.5f,0);
+			c.move(-f*Mathf.Sin(c.rotation()*Mathf.Deg2Rad),f*Mathf.Cos(c.rotation()* Mathf.Deg2Rad),0.5f,0);
 		}
 		/// <summary>
 		/// Moves the card back by the same 40 units after a 0.5 second delay.
@@ -126,7 +126,7 @@ namespace SELSALIO.Game.Durak.Place
 
 			c.onMoveEnd	= showCard3;
 			float	f	= -40;
-			(c as EVRONIAObject).move(-f*Mathf.Sin(c.rotation()*Mathf.Deg2Rad),f*Mathf.Cos(c.rotation()* Mathf.Deg2Rad),0.5f,0.5f);
+			c.move(-f*Mathf.Sin(c.rotation()*Mathf.Deg2Rad),f*Mathf.Cos(c.rotation()* Mathf.Deg2Rad),0.5f,0.5f);
 		}
 		/// <summary>
 		/// Ends the chain and shows the face again.

@@ -429,26 +429,26 @@ namespace SELSALIO.Game.Poker.Place
 			}
 			if (lgdata.isAttr("balance"))
 			{
-				this.m_gameBalance = (long)lgdata.attrInt("balance");
+				this.m_gameBalance = lgdata.attrInt("balance");
 			}
 			if (lgdata.isAttr("bet"))
 			{
 				int num = lgdata.attrInt("bet");
 				// betPrev only moves on a raise. A bet equal to or lower than the current one,
 				// such as a reset to 0, overwrites m_bet but keeps the previous value.
-				if ((long)num > this.m_bet)
+				if (num > this.m_bet)
 				{
 					this.m_betPrev = this.m_bet;
 				}
-				this.m_bet = (long)num;
+				this.m_bet = num;
 			}
 			if (lgdata.isAttr("win"))
 			{
-				this.m_win = (long)lgdata.attrInt("win");
+				this.m_win = lgdata.attrInt("win");
 			}
 			if (lgdata.isAttr("allbet"))
 			{
-				this.m_betAll = (long)lgdata.attrInt("allbet");
+				this.m_betAll = lgdata.attrInt("allbet");
 			}
 			// An absent attribute clears these flags, so every update must carry them while they
 			// hold.

@@ -126,23 +126,23 @@ namespace SELSALIO.Game.Pref.Modal
 			m_r[1, 3] = m_whistRightR2;
 			m_r[2, 3] = m_whistRightR3;
 			// empty text
-			for (int i = 0; i < (int)m_d.GetLength(0); i++)
+			for (int i = 0; i < m_d.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_d.GetLength(1); j++)
+				for (int j = 0; j < m_d.GetLength(1); j++)
 				{
 					m_d[i, j].text = "";
 				}
 			}
-			for (int i = 0; i < (int)m_l.GetLength(0); i++)
+			for (int i = 0; i < m_l.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_l.GetLength(1); j++)
+				for (int j = 0; j < m_l.GetLength(1); j++)
 				{
 					m_l[i, j].text = "";
 				}
 			}
-			for (int i = 0; i < (int)m_r.GetLength(0); i++)
+			for (int i = 0; i < m_r.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_r.GetLength(1); j++)
+				for (int j = 0; j < m_r.GetLength(1); j++)
 				{
 					m_r[i, j].text = "";
 				}
@@ -168,7 +168,7 @@ namespace SELSALIO.Game.Pref.Modal
 				if (placePref.m_align.Equals("DL") || placePref.m_align.Equals("MY"))
 				{
 					m_scoreD.text = place.m_scoreGame.ToString();
-					for (int i = 0; i < (int)m_values.Length; i++)
+					for (int i = 0; i < m_values.Length; i++)
 					{
 						// Zero or negative values show as an empty cell, so an empty cell also
 						// counts as free in updatePulyaItems.
@@ -178,7 +178,7 @@ namespace SELSALIO.Game.Pref.Modal
 				else if (placePref.m_align.Equals("UL"))
 				{
 					m_scoreL.text = place.m_scoreGame.ToString();
-					for (int i = 0; i < (int)m_values.Length; i++)
+					for (int i = 0; i < m_values.Length; i++)
 					{
 						m_l[0, i].text = (m_values[i] > 0) ? m_values[i].ToString() : "";
 					}
@@ -186,7 +186,7 @@ namespace SELSALIO.Game.Pref.Modal
 				else if (placePref.m_align.Equals("UR"))
 				{
 					m_scoreR.text = place.m_scoreGame.ToString();
-					for (int i = 0; i < (int)m_values.Length; i++)
+					for (int i = 0; i < m_values.Length; i++)
 					{
 						m_r[0, i].text = (m_values[i] > 0) ? m_values[i].ToString() : "";
 					}
@@ -238,25 +238,25 @@ namespace SELSALIO.Game.Pref.Modal
 		{
 			EVRONIAPref pref = m_data as EVRONIAPref;
 			// empty text
-			for (int i = 0; i < (int)m_d.GetLength(0); i++)
+			for (int i = 0; i < m_d.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_d.GetLength(1); j++)
+				for (int j = 0; j < m_d.GetLength(1); j++)
 				{
 					m_d[i, j].text = "";
 					m_d[i, j].color = m_color;
 				}
 			}
-			for (int i = 0; i < (int)m_l.GetLength(0); i++)
+			for (int i = 0; i < m_l.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_l.GetLength(1); j++)
+				for (int j = 0; j < m_l.GetLength(1); j++)
 				{
 					m_l[i, j].text = "";
 					m_l[i, j].color = m_color;
 				}
 			}
-			for (int i = 0; i < (int)m_r.GetLength(0); i++)
+			for (int i = 0; i < m_r.GetLength(0); i++)
 			{
-				for (int j = 0; j < (int)m_r.GetLength(1); j++)
+				for (int j = 0; j < m_r.GetLength(1); j++)
 				{
 					m_r[i, j].text = "";
 					m_r[i, j].color = m_color;

@@ -77,11 +77,11 @@ namespace SELSALIO.Game.Shahmati.Convention
 				m_timeGameDropdownShahmati.AddOptions(m_timesList);
 				// Dropdown positions follow the index of the current game time in m_timeGameList;
 				// an unlisted time gives -1.
-				m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+				m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);
 
 				m_timeTurnDropdownShahmati.ClearOptions();
 				m_timeTurnDropdownShahmati.AddOptions(m_timesList);
-				m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+				m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);
 			}
 			m_vyborCvetaSelectable.setSelected(m.m_color.ToString());
 			// Selectable value "1" means swapping on and "2" off, matching onChangeColorChange,
@@ -89,8 +89,8 @@ namespace SELSALIO.Game.Shahmati.Convention
 			m_changeColorSelectable.setSelected(m.m_colorChange ? "1" : "2");
 
 			if (m_timeTurnDropdownShahmati != null && m_timeGameDropdownShahmati != null) {
-				m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
-				m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf((int)m_model.m_timeGame);
+				m_timeGameDropdownShahmati.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);
+				m_timeTurnDropdownShahmati.value = m_model.m_timeGameList.IndexOf(m_model.m_timeGame);
 			}
 		}
 

@@ -117,7 +117,7 @@ namespace SELSALIO.Solreria.Slots.Elixir {
             // Green fill is current over remaining colors, e.g. 2 of (7 - 3) gives 0.5; equal
             // colors and done gives an empty fill.
             int needColors = m_colors - m_done;
-            m_animGreenEnd = needColors != 0 ? (float)m_current / (float)needColors : 0f;
+            m_animGreenEnd = needColors != 0 ? m_current / (float)needColors : 0f;
             m_animRedEnd = m_percentNorm;
 
             m_animatorGreenProgress.Play("progress", 0, m_animGreenEnd);
@@ -154,7 +154,7 @@ namespace SELSALIO.Solreria.Slots.Elixir {
             m_animatorRedProgress.enabled = true;
 
             int needColors = m_colors - m_done;
-            m_animGreenEnd = needColors != 0 ? (float)m_current / (float)needColors : 0f;
+            m_animGreenEnd = needColors != 0 ? m_current / (float)needColors : 0f;
             m_animRedEnd = m_percentNorm;
 
             m_animatorGreenProgress.Play("progress", 0, m_animGreenEnd);
