@@ -465,166 +465,166 @@ public class EVRONIAContacts : EVRONIAObject
 		// is being enumerated.
 		if (m_users.Count > 0)
 		{
-			List<VELDETOUser> list = new List<VELDETOUser>();
+			List<VELDETOUser> removed = new List<VELDETOUser>();
 			foreach (KeyValuePair<VELDETOUser, EVRONIAContactsUserCellHolder> user in m_users)
 			{
 				if (!LGApplication.app().contact().m_usersContact.ContainsValue(user.Key) && !LGApplication.app().contact().m_usersIgnore.ContainsValue(user.Key))
 				{
 					user.Value.DestroyAnimated();
-					list.Add(user.Key);
+					removed.Add(user.Key);
 				}
 			}
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < removed.Count; i++)
 			{
-				m_users.Remove(list[i]);
+				m_users.Remove(removed[i]);
 			}
-			list.Clear();
+			removed.Clear();
 		}
-		List<VELDETOUser> list2 = new List<VELDETOUser>();
-		List<VELDETOUser> list3 = new List<VELDETOUser>();
-		List<VELDETOUser> list4 = new List<VELDETOUser>();
-		List<VELDETOUser> list5 = new List<VELDETOUser>();
-		List<VELDETOUser> list6 = new List<VELDETOUser>();
-		List<VELDETOUser> list7 = new List<VELDETOUser>();
+		List<VELDETOUser> selfUsers = new List<VELDETOUser>();
+		List<VELDETOUser> friends = new List<VELDETOUser>();
+		List<VELDETOUser> neutrals = new List<VELDETOUser>();
+		List<VELDETOUser> enemies = new List<VELDETOUser>();
+		List<VELDETOUser> nobodies = new List<VELDETOUser>();
+		List<VELDETOUser> ignored = new List<VELDETOUser>();
 		foreach (VELDETOUser value in LGApplication.app().contact().m_usersContact.Values)
 		{
 			if (value.isSelf())
 			{
-				list2.Add(value);
+				selfUsers.Add(value);
 			}
 			else if (value.isFriend())
 			{
-				list3.Add(value);
+				friends.Add(value);
 			}
 			else if (value.isNeutral())
 			{
-				list4.Add(value);
+				neutrals.Add(value);
 			}
 			else if (value.isEnemy())
 			{
-				list5.Add(value);
+				enemies.Add(value);
 			}
 			else if (value.isNobody())
 			{
-				list6.Add(value);
+				nobodies.Add(value);
 			}
 		}
-		foreach (VELDETOUser value2 in LGApplication.app().contact().m_usersIgnore.Values)
+		foreach (VELDETOUser user in LGApplication.app().contact().m_usersIgnore.Values)
 		{
-			list7.Add(value2);
+			ignored.Add(user);
 		}
 		if (m_userShow != null)
 		{
 			if (m_userShow.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder = addUser(m_userShow);
-				if (evroNiaContactsUserCellHolder != null)
+				EVRONIAContactsUserCellHolder cell = addUser(m_userShow);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder.alphaTo(1f, 0f, 0f);
+					cell.alphaTo(1f, 0f, 0f);
 				}
 			}
 			else
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder2 = addUser(m_userShow);
-				if (evroNiaContactsUserCellHolder2 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(m_userShow);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder2.alphaTo(m_alphaOffline, 0f, 0f);
+					cell.alphaTo(m_alphaOffline, 0f, 0f);
 				}
 			}
 		}
-		for (int j = 0; j < list3.Count; j++)
+		for (int i = 0; i < friends.Count; i++)
 		{
-			VELDETOUser veldeToUser = list3[j];
-			if (veldeToUser.m_online)
+			VELDETOUser user = friends[i];
+			if (user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder3 = addUser(veldeToUser);
-				if (evroNiaContactsUserCellHolder3 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder3.alphaTo(1f, 0f, 0f);
+					cell.alphaTo(1f, 0f, 0f);
 				}
 			}
 		}
-		for (int k = 0; k < list4.Count; k++)
+		for (int i = 0; i < neutrals.Count; i++)
 		{
-			VELDETOUser veldeToUser2 = list4[k];
-			if (veldeToUser2.m_online)
+			VELDETOUser user = neutrals[i];
+			if (user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder4 = addUser(veldeToUser2);
-				if (evroNiaContactsUserCellHolder4 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder4.alphaTo(1f, 0f, 0f);
+					cell.alphaTo(1f, 0f, 0f);
 				}
 			}
 		}
-		for (int l = 0; l < list5.Count; l++)
+		for (int i = 0; i < enemies.Count; i++)
 		{
-			VELDETOUser veldeToUser3 = list5[l];
-			if (veldeToUser3.m_online)
+			VELDETOUser user = enemies[i];
+			if (user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder5 = addUser(veldeToUser3);
-				if (evroNiaContactsUserCellHolder5 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder5.alphaTo(1f, 0f, 0f);
+					cell.alphaTo(1f, 0f, 0f);
 				}
 			}
 		}
-		for (int m = 0; m < list3.Count; m++)
+		for (int i = 0; i < friends.Count; i++)
 		{
-			VELDETOUser veldeToUser4 = list3[m];
-			if (!veldeToUser4.m_online)
+			VELDETOUser user = friends[i];
+			if (!user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder6 = addUser(veldeToUser4);
-				if (evroNiaContactsUserCellHolder6 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder6.alphaTo(m_alphaOffline, 0f, 0f);
+					cell.alphaTo(m_alphaOffline, 0f, 0f);
 				}
 			}
 		}
-		for (int n = 0; n < list4.Count; n++)
+		for (int i = 0; i < neutrals.Count; i++)
 		{
-			VELDETOUser veldeToUser5 = list4[n];
-			if (!veldeToUser5.m_online)
+			VELDETOUser user = neutrals[i];
+			if (!user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder7 = addUser(veldeToUser5);
-				if (evroNiaContactsUserCellHolder7 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder7.alphaTo(m_alphaOffline, 0f, 0f);
+					cell.alphaTo(m_alphaOffline, 0f, 0f);
 				}
 			}
 		}
-		for (int num = 0; num < list5.Count; num++)
+		for (int i = 0; i < enemies.Count; i++)
 		{
-			VELDETOUser veldeToUser6 = list5[num];
-			if (!veldeToUser6.m_online)
+			VELDETOUser user = enemies[i];
+			if (!user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder8 = addUser(veldeToUser6);
-				if (evroNiaContactsUserCellHolder8 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder8.alphaTo(m_alphaOffline, 0f, 0f);
+					cell.alphaTo(m_alphaOffline, 0f, 0f);
 				}
 			}
 		}
-		for (int num2 = 0; num2 < list7.Count; num2++)
+		for (int i = 0; i < ignored.Count; i++)
 		{
-			VELDETOUser veldeToUser7 = list7[num2];
-			if (veldeToUser7.m_online)
+			VELDETOUser user = ignored[i];
+			if (user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder9 = addUser(veldeToUser7);
-				if (evroNiaContactsUserCellHolder9 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder9.alphaTo(1f, 0f, 0f);
+					cell.alphaTo(1f, 0f, 0f);
 				}
 			}
 		}
-		for (int num3 = 0; num3 < list7.Count; num3++)
+		for (int i = 0; i < ignored.Count; i++)
 		{
-			VELDETOUser veldeToUser8 = list7[num3];
-			if (!veldeToUser8.m_online)
+			VELDETOUser user = ignored[i];
+			if (!user.m_online)
 			{
-				EVRONIAContactsUserCellHolder evroNiaContactsUserCellHolder10 = addUser(veldeToUser8);
-				if (evroNiaContactsUserCellHolder10 != null)
+				EVRONIAContactsUserCellHolder cell = addUser(user);
+				if (cell != null)
 				{
-					evroNiaContactsUserCellHolder10.alphaTo(m_alphaOffline, 0f, 0f);
+					cell.alphaTo(m_alphaOffline, 0f, 0f);
 				}
 			}
 		}
@@ -695,9 +695,9 @@ public class EVRONIAContacts : EVRONIAObject
 		}
 		if (m_messages != null && m_messages.Count > 0)
 		{
-			foreach (KeyValuePair<LGContactMessage, EVRONIAContactsMessage> message2 in m_messages)
+			foreach (KeyValuePair<LGContactMessage, EVRONIAContactsMessage> entry in m_messages)
 			{
-				if (message2.Key == message)
+				if (entry.Key == message)
 				{
 					return false;
 				}
@@ -994,13 +994,13 @@ public class EVRONIAContacts : EVRONIAObject
 		}
 		// Offline: shows a wait modal outside the game panel and asks for info. The modal is
 		// hidden again right away if the request did not start.
-		bool flag = false;
+		bool waitShown = false;
 		if (!m_contactGame && !LGApplication.app().modalmanager().isModalWaitShow())
 		{
 			LGApplication.app().modalmanager().modalWaitShow();
-			flag = true;
+			waitShown = true;
 		}
-		if (!m_contact.info() && flag)
+		if (!m_contact.info() && waitShown)
 		{
 			LGApplication.app().modalmanager().modalWaitHide();
 			LGNavigatorBase.navigator().LastSceneInStack().m_layout.waitHide();
@@ -1070,11 +1070,11 @@ public class EVRONIAContacts : EVRONIAObject
 				m_userShow = m_contact.m_userCurrent;
 				if (m_userShow == null || !m_userShow.m_notify)
 				{
-					foreach (VELDETOUser value2 in m_contact.m_usersContact.Values)
+					foreach (VELDETOUser value in m_contact.m_usersContact.Values)
 					{
-						if (value2.m_notify)
+						if (value.m_notify)
 						{
-							m_userShow = value2;
+							m_userShow = value;
 							break;
 						}
 					}
@@ -1120,20 +1120,20 @@ public class EVRONIAContacts : EVRONIAObject
 		}
 		if (m_panelSmiles != null)
 		{
-			Transform transform = m_panelSmiles.transform.Find("Title");
-			if (transform != null)
+			Transform titleTransform = m_panelSmiles.transform.Find("Title");
+			if (titleTransform != null)
 			{
-				transform.GetComponent<Text>().text = localizable("smile.title");
+				titleTransform.GetComponent<Text>().text = localizable("smile.title");
 			}
-			Transform transform2 = m_panelSmiles.transform.Find("Text - Info");
-			if (transform2 != null)
+			Transform infoTransform = m_panelSmiles.transform.Find("Text - Info");
+			if (infoTransform != null)
 			{
-				transform2.GetComponent<Text>().text = "";
+				infoTransform.GetComponent<Text>().text = "";
 			}
-			Transform transform3 = m_panelSmiles.transform.Find("Text - Sign");
-			if (transform3 != null)
+			Transform signTransform = m_panelSmiles.transform.Find("Text - Sign");
+			if (signTransform != null)
 			{
-				transform3.GetComponent<Text>().text = "";
+				signTransform.GetComponent<Text>().text = "";
 			}
 		}
 	}
