@@ -712,16 +712,16 @@ public class EVRONIAContacts : EVRONIAObject
 		m_contact.receive(message.m_sender);
 		// The cell prefab depends on the message type. Types 15, 14 and 13 take precedence over
 		// the own-message check.
-		if (message.m_type == 15)
+		if (message.m_type == LGContactMessage.typeUserCompetition)
 		{
 			m_messages.Add(new KeyValuePair<LGContactMessage, EVRONIAContactsMessage>(message, contactCompetitionMessageCell(message)));
 		}
-		else if (message.m_type == 14)
+		else if (message.m_type == LGContactMessage.typeUserGift)
 		{
 			m_messages.Add(new KeyValuePair<LGContactMessage, EVRONIAContactsMessage>(message, contactGiftMessageCell(message)));
 			m_contact.receiveGifts();
 		}
-		else if (message.m_type == 13)
+		else if (message.m_type == LGContactMessage.typeUserAward)
 		{
 			m_messages.Add(new KeyValuePair<LGContactMessage, EVRONIAContactsMessage>(message, contactAwardMessageCell(message)));
 			m_contact.receiveAwards();
@@ -757,7 +757,7 @@ public class EVRONIAContacts : EVRONIAObject
 			List<LGContactMessage> list = LGApplication.app().contact().m_historyUser[m_userCurrent.m_id];
 			for (int i = ((list.Count >= 100) ? (list.Count - 100) : 0); i < list.Count; i++)
 			{
-				if (list[i].m_type == 12 || list[i].m_type == 14 || list[i].m_type == 13 || list[i].m_type == 15)
+				if (list[i].m_type == LGContactMessage.typeUserMessage || list[i].m_type == LGContactMessage.typeUserGift || list[i].m_type == LGContactMessage.typeUserAward || list[i].m_type == LGContactMessage.typeUserCompetition)
 				{
 					addMessage(list[i]);
 				}
@@ -827,11 +827,11 @@ public class EVRONIAContacts : EVRONIAObject
 			m_userCurrentGame = null;
 		}
 		LGContactMessage lGContactMessage = e.m_data as LGContactMessage;
-		if (lGContactMessage.m_type == 1)
+		if (lGContactMessage.m_type == LGContactMessage.typeOnline)
 		{
 			addUsers();
 		}
-		else if (lGContactMessage.m_type == 3)
+		else if (lGContactMessage.m_type == LGContactMessage.typeInfo)
 		{
 			if (!m_contactGame)
 			{
@@ -840,31 +840,31 @@ public class EVRONIAContacts : EVRONIAObject
 			}
 			addUsers();
 		}
-		else if (lGContactMessage.m_type == 2)
+		else if (lGContactMessage.m_type == LGContactMessage.typeOffline)
 		{
 			clearUsers();
 			clearMessages();
 		}
-		else if (lGContactMessage.m_type == 10)
+		else if (lGContactMessage.m_type == LGContactMessage.typeUserOnline)
 		{
 			delUser(lGContactMessage.m_sender);
 			addUsers();
 			m_users[lGContactMessage.m_sender].transform.SetAsFirstSibling();
 		}
-		else if (lGContactMessage.m_type == 11)
+		else if (lGContactMessage.m_type == LGContactMessage.typeUserOffline)
 		{
 			delUser(lGContactMessage.m_sender);
 			addUsers();
 		}
-		else if (lGContactMessage.m_type != 8 && lGContactMessage.m_type != 9)
+		else if (lGContactMessage.m_type != LGContactMessage.typeUserIgnoreAdd && lGContactMessage.m_type != LGContactMessage.typeUserIgnoreDel)
 		{
-			if (lGContactMessage.m_type == 5)
+			if (lGContactMessage.m_type == LGContactMessage.typeUserContactAdd)
 			{
 				addUser(lGContactMessage.m_sender);
 			}
-			else if (lGContactMessage.m_type != 6)
+			else if (lGContactMessage.m_type != LGContactMessage.typeUserContactChange)
 			{
-				if (lGContactMessage.m_type == 7)
+				if (lGContactMessage.m_type == LGContactMessage.typeUserContactDel)
 				{
 					delUser(lGContactMessage.m_sender);
 					if (m_userCurrent == lGContactMessage.m_sender)
@@ -873,7 +873,7 @@ public class EVRONIAContacts : EVRONIAObject
 						userCurrent(null);
 					}
 				}
-				else if (lGContactMessage.m_type == 12)
+				else if (lGContactMessage.m_type == LGContactMessage.typeUserMessage)
 				{
 					if (m_userCurrentGame == lGContactMessage.m_sender)
 					{
@@ -902,7 +902,7 @@ public class EVRONIAContacts : EVRONIAObject
 						m_usersPlace.position = new Vector3(m_usersPlace.position.x, 0f, 0f);
 					}
 				}
-				else if (lGContactMessage.m_type == 13)
+				else if (lGContactMessage.m_type == LGContactMessage.typeUserAward)
 				{
 					if (m_userCurrentGame == lGContactMessage.m_sender || m_userCurrent == lGContactMessage.m_sender)
 					{
@@ -921,7 +921,7 @@ public class EVRONIAContacts : EVRONIAObject
 						m_usersPlace.position = new Vector3(m_usersPlace.position.x, 0f, 0f);
 					}
 				}
-				else if (lGContactMessage.m_type == 14)
+				else if (lGContactMessage.m_type == LGContactMessage.typeUserGift)
 				{
 					if (m_userCurrentGame == lGContactMessage.m_sender || m_userCurrent == lGContactMessage.m_sender)
 					{
@@ -940,7 +940,7 @@ public class EVRONIAContacts : EVRONIAObject
 						m_usersPlace.position = new Vector3(m_usersPlace.position.x, 0f, 0f);
 					}
 				}
-				else if (lGContactMessage.m_type == 15)
+				else if (lGContactMessage.m_type == LGContactMessage.typeUserCompetition)
 				{
 					if (m_users == null || !m_users.ContainsKey(lGContactMessage.m_sender))
 					{
