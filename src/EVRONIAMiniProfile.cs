@@ -759,17 +759,17 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         List<int> keys = m_user.m_statList.Keys.OfType<int>().ToList();
         keys.Sort((lx, ly) =>
         {
-            VELDETOUserStat lgx = m_user.stat(lx);
-            VELDETOUserStat lgy = m_user.stat(ly);
-            if (lgx == null && lgy == null) return 0;
-            if (lgx == null) return +1;
-            if (lgy == null) return -1;
+            VELDETOUserStat statX = m_user.stat(lx);
+            VELDETOUserStat statY = m_user.stat(ly);
+            if (statX == null && statY == null) return 0;
+            if (statX == null) return +1;
+            if (statY == null) return -1;
 
-            if (lgx.m_win + lgx.m_lose + lgx.m_draw > lgy.m_win + lgy.m_lose + lgy.m_draw)
+            if (statX.m_win + statX.m_lose + statX.m_draw > statY.m_win + statY.m_lose + statY.m_draw)
             {
                 return -1;
             };
-            if (lgx.m_win + lgx.m_lose + lgx.m_draw < lgy.m_win + lgy.m_lose + lgy.m_draw)
+            if (statX.m_win + statX.m_lose + statX.m_draw < statY.m_win + statY.m_lose + statY.m_draw)
             {
                 return +1;
             };
@@ -834,20 +834,20 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                 string s = statList[i];
                 if (s == "all")
                 {
-                    string n1 = localizable("profile.history_all");
-                    string n2 = "ui_game_icon_small_all";
-                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", n2);
-                    Dropdown.OptionData item = new Dropdown.OptionData(n1, sprite);
+                    string caption = localizable("profile.history_all");
+                    string iconName = "ui_game_icon_small_all";
+                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", iconName);
+                    Dropdown.OptionData item = new Dropdown.OptionData(caption, sprite);
                     ddList.Add(item);
                     dd2List.Add(item);
                     statDictionary.Add(localizable("profile.history_all"), s);
                 }
                 else
                 {
-                    string n1 = localizable("top." + s);
-                    string n2 = "ui_game_icon_small_" + LGConfig.gameId(s).ToString();
-                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", n2);
-                    Dropdown.OptionData item = new Dropdown.OptionData(n1, sprite);
+                    string caption = localizable("top." + s);
+                    string iconName = "ui_game_icon_small_" + LGConfig.gameId(s).ToString();
+                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", iconName);
+                    Dropdown.OptionData item = new Dropdown.OptionData(caption, sprite);
                     ddList.Add(item);
                     for (int j = 0; j < gameStatList.Count; ++j)
                     {
@@ -857,7 +857,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                             break;
                         }
                     }
-                    statDictionary.Add(n1, s);
+                    statDictionary.Add(caption, s);
                 }
             }
             int value = 0;
@@ -1055,11 +1055,11 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         num = 0;
         for (int i = 0; i < statList.Count; ++i)
         {
-            VELDETOUserHistoryAlt stat2 = statList[i];
+            VELDETOUserHistoryAlt historyAlt = statList[i];
             num++;
             EVRONIAHistoryAltCell p = historyAltPrefab[num % historyAltPrefab.Length].instantiate<EVRONIAHistoryAltCell>(historyAltPlace);
             m_historyAltCell.Add(p);
-            p.setStat(stat2, num);
+            p.setStat(historyAlt, num);
         }
         if (historyAltEmptyLabel != null)
         {
@@ -1086,19 +1086,19 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                 string s = histList[i];
                 if (s == "all")
                 {
-                    string n1 = localizable("profile.history_all");
-                    string n2 = "ui_game_icon_small_all";
-                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", n2);
-                    ddList.Add(new Dropdown.OptionData(n1, sprite));
+                    string caption = localizable("profile.history_all");
+                    string iconName = "ui_game_icon_small_all";
+                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", iconName);
+                    ddList.Add(new Dropdown.OptionData(caption, sprite));
                     historyDictionary.Add(localizable("profile.history_all"), s);
                 }
                 else
                 {
-                    string n1 = localizable("top." + s);
-                    string n2 = "ui_game_icon_small_" + LGConfig.gameId(s).ToString();
-                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", n2);
-                    ddList.Add(new Dropdown.OptionData(n1, sprite));
-                    historyDictionary.Add(n1, s);
+                    string caption = localizable("top." + s);
+                    string iconName = "ui_game_icon_small_" + LGConfig.gameId(s).ToString();
+                    Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", iconName);
+                    ddList.Add(new Dropdown.OptionData(caption, sprite));
+                    historyDictionary.Add(caption, s);
                 }
             }
             int value = 0;
@@ -1281,11 +1281,11 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         int numAlt = 0;
         for (int i = 0; i < histAltList.Count; ++i)
         {
-            VELDETOUserHistoryAlt stat2 = histAltList[i];
+            VELDETOUserHistoryAlt historyAlt = histAltList[i];
             numAlt++;
             EVRONIAHistoryAltCell p = historyAltPrefab[numAlt % historyAltPrefab.Length].instantiate<EVRONIAHistoryAltCell>(historyAltPlace);
             m_historyAltCell.Add(p);
-            p.setStat(stat2, numAlt);
+            p.setStat(historyAlt, numAlt);
         }
         if (historyAltEmptyLabel != null)
         {
@@ -1311,17 +1311,17 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         List<int> keys = m_user.m_statList.Keys.OfType<int>().ToList();
         keys.Sort((lx, ly) =>
         {
-            VELDETOUserStat lgx = m_user.stat(lx);
-            VELDETOUserStat lgy = m_user.stat(ly);
-            if (lgx == null && lgy == null) return 0;
-            if (lgx == null) return +1;
-            if (lgy == null) return -1;
+            VELDETOUserStat statX = m_user.stat(lx);
+            VELDETOUserStat statY = m_user.stat(ly);
+            if (statX == null && statY == null) return 0;
+            if (statX == null) return +1;
+            if (statY == null) return -1;
 
-            if (lgx.m_win + lgx.m_lose + lgx.m_draw > lgy.m_win + lgy.m_lose + lgy.m_draw)
+            if (statX.m_win + statX.m_lose + statX.m_draw > statY.m_win + statY.m_lose + statY.m_draw)
             {
                 return -1;
             };
-            if (lgx.m_win + lgx.m_lose + lgx.m_draw < lgy.m_win + lgy.m_lose + lgy.m_draw)
+            if (statX.m_win + statX.m_lose + statX.m_draw < statY.m_win + statY.m_lose + statY.m_draw)
             {
                 return +1;
             };
@@ -1344,8 +1344,8 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                 num2++;
                 EVRONIAStatCell p = statPrefab[num2 % statPrefab.Length].instantiate<EVRONIAStatCell>(statPlace);
                 m_statCell.Add(p);
-                VELDETOUserStat sttt = m_user.stat(key);
-                p.setStat(sttt, num2);
+                VELDETOUserStat userStat = m_user.stat(key);
+                p.setStat(userStat, num2);
             }
         }
 
