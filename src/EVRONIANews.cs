@@ -26,10 +26,7 @@ public class EVRONIANews : EVRONIAObject {
     public void OnCellPress(VELDETONews model)
     {
         EVRONIAModalNews modal = LGApplication.app().modalmanager().modalShow(typeof(EVRONIAModalNews)) as EVRONIAModalNews;
-        string text2 = model.m_name;
-        string text3 = model.m_content;
-        string text = localizable("lobby.modalExternalNo", "Close");
-        modal.setLabes(text2, text3, text);
+        modal.setLabes(model.m_name, model.m_content, localizable("lobby.modalExternalNo", "Close"));
     }
 
     protected GameObject createItem(VELDETONews model)
