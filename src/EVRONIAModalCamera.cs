@@ -186,8 +186,8 @@ public class EVRONIAModalCamera: EVRONIAModal
             int rotate = -webcamTexture.videoRotationAngle;
             while (rotate < 0) rotate += 360;
             while (rotate > 360) rotate -= 360;
-            Quaternion rotatioon = Quaternion.Euler(0, 0, rotate);
-            cameraImage.rectTransform.rotation = rotatioon;
+            Quaternion rotation = Quaternion.Euler(0, 0, rotate);
+            cameraImage.rectTransform.rotation = rotation;
             if (webcamTexture.didUpdateThisFrame)
             {
                 cameraFitter.aspectRatio = webcamTexture.width / (float)webcamTexture.height;
