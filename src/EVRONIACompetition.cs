@@ -433,13 +433,13 @@ public class EVRONIACompetition: EVRONIAObject {
 		}
     }
 	
-	private void sendCompetitionInfo(String nam) {
-		var cmda = new SELSALIO.Common.LGData("data");
-		cmda.nodeAdd("competition");
-		cmda.attrAddInt("competition.game", m_competition.m_gameId);
-		cmda.attrAddStr("competition.name", nam);
-		cmda.attrAddInt("competition.chart_size", m_competition.m_chartSize);
-		SELSALIO.Common.LGApplication.app().session().sendServer("/gamer/competition_info", cmda, this, onCompetitionInfo);
+	private void sendCompetitionInfo(String competitionName) {
+		var msg = new SELSALIO.Common.LGData("data");
+		msg.nodeAdd("competition");
+		msg.attrAddInt("competition.game", m_competition.m_gameId);
+		msg.attrAddStr("competition.name", competitionName);
+		msg.attrAddInt("competition.chart_size", m_competition.m_chartSize);
+		SELSALIO.Common.LGApplication.app().session().sendServer("/gamer/competition_info", msg, this, onCompetitionInfo);
 	}
     private void onCompetitionInfo(object o) {
 		var req = (((LGEvent)o).m_data as SELSALIO.Modules.Session.LGSessionRequest);
@@ -465,15 +465,15 @@ public class EVRONIACompetition: EVRONIAObject {
 		reload(val);
     }
 	
-	private void sendCompetitionResult(String nam) {
-		var cmda = new SELSALIO.Common.LGData("data");
-		cmda.nodeAdd("competition");
+	private void sendCompetitionResult(String competitionName) {
+		var msg = new SELSALIO.Common.LGData("data");
+		msg.nodeAdd("competition");
 		// The result request names the contest by its own id, which differs between win and rate.
-		cmda.attrAddInt("competition.id", (nam == "win") ? m_competition.m_idWin : m_competition.m_idRate);
-		cmda.attrAddInt("competition.game", m_competition.m_gameId);
-		cmda.attrAddStr("competition.name", nam);
-		cmda.attrAddInt("competition.chart_size", m_competition.m_chartSize);
-		SELSALIO.Common.LGApplication.app().session().sendServer("/gamer/competition_result", cmda, this, onCompetitionResult);
+		msg.attrAddInt("competition.id", (competitionName == "win") ? m_competition.m_idWin : m_competition.m_idRate);
+		msg.attrAddInt("competition.game", m_competition.m_gameId);
+		msg.attrAddStr("competition.name", competitionName);
+		msg.attrAddInt("competition.chart_size", m_competition.m_chartSize);
+		SELSALIO.Common.LGApplication.app().session().sendServer("/gamer/competition_result", msg, this, onCompetitionResult);
 	}
     private void onCompetitionResult(object o) {
 		var req = (((LGEvent)o).m_data as SELSALIO.Modules.Session.LGSessionRequest);
