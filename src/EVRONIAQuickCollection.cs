@@ -39,20 +39,20 @@ public class EVRONIAQuickCollection : EVRONIAObject
         // Gives the number of cells that fit in the visible area. It uses the grid's column
         // constraint count times the rows rounded up, with at least one row. For example, a height
         // of 500 with cell 100 and spacing 10 gives ceil(510/110)=5 rows.
-        GridLayoutGroup     gglayout = GetComponent<GridLayoutGroup>();
+        GridLayoutGroup     grid = GetComponent<GridLayoutGroup>();
         
         float               width = m_cellCollectionPlace.rect.width;
         float               height = m_cellCollectionPlace.rect.height;
         
-        width = width - gglayout.padding.left;
-        width = width - gglayout.padding.right;
-        height = height - gglayout.padding.top;
-        height = height - gglayout.padding.bottom;
+        width = width - grid.padding.left;
+        width = width - grid.padding.right;
+        height = height - grid.padding.top;
+        height = height - grid.padding.bottom;
         
-        int     k = gglayout.constraintCount;
-        int     p = Mathf.Max(Mathf.CeilToInt((height + gglayout.spacing.y) / (gglayout.cellSize.y + gglayout.spacing.y)), 1);
+        int     columns = grid.constraintCount;
+        int     rows = Mathf.Max(Mathf.CeilToInt((height + grid.spacing.y) / (grid.cellSize.y + grid.spacing.y)), 1);
         
-        return(k*p);
+        return(columns*rows);
     }
 
     //============================================================================
@@ -120,30 +120,30 @@ public class EVRONIAQuickCollection : EVRONIAObject
         m_scene.m_proom.fill(tablesModel);
         
         // - Рисуем новые view
-        var ptm = m_scene.m_proom.m_presentationTables.m_presentedTables;
+        var presentedTables = m_scene.m_proom.m_presentationTables.m_presentedTables;
 
-        VELDETOTable     tv = null;
+        VELDETOTable     table = null;
         
-        for (int i = 0; i < ptm.Count; i++) 
+        for (int i = 0; i < presentedTables.Count; i++) 
         {
-            tv = ptm[i];
+            table = presentedTables[i];
             
             if (i < places.Count) 
             {
                 cellHolder = places[i].GetComponent<EVRONIAScrollCellHolder>();
                 cellHolder.gameObject.SetActive(true);
 
-                cellHolder.doSetItem(tv);
+                cellHolder.doSetItem(table);
             } 
             else 
             {
-                cellHolder = createCellHolder(tv);
+                cellHolder = createCellHolder(table);
                 places.Add(cellHolder.GetComponent<RectTransform>());
             }
         }
 
         // Runs on the application root, so destroying this component does not cancel it.
-        LGApplication.root().StartCoroutine(yieldUpdate(ptm));
+        LGApplication.root().StartCoroutine(yieldUpdate(presentedTables));
     }
 
     //----------------------------------------------------------------------------
@@ -397,11 +397,11 @@ public class EVRONIAQuickCollection : EVRONIAObject
         // the first such filter is changed.
         if (LGApplication.app().session().balance() < m_scene.m_room.m_bets[0])
         {
-            foreach(var fi in m_scene.m_proom.m_filters)
+            foreach(var filter in m_scene.m_proom.m_filters)
             {
-                if (fi.GetType() == typeof(LGPMFilterSuitable))
+                if (filter.GetType() == typeof(LGPMFilterSuitable))
                 {
-                    fi.m_currentStateOfTheContent = 0;
+                    filter.m_currentStateOfTheContent = 0;
                     break;
                 }
             }
