@@ -16,11 +16,11 @@ public class EVRONIAAlbumPhoto : EVRONIASimpleImage
 	{
 	}
 	
-	public void setLabel(string aa)
+	public void setLabel(string text)
 	{
 		if (m_label != null)
 		{
-			m_label.text = aa;
+			m_label.text = text;
 		}
 	}
 }
