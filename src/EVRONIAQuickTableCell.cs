@@ -410,8 +410,8 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
         // relation weight, then higher rating for this game. The sort works on a copy so the
         // table's list keeps its order.
         if (userViews.Length < placeCount) {
-            foreach (var itt in m_table.m_players){
-                players.Add(itt);
+            foreach (var player in m_table.m_players){
+                players.Add(player);
             }
 
             players.Sort(delegate(VELDETOUser a, VELDETOUser b) {
