@@ -83,13 +83,13 @@ public class EVRONIASinglePicker : EVRONIAPickerBase
 
 	protected void fill()
 	{
-		for (var ii = 0; ii < m_elemsList.Count; ii++ )
+		for (var i = 0; i < m_elemsList.Count; i++ )
 		{
 			var obj = CellHolderPrefab.instantiate();
             obj.transform.SetParent(place, false);
             var ch = obj.GetComponent<EVRONIAScrollCellHolder>();
             ch.Prefab = CellPrefab;
-            ch.setItem(new System.Collections.Generic.KeyValuePair<string, string>(m_elemsList[ii], m_elems[m_elemsList[ii]]));
+            ch.setItem(new System.Collections.Generic.KeyValuePair<string, string>(m_elemsList[i], m_elems[m_elemsList[i]]));
 		}
 
         preSelectItem();
