@@ -85,13 +85,13 @@ public class EVRONIABigTable : EVRONIAObject
         // Editor helper that rebuilds places from the hierarchy. It expects children named "Places
         // 2".."Places 10", each holding "Place 1".."Place N". A missing child throws on the null
         // Transform.
-        Transform ps = m_places.transform.Find("Places");
+        Transform placesRoot = m_places.transform.Find("Places");
         
         places = new placeGroup[9];
         for (int i = 0; i < 9; i++)
         {
             places[i] = new placeGroup();
-            Transform pl = ps.Find("Places " + (i+2));
+            Transform pl = placesRoot.Find("Places " + (i+2));
             places[i].placeGroupParent = pl.gameObject;
             // Group i has i+2 seats, so a 10-seat group sits at index 8.
             places[i].place = new RectTransform[i+2];
@@ -105,7 +105,7 @@ public class EVRONIABigTable : EVRONIAObject
     }
 
     //----------------------------------------------------------------------------
-    protected EVRONIAObject getPlacePrefab(int placeCount, int nom)
+    protected EVRONIAObject getPlacePrefab(int placeCount, int seatIndex)
     {
         // A short places array means the layout holds at most 5 seats, and every seat uses the
         // same prefab.
@@ -121,7 +121,7 @@ public class EVRONIABigTable : EVRONIAObject
                 // the first half takes TL and the rest take TR.
                 if (m_back10 == null)
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return BRprefab;
@@ -129,7 +129,7 @@ public class EVRONIABigTable : EVRONIAObject
                 }
                 else 
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TRprefab;
@@ -142,7 +142,7 @@ public class EVRONIABigTable : EVRONIAObject
             {
                 if (m_back10 == null)
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return BRprefab;
@@ -151,7 +151,7 @@ public class EVRONIABigTable : EVRONIAObject
                 }
                 else 
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TLprefab;
@@ -165,7 +165,7 @@ public class EVRONIABigTable : EVRONIAObject
             {
                 if (m_back10 == null)
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TRprefab;
@@ -175,7 +175,7 @@ public class EVRONIABigTable : EVRONIAObject
                 }
                 else 
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TLprefab;
@@ -190,7 +190,7 @@ public class EVRONIABigTable : EVRONIAObject
             {
                 if (m_back10 == null)
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TLprefab;
@@ -201,7 +201,7 @@ public class EVRONIABigTable : EVRONIAObject
                 }
                 else 
                 {
-                    switch(nom)
+                    switch(seatIndex)
                     {
                         case 0: return TLprefab;
                         case 1: return TLprefab;
@@ -215,7 +215,7 @@ public class EVRONIABigTable : EVRONIAObject
             }
             case 6:
             {
-                switch(nom)
+                switch(seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -228,7 +228,7 @@ public class EVRONIABigTable : EVRONIAObject
             }
             case 7:
             {
-                switch(nom)
+                switch(seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -242,7 +242,7 @@ public class EVRONIABigTable : EVRONIAObject
             }
             case 8:
             {
-                switch(nom)
+                switch(seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -257,7 +257,7 @@ public class EVRONIABigTable : EVRONIAObject
             }
             case 9:
             {
-                switch(nom)
+                switch(seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -273,7 +273,7 @@ public class EVRONIABigTable : EVRONIAObject
             }
             case 10:
             {
-                switch(nom)
+                switch(seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -390,7 +390,7 @@ public class EVRONIABigTable : EVRONIAObject
 
 
     //----------------------------------------------------------------------------
-    protected void resetUserView(int placeCount, int nom)
+    protected void resetUserView(int placeCount, int seatIndex)
     {
         // Places groups start at 2 seats. A single seat is mapped to group 0 by using an offset of
         // 1, so 1 seat -> index 0 and 2 seats -> index 0.
@@ -400,27 +400,27 @@ public class EVRONIABigTable : EVRONIAObject
             placeGroupOffset = 1;
         }
 
-        // Needs placeCount <= places.Length+1 and nom < placeCount, which setTableModel checks
+        // Needs placeCount <= places.Length+1 and seatIndex < placeCount, which setTableModel checks
         // before calling.
-        var pp = places[placeCount - placeGroupOffset].place[nom];
+        var seatPlace = places[placeCount - placeGroupOffset].place[seatIndex];
 
-        if (pp.childCount > 0)
+        if (seatPlace.childCount > 0)
         {
             // Runs in reverse so that child indices stay valid while children are removed. Destroy
             // is deferred, so old and new views share the frame.
-            for (int i = (pp.childCount-1); i >= 0; i--)
+            for (int i = (seatPlace.childCount-1); i >= 0; i--)
             {
-                Destroy(pp.GetChild(i).gameObject);
+                Destroy(seatPlace.GetChild(i).gameObject);
             }
         }
 
-        EVRONIAUser p = addUserView(pp, getPlacePrefab(placeCount, nom));
+        EVRONIAUser p = addUserView(seatPlace, getPlacePrefab(placeCount, seatIndex));
         // Assumes m_table.m_places has an entry for every seat index, which holds because
         // placeCount comes from its Count.
-        if (m_table.m_places[nom].m_user != null)
+        if (m_table.m_places[seatIndex].m_user != null)
         {
             p.m_gameId = m_table.gameId();
-            p.setUser(m_table.m_places[nom].m_user, true);
+            p.setUser(m_table.m_places[seatIndex].m_user, true);
             p.setTouchButtonSprites(SpriteInfo_up, SpriteInfo_hl, SpriteInfo_down, SpriteInfo_up);
             p.setUserButtonShortPressDelegate(null);
             // An occupied seat only reacts to a long press, which opens user info. A short press
@@ -515,10 +515,10 @@ public class EVRONIABigTable : EVRONIAObject
         // For example, 12345 shows as 123.
         m_betLabel.text = LGCommon.moneyFormatted(m_table.m_bet / 100);
         // Falls back to the per-turn time when there is no total game time.
-        int     pt = m_table.m_gameTime;
-        if (pt == 0)
-            pt = m_table.m_turnTime;
-        m_timeLabel.text = LGCommon.timeFormatted(pt, false);
+        int     time = m_table.m_gameTime;
+        if (time == 0)
+            time = m_table.m_turnTime;
+        m_timeLabel.text = LGCommon.timeFormatted(time, false);
         // Two texts go to the left and right labels, and one text is centred. Any other count
         // leaves all three labels blank.
         if (m_table.m_expandCustoms2.Length == 2)

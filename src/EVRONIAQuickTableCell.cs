@@ -128,30 +128,30 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
 
 
     /// <summary>
-    /// Picks the corner-facing seat prefab for seat nom of a placeCount-seat layout; for example,
+    /// Picks the corner-facing seat prefab for seat seatIndex of a placeCount-seat layout; for example,
     /// seat 3 of 4 returns BLprefab. Any pair not listed falls back to TLprefab.
     /// </summary>
-    protected EVRONIAObject getPlacePrefab(int placeCount, int nom) {
+    protected EVRONIAObject getPlacePrefab(int placeCount, int seatIndex) {
         // topLeft, topRight, bottomLeft, bottomRight
 
         if (placesTemplates.Length <= 5) return TRprefab;
 
         switch (placeCount) {
             case 2:
-                switch (nom) {
+                switch (seatIndex) {
                     case 0: return TLprefab;
                     case 1: return BRprefab;
                 }
                 break;
             case 3:
-                switch (nom) {
+                switch (seatIndex) {
                     case 0: return TLprefab;
                     case 1: return BRprefab;
                     case 2: return BLprefab;
                 }
                 break;
             case 4:
-                switch (nom) {
+                switch (seatIndex) {
                     case 0: return TLprefab;
                     case 1: return TRprefab;
                     case 2: return BRprefab;
@@ -159,7 +159,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 5:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -169,7 +169,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 6:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -180,7 +180,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 7:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -192,7 +192,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 8:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -205,7 +205,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 9:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
@@ -219,7 +219,7 @@ public class EVRONIAQuickTableCell : EVRONIAScrollCell {
                 }
                 break;
             case 10:
-                switch (nom)
+                switch (seatIndex)
                 {
                     case 0: return TLprefab;
                     case 1: return TLprefab;
