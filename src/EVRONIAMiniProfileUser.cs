@@ -1108,8 +1108,8 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 
 		// Entry 0 of m_historyList is the history this window shows. If it is null, the cleared
 		// lists are left empty.
-		VELDETOUserHistory historyArray = m_user.m_historyList[0];
-		if (historyArray == null)
+		VELDETOUserHistory userHistory = m_user.m_historyList[0];
+		if (userHistory == null)
 		{
 			return;
 		}
@@ -1119,9 +1119,9 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 
 		tab.Add("all");
 		int i = 0;
-		for (int row = 0; row < historyArray.m_games.Count; row++)
+		for (int row = 0; row < userHistory.m_games.Count; row++)
 		{
-			VELDETOUserGame c = historyArray.m_games.ElementAt(row);
+			VELDETOUserGame c = userHistory.m_games.ElementAt(row);
 			if (LGConfig.isGameSupportedByTarget(c.m_gameId, EVRONIARoot.current.m_targetName))
 			{
 
@@ -1286,16 +1286,16 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		}	
 		m_historyCell.Clear();
 		
-		VELDETOUserHistory historyArray = m_user.m_historyList[0];
-		if (historyArray == null)
+		VELDETOUserHistory userHistory = m_user.m_historyList[0];
+		if (userHistory == null)
 		{
 			return;
 		}
 
 		int i = 0;		
-		for (int row = 0; row < historyArray.m_games.Count; row++)
+		for (int row = 0; row < userHistory.m_games.Count; row++)
 		{
-			VELDETOUserGame c = historyArray.m_games.ElementAt(row);
+			VELDETOUserGame c = userHistory.m_games.ElementAt(row);
 			// "all" shows only games supported by the target. A named handle matches by handle
 			// alone.
 			if (((game == "all")&&(LGConfig.isGameSupportedByTarget(c.m_gameId, EVRONIARoot.current.m_targetName)))||(game == LGConfig.handle(c.m_gameId)))
@@ -1331,17 +1331,17 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		}	
 		m_historyAltCell.Clear();
 
-		VELDETOUserHistory historyArray = m_user.m_historyList[0];
-		if (historyArray == null)
+		VELDETOUserHistory userHistory = m_user.m_historyList[0];
+		if (userHistory == null)
 		{
 			return;
 		}
 		
 		Dictionary<int, VELDETOUserHistoryAlt> alts = new Dictionary<int, VELDETOUserHistoryAlt>();
 		
-		for (int row = 0; row < historyArray.m_games.Count; row++)
+		for (int row = 0; row < userHistory.m_games.Count; row++)
 		{
-			VELDETOUserGame c = historyArray.m_games.ElementAt(row);
+			VELDETOUserGame c = userHistory.m_games.ElementAt(row);
 			// The opponent totals are rebuilt from scratch for the chosen filter, using the same
 			// rules as in onUserHistory.
 			if (((game == "all")&&(LGConfig.isGameSupportedByTarget(c.m_gameId, EVRONIARoot.current.m_targetName)))||(game == LGConfig.handle(c.m_gameId)))
