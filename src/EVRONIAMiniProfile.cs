@@ -860,8 +860,8 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                     statDictionary.Add(caption, s);
                 }
             }
-            int value = 0;
-            int value2 = 0;
+            int statIndex = 0;
+            int gameStatIndex = 0;
             // When opened from inside a game room, both dropdowns preselect that game; otherwise
             // "all" (index 0) stays selected.
             string statHandle = LGApplication.app().navigator().isGameRoom();
@@ -873,20 +873,20 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                     // option wins.
                     if (statDictionary[ddList[i].text] == statHandle)
                     {
-                        value = i;
+                        statIndex = i;
                     }
                 }
                 for (int i = 0; i < dd2List.Count; ++i)
                 {
                     if (statDictionary[dd2List[i].text] == statHandle)
                     {
-                        value2 = i;
+                        gameStatIndex = i;
                     }
                 }
             }
 
             statDropdown.AddOptions(ddList);
-            statDropdown.value = value;
+            statDropdown.value = statIndex;
             statDropdown.RefreshShownValue();
 
             if (gameStatDropdown != null)
@@ -894,9 +894,9 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
 
                 gameStatDropdown.ClearOptions();
                 gameStatDropdown.AddOptions(dd2List);
-                // value2 is looked up in dd2List, whose indices differ from ddList once a game is
+                // gameStatIndex is looked up in dd2List, whose indices differ from ddList once a game is
                 // left out.
-                gameStatDropdown.value = value2;
+                gameStatDropdown.value = gameStatIndex;
                 gameStatDropdown.RefreshShownValue();
             }
         }
@@ -1705,7 +1705,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
 
         // A false return means the request was not sent, which goes straight to the error scene.
-        bool b = LGApplication.app().session().profileSave(
+        bool sent = LGApplication.app().session().profileSave(
             loginLabel.text,
             passwordInput.text,
             nickInput.text,
@@ -1716,7 +1716,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
             m_avatarId,
                 null
         );
-        if (!b)
+        if (!sent)
         {
             LGApplication.app().modalmanager().modalWaitHide(false);
             LGApplication.app().navigator().gotoScene("LGSError", 11007L);
