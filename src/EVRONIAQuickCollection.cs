@@ -153,7 +153,7 @@ public class EVRONIAQuickCollection : EVRONIAObject
         // holders get a real cell, and the rest stay empty.
         yield return new WaitForEndOfFrame();
 
-        VELDETOTable     tv = null;
+        VELDETOTable     table = null;
         
         EVRONIAScrollCellHolder     cellHolder = null;
         
@@ -161,7 +161,7 @@ public class EVRONIAQuickCollection : EVRONIAObject
         {
             // Looks up positions 0..Count-1 in the dictionary, so keys are expected to be
             // contiguous from 0.
-            tv = presentationTables[i];
+            table = presentationTables[i];
             cellHolder = places[i].GetComponent<EVRONIAScrollCellHolder>();
 
             if (cellHolder.isVisible())
@@ -172,7 +172,7 @@ public class EVRONIAQuickCollection : EVRONIAObject
                     cell = cellHolder.createCell() as EVRONIAQuickTableCell;
                 }
                 
-                cell.setItem(tv);
+                cell.setItem(table);
             }
         }
     }
