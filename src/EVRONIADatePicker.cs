@@ -11,7 +11,7 @@ public class EVRONIADatePicker : EVRONIAPickerBase
 {
     public event OnSelectItemDelegate onSelectItem;
     public event OnSelectItemDelegate onSelectStopItem;
-    public delegate void OnSelectItemDelegate(string value, string num1, string num2, string num3);
+    public delegate void OnSelectItemDelegate(string value, string month, string day, string year);
 
     public const int minYear = 1900;
     public const int maxYear = 2100;

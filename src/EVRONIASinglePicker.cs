@@ -16,7 +16,7 @@ public class EVRONIASinglePicker : EVRONIAPickerBase
 {
     public event OnSelectItemDelegate onSelectItem;
     public event OnSelectItemDelegate onSelectStopItem;
-    public delegate void OnSelectItemDelegate(string value, string num);
+    public delegate void OnSelectItemDelegate(string value, string key);
 
     public string selectedItem
     {
