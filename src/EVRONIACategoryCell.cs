@@ -110,18 +110,18 @@ public class EVRONIACategoryCell : EVRONIAObject
     public void download(string img, bool mask)
     {
         this.buttonIconMask.enabled = mask;
-        string htp = Application.absoluteURL.Substring(0, Math.Max(0, Application.absoluteURL.LastIndexOf("/")));
+        string url = Application.absoluteURL.Substring(0, Math.Max(0, Application.absoluteURL.LastIndexOf("/")));
         if (LGApplication.app().isWeb())
         {
             if(LGWebBridge.m_targetPath.Length>0)
-                htp = LGWebBridge.m_targetPath + "Resources/img/" + img;
+                url = LGWebBridge.m_targetPath + "Resources/img/" + img;
             else
-                htp = htp + "/Resources/img/" +  img ;
+                url = url + "/Resources/img/" +  img ;
         }
         else
-            htp = htp + "/Resources/img/" + img ;
+            url = url + "/Resources/img/" + img ;
         LGImage image = new LGImage();
-        image.fromHttp(htp, onImageDownload);
+        image.fromHttp(url, onImageDownload);
     }
 
     public void download2(string img)
