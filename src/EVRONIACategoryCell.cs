@@ -124,12 +124,12 @@ public class EVRONIACategoryCell : EVRONIAObject
         image.fromHttp(url, onImageDownload);
     }
 
-    public void download2(string img)
+    public void downloadUrl(string url)
     {        
         this.buttonIconMask.enabled = true;
 
         LGImage image = new LGImage();
-        image.fromHttp(img, onImageDownload);
+        image.fromHttp(url, onImageDownload);
         
     }
 

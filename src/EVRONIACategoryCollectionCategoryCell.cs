@@ -56,7 +56,7 @@ public class EVRONIACategoryCollectionCategoryCell : EVRONIACategoryCell
         }
         if (m_category.m_type == "other" || m_category.m_type == "pointOther")
         {
-            download2( m_category.m_icon );
+            downloadUrl( m_category.m_icon );
         }
         else
             if ((
