@@ -1719,7 +1719,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
         if (!sent)
         {
             LGApplication.app().modalmanager().modalWaitHide(false);
-            LGApplication.app().navigator().gotoScene("LGSError", 11007L);
+            LGApplication.app().navigator().gotoScene("LGSError", LGError.errorUserProfileSave);
         }
     }
 
@@ -1733,7 +1733,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
 
         if (e.m_error > 0)
         {
-            LGApplication.app().navigator().gotoScene("LGSError", 11007L);
+            LGApplication.app().navigator().gotoScene("LGSError", LGError.errorUserProfileSave);
             return;
         }
     }
