@@ -959,7 +959,7 @@ public class EVRONIAContacts : EVRONIAObject
 	/// </summary>
 	public void contactUpdate(bool force = false)
 	{
-		if ((m_userCurrent != null && m_userCurrent.m_relation == 0) | force)
+		if ((m_userCurrent != null && m_userCurrent.m_relation == VELDETOUser.relationNobody) | force)
 		{
 			userCurrent(null);
 		}
