@@ -1566,12 +1566,12 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 
 		if (complaintButton != null)
 		{
-			complaintButton.interactable = (m_user.m_relation != 1);
+			complaintButton.interactable = (m_user.m_relation != VELDETOUser.relationMe);
 		}
 		if (FriendButton != null)
 		{
-			FriendButton.interactable = (m_user.m_relation != 1);
-			if (m_user.m_relation == 3)
+			FriendButton.interactable = (m_user.m_relation != VELDETOUser.relationMe);
+			if (m_user.m_relation == VELDETOUser.relationFriend)
 			{
 				FriendButtonLabel.text = localizable("relation.r3", "Add friend");
 				if (friendActive != null)
@@ -1598,8 +1598,8 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		}
 		if (EnemyButton != null)
 		{
-			EnemyButton.interactable = (m_user.m_relation != 1);
-			if (m_user.m_relation == 4)
+			EnemyButton.interactable = (m_user.m_relation != VELDETOUser.relationMe);
+			if (m_user.m_relation == VELDETOUser.relationEnemy)
 			{
 				EnemyButtonLabel.text = localizable("relation.r4", "Add enemy");
 				if (enemyActive != null)
@@ -1626,7 +1626,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		}
 		// When the user is ignored or has relation 1, only unban stays interactable. With relation
 		// 1, ban is the visible button but cannot be pressed.
-		if ((m_user.m_ignore)||(m_user.m_relation == 1))
+		if ((m_user.m_ignore)||(m_user.m_relation == VELDETOUser.relationMe))
 		{
 			if (RemoveButton != null)
 			{
@@ -1644,7 +1644,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 			{
 				unbanButton.interactable = true;
 			}
-			if (m_user.m_relation == 1)
+			if (m_user.m_relation == VELDETOUser.relationMe)
 			{
 				if (banButton != null)
 				{
@@ -1678,7 +1678,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 				unbanButton.interactable = false;
 			}
 			// Remove is enabled only when some relation other than 0 exists.
-			if (m_user.m_relation != 0)
+			if (m_user.m_relation != VELDETOUser.relationNobody)
 			{
 				if (RemoveButton != null)
 				{
@@ -1804,7 +1804,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		if (m_user.isNobody())
 		{
 			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
-			msg.m_relation = 3;
+			msg.m_relation = LGContact.relationFriend;
 			LGApplication.app().contact().send(msg);
 		}
 		else
@@ -1812,13 +1812,13 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 			if (!m_user.isFriend())
 			{
 				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
-				msg.m_relation = 3;
+				msg.m_relation = LGContact.relationFriend;
 				LGApplication.app().contact().send(msg);
 			}
 			else
 			{
 				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
-				msg.m_relation = 2;
+				msg.m_relation = LGContact.relationNeutral;
 				LGApplication.app().contact().send(msg);
 			}
 		}
@@ -1833,7 +1833,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		if (m_user.isNobody())
 		{
 			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
-			msg.m_relation = 4;
+			msg.m_relation = LGContact.relationEnemy;
 			LGApplication.app().contact().send(msg);
 		}
 		else
@@ -1841,13 +1841,13 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 			if (!m_user.isEnemy())
 			{
 				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
-				msg.m_relation = 4;
+				msg.m_relation = LGContact.relationEnemy;
 				LGApplication.app().contact().send(msg);
 			}
 			else
 			{
 				LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.relset, "", m_user, "", "");
-				msg.m_relation = 2;
+				msg.m_relation = LGContact.relationNeutral;
 				LGApplication.app().contact().send(msg);
 			}
 		}
@@ -1868,7 +1868,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 		if (m_user.isNobody())
 		{
 			LGContactMessage msg = LGContactMessage.message(m_user.m_id.ToString(), (int)EVRONIAContactMessages.User.setrel, "", m_user, "", "");
-			msg.m_relation = 2;
+			msg.m_relation = LGContact.relationNeutral;
 			LGApplication.app().contact().send(msg);
 		}
 		LGApplication.app().navigator().gotoScene("LGSCommunication", m_user);
