@@ -298,8 +298,8 @@ public class EVRONIAQuickCollection : EVRONIAObject
         bool    add = false;
         bool    del = false;
 
-        bool    isIn = m_scene.m_proom.containsTableInPresentationModel(table);
-        bool    isFT = m_scene.m_proom.isSatisfyFilteringCriteriaWithTable(table);
+        bool    isPresented = m_scene.m_proom.containsTableInPresentationModel(table);
+        bool    fitsFilter = m_scene.m_proom.isSatisfyFilteringCriteriaWithTable(table);
         
         int     pos = -1;
         
@@ -307,19 +307,19 @@ public class EVRONIAQuickCollection : EVRONIAObject
         // filter, only its presence is checked by updateInPresentationModel.
         if (m_scene.m_proom.isFilter()) {
             
-            if (!isIn && !isFT) 
+            if (!isPresented && !fitsFilter) 
             {
                 return;
             }
             
             // This uses a non-short-circuit &, but both operands are plain bools, so the result
             // matches &&.
-            if (!isIn & isFT) 
+            if (!isPresented & fitsFilter) 
             {
                 pos = m_scene.m_proom.addToPresentationModel(table);
                 add = true;
             } 
-            else if (isIn && !isFT) 
+            else if (isPresented && !fitsFilter) 
             {
                 pos = m_scene.m_proom.removeFromPresentationModel(table);
                 del = true;
