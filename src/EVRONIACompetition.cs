@@ -78,10 +78,10 @@ public class EVRONIACompetition: EVRONIAObject {
 	
 	protected Boolean m_resultsShowTop;
 	protected Boolean m_resultsShowProgress;
-	protected Boolean m_resultsShowTop1;
-	protected Boolean m_resultsShowProgress1;
+	protected Boolean m_resultsRequestedTop;
+	protected Boolean m_resultsRequestedProgress;
 	protected Int64 m_resultTimeout = 30 * 1000;
-	protected Int64 m_resultTimeout1 = 3 * 1000;
+	protected Int64 m_resultRequestDelay = 3 * 1000;
 
 	protected Int64 now;
 	
@@ -104,8 +104,8 @@ public class EVRONIACompetition: EVRONIAObject {
 		
 		m_resultsShowTop = false;
 		m_resultsShowProgress = false;
-		m_resultsShowTop1 = false;
-		m_resultsShowProgress1 = false;
+		m_resultsRequestedTop = false;
+		m_resultsRequestedProgress = false;
 		
         if(topTabCaption != null) {
             topTabCaption.text = localizable("competition.titleTop", "titleTop");
@@ -245,15 +245,15 @@ public class EVRONIACompetition: EVRONIAObject {
 			if(m_competition.m_durationWin1 > m_resultTimeout) {
 				m_competition.m_durationWin1 = 0;
 				m_resultsShowTop = false;
-				m_resultsShowTop1 = false;
+				m_resultsRequestedTop = false;
 				
 				sendCompetitionInfo("win");
 			}
-			// Final results are requested once, 3 s into the results phase; the 1 flag stops a
+			// Final results are requested once, 3 s into the results phase; the requested flag stops a
 			// repeat on later ticks. The short wait presumably gives the server time to close the
 			// round.
-			if(m_competition.m_durationWin1 > m_resultTimeout1 && !m_resultsShowTop1) {
-				m_resultsShowTop1 = true;
+			if(m_competition.m_durationWin1 > m_resultRequestDelay && !m_resultsRequestedTop) {
+				m_resultsRequestedTop = true;
 				
 				sendCompetitionResult("win");
 			}
@@ -289,12 +289,12 @@ public class EVRONIACompetition: EVRONIAObject {
 			if(m_competition.m_durationRate1 > m_resultTimeout) {
 				m_competition.m_durationRate1 = 0;
 				m_resultsShowProgress = false;
-				m_resultsShowProgress1 = false;
+				m_resultsRequestedProgress = false;
 				
 				sendCompetitionInfo("rate");
 			}
-			if(m_competition.m_durationRate1 > m_resultTimeout1 && !m_resultsShowProgress1) {
-				m_resultsShowProgress1 = true;
+			if(m_competition.m_durationRate1 > m_resultRequestDelay && !m_resultsRequestedProgress) {
+				m_resultsRequestedProgress = true;
 				
 				sendCompetitionResult("rate");
 			}
@@ -416,18 +416,18 @@ public class EVRONIACompetition: EVRONIAObject {
 		if(val == "") {
 			return;
 		}
-		// An end message jumps straight to results and requests them now; the 1 flag stops
+		// An end message jumps straight to results and requests them now; the requested flag stops
 		// onTimer's 3 s path from asking again. The phase counter is not reset, so the 30 s window
 		// runs on from its current value.
-		if(val == "win" && !m_resultsShowTop1) {
+		if(val == "win" && !m_resultsRequestedTop) {
 			m_resultsShowTop = true;
-			m_resultsShowTop1 = true;
+			m_resultsRequestedTop = true;
 			
 			sendCompetitionResult(val);
 		}
-		if(val == "rate" && !m_resultsShowProgress1) {
+		if(val == "rate" && !m_resultsRequestedProgress) {
 			m_resultsShowProgress = true;
-			m_resultsShowProgress1 = true;
+			m_resultsRequestedProgress = true;
 			
 			sendCompetitionResult(val);
 		}
