@@ -31,8 +31,8 @@ public class EVRONIAFlag : EVRONIAObject
 	/// <summary>
 	/// Сменить флаг
 	/// </summary>
-	/// <param name="num">Номер отображаемой картинки</param>
-    public void setFlag(int num)
+	/// <param name="country">Номер отображаемой картинки</param>
+    public void setFlag(int country)
     {
         // Once disabled, the flag becomes fully transparent, but the sprite below is still
         // replaced.
@@ -42,7 +42,7 @@ public class EVRONIAFlag : EVRONIAObject
         }
         // Looks for the "c" + number name first and falls back to "flag_" + number; if neither
         // exists, the override is cleared.
-        string icon = "c" + num.ToString();
+        string icon = "c" + country.ToString();
         if (EVRONIASpriteStorage.getInstance().getSprite("flag", icon) != null)
         {
             if (m_mainFlag != null)
@@ -52,7 +52,7 @@ public class EVRONIAFlag : EVRONIAObject
         }
         else
         {
-            icon = "flag_" + num.ToString();
+            icon = "flag_" + country.ToString();
             if (EVRONIASpriteStorage.getInstance().getSprite("flag", icon) != null)
             {
                 if (m_mainFlag != null)
