@@ -144,11 +144,11 @@ public class EVRONIAModalUserInfo : EVRONIAModal
 		if (giftPlace != null && giftPrefab != null)
 		{
 			m_list = giftPrefab.instantiate<EVRONIAUserPresentList>(giftPlace);
-			VELDETOUser m_user = m_content.m_user;
+			VELDETOUser giftUser = m_content.m_user;
 			// After a gift is presented, onBuyFin rebuilds the whole gift list instead of patching
 			// it.
 			m_list.onGiftPresented = onBuyFin;
-			m_list.setUser(m_user, LGApplication.app().navigator().LastSceneInStack());
+			m_list.setUser(giftUser, LGApplication.app().navigator().LastSceneInStack());
 		}
 		if (photoPlace != null && photoPrefab != null)
 		{
