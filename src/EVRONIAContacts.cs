@@ -196,7 +196,7 @@ public class EVRONIAContacts : EVRONIAObject
 	/// scrolls only once. StartCoroutine cannot run on an inactive object, so no scroll is started
 	/// while the panel is hidden.
 	/// </summary>
-	protected EVRONIAContactsMessage m_instantiateMessage(EVRONIAObject prefab, LGContactMessage mes)
+	protected EVRONIAContactsMessage instantiateMessage(EVRONIAObject prefab, LGContactMessage mes)
 	{
 		GameObject obj = prefab.instantiate();
 		obj.transform.SetParent(m_historyPlace, worldPositionStays: false);
@@ -226,27 +226,27 @@ public class EVRONIAContacts : EVRONIAObject
 
 	protected EVRONIAContactsMessage contactUserMessageCell(LGContactMessage mes)
 	{
-		return m_instantiateMessage(m_contactsUserMessageToAllCell, mes);
+		return instantiateMessage(m_contactsUserMessageToAllCell, mes);
 	}
 
 	protected EVRONIAContactsMessage contactGiftMessageCell(LGContactMessage mes)
 	{
-		return m_instantiateMessage(m_contactsGiftMessageToAllCell, mes);
+		return instantiateMessage(m_contactsGiftMessageToAllCell, mes);
 	}
 
 	protected EVRONIAContactsMessage contactAwardMessageCell(LGContactMessage mes)
 	{
-		return m_instantiateMessage(m_contactsAwardMessageToAllCell, mes);
+		return instantiateMessage(m_contactsAwardMessageToAllCell, mes);
 	}
 
 	protected EVRONIAContactsMessage contactCompetitionMessageCell(LGContactMessage mes)
 	{
-		return m_instantiateMessage(m_contactsCompetitionMessageCell, mes);
+		return instantiateMessage(m_contactsCompetitionMessageCell, mes);
 	}
 
 	protected EVRONIAContactsMessage contactMyMessageCell(LGContactMessage mes)
 	{
-		return m_instantiateMessage(m_contactsMyMessageToAllCell, mes);
+		return instantiateMessage(m_contactsMyMessageToAllCell, mes);
 	}
 
 	/// <summary>
