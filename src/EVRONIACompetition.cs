@@ -498,8 +498,8 @@ public class EVRONIACompetition: EVRONIAObject {
 		m_progressTime = SELSALIO.Common.LGCommon.now();
 		
 		if(n == "win") {
-			var muser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfPlaceWin, m_competition.m_selfValueWin, m_competition.m_selfProgressWin, m_competition.m_selfProcentWin);
-			topUserMe.setUser(muser);
+			var selfUser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfPlaceWin, m_competition.m_selfValueWin, m_competition.m_selfProgressWin, m_competition.m_selfProcentWin);
+			topUserMe.setUser(selfUser);
 			// The separate self row appears only when the player is unranked (place 0) or ranked
 			// below the visible list; otherwise the player already appears among the rows.
 			topUserMe.gameObject.SetActive((m_competition.m_selfPlaceWin == 0) || (m_competition.m_selfPlaceWin > m_userCount));
@@ -534,8 +534,8 @@ public class EVRONIACompetition: EVRONIAObject {
 			}
 		}
 		if(n == "rate") {
-			var muser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfPlaceRate, m_competition.m_selfValueRate , m_competition.m_selfProgressRate, m_competition.m_selfProcentRate);
-			progressUserMe.setUser(muser);
+			var selfUser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfPlaceRate, m_competition.m_selfValueRate , m_competition.m_selfProgressRate, m_competition.m_selfProcentRate);
+			progressUserMe.setUser(selfUser);
 			progressUserMe.gameObject.SetActive((m_competition.m_selfPlaceRate == 0) || (m_competition.m_selfPlaceRate > m_userCount));
 			
 			if(m_competition.m_procentRate >= 100) {
@@ -568,8 +568,8 @@ public class EVRONIACompetition: EVRONIAObject {
 		if(n == "win") {
 			// Result rows carry no progress text and 0 procent, so the alternation never shows a
 			// progress line for them.
-			var muser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfLastPlaceWin, m_competition.m_selfLastValueWin, "", 0);
-			topUserMe.setUser(muser);
+			var selfUser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfLastPlaceWin, m_competition.m_selfLastValueWin, "", 0);
+			topUserMe.setUser(selfUser);
 			topUserMe.gameObject.SetActive((m_competition.m_selfLastPlaceWin == 0) || (m_competition.m_selfLastPlaceWin > m_userCount));
 					
 			topTabTimer.text = localizable("competition.finish");
@@ -582,8 +582,8 @@ public class EVRONIACompetition: EVRONIAObject {
 			reloadTop(Mathf.Min(m_competition.m_topChartLastWin.Count, count), m_competition.m_topChartLastWin);
 		}
 		if(n == "rate") {
-			var muser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfLastPlaceRate, m_competition.m_selfLastValueRate, "", 0);
-			progressUserMe.setUser(muser);
+			var selfUser = new VELDETOCompetitionUser(VELDETOUser.lgMe(), m_competition, m_competition.m_selfLastPlaceRate, m_competition.m_selfLastValueRate, "", 0);
+			progressUserMe.setUser(selfUser);
 			progressUserMe.gameObject.SetActive((m_competition.m_selfLastPlaceRate == 0) || (m_competition.m_selfLastPlaceRate > m_userCount));
 					
 			progressTabTimer.text = localizable("competition.finish");
@@ -653,9 +653,9 @@ public class EVRONIACompetitionUserCell: EVRONIAUserCell {
 
 	public VELDETOCompetitionUser m_user;
 	
-	public void setUser(VELDETOCompetitionUser muser) {
-		m_user = muser;
-		UserView.setUser(muser.m_user, false);
+	public void setUser(VELDETOCompetitionUser user) {
+		m_user = user;
+		UserView.setUser(user.m_user, false);
 
 		m_rate.text = m_user.m_rate.ToString("### ##0");
 		m_progress.text = m_user.m_progress;
