@@ -489,17 +489,17 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 	// отправляем на сервер запрос о входе в комнату (и об использовании уведомления)
 	void sendRoomEnter()
 	{
-		LGData sdd = new LGData("data");
-		sdd.nodeAdd("room");
-		sdd.attrAddInt("room.id", m_table.m_room);
-		sdd.attrAdd("room.handle", m_table.m_handle);
-		sdd.attrAdd("room.update", "on");
+		LGData data = new LGData("data");
+		data.nodeAdd("room");
+		data.attrAddInt("room.id", m_table.m_room);
+		data.attrAdd("room.handle", m_table.m_handle);
+		data.attrAdd("room.update", "on");
 
         // The client's known version for this game is sent with the request to enter the room.
         string versionOnClient = LGGames.serverVersionForGameWithName(m_table.m_handle);
-        sdd.attrAdd("room.version", versionOnClient);
+        data.attrAdd("room.version", versionOnClient);
 
-        LGApplication.app().session().sendServer("/lobby/room_enter", sdd, this, onRoomEnter);
+        LGApplication.app().session().sendServer("/lobby/room_enter", data, this, onRoomEnter);
 
     }
 
@@ -527,14 +527,14 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
     // отправляем на сервер запрос о состоянии "таблицы, в которую мы вошли"
     void sendTableInfo()
 	{
-		LGData sdd = new LGData("data");
+		LGData data = new LGData("data");
 		
-		sdd.nodeAdd("table");
-		sdd.attrAddInt("table.id", m_table.m_id);
-		sdd.attrAddInt("table.room", m_table.m_room);
-		sdd.attrAdd("table.handle", m_table.m_handle);
+		data.nodeAdd("table");
+		data.attrAddInt("table.id", m_table.m_id);
+		data.attrAddInt("table.room", m_table.m_room);
+		data.attrAdd("table.handle", m_table.m_handle);
 
-        LGApplication.app().session().sendServer("/lobby/table_info2", sdd, this, onTableInfo);
+        LGApplication.app().session().sendServer("/lobby/table_info2", data, this, onTableInfo);
     }
 
     // пришло состояние "таблицы, в которую мы вошли"
@@ -569,9 +569,9 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
             return;
         }
 
-        LGData sdd = rq.msg().node("table");
+        LGData tableData = rq.msg().node("table");
 		
-		m_table.updateTableModelByXmlData(sdd);
+		m_table.updateTableModelByXmlData(tableData);
 
 		// Set before reload(), which returns at once while this flag is false.
 		m_isInTableInfo = true;
@@ -604,7 +604,7 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 		if (!m_isInTableInfo)
 			return;
 
-		LGData sdd = ((LGSessionRequest) ((LGEvent) o).m_data).cmd();
+		LGData cmd = ((LGSessionRequest) ((LGEvent) o).m_data).cmd();
 
         LGApplication.app().modalmanager().modalWaitHide(true);
 
@@ -612,8 +612,8 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 
 		// update's from table
 
-		sdd = sdd.node(0);
-		string name = sdd.name();
+		cmd = cmd.node(0);
+		string name = cmd.name();
 		        
         if (name == "table_add")
 		{
@@ -621,8 +621,8 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 			return;
 		}
 		
-		LGData ddd = sdd.node(0);
-		int tableId = ddd.attrInt("id");
+		LGData tableData = cmd.node(0);
+		int tableId = tableData.attrInt("id");
 
 		// Room updates cover every table in the room, so changes to other tables are ignored.
 		if (m_table.m_id != tableId)
@@ -631,10 +631,10 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 		if (name == "table_set")
 		{
 			// desc2 is read in preference to desc when both are present.
-			if (ddd.isAttr("desc2"))
-				m_table.updateTableModelByStringData2(ddd.attr("desc2"), ddd.attrStr("status"), "");
+			if (tableData.isAttr("desc2"))
+				m_table.updateTableModelByStringData2(tableData.attr("desc2"), tableData.attrStr("status"), "");
 			else
-				m_table.updateTableModelByStringData(ddd.attr("desc"), ddd.attrStr("status"));
+				m_table.updateTableModelByStringData(tableData.attr("desc"), tableData.attrStr("status"));
 			
 			reload();
 		}
@@ -650,32 +650,32 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 		if (!m_isInTableInfo)
 			return;
 
-		LGData sdd = ((LGSessionRequest) ((LGEvent) o).m_data).cmd();
+		LGData cmd = ((LGSessionRequest) ((LGEvent) o).m_data).cmd();
 
         LGApplication.app().modalmanager().modalWaitHide(true);
 
         m_layout.waitHide();
 
 		// цикл по всем обновлениям отправленным сервером
-		for (int i = 0; i < sdd.nodeCount(); i++)
+		for (int i = 0; i < cmd.nodeCount(); i++)
 		{
-			LGData imsdd = sdd.node(i);
+			LGData update = cmd.node(i);
 
 			// The user id is read before the name is checked, so every update node must have a
 			// user child.
-			int userId = imsdd.node("user").attrInt("id");
+			int userId = update.node("user").attrInt("id");
 			
-			if (imsdd.isName("waiter_add"))
+			if (update.isName("waiter_add"))
 				m_table.waiterAdd(userId);
-			else if (imsdd.isName("waiter_del"))
+			else if (update.isName("waiter_del"))
 				m_table.waiterDel(userId);
-			else if (imsdd.isName("watcher_add"))
+			else if (update.isName("watcher_add"))
 				m_table.watcherAdd(userId);
-			else if (imsdd.isName("watcher_del"))
+			else if (update.isName("watcher_del"))
 				m_table.watcherDel(userId);
-			else if (imsdd.isName("player_add"))
+			else if (update.isName("player_add"))
 				m_table.playerAdd(userId);
-			else if (imsdd.isName("player_del"))
+			else if (update.isName("player_del"))
 				m_table.playerDel(userId);
 		}
 
@@ -882,9 +882,9 @@ public class LGSTableInfo : EVRONIASceneBase, ILGNavbarSegue
 				GameObject imObj = tableInfoConventionCellPrefab.instantiate();
 				imObj.transform.SetParent(conventionCell.CellPlace, false);
 
-				EVRONIATableInfoCell imImm = imObj.GetComponent<EVRONIATableInfoCell>();
-				imImm.setCaption(kvp.Key);
-				imImm.setValue(kvp.Value);
+				EVRONIATableInfoCell cell = imObj.GetComponent<EVRONIATableInfoCell>();
+				cell.setCaption(kvp.Key);
+				cell.setValue(kvp.Value);
 			}
 		}
 	}
