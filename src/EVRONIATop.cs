@@ -90,9 +90,9 @@ public class EVRONIATop : EVRONIAObject {
         rooms.Sort(delegate(VELDETORoom r1, VELDETORoom r2) {
                 if(r1==r2)
                     return 0;
-                string style1 = localizable("top."+r1.m_handle, r1.m_name); 
-                string style2 = localizable("top."+r2.m_handle, r2.m_name);   
-                return style1.CompareTo(style2); 
+                string title1 = localizable("top."+r1.m_handle, r1.m_name); 
+                string title2 = localizable("top."+r2.m_handle, r2.m_name);   
+                return title1.CompareTo(title2); 
             });
         m_tops = new Dictionary<string, EVRONIATopCellHolder>();
         // m_winTop must be set before onAwake runs, or the wrong generic top is created.
@@ -286,8 +286,7 @@ public class EVRONIATop : EVRONIAObject {
 							m_topUserCellPrefab1[0];				
 			}
 		}
-		int dd = LGConfig.gameId(m_top.name());
-        c.m_gameId = dd;
+        c.m_gameId = LGConfig.gameId(m_top.name());
         c.setItem(user);
         c.onShortCellTouch = onUserShortPress;
         c.onLongCellTouch = onUserLongPress;
