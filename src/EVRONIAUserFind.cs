@@ -116,16 +116,16 @@ public class EVRONIAUserFind : EVRONIAObject
 		LGApplication.app().storage().findUser(Nick.text, m_genderId, m_online, m_countryId, m_glonasId);
 	}
 
-	public void onOnlineChange(bool ionline)
+	public void onOnlineChange(bool online)
 	{
-		m_online = ionline;
+		m_online = online;
 	}
 
-	public void onCountryChange(string value, string num)
+	public void onCountryChange(string value, string id)
 	{
-		m_countryId = LGCommon.stringToInt(num);
+		m_countryId = LGCommon.stringToInt(id);
 		countryLabel.text = value;
-		m_countrySelected = num;
+		m_countrySelected = id;
 		// The flag is set from the stored string, not from the label text. It shows the same id
 		// that is sent in the search.
 		countryFlag.setFlag(LGCommon.stringToInt(m_countrySelected));
@@ -135,36 +135,36 @@ public class EVRONIAUserFind : EVRONIAObject
 	/// The variants ending in 2 take an int id. They update only the stored id and its string form,
 	/// leaving the label and flag as they were.
 	/// </summary>
-	public void onCountryChange2(int num)
+	public void onCountryChange2(int id)
 	{
-		m_countryId = num;
-		m_countrySelected = num.ToString();
+		m_countryId = id;
+		m_countrySelected = id.ToString();
 	}
 
-	public void onLocCountryChange(string value, string num)
+	public void onLocCountryChange(string value, string id)
 	{
-		m_glonasId = LGCommon.stringToInt(num);
+		m_glonasId = LGCommon.stringToInt(id);
 		locCountryLabel.text = value;
-		m_glonasSelected = num;
+		m_glonasSelected = id;
 		locCountryFlag.setFlag(LGCommon.stringToInt(m_glonasSelected));
 	}
 
-	public void onLocCountryChange2(int num)
+	public void onLocCountryChange2(int id)
 	{
-		m_glonasId = num;
-		m_glonasSelected = num.ToString();
+		m_glonasId = id;
+		m_glonasSelected = id.ToString();
 	}
 
-	public void onGenderChange(string value, string num)
+	public void onGenderChange(string value, string id)
 	{
-		m_genderId = LGCommon.stringToInt(num);
+		m_genderId = LGCommon.stringToInt(id);
 		genderLabel.text = value;
-		m_genderSelected = num;
+		m_genderSelected = id;
 	}
 
-	public void onGenderChange2(int num)
+	public void onGenderChange2(int id)
 	{
-		m_genderId = num;
+		m_genderId = id;
 		m_genderSelected = m_genderId.ToString();
 	}
 
@@ -291,8 +291,8 @@ public class EVRONIAUserFind : EVRONIAObject
 			{
 				string t = LGCommon.countries[o];
 				// Id 0 gets the generic "country" sprite instead of a national flag.
-				Sprite imo = EVRONIASpriteStorage.getInstance().getSprite("flag", "flag_" + (o == "0" ? "country" : o));
-				Dropdown.OptionData data = new Dropdown.OptionData(t, imo);
+				Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("flag", "flag_" + (o == "0" ? "country" : o));
+				Dropdown.OptionData data = new Dropdown.OptionData(t, sprite);
 				optionData.Add(data);
 				// Keyed by display text. Two countries with the same name would make Add throw.
 				countryDictionary.Add(t, o);
@@ -318,8 +318,8 @@ public class EVRONIAUserFind : EVRONIAObject
 				string t = LGCommon.countries[o];
 				// Here id 0 uses the "compas" sprite, which sets the current-country list apart
 				// from the home-country list.
-				Sprite imo = EVRONIASpriteStorage.getInstance().getSprite("flag", "flag_" + (o == "0" ? "compas" : o));
-				Dropdown.OptionData data = new Dropdown.OptionData(t, imo);
+				Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("flag", "flag_" + (o == "0" ? "compas" : o));
+				Dropdown.OptionData data = new Dropdown.OptionData(t, sprite);
 				optionData.Add(data);
 				locCountryDictionary.Add(t, o);
 			}
@@ -340,8 +340,8 @@ public class EVRONIAUserFind : EVRONIAObject
 				foreach (string o in LGCommon.genders.Keys)
 				{
 					string t = LGCommon.genders[o];
-					Sprite imo = EVRONIASpriteStorage.getInstance().getSprite("gender", "g" + o);
-					Dropdown.OptionData data = new Dropdown.OptionData(t, imo);
+					Sprite sprite = EVRONIASpriteStorage.getInstance().getSprite("gender", "g" + o);
+					Dropdown.OptionData data = new Dropdown.OptionData(t, sprite);
 					optionData.Add(data);
 					genderDictionary.Add(t, o);
 				}
