@@ -405,10 +405,10 @@ public class LGSLobby : LGSCategory
             if (!LGApplication.app().session().versionUpToDate())
             {
                 EVRONIAModalYesNo modal = LGApplication.app().modalmanager().modalShow(typeof(EVRONIAModalYesNo)) as EVRONIAModalYesNo;
-                string text3 = localizable("enter.update", "Update ");
-                string text = localizable("enter.update_yes", "Yes");
-                string text2 = localizable("enter.update_no", "No");
-                modal.setLabes(text3, text, text2, localizable("enter.update_descr", "Download "));
+                string title = localizable("enter.update", "Update ");
+                string yes = localizable("enter.update_yes", "Yes");
+                string no = localizable("enter.update_no", "No");
+                modal.setLabes(title, yes, no, localizable("enter.update_descr", "Download "));
                 modal.onYesPressDelegate = doUpdate;
             }
         }
