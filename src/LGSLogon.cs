@@ -79,13 +79,13 @@ public class LGSLogon : EVRONIASceneBase
 
     public void onLogonButtonPress()
     {
-        string text = login.text;
-        string text2 = password.text;
+        string loginText = login.text;
+        string passwordText = password.text;
         // Stricter than the button check: the login needs more than 3 characters, or the press
         // does nothing.
-        if (text.Length > 3 && text2.Length > 0)
+        if (loginText.Length > 3 && passwordText.Length > 0)
         {
-            LGApplication.app().session().logonGalvira(text, text2);
+            LGApplication.app().session().logonGalvira(loginText, passwordText);
             // Back is disabled while the logon request is pending.
             disableBackButton();            
         }
