@@ -118,7 +118,7 @@ public class Picker : ScrollRect, IPointerClickHandler
     public virtual void OnPointerClick(PointerEventData eventData)
     {
         Vector2 localCursor = Vector2.zero;
-        var ttt = RectTransformUtility.ScreenPointToLocalPointInRectangle(
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(
             viewRect,
             eventData.position,
             eventData.pressEventCamera,
