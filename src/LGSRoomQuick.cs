@@ -1059,8 +1059,8 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
         // The quick entry string becomes the table convention. The convention view then raises
         // /game/quick/apply_quick_convention, which onApplyQuickConvention handles.
         tableCreate.m_convention.m_xml = new LGData(quicks);
-        LGGameDescription prefab = PeltaTiatorage.getGameDescription(m_room.m_handle);
-        m_quickView = prefab.GameQuickConventionView.instantiate<EVRONIAObject>(EVRONIARoot.current.ModalPlace);
+        LGGameDescription gameDescription = PeltaTiatorage.getGameDescription(m_room.m_handle);
+        m_quickView = gameDescription.GameQuickConventionView.instantiate<EVRONIAObject>(EVRONIARoot.current.ModalPlace);
         m_quickView.create(tableCreate);
     }
 
