@@ -814,24 +814,24 @@ public class LGSLetters : EVRONIASceneBase
                 {
                     // This object has two shapes. With activity_id it is a follow-up game with its
                     // own API paths, and with points it is a points award. Both need action_type.
-                    Dictionary<string, object> reward2 = dict["reward"] as Dictionary<string, object>;
+                    Dictionary<string, object> reward = dict["reward"] as Dictionary<string, object>;
 
                     m_reward = new VELDETOBuy();
 
-                    if(reward2.ContainsKey("activity_id"))
+                    if(reward.ContainsKey("activity_id"))
                     {
-                        m_reward.m_id = System.Convert.ToInt32(reward2["activity_id"]);
-                        m_reward.m_bonusId = System.Convert.ToInt32(reward2["activity_id"]);
-                        m_reward.m_actionType = reward2["action_type"] as string;
-                        m_reward.m_url = reward2["url"] as string;
+                        m_reward.m_id = System.Convert.ToInt32(reward["activity_id"]);
+                        m_reward.m_bonusId = System.Convert.ToInt32(reward["activity_id"]);
+                        m_reward.m_actionType = reward["action_type"] as string;
+                        m_reward.m_url = reward["url"] as string;
 
                         m_reward.m_api = new Dictionary<string, string>();
 
-                        Dictionary<string, object> data2 = reward2["api"] as Dictionary<string, object>;
+                        Dictionary<string, object> api = reward["api"] as Dictionary<string, object>;
 
-                        if(data2 != null)
+                        if(api != null)
                         {
-                            string domain = data2["domain"] as string;
+                            string domain = api["domain"] as string;
 
                             if(domain == "cgi") domain = "https://"+LGSession.getUrlCgi();
                             if(domain == "img") domain = "https://"+LGSession.getUrlImg();
@@ -843,19 +843,19 @@ public class LGSLetters : EVRONIASceneBase
                             // Only keys containing "path" are kept, each prefixed with the domain.
                             // For example, path_info "/x" becomes domain+"/x", which
                             // OnLGSceneCreate later reads through m_api.
-                            foreach(var key in data2.Keys)
+                            foreach(var key in api.Keys)
                             {
                                 if(key.Contains("path"))
                                 {
-                                    m_reward.m_api.Add(key,domain+data2[key]);
+                                    m_reward.m_api.Add(key,domain+api[key]);
                                 }
                             }
                         }
                     }
-                    else if(reward2.ContainsKey("points"))
+                    else if(reward.ContainsKey("points"))
                     {
-                        m_reward.m_actionType = reward2["action_type"] as string;
-                        m_reward.m_amount = System.Convert.ToInt32(reward2["points"]);
+                        m_reward.m_actionType = reward["action_type"] as string;
+                        m_reward.m_amount = System.Convert.ToInt32(reward["points"]);
                     }
                 }
 
