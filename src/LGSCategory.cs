@@ -335,10 +335,10 @@ public class LGSCategory : EVRONIASceneBase
             }
             else if (cell as EVRONIACategoryCollectionQuickCell != null)
             {
-                EVRONIACategoryCollectionQuickCell rcell = cell as EVRONIACategoryCollectionQuickCell;
-                VELDETORoom room = rcell.m_room;
-                rcell.setCounter(room.m_userCount);
-                rcell.showCounter(true);
+                EVRONIACategoryCollectionQuickCell qcell = cell as EVRONIACategoryCollectionQuickCell;
+                VELDETORoom room = qcell.m_room;
+                qcell.setCounter(room.m_userCount);
+                qcell.showCounter(true);
 
             }
         }
@@ -739,21 +739,21 @@ public class LGSCategory : EVRONIASceneBase
             return;
 
         string paths = "";
-        List<string> paths_tmp = new List<string>();
+        List<string> addedPaths = new List<string>();
         foreach ( VELDETORoom r in m_category.allRooms())
         {
-            if (paths_tmp.Contains(r.path(".") ))
+            if (addedPaths.Contains(r.path(".") ))
                 continue;
 
-            paths_tmp.Add(r.path("."));
+            addedPaths.Add(r.path("."));
             paths += r.path(".") + ";";
         }
         foreach (VELDETORoom r in m_category.allQuicks())
         {
-            if (paths_tmp.Contains(r.path(".")))
+            if (addedPaths.Contains(r.path(".")))
                 continue;
 
-            paths_tmp.Add(r.path("."));
+            addedPaths.Add(r.path("."));
             paths += r.path(".") + ";";
         }
         paths = paths.Substring(0, paths.Length - 1);
