@@ -449,15 +449,15 @@ public class EVRONIAToolBarLobby : EVRONIAToolBarBase {
         }
 
         if ((m_flag == null && FlagPlace != null) && (FlagPrefab != null)) {
-            GameObject avatarGO = FlagPrefab.instantiate();
-            avatarGO.transform.SetParent(FlagPlace, false);
-            m_flag = avatarGO.GetComponent<EVRONIAFlag>();
+            GameObject flagGO = FlagPrefab.instantiate();
+            flagGO.transform.SetParent(FlagPlace, false);
+            m_flag = flagGO.GetComponent<EVRONIAFlag>();
         }
 
         if ((RatingPlace != null) && (RatingPrefab != null)) {
-            GameObject avatarGO = RatingPrefab.instantiate();
-            avatarGO.transform.SetParent(RatingPlace, false);
-            m_rating = avatarGO.GetComponent<EVRONIARating>();
+            GameObject ratingGO = RatingPrefab.instantiate();
+            ratingGO.transform.SetParent(RatingPlace, false);
+            m_rating = ratingGO.GetComponent<EVRONIARating>();
             m_rating.hide();
         }
 
@@ -476,11 +476,11 @@ public class EVRONIAToolBarLobby : EVRONIAToolBarBase {
     }
 
     void OnEnable() {
-        SELSALIO.Modules.Session.LGSession logon = LGApplication.app().session();
+        SELSALIO.Modules.Session.LGSession session = LGApplication.app().session();
         // When not logged on, only the child components are disabled, so their GameObjects stay
         // visible. No events are subscribed, so nothing updates until the toolbar is enabled again
         // after logon.
-        if (!logon.isLogon()) {
+        if (!session.isLogon()) {
             if (m_avatar != null)
                 m_avatar.enabled = false;
 
