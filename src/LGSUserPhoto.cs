@@ -60,10 +60,10 @@ public class LGSUserPhoto : EVRONIASceneBase
 		{
 			return;
 		}
-		string text = LGApplication.app().session().photoUrlDel(m_user.m_photoList[m_currentSelected].m_id + string.Empty);
-		if (text != null && text.Length != 0)
+		string url = LGApplication.app().session().photoUrlDel(m_user.m_photoList[m_currentSelected].m_id + string.Empty);
+		if (url != null && url.Length != 0)
 		{
-			LGApplication.app().session().httpSend(text, onPhotoDel);
+			LGApplication.app().session().httpSend(url, onPhotoDel);
 			LGApplication.app().modalmanager().modalHideAll();
 			m_layout.waitShow("wait.Waiting");
 		}
@@ -81,18 +81,17 @@ public class LGSUserPhoto : EVRONIASceneBase
 		Texture2D picked = e.m_data as Texture2D;
 		if (picked != null)
 		{
-			Texture2D image = picked;
-			string text = LGApplication.app().session().photoUrlUpload();
-			if (text == null || text.Length == 0)
+			string url = LGApplication.app().session().photoUrlUpload();
+			if (url == null || url.Length == 0)
 			{
 				// Returns before the camera events are unsubscribed, so both handlers stay signed
 				// when no upload URL is available.
 				return;
 			}
 			LGImage uploadImage = LGImage.imageEmpty();
-			uploadImage.imageSet(image);
+			uploadImage.imageSet(picked);
 			LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
-			uploadImage.toHttp(text, onPhotoUpload, false);
+			uploadImage.toHttp(url, onPhotoUpload, false);
 		}
 		eventUnsign("/event/user/camera/take", onImagePicked);
 		eventUnsign("/event/user/camera/close", onImageNotPicked);
@@ -156,18 +155,18 @@ public class LGSUserPhoto : EVRONIASceneBase
 		}
 	}
 
-	public void onCenterPhoto(int nom)
+	public void onCenterPhoto(int index)
 	{
 		// Checks against m_photoCount rather than the list length, and negative indexes are not
 		// rejected.
-		if (nom < m_user.m_photoCount)
+		if (index < m_user.m_photoCount)
 		{
-			m_currentSelected = nom;
-			EVRONIAUserPhotoCell cell = m_PhotoPlaces[nom];
-			cell.setLabel(m_user.m_photoList[nom].m_title);
-			cell.DownloadImageFromHttp(m_user.m_photoList[nom].m_url);
+			m_currentSelected = index;
+			EVRONIAUserPhotoCell cell = m_PhotoPlaces[index];
+			cell.setLabel(m_user.m_photoList[index].m_title);
+			cell.DownloadImageFromHttp(m_user.m_photoList[index].m_url);
 			// The caption counts from 1, so index 0 of 3 photos shows "1/3".
-			setCaption(localizable("album.titleAlbum", "Photo ") + (nom + 1) + "/" + m_user.m_photoList.Count);
+			setCaption(localizable("album.titleAlbum", "Photo ") + (index + 1) + "/" + m_user.m_photoList.Count);
 		}
 	}
 
@@ -249,8 +248,8 @@ public class LGSUserPhoto : EVRONIASceneBase
 		m_user.m_photoCount = m_user.m_photoList.Count;
 		// Before any photo is centred, the caption reads 1/N when photos exist and 0/0 when there
 		// are none.
-		int num = (m_user.m_photoList.Count > 0) ? 1 : 0;
-		setCaption(localizable("album.titleAlbum", "Photo ") + num + "/" + m_user.m_photoList.Count);
+		int current = (m_user.m_photoList.Count > 0) ? 1 : 0;
+		setCaption(localizable("album.titleAlbum", "Photo ") + current + "/" + m_user.m_photoList.Count);
 		eventSign(LGNavigatorBase.eventNavbar, onNavbar);
 		if (m_user == VELDETOUser.lgMe())
 		{
@@ -298,11 +297,11 @@ public class LGSUserPhoto : EVRONIASceneBase
 
 	protected override void onNavbarOption1ButtonPress()
 	{
-		EVRONIAPicker4Buttons evroNiaPicker4Buttons = EVRONIAModalManager.Button4PickerShow(take, add, del, save);
-		evroNiaPicker4Buttons.setButton1Label(localizable("profile.profile_album_add", "take photo"));
-		evroNiaPicker4Buttons.setButton2Label(localizable("profile.profile_album_take", "select from album"));
-		evroNiaPicker4Buttons.setButton3Label(localizable("profile.profile_album_del", "select from album"));
-		evroNiaPicker4Buttons.setButton4Label(localizable("profile.profile_album_save", "select from album"));
+		EVRONIAPicker4Buttons picker = EVRONIAModalManager.Button4PickerShow(take, add, del, save);
+		picker.setButton1Label(localizable("profile.profile_album_add", "take photo"));
+		picker.setButton2Label(localizable("profile.profile_album_take", "select from album"));
+		picker.setButton3Label(localizable("profile.profile_album_del", "select from album"));
+		picker.setButton4Label(localizable("profile.profile_album_save", "select from album"));
 	}
 
 	private Texture2D scaleImage(Texture2D image)
