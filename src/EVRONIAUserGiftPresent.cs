@@ -265,35 +265,35 @@ public class EVRONIAUserGiftPresent : EVRONIAUserPresentList
         }
         
 		// The count is the number of gift cells created above.
-		string total_total = localizable("profile.total_total"); 
-        total_total += index.ToString();
+		string totalText = localizable("profile.total_total"); 
+        totalText += index.ToString();
         // Plural form by number: 11 to 14 take form 3; otherwise a last digit of 1 takes form 1, 2
         // to 4 take form 2, and the rest take form 3. For example 21 takes form 1, 12 takes form 3
         // and 23 takes form 2.
         if (index == 11 || index == 12 || index == 13 || index == 14)
         {
-			total_total += localizable("profile.total_gift3");
+			totalText += localizable("profile.total_gift3");
         }
         else
         {
             if (index % 10 == 1)
 			{
-				total_total += localizable("profile.total_gift1"); 
+				totalText += localizable("profile.total_gift1"); 
         	}
             else
             {
                 if (index % 10 == 2 || index % 10 == 3 || index % 10 == 4)
 				{
-					total_total += localizable("profile.total_gift2"); 
+					totalText += localizable("profile.total_gift2"); 
 				}
                 else
 				{
-					total_total += localizable("profile.total_gift3"); 
+					totalText += localizable("profile.total_gift3"); 
 				}
             }
         }
 		if (presentsTotalLabel != null)
-        	presentsTotalLabel.text = total_total;
+        	presentsTotalLabel.text = totalText;
     }
     
     
@@ -339,33 +339,33 @@ public class EVRONIAUserGiftPresent : EVRONIAUserPresentList
             total += stat.m_count;
         }
         
-		string total_total = localizable("profile.total_total"); 
-        total_total += total.ToString();
+		string totalText = localizable("profile.total_total"); 
+        totalText += total.ToString();
         // Same plural rules as the gift count, applied to the summed stat counts.
         if (total == 11 || total == 12 || total == 13 || total == 14)
         {
-			total_total += localizable("profile.total_gift3");
+			totalText += localizable("profile.total_gift3");
         }
         else
         {
             if (total % 10 == 1)
 			{
-                total_total += localizable("profile.total_gift1");
+                totalText += localizable("profile.total_gift1");
         	}
             else
             {
                 if (total % 10 == 2 || total % 10 == 3 || total % 10 == 4)
 				{
-                    total_total += localizable("profile.total_gift2"); 
+                    totalText += localizable("profile.total_gift2"); 
             	}
                 else
                 {
-					total_total += localizable("profile.total_gift3"); 
+					totalText += localizable("profile.total_gift3"); 
 				}
             }
         }
 		if (giftsTotalLabel != null)
-        	giftsTotalLabel.text = total_total;
+        	giftsTotalLabel.text = totalText;
 
 		if (noGifts != null)
 		{
