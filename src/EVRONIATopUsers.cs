@@ -272,7 +272,7 @@ public class EVRONIATopUsers : EVRONIAObject, ILGVTop
     /// Keeps at most the first 50 entries. If the player is among them no extra own cell is shown;
     /// otherwise a row with the player's own value is made.
     /// </summary>
-    protected void addUsers(List<VELDETOTopUser> f)
+    protected void addUsers(List<VELDETOTopUser> users)
     {
         if(m_users == null)
         {
@@ -282,12 +282,12 @@ public class EVRONIATopUsers : EVRONIAObject, ILGVTop
             m_users.Clear();
         }
         m_my = null;
-        for (int i=0; i<Mathf.Min(f.Count, 50); i++)
+        for (int i=0; i<Mathf.Min(users.Count, 50); i++)
         {
-            m_users.Add(f[i]);
-            if (f[i].m_user.isMe())
+            m_users.Add(users[i]);
+            if (users[i].m_user.isMe())
             {
-                m_my = f[i];
+                m_my = users[i];
             }
         }
         if (m_my == null)
