@@ -59,30 +59,30 @@ public class LGSProfile : EVRONIASceneBase {
 		//Awards
 		if(awardPlace != null && awardPrefab != null) {
 			m_award = awardPrefab.instantiate<EVRONIAUserAwardList>(awardPlace);
-			VELDETOUser veldeto = m_content.m_user;
+			VELDETOUser user = m_content.m_user;
 			// The award notice is cleared only when the shown user is the local player; a null
 			// user is treated as the local player too.
-			if(veldeto == null || veldeto == VELDETOUser.lgMe()) {
-				veldeto = VELDETOUser.lgMe();
+			if(user == null || user == VELDETOUser.lgMe()) {
+				user = VELDETOUser.lgMe();
 				turnOffAwardNotification();
 			}
-			m_award.setUser(veldeto, this);
+			m_award.setUser(user, this);
 		}
 
 		//Gifts
 		if(giftPlace != null && giftPrefab != null) {
 			m_list = giftPrefab.instantiate<EVRONIAUserPresentList>(giftPlace);
-			VELDETOUser veldeto = m_content.m_user;
+			VELDETOUser user = m_content.m_user;
 			// Hook the callback before setUser so a gift presented at any point reaches onBuyFin.
 			m_list.onGiftPresented = onBuyFin;
-			m_list.setUser(veldeto, this);
+			m_list.setUser(user, this);
 		}
 
 		//Photos
 		if(photoPlace != null && photoPrefab != null) {
-			var pp = photoPrefab.instantiate<EVRONIAUserPhoto>(photoPlace);
-			VELDETOUser veldeto = m_content.m_user;
-			pp.sceneCreate(veldeto, m_layout);
+			var content = photoPrefab.instantiate<EVRONIAUserPhoto>(photoPlace);
+			VELDETOUser user = m_content.m_user;
+			content.sceneCreate(user, m_layout);
 		}
 
 		if(profileLabel != null) {
@@ -121,14 +121,14 @@ public class LGSProfile : EVRONIASceneBase {
 		// under giftPlace.
 		Destroy(m_list.gameObject);
 		m_list = giftPrefab.instantiate<EVRONIAUserPresentList>(giftPlace);
-		VELDETOUser veldeto = m_content.m_user;
+		VELDETOUser user = m_content.m_user;
 		m_list.onGiftPresented = onBuyFin;
-		m_list.setUser(veldeto, this);
+		m_list.setUser(user, this);
 		giftPresentTabPress();
 		// The user's gift data is expired and queried again after the list is rebuilt, so the new
 		// list can pick up fresh data.
-		veldeto.giftExpire();
-		veldeto.queryGiftStat();
+		user.giftExpire();
+		user.queryGiftStat();
 	}
 
 	//------------------------------------------------------
