@@ -63,8 +63,8 @@ public class LGSLogonLast: EVRONIASceneBase
         {
             logMsg("onLogonLast");
 
-            GameObject prefab0 = AvatarPrefab.instantiate();
-            m_avatar = prefab0.GetComponent<EVRONIAAvatar>();
+            GameObject avatar = AvatarPrefab.instantiate();
+            m_avatar = avatar.GetComponent<EVRONIAAvatar>();
             m_avatar.transform.SetParent(AvatarPlace, false);
 
             // Leave is offered only when there is a scene to go back to.
@@ -149,12 +149,12 @@ public class LGSLogonLast: EVRONIASceneBase
     {
         hideRotateButton();
 
-        string l = LGApplication.app().lastLogin();
-        string p = LGApplication.app().lastPassword();
+        string login = LGApplication.app().lastLogin();
+        string password = LGApplication.app().lastPassword();
 
         // Logon is abandoned only when both login and password are null; one null value still goes
         // to logonLast.
-        if (l == null && p == null)
+        if (login == null && password == null)
         {
             logonButton.gameObject.SetActive(false);
             return;
@@ -162,7 +162,7 @@ public class LGSLogonLast: EVRONIASceneBase
 
         // When the session rejects the stored credentials the button is hidden so the player must
         // pick another way; back stays enabled.
-        if (!LGApplication.app().session().logonLast(l, p))
+        if (!LGApplication.app().session().logonLast(login, password))
         {
             logonButton.gameObject.SetActive(false);
             return;
