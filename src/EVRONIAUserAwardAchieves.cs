@@ -63,9 +63,9 @@ public class EVRONIAUserAwardAchieves : EVRONIAUserAwardList
         }
         List<VELDETOUserAwardStat> stats = m_user.awardStats();
 
-        foreach (var i in m_awardStatsCell)
+        foreach (var cell in m_awardStatsCell)
         {
-            DestroyImmediate(i.gameObject);
+            DestroyImmediate(cell.gameObject);
         }
         m_awardStatsCell.Clear();
 
@@ -89,27 +89,27 @@ public class EVRONIAUserAwardAchieves : EVRONIAUserAwardList
             }
         }
 
-        string goldAward = localizable("profile.total_total");
-        goldAward += count;
+        string totalText = localizable("profile.total_total");
+        totalText += count;
         // Suffix choice follows count endings: 11 to 14 take form 3, ending in 1 takes form 1,
         // ending in 2 to 4 form 2, else form 3. E.g. 21 gives form 1, 12 gives form 3, 23 gives
         // form 2.
         if (count == 11 || count == 12 || count == 13 || count == 14)
         {
-            goldAward += localizable("profile.total_award3");
+            totalText += localizable("profile.total_award3");
         }else if (count % 10 == 1)
         {
-            goldAward += localizable("profile.total_award1");
+            totalText += localizable("profile.total_award1");
         }else if ((count % 10 == 2) || (count % 10 == 3) || (count % 10 == 4))
         {
-            goldAward += localizable("profile.total_award2");
+            totalText += localizable("profile.total_award2");
         }else
         {
-            goldAward += localizable("profile.total_award3");
+            totalText += localizable("profile.total_award3");
         }
 
         if (achievesTotalLabel != null) {
-            achievesTotalLabel.text = goldAward;
+            achievesTotalLabel.text = totalText;
         }
 
         if (noAchieves != null) {
@@ -148,30 +148,30 @@ public class EVRONIAUserAwardAchieves : EVRONIAUserAwardList
     {
         base.reloadData();
 
-        string goldAward = localizable("profile.total_total");
+        string totalText = localizable("profile.total_total");
         // The total counts child cells, which excludes awards from ignored senders that were
         // skipped.
-        goldAward += AwardsPlace.childCount;
+        totalText += AwardsPlace.childCount;
         if (AwardsPlace.childCount == 11 || AwardsPlace.childCount == 12 || AwardsPlace.childCount == 13 || AwardsPlace.childCount == 14)
         {
-            goldAward += localizable("profile.total_award3");
+            totalText += localizable("profile.total_award3");
         }
         else if (AwardsPlace.childCount % 10 == 1)
         {
-            goldAward += localizable("profile.total_award1");
+            totalText += localizable("profile.total_award1");
         }
         else if ((AwardsPlace.childCount % 10 == 2) || (AwardsPlace.childCount % 10 == 3) || (AwardsPlace.childCount % 10 == 4))
         {
-            goldAward += localizable("profile.total_award2");
+            totalText += localizable("profile.total_award2");
         }
         else
         {
-            goldAward += localizable("profile.total_award3");
+            totalText += localizable("profile.total_award3");
         }
 
         if (awardsTotalLabel != null)
         {
-            awardsTotalLabel.text = goldAward;
+            awardsTotalLabel.text = totalText;
         }
     }
 }
