@@ -70,8 +70,8 @@ public class EVRONIATopsList : EVRONIAObject {
 			this.m_tops.Add(winTop.m_handle, this.createTopCell(winTop));
 		}
 		if (this.m_rateTop) {
-			VELDETORoom winTop = new VELDETORoom("top_100.1");
-			this.m_tops.Add(winTop.m_handle, this.createTopCell(winTop));
+			VELDETORoom rateTop = new VELDETORoom("top_100.1");
+			this.m_tops.Add(rateTop.m_handle, this.createTopCell(rateTop));
 		}
 		foreach (VELDETORoom room in rooms) {
 			if (LGConfig.isImplementedGame (room.m_handle, EVRONIARoot.current.m_targetName)) {
