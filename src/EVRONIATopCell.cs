@@ -77,7 +77,7 @@ public class EVRONIATopCell : EVRONIAScrollCell {
 
 	private void onImageDownload (LGEvent e) {
 		// On any nonzero error the current icon is left as it is.
-		if (e.m_error != 0) {
+		if (e.m_error != LGError.errorNone) {
 			return;
 		}
 		LGImage image = e.m_data as LGImage;
