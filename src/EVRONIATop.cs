@@ -206,8 +206,8 @@ public class EVRONIATop : EVRONIAObject {
                 target.turnOnHighlight();
                 if (select)
                 {
-                    RectTransform cell = target.GetComponent<RectTransform>();
-                    SnapTo(cell);
+                    RectTransform rect = target.GetComponent<RectTransform>();
+                    SnapTo(rect);
                 }
             }
 		}
@@ -334,7 +334,7 @@ public class EVRONIATop : EVRONIAObject {
         }
     }
 
-    protected void addUsers(List<VELDETOTopUser> f) {
+    protected void addUsers(List<VELDETOTopUser> users) {
         if(m_users==null)
             m_users = new List<VELDETOTopUser>();
         else
@@ -342,23 +342,23 @@ public class EVRONIATop : EVRONIAObject {
         
         m_my = null;
         // At most 50 entries are kept, and the user is looked for only among those.
-        for(int i=0; i<Mathf.Min(f.Count, 50); i++) {
-            m_users.Add(f[i]);
-            if(f[i].m_user.isMe())
-                m_my = f[i];
+        for(int i=0; i<Mathf.Min(users.Count, 50); i++) {
+            m_users.Add(users[i]);
+            if(users[i].m_user.isMe())
+                m_my = users[i];
         }
         // The own-entry row appears only when the user is outside the shown list, built from a
         // rating that fits the top type. When the user is already listed, m_my is cleared so the
         // row stays hidden.
         if(m_my==null) {
-            double r = 0;
+            double rate = 0;
             if(m_top.name()=="top_rich")
-                r = LGApplication.app().session().balance()/100;
+                rate = LGApplication.app().session().balance()/100;
             else if(m_top.name()=="top_100")
-                r = VELDETOUser.lgMe().m_rating;
+                rate = VELDETOUser.lgMe().m_rating;
             else
-                r = VELDETOUser.lgMe().stat(LGConfig.gameId(m_top.name())).m_rate;
-            m_my = new VELDETOTopUser(VELDETOUser.lgMe(), m_top, 0, 0, r);            
+                rate = VELDETOUser.lgMe().stat(LGConfig.gameId(m_top.name())).m_rate;
+            m_my = new VELDETOTopUser(VELDETOUser.lgMe(), m_top, 0, 0, rate);            
         }else {
             m_my = null;
         }
