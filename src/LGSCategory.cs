@@ -465,7 +465,7 @@ public class LGSCategory : EVRONIASceneBase
                 if (LGApplication.app().webBridge().jsTargetShow("lobby", category.m_name, LGApplication.app().session().infoUrlParam()) != null)
                     m_navigator.gotoScene("LGSDownloadingWeb");
                 else
-                    m_navigator.gotoScene("LGSError", 13001L);
+                    m_navigator.gotoScene("LGSError", LGError.errorTargetShowFailed);
             }
             else if (category.m_type.Equals("script_flash"))
             {
@@ -477,7 +477,7 @@ public class LGSCategory : EVRONIASceneBase
                 if (LGApplication.app().webBridge().jsTargetShow("lobby", list[0], LGApplication.app().session().infoUrlParam(list[1])) != null)
                     m_navigator.gotoScene("LGSDownloadingWeb");
                 else
-                    m_navigator.gotoScene("LGSError", 13001L);
+                    m_navigator.gotoScene("LGSError", LGError.errorTargetShowFailed);
             }
             else if (category.m_type.Equals("script_canvas"))
             {
@@ -492,7 +492,7 @@ public class LGSCategory : EVRONIASceneBase
                 if ( result != null)
                     m_navigator.gotoScene("LGSDownloadingWeb");
                 else
-                    m_navigator.gotoScene("LGSError", 13001L);
+                    m_navigator.gotoScene("LGSError", LGError.errorTargetShowFailed);
             }
             else if (category.m_type.Equals("tunnel"))
             {
@@ -517,7 +517,7 @@ public class LGSCategory : EVRONIASceneBase
                 else
                 {
                     logErr("Game is not supported!");
-                    m_navigator.gotoScene("LGSError",20008L);
+                    m_navigator.gotoScene("LGSError",LGError.errorNotImplementedGame);
                 }
             }
             else
@@ -551,7 +551,7 @@ public class LGSCategory : EVRONIASceneBase
                 else
                 {
                     logErr("Game is not supported!");
-                    m_navigator.gotoScene("LGSError", 20008L);
+                    m_navigator.gotoScene("LGSError", LGError.errorNotImplementedGame);
                 }
             }
             else if (room.m_type.Equals("tunnel_room"))
@@ -574,7 +574,7 @@ public class LGSCategory : EVRONIASceneBase
                 else
                 {
                     logErr("Game is not supported!");
-                    m_navigator.gotoScene("LGSError", 20008L);
+                    m_navigator.gotoScene("LGSError", LGError.errorNotImplementedGame);
                 }
             }
         }
@@ -679,7 +679,7 @@ public class LGSCategory : EVRONIASceneBase
             else
             {
                 logErr("Game is not supported!");
-                m_navigator.gotoScene("LGSError", 20008L);
+                m_navigator.gotoScene("LGSError", LGError.errorNotImplementedGame);
             }
         }
     }
@@ -706,7 +706,7 @@ public class LGSCategory : EVRONIASceneBase
             else
             {
                 logErr("Game is not supported!");
-                m_navigator.gotoScene("LGSError", 20008L);
+                m_navigator.gotoScene("LGSError", LGError.errorNotImplementedGame);
             }
         }
     }

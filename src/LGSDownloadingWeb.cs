@@ -66,7 +66,7 @@ public class LGSDownloadingWeb: EVRONIASceneBase
 			var nav = m_navigator;
 
 			nav.sceneBack(false);
-			nav.gotoScene("LGSFatal", (long)13001);
+			nav.gotoScene("LGSFatal", LGError.errorTargetShowFailed);
 
 			return;
 		}

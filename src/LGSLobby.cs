@@ -457,7 +457,7 @@ public class LGSLobby : LGSCategory
                 return;
             }
             // An unknown target shows the fatal scene with code 13001.
-            m_navigator.gotoScene("LGSFatal", 13001L);
+            m_navigator.gotoScene("LGSFatal", LGError.errorTargetShowFailed);
         }
         else
         {

@@ -550,7 +550,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
             int error = request.msg().attrInt("error.code");
             UnityEngine.Debug.LogError("<color=red><b>onRoomEnter</b></color> errorHasOccured - " + error);
             m_navigator.sceneBack(false);
-            m_navigator.gotoScene("LGSError", 20008L);
+            m_navigator.gotoScene("LGSError", LGError.errorNotImplementedGame);
             return;
         }
 

@@ -112,7 +112,7 @@ public class LGSUserPhoto : EVRONIASceneBase
 		eventUnsign(uploadedImage.eventImageUploaded, onPhotoUpload);
 		if (e.isError())
 		{
-			m_navigator.gotoScene("LGSError", 11015L);
+			m_navigator.gotoScene("LGSError", LGError.errorUserPhotoUpload);
 			return;
 		}
 		VELDETOUserPhoto photo = VELDETOUserPhoto.lgPhoto(uploadedImage.id(), uploadedImage.url());
