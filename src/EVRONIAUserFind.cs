@@ -116,9 +116,9 @@ public class EVRONIAUserFind : EVRONIAObject
 		LGApplication.app().storage().findUser(Nick.text, m_genderId, m_online, m_countryId, m_glonasId);
 	}
 
-	public void onOnlineChange(bool online)
+	public void onOnlineChange(bool isOnline)
 	{
-		m_online = online;
+		m_online = isOnline;
 	}
 
 	public void onCountryChange(string value, string id)
@@ -210,7 +210,7 @@ public class EVRONIAUserFind : EVRONIAObject
 		}
 	}
 
-	protected void addUsers(VELDETOFindUser f)
+	protected void addUsers(VELDETOFindUser found)
 	{
 		if (m_users == null)
 		{
@@ -222,9 +222,9 @@ public class EVRONIAUserFind : EVRONIAObject
 		}
 		// Results are capped at 50. A reply with 80 users shows rows 0 to 49, and a reply with 0
 		// users leaves the grid empty.
-		for (int i = 0, n = Mathf.Min(f.m_users.Count, 50); i < n; i++)
+		for (int i = 0, n = Mathf.Min(found.m_users.Count, 50); i < n; i++)
 		{
-			m_users.Add(f.m_users[i]);
+			m_users.Add(found.m_users[i]);
 		}
 		reloadData();
 	}
