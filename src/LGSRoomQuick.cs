@@ -1047,7 +1047,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
         if (index < 0 || m_room.m_quicks.Length <= index)
             return;
 
-        var quicks = m_room.m_quicks[index];
+        var quick = m_room.m_quicks[index];
 
         if (LGApplication.app().session().balance() < 2500)
         {
@@ -1058,7 +1058,7 @@ public class LGSRoomQuick : EVRONIASceneBase, ILGNavbarSegue
         VELDETOTable tableCreate = new VELDETOTable(m_room.m_handle, m_room.m_id, 0);
         // The quick entry string becomes the table convention. The convention view then raises
         // /game/quick/apply_quick_convention, which onApplyQuickConvention handles.
-        tableCreate.m_convention.m_xml = new LGData(quicks);
+        tableCreate.m_convention.m_xml = new LGData(quick);
         LGGameDescription gameDescription = PeltaTiatorage.getGameDescription(m_room.m_handle);
         m_quickView = gameDescription.GameQuickConventionView.instantiate<EVRONIAObject>(EVRONIARoot.current.ModalPlace);
         m_quickView.create(tableCreate);
