@@ -1138,12 +1138,12 @@ namespace SELSALIO.Slot.Slots
       int pos1 = m_model.pairToPos(1, coord.y + 1);
       int symbol = m_model.result().symbol(pos1);
 
-      List<int> ober = m_model.result().reel(m_id);
+      List<int> reelResult = m_model.result().reel(m_id);
 
-      for (int i = 0; i < ober.Count; i++)
+      for (int i = 0; i < reelResult.Count; i++)
       {
         m_slots[i].gameObject.SetActive(true);
-        if (ober[i] == symbol)
+        if (reelResult[i] == symbol)
         {
           m_slots[i].material = m_materialSpriteNormal;
           if (m_id != 1)
@@ -1161,7 +1161,7 @@ namespace SELSALIO.Slot.Slots
         }
         else
         {
-          Sprite spriteShadow = spriteCreateShadow(ober[i]);
+          Sprite spriteShadow = spriteCreateShadow(reelResult[i]);
           if (spriteShadow != null)
           {
             m_slots[i].material = m_materialSpriteNormal;
@@ -1181,8 +1181,8 @@ namespace SELSALIO.Slot.Slots
 
     protected void toShadowHideSlots()
     {
-      List<int> ober = m_model.result().reel(m_id);
-      for (int i = ober.Count; i < m_slots.Count; i++)
+      List<int> reelResult = m_model.result().reel(m_id);
+      for (int i = reelResult.Count; i < m_slots.Count; i++)
       {
         Sprite spriteShadow = spriteCreateShadow();
         m_slots[i].sprite = spriteShadow;
