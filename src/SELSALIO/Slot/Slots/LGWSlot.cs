@@ -214,10 +214,10 @@ namespace SELSALIO.Slot.Slots
             {
                 for (int i = 0; i < m_anims.m_animators.Length ; i ++)
                 {
-                    Animator fd = m_anims.m_animators[i];
-                    if (fd != null && fd.transform != null && fd.transform.parent != null)
+                    Animator animator = m_anims.m_animators[i];
+                    if (animator != null && animator.transform != null && animator.transform.parent != null)
                     {
-                        link = fd.transform.parent;
+                        link = animator.transform.parent;
                         break;
                     }
                 }
@@ -458,9 +458,9 @@ namespace SELSALIO.Slot.Slots
 
             // Assumes an object named "Canvas" with a Canvas component exists. onRetire switches
             // it back to overlay mode.
-            Canvas caw = GameObject.Find("Canvas").GetComponent<Canvas>();
-            caw.renderMode = RenderMode.ScreenSpaceCamera;
-            caw.worldCamera = EVRONIARoot.current.m_camera;
+            Canvas canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.worldCamera = EVRONIARoot.current.m_camera;
                       
             GameObject cpbG = GameObject.Find("CompositeBG");
             if (cpbG!=null)            
