@@ -57,9 +57,9 @@ public class VELDETOSlotBonusParam {
     /// With "8,18,10,25" this returns 25; fewer than four fields gives 0.
     /// </summary>
     public int steps() {
-        string[] ves = m_info.Split(',');
-        if (ves.Length >= 4) {
-            return int.Parse(ves[3]);
+        string[] parts = m_info.Split(',');
+        if (parts.Length >= 4) {
+            return int.Parse(parts[3]);
         }
         return 0;
     }
@@ -67,23 +67,23 @@ public class VELDETOSlotBonusParam {
     /// Width, height and colors need at least three fields, otherwise each is 1.
     /// </summary>
     public int width() {
-        string[] ves = m_info.Split(',');
-        if (ves.Length >= 3) {
-            return int.Parse(ves[0]);
+        string[] parts = m_info.Split(',');
+        if (parts.Length >= 3) {
+            return int.Parse(parts[0]);
         }
         return 1;
     }
     public int height() {
-        string[] ves = m_info.Split(',');
-        if (ves.Length >= 3) {
-            return int.Parse(ves[1]);
+        string[] parts = m_info.Split(',');
+        if (parts.Length >= 3) {
+            return int.Parse(parts[1]);
         }
         return 1;
     }
     public int colors() {
-        string[] ves = m_info.Split(',');
-        if (ves.Length >= 3) {
-        return int.Parse(ves[2]);
+        string[] parts = m_info.Split(',');
+        if (parts.Length >= 3) {
+        return int.Parse(parts[2]);
         }
         return 1;
     }
