@@ -1442,12 +1442,12 @@ namespace SELSALIO.Solreria.Slots {
         #region End
         protected void onBonusEnd(LGEvent e)
         {
-            VELDETOSlotBonusOrGambleResult rult = e.m_data as VELDETOSlotBonusOrGambleResult;
-            int bonusId = rult.id();
+            VELDETOSlotBonusOrGambleResult result = e.m_data as VELDETOSlotBonusOrGambleResult;
+            int bonusId = result.id();
 
             // After the multiplier free games bonus, the info shows the first free game only when
             // there is a multiplier above 1 and more than one round.
-            if (rult.id() == VELDETOSlotModel.BONUS_TYPE_FREESPIN_MULTI)
+            if (result.id() == VELDETOSlotModel.BONUS_TYPE_FREESPIN_MULTI)
             {
                 if (m_model.multiplicator() > 1 && m_model.freeroundAll() > 1)
                 {
