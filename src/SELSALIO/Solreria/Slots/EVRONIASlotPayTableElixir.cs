@@ -108,7 +108,7 @@ public class EVRONIASlotPayTableElixir : EVRONIAObject {
 
         //Pages_2_3x
         foreach (int id in m_symbols.Keys) {
-            VELDETOSlotSymbol lgss = m_symbols[id];
+            VELDETOSlotSymbol symbol = m_symbols[id];
             Text txtCount = null;
             Text txtPays = null;
             // The symbol id indexes the text arrays directly; ids beyond either array are skipped.
@@ -132,8 +132,8 @@ public class EVRONIASlotPayTableElixir : EVRONIAObject {
             string textPay = "";
             // Counts are listed from the highest down, and counts that pay zero are left out, for
             // example 5-, 4-, 3- next to their pays.
-            for (int i = lgss.payCount(); i >= 1; i--) {
-                int pay = lgss.pay(i);
+            for (int i = symbol.payCount(); i >= 1; i--) {
+                int pay = symbol.pay(i);
                 if (pay > 0) {
                     textCount += i.ToString() + "-\n";
                     textPay += pay.ToString() + "\n";
