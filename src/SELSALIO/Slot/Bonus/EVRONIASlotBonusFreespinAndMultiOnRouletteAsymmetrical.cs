@@ -494,8 +494,8 @@ namespace SELSALIO.Slot.Bonus
 
 			eventUnsign ("/event/slot/turn/offer/end", onTurnOffer);
 
-			VELDETOSlotBonusOrGambleResult wrm = new VELDETOSlotBonusOrGambleResult (m_id, 0);
-			eventSend ("/event/slot/bonus/end", wrm);
+			VELDETOSlotBonusOrGambleResult result = new VELDETOSlotBonusOrGambleResult (m_id, 0);
+			eventSend ("/event/slot/bonus/end", result);
 
 			if (m_bgBonus != null) {
 				m_bgBonus.gameObject.SetActive (false);
