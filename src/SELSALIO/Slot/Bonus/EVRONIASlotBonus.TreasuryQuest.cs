@@ -285,13 +285,13 @@ namespace SELSALIO.Slot.Bonus
 
 			// Positions are 1-based, so pos 1 maps to the first placer; a hit flies to the ship
 			// placer, a miss to the water placer.
-			Vector2 ppp = new Vector2(
+			Vector2 target = new Vector2(
 				m_placersShip[m_pos - 1].localPosition.x,
 				m_placersShip[m_pos - 1].localPosition.y
 			);
 			if (m_win <= 0)
 			{
-				ppp = new Vector2(
+				target = new Vector2(
 					m_placersWater[m_pos - 1].localPosition.x,
 					m_placersWater[m_pos - 1].localPosition.y
 				);
@@ -307,7 +307,7 @@ namespace SELSALIO.Slot.Bonus
 			m_slot.m_sounds.playBonusShoot(false);
 			// The ball shrinks to 5% over the flight to fake distance; onBallEnd then hides it and
 			// starts the hit or miss animation.
-			m_ball.moveTo(ppp.x, ppp.y, 1, 0.01f, EVRONIATweenBase.Method.EaseOut);
+			m_ball.moveTo(target.x, target.y, 1, 0.01f, EVRONIATweenBase.Method.EaseOut);
 			m_ball.scaleTo(0.05f, 0.05f, 1, 0.01f, EVRONIATweenBase.Method.EaseOut);
 			m_ball.onMoveEnd = onBallEnd;
 
