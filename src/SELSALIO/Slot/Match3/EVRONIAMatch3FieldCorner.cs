@@ -270,10 +270,10 @@ namespace SELSALIO.Slot.Match3
 			cell.rectTransform.anchorMin = new Vector2(m_cell.rectTransform.anchorMin.x + m_cellBetweenX * posX, m_cell.rectTransform.anchorMin.y - m_cellBetweenY * posY);
 			cell.rectTransform.anchorMax = new Vector2(m_cell.rectTransform.anchorMax.x + m_cellBetweenX * posX, m_cell.rectTransform.anchorMax.y - m_cellBetweenY * posY);
 			cell.rectTransform.anchoredPosition = new Vector2(0f, 0f);
-			EVRONIAMatch3Cell cch = cell.GetComponent<EVRONIAMatch3Cell>();
-			cch.setContent(color, feature);
-			cch.gameObject.SetActive(true);
-			return cch;
+			EVRONIAMatch3Cell matchCell = cell.GetComponent<EVRONIAMatch3Cell>();
+			matchCell.setContent(color, feature);
+			matchCell.gameObject.SetActive(true);
+			return matchCell;
 		}
 
 		//--------------------------------------------------
@@ -284,14 +284,14 @@ namespace SELSALIO.Slot.Match3
 			cell.rectTransform.anchorMin = new Vector2(m_cell.rectTransform.anchorMin.x + m_cellBetweenX * x, m_cell.rectTransform.anchorMin.y - m_cellBetweenY * y);
 			cell.rectTransform.anchorMax = new Vector2(m_cell.rectTransform.anchorMax.x + m_cellBetweenX * x, m_cell.rectTransform.anchorMax.y - m_cellBetweenY * y);
 			cell.rectTransform.anchoredPosition = new Vector2(0f, 0f);
-			EVRONIAMatch3Cell cch = cell.GetComponent<EVRONIAMatch3Cell>();
-			cch.setContent(color, feature);
-			cch.gameObject.SetActive(true);
+			EVRONIAMatch3Cell matchCell = cell.GetComponent<EVRONIAMatch3Cell>();
+			matchCell.setContent(color, feature);
+			matchCell.gameObject.SetActive(true);
 			// Unlike createCell, this also records the cell at (x, y), replacing whatever view
 			// cell held that slot.
-			cch.setPosition(x, y);
-			m_cells[x, y] = cch;
-			return cch;
+			matchCell.setPosition(x, y);
+			m_cells[x, y] = matchCell;
+			return matchCell;
 		}
 
 		//--------------------------------------------------
