@@ -1056,7 +1056,7 @@ namespace SELSALIO.Slot.Match3
 			int y = 0;
 			float dis;
 			EVRONIAMatch3Cell cell;
-			EVRONIAObject     cellcch = null;
+			EVRONIAObject     cellObj = null;
 			EVRONIAMatch3Cell cell0 = null;
 			EVRONIAObject     bullet = null;
 			List<EVRONIAObject> bullets = new List<EVRONIAObject>();
@@ -1077,7 +1077,7 @@ namespace SELSALIO.Slot.Match3
 				y = cind / m_model.width();
 				//------------
 				cell    = getCell(x, y);
-				cellcch = cell.GetComponent<EVRONIAObject>();
+				cellObj = cell.GetComponent<EVRONIAObject>();
 
 				if(i == 0)
 				{
@@ -1108,7 +1108,7 @@ namespace SELSALIO.Slot.Match3
 					float dur = TIME_LIGHTNING_CELL * dis + 0.1f;
 					// Each bullet travels 0.08 s per cell of distance after a 0.1 s delay, and the
 					// target disappears on the same timing so it vanishes as the bullet arrives.
-					bullet.moveTo(cellcch.x() + w * Mathf.Cos(angle) / 2, cellcch.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
+					bullet.moveTo(cellObj.x() + w * Mathf.Cos(angle) / 2, cellObj.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
 					cell.disappear(dur);
 					if(dis > 4f)
 					{
@@ -1131,7 +1131,7 @@ namespace SELSALIO.Slot.Match3
 			while(m_cellsNearLightning.Count > m_cellsFarLightning.Count)
 			{
 				cell = m_cellsNearLightning[m_cellsNearLightning.Count-1];
-				cellcch = cell.GetComponent<EVRONIAObject>();
+				cellObj = cell.GetComponent<EVRONIAObject>();
 				dis = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(cell0.posX(), cell0.posY()));
 				
 				Image line = Instantiate(m_bullet, m_bullet.transform.position, m_bullet.transform.rotation, m_bullet.transform.parent);
@@ -1148,7 +1148,7 @@ namespace SELSALIO.Slot.Match3
 				line.GetComponent<Animator>().SetBool("start", true);
 				bullet = line.GetComponent<EVRONIAObject>();
 				float dur = TIME_LIGHTNING_CELL * dis + 0.1f;
-				bullet.moveTo(cellcch.x() + w * Mathf.Cos(angle) / 2, cellcch.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
+				bullet.moveTo(cellObj.x() + w * Mathf.Cos(angle) / 2, cellObj.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
 				cell.disappear(dur);
 				m_cellsFarLightning.Add(cell);
 				m_cellsNearLightning.Remove(cell);
@@ -1189,7 +1189,7 @@ namespace SELSALIO.Slot.Match3
 			Image     img    = ob.GetComponent<Image>();
 			EVRONIAMatch3Cell    cell = m_cellsNearLightning[0];
 			EVRONIAMatch3Cell    cell0 = bullet.context() as EVRONIAMatch3Cell;
-			EVRONIAObject        cellcch = cell.GetComponent<EVRONIAObject>();
+			EVRONIAObject        cellObj = cell.GetComponent<EVRONIAObject>();
 			m_cellsNearLightning.RemoveAt(0);
 			float dis = Vector2.Distance(new Vector2(cell.posX(), cell.posY()), new Vector2(cell0.posX(), cell0.posY()));
 			float xx = cell0.posX() - cell.posX();
@@ -1201,7 +1201,7 @@ namespace SELSALIO.Slot.Match3
 			
 			img.GetComponent<Animator>().SetBool("start", true);
 			float dur = TIME_LIGHTNING_CELL * dis + 0.1f;
-			bullet.moveTo(cellcch.x() + w * Mathf.Cos(angle) / 2, cellcch.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
+			bullet.moveTo(cellObj.x() + w * Mathf.Cos(angle) / 2, cellObj.y() + w * Mathf.Sin(angle) / 2, TIME_LIGHTNING_CELL * dis, 0.1f, EVRONIATweenBase.Method.Linear);
 			cell.disappear(dur);
 			bullet.onMoveEnd = onBulletEnd;
 			//-----------
