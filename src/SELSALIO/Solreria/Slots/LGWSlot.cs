@@ -905,10 +905,10 @@ namespace SELSALIO.Solreria.Slots
 			}
 			// Same scaling as elsewhere: balance / 100 is compared with betCurrent(). Integer
 			// division drops the remainder, so 9999 counts as 99.
-			long num = LGApplication.app().session().balance() / 100L;
+			long balance = LGApplication.app().session().balance() / 100L;
 			// An unaffordable bet switches autoplay off and hides the auto button before any spin
 			// can start.
-			if (num < this.m_modelSlot.betCurrent())
+			if (balance < this.m_modelSlot.betCurrent())
 			{
 				LGWSlot.m_isAutoplay = false;
 				if (this.m_btnAuto != null)
@@ -919,7 +919,7 @@ namespace SELSALIO.Solreria.Slots
 				{
 					this.m_toggleAutospin.isOn = false;
 				}
-				eventSend("/event/slot/balance/less/bet", num, 0L);
+				eventSend("/event/slot/balance/less/bet", balance, 0L);
 				return true;
 			}
 			return false;
