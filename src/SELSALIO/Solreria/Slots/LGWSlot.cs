@@ -669,12 +669,12 @@ namespace SELSALIO.Solreria.Slots
 				VELDETOSlotCoin coin = this.m_modelSlot.coin(betIterator);
 				Toggle coinToggle = this.m_togglesBet[betIterator - 1];
 
-				int num = coin.price();
+				int price = coin.price();
 				// Prices of 1000 or more are shortened with integer division, for example 2500
 				// becomes "2k".
-				string theNumber = (num >= 1000 ? (num / 1000).ToString() + "k" : num.ToString());
+				string priceText = (price >= 1000 ? (price / 1000).ToString() + "k" : price.ToString());
 
-				coinToggle.GetComponentInChildren<Text>().text = theNumber;
+				coinToggle.GetComponentInChildren<Text>().text = priceText;
 				// As with the line toggles, each call adds one more listener per toggle.
 				coinToggle.onValueChanged.AddListener(delegate(bool a)
 				{
