@@ -151,24 +151,24 @@ public class EVRONIASlotPayTableThreePages : EVRONIAObject
         }
 
         // Symbol keys are used directly as array positions; a key of 0 would read m_txtPays at -1.
-        foreach (int num in m_symbols.Keys)
+        foreach (int id in m_symbols.Keys)
         {
-            VELDETOSlotSymbol symbol = m_symbols[num];
+            VELDETOSlotSymbol symbol = m_symbols[id];
 
             Text commentCounts=null;
             Text commentPays=null;
 
-            // Strictly greater, since this array is indexed by num; a symbol with no counts field
+            // Strictly greater, since this array is indexed by id; a symbol with no counts field
             // still gets its pays written.
-            if(m_txtCounts.Length>num)
+            if(m_txtCounts.Length>id)
             {
-                commentCounts = m_txtCounts[num];
+                commentCounts = m_txtCounts[id];
             }
-            // Greater-or-equal because this array is indexed by num-1; for 5 pays fields, symbols
+            // Greater-or-equal because this array is indexed by id-1; for 5 pays fields, symbols
             // 1 to 5 fit.
-            if(m_txtPays.Length>=num)
+            if(m_txtPays.Length>=id)
             {
-                commentPays = m_txtPays[num-1];
+                commentPays = m_txtPays[id-1];
             }
 
             // Both fields are cleared first so a symbol with no positive pays shows nothing.

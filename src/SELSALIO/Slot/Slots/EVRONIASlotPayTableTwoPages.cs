@@ -89,23 +89,23 @@ public class EVRONIASlotPayTableTwoPages : EVRONIAObject
             m_txt_p2t4.text = localizable("slots.page2text4");
         }
 
-        foreach (int num in m_symbols.Keys)
+        foreach (int id in m_symbols.Keys)
         {
-            VELDETOSlotSymbol symbol = m_symbols[num];
+            VELDETOSlotSymbol symbol = m_symbols[id];
 
             Text commentCounts=null;
             Text commentPays=null;
 
             // Counts are indexed by symbol number, pays by symbol number minus one; a symbol key
             // of 0 would read m_txtPays at -1.
-            if(m_txtCounts.Length>num)
+            if(m_txtCounts.Length>id)
             {
-                commentCounts = m_txtCounts[num];
+                commentCounts = m_txtCounts[id];
             }
             // For 5 pays fields, symbols 1 to 5 fit.
-            if(m_txtPays.Length>=num)
+            if(m_txtPays.Length>=id)
             {
-                commentPays = m_txtPays[num-1];
+                commentPays = m_txtPays[id-1];
             }
 
             // Cleared first so a symbol with no positive pays shows empty fields.
