@@ -106,23 +106,23 @@ namespace SELSALIO.Slot.Match3
         /// </summary>
         public bool isFeatureLine()
         {
-            return m_feature==1 || m_feature==2;
+            return m_feature==VELDETOMatch3ModelBase.F_HOR_LINE || m_feature==VELDETOMatch3ModelBase.F_VERT_LINE;
         }
         public bool isFeatureBomb()
         {
-            return m_feature==3;
+            return m_feature==VELDETOMatch3ModelBase.F_BOMB;
         }
         public bool isFeatureLightning()
         {
-            return m_feature==4;
+            return m_feature==VELDETOMatch3ModelBase.F_LIGHTNING;
         }
         public bool isFeatureChest()
         {
-            return m_feature==5;
+            return m_feature==VELDETOMatch3ModelBase.F_CHEST;
         }
         public bool isFeatureFreezing()
         {
-            return m_feature==6;
+            return m_feature==VELDETOMatch3ModelBase.F_FREEZING;
         }
         public int posNextX()
         {
@@ -207,7 +207,7 @@ namespace SELSALIO.Slot.Match3
         /// </summary>
         protected void featureShow()
         {
-            if (m_feature==3)
+            if (m_feature==VELDETOMatch3ModelBase.F_BOMB)
             {
                 m_line.SetActive(false);
                 if (m_freezing!=null)
@@ -217,7 +217,7 @@ namespace SELSALIO.Slot.Match3
                 resetColorAndGlowAndSelect();
                 m_animator.SetInteger("bomb", m_color);
             }
-            else if (m_feature==1)
+            else if (m_feature==VELDETOMatch3ModelBase.F_HOR_LINE)
             {
                 m_line.SetActive(true);
                 if (m_freezing!=null)
@@ -226,7 +226,7 @@ namespace SELSALIO.Slot.Match3
                 }
                 m_line.GetComponent<Animator>().Play("hor");
             }
-            else if (m_feature==2)
+            else if (m_feature==VELDETOMatch3ModelBase.F_VERT_LINE)
             {
                 m_line.SetActive(true);
                 if (m_freezing!=null)
@@ -235,7 +235,7 @@ namespace SELSALIO.Slot.Match3
                 }
                 m_line.GetComponent<Animator>().Play("vert");
             }
-            else if (m_feature==4)
+            else if (m_feature==VELDETOMatch3ModelBase.F_LIGHTNING)
             {
                 m_line.SetActive(false);
                 if (m_freezing!=null)
@@ -245,7 +245,7 @@ namespace SELSALIO.Slot.Match3
                 resetColorAndGlowAndSelect();
                 m_animator.Play("lightning");
             }
-            else if (m_feature==5)
+            else if (m_feature==VELDETOMatch3ModelBase.F_CHEST)
             {
                 m_line.SetActive(false);
                 if (m_freezing!=null)
@@ -260,7 +260,7 @@ namespace SELSALIO.Slot.Match3
                     m_animator.Play("chest");
                 }
             }
-            else if (m_feature==6)
+            else if (m_feature==VELDETOMatch3ModelBase.F_FREEZING)
             {
                 m_line.SetActive(false);
                 if (m_freezing!=null)
@@ -341,11 +341,11 @@ namespace SELSALIO.Slot.Match3
                 m_cursor.SetActive(false);
                 m_line.SetActive(false);
 
-                if (m_feature==4)
+                if (m_feature==VELDETOMatch3ModelBase.F_LIGHTNING)
                 {
                     m_animator.Play("lightning_disappear");
                 }
-                else if (m_feature==5)
+                else if (m_feature==VELDETOMatch3ModelBase.F_CHEST)
                 {
                     m_animator.Play("chest_open");
                 }
