@@ -92,7 +92,7 @@ namespace SELSALIO.Slot.Match3
 
             // The bomb toggle reads its own stock through boosterCount with its number 3; the
             // local variable is reused to hold it.
-            boosterLineCount = m_match3Model.boosterCount(3);
+            boosterLineCount = m_match3Model.boosterCount(VELDETOMatch3Model.BOOSTER_BOMB);
             if (boosterLineCount > 0 && coinCurrent>=3)
             {
                 m_toggleBomb.text = boosterLineCount.ToString();
@@ -170,27 +170,27 @@ namespace SELSALIO.Slot.Match3
 
             if (m_toggleCellDell.isOn)
             {
-                return 1;
+                return VELDETOMatch3Model.BOOSTER_CELL_DEL;
             }
             else if (m_toggleLine.isOn)
             {
-                return 2;
+                return VELDETOMatch3Model.BOOSTER_LINE;
             }
             else if (m_toggleBomb.isOn)
             {
-                return 3;
+                return VELDETOMatch3Model.BOOSTER_BOMB;
             }
             else if (m_toggleLightning.isOn)
             {
-                return 4;
+                return VELDETOMatch3Model.BOOSTER_LIGHTNING;
             }
             else if (m_toggleCellAny.isOn)
             {
-                return 5;
+                return VELDETOMatch3Model.BOOSTER_SWAP_FAR;
             }
             else if (m_toggleSteps.isOn)
             {
-                return 6;
+                return VELDETOMatch3Model.BOOSTER_STEPS;
             }
 
             return 0;
@@ -215,7 +215,7 @@ namespace SELSALIO.Slot.Match3
                 if (m_toggleSteps.isOn)
                 {
                     m_match3Model.stepPlus(1);
-                    boosterUse(6);
+                    boosterUse(VELDETOMatch3Model.BOOSTER_STEPS);
                 }
             }
         }
@@ -251,37 +251,37 @@ namespace SELSALIO.Slot.Match3
             int boosterCount = m_match3Model.boosterCount(id);
             if (boosterCount == 0)
             {
-                if (id == 1)
+                if (id == VELDETOMatch3Model.BOOSTER_CELL_DEL)
                 {
                     m_toggleCellDell.text = "";
                     m_cellDell.color = Color.black;
                     m_toggleCellDell.enable(false);
                 }
-                else if (id == 2)
+                else if (id == VELDETOMatch3Model.BOOSTER_LINE)
                 {
                     m_toggleLine.text = "";
                     m_line.color = Color.black;
                     m_toggleLine.enable(false);
                 }
-                else if (id == 3)
+                else if (id == VELDETOMatch3Model.BOOSTER_BOMB)
                 {
                     m_toggleBomb.text = "";
                     m_bomb.color = Color.black;
                     m_toggleBomb.enable(false);
                 }
-                else if (id == 4)
+                else if (id == VELDETOMatch3Model.BOOSTER_LIGHTNING)
                 {
                     m_toggleLightning.text = "";
                     m_lightning.color = Color.black;
                     m_toggleLightning.enable(false);
                 }
-                else if (id == 5)
+                else if (id == VELDETOMatch3Model.BOOSTER_SWAP_FAR)
                 {
                     m_toggleCellAny.text = "";
                     m_cellAny.color = Color.black;
                     m_toggleCellAny.enable(false);
                 }
-                else if (id == 6)
+                else if (id == VELDETOMatch3Model.BOOSTER_STEPS)
                 {
                     m_toggleSteps.text = "";
                     m_steps.color = Color.black;
@@ -290,32 +290,32 @@ namespace SELSALIO.Slot.Match3
             }
             else
             {
-                if (id == 1)
+                if (id == VELDETOMatch3Model.BOOSTER_CELL_DEL)
                 {
                     m_toggleCellDell.text = boosterCount.ToString();
                     m_toggleCellDell.enable(true);
                 }
-                else if (id == 2)
+                else if (id == VELDETOMatch3Model.BOOSTER_LINE)
                 {
                     m_toggleLine.text = boosterCount.ToString();
                     m_toggleLine.enable(true);
                 }
-                else if (id == 3)
+                else if (id == VELDETOMatch3Model.BOOSTER_BOMB)
                 {
                     m_toggleBomb.text = boosterCount.ToString();
                     m_toggleBomb.enable(true);
                 }
-                else if (id == 4)
+                else if (id == VELDETOMatch3Model.BOOSTER_LIGHTNING)
                 {
                     m_toggleLightning.text = boosterCount.ToString();
                     m_toggleLightning.enable(true);
                 }
-                else if (id == 5)
+                else if (id == VELDETOMatch3Model.BOOSTER_SWAP_FAR)
                 {
                     m_toggleCellAny.text = boosterCount.ToString();
                     m_toggleCellAny.enable(true);
                 }
-                else if (id == 6)
+                else if (id == VELDETOMatch3Model.BOOSTER_STEPS)
                 {
                     m_toggleSteps.text = boosterCount.ToString();
                     m_toggleSteps.enable(true);
