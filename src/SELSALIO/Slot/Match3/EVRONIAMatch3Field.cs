@@ -364,7 +364,7 @@ namespace SELSALIO.Slot.Match3
 					//
 					normal ();
 					// 
-					if (boosterOn == 1) {
+					if (boosterOn == VELDETOMatch3Model.BOOSTER_CELL_DEL) {
 						//
 						MState.swapSet();
 						//
@@ -373,26 +373,26 @@ namespace SELSALIO.Slot.Match3
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
-					else if (boosterOn == 2) {
+					else if (boosterOn == VELDETOMatch3Model.BOOSTER_LINE) {
 						//
-						m_model.setCell(x, y, theCell.color(), 1);
-						theCell.setContent(theCell.color(), 1);
-						//
-						m_boosters.boosterUse(boosterOn);
-						return;
-					}
-					else if (boosterOn == 3) {
-						//
-						m_model.setCell(x, y, theCell.color(), 3);
-						theCell.setContent(theCell.color(), 3);
+						m_model.setCell(x, y, theCell.color(), VELDETOMatch3ModelBase.F_HOR_LINE);
+						theCell.setContent(theCell.color(), VELDETOMatch3ModelBase.F_HOR_LINE);
 						//
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
-					else if (boosterOn == 4) {
+					else if (boosterOn == VELDETOMatch3Model.BOOSTER_BOMB) {
 						//
-						m_model.setCell(x, y, theCell.color(), 4);
-						theCell.setContent(theCell.color(), 4);
+						m_model.setCell(x, y, theCell.color(), VELDETOMatch3ModelBase.F_BOMB);
+						theCell.setContent(theCell.color(), VELDETOMatch3ModelBase.F_BOMB);
+						//
+						m_boosters.boosterUse(boosterOn);
+						return;
+					}
+					else if (boosterOn == VELDETOMatch3Model.BOOSTER_LIGHTNING) {
+						//
+						m_model.setCell(x, y, theCell.color(), VELDETOMatch3ModelBase.F_LIGHTNING);
+						theCell.setContent(theCell.color(), VELDETOMatch3ModelBase.F_LIGHTNING);
 						//
 						m_boosters.boosterUse(boosterOn);
 						return;
@@ -441,7 +441,7 @@ namespace SELSALIO.Slot.Match3
 					
 					// When it is selected, booster 5 allows swapping cells that are not
 					// neighbours.
-					if (boosterOn == 5) {
+					if (boosterOn == VELDETOMatch3Model.BOOSTER_SWAP_FAR) {
 						//
 						m_model.setBoosterSwapFar(true);
 						//

@@ -329,7 +329,7 @@ namespace SELSALIO.Slot.Match3
 					}
 					EVRONIAMatch3Cell chcell = m_cells[x, y];
 					normal();
-					if(boosterOn == 1)
+					if(boosterOn == VELDETOMatch3Model.BOOSTER_CELL_DEL)
 					{
 						// Deleting a cell starts a cascade in the model, so the state leaves
 						// waiting first to block further taps.
@@ -338,27 +338,27 @@ namespace SELSALIO.Slot.Match3
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
-					else if(boosterOn == 2)
+					else if(boosterOn == VELDETOMatch3Model.BOOSTER_LINE)
 					{
 						// Boosters 2 to 4 put feature 1, 3 or 4 on the cell while keeping its
 						// colour. The model and the view are updated together so they do not drift
 						// apart.
-						m_model.setCell(x, y, chcell.color(), 1);
-						chcell.setContent(chcell.color(), 1);
+						m_model.setCell(x, y, chcell.color(), VELDETOMatch3ModelBase.F_HOR_LINE);
+						chcell.setContent(chcell.color(), VELDETOMatch3ModelBase.F_HOR_LINE);
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
-					else if(boosterOn == 3)
+					else if(boosterOn == VELDETOMatch3Model.BOOSTER_BOMB)
 					{
-						m_model.setCell(x, y, chcell.color(), 3);
-						chcell.setContent(chcell.color(), 3);
+						m_model.setCell(x, y, chcell.color(), VELDETOMatch3ModelBase.F_BOMB);
+						chcell.setContent(chcell.color(), VELDETOMatch3ModelBase.F_BOMB);
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
-					else if(boosterOn == 4)
+					else if(boosterOn == VELDETOMatch3Model.BOOSTER_LIGHTNING)
 					{
-						m_model.setCell(x, y, chcell.color(), 4);
-						chcell.setContent(chcell.color(), 4);
+						m_model.setCell(x, y, chcell.color(), VELDETOMatch3ModelBase.F_LIGHTNING);
+						chcell.setContent(chcell.color(), VELDETOMatch3ModelBase.F_LIGHTNING);
 						m_boosters.boosterUse(boosterOn);
 						return;
 					}
@@ -396,7 +396,7 @@ namespace SELSALIO.Slot.Match3
 					m_isSecond = false;
 					return;
 				}
-				if(boosterOn == 5)
+				if(boosterOn == VELDETOMatch3Model.BOOSTER_SWAP_FAR)
 				{
 					m_model.setBoosterSwapFar(true);
 					doSwapCells();
