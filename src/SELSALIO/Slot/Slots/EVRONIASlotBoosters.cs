@@ -254,17 +254,17 @@ namespace SELSALIO.Slot.Slots
 
             Image image;
             int id = rcomb.boosterId();
-            if(id == 1)
+            if(id == VELDETOMatch3Model.BOOSTER_CELL_DEL)
                 image = m_cellDel;
-            else if(id == 2)
+            else if(id == VELDETOMatch3Model.BOOSTER_LINE)
                 image = m_line;
-            else if(id == 3)
+            else if(id == VELDETOMatch3Model.BOOSTER_BOMB)
                 image = m_bomb;
-            else if(id == 4)
+            else if(id == VELDETOMatch3Model.BOOSTER_LIGHTNING)
                 image = m_lightning;
-            else if(id == 5)
+            else if(id == VELDETOMatch3Model.BOOSTER_SWAP_FAR)
                 image = m_cellAny;
-            else if(id == 6)
+            else if(id == VELDETOMatch3Model.BOOSTER_STEPS)
                 image = m_steps;
             else
                 return;
@@ -313,17 +313,17 @@ namespace SELSALIO.Slot.Slots
             VELDETOSlotSpinResultComb rcomb = (ob as EVRONIAObject).context() as VELDETOSlotSpinResultComb;
             int id = rcomb.boosterId();
             Text text = null;
-            if(id == 1)
+            if(id == VELDETOMatch3Model.BOOSTER_CELL_DEL)
                 text = m_txtCellDel;
-            else if(id == 2)
+            else if(id == VELDETOMatch3Model.BOOSTER_LINE)
                 text = m_txtLine;
-            else if(id == 3)
+            else if(id == VELDETOMatch3Model.BOOSTER_BOMB)
                 text = m_txtBomb;
-            else if(id == 4)
+            else if(id == VELDETOMatch3Model.BOOSTER_LIGHTNING)
                 text = m_txtLightning;
-            else if(id == 5)
+            else if(id == VELDETOMatch3Model.BOOSTER_SWAP_FAR)
                 text = m_txtCellAny;
-            else if(id == 6)
+            else if(id == VELDETOMatch3Model.BOOSTER_STEPS)
                 text = m_txtSteps;
             else
                 return;
