@@ -65,7 +65,7 @@ namespace SELSALIO.Slot.Bonus
 
 			Debug.LogWarning("============== createBonus TreasuryQuest ==============");
 			// Must match the id carried by the gamble-init event; other bonus ids are ignored.
-			m_id = 13;
+			m_id = VELDETOSlotModel.BONUS_TREASURY_QUEST;
 			m_attempts = 4;
 			m_historyPos = new List<int>();
 			m_historyPoints = new List<int>();

@@ -70,7 +70,7 @@ namespace SELSALIO.Slot.Bonus
 			}
 
 			m_handle = m_slot.m_slotTemplate.m_model.m_adapterHelper.gameHandle();
-			m_id = 21;
+			m_id = VELDETOSlotModel.BONUS_TYPE_WD;
 
 			eventSign("/event/slot/bonus/turn/offer", this.onBonusTurnOffer);
 			eventSign("/event/slot/bonus/turn/make", this.onBonusTurnMake);

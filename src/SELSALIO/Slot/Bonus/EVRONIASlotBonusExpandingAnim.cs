@@ -39,7 +39,7 @@ namespace SELSALIO.Slot.Bonus
                 m_slot = transform.parent.GetComponentInParent<LGWSlot>();
             }
             // Type id 12, filtered by the init event.
-            m_id = 12;
+            m_id = VELDETOSlotModel.BONUS_TYPE_EXPANDING;
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);
             eventSign("/event/slot/bonus/gamble/init", onBonusInit);

@@ -62,7 +62,7 @@ namespace SELSALIO.Slot.Bonus
             // Symbol placed on each wheel sector in order; 10 appears twice, and spin uses the
             // first match.
             m_symbols = new int[] { 4, 8, 3, 10, 9, 2, 7, 10, 5, 6 };
-            m_id = 12;
+            m_id = VELDETOSlotModel.BONUS_TYPE_EXPANDING;
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);
             eventSign("/event/slot/bonus/gamble/init", onBonusInit);

@@ -56,7 +56,7 @@ namespace SELSALIO.Slot.Bonus
             if (m_slot == null)
                 m_slot = transform.parent.GetComponentInParent<Slots.LGWSlot>();
             m_handle = m_slot.m_slotTemplate.m_model.m_adapterHelper.gameHandle();
-            m_id = 9;
+            m_id = VELDETOSlotModel.BONUS_TYPE_FREESPIN_MULTI;
 
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);

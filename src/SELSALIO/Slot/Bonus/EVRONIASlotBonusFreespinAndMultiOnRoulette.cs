@@ -84,7 +84,7 @@ namespace SELSALIO.Slot.Bonus
             m_lgaSlot = m_context as LGASlotTemplate;
             if (m_slot == null)
                 m_slot = transform.GetComponentInParent<Slots.LGWSlot>();
-            m_id = 9;
+            m_id = VELDETOSlotModel.BONUS_TYPE_FREESPIN_MULTI;
             // Slot order must match the ring artwork: index i is drawn at angle 30*i on the outer
             // ring and 60*i on the inner ring.
             m_symbols = new List<int>() { 15, 10, 5, 20, 15, 10, 5, 20, 15, 10, 2, 20 };

@@ -98,7 +98,7 @@ namespace SELSALIO.Slot.Bonus
 			}
 			m_handle = m_slot.m_slotTemplate.m_model.m_adapterHelper.gameHandle();
 
-			m_id = 9;
+			m_id = VELDETOSlotModel.BONUS_TYPE_FREESPIN_MULTI;
 			m_symbols = new List<int>(new int[] {5, 10, 5, 10, 20, 10, 5, 10, 5, 10, 20, 10});
 			m_symbols_in = new List<int>(new int[] {4, 2, 3, 2, 3, 2});
 

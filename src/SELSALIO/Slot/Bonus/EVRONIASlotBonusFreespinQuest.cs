@@ -58,7 +58,7 @@ namespace SELSALIO.Slot.Bonus
       m_roundText.text = "";
       m_handle = m_slot.m_slotTemplate.m_model.m_adapterHelper.gameHandle();
       // This id must match the data of the gamble/init event for initBonus to run.
-      m_id = 14;
+      m_id = VELDETOSlotModel.BONUS_FREESPIN_QUEST;
       eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
       eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);
       m_buttons = new List<LGGameButton>();

@@ -138,7 +138,7 @@ namespace SELSALIO.Slot.Bonus
 			m_model = m_slot.m_modelSlot;
 			// The "/event/slot/bonus/gamble/init" payload is compared with this id, so only this
 			// bonus starts on id 15.
-			m_id = 15;
+			m_id = VELDETOSlotModel.BONUS_MULTI_ROULETTE;
 			m_actions = "";
 			// The outer wheel has 12 sectors of 30 degrees and the inner wheel has 6 sectors of 60
 			// degrees. The order here has to match the artwork, because each list index becomes

@@ -154,7 +154,7 @@ namespace SELSALIO.Slot.Bonus
             m_model = m_slot.m_modelSlot;
             
 
-            m_id = 17;
+            m_id = VELDETOSlotModel.BONUS_RGB;
             // Each string is an order of the three colour digits 1..3. m_LightSelect indexes this
             // array and is sent to the server as the chosen order.
             m_light_combinations = new string[] { "1,2,3", "2,3,1", "3,2,1", "1,3,2", "2,1,3", "3,1,2" };

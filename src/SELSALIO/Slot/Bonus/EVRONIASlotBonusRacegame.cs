@@ -62,7 +62,7 @@ namespace SELSALIO.Slot.Bonus
 			m_btn.gameObject.SetActive(false);
 
 			// Id of this bonus, matched against init events and passed back in the result.
-			m_id = 7;
+			m_id = VELDETOSlotModel.BONUS_TYPE_RACEGAME;
 			m_isMove = false;
 			m_chipCurrent = 1;
 			m_chipEnd = 1;

@@ -55,7 +55,7 @@ namespace SELSALIO.Slot.Bonus
             if (m_slot == null) m_slot = GetComponentInParent<LGWSlot>();
             if (m_slot == null) m_slot = transform.parent.GetComponentInParent<LGWSlot>();
             m_handle = m_slot.m_slotTemplate.m_model.m_adapterHelper.gameHandle();
-            m_id = 3;
+            m_id = VELDETOSlotModel.BONUS_TYPE_TREASURE;
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);
             m_buttons = new List<LGGameButton>();

@@ -49,7 +49,7 @@ namespace SELSALIO.Slot.Bonus
             m_lgaSlot = m_context as LGASlotTemplate;
             if (m_slot == null) m_slot = GetComponentInParent<LGWSlot>();
             if (m_slot == null) m_slot = transform.parent.GetComponentInParent<LGWSlot>();
-            m_id = 8;
+            m_id = VELDETOSlotModel.BONUS_TYPE_TREASURYFIND;
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/turn/make", onBonusTurnMake);
             for (int i = 0; i < m_scores.Count; i++)

@@ -19,7 +19,7 @@ namespace SELSALIO.Slot.Bonus
         {
             m_lgaSlot = lgaSlot;
             // Type id 12 is compared against the offered "id" attribute.
-            m_id = 12;
+            m_id = VELDETOSlotModel.BONUS_TYPE_EXPANDING;
             eventSign("/event/slot/bonus/turn/offer", onBonusTurnOffer);
             eventSign("/event/slot/bonus/freeze/end", onFreezeEnd);
         }
