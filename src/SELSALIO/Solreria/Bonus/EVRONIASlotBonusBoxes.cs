@@ -76,7 +76,7 @@ namespace SELSALIO.Solreria.Bonus
             m_handle = m_lgaSlot.gameHandle();
             // Fixed bonus id; bonusStart runs only when the gamble/init event carries this same
             // id.
-            m_id = 25;
+            m_id = VELDETOSlotModel.BONUS_TYPE_BOX_SELECT;
             m_step = 0;
 
             bonusDataSet();

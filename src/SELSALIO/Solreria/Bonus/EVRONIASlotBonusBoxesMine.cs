@@ -95,7 +95,7 @@ namespace SELSALIO.Solreria.Bonus
             m_lgaSlot = m_context as LGASlotTemplate;
             m_model = m_slot.m_modelSlot;
             m_handle = m_lgaSlot.gameHandle();
-            m_id = 28;
+            m_id = VELDETOSlotModel.BONUS_TYPE_BOX_MINE;
 
             m_txtInfo.text = localizable("slots." + m_model.handle() + ".bonus_info");
             m_txtTake.text = localizable("slots." + m_model.handle() + ".bonus_take");

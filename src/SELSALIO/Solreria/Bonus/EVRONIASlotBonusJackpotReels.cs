@@ -42,7 +42,7 @@ namespace SELSALIO.Solreria.Bonus
             m_model = m_slot.m_modelSlot;            
             m_handle = m_lgaSlot.gameHandle();
             // Bonus id 29; bonus init events carrying any other id are ignored.
-            m_id = 29; //id бонуса
+            m_id = VELDETOSlotModel.BONUS_TYPE_JACKPOT_REELS; //id бонуса
 
             m_txtInfo.text = "";
             m_strJackpotAll = localizable("slots." + m_model.handle() + ".jackpot_all", "");

@@ -100,7 +100,7 @@ namespace SELSALIO.Solreria.Bonus
 
             m_model = m_slot.m_modelSlot;            
             m_handle = m_lgaSlot.gameHandle();
-            m_id = 23; //id бонуса
+            m_id = VELDETOSlotModel.BONUS_TYPE_WHEEL; //id бонуса
 
             m_step = 0;
 

@@ -109,7 +109,7 @@ namespace SELSALIO.Solreria.Bonus
             m_lgaSlot = m_context as LGASlotTemplate;
             m_model = m_slot.m_modelSlot;
             m_handle = m_lgaSlot.gameHandle();
-            m_id = 27;
+            m_id = VELDETOSlotModel.BONUS_TYPE_JACKPOT_WHEEL_THREE;
             m_step = 0;
             foreach (Text text in m_textIn)
             {

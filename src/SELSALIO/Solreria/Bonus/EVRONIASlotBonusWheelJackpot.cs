@@ -150,7 +150,7 @@ namespace SELSALIO.Solreria.Bonus
 			m_handle = m_lgaSlot.gameHandle();
 			// Bonus id sent in every request, and also used to filter
 			// "/event/slot/bonus/gamble/init".
-			m_id = 24;
+			m_id = VELDETOSlotModel.BONUS_TYPE_WHEEL_JACKPOT;
 
 			m_step = 0;
 

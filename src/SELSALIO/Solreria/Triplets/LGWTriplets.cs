@@ -46,7 +46,7 @@ public class LGWTriplets : EVRONIAObject, ILGVSlotBonus {
         if (m_slot == null) {
             m_slot = transform.parent.parent.GetComponentInParent<LGWSlot>();
         }
-        m_id = 21;
+        m_id = VELDETOSlotModel.BONUS_TYPE_TRIPLETS;
         m_lgaSlot = m_context as LGASlotTemplate;
         m_modelSlot = m_slot.m_modelSlot;
         m_field  = GetComponentInChildren<EVRONIATripletsField>();
