@@ -160,25 +160,25 @@ namespace SELSALIO.Solreria.Slots {
             var rect1 = m_slots[1].rectTransform;
 			var delta = rect0.anchorMin.y - rect1.anchorMin.y;
 
-			Vector2 mIn = imP.rectTransform.anchorMin;
-			mIn.y += delta;
-			imP.rectTransform.anchorMin = mIn;
+			Vector2 anchorMin = imP.rectTransform.anchorMin;
+			anchorMin.y += delta;
+			imP.rectTransform.anchorMin = anchorMin;
 
-			Vector2 mAx = imP.rectTransform.anchorMax;
-			mAx.y += delta;
-			imP.rectTransform.anchorMax = mAx;
+			Vector2 anchorMax = imP.rectTransform.anchorMax;
+			anchorMax.y += delta;
+			imP.rectTransform.anchorMax = anchorMax;
 
 			var im1 = Instantiate( imP.gameObject, imP.transform.position, imP.transform.rotation, imP.transform.parent).GetComponent<Image>();
 			im1.sprite = spriteCreate(-1);
 			im1.gameObject.SetActive(false);
 
-			mIn = im1.rectTransform.anchorMin;
-			mIn.y += delta;
-			im1.rectTransform.anchorMin = mIn;
+			anchorMin = im1.rectTransform.anchorMin;
+			anchorMin.y += delta;
+			im1.rectTransform.anchorMin = anchorMin;
 
-			mAx = im1.rectTransform.anchorMax;
-			mAx.y += delta;
-			im1.rectTransform.anchorMax = mAx;
+			anchorMax = im1.rectTransform.anchorMax;
+			anchorMax.y += delta;
+			im1.rectTransform.anchorMax = anchorMax;
 
 			// Order matters: im1 (two rows up) goes at index m_count and imP (one row up) at
 			// m_count + 1, which is what postSpin repositions.
