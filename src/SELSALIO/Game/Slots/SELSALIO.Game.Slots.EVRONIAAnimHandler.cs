@@ -52,8 +52,7 @@ namespace SELSALIO.Game.Slots
 
         protected void makePause(object param)
         {
-            float[] apram = param as float[];
-            StartCoroutine(beginPause(apram));
+            StartCoroutine(beginPause(param as float[]));
         }
 
         protected IEnumerator beginPause(float[] param)
