@@ -60,31 +60,31 @@ namespace SELSALIO.Game.Roulette
             int bet = m_model.m_convention.m_bet;
             int cnt = 0;
 
-            string tin = "";
+            string minText = "";
             for (cnt = 0; cnt < m_paysMin.Length; cnt++)
             {
                 if (cnt > 0)
                 {
-                    tin += "\n";
+                    minText += "\n";
                 }
 
-                tin += LGCommon.moneyFormatted3(m_paysMin[cnt] * bet);
+                minText += LGCommon.moneyFormatted3(m_paysMin[cnt] * bet);
             }
 
-            m_min.text = tin;
+            m_min.text = minText;
 
-            string tax = "";
+            string maxText = "";
             for (cnt = 0; cnt < m_paysMax.Length; cnt++)
             {
                 if (cnt > 0)
                 {
-                    tax += "\n";
+                    maxText += "\n";
                 }
 
-                tax += LGCommon.moneyFormatted3(m_paysMax[cnt] * bet);
+                maxText += LGCommon.moneyFormatted3(m_paysMax[cnt] * bet);
             }
 
-            m_max.text = tax;
+            m_max.text = maxText;
         }
     }
 }
