@@ -195,16 +195,16 @@ namespace SELSALIO.Game.Roulette.Content
                 // E.g. places 5 and 2 give (2 + 37) - 5 = 34 pockets.
                 int gNum = Spins.numbers[m_spinIndex];
                 
-                int retailPlace = Array.IndexOf(Spins.placesReverse, gNum);
+                int recordedPlace = Array.IndexOf(Spins.placesReverse, gNum);
                 int myPlace = Array.IndexOf(Spins.placesReverse, m_number);
                 int numbers2rotate=0;
-                if (myPlace>=retailPlace)
+                if (myPlace>=recordedPlace)
                 {
-                    numbers2rotate = myPlace - retailPlace;
+                    numbers2rotate = myPlace - recordedPlace;
                 }
                 else
                 {
-                    numbers2rotate = (myPlace + Spins.places.Length) - retailPlace;
+                    numbers2rotate = (myPlace + Spins.places.Length) - recordedPlace;
                 }
                 
                 // 34 pockets * (360 / 37) is about 330.8 degrees.
