@@ -1385,8 +1385,8 @@ namespace SELSALIO.Game.Match3
 					// board rows grow downward. It is turned into degrees for the bullet's
 					// rotation.
 					ang = Mathf.Atan2(cell.posY() - cellToDisappear.posY(), distX);
-					float qq = ang / Mathf.PI * 180f;
-					anim.rectTransform.eulerAngles = new Vector3( 0, 0, qq );
+					float degrees = ang / Mathf.PI * 180f;
+					anim.rectTransform.eulerAngles = new Vector3( 0, 0, degrees );
 
 					len = anim.rectTransform.rect.width * 0.8f;
 
@@ -1440,8 +1440,8 @@ namespace SELSALIO.Game.Match3
 				distX = cellToDisappear.posX() - cell.posX();
 
 				ang = Mathf.Atan2( cell.posY() - cellToDisappear.posY(), distX );
-				float qq = ang / Mathf.PI * 180f;
-				anim.rectTransform.eulerAngles = new Vector3( 0, 0, qq );
+				float degrees = ang / Mathf.PI * 180f;
+				anim.rectTransform.eulerAngles = new Vector3( 0, 0, degrees );
 
 				len = anim.rectTransform.rect.width * 0.8f;
 
@@ -1505,8 +1505,8 @@ namespace SELSALIO.Game.Match3
 			distX = cellToDisappear.posX() - cell.posX();
 
 			ang = Mathf.Atan2( cell.posY() - cellToDisappear.posY(), distX );
-			float qq = ang / Mathf.PI * 180f;
-			anim.rectTransform.eulerAngles = new Vector3( 0, 0, qq );
+			float degrees = ang / Mathf.PI * 180f;
+			anim.rectTransform.eulerAngles = new Vector3( 0, 0, degrees );
 
 			float len = anim.rectTransform.rect.width * 0.8f;
 
