@@ -17,10 +17,10 @@ namespace SELSALIO.Game.Blackjack
         /// </summary>
         public static EVRONIACardHandLine handBlackjack(VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, int placeId, Dictionary<string, int> props)
         {
-            GameObject hwo = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
+            GameObject handLineObject = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
             RectTransform where = EVRONIABlackjackPrefabs.hands[placeId - 1];
-            hwo.transform.SetParent(where, false);
-            EVRONIACardHandLine r = hwo.GetComponent<EVRONIACardHandLine>();
+            handLineObject.transform.SetParent(where, false);
+            EVRONIACardHandLine r = handLineObject.GetComponent<EVRONIACardHandLine>();
             r.m_owner = parent;
             r.m_player = place;
             // Scales the prefab so it fills the slot exactly, per axis: a 100-wide line in a
@@ -94,10 +94,10 @@ namespace SELSALIO.Game.Blackjack
         /// </summary>
         public static EVRONIACardHandLine handSplitBlackjack(VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, int placeId, Dictionary<string, int> props)
         {
-            GameObject hwo = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
+            GameObject handLineObject = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
             RectTransform where = EVRONIABlackjackPrefabs.handsSplit[placeId - 1];
-            hwo.transform.SetParent(where, false);
-            EVRONIACardHandLine r = hwo.GetComponent<EVRONIACardHandLine>();
+            handLineObject.transform.SetParent(where, false);
+            EVRONIACardHandLine r = handLineObject.GetComponent<EVRONIACardHandLine>();
             r.m_owner = parent;
             r.m_player = place;
             r.scaleTo(where.rect.width / r.GetComponent<RectTransform>().rect.width,
@@ -158,10 +158,10 @@ namespace SELSALIO.Game.Blackjack
         /// </summary>
         public static EVRONIACardHandLine handDealer(VELDETOCardHand f, EVRONIAGame parent, Dictionary<string, int> props)
         {
-            GameObject hwo = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
+            GameObject handLineObject = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
             RectTransform where = EVRONIABlackjackPrefabs.handDealer;
-            hwo.transform.SetParent(where, false);
-            EVRONIACardHandLine r = hwo.GetComponent<EVRONIACardHandLine>();
+            handLineObject.transform.SetParent(where, false);
+            EVRONIACardHandLine r = handLineObject.GetComponent<EVRONIACardHandLine>();
             r.m_owner = parent;
             r.m_player = null;
             r.scaleTo(where.rect.width / r.GetComponent<RectTransform>().rect.width,
