@@ -242,15 +242,15 @@ namespace SELSALIO.Game.Roulette.Content
             {
                 int v = index + 1;
                 int coinValue = m_desc.coin(v).m_price;
-                int ost = value - coinValue;
-                if( ost < 0 ) {
+                int remainder = value - coinValue;
+                if( remainder < 0 ) {
                     index--;
                     if( index < 0 ) {
                         throw new Exception("Impossible value");
                     }
                 }
                 else {
-                    value = ost;
+                    value = remainder;
                     GameObject prefab = EVRONIARoulettePrefabs.chipPrefabs[index];
                     GameObject newGO = Instantiate(prefab);
                     newGO.transform.SetParent(m_chipsParent.transform);
