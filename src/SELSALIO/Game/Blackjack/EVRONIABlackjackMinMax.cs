@@ -24,15 +24,15 @@ namespace SELSALIO.Game.Blackjack
             base.onCreate();
 
             m_model = m_context as VELDETOBlackjack;
-            int chipPicce = m_model.m_convention.m_chipPrice;
+            int chipPrice = m_model.m_convention.m_chipPrice;
 
             int min = m_model.m_coins[0];
             int max = m_model.m_coins[m_model.m_coins.Count - 1];
 
             // Chips times price, then divided by 100 to whole units: price 50 and 10 chips give
             // 500 cents, shown as 5.
-            m_min.text = LGCommon.moneyFormattedPokerShort(chipPicce * min/100);
-            m_max.text = LGCommon.moneyFormattedPokerShort(chipPicce * max/100);
+            m_min.text = LGCommon.moneyFormattedPokerShort(chipPrice * min/100);
+            m_max.text = LGCommon.moneyFormattedPokerShort(chipPrice * max/100);
         }
     }
 }
