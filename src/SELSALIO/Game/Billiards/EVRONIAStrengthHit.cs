@@ -185,8 +185,7 @@ namespace SELSALIO.Game.Billiards
         {
             // The sensitivity is two strength units per percent of m_size dragged. Dragging down
             // (negative delta.y) raises the strength: with m_size 400, 20 px down adds 10.
-            float hg = -eventData.delta.y / m_size * 200f;
-            m_hitDrag += hg;
+            m_hitDrag += -eventData.delta.y / m_size * 200f;
             if (m_hitDrag < m_strengthMin)
             {
                 // Anything below the minimum snaps to min-1, the "no shot" value. Releasing there
