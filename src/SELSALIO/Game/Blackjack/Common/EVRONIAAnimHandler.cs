@@ -77,8 +77,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, value, eventName, eventOwner);
-            m_listAnim.Add(ma);
+            m_listAnim.Add(new VELDETOAnim(method, value, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
@@ -92,8 +91,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, value, eventName, eventOwner);
-            m_listAnim.Add(ma);
+            m_listAnim.Add(new VELDETOAnim(method, value, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
@@ -107,8 +105,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, value, eventName, eventOwner);
-            m_listAnim.Add(ma);
+            m_listAnim.Add(new VELDETOAnim(method, value, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
@@ -122,8 +119,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, value, eventName, eventOwner);
-            m_listAnim.Add(ma);
+            m_listAnim.Add(new VELDETOAnim(method, value, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
@@ -137,8 +133,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, null, eventName, eventOwner);
-            m_listAnim.Add(ma);
+            m_listAnim.Add(new VELDETOAnim(method, null, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
@@ -152,8 +147,7 @@ namespace SELSALIO.Game.Blackjack.Common
             if (eventOwner == null)
                 eventOwner = method.Target;
 
-            VELDETOAnim ma = new VELDETOAnim(method, null, eventName, eventOwner);
-            m_listAnimEnd.Add(ma);
+            m_listAnimEnd.Add(new VELDETOAnim(method, null, eventName, eventOwner));
         }
 
         //----------------------------------------------------------------------------
