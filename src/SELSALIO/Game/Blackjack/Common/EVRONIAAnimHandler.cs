@@ -153,9 +153,9 @@ namespace SELSALIO.Game.Blackjack.Common
         //----------------------------------------------------------------------------
         public void addFromEnd()
         {
-            foreach (VELDETOAnim ma in m_listAnimEnd)
+            foreach (VELDETOAnim anim in m_listAnimEnd)
             {
-                m_listAnim.Add(ma);
+                m_listAnim.Add(anim);
             }
             m_listAnimEnd.Clear();
         }
