@@ -79,20 +79,20 @@ namespace SELSALIO.Game.Blackjack
 
         protected void onPlaceJoinSend(LGEvent e)
         {
-            LGData data2 = e.m_data as LGData;
-            gamePlaceJoin(data2);
+            LGData data = e.m_data as LGData;
+            gamePlaceJoin(data);
         }
 
         protected void onPlaceLeaveSend(LGEvent e)
         {
-            LGData data2 = e.m_data as LGData;
-            gamePlaceLeave(data2);
+            LGData data = e.m_data as LGData;
+            gamePlaceLeave(data);
         }
 
         protected void onTurnSend(LGEvent e)
         {
-            LGData data2 = e.m_data as LGData;
-            gameTurnMake(data2);
+            LGData data = e.m_data as LGData;
+            gameTurnMake(data);
         }
 
         protected sealed override void onTurnOffers(LGError error, LGData data, List<VELDETOPlace> places)
