@@ -437,8 +437,7 @@ namespace SELSALIO.Game.Billiards
                 Debug.LogWarning("distanceBitokCollision y > d" + y + ":" + VELDETOBilliardsParam.d.ToString());
             }
             float m = Mathf.Asin(y / VELDETOBilliardsParam.d) - x;
-            float result = Mathf.Sqrt(VELDETOBilliardsParam.d * VELDETOBilliardsParam.d + ball.distanceBitok * ball.distanceBitok - 2 * VELDETOBilliardsParam.d * ball.distanceBitok * Mathf.Cos(m));
-            return result;
+            return Mathf.Sqrt(VELDETOBilliardsParam.d * VELDETOBilliardsParam.d + ball.distanceBitok * ball.distanceBitok - 2 * VELDETOBilliardsParam.d * ball.distanceBitok * Mathf.Cos(m));
         }
         
         public float radiusInScreenPoint()
