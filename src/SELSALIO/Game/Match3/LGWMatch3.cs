@@ -1010,8 +1010,6 @@ namespace SELSALIO.Game.Match3
         //---------------------------------------------------------------------
         protected void onAnimTurnEnd(LGEvent e)
 		{
-            int step = m_model.step();
-            
 			if(m_model.step() == 0)
 			{
 				animBeforeStart();
