@@ -793,7 +793,7 @@ namespace SELSALIO.Game.Billiards {
 			float v2 = v * v;
 			// Remaining v^2 after sliding distance b under constant acceleration acc (-26.895); v
 			// = strength*5. d ≤ 0 means the cue ball stops before contact and the sizes stay 0.
-			float d = v2 + -26.895f * 2f * b;
+			float d = v2 + acc * 2f * b;
 			float side = 0f;
 			float c = 0f;
 			
@@ -804,8 +804,8 @@ namespace SELSALIO.Game.Billiards {
 				float sM = v1 * sin * (0.865f + 0.04f * sin);
 				float sM2 = v1 * cos * (0.865f + 0.04f * cos);
 				
-				side = -sM * sM / (-26.895f * 2f) * uot_r / m_scaleSight * m_ballMovement.m_canvasScale;
-				c = -sM2 * sM2 / (-26.895f * 2f) * uot_r / m_scaleSight * m_ballMovement.m_canvasScale;
+				side = -sM * sM / (acc * 2f) * uot_r / m_scaleSight * m_ballMovement.m_canvasScale;
+				c = -sM2 * sM2 / (acc * 2f) * uot_r / m_scaleSight * m_ballMovement.m_canvasScale;
 			}
 			
 			if(ab > ball.ab) {
