@@ -309,7 +309,7 @@ namespace SELSALIO.Game.Billiards
             sb.m_isGame = true;
             sb.gameObject.SetActive(true);
             // hide cue ball if it is outside the table
-            if (id == 22 && sb.x < 0)
+            if (id == (int)EVRONIABall.SnookerBallId.White && sb.x < 0)
                 sb.gameObject.SetActive(false);
         }
 
@@ -399,7 +399,7 @@ namespace SELSALIO.Game.Billiards
         /// Returns the first ball hit along the given angle, or null. A candidate closer by more
         /// than one ball diameter wins outright; otherwise the shorter distance to contact wins.
         /// </summary>
-        public EVRONIABall ballDirection( float angle, int idCueBall = 22)
+        public EVRONIABall ballDirection( float angle, int idCueBall = (int)EVRONIABall.SnookerBallId.White)
         {
             EVRONIABall sb2 = null;
             float angle2 = angle + Mathf.PI * 2;

@@ -52,7 +52,7 @@ namespace SELSALIO.Game.Billiards
                 m_width = 356.9f;
                 m_height = 177.8f;
                 m_radiusBall = 4.4625f;
-                m_idCueBall = 22;
+                m_idCueBall = (int)EVRONIABall.SnookerBallId.White;
             }
             else if (m_handle == "pool_8" || m_handle == "pool_9")
             {
