@@ -37,10 +37,10 @@ namespace SELSALIO.Game.Slots
 
                     // Zero offsets make the parent layout fill its own parent; a lobby navigation
                     // bar, if found, is hidden.
-                    var m_SlotLayoutRect = transform.parent.GetComponent<UnityEngine.RectTransform>();
-                    m_SlotLayoutRect.offsetMin = new UnityEngine.Vector2( 0, 0 );
-                    m_SlotLayoutRect.offsetMax = new UnityEngine.Vector2( 0, 0 );
-                    var n = m_SlotLayoutRect.parent.GetComponentInChildren<EVRONIANavBarLobby>();
+                    var slotLayoutRect = transform.parent.GetComponent<UnityEngine.RectTransform>();
+                    slotLayoutRect.offsetMin = new UnityEngine.Vector2( 0, 0 );
+                    slotLayoutRect.offsetMax = new UnityEngine.Vector2( 0, 0 );
+                    var n = slotLayoutRect.parent.GetComponentInChildren<EVRONIANavBarLobby>();
                     if( n != null )
                      {
                      n.hide();
