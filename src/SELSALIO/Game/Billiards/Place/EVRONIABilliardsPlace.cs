@@ -336,9 +336,9 @@ namespace SELSALIO.Game.Billiards.Place {
         }
 
         protected void turnSendFreeBall() {
-            var m_data = LGData.lgData("turn");
-            m_data.attrAddInt("free_ball", 0);
-            eventSend("/event/billiards/turn/send", m_data); 
+            var data = LGData.lgData("turn");
+            data.attrAddInt("free_ball", 0);
+            eventSend("/event/billiards/turn/send", data); 
         }
         /// <summary>
         /// Reasons 21–24 show the foul text only. Reasons 41–47 add the penalty from
