@@ -42,10 +42,10 @@ namespace SELSALIO.Game.Slots
                 });
 
             m_shadow = GetComponentInChildren<Shadow>();
-            Text m_text = GetComponentInChildren<Text>();
+            Text label = GetComponentInChildren<Text>();
             // If the label Text carries its own Shadow, m_shadow is dropped, because
             // GetComponentInChildren would otherwise have picked up the label's shadow.
-            if (m_text != null && m_text.GetComponent<Shadow>() != null) m_shadow = null;
+            if (label != null && label.GetComponent<Shadow>() != null) m_shadow = null;
 
             LGAnimColor anim = GetComponentInChildren<LGAnimColor>();
             if (anim != null) m_anim = anim.gameObject;
