@@ -95,66 +95,66 @@ namespace SELSALIO.Game.Match3
 
         public void setFeatureHorLine()
         {
-            m_feature = 1;
+            m_feature = (int)FEATURE.HorLine;
         }
         public void setFeatureVertLine()
         {
-            m_feature = 2;
+            m_feature = (int)FEATURE.VertLine;
         }
         public void setFeatureBomb()
         {
-            m_feature = 3;
+            m_feature = (int)FEATURE.Bomb;
         }
         /// <summary>
         /// Lightning and chest also force a fixed colour, replacing the one the cell had.
         /// </summary>
         public void setFeatureLightning()
         {
-            m_feature = 4;
+            m_feature = (int)FEATURE.Lightning;
             m_color   = 9;
         }
         public void setFeatureChest()
         {
-            m_feature = 5;
+            m_feature = (int)FEATURE.Chest;
             m_color   = 7;
         }
         public void setFeatureFreezing()
         {
-            m_feature = 6;
+            m_feature = (int)FEATURE.Freezing;
         }
 
         public void delFeatures()
         {
-            m_feature = 0;
+            m_feature = (int)FEATURE.None;
         }
         public bool isFeature()
         {
-            return (m_feature != 0);
+            return (m_feature != (int)FEATURE.None);
         }
 
         public bool isFeatureHorLine()
         {
-            return (m_feature == 1);
+            return (m_feature == (int)FEATURE.HorLine);
         }
         public bool isFeatureVertLine()
         {
-            return (m_feature == 2);
+            return (m_feature == (int)FEATURE.VertLine);
         }
         public bool isFeatureBomb()
         {
-            return (m_feature == 3);
+            return (m_feature == (int)FEATURE.Bomb);
         }
         public bool isFeatureLightning()
         {
-            return (m_feature == 4);
+            return (m_feature == (int)FEATURE.Lightning);
         }
         public bool isFeatureChest()
         {
-            return (m_feature == 5);
+            return (m_feature == (int)FEATURE.Chest);
         }
         public bool isFeatureFreezing()
         {
-            return (m_feature == 6);
+            return (m_feature == (int)FEATURE.Freezing);
         }
 
         /// <summary>
