@@ -252,22 +252,22 @@ namespace SELSALIO.Game.Match3
                         // Boosters 2, 3 and 4 keep the tile's color and give it feature 2's or 3's
                         // or 4's id (1, 3 or 4), updating both the model and the view so they stay
                         // in step.
-                        m_model.setCell (x, y, cell2.color (), 1);
-                        cell2.setContent (cell2.color (), 1);
+                        m_model.setCell (x, y, cell2.color (), (int)VELDETOMatch3Cell.FEATURE.HorLine);
+                        cell2.setContent (cell2.color (), (int)VELDETOMatch3Cell.FEATURE.HorLine);
                         m_boosters.boosterUse (booster);
                         return;
                     }
                     // Молния (лампочка) Х3
                     if (booster == 3) {
-                        m_model.setCell (x, y, cell2.color (), 3);
-                        cell2.setContent (cell2.color (), 3);
+                        m_model.setCell (x, y, cell2.color (), (int)VELDETOMatch3Cell.FEATURE.Bomb);
+                        cell2.setContent (cell2.color (), (int)VELDETOMatch3Cell.FEATURE.Bomb);
                         m_boosters.boosterUse (booster);
                         return;
                     }
                     // Подковка Х4
                     if (booster == 4) {
-                        m_model.setCell (x, y, cell2.color (), 4);
-                        cell2.setContent (cell2.color (), 4);
+                        m_model.setCell (x, y, cell2.color (), (int)VELDETOMatch3Cell.FEATURE.Lightning);
+                        cell2.setContent (cell2.color (), (int)VELDETOMatch3Cell.FEATURE.Lightning);
                         m_boosters.boosterUse (booster);
                         return;
                     }

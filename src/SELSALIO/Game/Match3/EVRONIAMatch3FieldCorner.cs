@@ -454,24 +454,24 @@ namespace SELSALIO.Game.Match3
 					}
 					else if (bst == 2)
 					{
-						m_model.setCell(x, y, cell.color(), 1);
-						cell.setContent(cell.color(), 1);
+						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.HorLine);
+						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.HorLine);
 
 						m_boosters.boosterUse(bst);
 						return;
 					}
 					else if (bst == 3)
 					{
-						m_model.setCell(x, y, cell.color(), 3);
-						cell.setContent(cell.color(), 3);
+						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.Bomb);
+						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.Bomb);
 
 						m_boosters.boosterUse(bst);
 						return;
 					}
 					else if (bst == 4)
 					{
-						m_model.setCell(x, y, cell.color(), 4);
-						cell.setContent(cell.color(), 4);
+						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.Lightning);
+						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.Lightning);
 
 						m_boosters.boosterUse(bst);
 						return;
