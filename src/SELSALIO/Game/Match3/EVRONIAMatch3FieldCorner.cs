@@ -426,15 +426,15 @@ namespace SELSALIO.Game.Match3
 			}
 
 			var mc = m_model.get(x, y);
-			int bst = 0;
+			int booster = 0;
 
 			if (m_boosters != null)
 			{
 				// Booster codes as handled here: 1 deletes the tapped cell through the model, and
 				// 2, 3 and 4 set that feature on the cell in both the model and the view. Each of
 				// these ends the tap. Chest and freezing cells ignore boosters.
-				bst = m_boosters.toggleOn();
-				if (bst > 0)
+				booster = m_boosters.toggleOn();
+				if (booster > 0)
 				{
 					if(mc.isFeatureChest() || mc.isFeatureFreezing())
 					{
@@ -443,37 +443,37 @@ namespace SELSALIO.Game.Match3
 
 					var cell = m_cells[x, y];
 					normal();
-					if (bst == 1)
+					if (booster == 1)
 					{
 						MState.swapSet();
 
 						m_model.cellDel(x, y);
 
-						m_boosters.boosterUse(bst);
+						m_boosters.boosterUse(booster);
 						return;
 					}
-					else if (bst == 2)
+					else if (booster == 2)
 					{
 						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.HorLine);
 						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.HorLine);
 
-						m_boosters.boosterUse(bst);
+						m_boosters.boosterUse(booster);
 						return;
 					}
-					else if (bst == 3)
+					else if (booster == 3)
 					{
 						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.Bomb);
 						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.Bomb);
 
-						m_boosters.boosterUse(bst);
+						m_boosters.boosterUse(booster);
 						return;
 					}
-					else if (bst == 4)
+					else if (booster == 4)
 					{
 						m_model.setCell(x, y, cell.color(), (int)VELDETOMatch3Cell.FEATURE.Lightning);
 						cell.setContent(cell.color(), (int)VELDETOMatch3Cell.FEATURE.Lightning);
 
-						m_boosters.boosterUse(bst);
+						m_boosters.boosterUse(booster);
 						return;
 					}
 				}
@@ -518,7 +518,7 @@ namespace SELSALIO.Game.Match3
 
 				// Booster 5 lets the second tap swap with any cell, not only a neighbour. For
 				// this, the model is switched to far swapping before the swap.
-				if (bst == 5)
+				if (booster == 5)
 				{
 					m_model.setBoosterSwapFar(true);
 
@@ -526,7 +526,7 @@ namespace SELSALIO.Game.Match3
 
 					if (m_boosters != null)
 					{
-						m_boosters.boosterUse(bst);
+						m_boosters.boosterUse(booster);
 					}
 				}
 				else if (m_model.isNeighbours(m_firstX, m_firstY, m_secondX, m_secondY))
