@@ -1258,7 +1258,7 @@ namespace SELSALIO.Game.Match3
 			int posX = 0;
 			int posY = 0;
 			EVRONIAMatch3Cell cell = null;
-			VELDETOMatch3Cell board = null;
+			VELDETOMatch3Cell cellMStart = null;
 			VELDETOMatch3CascadeResult result = comb.cascadeResult();
 			for (int j = 0; j < comb.count(); j++)
 			{
@@ -1268,12 +1268,12 @@ namespace SELSALIO.Game.Match3
 
 				cell = getCell(posX, posY);
 
-				board = result.boardStart().get(posX, posY);
+				cellMStart = result.boardStart().get(posX, posY);
 
 				// Bombs and chests on the starting board are not removed by the blast itself.
 				// Index 0 is the bomb's centre, which is removed separately and gets the
 				// explosion.
-				if (!board.isFeatureBomb() && (!board.isFeatureChest()))
+				if (!cellMStart.isFeatureBomb() && (!cellMStart.isFeatureChest()))
 				{
 					if((!cell.isFeatureLightning()) || (!comb.isDouble()))
 					{
