@@ -268,7 +268,7 @@ namespace SELSALIO.Game.Blackjack
                 m_value = value;
             }
 
-            int value2 = m_value;
+            int remainingValue = m_value;
 
             bool isMine = false;
             if (place != null)
@@ -285,9 +285,9 @@ namespace SELSALIO.Game.Blackjack
             // chip. m_coins must hold as many entries as chipPrefabs.
             int chipType = EVRONIABlackjackPrefabs.chipPrefabs.Length - 1;
             GameObject ob = null;
-            while (value2 > 0)
+            while (remainingValue > 0)
             {
-                int diff = value2 - m_model.m_coins[chipType];
+                int diff = remainingValue - m_model.m_coins[chipType];
                 if (diff < 0 && chipType > 0)
                 {
                     chipType--;
@@ -296,11 +296,11 @@ namespace SELSALIO.Game.Blackjack
 
                 if (diff < 0 && chipType == 0)
                 {
-                    value2 = 0;
+                    remainingValue = 0;
                 }
                 else
                 {
-                    value2 = diff;
+                    remainingValue = diff;
                 }
 
                 if (isMine)
