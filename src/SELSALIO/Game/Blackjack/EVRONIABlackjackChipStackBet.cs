@@ -329,10 +329,10 @@ namespace SELSALIO.Game.Blackjack
                 EVRONIABlackjackChip chip = ob.GetComponent<EVRONIABlackjackChip>();
                 if (chip != null)
                 {
-                    int cp = m_model.m_convention.m_chipPrice;
+                    int chipPrice = m_model.m_convention.m_chipPrice;
                     // Every chip shows the whole stack value scaled by m_chipPrice / 100, not its
                     // own chip value.
-                    chip.m_text.text = (!isMine && m_hideBet) ? "" : LGCommon.moneyFormattedPokerShort(cp * m_value / 100);
+                    chip.m_text.text = (!isMine && m_hideBet) ? "" : LGCommon.moneyFormattedPokerShort(chipPrice * m_value / 100);
                 }
             }
         }
