@@ -35,12 +35,12 @@ namespace SELSALIO.Game.Blackjack.Common
         {
             //--------------------------------------------------------------------------
             //--------------------------------------------------------------------------
-            GameObject g1 = transform.Find("Background").gameObject;
+            GameObject background = transform.Find("Background").gameObject;
             // Expects a child "Background" holding a "Checkmark"; if either is missing, Find
             // returns null and the .gameObject access throws.
-            m_back = g1.GetComponent<Image>();
-            GameObject g2 = g1.transform.Find("Checkmark").gameObject;
-            m_check = g2.GetComponent<Image>();
+            m_back = background.GetComponent<Image>();
+            GameObject checkmark = background.transform.Find("Checkmark").gameObject;
+            m_check = checkmark.GetComponent<Image>();
             m_outline = GetComponentInChildren<Outline>();
             if (m_outline != null)
             {
