@@ -706,21 +706,21 @@ namespace SELSALIO.Game.Billiards {
 				if(VELDETOBilliardsParam.handle == "pool_8") {
 					// Eight-ball: the target is bright when it belongs to the player's group, when
 					// groups are not yet set, or the 8 once seven balls are counted. The fourth
-					// test calls bb without a null check.
-					VELDETOBilliardsPlace bb = VELDETOBilliardsParam.billiards.placeMy() as VELDETOBilliardsPlace;
-					if(bb != null && bb.isSolids() && ball.id < 8) {
+					// test calls myPlace without a null check.
+					VELDETOBilliardsPlace myPlace = VELDETOBilliardsParam.billiards.placeMy() as VELDETOBilliardsPlace;
+					if(myPlace != null && myPlace.isSolids() && ball.id < 8) {
 						clr = Color.white;
 						m_strength.color = new Color(0f, 0.05f, 0.22f, 1f);
 					} else
-					if(bb != null && bb.isStripes() && ball.id > 8) {
+					if(myPlace != null && myPlace.isStripes() && ball.id > 8) {
 						clr = Color.white;
 						m_strength.color = new Color(0f, 0.05f, 0.22f, 1f);
 					} else
-					if(bb != null && !bb.isCount()) {
+					if(myPlace != null && !myPlace.isCount()) {
 						clr = Color.white;
 						m_strength.color = new Color(0f, 0.05f, 0.22f, 1f);
 					} else
-					if(bb.ballsCount() >= 7 && ball.id == 8) {
+					if(myPlace.ballsCount() >= 7 && ball.id == 8) {
 						clr = Color.white;
 						m_strength.color = new Color(0f, 0.05f, 0.22f, 1f);
 					} else {
