@@ -429,13 +429,13 @@ namespace SELSALIO.Game.Billiards {
 			m_isMyHit = true;
 			
 			float angle = m_angle * Mathf.Rad2Deg;
-			LGData e = LGData.lgData("turn");
-			e.attrAddInt("id", m_idCueBall);
+			LGData data = LGData.lgData("turn");
+			data.attrAddInt("id", m_idCueBall);
 			// Velocity is sent as strength*5, matching the division by 5 in onTurnMake.
-			e.attrAddInt("velocity", m_hitLast * 5);
+			data.attrAddInt("velocity", m_hitLast * 5);
 			// Invariant culture keeps '.' as decimal separator whatever the device locale.
-			e.attrAdd("angle", angle.ToString("F12", System.Globalization.CultureInfo.InvariantCulture));
-			eventSend("/event/billiards/turn/send", e);
+			data.attrAdd("angle", angle.ToString("F12", System.Globalization.CultureInfo.InvariantCulture));
+			eventSend("/event/billiards/turn/send", data);
 			m_isTurn = false;
 			m_turn = null;
 
