@@ -1094,7 +1094,7 @@ namespace SELSALIO.Game.Match3
             // Each step tile is replaced by a feature-3 tile of the same color. It flies in from
             // m_startBombInsteadSteps, growing from near zero scale, with the mask turned off so
             // it can be drawn outside the field.
-            EVRONIAMatch3Cell cell2 = this.createAndSetCell (cell1.color (), 3, cell1.posX (), cell1.posY ());
+            EVRONIAMatch3Cell cell2 = this.createAndSetCell (cell1.color (), (int)VELDETOMatch3Cell.FEATURE.Bomb, cell1.posX (), cell1.posY ());
             cell2.move (m_startBombInsteadSteps.x, m_startBombInsteadSteps.y);
             cell2.scaleTo (0.01f,  0.01f);
             cell2.scaleTo (1, 1, 0.1f, 0.2f);

@@ -1646,7 +1646,7 @@ namespace SELSALIO.Game.Match3
 
 			var cell = obj as EVRONIAMatch3Cell;
 
-			EVRONIAMatch3Cell newCell = createAndSetCell(cell.color(), 3, cell.posX(), cell.posY());
+			EVRONIAMatch3Cell newCell = createAndSetCell(cell.color(), (int)VELDETOMatch3Cell.FEATURE.Bomb, cell.posX(), cell.posY());
 
 			// The new bomb appears at the fixed start offset, grows from almost zero over 0.2 s
 			// after a 0.1 s delay, and flies to its cell in 0.7 s. The mask is turned off so the
