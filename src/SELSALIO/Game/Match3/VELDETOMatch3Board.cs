@@ -138,7 +138,7 @@ namespace SELSALIO.Game.Match3
 
         public void setColumn(int x, int[] col)
         {
-            int cell    = 0;
+            int color   = 0;
             int feature = 0;
             for(int j=0; j<col.Length; j++)
             {
@@ -146,34 +146,34 @@ namespace SELSALIO.Game.Match3
                 // Codes with no zero, several zeros or a last-digit zero (10) are taken as a plain colour.
                 if(col[j].ToString().Split('0').Length == 2 && col[j].ToString().Split('0')[1].Length > 0)
                 {
-                    cell    = int.Parse(col[j].ToString().Split('0')[0]);
+                    color   = int.Parse(col[j].ToString().Split('0')[0]);
                     feature = int.Parse(col[j].ToString().Split('0')[1]);
                 }
                 else
                 {
-                    cell    = col[j];
+                    color   = col[j];
                     feature = 0;
                 }
-                setCell(x, j, cell, feature);
+                setCell(x, j, color, feature);
             }
         }
         public void setRow(int y, int[] col)
         {
-            int cell    = 0;
+            int color   = 0;
             int feature = 0;
             for(int i=0; i<col.Length; i++)
             {
                 if(col[i].ToString().Split('0').Length == 2 && col[i].ToString().Split('0')[1].Length > 0)
                 {
-                    cell    = int.Parse(col[i].ToString().Split('0')[0]);
+                    color   = int.Parse(col[i].ToString().Split('0')[0]);
                     feature = int.Parse(col[i].ToString().Split('0')[1]);
                 }
                 else
                 {
-                    cell    = col[i];
+                    color   = col[i];
                     feature = 0;
                 }
-                setCell(i, y, cell, feature);
+                setCell(i, y, color, feature);
             }
         }
 
