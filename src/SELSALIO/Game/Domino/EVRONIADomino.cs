@@ -194,18 +194,17 @@ public class EVRONIADomino : EVRONIAGame, ILGVDomino
     public override bool onDrag(EVRONIAGameObject obj, int place, EVRONIAGameObject dst)
     {
         EVRONIABone bone = obj as EVRONIABone;
-        EVRONIABoneField fie = m_field;
         // Drop-target markers are removed before the move, and their ids are set to 1 so their
         // slots read as empty placeholders.
-        if (fie.m_availBones.Count > 0)
+        if (m_field.m_availBones.Count > 0)
         {
-            for (int i = 0; i < fie.m_availBones.Count; i++)
+            for (int i = 0; i < m_field.m_availBones.Count; i++)
             {
-				EVRONIABone hm = fie.m_availBones[i];
-				Destroy(hm.gameObject);
-				hm.m_model.m_id = 1;
+				EVRONIABone availBone = m_field.m_availBones[i];
+				Destroy(availBone.gameObject);
+				availBone.m_model.m_id = 1;
             }
-            fie.m_availBones.Clear();
+            m_field.m_availBones.Clear();
         }
         m_domino.myTurnWithBone(bone.m_model, place);
         return true;
@@ -323,25 +322,24 @@ public class EVRONIADomino : EVRONIAGame, ILGVDomino
     
     public override void restoreField()
     {
-        EVRONIABoneField fie = m_field;
-		if (fie.m_availBones.Count > 0)
+		if (m_field.m_availBones.Count > 0)
         {
-            for (int i = 0; i < fie.m_availBones.Count; i++)
+            for (int i = 0; i < m_field.m_availBones.Count; i++)
             {
-				EVRONIABone hm = fie.m_availBones[i];
-				int index = fie.bones().IndexOf(hm);
-				fie.bones()[index] = null;
-				hm.destroy();
+				EVRONIABone availBone = m_field.m_availBones[i];
+				int index = m_field.bones().IndexOf(availBone);
+				m_field.bones()[index] = null;
+				availBone.destroy();
             }
 			List<EVRONIABone> list = new List<EVRONIABone>();
-			for (int i = 0; i < fie.bones().Count; i++)
+			for (int i = 0; i < m_field.bones().Count; i++)
 			{
-				list.Add(fie.bones()[i] as EVRONIABone);
+				list.Add(m_field.bones()[i] as EVRONIABone);
 			}
 			LGEvent e = LGEvent.lgEvent("", 0, this, list);
-			fie.Animate(e);
+			m_field.Animate(e);
 		}
-		fie.m_availBones.Clear();
+		m_field.m_availBones.Clear();
     }
 }
 
