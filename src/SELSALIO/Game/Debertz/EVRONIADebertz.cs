@@ -204,14 +204,14 @@ namespace SELSALIO.Game.Debertz {
             modalDestroy("EVRONIADebertzReplace");
             modalDestroy("EVRONIADebertzBetPass");
             
-            EVRONIAGameModal vgmd = base.modalRoundEnd(result);
-            if (vgmd == null) {
+            EVRONIAGameModal modal = base.modalRoundEnd(result);
+            if (modal == null) {
                 return null;
             }
             
-            vgmd.showModal(1.5f, 10f);
+            modal.showModal(1.5f, 10f);
             
-            return vgmd;
+            return modal;
         }
         
         protected override EVRONIAGameModal modalGameEnd(VELDETOGameResult result) {
@@ -219,19 +219,19 @@ namespace SELSALIO.Game.Debertz {
             modalDestroy("EVRONIADebertzReplace");
             modalDestroy("EVRONIADebertzBetPass");
             
-            EVRONIAGameModal vgmd = base.modalGameEnd(result);
-            if (vgmd == null) {
+            EVRONIAGameModal modal = base.modalGameEnd(result);
+            if (modal == null) {
                 return null;
             }
             // When a round result is still open, the other dialogs are hidden and the game result
             // is shown almost at once.
             if (modalFind("EVRONIAGameRoundResult") != null) {
-                modalHideAll(vgmd.className());
+                modalHideAll(modal.className());
             }
             
-            vgmd.showModal(0.01f, 10f);
+            modal.showModal(0.01f, 10f);
 
-            return vgmd;
+            return modal;
         }
 
         protected override EVRONIAGameModal modalGameMenu() {
@@ -239,31 +239,31 @@ namespace SELSALIO.Game.Debertz {
         }
 
         public void showBetMake(VELDETODebertzPlaceMy place, int s1, int s2, int s3) {
-            EVRONIADebertzBet vgmd;
+            EVRONIADebertzBet modal;
             
-            vgmd = modalCreate(m_modalDebertzBetMakePrefab, this, true) as EVRONIADebertzBet;
-            vgmd.m_data = place;
-            vgmd.update(s1, s2, s3);
+            modal = modalCreate(m_modalDebertzBetMakePrefab, this, true) as EVRONIADebertzBet;
+            modal.m_data = place;
+            modal.update(s1, s2, s3);
             // The dialog timeout is the player's remaining time, capped at 60 seconds.
-            vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
+            modal.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
         }
 
         public void showBetPass(VELDETODebertzPlaceMy place, int s1, int s2, int s3) {
-            EVRONIADebertzBet vgmd;
+            EVRONIADebertzBet modal;
             
-            vgmd = modalCreate(m_modalDebertzBetPassPrefab, this, true) as EVRONIADebertzBet;
-            vgmd.m_data = place;
-            vgmd.update(s1, s2, s3);
-            vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
+            modal = modalCreate(m_modalDebertzBetPassPrefab, this, true) as EVRONIADebertzBet;
+            modal.m_data = place;
+            modal.update(s1, s2, s3);
+            modal.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
         }
 
         public void showReplace(VELDETODebertzPlaceMy place) {
-            EVRONIADebertzReplace vgmd;
+            EVRONIADebertzReplace modal;
             
-            vgmd = modalCreate(m_modalDebertzReplacePrefab, this, true) as EVRONIADebertzReplace;
-            vgmd.m_data = place;
-            vgmd.update();
-            vgmd.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
+            modal = modalCreate(m_modalDebertzReplacePrefab, this, true) as EVRONIADebertzReplace;
+            modal.m_data = place;
+            modal.update();
+            modal.showModal(0.01f, place.totalTime() > 60 ? 60 : place.totalTime());
         }
     }
 }

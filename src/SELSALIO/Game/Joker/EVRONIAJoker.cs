@@ -176,24 +176,24 @@ namespace SELSALIO.Game.Joker
         {
             modalDestroy("EVRONIAJokerTrump");
 
-            EVRONIAGameModal vgmd = base.modalRoundEnd(result);
-            if (vgmd == null)
+            EVRONIAGameModal modal = base.modalRoundEnd(result);
+            if (modal == null)
                 return null;
-            vgmd.showModal(1.5f, 10f);
-            return vgmd;
+            modal.showModal(1.5f, 10f);
+            return modal;
         }
 
         protected override EVRONIAGameModal modalGameEnd(VELDETOGameResult result)
         {
             modalDestroy("EVRONIAJokerTrump");
 
-            EVRONIAGameModal vgmd = base.modalGameEnd(result);
-            if (vgmd == null)
+            EVRONIAGameModal modal = base.modalGameEnd(result);
+            if (modal == null)
                 return null;
             if (modalFind("EVRONIAGameRoundResult") != null)
-                modalHideAll(vgmd.className());
-            vgmd.showModal(0.01f, 10f);
-            return vgmd;
+                modalHideAll(modal.className());
+            modal.showModal(0.01f, 10f);
+            return modal;
         }
 
         // ILGVJoker
