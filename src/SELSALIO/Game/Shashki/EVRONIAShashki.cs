@@ -193,28 +193,28 @@ namespace SELSALIO.Game.Shashki
         // Устанавливает цвет.
         private void setColor()
         {
-            EVRONIAGamePlace gpl = placeLeft();
-            if (gpl != null)
+            EVRONIAGamePlace leftPlace = placeLeft();
+            if (leftPlace != null)
             {
                 // цвет доски
-                VELDETOGamePlace gmpl = gpl.m_model;
+                VELDETOGamePlace leftModel = leftPlace.m_model;
                 // The left place may hold either of two model types, so its colour is read from
                 // whichever one it actually is.
-                if (gmpl.GetType() == typeof(VELDETOShashkiPlace))
-                    m_shashki.m_board.m_color = (gmpl as VELDETOShashkiPlace).m_color;
+                if (leftModel.GetType() == typeof(VELDETOShashkiPlace))
+                    m_shashki.m_board.m_color = (leftModel as VELDETOShashkiPlace).m_color;
                 else
-                    m_shashki.m_board.m_color = (gmpl as VELDETOShashkiPlaceMy).m_color;
+                    m_shashki.m_board.m_color = (leftModel as VELDETOShashkiPlaceMy).m_color;
 
                 // цвет левой панели
                 m_shashki.m_panel.m_colorLeft = m_shashki.m_board.m_color;
             }
 
-            EVRONIAGamePlace gpr = placeRight();
-            if (gpr != null)
+            EVRONIAGamePlace rightPlace = placeRight();
+            if (rightPlace != null)
             {
-                VELDETOGamePlace gpmr = gpr.m_model;
+                VELDETOGamePlace rightModel = rightPlace.m_model;
                 // The right place is always read as VELDETOShashkiPlace.
-                m_shashki.m_panel.m_colorRight = (gpmr as VELDETOShashkiPlace).m_color;
+                m_shashki.m_panel.m_colorRight = (rightModel as VELDETOShashkiPlace).m_color;
             }
         }
 

@@ -205,10 +205,10 @@ namespace SELSALIO.Game.Shashki.Place
         public void move(string path)
         {
             LGData data = new LGData("turn");
-            var ash = (m_game.m_adapterHelper as LGAShashki);
+            var adapter = (m_game.m_adapterHelper as LGAShashki);
             // Game id 39 sends only the first and last cell of the path; other games send the
             // whole path as "set". Example: "a,b,c" sends begin "a" and end "c".
-            if (ash.gameId() == 39) 
+            if (adapter.gameId() == 39) 
             {
                 data.attrAddStr("begin", path.Split(',')[0]);
                 data.attrAddStr("end", path.Split(',')[path.Split(',').Length - 1]);
@@ -216,7 +216,7 @@ namespace SELSALIO.Game.Shashki.Place
             else {
                 data.attrAddStr("set", path);
             }
-            ash.gameTurnMake(data);
+            adapter.gameTurnMake(data);
         }
     }
 }
