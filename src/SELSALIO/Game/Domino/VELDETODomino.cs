@@ -140,9 +140,9 @@ public class VELDETODomino : VELDETOGame
 			VELDETOBone boneLocked = null;
             // The "die" list is read in pairs from index 1, so entry 0 is skipped and two entries
             // make one tile; an odd pair count would read past the array.
-            for (int bdti = 1; bdti < bonesDisplayText.Length; bdti+=2)
+            for (int i = 1; i < bonesDisplayText.Length; i+=2)
             {
-                VELDETOBone bone = VELDETOBone.bone(bonesDisplayText[bdti] + bonesDisplayText[bdti + 1]);
+                VELDETOBone bone = VELDETOBone.bone(bonesDisplayText[i] + bonesDisplayText[i + 1]);
                 // After the loop this holds the last tile read, so a lock flag marks only the
                 // newest tile of that arm.
                 boneLocked = bone;
@@ -163,20 +163,20 @@ public class VELDETODomino : VELDETOGame
 		{
 			for (int j = 0; j < 4; j++)
 			{
-				var deckdis = displays[j];
+				var display = displays[j];
 				// Server arms 1 and 2 are stored the other way round on the field, so they are
 				// swapped here; myTurnWithBone swaps them back.
 				if (j == 1)
-					deckdis = displays[2];
+					display = displays[2];
 				if (j == 2)
-					deckdis = displays[1];
-				if (deckdis.Count < (i + 1))
+					display = displays[1];
+				if (display.Count < (i + 1))
 				{
 					m_field.boneAdd(VELDETOBone.bone("1"));
 				}
 				else
 				{
-					VELDETOBone bone = deckdis[i];
+					VELDETOBone bone = display[i];
 					m_field.boneAdd(bone);
 				}
 			}
@@ -241,23 +241,23 @@ public class VELDETODomino : VELDETOGame
 			bone.m_cross = true;
 			VELDETOBoneSet boneSet = new VELDETOBoneSet();
 			boneSet.boneSet(bone, 0);
-			List<VELDETOBone> boner1 = new List<VELDETOBone>();
-			List<VELDETOBone> bonem1 = new List<VELDETOBone>();
+			List<VELDETOBone> arm1Bones = new List<VELDETOBone>();
+			List<VELDETOBone> arm3Bones = new List<VELDETOBone>();
 			// Collects the non-placeholder tiles of arms 1 and 3 in row order.
 			for (int i = 1; i < m_field.boneCount(); i+=4)
 			{
 				if (m_field.boneAt(i).m_id > 10)
 				{
-					boner1.Add(m_field.boneAt(i));
+					arm1Bones.Add(m_field.boneAt(i));
 				}
 				if (m_field.boneAt(i+2).m_id > 10)
 				{
-					bonem1.Add(m_field.boneAt(i+2));
+					arm3Bones.Add(m_field.boneAt(i+2));
 				}
 			}
 			if (place == 1)
 			{
-				for (int j = boner1.Count - 1; j > -1; j--)
+				for (int j = arm1Bones.Count - 1; j > -1; j--)
 				{
 					for (int j1 = 1;j1 < 5;j1++)
 					{
@@ -269,7 +269,7 @@ public class VELDETODomino : VELDETOGame
 						}
 						else
 						{
-							VELDETOBone bone22 = boner1[j];
+							VELDETOBone bone22 = arm1Bones[j];
 							// Swaps the digits of a two-digit id, which flips the tile end for
 							// end; example: 35 becomes 53.
 							bone22.m_id = bone22.m_id % 10 * 10 + bone22.m_id / 10;
@@ -291,7 +291,7 @@ public class VELDETODomino : VELDETOGame
 						boneSet.boneAdd(bone22);
 					}
 				}
-				for (int j = 0; j < bonem1.Count; j++)
+				for (int j = 0; j < arm3Bones.Count; j++)
 				{
 					for (int j1 = 1;j1 < 5;j1++)
 					{
@@ -303,7 +303,7 @@ public class VELDETODomino : VELDETOGame
 						}
 						else
 						{
-							VELDETOBone bone22 = bonem1[j];
+							VELDETOBone bone22 = arm3Bones[j];
 							boneSet.boneAdd(bone22);
 						}
 					}
@@ -311,7 +311,7 @@ public class VELDETODomino : VELDETOGame
 			}
 			else
 			{
-				for (int j = bonem1.Count - 1; j > -1; j--)
+				for (int j = arm3Bones.Count - 1; j > -1; j--)
 				{
 					for (int j1 = 1;j1 < 5;j1++)
 					{
@@ -323,7 +323,7 @@ public class VELDETODomino : VELDETOGame
 						}
 						else
 						{
-							VELDETOBone bone22 = bonem1[j];
+							VELDETOBone bone22 = arm3Bones[j];
 							bone22.m_id = bone22.m_id % 10 * 10 + bone22.m_id / 10;
 							boneSet.boneAdd(bone22);
 						}
@@ -344,7 +344,7 @@ public class VELDETODomino : VELDETOGame
 						boneSet.boneAdd(bone22);
 					}
 				}
-				for (int j = 0; j < boner1.Count; j++)
+				for (int j = 0; j < arm1Bones.Count; j++)
 				{
 					for (int j1 = 1;j1 < 5;j1++)
 					{
@@ -356,7 +356,7 @@ public class VELDETODomino : VELDETOGame
 						}
 						else
 						{
-							VELDETOBone bone22 = boner1[j];
+							VELDETOBone bone22 = arm1Bones[j];
 							boneSet.boneAdd(bone22);
 						}
 					}
@@ -443,16 +443,16 @@ public class VELDETODomino : VELDETOGame
 			}
 			else
 			{
-				int tx1 = place;
+				int slot = place;
 				// Otherwise the first placeholder in that arm is filled, and the tile is matched
 				// against the tile one row back or, in row 0, against the start tile.
-				for (; tx1 < (rx * 4 + 1); tx1 += 4)
+				for (; slot < (rx * 4 + 1); slot += 4)
 				{
-					if (m_field.boneAt(tx1).m_id < 10)
+					if (m_field.boneAt(slot).m_id < 10)
 					{
-						if (tx1 > 4)
+						if (slot > 4)
 						{
-							if (m_field.boneAt(tx1 - 4).m_value2 != bone.m_value1)
+							if (m_field.boneAt(slot - 4).m_value2 != bone.m_value1)
 							{
 								bone.m_id = bone.m_id % 10 * 10 + bone.m_id / 10;
 							}
@@ -474,7 +474,7 @@ public class VELDETODomino : VELDETOGame
 								}
 							}
 						}
-						bone.move(m_field, tx1);
+						bone.move(m_field, slot);
 						LGApplication.app().sounds().playDominoMove(0.2f, 1f);
 						break;
 					}
@@ -484,12 +484,12 @@ public class VELDETODomino : VELDETOGame
 		// Every seat whose hand is now empty is lit, which marks who went out.
 		foreach (VELDETOGamePlace p in m_places)
 		{
-			VELDETOBoneHand xbh = null;
+			VELDETOBoneHand hand = null;
 			if (p.GetType() == typeof(VELDETODominoPlace))
-				xbh = (p as VELDETODominoPlace).m_hand;
+				hand = (p as VELDETODominoPlace).m_hand;
 			else
-				xbh = (p as VELDETODominoPlaceMy).m_hand;
-			if (xbh.boneCount() == 0)
+				hand = (p as VELDETODominoPlaceMy).m_hand;
+			if (hand.boneCount() == 0)
 			{
 				p.m_state = VELDETOGamePlace.VELDETOGamePlaceState.VELDETOGamePlaceStateShine;
 				p.m_light = VELDETOGamePlace.VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
