@@ -80,7 +80,7 @@ namespace SELSALIO.Game.Nardi
                         rect.SetParent(transform as RectTransform);
                         rect.sizeDelta = Vector2.zero;
                         // shashkaRect reads m_shashkas.Count, which grows on each pass. So each
-                        // new view lands one step (_xyam) further along the stack.
+                        // new view lands one step (spacing) further along the stack.
                         Vector3 pos = shashkaRect();
                         view.moveTo(pos.x, y() + pos.y);
                     }
@@ -150,11 +150,11 @@ namespace SELSALIO.Game.Nardi
                     }
                     else
                     {
-                        float lyam = find<RectTransform>().rect.width;
+                        float cellWidth = find<RectTransform>().rect.width;
                         if(row() != 0)
-                            shashkaRectNow.y += lyam;
+                            shashkaRectNow.y += cellWidth;
                         else
-                            shashkaRectNow.y -= lyam;
+                            shashkaRectNow.y -= cellWidth;
                     }
 
                 }
@@ -327,8 +327,8 @@ namespace SELSALIO.Game.Nardi
             // divides what is left by 14. For example, height 500 and width 50 give (450-50)/14 ≈
             // 28.6 per checker.
             height -= width;
-            float _xyam = width;
-            _xyam = (height - width)/14f;
+            float spacing = width;
+            spacing = (height - width)/14f;
             float x = defaultPos.x;
             float y = defaultPos.y;
             if(model.isBearOff())
@@ -338,13 +338,13 @@ namespace SELSALIO.Game.Nardi
                 {
                     // Under this convention the non-long variant reserves another width in
                     // bear-off cells, which tightens the spacing.
-                    _xyam = (height - 2f*width)/14f;
+                    spacing = (height - 2f*width)/14f;
                 }
                 // The multiplier picks which edge the stack starts from. A white bear-off with
                 // rotation uses 3*height/2, which places it past the far end.
                 y = (model.isWhiteBearOff() ? (m_model.m_board.m_view.m_rotate?3:-1) : 1)*height/2;
                 if(m_shashkas.Count > 1)
-                    y += (m_shashkas.Count-1)*_xyam*(m_model.m_board.m_view.m_rotate?-1:1);
+                    y += (m_shashkas.Count-1)*spacing*(m_model.m_board.m_view.m_rotate?-1:1);
                 if(bearOffColumn() > 0)
                 {
                     // For the opposite-colour bear-off column, the position is mirrored across
@@ -360,13 +360,13 @@ namespace SELSALIO.Game.Nardi
                 {
                     y = -height/2f;
                     if(m_shashkas.Count > 1)
-                        y += (m_shashkas.Count-1)*_xyam;
+                        y += (m_shashkas.Count-1)*spacing;
                 }
                 else
                 {
                     y = height/2;
                     if(m_shashkas.Count > 1)
-                        y -= (m_shashkas.Count-1)*_xyam;
+                        y -= (m_shashkas.Count-1)*spacing;
                 }
             }
 
