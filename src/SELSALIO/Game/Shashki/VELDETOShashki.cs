@@ -106,13 +106,13 @@ namespace SELSALIO.Game.Shashki
         /// </summary>
         protected sealed override void onContext(VELDETOGameContext context)
         {
-            VELDETOShashkiContext uncontext = context as VELDETOShashkiContext;
+            VELDETOShashkiContext shashkiContext = context as VELDETOShashkiContext;
 
             foreach (VELDETOGamePlace place in m_places)
             {
-                if (uncontext.m_dataUsers.ContainsKey(place.m_id))
+                if (shashkiContext.m_dataUsers.ContainsKey(place.m_id))
                 {
-                    LGData userData = uncontext.m_dataUsers[place.m_id];
+                    LGData userData = shashkiContext.m_dataUsers[place.m_id];
 
                     if (userData != null)
                     {
@@ -135,7 +135,7 @@ namespace SELSALIO.Game.Shashki
             }
 			// The panel takes the board colour on the left; the setter fills in the right.
 			m_panel.m_colorLeft = m_board.m_color;
-            LGData boardData = uncontext.m_dataGame.node("board");
+            LGData boardData = shashkiContext.m_dataGame.node("board");
 
             if (boardData != null)
             {
