@@ -410,7 +410,7 @@ namespace SELSALIO.Game.Pref
 			// A state change carried in "turn.newstate" is held back and applied only after the
 			// echo pass, so the echoes still run under the state of the turn that was just made.
 			bool             newState     = false;
-			VELDETOPref.LGPrefState nexState     = VELDETOPref.LGPrefState.LGPrefStateNone;
+			VELDETOPref.LGPrefState nextState    = VELDETOPref.LGPrefState.LGPrefStateNone;
 
 			for (int i = 0; i < data.nodeCount(); ++i)
 			{
@@ -443,7 +443,7 @@ namespace SELSALIO.Game.Pref
 					turnMakeUser(userData, localPlace as VELDETOPrefPlace);
 
 				newState = userData.isAttr("turn.newstate");
-				nexState = (VELDETOPref.LGPrefState)userData.attrInt("turn.newstate");
+				nextState = (VELDETOPref.LGPrefState)userData.attrInt("turn.newstate");
 			}
 
 			for (int i = 0; i < data.nodeCount(); ++i)
@@ -461,7 +461,7 @@ namespace SELSALIO.Game.Pref
 					turnMakeEcho(userData, localPlace as VELDETOPrefPlace);
 			}
 
-			if (newState) m.m_state = nexState;
+			if (newState) m.m_state = nextState;
 		}
 
 		protected void turnOfferUser(LGData data, VELDETOPrefPlace place)
