@@ -478,29 +478,29 @@ namespace SELSALIO.Game.Poker.Place
 					{
 						this.m_priority = lgdata2.attrInt("priority");
 					}
-					string text = "";
-					int num2 = 0;
+					string b5 = "";
+					int highCardId = 0;
 					if (lgdata2.isAttr("b5"))
 					{
-						text = lgdata2.attrStr("b5");
+						b5 = lgdata2.attrStr("b5");
 						// The fallback combination is derived only for seats still in play (game,
 						// all-in or win) and only when the server sent no combs value.
 						if ((this.m_placeState == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateGame || this.m_placeState == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateAllIn || this.m_placeState == VELDETOPoker.LGPokerPlaceState.LGPokerPlaceStateWin) && this.m_combination == VELDETOPoker.LGPokerCombinations.LGPokerCombinationNone)
 						{
-							VELDETOCardSet lgmcardSet = VELDETOCardSet.set(text);
-							int num3 = 0;
+							VELDETOCardSet lgmcardSet = VELDETOCardSet.set(b5);
+							int highCardValue = 0;
 							foreach (VELDETOCard lgmcard in lgmcardSet.cards())
 							{
-								if ((int)lgmcard.m_value > num3)
+								if ((int)lgmcard.m_value > highCardValue)
 								{
-									num3 = (int)lgmcard.m_value;
-									num2 = lgmcard.m_id;
+									highCardValue = (int)lgmcard.m_value;
+									highCardId = lgmcard.m_id;
 								}
 							}
 							// Without a server combination, the highest card value plus 7 becomes
 							// the combination code, so the enum must keep that offset. The card id
-							// of that highest card is kept in num2 for bc.
-							this.m_combination = (VELDETOPoker.LGPokerCombinations)(num3 + 7);
+							// of that highest card is kept in highCardId for bc.
+							this.m_combination = (VELDETOPoker.LGPokerCombinations)(highCardValue + 7);
 						}
 					}
 					this.m_bc = "";
@@ -508,9 +508,9 @@ namespace SELSALIO.Game.Poker.Place
 					{
 						this.m_bc = lgdata2.attrStr("bc");
 					}
-					else if (this.m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombinationOnePair && num2 > 0)
+					else if (this.m_combination > VELDETOPoker.LGPokerCombinations.LGPokerCombinationOnePair && highCardId > 0)
 					{
-						this.m_bc = num2.ToString();
+						this.m_bc = highCardId.ToString();
 					}
 				}
 			}
