@@ -99,8 +99,7 @@ namespace SELSALIO.Game.Shashki
                     RectTransform rt = vShashka.transform as RectTransform;
                     rt.SetParent(this.transform as RectTransform);
                     rt.sizeDelta = Vector2.zero;
-                    Quaternion kv2 = Quaternion.Euler(0, 0, 0);
-                    rt.localRotation = kv2;
+                    rt.localRotation = Quaternion.Euler(0, 0, 0);
                     vShashka.moveTo(shashkaRect().x, y() + shashkaRect().y);
                 }
             }

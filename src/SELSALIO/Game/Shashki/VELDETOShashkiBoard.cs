@@ -54,10 +54,8 @@ namespace SELSALIO.Game.Shashki
         /// </summary>
         public bool stepToTheEightRank(int from, int to)
         {
-            int nTo = to;
-
-            if (m_shashka.m_color == (int)LGCommon.ShashkiColor.WHITE && nTo < 8) return true;
-            if (m_shashka.m_color == (int)LGCommon.ShashkiColor.BLACK && nTo > 55) return true;
+            if (m_shashka.m_color == (int)LGCommon.ShashkiColor.WHITE && to < 8) return true;
+            if (m_shashka.m_color == (int)LGCommon.ShashkiColor.BLACK && to > 55) return true;
             
             return false;
         }

@@ -29,8 +29,7 @@ namespace SELSALIO.Game.Poker.Modal
 
 		public void onRebuy()
 		{
-			Place.VELDETOPokerPlaceMy tMy = m_data as Place.VELDETOPokerPlaceMy;
-			tMy.turnSetCoins();
+			(m_data as Place.VELDETOPokerPlaceMy).turnSetCoins();
 			hideModal();
 		}
 
