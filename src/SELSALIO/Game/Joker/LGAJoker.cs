@@ -156,7 +156,7 @@ namespace SELSALIO.Game.Joker
 		
 		protected override void onGameBegin(LGError error, LGData data)
 		{
-			(m_model as VELDETOJoker).m_state = 1;
+			(m_model as VELDETOJoker).m_state = VELDETOJoker.stateAce;
 		}
 		
 		protected override void onGameEnd(LGError error, LGData data)
@@ -172,7 +172,7 @@ namespace SELSALIO.Game.Joker
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
 			// Only during the ace-search phase does the client accept new rounds on its own.
-			if (model.m_state == 1)
+			if (model.m_state == VELDETOJoker.stateAce)
 			{
 				newRound();
 			}
@@ -211,7 +211,7 @@ namespace SELSALIO.Game.Joker
 				
 				int userId = userData.attrInt("id");
 
-				if (model.m_state != 1)
+				if (model.m_state != VELDETOJoker.stateAce)
 				{
 					ArrayList cardStrs = new ArrayList();
 					string cardStrsOut = null;
@@ -290,7 +290,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			
-			if (model.m_state == 1)
+			if (model.m_state == VELDETOJoker.stateAce)
 			{
 				model.ace(acesStr);
 			}
@@ -315,7 +315,7 @@ namespace SELSALIO.Game.Joker
 				}
 
 				// Moving to state 2 starts the trump phase once cards are dealt.
-				model.m_state = 2;
+				model.m_state = VELDETOJoker.stateTrump;
 			}
 
 			LGApplication.app().sounds().playCardDeal(0f, 1f);
@@ -326,7 +326,7 @@ namespace SELSALIO.Game.Joker
 			// Pending scheduled events are cleared so none fire into the next round.
 			eventUnscheduleAll();
 			VELDETOJoker model = m_model as VELDETOJoker;
-			if (model.m_state == 1)
+			if (model.m_state == VELDETOJoker.stateAce)
 			{
 				// After an ace-search round, only joinType 1 requests the next round
 				// automatically.
@@ -572,14 +572,14 @@ namespace SELSALIO.Game.Joker
 
 			// Moving from bidding (3) straight to play (4) flags this place as having the last
 			// trick position.
-			if ((model.m_state == 3) && (data.attrInt("state.on") == 4))
+			if ((model.m_state == VELDETOJoker.stateBid) && (data.attrInt("state.on") == VELDETOJoker.stateGame))
 			{
 				placePlayer.m_lastVzatka = true;
 			}
 
 			model.m_state = data.attrInt("state.on");
 
-			if (model.m_state == 3)
+			if (model.m_state == VELDETOJoker.stateBid)
 			{
 				// Entering bidding resets the shown bid to -1, meaning no bid yet.
 				placePlayer.m_scoreOrder = -1;
@@ -591,13 +591,13 @@ namespace SELSALIO.Game.Joker
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
 
-			if ((model.m_state == 3) && (data.attrInt("state.on") == 4))
+			if ((model.m_state == VELDETOJoker.stateBid) && (data.attrInt("state.on") == VELDETOJoker.stateGame))
 			{
 				place.m_lastVzatka = true;
 			}
 
 			model.m_state = data.attrInt("state.on");
-			if (model.m_state == 1)
+			if (model.m_state == VELDETOJoker.stateAce)
 			{
 				// In ace-search state the local client answers at once with an empty turn carrying
 				// the state.
@@ -606,7 +606,7 @@ namespace SELSALIO.Game.Joker
 				gameTurnMake(turnData);
 			}
 			else
-				if (model.m_state == 2)
+				if (model.m_state == VELDETOJoker.stateTrump)
 			{
 				// With no turn node and no trump needed, trump is set directly to -1; otherwise
 				// the local player is asked to choose.
@@ -622,7 +622,7 @@ namespace SELSALIO.Game.Joker
 				return;
 			}
 			else
-				if (model.m_state == 3)
+				if (model.m_state == VELDETOJoker.stateBid)
 			{
 				place.m_scoreOrder = -1;
 				if (!data.isNode("turn"))
@@ -648,7 +648,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			else
-				if (model.m_state == 4)
+				if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (!data.isNode("turn"))
 				{
@@ -675,7 +675,7 @@ namespace SELSALIO.Game.Joker
 		protected void turnMakeUser(LGData data, VELDETOJokerPlace placePlayer)
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
-			if (model.m_state == 2)
+			if (model.m_state == VELDETOJoker.stateTrump)
 			{
 				if (data.attrInt("turn.trump") > 0)
 				{
@@ -698,7 +698,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			else
-				if (model.m_state == 3)
+				if (model.m_state == VELDETOJoker.stateBid)
 			{
 				if (data.isAttr("turn.bid"))
 				{
@@ -706,7 +706,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			else
-				if (model.m_state == 4)
+				if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (data.attrInt("turn.card") > 0)
 				{
@@ -719,7 +719,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 
-			if (model.m_state == 4)
+			if (model.m_state == VELDETOJoker.stateGame)
 			{
 				// The trick settles once every place has a card on the field, or a winner was
 				// already found in this event.
@@ -747,7 +747,7 @@ namespace SELSALIO.Game.Joker
 		protected void turnMakeUserMy(LGData data, VELDETOJokerPlaceMy place)
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
-			if (model.m_state == 2)
+			if (model.m_state == VELDETOJoker.stateTrump)
 			{
 				if (data.attrInt("turn.trump") > 0)
 				{
@@ -765,7 +765,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			else
-				if (model.m_state == 3)
+				if (model.m_state == VELDETOJoker.stateBid)
 			{
 				if (data.isAttr("turn.bid"))
 				{
@@ -773,7 +773,7 @@ namespace SELSALIO.Game.Joker
 				}
 			}
 			else
-				if (model.m_state == 4)
+				if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (data.attrInt("turn.card") > 0)
 				{
@@ -785,7 +785,7 @@ namespace SELSALIO.Game.Joker
 					}
 				}
 			}
-			if (model.m_state == 4)
+			if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
 				{
@@ -808,7 +808,7 @@ namespace SELSALIO.Game.Joker
 		protected void turnMakeEcho(LGData data, VELDETOJokerPlace placePlayer)
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
-			if (model.m_state == 4)
+			if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
 				{
@@ -829,7 +829,7 @@ namespace SELSALIO.Game.Joker
 		protected void turnMakeEchoMy(LGData data, VELDETOJokerPlaceMy place)
 		{
 			VELDETOJoker model = m_model as VELDETOJoker;
-			if (model.m_state == 4)
+			if (model.m_state == VELDETOJoker.stateGame)
 			{
 				if (m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
 				{

@@ -111,7 +111,7 @@ namespace SELSALIO.Game.Joker.Modal
             VELDETOJokerPlaceMy place = m_data as VELDETOJokerPlaceMy;
             // If the game state has already moved past 2, nothing is sent but the dialog still
             // closes.
-            if (place.m_gameJoker.m_state == 2) 
+            if (place.m_gameJoker.m_state == VELDETOJoker.stateTrump) 
             {
                 place.trump(0f, m_suit);
             }
@@ -122,7 +122,7 @@ namespace SELSALIO.Game.Joker.Modal
         public void onButtonPassTouch()
         {
             VELDETOJokerPlaceMy place = m_data as VELDETOJokerPlaceMy;
-            if (place.m_gameJoker.m_state == 2) 
+            if (place.m_gameJoker.m_state == VELDETOJoker.stateTrump) 
             {
                 // Suit 0 tells the server the player passes on naming a trump.
                 place.trump(0f, 0);

@@ -224,13 +224,13 @@ namespace SELSALIO.Game.Joker.Place
 
             // In states 2 and 3 the seat blinks white while its timer runs and is blue otherwise;
             // in state 4 a seat that took the last trick stays blue.
-            if (m_gameJoker.m_state == 2 || m_gameJoker.m_state == 3)
+            if (m_gameJoker.m_state == VELDETOJoker.stateTrump || m_gameJoker.m_state == VELDETOJoker.stateBid)
             {
                 m_light = m_place.m_running ?
                           VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite :
                           VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
             }
-            else if (m_gameJoker.m_state == 4)
+            else if (m_gameJoker.m_state == VELDETOJoker.stateGame)
             {
                 if (m_lastVzatka)
                 {
@@ -283,7 +283,7 @@ namespace SELSALIO.Game.Joker.Place
         {
             // Cards are only put on the table while tricks are being played (state 4); in any
             // other state the call is ignored.
-            if (m_gameJoker.m_state != 4) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame) 
             {
                 return;
             }
@@ -295,7 +295,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void winTrick(float delay, VELDETOCardSet cards)
         {
-            if (m_gameJoker.m_state != 4) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame) 
             {
                 return;
             }
@@ -311,7 +311,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void loseTrick()
         {
-            if (m_gameJoker.m_state != 4) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame) 
             {
                 return;
             }

@@ -224,13 +224,13 @@ namespace SELSALIO.Game.Joker.Place
         {
             base.onTimerUpdate();
 
-            if (m_gameJoker.m_state == 2 || m_gameJoker.m_state == 3)
+            if (m_gameJoker.m_state == VELDETOJoker.stateTrump || m_gameJoker.m_state == VELDETOJoker.stateBid)
             {
                 m_light = m_place.m_running ?
                           VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite :
                           VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
             }
-            else if (m_gameJoker.m_state == 4)
+            else if (m_gameJoker.m_state == VELDETOJoker.stateGame)
             {
                 if (m_lastVzatka)
                 {
@@ -281,7 +281,7 @@ namespace SELSALIO.Game.Joker.Place
         {
             // Ignored outside state 4; a null card still resets the hand, leaving every card
             // inactive and unshadowed until the next offer.
-            if (m_gameJoker.m_state != 4) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame) 
             {
                 return;
             }
@@ -300,7 +300,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void winTrick(float delay, VELDETOCardSet cards)
         {
-            if (m_gameJoker.m_state != 4)
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame)
             {
                 return;
             }
@@ -314,7 +314,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void loseTrick()
         {
-            if (m_gameJoker.m_state != 4)
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame)
             {
                 return;
             }
@@ -388,7 +388,7 @@ namespace SELSALIO.Game.Joker.Place
         {
             // Offers that come in for the wrong phase are dropped, so a late message cannot open a
             // dialog.
-            if (m_gameJoker.m_state != 3) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateBid) 
             {
                 return;
             }
@@ -400,7 +400,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void offerTrump(float delay)
         {
-            if (m_gameJoker.m_state != 2) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateTrump) 
             {
                 return;
             }
@@ -413,7 +413,7 @@ namespace SELSALIO.Game.Joker.Place
 
         public void offerCards(float delay, VELDETOCardSet cards)
         {
-            if (m_gameJoker.m_state != 4) 
+            if (m_gameJoker.m_state != VELDETOJoker.stateGame) 
             {
                 return;
             }
