@@ -78,7 +78,7 @@ namespace SELSALIO.Game.Debertz
 
             VELDETODebertz model = m_model as VELDETODebertz;
             LGData game = data.node("game");
-            model.m_state = 1;
+            model.m_state = VELDETODebertz.stateTrump;
             model.m_deck.clean();
             // The deck is rebuilt with 36 cards each round so cardsUse below can resolve every
             // dealt card id.
@@ -316,10 +316,10 @@ namespace SELSALIO.Game.Debertz
             if (data.attrStr("turn.action") == "suit")
             {
                 int suit = data.attrInt("turn.suit");
-                if (suit == 0) { model.m_state = 1; }
+                if (suit == 0) { model.m_state = VELDETODebertz.stateTrump; }
                 else
                 {
-                    model.m_state = 2;
+                    model.m_state = VELDETODebertz.stateDrawing;
                     placePlayer.m_lastVzatka = true;
                     model.m_trumpSuit.m_suit = (LGCardSuit)suit;
 
@@ -387,7 +387,7 @@ namespace SELSALIO.Game.Debertz
             // when another handler in the same message has already claimed the trick. The same
             // test appears in all four turnMake handlers so each place in one message gets either
             // winTrick or loseTrick.
-            if (model.m_state == 2 && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
+            if (model.m_state == VELDETODebertz.stateDrawing && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
             {
                 if (data.attrInt("game.bank") == 1)
                 {
@@ -422,10 +422,10 @@ namespace SELSALIO.Game.Debertz
             if (data.attrStr("turn.action") == "suit")
             {
                 int suit = data.attrInt("turn.suit");
-                if (suit == 0) { model.m_state = 1; }
+                if (suit == 0) { model.m_state = VELDETODebertz.stateTrump; }
                 else
                 {
-                    model.m_state = 2;
+                    model.m_state = VELDETODebertz.stateDrawing;
                     place.m_lastVzatka = true;
                     model.m_trumpSuit.m_suit = (LGCardSuit)suit;
 
@@ -473,7 +473,7 @@ namespace SELSALIO.Game.Debertz
                     }
                 }
             }
-            if (model.m_state == 2 && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
+            if (model.m_state == VELDETODebertz.stateDrawing && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
             {
                 if (data.attrInt("game.bank") == 1)
                 {
@@ -529,7 +529,7 @@ namespace SELSALIO.Game.Debertz
                     }
                 }
             }
-            if (model.m_state == 2 && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
+            if (model.m_state == VELDETODebertz.stateDrawing && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
             {
                 if (data.attrInt("game.bank") == 1)
                 {
@@ -584,7 +584,7 @@ namespace SELSALIO.Game.Debertz
                 }
             }
 
-            if (model.m_state == 2 && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
+            if (model.m_state == VELDETODebertz.stateDrawing && m_vzatka || model.m_field.cardCountNoGap() == model.placeCount())
             {
                 if (data.attrInt("game.bank") == 1)
                 {
