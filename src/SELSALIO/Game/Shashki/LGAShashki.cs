@@ -502,7 +502,7 @@ namespace SELSALIO.Game.Shashki
             }
             string[] shashkies = data.attrStr("turn.set").Length > 0 ? data.attrStr("turn.set").Split(',') : new string[0];
             // A missing or empty "turn.beat" means no captures.
-            string[] beaches = data.isAttr("turn.beat") ? data.attrStr("turn.beat").Length > 0 ? data.attrStr("turn.beat").Split(',') : new string[0] : new string[0];
+            string[] beaten = data.isAttr("turn.beat") ? data.attrStr("turn.beat").Length > 0 ? data.attrStr("turn.beat").Split(',') : new string[0] : new string[0];
             bool turnDamka = data.isAttr("turn.damka");
 
             if (shashkies.Length < 1) 
@@ -531,10 +531,10 @@ namespace SELSALIO.Game.Shashki
 
                 // Captures pair by index with hops: hop i-1 removes beat[i-1]. Hops beyond the
                 // beat list capture nothing.
-                if (i-1<beaches.Length)
+                if (i-1<beaten.Length)
                 {
-                    int beach = (LGCommon.stringToInt(beaches[i - 1]));
-                    VELDETOShashkaDel shashkeDel = new VELDETOShashkaDel(model.m_board.cell(beach));
+                    int beatenCell = (LGCommon.stringToInt(beaten[i - 1]));
+                    VELDETOShashkaDel shashkeDel = new VELDETOShashkaDel(model.m_board.cell(beatenCell));
 
                     model.m_board.m_steps.Add(shashkeDel);
                 }
