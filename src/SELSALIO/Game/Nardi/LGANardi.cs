@@ -83,8 +83,7 @@ namespace SELSALIO.Game.Nardi
 
 		protected sealed override VELDETOGameContext onContextReceive( LGData data )
 		{
-			VELDETOGameContext context = new VELDETONardiContext( null, data );
-			return context;
+			return new VELDETONardiContext( null, data );
 		}
 
 		protected sealed override void onEnterAsWaiter( LGError error, VELDETOTable table, LGData data )

@@ -87,8 +87,7 @@ namespace SELSALIO.Game.Yahtzee
         protected sealed override VELDETOGameContext onContextReceive(LGData data)
         {
             // The context is built with no parent, only the received data.
-            VELDETOYahtzeeContext context = new VELDETOYahtzeeContext(null, data);
-            return context;
+            return new VELDETOYahtzeeContext(null, data);
         }
 
         protected sealed override void onAnalyseTableData(LGData data)
