@@ -102,20 +102,16 @@ public class EVRONIANardiShashka : EVRONIAShashka
 		if (!m_model.m_active) return;
 		
 		if (stateCurrent() == "white_active") {
-	        var place = m_model.m_board;
-	        place.stepNextShashka(m_model.m_id);
+	        m_model.m_board.stepNextShashka(m_model.m_id);
 		}
 		else if (stateCurrent() == "white_active_select"){
-	        var place = m_model.m_board;
-	        place.dropPath();
+	        m_model.m_board.dropPath();
 		}
 		else if (stateCurrent() == "black_active") {
-	        var place = m_model.m_board;
-	        place.stepNextShashka(m_model.m_id);
+	        m_model.m_board.stepNextShashka(m_model.m_id);
 		}
 		else if (stateCurrent() == "black_active_select") {
-	        var place = m_model.m_board;
-	        place.dropPath();
+	        m_model.m_board.dropPath();
 		}
     }
     
