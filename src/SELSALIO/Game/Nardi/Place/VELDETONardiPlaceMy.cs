@@ -135,8 +135,7 @@ public class VELDETONardiPlaceMy : VELDETOGamePlaceMy {
 	public void turnFirstDice() {
         LGData x = new LGData("turn");
         x.attrAddInt("firstbrick", 1);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
 	}
 
 	/// <summary>
@@ -145,15 +144,13 @@ public class VELDETONardiPlaceMy : VELDETOGamePlaceMy {
 	public void turnDoubledStakes(int flag) {
         LGData x = new LGData("turn");
         x.attrAddInt("upstake", flag);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
 	}
 
 	public void turnDice() {
         LGData x = new LGData("turn");
         x.attrAddInt("brick", 1);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
 	}
 
 	/// <summary>
@@ -168,29 +165,25 @@ public class VELDETONardiPlaceMy : VELDETOGamePlaceMy {
         x.attrAddInt("begin", from);
         if (to==25) { to = 0; }
         x.attrAddInt("end", to);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
 	}
 
 	public void turnCommit() {
         LGData x = new LGData("turn");
         x.attrAddInt("commit", 1);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
 	}
 
     public void turnBack() {
         LGData x = new LGData("turn");
         x.attrAddInt("back", 1);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
     }
 
     public void turnRollback() {
         LGData x = new LGData("turn");
         x.attrAddInt("rollback", 1);
-        ILGGameCentralized2 context = m_game.m_adapterHelper as ILGGameCentralized2;
-        context.gameTurnMake( x );
+        (m_game.m_adapterHelper as ILGGameCentralized2).gameTurnMake( x );
     }
 };
 }
