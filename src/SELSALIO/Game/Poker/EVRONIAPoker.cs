@@ -756,8 +756,7 @@ namespace SELSALIO.Game.Poker
 		// animated button move end -- remove new button and show old
 		protected void onButtonMoveEnd(MonoBehaviour btn)
 		{
-			var b=btn as EVRONIAObject;
-            b.retire(true);
+			(btn as EVRONIAObject).retire(true);
 			// All buttons are hidden and then exactly one is shown, so only the first holder found
 			// in m_places shows it, even if another move ran in between.
 			foreach(ILGVPokerPlace place in m_places.Values)
