@@ -184,14 +184,14 @@ namespace SELSALIO.Game.Nardi
 			{
 				if (_m_view == value) return;
 
-				ILGVNardiPanel uView = m_view;
+				ILGVNardiPanel oldView = m_view;
 
 				_m_view = value;
 
-				if (uView != null && uView.m_model == this)
+				if (oldView != null && oldView.m_model == this)
 				{
-					uView.m_model = null;
-					uView.update();
+					oldView.m_model = null;
+					oldView.update();
 				}
 
 				if (m_view != null)

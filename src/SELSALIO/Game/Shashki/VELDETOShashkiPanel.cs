@@ -36,12 +36,12 @@ namespace SELSALIO.Game.Shashki
             set
             {
                 if (_m_view == value) return;
-                ILGVShashkiPanel vview = m_view;
+                ILGVShashkiPanel oldView = m_view;
                 _m_view = value;
-                if (vview != null && vview.m_model == this)
+                if (oldView != null && oldView.m_model == this)
                 {
-                    vview.m_model = null;
-                    vview.update();
+                    oldView.m_model = null;
+                    oldView.update();
                 }
                 if (m_view != null)
                     m_view.update();
