@@ -81,14 +81,14 @@ namespace SELSALIO.Game.Shahmati.Place
 		{
 			base.onTimerUpdate();
 
-			ILGVGamePlace gp = m_view;
+			ILGVGamePlace view = m_view;
 			// Seat alignment picks the panel highlight; both "DR" and "UL" drive the right-hand
 			// one.
-			if (gp.m_align.Equals("DL")) {
+			if (view.m_align.Equals("DL")) {
 				(m_game as VELDETOShahmati).m_panel.m_selectLeft = m_place.m_running;
-			} else if (gp.m_align.Equals("DR")) {
+			} else if (view.m_align.Equals("DR")) {
 				(m_game as VELDETOShahmati).m_panel.m_selectRight = m_place.m_running;
-			} else if (gp.m_align.Equals("UL")) {
+			} else if (view.m_align.Equals("UL")) {
 				(m_game as VELDETOShahmati).m_panel.m_selectRight = m_place.m_running;
 			}
 		}
