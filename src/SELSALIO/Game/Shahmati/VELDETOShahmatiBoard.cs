@@ -50,11 +50,10 @@ namespace SELSALIO.Game.Shahmati
         //--------------------------------------------------------------------------
         public bool stepToTheEightRank(int from, int to)
         {
-            int cellTo = to;
             // Colour 1 promotes on cells 0 to 7 and colour 2 on cells 56 to 63; this reads the
             // current piece, not the cell at from.
-            return (m_shashka.m_color == 1) && (cellTo < 8)
-                || (m_shashka.m_color == 2) && (cellTo > 55);
+            return (m_shashka.m_color == 1) && (to < 8)
+                || (m_shashka.m_color == 2) && (to > 55);
         }
         //--------------------------------------------------------------------------
         public VELDETOBoardCell blackBarCell()
