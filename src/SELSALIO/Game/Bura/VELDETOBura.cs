@@ -1541,7 +1541,7 @@ namespace SELSALIO.Game.Bura
             {
                 return (0);
             }
-            int pvalue = ((pieceValue - 1) % 13);
+            int pvalue = ((pieceValue - 1) % VELDETOCard.piecesInSuit);
             switch (pvalue)
             {
                 case 12: { return (11); }

@@ -114,7 +114,7 @@ namespace SELSALIO.Game.Debertz {
         /// Example: 25 gives suit (24)/13 = 1, clubs, and rank 24%13+2 = 13, K.
         /// </summary>
         public void set(int value) {
-            int suit = (value-1) / 13;
+            int suit = (value-1) / VELDETOCard.piecesInSuit;
             
             // The suit icons are only switched on here; callers switch all four off first.
             if (suit == 0) {
@@ -130,7 +130,7 @@ namespace SELSALIO.Game.Debertz {
                 m_suitHeart.SetActive(true);
             }
 
-            value = (value - 1) % 13 + 2;
+            value = (value - 1) % VELDETOCard.piecesInSuit + 2;
             if (value == 11) {
                 m_right.text = "J";
             }
