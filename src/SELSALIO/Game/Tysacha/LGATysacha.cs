@@ -152,7 +152,7 @@ namespace SELSALIO.Game.Tysacha
 
             // Stage values as this class uses them: 1 bidding, 2 talon or redeal offer, 3 bet
             // change, 4 trick play.
-            gameState.m_stage = 1;
+            gameState.m_stage = VELDETOTysacha.stageTorg;
 
             // The deck is emptied and refilled with 24 cards before dealing. Each hand below is
             // taken out of it with cardsUse, so whatever is left afterwards is what the talon can
@@ -503,11 +503,11 @@ namespace SELSALIO.Game.Tysacha
 
             if (data.isNode("bidding"))
             {
-                gameState.m_stage = 1;
+                gameState.m_stage = VELDETOTysacha.stageTorg;
             }
             else if (data.isNode("talon"))
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
 
                 // The talon is taken from the deck only while the deck still holds cards. This
                 // keeps a repeated offer from drawing the talon twice.
@@ -519,18 +519,18 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.isNode("redeal"))
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
             }
             else if (data.isNode("changebet"))
             {
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
             }
             else
             {
                 // Any offer without bidding, talon, redeal or changebet nodes is treated as trick
                 // play. The local seat is then shown an empty playable set, so it cannot play on
                 // another seat's turn.
-                gameState.m_stage = 4;
+                gameState.m_stage = VELDETOTysacha.stageKon;
 
                 if (gameState.placeMy() != null)
                 {
@@ -551,7 +551,7 @@ namespace SELSALIO.Game.Tysacha
 
             if (data.isNode("bidding"))
             {
-                gameState.m_stage = 1;
+                gameState.m_stage = VELDETOTysacha.stageTorg;
 
                 if (data.isAttr("bidding.pass"))
                 {
@@ -564,7 +564,7 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.isNode("talon"))
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
 
                 // The first talon offer opens it from the deck. If the deck is already empty and
                 // the three talon cards lie on the field, the seat picks them up instead. Each
@@ -587,21 +587,21 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.isNode("redeal"))
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
 
                 place.m_mayPeresdat = true;
                 place.turnRedeal(0.01f);
             }
             else if (data.isNode("changebet"))
             {
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
 
                 place.m_mayRaspisat = (data.attrInt("changebet.raspisat") == 1);
                 place.turnBet(0.01f, data.attrInt("changebet.min_bet"), data.attrInt("changebet.max_bet"), data.attrInt("changebet.step_bet"));
             }
             else if (data.isNode("turn"))
             {
-                gameState.m_stage = 4;
+                gameState.m_stage = VELDETOTysacha.stageKon;
 
                 // Only cards found in this seat's hand are offered as playable.
                 VELDETOCardSet cards = place.hand().cardsUse(data.attrStr("turn.cards"));
@@ -639,7 +639,7 @@ namespace SELSALIO.Game.Tysacha
             
             if (data.attrStr("turn.type") == "bidding")
             {
-                gameState.m_stage = 1;
+                gameState.m_stage = VELDETOTysacha.stageTorg;
                 if (data.isAttr("turn.bet"))
                 {
                     placePlayer.makeBet(0.01f, data.attrInt("turn.bet"));
@@ -651,7 +651,7 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.attrStr("turn.type") == "talon")
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
 
                 // The talon is taken only if at least three cards are on the field. This avoids
                 // taking it again when this message repeats.
@@ -671,7 +671,7 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.attrStr("turn.type") == "changebet")
             {
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
 
                 if (data.attrInt("turn.raspisat") == 1)
                 {
@@ -685,13 +685,13 @@ namespace SELSALIO.Game.Tysacha
             else if (data.attrStr("turn.type") == "redeal")
             {
                 // This sets stage 3, while the matching redeal offer sets stage 2.
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
 
                 placePlayer.peresdat(0.01f, (data.attrInt("turn.nah") == 1));
             }
             else if (data.attrStr("turn.type") == "kon")
             {
-                gameState.m_stage = 4;
+                gameState.m_stage = VELDETOTysacha.stageKon;
 
                 VELDETOCardSet cards = VELDETOCardSet.set(data.attrStr("turn.table_cards"));
                 // The message lists every card now on the table. Only those not already on the
@@ -737,7 +737,7 @@ namespace SELSALIO.Game.Tysacha
 
             if (data.attrStr("turn.type") == "bidding")
             {
-                gameState.m_stage = 1;
+                gameState.m_stage = VELDETOTysacha.stageTorg;
                 if (data.isAttr("turn.bet"))
                 {
                     place.makeBet(0.01f, data.attrInt("turn.bet"), false);
@@ -749,7 +749,7 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.attrStr("turn.type") == "talon")
             {
-                gameState.m_stage = 2;
+                gameState.m_stage = VELDETOTysacha.stagePrikup;
 
                 if (gameState.m_field.cardCountNoGap() >= 3)
                 {
@@ -767,7 +767,7 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.attrStr("turn.type") == "changebet")
             {
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
 
                 if (data.attrInt("turn.raspisat") == 1)
                 {
@@ -780,13 +780,13 @@ namespace SELSALIO.Game.Tysacha
             }
             else if (data.attrStr("turn.type") == "redeal")
             {
-                gameState.m_stage = 3;
+                gameState.m_stage = VELDETOTysacha.stageStavka;
 
                 place.peresdat(0.01f, (data.attrInt("turn.nah") == 1));
             }
             else if (data.attrStr("turn.type") == "kon")
             {
-                gameState.m_stage = 4;
+                gameState.m_stage = VELDETOTysacha.stageKon;
 
                 VELDETOCardSet cards = VELDETOCardSet.set(data.attrStr("turn.table_cards"));
                 for (int c = 0; c < cards.cardCount(); c++)
@@ -828,7 +828,7 @@ namespace SELSALIO.Game.Tysacha
 
             // Seats that did not move take a trick only during play. Echoes in earlier stages just
             // refresh the points.
-            if (gameState.m_stage==4 && data.attrInt("points.get_trick") == 1)
+            if (gameState.m_stage==VELDETOTysacha.stageKon && data.attrInt("points.get_trick") == 1)
             {
                 placePlayer.getVzatka(1.2f, gameState.m_field.cardsUseCount(3));
             }
@@ -844,7 +844,7 @@ namespace SELSALIO.Game.Tysacha
             place.m_roundVzatka = data.attrInt("points.tricks");
             place.m_gameBochka = data.attrInt("points.bochka");
 
-            if (gameState.m_stage == 4 && data.attrInt("points.get_trick") == 1)
+            if (gameState.m_stage == VELDETOTysacha.stageKon && data.attrInt("points.get_trick") == 1)
             {
                 place.getVzatka(1.2f, gameState.m_field.cardsUseCount(3));
             }

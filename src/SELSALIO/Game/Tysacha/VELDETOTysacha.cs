@@ -35,7 +35,7 @@ namespace SELSALIO.Game.Tysacha
         public VELDETOCardField m_turner = null;
         public VELDETOCardTrump m_trump = null;
 
-        public int m_stage = 0;
+        public int m_stage = stageNone;
         public bool m_goldenKon = false;
         public static VELDETOTysacha tysacha()
         {
@@ -93,7 +93,7 @@ namespace SELSALIO.Game.Tysacha
 
             clear();
 
-            m_stage = 0;
+            m_stage = stageNone;
     
             return true;
         }
@@ -273,7 +273,7 @@ namespace SELSALIO.Game.Tysacha
         {
             if (!isRoundRun())
             {
-                m_stage = 0;
+                m_stage = stageNone;
                 m_field.clean();
                 m_deck.clean();
                 m_deck.fill(24);

@@ -192,7 +192,7 @@ namespace SELSALIO.Game.Tysacha.Place
 			
 			// At stage 4 a player who passed has the bid label hidden, and the others keep it
 			// visible.
-			if (m_tysacha.m_gameTysacha.isRoundRun() && m_tysacha.m_gameTysacha.m_stage == 4)
+			if (m_tysacha.m_gameTysacha.isRoundRun() && m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.gameObject.SetActive(!m_tysacha.m_bidPasser);
 			// Pass wins over winner. At stages 2 to 4 a player who is neither passer nor winner is
@@ -207,7 +207,7 @@ namespace SELSALIO.Game.Tysacha.Place
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.text = m_tysacha.m_scoreOrder.ToString();
 			}
-			else if (m_tysacha.m_gameTysacha.m_stage == 2 || m_tysacha.m_gameTysacha.m_stage == 3 || m_tysacha.m_gameTysacha.m_stage == 4)
+			else if (m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stagePrikup || m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageStavka || m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
 			{
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.text = localizable("tysacha.game.place_pass", "");

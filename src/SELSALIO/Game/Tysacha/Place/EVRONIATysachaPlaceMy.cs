@@ -199,7 +199,7 @@ namespace SELSALIO.Game.Tysacha.Place
 			}
  
  			// At stage 4 the bid label is hidden for a passer during a running round.
- 			if (m_tysacha.m_gameTysacha.isRoundRun() && m_tysacha.m_gameTysacha.m_stage == 4)
+ 			if (m_tysacha.m_gameTysacha.isRoundRun() && m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.gameObject.SetActive(!m_tysacha.m_bidPasser);
 			// Passer is checked before winner. Stages 2 to 4 show pass for anyone without a
@@ -214,7 +214,7 @@ namespace SELSALIO.Game.Tysacha.Place
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.text = m_tysacha.m_scoreOrder.ToString();
 			}
-			else if (m_tysacha.m_gameTysacha.m_stage == 2 || m_tysacha.m_gameTysacha.m_stage == 3 || m_tysacha.m_gameTysacha.m_stage == 4)
+			else if (m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stagePrikup || m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageStavka || m_tysacha.m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
 			{
                 if (m_scoreOrderLabel != null)
                     m_scoreOrderLabel.text = localizable("tysacha.game.place_pass", "");

@@ -213,12 +213,12 @@ namespace SELSALIO.Game.Tysacha.Place
             // Stages 1 to 3 cover bidding, talon and bet change, where the highlight follows the
             // bid winner. Stage 4 is play, where it follows the last trick taker. Any other stage
             // keeps the light set by the base class.
-            if (m_gameTysacha.m_stage == 1 || m_gameTysacha.m_stage == 2 || m_gameTysacha.m_stage == 3)
+            if (m_gameTysacha.m_stage == VELDETOTysacha.stageTorg || m_gameTysacha.m_stage == VELDETOTysacha.stagePrikup || m_gameTysacha.m_stage == VELDETOTysacha.stageStavka)
             {
                 if (m_bidWinner) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
                 else m_light = (m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite);
             }
-            else if (m_gameTysacha.m_stage == 4)
+            else if (m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
             {
                 if (m_lastVzatka) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
                 else m_light = (m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightWhite);
@@ -242,7 +242,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void getCards(float delay, VELDETOCardSet cards)
         {
             // Dealing happens only in stage 1. Cards go from the game deck into this hand.
-            if (m_gameTysacha.m_stage != 1) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) return;
             cards.move(m_gameTysacha.m_deck, m_hand, delay);
         }
         public void setBet(float delay, int bet)
@@ -264,7 +264,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void pass(float delay)
         {
             // @cond STAGE1
-            if (m_gameTysacha.m_stage != 1) { setBet(delay, 0); return; }
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) { setBet(delay, 0); return; }
             m_bidWinner = false;
             m_bidPasser = true;
             m_scoreRound = 0;
@@ -276,7 +276,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void makeBet(float delay, int bet)
         {
             // @cond STAGE1
-            if (m_gameTysacha.m_stage != 1) { setBet(delay, bet); return; }
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) { setBet(delay, bet); return; }
             m_scoreOrder = bet;
             m_bidWinner = true;
             m_bidPasser = false;
@@ -298,7 +298,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void openTalon(float delay, VELDETOCardSet cards)
         {
             // @cond STAGE2
-            if (m_gameTysacha.m_stage != 2) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
             // The talon is opened only when every card of the set is still in the deck, so a
             // repeated or stale message is ignored.
             if (m_gameTysacha.m_deck.cardsFind(cards.toString()) == null) return;
@@ -309,7 +309,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void getTalon(float delay, VELDETOCardSet cards)
         {
             // @cond STAGE2
-            if (m_gameTysacha.m_stage != 2) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
             // The talon can be taken only from cards that are already on the field after
             // openTalon.
             if (m_gameTysacha.m_field.cardsFind(cards.toString()) == null) return;
@@ -320,19 +320,19 @@ namespace SELSALIO.Game.Tysacha.Place
         public void raspisat(float delay, bool raspisat)
         {
             // The argument is ignored. Any call in stages 2 or 3 marks the write-off as done.
-            if (m_gameTysacha.m_stage != 2 && m_gameTysacha.m_stage != 3) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
             m_raspisal = true;
         }
         public void peresdat(float delay, bool redeal)
         {
             // The argument is ignored. Any call in stages 1 to 3 marks the redeal as done.
-            if (m_gameTysacha.m_stage != 1 && m_gameTysacha.m_stage != 2 && m_gameTysacha.m_stage != 3) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg && m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
             m_peresdal = true;
         }
         public void forvCard(float delay, VELDETOCard card)
         {
             // @cond STAGE2
-            if (m_gameTysacha.m_stage != 2 || m_hand.cardFind(card.m_id) == null) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup || m_hand.cardFind(card.m_id) == null) return;
             card.move(m_gameTysacha.m_field, delay);
             LGApplication.app().sounds().playCardPut(delay, 1.0f);
             // @endcond
@@ -347,7 +347,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void giveCards(float delay, VELDETOCardSet cards)
         {
             // @cond STAGE2
-            if (m_gameTysacha.m_stage != 2) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
             if (m_hand.cardsFind(cards.toString()) == null) return;
             // Only the first two cards of the set are used. The set must hold at least two cards,
             // or cardAt may fail.
@@ -394,7 +394,7 @@ namespace SELSALIO.Game.Tysacha.Place
         }
         public void changeBet(float delay, int bet)
         {
-            if (m_gameTysacha.m_stage != 3) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
             m_scoreOrder = bet;
             m_bidPasser = false;
             // The bid holder also takes the last-trick flag here, so it leads the play stage and
@@ -416,7 +416,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void hitCard(float delay, VELDETOCard card)
         {
             // @cond STAGE4
-            if (m_gameTysacha.m_stage != 4 || m_hand.cardFind(card.m_id) == null) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon || m_hand.cardFind(card.m_id) == null) return;
             // Once three cards are on the field the trick is full, and no more plays are accepted
             // until the trick is taken.
             if (m_gameTysacha.m_field.cardCountNoGap() >= 3) return;
@@ -435,7 +435,7 @@ namespace SELSALIO.Game.Tysacha.Place
         }
         public void declareMarriage(float delay, LGCardSuit suit)
         {
-            if (m_gameTysacha.m_stage != 4) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
             // Clean all trump suit
             foreach (ILGMTysachaPlace o in m_gameTysacha.m_places) o.trump().m_suit = LGCardSuit.LGCardSuitNone;
             // Set player trump suit
@@ -447,7 +447,7 @@ namespace SELSALIO.Game.Tysacha.Place
         public void getVzatka(float delay, VELDETOCardSet cards)
         {
             // @cond STAGE4
-            if (m_gameTysacha.m_stage != 4) return;
+            if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
             // A trick can be taken only when exactly three cards are present, one from each seat.
             if (cards.cardCountNoGap() != 3) return;
             if (m_gameTysacha.m_field.cardsFind(cards.toString()) == null) return;

@@ -328,12 +328,12 @@ namespace SELSALIO.Game.Tysacha.Place
 			// In stages 1 to 3 the bid winner is lit blue. In stage 4 the seat that took the last
 			// trick is lit blue. Any other seat is green while its place is running, and unlit
 			// otherwise.
-			if (m_gameTysacha.m_stage == 1 || m_gameTysacha.m_stage == 2 || m_gameTysacha.m_stage == 3)
+			if (m_gameTysacha.m_stage == VELDETOTysacha.stageTorg || m_gameTysacha.m_stage == VELDETOTysacha.stagePrikup || m_gameTysacha.m_stage == VELDETOTysacha.stageStavka)
 			{
 				if (m_bidWinner) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
 			}
-			else if (m_gameTysacha.m_stage == 4)
+			else if (m_gameTysacha.m_stage == VELDETOTysacha.stageKon)
 			{
 				if (m_lastVzatka) m_light = VELDETOGamePlaceLight.VELDETOGamePlaceLightBlue;
 				else m_light = m_place.m_running ? VELDETOGamePlaceLight.VELDETOGamePlaceLightGreen : VELDETOGamePlaceLight.VELDETOGamePlaceLightNone;
@@ -364,7 +364,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void getCards(float delay, VELDETOCardSet cards)
 		{
-			if (m_gameTysacha.m_stage != 1) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) return;
 
 			cards.move(m_gameTysacha.m_deck, m_hand, delay);
 			m_hand.m_view.cardsPropertyActive(null, false, false);
@@ -386,7 +386,7 @@ namespace SELSALIO.Game.Tysacha.Place
 		{
 			// Outside stage 1 a pass is only recorded as a zero bet. Neighbours are left alone and
 			// nothing is sent, even when turn is true.
-			if (m_gameTysacha.m_stage != 1) { setBet(delay, 0); return; }
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) { setBet(delay, 0); return; }
 
 			m_bidWinner = false;
 			m_bidPasser = true;
@@ -415,7 +415,7 @@ namespace SELSALIO.Game.Tysacha.Place
 		{
 			// Outside stage 1 the bet is only recorded, with no change to the neighbours and no
 			// message to the server.
-			if (m_gameTysacha.m_stage != 1) { setBet(delay, bet); return; }
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) { setBet(delay, bet); return; }
 
 			m_scoreOrder = bet;
 			m_bidWinner = true;
@@ -451,7 +451,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void turnPass(float delay)
 		{
-			if (m_gameTysacha.m_stage != 1) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg) return;
 			
 			if (m_gameTysacha.m_view != null)
 			{
@@ -461,17 +461,17 @@ namespace SELSALIO.Game.Tysacha.Place
 		
 		public void turnBet(float delay, int betMin, int betMax, int betStep)
 		{
-			if (m_gameTysacha.m_stage != 1 && m_gameTysacha.m_stage != 3) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
 
 			if (m_gameTysacha.m_view != null)
 			{
 				EVRONIATysacha view = m_gameTysacha.m_view as EVRONIATysacha;
 				
-				if (m_gameTysacha.m_stage == 1)
+				if (m_gameTysacha.m_stage == VELDETOTysacha.stageTorg)
 				{
 					view.showBetMake(this, betMin, betMax, betStep);
 				}
-				else if (m_gameTysacha.m_stage == 3)
+				else if (m_gameTysacha.m_stage == VELDETOTysacha.stageStavka)
 				{
 					view.showBetChange(this, betMin, betMax, betStep);
 				}
@@ -480,21 +480,21 @@ namespace SELSALIO.Game.Tysacha.Place
 		
 		public void turnRedeal(float delay)
 		{
-			if (m_gameTysacha.m_stage != 1 && m_gameTysacha.m_stage != 2 && m_gameTysacha.m_stage != 3) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg && m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
 
 			if (m_gameTysacha.m_view != null)
 			{
 				EVRONIATysacha view = m_gameTysacha.m_view as EVRONIATysacha;
 				
-				if (m_gameTysacha.m_stage == 1)
+				if (m_gameTysacha.m_stage == VELDETOTysacha.stageTorg)
 				{
 					view.showRedeal(this);
 				}
-				else if (m_gameTysacha.m_stage == 2)
+				else if (m_gameTysacha.m_stage == VELDETOTysacha.stagePrikup)
 				{
 					view.showRedeal(this);
 				}
-				else if (m_gameTysacha.m_stage == 3)
+				else if (m_gameTysacha.m_stage == VELDETOTysacha.stageStavka)
 				{
 					view.showRedeal(this);
 				}
@@ -503,7 +503,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void openTalon(float delay, VELDETOCardSet cards)
 		{
-			if (m_gameTysacha.m_stage != 2) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
 
 			// The talon must be exactly three cards, and all of them must still be in the deck.
 			if (cards.cardCountNoGap() != 3) return;
@@ -521,7 +521,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void getTalon(float delay, VELDETOCardSet cards)
 		{
-			if (m_gameTysacha.m_stage != 2) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
 
 			if (cards.cardCountNoGap() != 3) return;
 			if (m_gameTysacha.m_field.cardsFind(cards.toString()) == null) return;
@@ -538,7 +538,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void raspisat(float delay, bool raspisat, bool turn)
 		{
-			if (m_gameTysacha.m_stage != 2 && m_gameTysacha.m_stage != 3) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
 			// m_raspisal is set whenever raspisat is allowed, even when raspisat is false or no
 			// turn is sent.
 			if (!m_mayRaspisat) return;
@@ -562,7 +562,7 @@ namespace SELSALIO.Game.Tysacha.Place
 		
 		public void peresdat(float delay, bool redeal, bool turn)
 		{
-			if (m_gameTysacha.m_stage != 1 && m_gameTysacha.m_stage != 2 && m_gameTysacha.m_stage != 3) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageTorg && m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup && m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
 			if (!m_mayPeresdat) return;
 			
 			// The flag is set before the turn check, so a redeal recorded from the server also
@@ -581,7 +581,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void forvCard(float delay, VELDETOCard card)
 		{
-			if (m_gameTysacha.m_stage != 2) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
 			// At most two cards can be laid on the field from the hand. Once the second card
 			// lands, the hand is made inactive.
 			if (m_gameTysacha.m_field.cardCountNoGap() >= 2) return;
@@ -596,7 +596,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void backCard(float delay, VELDETOCard card)
 		{
-			if (m_gameTysacha.m_stage != 2) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
 			// A card can still be taken back while the field holds two cards or fewer.
 			if (m_gameTysacha.m_field.cardCountNoGap() > 2) return;
 			if (m_gameTysacha.m_field.cardFind(card.m_id) == null) return;
@@ -613,7 +613,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void giveCards(float delay, VELDETOCardSet cards, bool turn)
 		{
-			if (m_gameTysacha.m_stage != 2) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stagePrikup) return;
 
 			if (m_gameTysacha.m_field.cardsFind(cards.toString()) == null) return;
 
@@ -653,7 +653,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void changeBet(float delay, int bet, bool turn)
 		{
-			if (m_gameTysacha.m_stage != 3) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageStavka) return;
 
 			m_scoreOrder = bet;
 			m_bidPasser = false;
@@ -692,7 +692,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void turnCards(float delay, VELDETOCardSet cards)
 		{
-			if (m_gameTysacha.m_stage != 4) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
 
 			// If the allowed cards are in the hand, only those become active and unshadowed.
 			// Otherwise the whole hand is made inactive.
@@ -721,7 +721,7 @@ namespace SELSALIO.Game.Tysacha.Place
 		
 		public void hitCard(float delay, VELDETOCard card, bool turn)
 		{
-			if (m_gameTysacha.m_stage != 4) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
 			if (m_hand.cardFind(card.m_id) == null) return;
 			// The field holds one trick, at most three cards.
 			if (m_gameTysacha.m_field.cardCountNoGap() >= 3) return;
@@ -758,7 +758,7 @@ namespace SELSALIO.Game.Tysacha.Place
 
 		public void declareMarriage(float delay, LGCardSuit suit)
 		{
-			if (m_gameTysacha.m_stage != 4) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
 			
 			// Trump is cleared on every seat first, so only the declaring seat holds it. The
 			// game's trump mirrors that seat's trump.
@@ -773,7 +773,7 @@ namespace SELSALIO.Game.Tysacha.Place
 		
 		public void getVzatka(float delay, VELDETOCardSet cards)
 		{
-			if (m_gameTysacha.m_stage != 4) return;
+			if (m_gameTysacha.m_stage != VELDETOTysacha.stageKon) return;
 
 			// A trick is taken only once at least three cards are on the field, and all of them
 			// must be found there.
