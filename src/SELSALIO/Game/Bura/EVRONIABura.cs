@@ -496,13 +496,13 @@ namespace SELSALIO.Game.Bura
 			for (int i=0; i<m_availCards.Count; i++) {
 				List<int> list1 = m_availCards[i];
 				if (list1.Count >= list.Count) {
-					bool b = true;
+					bool containsAll = true;
 					for (int j=0; j<list.Count; j++) {
 						if (!list1.Contains(list[j])) {
-							b = false;
+							containsAll = false;
 						}
 					}
-					if (b) {
+					if (containsAll) {
 						return true;
 					}
 				}
@@ -525,13 +525,13 @@ namespace SELSALIO.Game.Bura
 			for (int i=0; i<m_availCards.Count; i++) {
 				List<int> list1 = m_availCards[i];
 				if (list1.Count == list.Count) {
-					bool b = true;
+					bool containsAll = true;
 					for (int j=0; j<list.Count; j++) {
 						if (!list1.Contains(list[j])) {
-							b = false;
+							containsAll = false;
 						}
 					}
-					if (b) {
+					if (containsAll) {
 						return true;
 					}
 				}
@@ -548,13 +548,13 @@ namespace SELSALIO.Game.Bura
 			for (int i=0; i<m_availCards.Count; i++) {
 				List<int> list1 = m_availCards[i];
 				if (list1.Count > m_cards.Count) {
-					bool b1 = true;
+					bool containsAll = true;
 					for (int j=0; j<m_cards.Count; j++) {
 						if (!list1.Contains(m_cards[j])) {
-							b1 = false;
+							containsAll = false;
 						}
 					}
-					if (b1) {
+					if (containsAll) {
 						return false;
 					}
 				}
