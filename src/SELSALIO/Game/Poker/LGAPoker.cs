@@ -1057,8 +1057,7 @@ public class LGAPoker : LGGameCentralizedCasino {
 
                     if(mplace.isMyPlace()) {
                         VELDETOPokerPlaceMy mpmy = mplace as VELDETOPokerPlaceMy;
-                        ILGVPokerPlace vp = mpmy.placePoker();
-                        turnMakeUserPlaceMy(nuser, vp, mpmy);
+                        turnMakeUserPlaceMy(nuser, mpmy.placePoker(), mpmy);
                     }
                     else {
                         VELDETOPokerPlaceOther mpot = mplace as VELDETOPokerPlaceOther;
