@@ -27,10 +27,10 @@ namespace SELSALIO.Game.Shahmati
 				if (_m_model == value)
 					return;
 
-				VELDETOShahmatiPanel block = _m_model;
+				VELDETOShahmatiPanel old = _m_model;
 				_m_model = value;
 
-				if (block != null && _m_model == null)
+				if (old != null && _m_model == null)
 					destroy();
 
 				if (_m_model != null)
