@@ -100,8 +100,7 @@ namespace SELSALIO.Game.Shashki
         /// </summary>
         protected sealed override void doOnTheEndOfMoves(LGEvent e) {
             var game = (this.m_model as VELDETOShashki);
-            int anim = (game.m_animate - 1);
-            game.m_animate = anim;
+            game.m_animate = (game.m_animate - 1);
 		}
 	}
 }
