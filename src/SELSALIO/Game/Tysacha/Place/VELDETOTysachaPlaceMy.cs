@@ -514,9 +514,9 @@ namespace SELSALIO.Game.Tysacha.Place
 
 			// The three cards now on the field go on to getTalon, which checks the stage and card
 			// count again before moving them into the hand.
-			VELDETOCardSet test = m_gameTysacha.m_field.cardsUseCount(3);
+			VELDETOCardSet talon = m_gameTysacha.m_field.cardsUseCount(3);
 
-			getTalon(delay, test);
+			getTalon(delay, talon);
 		}
 
 		public void getTalon(float delay, VELDETOCardSet cards)
