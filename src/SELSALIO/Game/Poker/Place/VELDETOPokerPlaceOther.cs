@@ -433,14 +433,14 @@ namespace SELSALIO.Game.Poker.Place
 			}
 			if (lgdata.isAttr("bet"))
 			{
-				int num = lgdata.attrInt("bet");
+				int bet = lgdata.attrInt("bet");
 				// betPrev only moves on a raise. A bet equal to or lower than the current one,
 				// such as a reset to 0, overwrites m_bet but keeps the previous value.
-				if (num > this.m_bet)
+				if (bet > this.m_bet)
 				{
 					this.m_betPrev = this.m_bet;
 				}
-				this.m_bet = num;
+				this.m_bet = bet;
 			}
 			if (lgdata.isAttr("win"))
 			{
