@@ -175,8 +175,7 @@ public class EVRONIANardiShashka : EVRONIAShashka
             return new Rect(0, 0, 0, 0);
         }
         var rect = GetComponent<RectTransform>();
-        var r  = new Rect(0, 0, rect.rect.width / 2f, rect.rect.height / 2f);
-        return r;
+        return new Rect(0, 0, rect.rect.width / 2f, rect.rect.height / 2f);
     }
 
     /// <summary>
