@@ -145,23 +145,23 @@ namespace SELSALIO.Game.Shahmati
             if (error != null) return;
 
             //для определения кто какие пешки
-            LGData ur = data.node("users");
+            LGData users = data.node("users");
             // Users are matched to places by position: the i-th user node must belong to the i-th
             // place. A mismatch is only logged and the colour is still applied.
-            for (int i = 0; i < ur.nodeCount(); i++)
+            for (int i = 0; i < users.nodeCount(); i++)
             {
-                LGData users = ur.node(i);
-                if (users.isName("user"))
+                LGData user = users.node(i);
+                if (user.isName("user"))
                 {
                     VELDETOGamePlace place = m_model.placeAt(i);
-                    if (place.m_user.m_id != users.attrInt("id"))
+                    if (place.m_user.m_id != user.attrInt("id"))
                     {
                         logMsg("<color=red><b>onRoundBegin</b></color> invalid place order in context");
                     }
                     // Both place classes carry their own m_color, so the cast must follow
                     // isMyPlace().
-                    if (place.isMyPlace()) (place as VELDETOShahmatiPlaceMy).m_color = users.attrInt("game.color");
-                    else (place as VELDETOShahmatiPlace).m_color = users.attrInt("game.color");
+                    if (place.isMyPlace()) (place as VELDETOShahmatiPlaceMy).m_color = user.attrInt("game.color");
+                    else (place as VELDETOShahmatiPlace).m_color = user.attrInt("game.color");
                 }
             }
 
