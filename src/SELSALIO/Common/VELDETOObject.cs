@@ -9,18 +9,18 @@ namespace SELSALIO.Common {
     /// calls onIndexChange.
     /// </summary>
     public class VELDETOObject: LGObject {
-        protected int ll;
+        protected int _m_id;
 
         protected String _m_key;
         protected String _m_index;
 
         public int m_id {
             get {
-                return ll;
+                return _m_id;
             }
             set {
-                ll = value;
-                _m_index = ll.ToString();
+                _m_id = value;
+                _m_index = _m_id.ToString();
                 onIndexChange();
             }
         }
@@ -44,7 +44,7 @@ namespace SELSALIO.Common {
                 return _m_index;
             }
             set {
-                ll = Common.LGCommon.stringToInt(value);
+                _m_id = Common.LGCommon.stringToInt(value);
                 _m_index = value;
                 onIndexChange();
             }
