@@ -20,9 +20,9 @@ namespace SELSALIO.Common.Photo
         /// <summary>
         /// Label must be assigned in the prefab.
         /// </summary>
-        public void setLabel(string aa)
+        public void setLabel(string text)
         {
-            Label.text = aa;
+            Label.text = text;
         }
         private void OnBecameVisible()
         {
