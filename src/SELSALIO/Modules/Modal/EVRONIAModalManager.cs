@@ -951,41 +951,41 @@ namespace SELSALIO.Modules.Modal
         }
 
 
-        public static EVRONIASinglePicker StringPickerShow(string path, Dictionary<string, string> content, EVRONIASinglePicker.OnSelectItemDelegate aaa)
+        public static EVRONIASinglePicker StringPickerShow(string path, Dictionary<string, string> content, EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
 
             // path is the prefab key, looked up without regard to case. The handler is added
             // before the items are set, so it is attached before setItems runs.
             EVRONIASinglePicker picker = LGApplication.app().modalmanager().modalShow(path, null, false) as EVRONIASinglePicker;
-            picker.onSelectItem += aaa;
+            picker.onSelectItem += onSelectItem;
             picker.setItems(content);
             return picker;
         }
 
-        public static EVRONIAModal countryPickerShow(EVRONIASinglePicker.OnSelectItemDelegate aaa)
+        public static EVRONIAModal countryPickerShow(EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
 
 
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerCountry", LGCommon.countries, aaa);
+            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerCountry", LGCommon.countries, onSelectItem);
             return picker;
         }
 
-        public static EVRONIAModal genderWithUnknownPickerShow( EVRONIASinglePicker.OnSelectItemDelegate aaa)
+        public static EVRONIAModal genderWithUnknownPickerShow( EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.gendersWithUnknown, aaa);
+            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.gendersWithUnknown, onSelectItem);
             return picker;
          
         }
-        public static EVRONIAModal genderPickerShow(EVRONIASinglePicker.OnSelectItemDelegate aaa)
+        public static EVRONIAModal genderPickerShow(EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.genders, aaa);
+            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.genders, onSelectItem);
             return picker;
 
         }
 
-        public static EVRONIAModal languagesPickerShow(EVRONIASinglePicker.OnSelectItemDelegate aaa)
+        public static EVRONIAModal languagesPickerShow(EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.languages, aaa);
+            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.languages, onSelectItem);
             return picker;
 
         }
@@ -993,12 +993,12 @@ namespace SELSALIO.Modules.Modal
         /**
          *  Дата-пикер
          */
-        public static EVRONIAModal DataPickerShow(EVRONIADatePicker.OnSelectItemDelegate aaa)
+        public static EVRONIAModal DataPickerShow(EVRONIADatePicker.OnSelectItemDelegate onSelectItem)
         {
 
             // A new date picker is created on every call, since unique is false.
             EVRONIAModal modal = LGApplication.app().modalmanager().modalShow(typeof(EVRONIADatePicker), null, false);
-            (modal as EVRONIADatePicker).onSelectItem += aaa;
+            (modal as EVRONIADatePicker).onSelectItem += onSelectItem;
             return modal;
 
         }
