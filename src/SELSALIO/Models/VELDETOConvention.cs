@@ -1357,16 +1357,16 @@ namespace SELSALIO.Models
 			if ( m_table.m_handle == "bkozel2" || m_table.m_handle == "bura" )
 			{
 				//- score
-				string lead = "?";
+				string score = "?";
 				// The table data takes precedence over the caption field for the score. Only its
 				// first comma field is used.
-				if ( m_data.TryGetValue( "maxscore", out lead ) )
+				if ( m_data.TryGetValue( "maxscore", out score ) )
 				{
-					lead = m_data[ "maxscore" ].Split( ',' )[ 0 ];
+					score = m_data[ "maxscore" ].Split( ',' )[ 0 ];
 				}
 				else
 				{
-					lead = splitsCustom[ 0 ];
+					score = splitsCustom[ 0 ];
 				}
 				//- trump
 				string trump = "";
@@ -1393,7 +1393,7 @@ namespace SELSALIO.Models
 					}
 				}
 
-				custom = lead;
+				custom = score;
 				// The trump text is appended only when there are at least three fields. "21,2,0"
 				// gives "21 " followed by the face-down label, and "21,2" gives just "21".
 				if ( splitsCustom.Length >= 3 )
@@ -1719,14 +1719,14 @@ namespace SELSALIO.Models
 			if ( m_table.m_handle == "bkozel2" || m_table.m_handle == "bura" )
 			{
 				//- score
-				string lead = "?";
-				if ( m_data.TryGetValue( "maxscore", out lead ) )
+				string score = "?";
+				if ( m_data.TryGetValue( "maxscore", out score ) )
 				{
-					lead = m_data[ "maxscore" ].Split( ',' )[ 0 ];
+					score = m_data[ "maxscore" ].Split( ',' )[ 0 ];
 				}
 				else
 				{
-					lead = splitsCustom[ 0 ];
+					score = splitsCustom[ 0 ];
 				}
 				//- trump
 				string trump = "";
@@ -1736,7 +1736,7 @@ namespace SELSALIO.Models
 				{
 					trump = facedown.ToString();
 				}
-				lead = localizable( "bura.bura_big_table_upto", "" ) + lead;
+				score = localizable( "bura.bura_big_table_upto", "" ) + score;
 				if ( splitsCustom.Length >= 2 )
 				{
 					if ( LGCommon.stringToInt( trump ) == 1 )
@@ -1755,40 +1755,40 @@ namespace SELSALIO.Models
 
 				if ( splitsCustom.Length >= 2 )
 				{
-					cList.Add( lead );
+					cList.Add( score );
 					cList.Add( trump );
 				}
 				else
 				{
-					cList.Add( lead );
+					cList.Add( score );
 				}
 			}
 			else if ( m_table.m_handle == "debertz" )
 			{
 				string score = splitsCustom[ 0 ];
-				string pin = "";
+				string trumps = "";
 				if ( splitsCustom.Length >= 2 )
 				{
-					pin = splitsCustom[ 1 ];
+					trumps = splitsCustom[ 1 ];
 				}
 				score = localizable( "debertz.info.big_table_upto", "" ) + score;
 				if ( splitsCustom.Length >= 2 )
 				{
 					// 0 means moscow trumps, and any other number means kharkov.
-					if ( LGCommon.stringToInt( pin ) == 0 )
+					if ( LGCommon.stringToInt( trumps ) == 0 )
 					{
-						pin = localizable( "debertz.info.kharkov_moscow", "" );
+						trumps = localizable( "debertz.info.kharkov_moscow", "" );
 					}
 					else
 					{
-						pin = localizable( "debertz.info.kharkov_kharkov", "" );
+						trumps = localizable( "debertz.info.kharkov_kharkov", "" );
 					}
-					pin = localizable( "debertz.info.big_table_trumps", "" ) + pin;
+					trumps = localizable( "debertz.info.big_table_trumps", "" ) + trumps;
 				}
 				if ( splitsCustom.Length >= 2 )
 				{
 					cList.Add( score );
-					cList.Add( pin );
+					cList.Add( trumps );
 				}
 				else
 				{
