@@ -479,9 +479,9 @@ namespace SELSALIO.Modules.Session {
         public bool remind(string email) {
             if(!m_state.stateIsCurrent(m_stClose)||m_state.pathCurrent()!=null)
                 return(false);
-            LGData      vdr = LGData.lgData("remind");
-            vdr.attrAddStr("email",email);
-            if(!m_state.pathBegin(m_ptRemind,vdr))
+            LGData      remind = LGData.lgData("remind");
+            remind.attrAddStr("email",email);
+            if(!m_state.pathBegin(m_ptRemind,remind))
                 return(false);
             return(true);
         }
@@ -531,11 +531,11 @@ namespace SELSALIO.Modules.Session {
         public bool secret(string social,string token,string socid) {
             if(!m_state.stateIsCurrent(m_stClose)||m_state.pathCurrent()!=null)
                 return(false);
-            LGData      vdr = LGData.lgData("secret");
-            vdr.attrAddStr("social",social);
-            vdr.attrAddStr("token",token);
-            vdr.attrAddStr("socid",socid);
-            if(!m_state.pathBegin(m_ptSecret,vdr))
+            LGData      secret = LGData.lgData("secret");
+            secret.attrAddStr("social",social);
+            secret.attrAddStr("token",token);
+            secret.attrAddStr("socid",socid);
+            if(!m_state.pathBegin(m_ptSecret,secret))
                 return(false);
             return(true);
         }
