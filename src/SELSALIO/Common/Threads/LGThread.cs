@@ -14,11 +14,10 @@ namespace SELSALIO.Common.Threads {
         protected Action<LGThread> m_cb;
 
         public void proc(object state) {
-            LGThread        th = this;
             long        now = LGCommon.now();
             // Waits until start plus delay. A negative result means that time has already passed,
             // so there is no sleep.
-            long    delay = th.m_timeStart + th.m_timeDelay - now;
+            long    delay = m_timeStart + m_timeDelay - now;
 
             if(delay > 0) {
                 Thread.Sleep((int)delay);
@@ -26,20 +25,20 @@ namespace SELSALIO.Common.Threads {
 
             // The loop ends once m_timeStop is set by onStop. A start time of zero makes it exit
             // at once.
-            while (th.m_timeStart > 0 && th.m_timeStop < 1) {
+            while (m_timeStart > 0 && m_timeStop < 1) {
                 now = LGCommon.now();
 
-                if (th.m_timePause < 1) {
-                    th.update();
+                if (m_timePause < 1) {
+                    update();
                 }
 
                 // With no period the loop runs with no sleep at all.
-                if(th.m_timePeriod > 0) {
-                    Thread.Sleep((int)th.m_timePeriod);
+                if(m_timePeriod > 0) {
+                    Thread.Sleep((int)m_timePeriod);
                 }
             }
 
-            th.m_finish = true;
+            m_finish = true;
         }
 
         public LGThread(String name) {
