@@ -838,8 +838,7 @@ namespace SELSALIO.Models
 	    
 	    List <int> d = new List<int> ();
 	    foreach (VELDETOPlace place in m_places) {
-		LGData data1 = place.m_placeData;
-		data.nodeAdd (data1);
+		data.nodeAdd (place.m_placeData);
 	    }
 	    
 	    return data;
@@ -1110,14 +1109,13 @@ namespace SELSALIO.Models
 
 		for (int i = 0; i < m_places.Count; ++i)
 		{
-			int i2 = i;
-			VELDETOPlace current = place (i2);
+			VELDETOPlace current = place (i);
 			int newIndex = order [current.m_id] - 1;
-			if (i2 != newIndex)
+			if (i != newIndex)
 			{
 				VELDETOPlace temp = m_places [newIndex];
-				m_places [newIndex] = m_places [i2];
-				m_places [i2] = temp;
+				m_places [newIndex] = m_places [i];
+				m_places [i] = temp;
 				i = -1;
 			}
 		}
