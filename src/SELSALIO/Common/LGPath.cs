@@ -84,9 +84,7 @@ namespace SELSALIO.Common
 		{
 			// Lazy query over the map: re-running it reflects later stateAdd calls. Several
 			// from-states may share one target.
-			IEnumerable<LGState> states = m_statesLibrary.Where(p => p.Value.Equals(stateTo)).Select(p => p.Key);
-
-			return states;
+			return m_statesLibrary.Where(p => p.Value.Equals(stateTo)).Select(p => p.Key);
 		}
 
 		/// <summary>

@@ -178,9 +178,7 @@ namespace SELSALIO.Modules.Chat
 		public static LGContactMessage messageCompetition(string room, int type, string guid, VELDETOUser sender, VELDETOUser receiver, string text, string context)
 		{
 			// The given sender is kept, and the local user becomes the receiver.
-			LGContactMessage msg = LGContactMessage.message(room, type, guid, sender, VELDETOUser.lgMe(), text, context);
-
-			return msg;
+			return LGContactMessage.message(room, type, guid, sender, VELDETOUser.lgMe(), text, context);
 		}
 
 		/// <summary>

@@ -966,27 +966,23 @@ namespace SELSALIO.Modules.Modal
         {
 
 
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerCountry", LGCommon.countries, onSelectItem);
-            return picker;
+            return StringPickerShow("EVRONIAPickerCountry", LGCommon.countries, onSelectItem);
         }
 
         public static EVRONIAModal genderWithUnknownPickerShow( EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.gendersWithUnknown, onSelectItem);
-            return picker;
+            return StringPickerShow("EVRONIAPickerString", LGCommon.gendersWithUnknown, onSelectItem);
          
         }
         public static EVRONIAModal genderPickerShow(EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.genders, onSelectItem);
-            return picker;
+            return StringPickerShow("EVRONIAPickerString", LGCommon.genders, onSelectItem);
 
         }
 
         public static EVRONIAModal languagesPickerShow(EVRONIASinglePicker.OnSelectItemDelegate onSelectItem)
         {
-            EVRONIASinglePicker picker = StringPickerShow("EVRONIAPickerString", LGCommon.languages, onSelectItem);
-            return picker;
+            return StringPickerShow("EVRONIAPickerString", LGCommon.languages, onSelectItem);
 
         }
 
