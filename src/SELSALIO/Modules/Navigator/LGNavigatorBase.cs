@@ -440,9 +440,9 @@ namespace SELSALIO.Modules.Navigator
             }
         }
 
-        private EVRONIALayout loadSceneLayout (EVRONIAObject dsp)
+        private EVRONIALayout loadSceneLayout (EVRONIAObject prefab)
         {
-            GameObject goLay = dsp.instantiate();
+            GameObject goLay = prefab.instantiate();
 
             goLay.transform.SetParent(m_scenePlace, false);
 
