@@ -466,7 +466,7 @@ public partial class LGSession:LGObjectUpdate {
                     timeout(true);
                     return;
                 } else {
-                    lost(10006);
+                    lost(LGError.errorSessionLost);
                     return;
                 }
             }
@@ -481,7 +481,7 @@ public partial class LGSession:LGObjectUpdate {
                         timeout(true);
                         return;
                     } else {
-                        lost(10006);
+                        lost(LGError.errorSessionLost);
                         return;
                     }
                 }
@@ -510,7 +510,7 @@ public partial class LGSession:LGObjectUpdate {
                         timeout(true);
                         return;
                     } else {
-                        lost(10006);
+                        lost(LGError.errorSessionLost);
                         return;
                     }
                 }
@@ -542,7 +542,7 @@ public partial class LGSession:LGObjectUpdate {
                     timeout(true);
                     return;
                 } else {
-                    lost(10006);
+                    lost(LGError.errorSessionLost);
                     return;
                 }
             }

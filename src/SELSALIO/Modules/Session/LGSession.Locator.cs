@@ -52,16 +52,16 @@ namespace SELSALIO.Modules.Session {
                 if(globalConfigUpdate(data,false)==true)
                     error = 0;
                 else
-                    error = 10007;
+                    error = LGError.errorSessionEmergency;
             }
             if(error==0) {
                 if(globalUrl()==null||locatorUrl()==null)
-                    error = 10007;
+                    error = LGError.errorSessionEmergency;
             }
             if(error!=0) {
                 if(globalUrl()==null||locatorUrl()==null) {
                 m_globalTime = 0;
-                m_globalError = (error>0?error:10007);
+                m_globalError = (error>0?error:LGError.errorSessionEmergency);
                 LGApplication.app().tracker().trackEvent("app","global","",m_globalError);
                 eventSend(eventGlobal,this,m_globalError);
                 m_state.conditionFail("ctGlobalQuery",(int)error);
@@ -213,14 +213,14 @@ namespace SELSALIO.Modules.Session {
                         mime = context.isNode("locator.resp.ok");
                         if(mime) {
                             if(!locatorConfig(context.node("locator.resp.ok"))) {
-                                eventSend(eventLocator,this,10007);
+                                eventSend(eventLocator,this,LGError.errorSessionEmergency);
                                 m_state.conditionFail(m_ctLocatorQuery,10007);
                                 return(false);
                             }
                             string http = context.attrStr("http");
                             string sock = context.attrStr("sock");
                             if(proxySelect(http,sock)<0) {
-                                eventSend(eventLocator,this,10007);
+                                eventSend(eventLocator,this,LGError.errorSessionEmergency);
                                 m_state.conditionFail(m_ctLocatorQuery,10007);
                                 return(false);
                             }
@@ -261,7 +261,7 @@ namespace SELSALIO.Modules.Session {
             if(!isLocatorExpire()) {
                 if(!isProxySelect()) {
                     if(proxySelect()<0) {
-                        eventSend(eventLocator,this,10007);
+                        eventSend(eventLocator,this,LGError.errorSessionEmergency);
                         m_state.conditionFail(m_ctLocatorQuery,10007);
                         return(false);
                     }
@@ -272,7 +272,7 @@ namespace SELSALIO.Modules.Session {
             else {
                 if(!isProxySelect()) {
                     if(proxySelect()<0) {
-                        eventSend(eventLocator,this,10007);
+                        eventSend(eventLocator,this,LGError.errorSessionEmergency);
                         m_state.conditionFail(m_ctLocatorQuery,10007);
                         return(false);
                     }
@@ -303,7 +303,7 @@ namespace SELSALIO.Modules.Session {
                     if(!locatorConfig(data)) {
                         error = data.error();
                         if(error<=0)
-                            error = 10007;
+                            error = LGError.errorSessionEmergency;
                     }
                     if(m_state.pathIsRun(m_ptLogonSession)) {
                         LGData      context = m_state.pathContext(m_state.pathCurrent()) as LGData;
@@ -313,38 +313,38 @@ namespace SELSALIO.Modules.Session {
                                 string http = context.attrStr("http");
                                 string sock = context.attrStr("sock");
                                 if(proxySelect(http,sock)<0)
-                                    error = 10007;
+                                    error = LGError.errorSessionEmergency;
                             }
                             else
-                                error = 10007;
+                                error = LGError.errorSessionEmergency;
                         }
                         else
-                            error = 10007;
+                            error = LGError.errorSessionEmergency;
                     }
                     else
                     if(proxySelect()<0)
-                        error = 10007;						
+                        error = LGError.errorSessionEmergency;						
                 }
 				else
 				if(data.isName("error")) {
 					error = data.error();
 					if(error<=0)
-					error = 10007;
+					error = LGError.errorSessionEmergency;
 				}
 				else
-                    error = 10020;
+                    error = LGError.errorSessionNetwork;
             }
             if(error!=0) {
                 m_locatorTime = 0;
-                m_locatorError = (error>0?error:10001);
+                m_locatorError = (error>0?error:LGError.errorSessionConnection);
                 LGApplication.app().tracker().trackEvent("app","locator","",m_locatorError);
                 eventSend(eventLocator,this,error);
-                if(error==10007||error==10008) {
+                if(error==LGError.errorSessionEmergency||error==LGError.errorSessionVersion) {
                     m_state.pathFail((int)error);
                     return;
                 }
-                if(error==10020&&m_state.conditionAttemptsLeft(m_ctLocatorQuery)==0)
-                    error = 10007;
+                if(error==LGError.errorSessionNetwork&&m_state.conditionAttemptsLeft(m_ctLocatorQuery)==0)
+                    error = LGError.errorSessionEmergency;
                 m_state.conditionFail(m_ctLocatorQuery,(int)error);
                 return;
             }

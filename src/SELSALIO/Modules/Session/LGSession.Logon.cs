@@ -929,7 +929,7 @@ namespace SELSALIO.Modules.Session
 
 			if (!m_socket.connect(proxyUrlSock()))
             {
-                eventSend(eventSocketConnect, this, 10001L);
+                eventSend(eventSocketConnect, this, LGError.errorSessionConnection);
                 
                 m_state.conditionFail(m_ctSocketConnect, 10001);
                 
@@ -952,7 +952,7 @@ namespace SELSALIO.Modules.Session
             {
 				logMsg("socket reconnect failed");
 				
-  				eventSend(eventSocketReconnect, this, 10001L);
+  				eventSend(eventSocketReconnect, this, LGError.errorSessionConnection);
 				
                 m_state.conditionFail(m_ctSocketReconnect, 10001);
                 
@@ -967,7 +967,7 @@ namespace SELSALIO.Modules.Session
             
             logMsg("socket disconnected");
 
-  			eventSend(eventSocketDisconnect, this, 10001L);
+  			eventSend(eventSocketDisconnect, this, LGError.errorSessionConnection);
             LGApplication.app().tracker().trackEvent("connection", "disconnect", "", LGError.None);
 			
   			m_state.conditionDone("ctSocketDisconnect");
@@ -1005,7 +1005,7 @@ namespace SELSALIO.Modules.Session
                 {
                     logMsg("socket connect failed, error=" + e.m_error);
 
-                    eventSend(eventSocketConnect, this, 10001L);
+                    eventSend(eventSocketConnect, this, LGError.errorSessionConnection);
 				    
                     m_state.conditionFail(m_ctSocketConnect, 10001);
                 }
@@ -1013,7 +1013,7 @@ namespace SELSALIO.Modules.Session
                 {
                     logMsg("socket reconnect failed, error=" + e.m_error);
 
-                    eventSend(eventSocketReconnect, this, 10001L);                    
+                    eventSend(eventSocketReconnect, this, LGError.errorSessionConnection);                    
 				    
                     m_state.conditionFail(m_ctSocketReconnect, 10001);
                 }

@@ -188,12 +188,12 @@ namespace SELSALIO.Modules.Session {
                         if(m_state.pathIsRun(m_ptWake)) {
                             m_state.pathFail(10010);
                             if(m_state.stateIsCurrent(m_stSleep)) {
-                                if(!m_state.pathBegin(m_ptSleepContinue)) {interrupt(10009L,eventSleep);return;}
+                                if(!m_state.pathBegin(m_ptSleepContinue)) {interrupt(LGError.errorSessionSleep,eventSleep);return;}
                             } else {
-                                if(!m_state.pathBegin(m_ptSleep)) {interrupt(10009L,eventSleep);return;}
+                                if(!m_state.pathBegin(m_ptSleep)) {interrupt(LGError.errorSessionSleep,eventSleep);return;}
                             }
                         } else {
-                            interrupt(10009L,eventSleep);
+                            interrupt(LGError.errorSessionSleep,eventSleep);
                         }
                     }
                 }
@@ -472,14 +472,14 @@ namespace SELSALIO.Modules.Session {
             m_queryRecv=LGCommon.now();
             if(e.isError()) {
                 logMsg("query failed - unknown error");
-                eventSend(eventQuery,this,10006);
+                eventSend(eventQuery,this,LGError.errorSessionLost);
                 lost();
                 return;
             }
             LGSessionRequest request=(LGSessionRequest)e.m_data;
             if(request.msg().name()!="ok") {
                 logMsg("query failed - answer error");
-                eventSend(eventQuery,this,10006);
+                eventSend(eventQuery,this,LGError.errorSessionLost);
                 lost();
                 return;
             }

@@ -175,7 +175,7 @@ namespace SELSALIO.Modules.Session
             logMsg("session is lost", "red");
             m_state.pathFail((int)error);
 
-            eventSend(eventLost, this, 10006);
+            eventSend(eventLost, this, LGError.errorSessionLost);
             if (!m_state.pathBegin(m_ptLost))
             {
                 return false;
@@ -1043,7 +1043,7 @@ namespace SELSALIO.Modules.Session
             // session closes.
             if (e.isError())
             {
-                interrupt(10009, eventSleep, eventExpire);
+                interrupt(LGError.errorSessionSleep, eventSleep, eventExpire);
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace SELSALIO.Modules.Session
 
             if (e.isError())
             {
-                interrupt(10009, eventSleep, eventExpire);
+                interrupt(LGError.errorSessionSleep, eventSleep, eventExpire);
             }
         }
 
@@ -1121,13 +1121,13 @@ namespace SELSALIO.Modules.Session
             {
                 // Error 10010 is only reported on the wake event and the session stays up; any
                 // other wake failure becomes 10011 and closes the session.
-                if (e.m_error == 10010)
+                if (e.m_error == LGError.errorSessionSleepWhileWake)
                 {
-                    eventSend(eventWake, this, 10010);
+                    eventSend(eventWake, this, LGError.errorSessionSleepWhileWake);
                 }
                 else
                 {
-                    interrupt(10011, eventWake, eventExpire);
+                    interrupt(LGError.errorSessionWake, eventWake, eventExpire);
                 }
             }
         }
