@@ -802,7 +802,7 @@ public class LGStateMachine2 : LGObject
     {
         if (m_stateDefault == null) { return null; }
 
-        if (m_historyConditionError != 30001) { return null; }
+        if (m_historyConditionError != LGError.errorStateMachineTimeout) { return null; }
 
         return m_historyConditionFailed;
     }
@@ -816,7 +816,7 @@ public class LGStateMachine2 : LGObject
         condition.m_status = LGConditionStatus.LGConditionStatusTimeout;
 
         // A condition timeout fails the whole path at once, without using its remaining attempts.
-        pathStepBack(condition, 30001);
+        pathStepBack(condition, LGError.errorStateMachineTimeout);
     }
 
     private void conditionUnsign(LGCondition condition)
@@ -1677,7 +1677,7 @@ public class LGStateMachine2 : LGObject
 
         // 30001 is the error code shared by path and condition timeouts; historyPathIsTimeout and
         // historyConditionTimeout check for it.
-        pathStepBack(null, 30001);
+        pathStepBack(null, LGError.errorStateMachineTimeout);
     }
 
     public String pathCurrent()
@@ -1757,7 +1757,7 @@ public class LGStateMachine2 : LGObject
 
         if (m_historyPathFailed == null) { return false; }
 
-        return m_historyConditionError == 30001;
+        return m_historyConditionError == LGError.errorStateMachineTimeout;
     }
 
     public long historyPathError()
