@@ -2301,7 +2301,7 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		if(e.m_error != 0) {
 			Debug.Log("LGAdapterExternal::onSocketConnect error " + e.m_error.ToString());
 			this.gameDrop();
-			LGApplication.app().navigator().gotoScene("LGSError", 20001L);
+			LGApplication.app().navigator().gotoScene("LGSError", LGError.errorTableCreate);
 			return;
 		}
 		Debug.Log("LGAdapterExternal::onSocketConnect");

@@ -99,7 +99,7 @@ namespace SELSALIO.Common.Photo
             // The error scene is opened with code 11015 and the album is left unchanged.
             if (e.isError())
             {
-                LGApplication.app().navigator().gotoScene("LGSError", 11015L);
+                LGApplication.app().navigator().gotoScene("LGSError", LGError.errorUserPhotoUpload);
                 return;
             }
             VELDETOUserPhoto lgPhoto = VELDETOUserPhoto.lgPhoto(lgim.id(), lgim.url());

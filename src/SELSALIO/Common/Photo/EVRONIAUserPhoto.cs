@@ -121,7 +121,7 @@ namespace SELSALIO.Common.Photo
 
             if (e.isError())
             {
-                LGApplication.app().navigator().gotoScene("LGSError", 11015L);
+                LGApplication.app().navigator().gotoScene("LGSError", LGError.errorUserPhotoUpload);
                 return;
             }
             VELDETOUserPhoto lgPhoto = VELDETOUserPhoto.lgPhoto(lgim.id(), lgim.url());

@@ -629,7 +629,7 @@ namespace SELSALIO.Modules.Navigator
 
                     if (LGApplication.app().webBridge().jsTargetShow(LGApplication.app().webBridge().m_targetContext["target"], LGApplication.app().webBridge().m_targetContext["parent"], LGApplication.app().session().infoUrlParam()) == null)
                     {
-                        gotoScene ("LGSFatal", 13001L);
+                        gotoScene ("LGSFatal", LGError.errorTargetShowFailed);
                         return null;
                     }
                     else
