@@ -303,7 +303,7 @@ namespace SELSALIO.Modules.Chat
             // needs m_user.
             if (isOnline())
             {
-                LGContactMessage message = LGContactMessage.message(m_user.m_id.ToString(), 2, "", m_user, null, "", "");
+                LGContactMessage message = LGContactMessage.message(m_user.m_id.ToString(), LGContactMessage.typeOffline, "", m_user, null, "", "");
                 eventSend(eventName(), message, 0);
             }
 
@@ -407,7 +407,7 @@ namespace SELSALIO.Modules.Chat
                 return;
             }
             LGData msg = r.msg();
-            LGContactMessage message = LGContactMessage.message(m_user.m_id.ToString(), 1, guid, session, null, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id.ToString(), LGContactMessage.typeOnline, guid, session, null, "", "");
             if (!r.isError())
             {
                 messageToHistory(message);
@@ -440,7 +440,7 @@ namespace SELSALIO.Modules.Chat
                 }
                 // Awards (13) and gifts (14) sent by the local user get a history slot for the
                 // receiver but are never appended to it.
-                if (message.m_type != 13 && message.m_type != 14)
+                if (message.m_type != LGContactMessage.typeUserAward && message.m_type != LGContactMessage.typeUserGift)
                 {
                     history = m_historyUser[message.m_receiver.m_id];
                 }
@@ -449,7 +449,7 @@ namespace SELSALIO.Modules.Chat
             {
                 // Incoming type 12 keeps only the newest message per sender, so a second message
                 // overwrites the first in m_receiveUser.
-                if (message.m_type == 12)
+                if (message.m_type == LGContactMessage.typeUserMessage)
                 {
                     m_receiveUser[message.m_sender.m_id] = message;
                     // m_new of 1 means unread and -1 means the server sent no flag; both count as
@@ -459,12 +459,12 @@ namespace SELSALIO.Modules.Chat
                         LGApplication.app().sounds().playMessage();
                     }
                 }
-                else if (message.m_type == 13)
+                else if (message.m_type == LGContactMessage.typeUserAward)
                 {
                     m_receiveAward[message.m_award.m_id] = message;
                     LGApplication.app().sounds().playAchievement();
                 }
-                else if (message.m_type == 14)
+                else if (message.m_type == LGContactMessage.typeUserGift)
                 {
                     m_receiveGift[message.m_gift.m_id] = message;
                     LGApplication.app().sounds().playGift();
@@ -532,7 +532,7 @@ namespace SELSALIO.Modules.Chat
             to.m_online = true;
             // The first argument is the key of the conversation: the other party's id, or the
             // local user's own id when the other party is the local user.
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 10, guid, to, from, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserOnline, guid, to, from, "", "");
             if (!r.isError())
             {
                 messageToHistory(message);
@@ -573,7 +573,7 @@ namespace SELSALIO.Modules.Chat
             }
             LGData msg = r.msg();
             to.m_online = false;
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 11, guid, to, from, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserOffline, guid, to, from, "", "");
             if (!r.isError())
             {
                 messageToHistory(message);
@@ -636,7 +636,7 @@ namespace SELSALIO.Modules.Chat
                 user.m_relation = relation;
             }
             user.m_online = online;
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), 5, guid, user, my, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), LGContactMessage.typeUserContactAdd, guid, user, my, "", "");
             message.m_relation = relation;
 
             // Unlike change, online and offline, an add is written to history only when the
@@ -691,7 +691,7 @@ namespace SELSALIO.Modules.Chat
 
             user.m_relation = relation;
             user.m_online = online;
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), 6, guid, user, my, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), LGContactMessage.typeUserContactChange, guid, user, my, "", "");
             message.m_relation = relation;
 
             if (!r.isError())
@@ -741,7 +741,7 @@ namespace SELSALIO.Modules.Chat
             m_usersContact.Remove(user.m_id);
             m_historyUser.Remove(user.m_id);
             user.m_relation = relationNobody;
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), 7, guid, user, my, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != user.m_id ? user.m_id.ToString() : my.m_id.ToString(), LGContactMessage.typeUserContactDel, guid, user, my, "", "");
             message.m_relation = relation;
 
             eventSend(eventName(), message, r.error());
@@ -813,7 +813,7 @@ namespace SELSALIO.Modules.Chat
                 return;
             }
 
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), 12, guid, from, to, text, context);
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), LGContactMessage.typeUserMessage, guid, from, to, text, context);
             message.m_new = news;
             message.m_date = date;
             if (message.m_new == 1 || message.m_new == -1)
@@ -873,7 +873,7 @@ namespace SELSALIO.Modules.Chat
             int news = cmd.isAttr("contact.message_new") ? cmd.attrInt("contact.message_new") : -1;
             // Group messages are keyed by the sender's id and use type 15, which messageToHistory
             // puts into the sender's history without touching m_receiveUser.
-            var message = LGContactMessage.messageCompetition(from.m_id.ToString(), 15, guid, from, to, text, context);
+            var message = LGContactMessage.messageCompetition(from.m_id.ToString(), LGContactMessage.typeUserCompetition, guid, from, to, text, context);
             message.m_new = news;
             message.m_date = date;
             if (message.m_new == 1 || message.m_new == -1)
@@ -952,7 +952,7 @@ namespace SELSALIO.Modules.Chat
                 return;
             }
 
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), 12, guid, from, to, text, context);
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), LGContactMessage.typeUserMessage, guid, from, to, text, context);
             if (!r.isError())
             {
                 m_lastMessageFrom = from;
@@ -1266,7 +1266,7 @@ namespace SELSALIO.Modules.Chat
             }
             // This message is built with m_user.ToString() as its key, while every other
             // session-level message uses the numeric id string.
-            LGContactMessage message = LGContactMessage.message(m_user.ToString(), 3, guid, session, null, "", "");
+            LGContactMessage message = LGContactMessage.message(m_user.ToString(), LGContactMessage.typeInfo, guid, session, null, "", "");
             // The contact map and the current user are cleared before the error check, so a failed
             // obtain still leaves an empty list until the next info() call. The ignore map is
             // cleared and reloaded from the stored list.
@@ -1478,7 +1478,7 @@ namespace SELSALIO.Modules.Chat
                 var mi = mt.IndexOf("_");
                 text = mt.Substring(mi + 1);
             }
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), 13, "", from, to, text, "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), LGContactMessage.typeUserAward, "", from, to, text, "");
             message.m_award = a;
             message.m_new = 1;
             m_lastMessageFrom = from;
@@ -1547,7 +1547,7 @@ namespace SELSALIO.Modules.Chat
                 var mi = mt.IndexOf("_");
                 text = mt.Substring(mi + 1);
             }
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), 14, "", from, to, text, "");
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), LGContactMessage.typeUserGift, "", from, to, text, "");
             message.m_gift = g;
             message.m_new = 1;
             m_lastMessageFrom = from;
@@ -1579,7 +1579,7 @@ namespace SELSALIO.Modules.Chat
             {
                 return;
             }
-            LGContactMessage message = LGContactMessage.message(session.m_id.ToString(), 2, guid, session, null, "", "");
+            LGContactMessage message = LGContactMessage.message(session.m_id.ToString(), LGContactMessage.typeOffline, guid, session, null, "", "");
             if (!r.isError())
             {
                 messageToHistory(message);
@@ -1610,7 +1610,7 @@ namespace SELSALIO.Modules.Chat
                 message.m_text = message.m_text.Substring(0, 768);
             }
 
-            if (message.m_type == 12)
+            if (message.m_type == LGContactMessage.typeUserMessage)
             {
                 cmd.nodeAdd("contact");
                 cmd.attrAddInt("contact.id", message.m_sender.m_id);
@@ -1621,7 +1621,7 @@ namespace SELSALIO.Modules.Chat
                 LGApplication.app().session().sendServer("/contact/send", cmd, this, onSend);
             }
 
-            else if (message.m_type == 13)
+            else if (message.m_type == LGContactMessage.typeUserAward)
             {
                 cmd.nodeAdd("award");
                 cmd.attrAddInt("award.award", message.m_award.m_id);
@@ -1634,7 +1634,7 @@ namespace SELSALIO.Modules.Chat
                 LGApplication.app().session().sendProxy("/award/buy", cmd, this, onSend, true);
             }
 
-            else if (message.m_type == 14)
+            else if (message.m_type == LGContactMessage.typeUserGift)
             {
                 cmd.nodeAdd("gift");
                 cmd.attrAddInt("gift.gift", message.m_gift.m_id);
@@ -1647,7 +1647,7 @@ namespace SELSALIO.Modules.Chat
                 LGApplication.app().session().sendProxy("/gift/buy", cmd, this, onSend, true);
             }
 
-            else if (message.m_type == 8)
+            else if (message.m_type == LGContactMessage.typeUserIgnoreAdd)
             {
                 VELDETOUser from = m_user;
                 VELDETOUser to = message.m_receiver;
@@ -1677,18 +1677,18 @@ namespace SELSALIO.Modules.Chat
                 ignoreSave();
                 if (notin) 
                 {
-                    LGContactMessage m = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 5, "", to, from, "", "");
+                    LGContactMessage m = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserContactAdd, "", to, from, "", "");
                     m.m_relation = LGContact.relationNobody;
                     messageToHistory(m);
                     eventSend(eventName(), m, 0);
                 }
-                LGContactMessage message1 = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 8, "", to, from, "", "");
+                LGContactMessage message1 = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserIgnoreAdd, "", to, from, "", "");
                 message1.m_ignore = true;
                 messageToHistory(message1);
                 eventSend(eventName(), message1, 0);
             }
 
-            else if (message.m_type == 9)
+            else if (message.m_type == LGContactMessage.typeUserIgnoreDel)
             {
                 VELDETOUser from = m_user;
                 VELDETOUser to = message.m_receiver;
@@ -1710,18 +1710,18 @@ namespace SELSALIO.Modules.Chat
                 ignoreSave();
                 if (was)
                 {
-                    LGContactMessage m = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 7, "", to, from, "", "");
+                    LGContactMessage m = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserContactDel, "", to, from, "", "");
                     m.m_relation = LGContact.relationNobody;
                     messageToHistory(m);
                     eventSend(eventName(), m, 0);
                 }
-                LGContactMessage message1 = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), 9, "", to, from, "", "");
+                LGContactMessage message1 = LGContactMessage.message(m_user.m_id != to.m_id ? to.m_id.ToString() : from.m_id.ToString(), LGContactMessage.typeUserIgnoreDel, "", to, from, "", "");
                 message1.m_ignore = false;
                 messageToHistory(message1);
                 eventSend(eventName(), message1, 0);
             }
 
-            else if (message.m_type == 5)
+            else if (message.m_type == LGContactMessage.typeUserContactAdd)
             {
                 cmd.nodeAdd("contact");
                 cmd.attrAddInt("contact.id", message.m_sender.m_id);
@@ -1731,7 +1731,7 @@ namespace SELSALIO.Modules.Chat
                 LGApplication.app().session().sendServer("/contact/add", cmd, this, onSend);
             }
 
-            else if (message.m_type == 6)
+            else if (message.m_type == LGContactMessage.typeUserContactChange)
             {
                 cmd.nodeAdd("contact");
                 cmd.attrAddInt("contact.id", message.m_sender.m_id);
@@ -1741,7 +1741,7 @@ namespace SELSALIO.Modules.Chat
                 LGApplication.app().session().sendServer("/contact/change", cmd, this, onSend);
             }
 
-            else if (message.m_type == 7)
+            else if (message.m_type == LGContactMessage.typeUserContactDel)
             {
                 cmd.nodeAdd("contact");
                 cmd.attrAddInt("contact.id", message.m_sender.m_id);
@@ -1795,7 +1795,7 @@ namespace SELSALIO.Modules.Chat
                 return;
             }
             LGData cmd = r.cmd();
-            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), 4, "", from, to, text, context);
+            LGContactMessage message = LGContactMessage.message(m_user.m_id != from.m_id ? from.m_id.ToString() : to.m_id.ToString(), LGContactMessage.typeSend, "", from, to, text, context);
             message.m_relation = relation;
 
             if (!r.isError())
