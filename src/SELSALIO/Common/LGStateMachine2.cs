@@ -2234,10 +2234,10 @@ public class LGStateMachine2 : LGObject
 
         if (iPath.stateTo(iState) == null) { return false; }
 
-        bool hasСonditions = !string.IsNullOrEmpty(conditions);
+        bool hasConditions = !string.IsNullOrEmpty(conditions);
         int index = -1;
         string[] condition = null;
-        if (hasСonditions)
+        if (hasConditions)
         {
             condition = conditions.Split(',');
             foreach (string item in condition)
@@ -2291,7 +2291,7 @@ public class LGStateMachine2 : LGObject
 
         m_conditionIndexCurrent = 0;
 
-        if (hasСonditions)
+        if (hasConditions)
         {
             while (m_conditionIndexCurrent < index)
             {
