@@ -1150,14 +1150,14 @@ namespace SELSALIO.Models
 	//
 	public List<VELDETOPlace> placesForPlayerWithId (int uid)
 	{
-	    List<VELDETOPlace> names = new List<VELDETOPlace>();
+	    List<VELDETOPlace> places = new List<VELDETOPlace>();
 	    foreach (VELDETOPlace place in m_places) {
 		if(place.m_user != null && place.m_user.m_id == uid) {
-		    names.Add (place);
+		    places.Add (place);
 		}
 	    }
 	    
-	    return names;
+	    return places;
 	}
 	
 	// get last place where the player is
