@@ -42,14 +42,14 @@ namespace SELSALIO.Models {
 		/// </summary>
 		public static VELDETOUserAwardStat lgAward(VELDETOUser userTo, int gameId) {
 
-			VELDETOUserAwardStat gift = userTo.userAwardFind (gameId);
-			if (gift != null) {
-				return gift;
+			VELDETOUserAwardStat stat = userTo.userAwardFind (gameId);
+			if (stat != null) {
+				return stat;
 			}
 
-			gift = new VELDETOUserAwardStat (userTo, gameId);
+			stat = new VELDETOUserAwardStat (userTo, gameId);
 
-			return gift;
+			return stat;
 
 		}
 
@@ -72,7 +72,7 @@ namespace SELSALIO.Models {
 			m_storage = LGApplication.app ().storage ();
 		}
 
-		protected static VELDETOUserAwardStat gift() {
+		protected static VELDETOUserAwardStat award() {
 			return new VELDETOUserAwardStat ();
 		}
 		
