@@ -138,15 +138,15 @@ namespace SELSALIO.Modules.Session {
             m_announceShow = (config.attrStr("show.announce")=="yes");
             m_announcePeriod = config.attrInt("show.announce_period");
             m_emergencyShow = config.attrStr("show.emergency")=="yes";
-            string      sah = config.attrStr("show.announce"+LGApplication.app().projectId());
-            if(sah!=null)
-                m_announceShow = (sah.Length>0?sah=="yes":m_announceShow);
-            string      sahp = config.attrStr("show.announce_period"+LGApplication.app().projectId());
-            if(sahp!=null)
-                m_announcePeriod = (sahp.Length>0?LGCommon.stringToInt(sahp):m_announcePeriod);
-            string      sade = config.attrStr("show.emergency"+LGApplication.app().projectId());
-            if(sade!=null)
-                m_emergencyShow = (sade.Length>0?sade=="yes":m_emergencyShow);
+            string      announce = config.attrStr("show.announce"+LGApplication.app().projectId());
+            if(announce!=null)
+                m_announceShow = (announce.Length>0?announce=="yes":m_announceShow);
+            string      announcePeriod = config.attrStr("show.announce_period"+LGApplication.app().projectId());
+            if(announcePeriod!=null)
+                m_announcePeriod = (announcePeriod.Length>0?LGCommon.stringToInt(announcePeriod):m_announcePeriod);
+            string      emergency = config.attrStr("show.emergency"+LGApplication.app().projectId());
+            if(emergency!=null)
+                m_emergencyShow = (emergency.Length>0?emergency=="yes":m_emergencyShow);
             if(config.isNode("connect")) {
                 LGData      connect = config.node("connect");
                 for(int ix=0;ix!=connect.nodeCount();++ix) {
