@@ -860,13 +860,13 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		// The game only hears about other users joining or leaving once this user has a visible
 		// role: chooser, player or watcher. Events that arrive before then change only the table
 		// model.
-		bool bb = this.m_connectionMachine.findState(LGAdapterExternal.state_user_chooser_enter) 
+		bool shouldNotify = this.m_connectionMachine.findState(LGAdapterExternal.state_user_chooser_enter) 
 		|| this.m_connectionMachine.checkState(LGAdapterExternal.state_user_player_enter) 
 		|| this.m_connectionMachine.checkState(LGAdapterExternal.state_user_watcher_enter);
 
-		if(!bb) this.logMsg("gameNotification We will not notify the game about this event!");
+		if(!shouldNotify) this.logMsg("gameNotification We will not notify the game about this event!");
 
-		return bb;
+		return shouldNotify;
 	}
 
 	//==================================================
@@ -2233,9 +2233,9 @@ public class LGAdapterExternal : LGObject, ILGAdapter, ILGAdapterCommon, ILGAdap
 		this.clearCurrentTimers();
 		// The drop_wait flag is remembered across goToState, because entering game_end would
 		// otherwise clear it.
-		bool bb = this.m_adapterMachine.findState(LGAdapterExternal.state_adapter_game_drop_wait);
+		bool dropWait = this.m_adapterMachine.findState(LGAdapterExternal.state_adapter_game_drop_wait);
 		this.m_adapterMachine.goToState(LGAdapterExternal.state_adapter_game_end);
-		if(bb) {
+		if(dropWait) {
 			this.m_adapterMachine.addState(LGAdapterExternal.state_adapter_game_drop_wait);
 		}
 
