@@ -469,10 +469,10 @@ namespace SELSALIO.Modules
 			setThemeArt(art);
 			LGApplication.writeString("userData/user"+userId.ToString()+"/themeArt", g_baseArt);
 		}
-		public static void setThemeGradientForUser(string grfadient, int userId)
+		public static void setThemeGradientForUser(string gradient, int userId)
 		{
 			// Nothing per user is stored for the gradient; this only sets the shared value.
-			setThemeGradient(grfadient);
+			setThemeGradient(gradient);
 		}
 		public static string themeColor()
 		{
