@@ -57,16 +57,16 @@ namespace SELSALIO.Models
 
             for (int i = 0; i < m_content.Count; i++)
             {
-                int ss = (int)m_content[i];
-                m_contentWithoutMars.Add(ss);
-                if (!m_contentAll.Contains(ss))
-                    m_contentAll.Add(ss);
+                int stake = (int)m_content[i];
+                m_contentWithoutMars.Add(stake);
+                if (!m_contentAll.Contains(stake))
+                    m_contentAll.Add(stake);
                 // Mars tables get doubled stakes: a base list of 10, 20 yields with-mars 20, 40
                 // and an "all" list of 10, 20, 40 with duplicates dropped.
-                ss = ss * 2;
-                m_contentWithMars.Add(ss);
-                if (!m_contentAll.Contains(ss))
-                    m_contentAll.Add(ss);
+                stake = stake * 2;
+                m_contentWithMars.Add(stake);
+                if (!m_contentAll.Contains(stake))
+                    m_contentAll.Add(stake);
             }
 
         }
