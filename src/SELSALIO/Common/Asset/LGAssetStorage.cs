@@ -470,8 +470,7 @@ namespace SELSALIO.Common.Asset
 			AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(uwr);
 			foreach (string asset in AssetName)
 			{
-				object ao = bundle.LoadAsset(asset);
-				m_assets[asset] = ao;
+				m_assets[asset] = bundle.LoadAsset(asset);
 			}
 			bundle.Unload(false);
 			eventSend(eventLoad, BundleURL, 0);
