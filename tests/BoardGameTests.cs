@@ -114,7 +114,7 @@ public class BoardGameTests
 	// The top piece standing on a board cell.
 	static Component piece(int cell) { return (Component)BoardGameTests.cell(cell).m_model.shashka().m_view; }
 
-	static VELDETOBoard board() { return ((EVRONIABoard)game().GetComponentsInChildren<EVRONIABoard>().First()).m_model; }
+	static VELDETOBoard board() { return game().GetComponentsInChildren<EVRONIABoard>().First().m_model; }
 
 	// The game ended: the result dialog shows the program's cash in its standings, and the program's balance has
 	// moved by it.

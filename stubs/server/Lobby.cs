@@ -159,7 +159,7 @@ namespace StandInServer
             User u = user(uid);
             return E("user", At("id", uid), At("places", string.Join(",", t.m_seats.Where(s => s.Value == uid).Select(s => s.Key))),
                 At("rating_total", u?.m_rating ?? 0), At("rating_game", 0), At("nick", Enc(u?.m_nick)), casino(t.m_handle)
-                ? (object)t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), casinoSeat(t, s.Key))) : timer(t),   // a casino seat has its own clock and game
+                ? t.m_seats.Where(s => s.Value == uid).Select(s => E("place", At("id", s.Key), timer(t), casinoSeat(t, s.Key))) : timer(t),   // a casino seat has its own clock and game
                 seatGame(t, uid));
         }
 
