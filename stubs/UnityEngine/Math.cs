@@ -354,14 +354,14 @@ namespace UnityEngine
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Math.Max(0.0001f, smoothTime);
-            float num = 2f / smoothTime, num2 = num * deltaTime, num3 = 1f / (1f + num2 + 0.48f * num2 * num2 + 0.235f * num2 * num2 * num2);
-            float num4 = current - target, num5 = target, num6 = maxSpeed * smoothTime;
-            num4 = Clamp(num4, -num6, num6); target = current - num4;
-            float num7 = (currentVelocity + num * num4) * deltaTime;
-            currentVelocity = (currentVelocity - num * num7) * num3;
-            float num8 = target + (num4 + num7) * num3;
-            if (num5 - current > 0f == num8 > num5) { num8 = num5; currentVelocity = (num8 - num5) / deltaTime; }
-            return num8;
+            float omega = 2f / smoothTime, x = omega * deltaTime, decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target, originalTarget = target, maxChange = maxSpeed * smoothTime;
+            change = Clamp(change, -maxChange, maxChange); target = current - change;
+            float springTerm = (currentVelocity + omega * change) * deltaTime;
+            currentVelocity = (currentVelocity - omega * springTerm) * decay;
+            float output = target + (change + springTerm) * decay;
+            if (originalTarget - current > 0f == output > originalTarget) { output = originalTarget; currentVelocity = (output - originalTarget) / deltaTime; }
+            return output;
         }
     }
 
