@@ -198,7 +198,7 @@ namespace UnityStandIn
             for (int x = 0; x < 8; x++) for (int u = 0; u < 8; u++) cos[x, u] = Math.Cos((2 * x + 1) * u * Math.PI / 16);
             int[] prevDc = new int[3];
             var blk = new double[3][]; for (int c = 0; c < 3; c++) blk[c] = new double[64];
-            var tmp = new double[64];
+            var columnDct = new double[64];
             for (int by = 0; by < h; by += 8)
                 for (int bx = 0; bx < w; bx += 8)
                 {
@@ -217,11 +217,11 @@ namespace UnityStandIn
                         var q = c == 0 ? ql : qc;
                         var coef = new int[64];
                         for (int v = 0; v < 8; v++)
-                            for (int x = 0; x < 8; x++) { double s = 0; for (int y = 0; y < 8; y++) s += blk[c][y * 8 + x] * cos[y, v]; tmp[v * 8 + x] = s; }
+                            for (int x = 0; x < 8; x++) { double s = 0; for (int y = 0; y < 8; y++) s += blk[c][y * 8 + x] * cos[y, v]; columnDct[v * 8 + x] = s; }
                         for (int v = 0; v < 8; v++)
                             for (int u = 0; u < 8; u++)
                             {
-                                double s = 0; for (int x = 0; x < 8; x++) s += tmp[v * 8 + x] * cos[x, u];
+                                double s = 0; for (int x = 0; x < 8; x++) s += columnDct[v * 8 + x] * cos[x, u];
                                 s *= 0.25 * (u == 0 ? Math.Sqrt(0.5) : 1) * (v == 0 ? Math.Sqrt(0.5) : 1);
                                 coef[v * 8 + u] = (int)Math.Round(s / q[v * 8 + u]);
                             }
