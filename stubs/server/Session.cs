@@ -16,7 +16,7 @@ namespace StandInServer
             public int m_id;
             public string m_login, m_password, m_nick, m_birthday = "", m_color = "FFFFFF", m_email = "";
             public int m_gender, m_language, m_country, m_avatar, m_status, m_rating;
-            public long m_balance = 1000000;
+            public long m_balance = startBalance;
             public bool m_guest;
             public DateTime m_register = DateTime.UtcNow, m_enter = DateTime.UtcNow;
             public string m_quick, m_gcid, m_hsh, m_sid, m_key;
