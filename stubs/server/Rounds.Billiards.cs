@@ -62,7 +62,7 @@ namespace StandInServer
         abstract class Billiards
         {
             World m_world;
-            Table m_t;
+            Table m_table;
             public int[] m_users;
             public int m_turn;
             public bool m_over;
@@ -76,7 +76,7 @@ namespace StandInServer
             public void begin(World world, Table t)
             {
                 m_world = world;
-                m_t = t;
+                m_table = t;
                 m_users = t.m_seats.Values.ToArray();
                 rack();
                 m_balls[m_cue] = m_cueSpot;
@@ -97,12 +97,12 @@ namespace StandInServer
             protected virtual XElement turn() { return E("turn", At("id", m_cue), At("cue_ball_in_hand", 0)); }
 
             // A seat's node in a push: its user, clocks and score.
-            XElement user(int seat, params object[] content) { return E("user", At("id", m_users[seat]), timer(m_t), E("info", info(seat)), content); }
+            XElement user(int seat, params object[] content) { return E("user", At("id", m_users[seat]), timer(m_table), E("info", info(seat)), content); }
 
             void push(string what, params object[] content)
             {
-                foreach (int uid in m_t.everyone.ToList())
-                    m_world.afterReply(() => World.push(m_world.user(uid), m_t.path + "/" + what, content));
+                foreach (int uid in m_table.everyone.ToList())
+                    m_world.afterReply(() => World.push(m_world.user(uid), m_table.path + "/" + what, content));
             }
 
             void offer(int seat)
@@ -149,12 +149,12 @@ namespace StandInServer
             {
                 m_over = true;
                 m_turn = -1;
-                if (m_users.All(m_t.m_seats.ContainsValue)) push("round_end", E("users", Enumerable.Range(0, 2).Select(s => user(s))));
-                long bet = m_t.convInt("bet");
+                if (m_users.All(m_table.m_seats.ContainsValue)) push("round_end", E("users", Enumerable.Range(0, 2).Select(s => user(s))));
+                long bet = m_table.convInt("bet");
                 long[] cash = Enumerable.Range(0, 2).Select(s => winner < 0 ? 0 : s == winner ? bet : -bet).ToArray();
                 push("game_end", E("users", Enumerable.Range(0, 2).Select(s => E("user", At("id", m_users[s]),
                     E("result", At("cash", cash[s]), At("result", winner < 0 ? "draw" : s == winner ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))));
-                m_world.gameSettle(m_t, m_users, cash);
+                m_world.gameSettle(m_table, m_users, cash);
             }
 
             // The table's cloth and balls: its size, the balls' radius and the cue ball on its spot four fifths down the table.

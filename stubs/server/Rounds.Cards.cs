@@ -49,7 +49,7 @@ namespace StandInServer
         abstract class CardRound
         {
             protected World m_world;
-            protected Table m_t;
+            protected Table m_table;
             public int[] m_users;
             public int m_turn = -1;
             public bool m_over;
@@ -61,7 +61,7 @@ namespace StandInServer
             public void begin(World world, Table t)
             {
                 m_world = world;
-                m_t = t;
+                m_table = t;
                 m_users = t.m_seats.Values.ToArray();
                 m_hands = m_users.Select(u => new List<int>()).ToArray();
                 m_tricks = new int[n];
@@ -104,16 +104,16 @@ namespace StandInServer
             protected int next(int seat) { return (seat + 1) % n; }
 
             // A seat's node in a push: its user, its clocks and what the game says of it.
-            protected XElement user(int seat, params object[] content) { return E("user", At("id", m_users[seat]), timer(m_t), content); }
+            protected XElement user(int seat, params object[] content) { return E("user", At("id", m_users[seat]), timer(m_table), content); }
 
             // Pushes to everyone at the table once the command's reply is out, each recipient's content built for its
             // seat (-1 for a watcher or a waiter, who sees what the players hide).
             protected void push(string what, Func<int, object[]> content)
             {
-                foreach (int uid in m_t.everyone.ToList())
+                foreach (int uid in m_table.everyone.ToList())
                 {
                     object[] c = content(Array.IndexOf(m_users, uid));
-                    m_world.afterReply(() => World.push(m_world.user(uid), m_t.path + "/" + what, c));
+                    m_world.afterReply(() => World.push(m_world.user(uid), m_table.path + "/" + what, c));
                 }
             }
 
@@ -150,11 +150,11 @@ namespace StandInServer
                 if (round != null) push("round_end", s => new object[] { E("users", users(round)) });
                 int best = score.Max();
                 int[] winners = Enumerable.Range(0, n).Where(s => score[s] == best).ToArray();
-                long bet = m_t.convInt("bet"), pot = winners.Length == n ? 0 : bet * (n - winners.Length);
+                long bet = m_table.convInt("bet"), pot = winners.Length == n ? 0 : bet * (n - winners.Length);
                 long[] cash = Enumerable.Range(0, n).Select(s => winners.Length == n ? 0 : winners.Contains(s) ? pot / winners.Length : -bet).ToArray();
                 push("game_end", s => new object[] { E("users", Enumerable.Range(0, n).Select(i => E("user", At("id", m_users[i]),
                     E("result", At("cash", cash[i]), At("result", winners.Length == n ? "draw" : winners.Contains(i) ? "win" : "lose"), At("rate_before", 0), At("rate_after", 0))))) });
-                m_world.gameSettle(m_t, m_users, cash);
+                m_world.gameSettle(m_table, m_users, cash);
             }
 
             // A seat that leaves loses the game: the others share its bet.
@@ -175,7 +175,7 @@ namespace StandInServer
 
             protected override void deal()
             {
-                m_deck = deal(shuffled(deck(from(m_t.convInt("kharkov") == 1 ? 6 : 7))), 6);
+                m_deck = deal(shuffled(deck(from(m_table.convInt("kharkov") == 1 ? 6 : 7))), 6);
                 m_open = m_deck[0];
                 push("round_begin", me => new object[] { E("users", users(s => new object[] { E("cards", At("deal", s == me ? ids(m_hands[s]) : hidden(6))),
                     E("game", At("scoreparty", 0)) })), E("game", E("debertz", At("card_open", m_open))) });
@@ -292,7 +292,7 @@ namespace StandInServer
 
             protected override void deal()
             {
-                int code = m_t.convInt("deck");
+                int code = m_table.convInt("deck");
                 m_ranks = code == 1 ? new[] { 14, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 } : code == 2 ? new[] { 14, 2, 3, 4, 5, 6, 7, 11, 12, 13 } : from(6);
                 m_start = code == 1 ? 7 : code == 2 ? 5 : 9;
                 List<int> cards = shuffled(deck(m_ranks));
@@ -515,7 +515,7 @@ namespace StandInServer
 
             protected override void deal()
             {
-                m_count = m_t.convInt("type_game") == 7 ? 9 : 1;
+                m_count = m_table.convInt("type_game") == 7 ? 9 : 1;
                 List<int> rest = deal(shuffled(Enumerable.Range(1, 36).ToList()), m_count);
                 bool choose = m_count == 9;
                 m_trump = choose || joker(rest[0]) ? 0 : jsuit(rest[0]);
