@@ -181,7 +181,7 @@ namespace StandInServer
                 return E("data", E("info", At("board", board)));
             }
             if (user.A("step") != "end" || r.m_board == null) return null;
-            int[] board2 = (int[])r.m_board.Clone();
+            int[] remaining = (int[])r.m_board.Clone();
             double score = 0;
             long bet = r.m_betline / 100L * r.m_lines;   // the bet in points, as the slot shows it
             foreach (string move in user.A("moves").Split(';', StringSplitOptions.RemoveEmptyEntries))
@@ -189,10 +189,10 @@ namespace StandInServer
                 List<int> xy = ints(move);
                 if (xy.Count != 6 || xy.Any(v => v < 0)) return null;
                 int[] cells = { xy[0] + xy[1] * s_tripletWidth, xy[2] + xy[3] * s_tripletWidth, xy[4] + xy[5] * s_tripletWidth };
-                if (cells.Any(c => c >= board2.Length) || cells.Distinct().Count() != 3) return null;
-                int color = board2[cells[0]];
-                if (color == 0 || cells.Any(c => board2[c] != color)) return null;
-                foreach (int c in cells) board2[c] = 0;
+                if (cells.Any(c => c >= remaining.Length) || cells.Distinct().Count() != 3) return null;
+                int color = remaining[cells[0]];
+                if (color == 0 || cells.Any(c => remaining[c] != color)) return null;
+                foreach (int c in cells) remaining[c] = 0;
                 score += s_tripletWins[color - 1] * bet;
             }
             long win = (long)Math.Round(score * 100);
