@@ -68,25 +68,25 @@ namespace StandInServer
             User u = me(c);
             int game = cmd.I("competition.game");
             string name = cmd.A("competition.name"), key = game + "." + name;
-            bool had = m_competitions.TryGetValue(key, out var k);
-            if (!had || DateTime.UtcNow > k.start.AddHours(1))
+            bool had = m_competitions.TryGetValue(key, out var contest);
+            if (!had || DateTime.UtcNow > contest.start.AddHours(1))
             {
-                var ended = k;
+                var ended = contest;
                 if (had) m_ended[ended.id] = ended.users;
-                m_competitions[key] = k = (m_itemNext++, DateTime.UtcNow, new List<int>());
+                m_competitions[key] = contest = (m_itemNext++, DateTime.UtcNow, new List<int>());
                 foreach (User o in had ? ended.users.Select(user) : Enumerable.Empty<User>())
                 {
                     push(o, "/gamer/competition_end", E("competition", At("id", ended.id), At("game", game), At("name", name)));
-                    push(o, "/gamer/competition_run", competition(k, game, name, o));
+                    push(o, "/gamer/competition_run", competition(contest, game, name, o));
                 }
             }
-            if (!k.users.Contains(u.m_id))
+            if (!contest.users.Contains(u.m_id))
             {
-                k.users.Add(u.m_id);
-                foreach (User o in k.users.Where(o => o != u.m_id).Select(user))
-                    push(o, "/gamer/competition_update", competition(k, game, name, o));
+                contest.users.Add(u.m_id);
+                foreach (User o in contest.users.Where(o => o != u.m_id).Select(user))
+                    push(o, "/gamer/competition_update", competition(contest, game, name, o));
             }
-            return E("ok", competition(k, game, name, u));
+            return E("ok", competition(contest, game, name, u));
         }
 
         // An ended competition's places; one still running has none yet.
@@ -99,12 +99,12 @@ namespace StandInServer
         }
 
         // A competition as one taking part sees it: the contest's progress is "complete" in an info reply and "progress" in a push.
-        XElement competition((int id, DateTime start, List<int> users) k, int game, string name, User u)
+        XElement competition((int id, DateTime start, List<int> users) contest, int game, string name, User u)
         {
-            return E("competition", At("id", k.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
-                At("list", string.Join(";", k.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("user_value", 0), At("user_progress", "0:10:0"),
-                At("progress", "0:10"), At("complete", "0:10"), At("duration", (long)(DateTime.UtcNow - k.start).TotalMilliseconds + ":3600000"),
-                At("place", k.users.IndexOf(u.m_id) + 1), At("prize", 0));
+            return E("competition", At("id", contest.id), At("game", game), At("name", name), At("status", "run"), At("chart", ""),
+                At("list", string.Join(";", contest.users.Select((id, i) => (i + 1) + ":" + id + ":0:0:10"))), At("user_value", 0), At("user_progress", "0:10:0"),
+                At("progress", "0:10"), At("complete", "0:10"), At("duration", (long)(DateTime.UtcNow - contest.start).TotalMilliseconds + ":3600000"),
+                At("place", contest.users.IndexOf(u.m_id) + 1), At("prize", 0));
         }
 
         IEnumerable<User> usersAbout(string about)
