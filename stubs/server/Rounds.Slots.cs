@@ -28,7 +28,7 @@ namespace StandInServer
         readonly Dictionary<int, SlotRound> m_slotRounds = new Dictionary<int, SlotRound>();
         int m_slotLogNext = 1000;
 
-        // The handles the older reel engine (SELSALIO.Slot) plays and the match-3 ones; the other slots are Solreria's.
+        // The handles the Solreria engine plays and the match-3 ones; the other slots are the older reel engine's (SELSALIO.Slot).
         static readonly string[] s_solreria = { "slots_m3aladdin", "slots_m3modern", "slots_m3xmas", "slots_m3elixir", "slots_m3forest" };
         static readonly string[] s_match3 = { "slots_m3goldbag", "slots_m3goldbag2", "slots_m3dragon" };
 
