@@ -119,7 +119,7 @@ namespace SELSALIO.Game.Common.Bone
             var curY = new int[4];
             // This holds the direction each arm moved in last time. Each entry starts at its own
             // index: arm 0 goes left, 1 up, 2 right and 3 down, matching the DIR_ constants.
-            var dir2 = new[] {0, 1, 2, 3};
+            var armDirs = new[] {0, 1, 2, 3};
 
             for (curX[0] = 0; curX[0] < maxX; curX[0]++)
             {
@@ -259,17 +259,17 @@ namespace SELSALIO.Game.Common.Bone
                 }
             }
 
-            var num = 0;
+            var arm = 0;
 
             for (var i = 1; i < pieceArray.Count; i++)
             {
                 // A null still uses up its arm's turn, which keeps the i-to-arm mapping fixed.
                 if (pieceArray[i] == null || pieceArray[i].m_model == null)
                 {
-                    num++;
-                    if (num == 4)
+                    arm++;
+                    if (arm == 4)
                     {
-                        num = 0;
+                        arm = 0;
                     }
                     continue;
                 }
@@ -281,15 +281,15 @@ namespace SELSALIO.Game.Common.Bone
                 {
                     // disable the bone
                     piece.gameObject.SetActive(false);
-                    num++;
-                    if (num == 4)
+                    arm++;
+                    if (arm == 4)
                     {
-                        num = 0;
+                        arm = 0;
                     }
                     continue;
                 }
 
-                var dir1 = dir2[num];
+                var dir1 = armDirs[arm];
                 var isFree = false;
                 var isDualLast = false;
                 // isDualLast is only checked from index 9 on. When the previous tile on this arm
@@ -306,18 +306,18 @@ namespace SELSALIO.Game.Common.Bone
                 // Directions are tried in this order: straight on, then reversed, then turning
                 // clockwise, then counter-clockwise. Only the two turns set isFree. If every
                 // direction fails, the tile is still placed in the original direction.
-                if (!canMove(dir1, piece.m_model, field, maxX, maxY, curX[num], curY[num], false))
+                if (!canMove(dir1, piece.m_model, field, maxX, maxY, curX[arm], curY[arm], false))
                 {
-                    if (canMove((dir1 + 2) % 4, piece.m_model, field, maxX, maxY, curX[num], curY[num], false))
+                    if (canMove((dir1 + 2) % 4, piece.m_model, field, maxX, maxY, curX[arm], curY[arm], false))
                     {
                         dir1 = (dir1 + 2) % 4;
                     }
-                    else if (canMove((dir1 + 1) % 4, piece.m_model, field, maxX, maxY, curX[num], curY[num],!isDualLast))
+                    else if (canMove((dir1 + 1) % 4, piece.m_model, field, maxX, maxY, curX[arm], curY[arm],!isDualLast))
                     {
                         dir1 = (dir1 + 1) % 4;
                         isFree = true;
                     }
-                    else if (canMove((dir1 + 3) % 4, piece.m_model, field, maxX, maxY, curX[num], curY[num],!isDualLast))
+                    else if (canMove((dir1 + 3) % 4, piece.m_model, field, maxX, maxY, curX[arm], curY[arm],!isDualLast))
                     {
                         dir1 = (dir1 + 3) % 4;
                         isFree = true;
@@ -329,12 +329,12 @@ namespace SELSALIO.Game.Common.Bone
                 // consumed and reset here before the next tile is placed.
                 if (g_curX > -2)
                 {
-                    curX[num] = g_curX;
+                    curX[arm] = g_curX;
                 }
 
                 if (g_curY > -2)
                 {
-                    curY[num] = g_curY;
+                    curY[arm] = g_curY;
                 }
 
                 g_curX = -2;
@@ -347,44 +347,44 @@ namespace SELSALIO.Game.Common.Bone
                         // cells instead of 2x4.
                         if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                         {
-                            curX[num]--;
-                            curY[num] -= 2;
+                            curX[arm]--;
+                            curY[arm] -= 2;
                             angle = -90f;
-                            newX = bottomLineX + (curX[num] + 1) * minBoneSize / 2;
-                            newY = bottomLineY - (curY[num] - 1) * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num] + 2, curY[num]] = true;
-                            field[curX[num] + 3, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num] + 2, curY[num] + 1] = true;
-                            field[curX[num] + 3, curY[num] + 1] = true;
+                            newX = bottomLineX + (curX[arm] + 1) * minBoneSize / 2;
+                            newY = bottomLineY - (curY[arm] - 1) * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm] + 2, curY[arm]] = true;
+                            field[curX[arm] + 3, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm] + 2, curY[arm] + 1] = true;
+                            field[curX[arm] + 3, curY[arm] + 1] = true;
                         }
                         else
                         {
                             // If the two cells just ahead are already taken, the tile skips one
                             // extra row so it does not overlap.
-                            if (field[curX[num], curY[num] - 1] && field[curX[num] + 1, curY[num] - 1])
-                                curY[num]--;
-                            curY[num] -= 4;
+                            if (field[curX[arm], curY[arm] - 1] && field[curX[arm] + 1, curY[arm] - 1])
+                                curY[arm]--;
+                            curY[arm] -= 4;
                             angle = 180f;
-                            newX = bottomLineX + curX[num] * minBoneSize / 2;
-                            newY = bottomLineY - curY[num] * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num], curY[num] + 2] = true;
-                            field[curX[num] + 1, curY[num] + 2] = true;
-                            field[curX[num], curY[num] + 3] = true;
-                            field[curX[num] + 1, curY[num] + 3] = true;
+                            newX = bottomLineX + curX[arm] * minBoneSize / 2;
+                            newY = bottomLineY - curY[arm] * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm], curY[arm] + 2] = true;
+                            field[curX[arm] + 1, curY[arm] + 2] = true;
+                            field[curX[arm], curY[arm] + 3] = true;
+                            field[curX[arm] + 1, curY[arm] + 3] = true;
                             // The extra cells beside both ends are reserved as a margin, which
                             // keeps other arms from being laid right against this tile.
-                            field[curX[num] + 2, curY[num]] = true;
-                            field[curX[num] - 1, curY[num]] = true;
-                            field[curX[num] + 2, curY[num] + 3] = true;
-                            field[curX[num] - 1, curY[num] + 3] = true;
+                            field[curX[arm] + 2, curY[arm]] = true;
+                            field[curX[arm] - 1, curY[arm]] = true;
+                            field[curX[arm] + 2, curY[arm] + 3] = true;
+                            field[curX[arm] - 1, curY[arm] + 3] = true;
                         }
                     }
                         break;
@@ -392,44 +392,44 @@ namespace SELSALIO.Game.Common.Bone
                     {
                         if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                         {
-                            curX[num]--;
-                            curY[num] += 2;
+                            curX[arm]--;
+                            curY[arm] += 2;
                             angle = -90f;
-                            newX = bottomLineX + (curX[num] + 1) * minBoneSize / 2;
-                            newY = bottomLineY - (curY[num] - 1) * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num] + 2, curY[num]] = true;
-                            field[curX[num] + 3, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num] + 2, curY[num] + 1] = true;
-                            field[curX[num] + 3, curY[num] + 1] = true;
+                            newX = bottomLineX + (curX[arm] + 1) * minBoneSize / 2;
+                            newY = bottomLineY - (curY[arm] - 1) * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm] + 2, curY[arm]] = true;
+                            field[curX[arm] + 3, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm] + 2, curY[arm] + 1] = true;
+                            field[curX[arm] + 3, curY[arm] + 1] = true;
                         }
                         else
                         {
                             // The tile moves down by one more row when the cells it would land on
                             // are already taken.
-                            if (field[curX[num], curY[num] + 2] && field[curX[num] + 1, curY[num] + 2])
-                                curY[num]++;
+                            if (field[curX[arm], curY[arm] + 2] && field[curX[arm] + 1, curY[arm] + 2])
+                                curY[arm]++;
                             angle = 0f;
-                            curY[num] += 4;
-                            newX = bottomLineX + curX[num] * minBoneSize / 2;
+                            curY[arm] += 4;
+                            newX = bottomLineX + curX[arm] * minBoneSize / 2;
                             // The tile's anchor is two rows above the cell reference used for
                             // marking, which is why the marks reach from -2 to +1.
-                            newY = bottomLineY - (curY[num] - 2) * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num], curY[num] - 2] = true;
-                            field[curX[num] + 1, curY[num] - 2] = true;
-                            field[curX[num], curY[num] - 1] = true;
-                            field[curX[num] + 1, curY[num] - 1] = true;
-                            field[curX[num] + 2, curY[num] + 1] = true;
-                            field[curX[num] - 1, curY[num] + 1] = true;
-                            field[curX[num] + 2, curY[num] - 2] = true;
-                            field[curX[num] - 1, curY[num] - 2] = true;
+                            newY = bottomLineY - (curY[arm] - 2) * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm], curY[arm] - 2] = true;
+                            field[curX[arm] + 1, curY[arm] - 2] = true;
+                            field[curX[arm], curY[arm] - 1] = true;
+                            field[curX[arm] + 1, curY[arm] - 1] = true;
+                            field[curX[arm] + 2, curY[arm] + 1] = true;
+                            field[curX[arm] - 1, curY[arm] + 1] = true;
+                            field[curX[arm] + 2, curY[arm] - 2] = true;
+                            field[curX[arm] - 1, curY[arm] - 2] = true;
                         }
                     }
                         break;
@@ -437,43 +437,43 @@ namespace SELSALIO.Game.Common.Bone
                     {
                         if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                         {
-                            curX[num] -= 2;
-                            curY[num]--;
-                            newX = bottomLineX + curX[num] * minBoneSize / 2;
-                            newY = bottomLineY - curY[num] * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num], curY[num] + 2] = true;
-                            field[curX[num] + 1, curY[num] + 2] = true;
-                            field[curX[num], curY[num] + 3] = true;
-                            field[curX[num] + 1, curY[num] + 3] = true;
+                            curX[arm] -= 2;
+                            curY[arm]--;
+                            newX = bottomLineX + curX[arm] * minBoneSize / 2;
+                            newY = bottomLineY - curY[arm] * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm], curY[arm] + 2] = true;
+                            field[curX[arm] + 1, curY[arm] + 2] = true;
+                            field[curX[arm], curY[arm] + 3] = true;
+                            field[curX[arm] + 1, curY[arm] + 3] = true;
                         }
                         else
                         {
                             // The tile moves one more column left when the cells it would land on
                             // are already taken.
-                            if (field[curX[num] - 1, curY[num]] && field[curX[num] - 1, curY[num] + 1])
-                                curX[num]--;
-                            curX[num] -= 4;
+                            if (field[curX[arm] - 1, curY[arm]] && field[curX[arm] - 1, curY[arm] + 1])
+                                curX[arm]--;
+                            curX[arm] -= 4;
                             angle = -90f;
                             // A turned tile lies across four columns. Its anchor is offset one
                             // cell in x and y because the tile rotates around its pivot.
-                            newX = bottomLineX + (curX[num] + 1) * minBoneSize / 2;
-                            newY = bottomLineY - (curY[num] - 1) * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num] + 2, curY[num]] = true;
-                            field[curX[num] + 3, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num] + 2, curY[num] + 1] = true;
-                            field[curX[num] + 3, curY[num] + 1] = true;
-                            field[curX[num], curY[num] + 2] = true;
-                            field[curX[num] + 3, curY[num] + 2] = true;
-                            field[curX[num], curY[num] - 1] = true;
-                            field[curX[num] + 3, curY[num] - 1] = true;
+                            newX = bottomLineX + (curX[arm] + 1) * minBoneSize / 2;
+                            newY = bottomLineY - (curY[arm] - 1) * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm] + 2, curY[arm]] = true;
+                            field[curX[arm] + 3, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm] + 2, curY[arm] + 1] = true;
+                            field[curX[arm] + 3, curY[arm] + 1] = true;
+                            field[curX[arm], curY[arm] + 2] = true;
+                            field[curX[arm] + 3, curY[arm] + 2] = true;
+                            field[curX[arm], curY[arm] - 1] = true;
+                            field[curX[arm] + 3, curY[arm] - 1] = true;
                         }
                     }
                         break;
@@ -481,39 +481,39 @@ namespace SELSALIO.Game.Common.Bone
                     {
                         if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                         {
-                            curX[num] += 2;
-                            curY[num]--;
-                            newX = bottomLineX + curX[num] * minBoneSize / 2;
-                            newY = bottomLineY - curY[num] * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num], curY[num] + 2] = true;
-                            field[curX[num] + 1, curY[num] + 2] = true;
-                            field[curX[num], curY[num] + 3] = true;
-                            field[curX[num] + 1, curY[num] + 3] = true;
+                            curX[arm] += 2;
+                            curY[arm]--;
+                            newX = bottomLineX + curX[arm] * minBoneSize / 2;
+                            newY = bottomLineY - curY[arm] * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm], curY[arm] + 2] = true;
+                            field[curX[arm] + 1, curY[arm] + 2] = true;
+                            field[curX[arm], curY[arm] + 3] = true;
+                            field[curX[arm] + 1, curY[arm] + 3] = true;
                         }
                         else
                         {
-                            if (field[curX[num] + 2, curY[num]] && field[curX[num] + 2, curY[num] + 1])
-                                curX[num]++;
-                            curX[num] += 4;
+                            if (field[curX[arm] + 2, curY[arm]] && field[curX[arm] + 2, curY[arm] + 1])
+                                curX[arm]++;
+                            curX[arm] += 4;
                             angle = 90f;
-                            newX = bottomLineX + (curX[num] - 1) * minBoneSize / 2;
-                            newY = bottomLineY - (curY[num] - 1) * maxBoneSize / 4;
-                            field[curX[num], curY[num]] = true;
-                            field[curX[num] + 1, curY[num]] = true;
-                            field[curX[num] - 2, curY[num]] = true;
-                            field[curX[num] - 1, curY[num]] = true;
-                            field[curX[num], curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 1] = true;
-                            field[curX[num] - 2, curY[num] + 1] = true;
-                            field[curX[num] - 1, curY[num] + 1] = true;
-                            field[curX[num] + 1, curY[num] + 2] = true;
-                            field[curX[num] - 2, curY[num] + 2] = true;
-                            field[curX[num] + 1, curY[num] - 1] = true;
-                            field[curX[num] - 2, curY[num] - 1] = true;
+                            newX = bottomLineX + (curX[arm] - 1) * minBoneSize / 2;
+                            newY = bottomLineY - (curY[arm] - 1) * maxBoneSize / 4;
+                            field[curX[arm], curY[arm]] = true;
+                            field[curX[arm] + 1, curY[arm]] = true;
+                            field[curX[arm] - 2, curY[arm]] = true;
+                            field[curX[arm] - 1, curY[arm]] = true;
+                            field[curX[arm], curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 1] = true;
+                            field[curX[arm] - 2, curY[arm] + 1] = true;
+                            field[curX[arm] - 1, curY[arm] + 1] = true;
+                            field[curX[arm] + 1, curY[arm] + 2] = true;
+                            field[curX[arm] - 2, curY[arm] + 2] = true;
+                            field[curX[arm] + 1, curY[arm] - 1] = true;
+                            field[curX[arm] - 2, curY[arm] - 1] = true;
                         }
                     }
                         break;
@@ -525,12 +525,12 @@ namespace SELSALIO.Game.Common.Bone
                 {
                     if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                     {
-                        curX[num]++;
+                        curX[arm]++;
                     }
                 }
                 else if (piece.m_model.m_value1 == piece.m_model.m_value2 && !isFree)
                 {
-                    curY[num]++;
+                    curY[arm]++;
                 }
 
                 // A templated tile is a placeholder for a possible move. It is flipped when its
@@ -563,8 +563,8 @@ namespace SELSALIO.Game.Common.Bone
                 if (piece.m_model.m_cross)
                 {
                     piece.highlightedGreen = true;
-                    m_crossX = curX[num];
-                    m_crossY = curY[num];
+                    m_crossX = curX[arm];
+                    m_crossY = curY[arm];
                     m_cross = piece;
                 }
 
@@ -574,11 +574,11 @@ namespace SELSALIO.Game.Common.Bone
                     piece.shadowed = true;
                 }
 
-                dir2[num] = dir1;
-                num++;
-                if (num == 4)
+                armDirs[arm] = dir1;
+                arm++;
+                if (arm == 4)
                 {
-                    num = 0;
+                    arm = 0;
                 }
             }
 
