@@ -251,7 +251,7 @@ namespace SELSALIO.Game.Common.Card
                     bool hasClubs = false;
                     bool hasDiamonds = false;
                     
-                    int qq = 0;
+                    int suitCount = 0;
 
                     foreach (EVRONIACard cl in pieceArray)
                     {
@@ -270,21 +270,21 @@ namespace SELSALIO.Game.Common.Card
                     }
                     if (hasSpades)
                     {
-                        qq++;
+                        suitCount++;
                     }
                     if (hasHearts)
                     {
-                        qq++;
+                        suitCount++;
                     }
                     if (hasDiamonds)
                     {
-                        qq++;
+                        suitCount++;
                     }
                     if (hasClubs)
                     {
-                        qq++;
+                        suitCount++;
                     }
-                    delta = (th - h) / (picturesInAColumn - 2 + qq);
+                    delta = (th - h) / (picturesInAColumn - 2 + suitCount);
                 }
                 else
                 {
