@@ -58,15 +58,15 @@ namespace SELSALIO.Game.Common.Card {
       // i walks forward through the list while ctr1 counts down from ctr. The first card therefore
       // gets the largest angle offset.
       for (var i = 0; ctr1 > 0; i++, ctr1--) {
-        var j = pieceArray[i];
-        var jim = j.find<RectTransform>();
+        var card = pieceArray[i];
+        var cardRect = card.find<RectTransform>();
         // A card counts as placed only when both its position and its height already match. Any
         // mismatch triggers a rescale to the template size.
-        j.placed = j.x() == x && j.y() == y && jim.rect.height == cardHeight;
-        if (!j.placed) {
-          j.scaleTo(w / jim.rect.width
-            , cardHeight / jim.rect.height
-            , j.m_animationDuration
+        card.placed = card.x() == x && card.y() == y && cardRect.rect.height == cardHeight;
+        if (!card.placed) {
+          card.scaleTo(w / cardRect.rect.width
+            , cardHeight / cardRect.rect.height
+            , card.m_animationDuration
             , 0
             , EVRONIATweenBase.Method.EaseInOut
           );
@@ -120,14 +120,14 @@ namespace SELSALIO.Game.Common.Card {
         var angle = (ctr1 - ctr / 2) * angleStep + angleEnd;
         // Phones use twice the radius: 40 units instead of 20.
         var cof = LGApplication.app().isPhone() ? 4 : 2;
-        j.rotateTo(angle, m_immediate ? 0 : j.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
+        card.rotateTo(angle, m_immediate ? 0 : card.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
 
         // Every card pivots around the fan origin. x and y are reset, so the offsets are purely
         // radial.
         x = 0;
         y = 0;
-        j.moveTo(x - 10 * cof * Mathf.Sin(angle * 3.1415927f / 180), y + 10 * cof * Mathf.Cos(angle * 3.1415927f / 180)
-          , m_immediate ? 0 : j.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
+        card.moveTo(x - 10 * cof * Mathf.Sin(angle * 3.1415927f / 180), y + 10 * cof * Mathf.Cos(angle * 3.1415927f / 180)
+          , m_immediate ? 0 : card.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
       }
 
       m_owner.bringSubviewToFront(m_player);
