@@ -126,7 +126,7 @@ namespace SELSALIO.Game.Common.Card {
         // radial.
         x = 0;
         y = 0;
-        card.moveTo(x - 10 * cof * Mathf.Sin(angle * 3.1415927f / 180), y + 10 * cof * Mathf.Cos(angle * 3.1415927f / 180)
+        card.moveTo(x - 10 * cof * Mathf.Sin(angle * Mathf.PI / 180), y + 10 * cof * Mathf.Cos(angle * Mathf.PI / 180)
           , m_immediate ? 0 : card.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
       }
 
