@@ -39,11 +39,11 @@ public class EVRONIAGameMessage : EVRONIAGameModal
 	// <summary>
 	// Set the title text
 	// </summary>
-	public void setTitle (string ttt)
+	public void setTitle (string title)
 	{
-	 m_titleCaption = ttt;
+	 m_titleCaption = title;
 	 if (titleLabel) {
-	  titleLabel.text = ttt;
+	  titleLabel.text = title;
 	 }
 	}
 
@@ -51,11 +51,11 @@ public class EVRONIAGameMessage : EVRONIAGameModal
 	/// The caption is kept so onStart can reapply it when the label was set before the view
 	/// started.
 	/// </summary>
-	public void setMessage (string ttt)
+	public void setMessage (string message)
 	{
-	 m_messageCaption = ttt;
+	 m_messageCaption = message;
 	 if (messageLabel) {
-	  messageLabel.text = ttt;
+	  messageLabel.text = message;
 	 }
 	}
 
