@@ -25,12 +25,12 @@ public class EVRONIACardDeck : EVRONIACardCollection, ILGVCardDeck
 		deck.m_cardPrefab = EVRONIACardSpriteStorage.current.CardPrefab;
 		deck.m_cardViews = new List<EVRONIACard>(); 
 		for (int i = 0; i < deck.cardsCount; ++i) {
-			GameObject gg = deck.m_cardPrefab.instantiate();
-			gg.transform.SetParent(deck.cardsPlace, false);
-		 	EVRONIACard c = gg.GetComponent<EVRONIACard>();
+			GameObject cardObject = deck.m_cardPrefab.instantiate();
+			cardObject.transform.SetParent(deck.cardsPlace, false);
+		 	EVRONIACard c = cardObject.GetComponent<EVRONIACard>();
 		 	deck.m_cardViews.Add(c);
 			c.setCard(0);
-		   RectTransform rt = gg.transform as RectTransform;
+		   RectTransform rt = cardObject.transform as RectTransform;
 		   // Backs are offset sideways by 1/25 of the template width per index, so with a 100-wide
 		   // template the three backs sit at x = 0, 4 and 8.
 		   rt.localPosition = new Vector3(deck.m_cardTemplate.rect.width/25.0f * i, 0.0f, 0.0f);
@@ -61,11 +61,11 @@ public class EVRONIACardDeck : EVRONIACardCollection, ILGVCardDeck
 			return;
 		}
 		VELDETOCardDeck m = m_model as VELDETOCardDeck;
-		int num = m.cards().Count;
-		for (int i = 0; i < num && i < m_cardViews.Count; ++i) {
+		int cardsLeft = m.cards().Count;
+		for (int i = 0; i < cardsLeft && i < m_cardViews.Count; ++i) {
 			m_cardViews[i].gameObject.SetActive(true);
 		}
-		for (int i = num; i < m_cardViews.Count; ++i) {
+		for (int i = cardsLeft; i < m_cardViews.Count; ++i) {
 			m_cardViews[i].gameObject.SetActive(false);
 		}
 	}
