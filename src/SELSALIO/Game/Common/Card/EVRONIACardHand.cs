@@ -50,8 +50,7 @@ namespace SELSALIO.Game.Common.Card
 			// With no delay the event is built with an empty name, which tells Animate there is no
 			// subscription to remove.
 			if( delay == 0.0f ) {
-				LGEvent ebut = LGEvent.lgEvent ( "", 0, this, pieceArray );
-				Animate( ebut );
+				Animate( LGEvent.lgEvent ( "", 0, this, pieceArray ) );
 			}
 			else {
 				string c_eventName = "placeCardsHand_" + ++g_handCtr;
