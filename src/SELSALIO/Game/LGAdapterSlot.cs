@@ -1585,10 +1585,10 @@ namespace SELSALIO.Game
             int uid = user.attrInt("id");
             this.logMsg("waiterAdd WAITER_ADD user - " + uid);
 
-            VELDETOUser uu = m_table.waiterAdd(uid);
+            VELDETOUser waiter = m_table.waiterAdd(uid);
             // Dont notify game for self creator event, because we notified game about Client Enter event
             if (gameNotification() && uid != m_selfId) {
-                m_game.rootWaiterAdd(uu);
+                m_game.rootWaiterAdd(waiter);
             }
         }
 
@@ -1597,10 +1597,10 @@ namespace SELSALIO.Game
             int uid = user.attrInt("id");
             this.logMsg("waiterDel WAITER_DEL user - " + uid);
 
-            VELDETOUser uu = m_table.waiterDel(uid);
+            VELDETOUser waiter = m_table.waiterDel(uid);
             // Dont notify game for self creator event, because we notified game about Client Enter event
             if (gameNotification() && uid != m_selfId) {
-                m_game.rootWaiterDel(uu);
+                m_game.rootWaiterDel(waiter);
             }
         }
 
@@ -1609,10 +1609,10 @@ namespace SELSALIO.Game
             int uid = user.attrInt("id");
             this.logMsg("watcherAdd WATCHER_ADD user - " + uid);
 
-            VELDETOUser uu = m_table.watcherAdd(uid);
+            VELDETOUser watcher = m_table.watcherAdd(uid);
             // Dont notify game for self creator event, because we notified game about Client Enter event
             if (gameNotification() && uid != m_selfId) {
-                m_game.rootWatcherAdd(uu);
+                m_game.rootWatcherAdd(watcher);
             }
         }
 
@@ -1621,10 +1621,10 @@ namespace SELSALIO.Game
             int uid = user.attrInt("id");
             this.logMsg("watcherDel WATCHER_DEL user - " + uid);
 
-            VELDETOUser uu = m_table.watcherDel(uid);
+            VELDETOUser watcher = m_table.watcherDel(uid);
             // Dont notify game for self creator event, because we notified game about Client Enter event
             if (gameNotification() && uid != m_selfId) {
-                m_game.rootWatcherDel(uu);
+                m_game.rootWatcherDel(watcher);
             }
         }
 
@@ -1742,21 +1742,21 @@ namespace SELSALIO.Game
 					places.Add(place);
                 }
 
-                string aa = "";
+                string placeIds = "";
                 foreach (var place in places) {
-                    if (aa.Length > 0) {
-                        aa = aa + ", ";
+                    if (placeIds.Length > 0) {
+                        placeIds = placeIds + ", ";
                     }
-                    aa = aa + place.m_id;
+                    placeIds = placeIds + place.m_id;
                 }
-                this.logMsg("<color=green><b>receiveCmdTurnOffer</b></color> places = " + aa);
+                this.logMsg("<color=green><b>receiveCmdTurnOffer</b></color> places = " + placeIds);
 
 				// Only games that implement the centralized slot interface receive turn offers and
 				// moves.
-				ILGGameSlotCentralized1 gg = m_game as ILGGameSlotCentralized1;
-				if (gg != null)
+				ILGGameSlotCentralized1 slotGame = m_game as ILGGameSlotCentralized1;
+				if (slotGame != null)
 				{
-					gg.rootTurnOffers(cmd, places);
+					slotGame.rootTurnOffers(cmd, places);
 				}
             }
             else
@@ -1808,10 +1808,10 @@ namespace SELSALIO.Game
                 // On failure the offer state is kept, so the move can be sent again.
                 VELDETOPlace place = m_table.lastPlaceForPlayerWithId(m_selfId);
 
-				ILGGameSlotCentralized1 gg = m_game as ILGGameSlotCentralized1;
-				if (gg != null)
+				ILGGameSlotCentralized1 slotGame = m_game as ILGGameSlotCentralized1;
+				if (slotGame != null)
 				{
-					gg.rootTurnMake(new LGError(request.error()), null, place);
+					slotGame.rootTurnMake(new LGError(request.error()), null, place);
 				}
 				return;
             }
@@ -1857,10 +1857,10 @@ namespace SELSALIO.Game
                 this.logMsg("<color=green><b>receiveCmdTurnMake</b></color>");
             }
 
-			ILGGameSlotCentralized1 gg = m_game as ILGGameSlotCentralized1;
-			if (gg != null)
+			ILGGameSlotCentralized1 slotGame = m_game as ILGGameSlotCentralized1;
+			if (slotGame != null)
 			{
-				gg.rootTurnMake(null, data, place);
+				slotGame.rootTurnMake(null, data, place);
 			}
 		}
     }
