@@ -1201,11 +1201,11 @@ namespace SELSALIO.Game
                             {
                                 m_empty = true;
 
-                                VELDETOCard tCrd = VELDETOCard.card(m_kozyrpiece);
-                                tCrd.move(m_deck);
+                                VELDETOCard trumpCard = VELDETOCard.card(m_kozyrpiece);
+                                trumpCard.move(m_deck);
 
-                                tCrd = m_deck.cardLast();
-                                set.cardAdd(tCrd);
+                                trumpCard = m_deck.cardLast();
+                                set.cardAdd(trumpCard);
                                 break;
                             }
 
@@ -1234,11 +1234,11 @@ namespace SELSALIO.Game
                     {
                         m_empty = true;
 
-                        VELDETOCard tCrd = VELDETOCard.card(m_kozyrpiece);
-                        tCrd.move(m_deck);
+                        VELDETOCard trumpCard = VELDETOCard.card(m_kozyrpiece);
+                        trumpCard.move(m_deck);
 
-                        tCrd = m_deck.cardLast();
-                        set.cardAdd(tCrd);
+                        trumpCard = m_deck.cardLast();
+                        set.cardAdd(trumpCard);
                         break;
                     }
 
@@ -2005,16 +2005,16 @@ namespace SELSALIO.Game
 							if (m_addnearonly)
 							{
 								int current = m_current;
-								int next = m_current;
-								int nexttemp = m_next;
+								int savedCurrent = m_current;
+								int savedNext = m_next;
 
 								getNextWithTeammates (false);
 
-								int temp = m_next;
-								m_current = next;
-								m_next = nexttemp;
+								int seatAfterDefender = m_next;
+								m_current = savedCurrent;
+								m_next = savedNext;
 
-								if ((i != current) && (i != temp))
+								if ((i != current) && (i != seatAfterDefender))
 								{
 									m_skip.Add (i);
 									continue;
@@ -2292,16 +2292,16 @@ namespace SELSALIO.Game
 							// Saves the attacker and defender before the rotation helper changes
 							// them, then puts both back. Only the computed seat after the defender
 							// is kept.
-							int next = m_current;
-							int nexttemp = m_next;
+							int savedCurrent = m_current;
+							int savedNext = m_next;
 
 							getNextWithTeammates (false);
 
-							int temp = m_next;
-							m_current = next;
-							m_next = nexttemp;
+							int seatAfterDefender = m_next;
+							m_current = savedCurrent;
+							m_next = savedNext;
 
-							if ((k != current) && (k != temp))
+							if ((k != current) && (k != seatAfterDefender))
 							{
 								m_skip.Add (k);
 								continue;
@@ -2754,19 +2754,19 @@ namespace SELSALIO.Game
 				{
 					int e = fieldIndexes[i];
 
-					bool trig = false;
+					bool found = false;
 					for (int j = 0; j < hand.Count; j++)
 					{
-						VELDETOCard temp = hand[j];
-						if (m_avail.ContainsKey(temp.m_id) && (m_avail[temp.m_id].Contains(e)))
+						VELDETOCard card = hand[j];
+						if (m_avail.ContainsKey(card.m_id) && (m_avail[card.m_id].Contains(e)))
 						{
-							trig = true;
-							hand.Remove(temp);
+							found = true;
+							hand.Remove(card);
 							break;
 						}
 					}
 
-					if (!trig)
+					if (!found)
 					{
 						return false;
 					}
