@@ -220,10 +220,10 @@ namespace SELSALIO.Game
       hash.Add("x-mepspackseq", seq);
       hash.Add("x-mepspackhsh", hsh); // NB protocol hash
       hash.Add("x-mepspacksgn", sgn); // NB protocol signature
-      LGExternalRequest frequest = (LGExternalRequest)m_request[0];
-      hash.Add("x-mepscmd", frequest.name());
-      hash.Add("x-mepscmdid", frequest.m_id.ToString());
-      hash.Add("x-mepscmdpath", frequest.path());
+      LGExternalRequest firstRequest = (LGExternalRequest)m_request[0];
+      hash.Add("x-mepscmd", firstRequest.name());
+      hash.Add("x-mepscmdid", firstRequest.m_id.ToString());
+      hash.Add("x-mepscmdpath", firstRequest.path());
 
       return true;
     }
