@@ -101,7 +101,7 @@ namespace SELSALIO.Game.Common.Modal {
 		    int p = 0;
             // Fixed at six seats; unused slots keep cash 0.
             int[] cash = new int[6];
-            int[] temporders = {0, 1, 2, 3, 4, 5};
+            int[] order = {0, 1, 2, 3, 4, 5};
 		    for (; p < m_results.count(); p++) {
 		        // Both branches read the same value.
 		        if (m_results.m_isIntermediate) {
@@ -121,15 +121,15 @@ namespace SELSALIO.Game.Common.Modal {
 		                tempval = cash[p2];
 		                cash[p2] = cash[p2 + 1];
 		                cash[p2 + 1] = tempval;
-		                tempval = temporders[p2];
-		                temporders[p2] = temporders[p2 + 1];
-		                temporders[p2 + 1] = tempval;
+		                tempval = order[p2];
+		                order[p2] = order[p2 + 1];
+		                order[p2 + 1] = tempval;
 		            }
 		        }
 		    }
 
 		    for (p = 0; p < 5; p++) {
-		        m_order[p] = temporders[p];
+		        m_order[p] = order[p];
 		    }
 
 
@@ -150,7 +150,7 @@ namespace SELSALIO.Game.Common.Modal {
                     nick.text = "";
                     continue;
 		        }
-		        int pos = temporders[p];
+		        int pos = order[p];
                 Text nick1 = Player[p].Nick;
                 int id = m_results.user(pos).m_id;
 				// A nick is shown only for ids found in m_exiters; any other id shows "-".

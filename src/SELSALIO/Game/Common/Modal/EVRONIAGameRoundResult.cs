@@ -63,7 +63,7 @@ namespace SELSALIO.Game.Common.Modal {
 
 		    int p = 0;
             int[] won = new int[6];
-            int[] temporders = {0, 1, 2, 3, 4, 5};
+            int[] order = {0, 1, 2, 3, 4, 5};
             // Empty slots get a value one below the lowest score (-1 when no score is negative),
             // intermediate or final, so they sort last. Example: scores {3, -4} with the rest empty give -5 for each empty
             // slot.
@@ -94,15 +94,15 @@ namespace SELSALIO.Game.Common.Modal {
 		                tempval = won[p2];
 		                won[p2] = won[p2 + 1];
 		                won[p2 + 1] = tempval;
-		                tempval = temporders[p2];
-		                temporders[p2] = temporders[p2 + 1];
-		                temporders[p2 + 1] = tempval;
+		                tempval = order[p2];
+		                order[p2] = order[p2 + 1];
+		                order[p2 + 1] = tempval;
 		            }
 		        }
 		    }
 
 		    for (p = 0; p < 5; p++) {
-		        m_order[p] = temporders[p];
+		        m_order[p] = order[p];
 		    }
 
 		    for (p = 0; p < playersCount; p++) {
@@ -116,7 +116,7 @@ namespace SELSALIO.Game.Common.Modal {
                     Player[p].GameResult.text = "";
                     continue;
 		        }
-		        int pos = temporders[p];
+		        int pos = order[p];
                 Text nick = Player[p].Nick;
                 int id = m_results.user(pos).m_id;
                 if (m_exiters.ContainsKey(id)) {
