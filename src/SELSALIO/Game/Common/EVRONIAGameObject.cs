@@ -38,7 +38,7 @@ public class EVRONIAGameObject : EVRONIAObject
 	protected EVRONIAGameObject m_currentActiveObject;
 	//
 	// Element on which you can click the action (such as the one that is inside the input frame button)
-	protected ArrayList ol;
+	protected ArrayList m_actives;
 //<summary>
 // Clears the entire set of methods state and skin.
 // </summary>
@@ -149,15 +149,15 @@ public void skinAdd (string name, Texture2D image)
 	if (m_skins.ContainsKey (name)) {
 	 skinDel (name);
 	}
-	GameObject o1 = new GameObject ("skin", typeof(RectTransform), typeof(Image));
-	Image i1 = o1.GetComponent<Image> ();
-	o1.GetComponent<RectTransform> ().SetParent (transform);
+	GameObject skinObject = new GameObject ("skin", typeof(RectTransform), typeof(Image));
+	Image skinImage = skinObject.GetComponent<Image> ();
+	skinObject.GetComponent<RectTransform> ().SetParent (transform);
 	// The sprite covers the whole texture with a centre pivot; a null image throws here after the
 	// GameObject has already been created.
-	i1.overrideSprite = Sprite.Create (image, new Rect (0, 0, image.width, image.height), new Vector2 (0.5f, 0.5f));
-	m_skins.Add (name, i1);
+	skinImage.overrideSprite = Sprite.Create (image, new Rect (0, 0, image.width, image.height), new Vector2 (0.5f, 0.5f));
+	m_skins.Add (name, skinImage);
 	// New skins start hidden and only appear through a state change or a binding.
-	i1.setAlpha (0f);
+	skinImage.setAlpha (0f);
 }
 // <summary>
 // Find a r`skin
@@ -174,15 +174,15 @@ public void skinFind (string name, string image)
 	}
 	// A name that is not found leaves no entry, and any previous skin under this name has already
 	// been deleted above.
-	UnityEngine.UI.Graphic i1 = find<UnityEngine.UI.Graphic> (image);
-	if (i1 == null) {
+	UnityEngine.UI.Graphic skinGraphic = find<UnityEngine.UI.Graphic> (image);
+	if (skinGraphic == null) {
      Debug.LogWarning (image + " not found in " + gameObject.name + " on skinFind(string name, string image) in EVRONIAGameObject method");
 	 return;
 	}
 	// A found Graphic is stored like a created one, so skinDel and clear will destroy that
 	// existing child object too.
-	m_skins.Add (name, i1);
-	i1.setAlpha (0.0f);
+	m_skins.Add (name, skinGraphic);
+	skinGraphic.setAlpha (0.0f);
 }
 // <summary>
 // Add a create
@@ -191,9 +191,9 @@ public void skinFind (string name, string image)
 // <param name="image">Image (such as a resource )</param>
 public void skinCreate (string name, string image)
 {
-	LGImage i1 = new LGImage ();
-	i1.fromResource (image);
-	skinAdd (name, i1.image ());
+	LGImage skinImage = new LGImage ();
+	skinImage.fromResource (image);
+	skinAdd (name, skinImage.image ());
 }
 // <summary>
 //  Removes a skin
@@ -390,10 +390,10 @@ public virtual void touchesCancelled (EVRONIAActiveObject obj, Vector2 coords)
 public void activeAdd (EVRONIAActiveObject active)
 {
 	// The same object can be added more than once; each activeDel removes only one occurrence.
-	if (ol == null) {
-	 ol = new ArrayList ();
+	if (m_actives == null) {
+	 m_actives = new ArrayList ();
 	}
-	ol.Add (active);
+	m_actives.Add (active);
 }
 // <summary>
 // Deletes a active object, that is currently being handled.
@@ -401,10 +401,10 @@ public void activeAdd (EVRONIAActiveObject active)
 // <param name="active">ActiveObject</param>
 public void activeDel (EVRONIAActiveObject active)
 {
-	if (ol == null) {
+	if (m_actives == null) {
 	 return;
 	}
-	ol.Remove (active);
+	m_actives.Remove (active);
 }
 }
 }
