@@ -202,15 +202,15 @@ namespace SELSALIO.Game.Common.Bone
 			hand.m_owner = parent;
 			hand.m_player = place;
 
-			RectTransform tmp = parent.find<RectTransform>( templateName );
+			RectTransform templateRect = parent.find<RectTransform>( templateName );
 
-			prefab.transform.SetParent( tmp, false );
-			hand.m_boneTemplate = tmp.transform.Find("card").GetComponent<RectTransform>();
+			prefab.transform.SetParent( templateRect, false );
+			hand.m_boneTemplate = templateRect.transform.Find("card").GetComponent<RectTransform>();
 
 			hand.m_bonePrefab = EVRONIABoneSpriteStorage.current.BonePrefab;
 			hand.m_model = f;
 			f.m_view = hand;
-			hand.m_view = tmp.GetComponent<RectTransform>();
+			hand.m_view = templateRect.GetComponent<RectTransform>();
 			hand.m_swiping = true;
 			hand.m_dragging = false;
 			hand.m_straight = true;
@@ -717,15 +717,15 @@ namespace SELSALIO.Game.Common.Bone
 			hand.m_owner = parent;
 			hand.m_player = place;
 
-			RectTransform tmp = parent.find<RectTransform>( templateName );
+			RectTransform templateRect = parent.find<RectTransform>( templateName );
 
-			prefab.transform.SetParent( tmp, false );
-			hand.m_boneTemplate = tmp.transform.Find("card").GetComponent<RectTransform>();
+			prefab.transform.SetParent( templateRect, false );
+			hand.m_boneTemplate = templateRect.transform.Find("card").GetComponent<RectTransform>();
 
 			hand.m_bonePrefab = EVRONIABoneSpriteStorage.current.BonePrefab;
 			hand.m_model = f;
 			f.m_view = hand;
-			hand.m_view = tmp.GetComponent<RectTransform>();
+			hand.m_view = templateRect.GetComponent<RectTransform>();
 			hand.m_nextBoneInRowPosition = EVRONIABoneHandLine.NEXT_CARD_RIGHT | EVRONIABoneHandLine.NEXT_CARD_ABOVE;
 
 			hand.m_centerOffset = 0;
