@@ -552,7 +552,7 @@ namespace SELSALIO.Game.Common
             if (order != null)
             {
                 // Clone from places first.
-                ArrayList tmp = new ArrayList(m_places);
+                ArrayList reordered = new ArrayList(m_places);
 
                 // Set new order.
                 foreach (int uid in order.Keys)
@@ -563,7 +563,7 @@ namespace SELSALIO.Game.Common
                     // Lookup uses ids from before the reorder, because m_places is still the old
                     // list here.
                     VELDETOGamePlace p = placeById(pid);
-                    tmp[i - 1] = p;
+                    reordered[i - 1] = p;
                 }
 
                 // The new order.
@@ -571,9 +571,9 @@ namespace SELSALIO.Game.Common
                 // My place is reset and set again from the new order; it stays 0 if no place is
                 // mine.
                 m_adapterHelper.m_myPlace = 0;
-                for (int i = 0; i < tmp.Count; i++)
+                for (int i = 0; i < reordered.Count; i++)
                 {
-                    VELDETOGamePlace p = tmp[i] as VELDETOGamePlace;
+                    VELDETOGamePlace p = reordered[i] as VELDETOGamePlace;
                     // Ids are renumbered from 1 in the new order, so placeById follows the new
                     // seating afterwards.
                     p.m_id = i + 1;
@@ -961,7 +961,7 @@ namespace SELSALIO.Game.Common
             m_tenzor = "";
             // Starting at 0 means an entry is picked only with a value above zero; if none has
             // one, m_tenzor stays empty.
-            double tmpQValue = 0;
+            double bestQValue = 0;
             foreach (object ob in qualities)
             {
                 Dictionary<string, object> infos = ob as Dictionary<string, object>;
@@ -969,9 +969,9 @@ namespace SELSALIO.Game.Common
                 double qvalue = System.Convert.ToDouble(infos["qvalue"]);
 
                 // Strictly greater, so the first of several equal best entries is kept.
-                if (qvalue > tmpQValue)
+                if (qvalue > bestQValue)
                 {
-                    tmpQValue = qvalue;
+                    bestQValue = qvalue;
                     m_tenzor = context;
                 }
             }
