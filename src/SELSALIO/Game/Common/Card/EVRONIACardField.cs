@@ -351,17 +351,17 @@ public class EVRONIACardField : EVRONIACardCollection
 		// expects the card to be in the list.
 		m_cards[m_cards.IndexOf(card)] = null;
 
-		bool flag = true;
+		bool allEmpty = true;
 
 		foreach (EVRONIACard s in m_cards) {
 			if (s != null && s.m_model != null) {
-				flag = false;
+				allEmpty = false;
 				break;
 			}
 		}
 		// Once no slot holds a card with a model, the whole list is emptied, free-slot views
 		// included.
-		if (flag) {
+		if (allEmpty) {
 			m_cards.Clear();
 		}
    	}
