@@ -189,52 +189,52 @@ namespace SELSALIO.Game.Common.Card {
 					if (pieceArray[fromIndex] != null) {
 						x = currentx + (int) m_placers[m_directionsPlacers[i]].localPosition.x;
 						y = currenty + (int) m_placers[m_directionsPlacers[i]].localPosition.y;
-						EVRONIACard pl = pieceArray[fromIndex];
-						RectTransform pc = pl.find<RectTransform>();
+						EVRONIACard card = pieceArray[fromIndex];
+						RectTransform cardRect = card.find<RectTransform>();
 						if (m_straight) {
 							if (!corner) {
 								// Only the first moved card gets the onArrange callback, so it
 								// runs once per layout.
-								pl.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
+								card.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
 								corner = true;
 							}
-							pl.rotateTo(0f, m_immediate ? 0 : pl.m_animationDuration);
-							pl.scaleTo(cast_float(h) / pc.rect.width, cast_float(w) / pc.rect.height, m_immediate ? 0 : pl.m_animationDuration);
-							pl.moveTo(x, y, m_immediate ? 0 : pl.m_animationDuration);
-							pl.alphaTo(1f, m_immediate ? 0 : pl.m_animationDuration);
+							card.rotateTo(0f, m_immediate ? 0 : card.m_animationDuration);
+							card.scaleTo(cast_float(h) / cardRect.rect.width, cast_float(w) / cardRect.rect.height, m_immediate ? 0 : card.m_animationDuration);
+							card.moveTo(x, y, m_immediate ? 0 : card.m_animationDuration);
+							card.alphaTo(1f, m_immediate ? 0 : card.m_animationDuration);
 						} else {
-							if ((pl.transform.localPosition.x != x) || (pl.transform.localPosition.y != y)) {
-								if (!m_availCards.Contains(pl)) {
+							if ((card.transform.localPosition.x != x) || (card.transform.localPosition.y != y)) {
+								if (!m_availCards.Contains(card)) {
 									if (!corner) {
-										pl.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
+										card.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
 										corner = true;
 									}
 									// Tilts each dealt card by a random angle; getRnd with bounds
 									// 0 and 10 minus 5 gives a value between -5 and about 5.
 									float r = cast_float(LGCommon.getRnd(0, PLACE_ROUND_UP_LEFT) - 5);
-									pl.rotateTo(r, m_immediate ? 0 : pl.m_animationDuration);
-									pl.scaleTo(cast_float(h) / pc.rect.width, cast_float(w) / pc.rect.height, m_immediate ? 0 : pl.m_animationDuration);
-									pl.moveTo(x, y, m_immediate ? 0 : pl.m_animationDuration);
-									pl.alphaTo(1f, m_immediate ? 0 : pl.m_animationDuration);
-									m_owner.bringSubviewToFront(pl);
+									card.rotateTo(r, m_immediate ? 0 : card.m_animationDuration);
+									card.scaleTo(cast_float(h) / cardRect.rect.width, cast_float(w) / cardRect.rect.height, m_immediate ? 0 : card.m_animationDuration);
+									card.moveTo(x, y, m_immediate ? 0 : card.m_animationDuration);
+									card.alphaTo(1f, m_immediate ? 0 : card.m_animationDuration);
+									m_owner.bringSubviewToFront(card);
 								} else {
 									if (!corner) {
-										pl.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
+										card.onMoveEnd = new System.Action<MonoBehaviour>(onArrange);
 										corner = true;
 									}
 									// Cards already in m_availCards snap into place with no
 									// animation.
-									pl.rotateTo(m_rotationTemplate.rotation());
-									pl.scaleTo(cast_float(h) / pc.rect.width, cast_float(w) / pc.rect.height);
-									pl.moveTo(x, y);
-									pl.alphaTo(1f, 0f);
-									m_owner.bringSubviewToFront(pl);
+									card.rotateTo(m_rotationTemplate.rotation());
+									card.scaleTo(cast_float(h) / cardRect.rect.width, cast_float(w) / cardRect.rect.height);
+									card.moveTo(x, y);
+									card.alphaTo(1f, 0f);
+									m_owner.bringSubviewToFront(card);
 								}
 							}
 						}
 
-						pl.placed = (true);
-						pl.setInverted(false);
+						card.placed = (true);
+						card.setInverted(false);
 					}
 					fromIndex++;
 				}
