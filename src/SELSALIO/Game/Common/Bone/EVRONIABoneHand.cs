@@ -93,21 +93,21 @@ namespace SELSALIO.Game.Common.Bone
 			m_bones.Clear();//I did immediately now!
 			for (int i = 0; i < m_model.bones().Count; i++) {
 
-				VELDETOBone bone3 = m_model.bones()[i];
-				if (bone3.m_gap) {
+				VELDETOBone modelBone = m_model.bones()[i];
+				if (modelBone.m_gap) {
 					// MARK: Cards gapping
 					// insert null cards into the middle of cards
 					m_bones.Add( null );
 					UnityEngine.Debug.LogError(
 						"!!!!!!!!!!!!!!!!!!!!!!! Gap in card hand - IMPOSSIBLE !!!!!!!!!!!!!!!" );
 				}
-				else if ( bone3.m_view == null ) {
+				else if ( modelBone.m_view == null ) {
 					m_bones.Add( null );
 					UnityEngine.Debug.LogError(
 						"!!!!!!!!!!!!!!!!!!!!!!! CARD WITHOUT VIEW in card hand - IMPOSSIBLE !!!!!!!!!!!!!!!" );
 				}
 				else {//view exists
-					m_bones.Add( bone3.m_view );
+					m_bones.Add( modelBone.m_view );
 				}
 			}
 		}
@@ -147,18 +147,18 @@ namespace SELSALIO.Game.Common.Bone
 
 			for (int i = 0; i < m_model.bones().Count; i++) {
 
-				VELDETOBone bone3 = m_model.bones()[i];
+				VELDETOBone modelBone = m_model.bones()[i];
 
-				if (bone3.m_gap) {
+				if (modelBone.m_gap) {
 					m_bones.Add(null);
 					continue;
 				}
 
 				
 				EVRONIABone bone = EVRONIABone.bone (m_bonePrefab, m_owner);
-				bone.m_model = bone3;
+				bone.m_model = modelBone;
 
-				bone3.m_view = bone;
+				modelBone.m_view = bone;
 
 				m_owner.bringSubviewToFront( bone );
 
