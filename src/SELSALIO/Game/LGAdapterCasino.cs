@@ -833,12 +833,12 @@ namespace SELSALIO.Game
         /// </summary>
         private bool gameNotification()
         {
-            bool q = m_connectionMachine.findState(state_user_chooser_enter)
+            bool notify = m_connectionMachine.findState(state_user_chooser_enter)
                     || m_connectionMachine.checkState(state_user_player_enter)
                     || m_connectionMachine.checkState(state_user_watcher_enter);
-            if (!q)
+            if (!notify)
                 logMsg("gameNotification We will not notify the game about this event!");
-            return q;
+            return notify;
         }
 
         private void sendClientReady()
