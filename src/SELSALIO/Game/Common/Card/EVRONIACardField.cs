@@ -133,7 +133,7 @@ public class EVRONIACardField : EVRONIACardCollection
 				for (int i = 0; i < m_rows; ++i) {
 					if (pieceArray[pos] != null) {
 						EVRONIACard card = pieceArray[pos];
-						RectTransform rr = card.find<RectTransform>();
+						RectTransform cardRect = card.find<RectTransform>();
 						if (m_straight) {
 							// Only the first card that moves gets onMoveEnd, so arrange runs once
 							// per layout pass and not once per card.
@@ -146,8 +146,8 @@ public class EVRONIACardField : EVRONIACardCollection
 										  0.0f,
 										  EVRONIATweenBase.Method.EaseInOut);
 
-							card.scaleTo(mH/rr.rect.width, 
-										 mW/rr.rect.height,
+							card.scaleTo(mH/cardRect.rect.width, 
+										 mW/cardRect.rect.height,
 										 m_immediate ? 0.0f : card.m_animationDuration,
 										 0.0f,
 										 EVRONIATweenBase.Method.EaseInOut);
@@ -172,8 +172,8 @@ public class EVRONIACardField : EVRONIACardCollection
 											  0.0f,
 											  EVRONIATweenBase.Method.EaseInOut);
 
-								card.scaleTo(mH/rr.rect.width, 
-											 mW/rr.rect.height,
+								card.scaleTo(mH/cardRect.rect.width, 
+											 mW/cardRect.rect.height,
 											 m_immediate ? 0.0f : card.m_animationDuration,
 											 0.0f,
 											 EVRONIATweenBase.Method.EaseInOut);
@@ -191,8 +191,8 @@ public class EVRONIACardField : EVRONIACardCollection
 									needsFinish = true;
 								}
 								card.rotateTo(m_rotationTemplate.rotation());
-								card.scaleTo(mH/rr.rect.width,
-											 mW/rr.rect.height);
+								card.scaleTo(mH/cardRect.rect.width,
+											 mW/cardRect.rect.height);
 								card.moveTo(horOff, ypos);
 								card.alphaTo<RectTransform>(1.0f, 0.0f, 0.0f);
 								m_owner.bringSubviewToFront(card);
