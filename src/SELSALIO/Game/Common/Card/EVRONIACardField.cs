@@ -75,7 +75,6 @@ public class EVRONIACardField : EVRONIACardCollection
 		int mH = (int) Mathf.Min(m_cardTemplate.rect.width, m_cardTemplate.rect.height);
 		bool needsFinish = false;
 		int xoffmax = mH;
-		int vwidth = mW;
 		int xoffmax1 = xoffmax + 8;
 		int xoffmin = xoffmax;
 		if (m_resizeType == 1) {
