@@ -66,7 +66,7 @@ public class EVRONIACardField : EVRONIACardCollection
 			logMsg("no cards");
 			return pieceArray;
 		}
-		int x, y, xoff, yoff;
+		int x, y, xoff;
 		int newHw, newVw;
 		int newCardsPerRow;
 		// mW is the template's long side and mH its short side, so portrait and landscape
