@@ -41,8 +41,7 @@ namespace SELSALIO.Game
                 // Excluded games still report a version, so the version string is always complete.
                 return "1.0";
             }
-            string version = PeltaTiatorage.getGameDescription(name).serverVersion;
-            return version;
+            return PeltaTiatorage.getGameDescription(name).serverVersion;
         }
 
         //**************************************************
@@ -61,8 +60,7 @@ namespace SELSALIO.Game
         /// </summary>
         static public string versionForGameWithName(string name)
         {
-            string version = serverVersionForGameWithName(name) + ",0.0," + clientVersionForGameWithName(name);
-            return version;
+            return serverVersionForGameWithName(name) + ",0.0," + clientVersionForGameWithName(name);
         }
     }
 }
