@@ -1359,13 +1359,13 @@ namespace SELSALIO.Game
             VELDETOPlace place = m_table.lastPlaceForPlayerWithId(pid);
             int pi = place.m_id;
             logMsg("playerDel PLAYER_DEL user - " + pid.ToString() + ", from place - " + pi.ToString());
-            Dictionary<int, int> q = null;
+            Dictionary<int, int> order = null;
     
             // The game is notified while the player is still recorded on the place, and only then
             // is the player removed from the table model.
             place.m_running = false;
             if (gameNotification() && (pid != m_selfId))
-                m_game.rootPlayerDelFromPlace(place, q);
+                m_game.rootPlayerDelFromPlace(place, order);
             m_table.playerDelFromPlace(pid, place);
             // When the last player leaves, the adapter drops back to context without running the
             // context action, so context is not requested again.
@@ -1383,37 +1383,37 @@ namespace SELSALIO.Game
             if (!cmd.isName("cmd_stc"))
                 return;
             logMsg("<color=green><b>receiveCmdTableUpdate</b></color> " + cmd.toPrettyString());
-            LGData user = null;
-            bool q = false;
+            LGData node = null;
+            bool seatsChanged = false;
             for (int i = 0; i < cmd.nodeCount(); i++)
             {
-                user = cmd.node(i);
-                LGData u = user.node("user");
-                if (user.isName("waiter_add"))
+                node = cmd.node(i);
+                LGData u = node.node("user");
+                if (node.isName("waiter_add"))
                 {
                     waiterAdd(u);
-                }else if (user.isName("waiter_del"))
+                }else if (node.isName("waiter_del"))
                 {
                     waiterDel(u);
-                }else if (user.isName("watcher_add"))
+                }else if (node.isName("watcher_add"))
                 {
                     watcherAdd(u);
-                }else if (user.isName("watcher_del"))
+                }else if (node.isName("watcher_del"))
                 {
                     watcherDel(u);
-                }else if (user.isName("player_add"))
+                }else if (node.isName("player_add"))
                 {
                     playerAdd(u);
-                    q = true;
-                }else if (user.isName("player_del"))
+                    seatsChanged = true;
+                }else if (node.isName("player_del"))
                 {
                     playerDel(u);
-                    q = true;
+                    seatsChanged = true;
                 }
             }
             // The lobby status is refreshed only when seats changed. Waiter and watcher traffic
             // does not affect it.
-            if (q)
+            if (seatsChanged)
                 sendTableStatus();
         }
     
