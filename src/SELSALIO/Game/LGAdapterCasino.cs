@@ -1357,8 +1357,7 @@ namespace SELSALIO.Game
         {
             int pid = user.attrInt("id");
             VELDETOPlace place = m_table.lastPlaceForPlayerWithId(pid);
-            int pi = place.m_id;
-            logMsg("playerDel PLAYER_DEL user - " + pid.ToString() + ", from place - " + pi.ToString());
+            logMsg("playerDel PLAYER_DEL user - " + pid.ToString() + ", from place - " + place.m_id.ToString());
             Dictionary<int, int> order = null;
     
             // The game is notified while the player is still recorded on the place, and only then
