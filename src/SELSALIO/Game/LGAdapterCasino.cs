@@ -996,8 +996,8 @@ namespace SELSALIO.Game
                 m_intention = 0;
                 if (m_connectionMachine.checkState(state_user_player_enter))
                 {
-                    VELDETOPlace k = m_table.lastPlaceForPlayerWithId(m_selfId);
-                    m_game.rootPlayerEnter(null, m_table, k, tableData());
+                    VELDETOPlace place = m_table.lastPlaceForPlayerWithId(m_selfId);
+                    m_game.rootPlayerEnter(null, m_table, place, tableData());
                 }else if (m_connectionMachine.checkState(state_user_watcher_enter))
                 {
                     m_game.rootWatcherEnter(null, m_table, tableData());
