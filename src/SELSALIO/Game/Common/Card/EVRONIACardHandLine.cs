@@ -160,64 +160,64 @@ namespace SELSALIO.Game.Common.Card {
         }
 
         for (i = 0; i < plc; i++) {
-          var h = pieceArray[j++];
+          var card = pieceArray[j++];
           // j has already been incremented here, so pieceArray[j - 2] is the previous card.
           if (m_groupSuits && j > 1) {
-            var hh = pieceArray[j - 2];
-            if (h.m_model.m_suit != hh.m_model.m_suit) {
+            var prev = pieceArray[j - 2];
+            if (card.m_model.m_suit != prev.m_model.m_suit) {
               currentX += offsetX;
             }
           }
 
-          if (!h.freezed) {
-            var jim = h.find<RectTransform>();
+          if (!card.freezed) {
+            var cardRect = card.find<RectTransform>();
             // A card already in position is only rescaled and faded in, so it is not moved again.
-            if (h.transform.localPosition.x == x + currentX && h.transform.localPosition.y == y + offsetY) {
-              h.scaleTo((w / jim.rect.width)
-                , cardWidth / jim.rect.height
+            if (card.transform.localPosition.x == x + currentX && card.transform.localPosition.y == y + offsetY) {
+              card.scaleTo((w / cardRect.rect.width)
+                , cardWidth / cardRect.rect.height
                 , m_immediate
                   ? 0
-                  : h.m_animationDuration
+                  : card.m_animationDuration
                 , 0, EVRONIATweenBase.Method.EaseInOut);
-              h.alphaTo(1.0f, m_immediate ? 0 : h.m_animationDuration, 0);
+              card.alphaTo(1.0f, m_immediate ? 0 : card.m_animationDuration, 0);
             }
             else {
               if (m_straight) {
-                h.rotateTo(0, h.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
-                h.scaleTo((w / jim.rect.width)
-                  , cardWidth / jim.rect.height
+                card.rotateTo(0, card.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
+                card.scaleTo((w / cardRect.rect.width)
+                  , cardWidth / cardRect.rect.height
                   , m_immediate
                     ? 0
-                    : h.m_animationDuration
+                    : card.m_animationDuration
                   , 0, EVRONIATweenBase.Method.EaseInOut);
-                h.moveTo(x + currentX, y + offsetY, m_immediate
+                card.moveTo(x + currentX, y + offsetY, m_immediate
                     ? 0
-                    : h.m_animationDuration
+                    : card.m_animationDuration
                   , 0, EVRONIATweenBase.Method.EaseInOut
                 );
-                h.alphaTo(1.0f, m_immediate ? 0 : h.m_animationDuration, 0);
+                card.alphaTo(1.0f, m_immediate ? 0 : card.m_animationDuration, 0);
               }
               else {
                 // Unstraight hands tilt each moved card by a random small angle.
                 var rotate = SELSALIO.Common.LGCommon.getRnd(0, 5);
-                h.rotateTo(rotate, h.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
-                h.scaleTo(
-                  (w / jim.rect.width)
-                  , cardWidth / jim.rect.height
+                card.rotateTo(rotate, card.m_animationDuration, 0, EVRONIATweenBase.Method.EaseInOut);
+                card.scaleTo(
+                  (w / cardRect.rect.width)
+                  , cardWidth / cardRect.rect.height
                   , m_immediate
                     ? 0
-                    : h.m_animationDuration
+                    : card.m_animationDuration
                   , 0
                   , EVRONIATweenBase.Method.EaseInOut
                 );
-                h.moveTo(x + currentX, y + offsetY, m_immediate ? 0 : h.m_animationDuration, 0,
+                card.moveTo(x + currentX, y + offsetY, m_immediate ? 0 : card.m_animationDuration, 0,
                   EVRONIATweenBase.Method.EaseInOut);
-                h.alphaTo(1.0f, m_immediate ? 0 : h.m_animationDuration, 0);
+                card.alphaTo(1.0f, m_immediate ? 0 : card.m_animationDuration, 0);
               }
             }
 
             // Frozen cards are skipped but still take up a slot and advance currentX.
-            h.placed = true;
+            card.placed = true;
           }
 
           moveCounter--;
