@@ -82,8 +82,7 @@ namespace SELSALIO.Game
 
             foreach (VELDETOPlace p in places)
             {
-                VELDETOGamePlace pp = m_model.placeById(p.m_id);
-                targets.Add (pp);
+                targets.Add (m_model.placeById(p.m_id));
              }
                 
             m_model.turnOffers(targets);
