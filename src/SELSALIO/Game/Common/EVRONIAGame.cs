@@ -731,7 +731,7 @@ namespace SELSALIO.Game.Common
             {
                 setCanPerformActions(false);
             }
-            else if (m_adapterHelper.m_joinType == 1)
+            else if (m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
             {
                 setCanPerformActions(true);
             }
@@ -857,7 +857,7 @@ namespace SELSALIO.Game.Common
             {
                 setCanPerformActions(false);
             }
-            else if (m_adapterHelper.m_joinType == 1)
+            else if (m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
             {
                 setCanPerformActions(true);
             }
@@ -1402,7 +1402,7 @@ namespace SELSALIO.Game.Common
 
             if (result != null)
             {
-                if (m_adapterHelper.m_joinType == 1)
+                if (m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
                 {
                     if (m_endFlag)
                     {
@@ -2252,7 +2252,7 @@ namespace SELSALIO.Game.Common
             m_canPerformActions                             = _canPerformActions;
             if (!_canPerformActions)
             {
-                if(m_adapterHelper.m_joinType == 1)
+                if(m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
                 {
                     if(m_doesShowToolbar == true)
                     {
@@ -2270,7 +2270,7 @@ namespace SELSALIO.Game.Common
             }
             else
             {
-                if(m_adapterHelper.m_joinType == 1)
+                if(m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
                 {
                     hideToolbar();
                 }
@@ -2533,7 +2533,7 @@ namespace SELSALIO.Game.Common
             string     betString;
             string     navTitle;
 
-            if (m_adapterHelper.m_joinType == 1)
+            if (m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame)
             {
                 betString                           = m_model.m_convention.betToString();
                 navTitle                            = localizable(

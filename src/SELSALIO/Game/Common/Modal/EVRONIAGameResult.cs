@@ -302,7 +302,7 @@ namespace SELSALIO.Game.Common.Modal {
             if (m_notEnoughMoney) {
 				spectateButton1Label.text = localizable("game.game_topup");
 				spectateButton2Label.text = localizable("game.game_topup");
-                if (m_owner.m_adapterHelper.m_joinType == 1) {
+                if (m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame) {
 					activeButtons(ButtonsType.spectateButton, ButtonsType.exitButton);
                     exitButton1Label.text = localizable("game.game_exit_button");
 				    exitButton2Label.text = localizable("game.game_exit_button");
@@ -313,7 +313,7 @@ namespace SELSALIO.Game.Common.Modal {
                 }
                 return;
             }
-            if (m_owner.m_adapterHelper.m_joinType == 1) {
+            if (m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame) {
                 if (m_owner.m_players.Count == m_owner.m_model.placeCount()) {
                     if (m_offer) {
                         // Remembers that an offer was seen, so that a later missing player leaves

@@ -198,9 +198,9 @@ namespace SELSALIO.Game.Common.Modal {
 		    closeButtonLabel.text = localizable("game.game_close");
 		    // The continue button shows only for join type 1 while a continue is offered. Exit and
 		    // close are mutually exclusive by join type.
-		    continueButton.gameObject.SetActive(m_owner.m_adapterHelper.m_joinType == 1 & offered);
-		    exitButton.gameObject.SetActive(m_owner.m_adapterHelper.m_joinType == 1);
-		    closeButton.gameObject.SetActive(!(m_owner.m_adapterHelper.m_joinType == 1));
+		    continueButton.gameObject.SetActive(m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame & offered);
+		    exitButton.gameObject.SetActive(m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame);
+		    closeButton.gameObject.SetActive(!(m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame));
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace SELSALIO.Game.Common.Modal {
         /// On time-out, join type 1 continues to the next round; any other join type only closes.
         /// </summary>
         protected override void onTimer() {
-            if (m_owner.m_adapterHelper.m_joinType == 1) {
+            if (m_owner.m_adapterHelper.m_joinType == LGAHelper.LGAJoinType.LGAJoinTypeGame) {
                 onButtonContinueTouch();
             } else {
                 onButtonCloseTouch();
