@@ -180,7 +180,7 @@ namespace SELSALIO.Game
 
       m_state = stateDisconnect;
       m_error = e.isError() ? errorUnknown : errorNone;
-      if (m_error == 0)
+      if (m_error == errorNone)
       {
         eventSend(eventDisconnect, this, e.m_error);
         return;
