@@ -132,7 +132,7 @@ namespace SELSALIO.Game
         return;
       }
 
-      eventSend(eventSocketConnect, this, 0);
+      eventSend(eventSocketConnect, this, errorNone);
     }
     protected void onSocketDisconnect(LGEvent e)
     {     
