@@ -34,8 +34,8 @@ namespace SELSALIO.Game.Common.Modal {
 
         public virtual void onButtonCancel() { }
 
-        public void setButtonOkCaption(string ttt) {
-            m_buttonOkCaption = ttt;
+        public void setButtonOkCaption(string caption) {
+            m_buttonOkCaption = caption;
             // Uses Unity's object truth test, so a label that is unassigned or destroyed is
             // skipped while the caption is still kept.
             if (buttonOkLabel) {
@@ -43,31 +43,31 @@ namespace SELSALIO.Game.Common.Modal {
             }
         }
         
-        public void setButtonCancelCaption(string ttt) {
-            m_buttonCancelCaption = ttt;
+        public void setButtonCancelCaption(string caption) {
+            m_buttonCancelCaption = caption;
             if (buttonCancelLabel) {
                 buttonCancelLabel.text = m_buttonCancelCaption;
             }
         }
 
-        public void setTimerCaption(string ttt) {
-            m_timerCaption = ttt;
+        public void setTimerCaption(string caption) {
+            m_timerCaption = caption;
             if (timerLabel) {
                 timerLabel.text = m_timerCaption;
             }
         }
 
-        public void setTitleCaption(string ttt) {
-            m_titleCaption = ttt;
+        public void setTitleCaption(string caption) {
+            m_titleCaption = caption;
             if (titleLabel) {
-                titleLabel.text = ttt;
+                titleLabel.text = caption;
             }
         }
 
-        public void setHeaderCaption(string ttt) {
-            m_headerCaption = ttt;
+        public void setHeaderCaption(string caption) {
+            m_headerCaption = caption;
             if (headerLabel) {
-                headerLabel.text = ttt;
+                headerLabel.text = caption;
             }
         }
 
