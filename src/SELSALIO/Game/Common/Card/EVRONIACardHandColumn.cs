@@ -56,23 +56,23 @@ namespace SELSALIO.Game.Common.Card
         public static EVRONIACardHandColumn hand(VELDETOCardHand f, EVRONIAGame parent, EVRONIAGamePlace place, String templateName, Dictionary<String, int> props)
         {
             GameObject g = EVRONIACardSpriteStorage.current.HandLinePrefab.instantiate();
-            RectTransform pl = place.findInParent<RectTransform>(templateName);
-            g.transform.SetParent(pl, false);
+            RectTransform templateRect = place.findInParent<RectTransform>(templateName);
+            g.transform.SetParent(templateRect, false);
     
             EVRONIACardHandColumn h = g.GetComponent<EVRONIACardHandColumn>();
             h.m_owner = parent;
             h.m_player = place;
             // Scale factors are template size over prefab size; a zero-sized prefab rect would
             // divide by zero.
-            h.scaleTo(pl.rect.width / h.GetComponent<RectTransform>().rect.width,  pl.rect.height / h.GetComponent<RectTransform>().rect.height);
+            h.scaleTo(templateRect.rect.width / h.GetComponent<RectTransform>().rect.width,  templateRect.rect.height / h.GetComponent<RectTransform>().rect.height);
             // The template must have a child named "card"; its rect sets the size every placed
             // card is scaled to.
-            h.m_cardTemplate = pl.transform.Find("card").GetComponent<RectTransform>();
+            h.m_cardTemplate = templateRect.transform.Find("card").GetComponent<RectTransform>();
             h.m_cardPrefab = EVRONIACardSpriteStorage.current.CardPrefab;
             h.m_model = f;
             f.m_view = h;
     
-            h.m_view = pl.GetComponent<RectTransform>();
+            h.m_view = templateRect.GetComponent<RectTransform>();
             // Defaults: cards go up with each later one drawn underneath, and columns go right
             // with each new column drawn above. Props applied below may replace these.
             h.m_nextCardInColumnPosition = EVRONIACardHandColumn.NEXT_CARD_UP | EVRONIACardHandColumn.NEXT_CARD_UNDER;

@@ -45,13 +45,13 @@ namespace SELSALIO.Game.Common.Card
 
             // The template is looked up from the game root, not from the place as in the base
             // factory, and the view is not scaled to fit it.
-            RectTransform pl = parent.find<RectTransform>(templateName);
-            g.transform.SetParent(pl, false);
-            h.m_cardTemplate = pl.transform.Find("card").GetComponent<RectTransform>();
+            RectTransform templateRect = parent.find<RectTransform>(templateName);
+            g.transform.SetParent(templateRect, false);
+            h.m_cardTemplate = templateRect.transform.Find("card").GetComponent<RectTransform>();
             h.m_cardPrefab = EVRONIACardSpriteStorage.current.CardPrefab;
             h.m_model = f;
             f.m_view = h;
-            h.m_view = pl.GetComponent<RectTransform>();
+            h.m_view = templateRect.GetComponent<RectTransform>();
             
             h.m_swiping = true;
             h.m_dragging = false;
