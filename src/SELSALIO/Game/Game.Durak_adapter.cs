@@ -2724,29 +2724,29 @@ namespace SELSALIO.Game
 					return true;
 				}
 
-				bool trigger;
+				bool swapped;
 				
 				do
 				{
-					trigger = false;
+					swapped = false;
 
 					for (int i = 0; i < fieldList.Count - 1; i++)
 					{
 						if (VELDETOCardHand.compare(fieldList[i], fieldList[i + 1], orderTrumps, (int)m_kozyrsuite))
 						{
-							VELDETOCard tc = fieldList[i];
+							VELDETOCard movedCard = fieldList[i];
 							fieldList.RemoveAt(i);
-							fieldList.Insert(i + 1, tc);
+							fieldList.Insert(i + 1, movedCard);
 
-							int to = fieldIndexes[i];
+							int movedIndex = fieldIndexes[i];
 							fieldIndexes.RemoveAt(i);
-							fieldIndexes.Insert(i + 1, to);
+							fieldIndexes.Insert(i + 1, movedIndex);
 
-							trigger = true;
+							swapped = true;
 						}
 					}
 				}
-				while (trigger);
+				while (swapped);
 				
 				List<VELDETOCard> hand = new List<VELDETOCard>(((placeAt(m_next) as VELDETODurakPlace).m_hand.cards()));
 
