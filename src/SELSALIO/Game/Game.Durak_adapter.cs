@@ -544,14 +544,14 @@ namespace SELSALIO.Game
 				d.attrAddInt("ctr", m_ctr);
 				d.attrAddInt("showstart", m_showstart);
 
-				LGData ddcdata = new LGData("deck");
+				LGData deckCards = new LGData("deck");
 				// Deck cards are stored as c0, c1 and so on in deck order. The load loop reads
 				// them until the first missing key.
 				for (int i = 0; i < m_deck.cardCount () ; ++i)
 				{
-					ddcdata.attrAddInt("c" + i.ToString(), m_deck.cardAt(i).m_id);
+					deckCards.attrAddInt("c" + i.ToString(), m_deck.cardAt(i).m_id);
 				}
-				d.nodeAdd(ddcdata);
+				d.nodeAdd(deckCards);
 
 				LGData winningdata = new LGData("winners");
 				for (int i = 0; i < m_winners.Count; ++i)
