@@ -2332,7 +2332,7 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
         
         LGData data = null;
         
-        bool checkNode = false;
+        bool seatsChanged = false;
         
         // One update command may hold several add and delete entries. They are applied in the
         // order received.
@@ -2362,18 +2362,18 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
             else if (data.isName("player_add"))
             {
                 playerAdd(user);
-                checkNode = true;
+                seatsChanged = true;
             }
             else if (data.isName("player_del"))
             {
                 playerDel(user);
-                checkNode = true;
+                seatsChanged = true;
             }
         }
 
         // The lobby status is refreshed once per update packet, and only when seating changed, not
         // once for each user.
-        if (checkNode)
+        if (seatsChanged)
         {
             sendTableStatus();
         }
