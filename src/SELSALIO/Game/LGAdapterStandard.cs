@@ -2142,13 +2142,13 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         logMsg("waiterAdd WAITER_ADD user - " + uid);
         
-        VELDETOUser pr = m_table.waiterAdd(uid);
+        VELDETOUser waiter = m_table.waiterAdd(uid);
         
         // Events about this user are not echoed back to the game, and nothing is passed on until
         // the game has opened a waiting, player or watcher session (see gameNotification).
         if (gameNotification() && (uid != m_selfId))
         {
-            m_game.rootWaiterAdd(pr); 
+            m_game.rootWaiterAdd(waiter); 
         }
     }
 
@@ -2160,11 +2160,11 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         logMsg("waiterDel WAITER_DEL user - " + uid);
         
-        VELDETOUser pr = m_table.waiterDel(uid);
+        VELDETOUser waiter = m_table.waiterDel(uid);
         
         if (gameNotification() && (uid != m_selfId))
         {
-            m_game.rootWaiterDel(pr); 
+            m_game.rootWaiterDel(waiter); 
         }
     }
 
@@ -2176,11 +2176,11 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         logMsg("watcherAdd WATCHER_ADD user - " + uid);
         
-        VELDETOUser pr = m_table.watcherAdd(uid);
+        VELDETOUser watcher = m_table.watcherAdd(uid);
         
         if (gameNotification() && (uid != m_selfId))
         {
-            m_game.rootWatcherAdd(pr); 
+            m_game.rootWatcherAdd(watcher); 
         }
     }
 
@@ -2192,11 +2192,11 @@ public class LGAdapterStandard: LGObject, ILGAdapter,
 
         logMsg("watcherDel WATCHER_DEL user - " + uid);
         
-        VELDETOUser pr = m_table.watcherDel(uid);
+        VELDETOUser watcher = m_table.watcherDel(uid);
         
         if (gameNotification() && (uid != m_selfId))
         {
-            m_game.rootWatcherDel(pr); 
+            m_game.rootWatcherDel(watcher); 
         }
     }
 
