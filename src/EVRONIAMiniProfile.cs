@@ -1005,13 +1005,13 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                             histAlt = VELDETOUserHistoryAlt.lgHistory(user);
                             histAltDict.Add(user.m_id, histAlt);
                         }
-                        // Both branches test m_result == 1, so any result other than 1 counts as a
-                        // loss here.
+                        // A result of 1 counts as a win and 2 as a draw; any other result counts as
+                        // a loss here.
                         if (game.m_result == 1)
                         {
                             histAlt.m_win++;
                         }
-                        else if (game.m_result == 1)
+                        else if (game.m_result == 2)
                         {
                             histAlt.m_draw++;
                         }
