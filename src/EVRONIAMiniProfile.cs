@@ -1253,7 +1253,7 @@ public class EVRONIAMiniProfile : EVRONIABaseProfile
                         {
                             histAlt.m_win++;
                         }
-                        else if (game.m_result == 1)
+                        else if (game.m_result == 2)
                         {
                             histAlt.m_draw++;
                         }
