@@ -1151,12 +1151,12 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 							alts.Add(us.m_id, alt);
 						}
 
-						// A result of 1 counts as a win; every other value is counted as a loss.
+						// A result of 1 counts as a win, 2 as a draw; every other value as a loss.
 						if (c.m_result == 1)
 						{
 							alt.m_win++;
 						}
-						else if (c.m_result == 1)
+						else if (c.m_result == 2)
 						{
 							alt.m_draw++;
 						}
