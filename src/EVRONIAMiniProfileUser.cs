@@ -1365,7 +1365,7 @@ public class EVRONIAMiniProfileUser : EVRONIABaseProfile
 						{
 							alt.m_win++;
 						}
-						else if (c.m_result == 1)
+						else if (c.m_result == 2)
 						{
 							alt.m_draw++;
 						}
