@@ -51,10 +51,10 @@ public class EVRONIATopCell : EVRONIAScrollCell {
 		} else {
 			sprite = EVRONIASpriteStorage.getInstance().getSprite("gameicon", "ui_game_icon_small_" + this.m_room.m_handle);
 		}
-		// With no sprite the icon is hidden, and nothing here shows it again, so a reused cell
-		// stays without an icon.
+		// With no sprite the icon is hidden; a reused cell that gets a sprite shows it again.
 		if (sprite != null) {
 			this.buttonIcon.overrideSprite = sprite;
+			this.buttonIcon.gameObject.SetActive(true);
 		} else {
 			this.buttonIcon.gameObject.SetActive(false);
 		}
