@@ -36,6 +36,7 @@ namespace SELSALIO.Common.Asset
 		protected string m_bundlesUrl;
 		protected string m_bundlesXMLUrl;
 		public LGData  m_bundles;
+		protected string m_bundlesOS; // platform folder of the bundles, set by bundleVersion
 		//******************************************
 
 		private Dictionary<string, object> m_assets;
@@ -379,11 +380,6 @@ namespace SELSALIO.Common.Asset
 
 		private int bundleVersion(string BundleName)
 		{
-			if (m_bundles == null)
-			{
-				//no bundles define
-				return 0;
-			}
 			int version_number = 0;
 			string OS = "";
 			#if UNITY_STANDALONE_OSX
@@ -404,6 +400,12 @@ namespace SELSALIO.Common.Asset
 			#if UNITY_ANDROID
 				OS = "android";
 			#endif
+			m_bundlesOS = OS;
+			if (m_bundles == null)
+			{
+				//no bundles define
+				return 0;
+			}
 			LGData bundle = m_bundles.node(OS);
 			string app_version = LGApplication.app().version();	
 			double app_version_num = LGCommon.stringToDouble(app_version);
@@ -455,7 +457,7 @@ namespace SELSALIO.Common.Asset
 			{
 				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
-			string uri = url + "/win/" + BundleURL + "_" + VERSION;
+			string uri = url + "/" + m_bundlesOS + "/" + BundleURL + "_" + VERSION;
 			logMsg("DownloadAndCacheAsset path=" + uri + "  version=" + VERSION);
 			UnityWebRequest uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, (uint)VERSION, 0);
 			m_request = uwr.SendWebRequest();
@@ -493,7 +495,7 @@ namespace SELSALIO.Common.Asset
 			{
 				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
-			string uri = url + "/win/" + BundleURL + "_" + VERSION;
+			string uri = url + "/" + m_bundlesOS + "/" + BundleURL + "_" + VERSION;
 			logMsg("DownloadAndCacheModule path=" + uri + " version=" + VERSION);
 			UnityWebRequest uwr = UnityWebRequestAssetBundle.GetAssetBundle(uri, (uint)VERSION, 0);
 			m_request = uwr.SendWebRequest();
@@ -552,7 +554,7 @@ namespace SELSALIO.Common.Asset
 			{
 				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
-			string uri = url + "/win/" + BundleURL + "_" + VERSION;
+			string uri = url + "/" + m_bundlesOS + "/" + BundleURL + "_" + VERSION;
 			UnityWebRequest www = UnityWebRequest.Head(uri);
 			yield return www.SendWebRequest();
 
@@ -580,7 +582,7 @@ namespace SELSALIO.Common.Asset
 			{
 				url = Application.absoluteURL.Substring(0, Mathf.Max(0, Application.absoluteURL.LastIndexOf("/")));
 			}
-			string uri = url + "/win/" + BundleURL + "_" + VERSION;
+			string uri = url + "/" + m_bundlesOS + "/" + BundleURL + "_" + VERSION;
 
 			List<Hash128> list = new List<Hash128>();
 			Caching.GetCachedVersions(uri, list);
