@@ -978,8 +978,8 @@ namespace SELSALIO.Common
 
             string id = answer.attrStr("track.id");
 
-            // The request counts as failed when the returned id equals the current install id.
-            if(id == m_id)
+            // The request counts as failed when the returned id differs from the current install id.
+            if(id != m_id)
             {
                 logMsg("send '" + label + "' event failed", "red");
                 eventSend(eventLogSent, this, 1L);
