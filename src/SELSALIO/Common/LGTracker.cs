@@ -932,7 +932,7 @@ namespace SELSALIO.Common
             }
 
             // Sent as a raw string because the spliced XML can no longer be built with LGData.
-            var request2 = new LGHttpString();
+            var request2 = new LGHttpData();
 
             request2.headerAddStandart();
 
