@@ -56,8 +56,8 @@ namespace SELSALIO.Common {
         }
 
         public VELDETOObject(int id) {
-            m_id = id;
             m_key = "";
+            m_id = id;
         }
         /// <summary>
         /// The key is set last, so m_index ends up equal to the key rather than "0".
