@@ -24,13 +24,13 @@ namespace SELSALIO.Models
 				progress = compUser_array[3];
 			}
 			int procent = 0;
-			// Without a sixth field the percent is read from the fourth field. So "1:42:7.5:3:5"
-			// gives percent 3, and a four-part entry takes its progress value as the percent.
+			// A four-part entry takes its progress value as the percent; a five-part entry has no
+			// percent field, so "1:42:7.5:3:5" keeps percent 0.
 			if (compUser_array.Length > 5)
 			{
 				procent = LGCommon.stringToInt(compUser_array[5]);
 			}
-			else
+			else if (compUser_array.Length == 4)
 			{
 				procent = LGCommon.stringToInt(compUser_array[3]);
 			}
