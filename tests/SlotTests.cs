@@ -175,6 +175,11 @@ public class SlotTests
 			openTile("slots_wd");
 			OldSlot slot = slotReady<OldSlot>();
 			spinToWin(slot, slot.onBetPlus, slot.onBetMinus, slot.spin);
+
+			// The player leaves his seat to watch: the table's seat, now empty, is built again.
+			EVRONIASlotTemplate template = find<EVRONIASlotTemplate>();
+			template.gameWatcherEnter();
+			Assert.True(run(() => template.m_model.m_places.Count == 1 && ((SELSALIO.Game.Common.Place.VELDETOGamePlace)template.m_model.m_places[0]).m_user == null, 10), "the watcher's table has no seat");
 		}
 		finally
 		{

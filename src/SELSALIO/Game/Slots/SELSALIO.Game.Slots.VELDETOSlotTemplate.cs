@@ -33,6 +33,10 @@ namespace SELSALIO.Game.Slots
             {
                 gp = new VELDETOSlotTemplatePlaceMy(place.m_id, place, place.m_user);
             }
+            else
+            {
+                gp = new VELDETOSlotTemplatePlaceMy(place.m_id, place, place.m_user);
+            }
             gp.m_game = this;
             return gp; 
         }
