@@ -136,7 +136,7 @@ namespace SELSALIO.Slot.Slots
 		public bool					isRight			()	{ return m_isRight; }
 		/// <summary>
 		/// A bonus param that is a bonus marks the combination and its symbols as bonus; otherwise
-		/// the current bonus id is kept as the chance id.
+		/// the param's id is kept as the chance id.
 		/// </summary>
 		public void						bonusSet		(VELDETOSlotBonusParam param)
 		{
@@ -149,7 +149,7 @@ namespace SELSALIO.Slot.Slots
 					m_model.symbolObject (m_symbols[i]).bonusSet (true);
 				}
 			} else {
-				m_chanceId  = m_bonusId;
+				m_chanceId  = param.id ();
 			}
 		}
 
