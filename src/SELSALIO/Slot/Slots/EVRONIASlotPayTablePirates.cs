@@ -140,12 +140,11 @@ namespace SELSALIO.Slot.Slots
 
                 textPay.text = pay;
                 textCount.text = count;
-                
-                // Inside the symbol loop, so these are signed once per symbol and never if the
-                // model has no symbols; onRetire unsigns each once.
-                eventSign("/event/slot/paytable/show", onPayTableShow);
-                eventSign("/event/slot/paytable/hide", onPayTableHide);
             }
+
+            // Signed once, whatever the symbols; onRetire unsigns each once.
+            eventSign("/event/slot/paytable/show", onPayTableShow);
+            eventSign("/event/slot/paytable/hide", onPayTableHide);
         }
 
         //////////////////////////////////////////////////////////////////////

@@ -132,13 +132,12 @@ namespace SELSALIO.Solreria.Slots
 					
 					text_pay.text 	= pay;
 					text_count.text	= count;
-					
-					// Sign-up happens inside the symbol loop, once per symbol with both texts
-					// assigned. With no such symbol, show and hide are never handled.
-					eventSign("/event/slot/paytable/show", 			onPayTableShow);
-					eventSign("/event/slot/paytable/hide", 			onPayTableHide);
 				}
 			}
+			
+			// Signed once, whatever the symbols; onRetire unsigns each once.
+			eventSign("/event/slot/paytable/show", 			onPayTableShow);
+			eventSign("/event/slot/paytable/hide", 			onPayTableHide);
 		}
 		
 		/// <summary>
