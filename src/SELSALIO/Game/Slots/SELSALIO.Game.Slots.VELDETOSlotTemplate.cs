@@ -24,14 +24,11 @@ namespace SELSALIO.Game.Slots
         public sealed override VELDETOGamePlace placeNew(VELDETOPlace place)
         {
             VELDETOGamePlace gp = null;
-            // A null place still gets a default own-place with id 0 and no user.
+            // A null place still gets a default own-place with id 0 and no user; every other seat, mine or not,
+            // is built as the slot's one place type.
             if(place == null)
             {
                 gp = new VELDETOSlotTemplatePlaceMy(0, place, null);
-            }
-            else if (place.isMyPlace())
-            {
-                gp = new VELDETOSlotTemplatePlaceMy(place.m_id, place, place.m_user);
             }
             else
             {
