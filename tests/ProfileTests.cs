@@ -346,6 +346,29 @@ public class ProfileTests
 		finally { TestApp.close(); }
 	}
 
+	// Storage sends what a tick queued: the locations of two users asked in one tick each come back (user_find answers
+	// for one user), and so do the present lists asked for two users in one tick.
+	[Fact]
+	public void StorageAnswersEachUserAskedInOneTick()
+	{
+		TestApp.open();
+		using Other first = new Other();
+		using Other second = new Other();
+		try
+		{
+			TestApp.logon();
+			int t1 = first.table("durak2_perevodnoy"), t2 = second.table("durak2_perevodnoy");
+			VELDETOUser one = VELDETOUser.lgUser(first.m_id), two = VELDETOUser.lgUser(second.m_id);
+			one.queryLocation();
+			two.queryLocation();
+			Assert.True(TestApp.run(() => one.m_location == "durak2_perevodnoy.1." + t1 && two.m_location == "durak2_perevodnoy.1." + t2), "a location was not answered");
+			TestApp.app().storage().presentList(one.m_id);
+			TestApp.app().storage().presentList(two.m_id);
+			Assert.True(TestApp.run(() => one.m_presentList != null && two.m_presentList != null), "a present list was not answered");
+		}
+		finally { TestApp.close(); }
+	}
+
 	// The profile's upload button: a cancelled file dialog posts nothing; a picked image posts to tools/avatarset.php,
 	// the stand-in keeps it as the own avatar and the profile takes it as its image with the rotate button shown.
 	[Fact]

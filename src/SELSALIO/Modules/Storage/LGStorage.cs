@@ -204,9 +204,7 @@ namespace SELSALIO.Modules.Storage
 		protected override void onStop()
 		{
 			logMsg("stop...");
-			// This calls base.onDestroy rather than base.onStop, so stopping also runs the base
-			// class teardown.
-			base.onDestroy();
+			base.onStop();
 			logMsg("stop ok");
 		}
 		protected override void onPause()
@@ -1192,22 +1190,19 @@ namespace SELSALIO.Modules.Storage
 		/// </summary>
 		protected void queryUserLocation()
 		{
-			string ids = "";
 			for (int i = 0; i < m_queueLocation.Count; i++) {
 				VELDETOUser u = (VELDETOUser) m_queueLocation[i];
-				if (ids.Length > 0) ids += ",";
-				ids += u.m_id.ToString();
+				LGData data = LGData.lgData("data");
+					data.nodeAdd("user");
+					data.attrAddStr("user.id", u.m_id.ToString());
+				logMsg("user location " + data.ToString());
+				LGApplication.app().session().sendServer("/lobby/user_find", data, this, onQueryUserLocation);
 			}
 			m_queueLocation.Clear();
-			LGData data = LGData.lgData("data");
-				data.nodeAdd("user");
-				data.attrAddStr("user.id", ids);
-			logMsg("user location " + data.ToString());
-			LGApplication.app().session().sendServer("/lobby/user_find", data, this, onQueryUserLocation);
 		}
 		/// <summary>
-		/// The reply is read as a single user: the echoed user.id is parsed as one id, so a batch
-		/// of several ids gets notified as one.
+		/// The reply is read as a single user: each queued user is asked on its own, so the echoed
+		/// user.id is that one user's id.
 		/// </summary>
 		protected void onQueryUserLocation(LGEvent e)
 		{
@@ -1718,7 +1713,7 @@ namespace SELSALIO.Modules.Storage
 		{
 			LGSessionRequest s = e.m_data as LGSessionRequest;
 			int id = s.cmd().attrInt("photos.about");
-			VELDETOUserPhoto photo = userPhoto(id);
+			VELDETOUserPhoto photo = userPhotoFind(id);
 			if (s.error() > 0) {
 				eventSend(photo.eventInfoName(), photo, s.error());
 				return;
@@ -2017,16 +2012,15 @@ namespace SELSALIO.Modules.Storage
 			}
 		}
 		/// <summary>
-		/// Only the first queued user is sent; the rest of the queue is dropped without a request
-		/// or a notification.
+		/// Only the first queued user is sent; the rest stay queued for the following ticks.
 		/// </summary>
 		protected void queryPresentList()
 		{
 			string userId = "";
 			if (m_queuePresentList.Count > 0) {
 				userId = ((VELDETOUser)m_queuePresentList[0]).m_id.ToString();
+				m_queuePresentList.RemoveAt(0);
 			}
-			m_queuePresentList.Clear();
 			LGData data = LGData.lgData("data");
 				data.nodeAdd("gifts");
 				data.attrAddStr("gifts.user", userId);
