@@ -1712,6 +1712,7 @@ namespace SELSALIO.Game.Bura
                 dci.Add("history", history);
                 lg.Add(dci);
             }
+            base.serialize(UnityEngine.Purchasing.MiniJson.JsonEncode(dict), path);
         }
         public override void onSerialize(string trn)
         {

@@ -520,6 +520,8 @@ namespace SELSALIO.Game.Devatka
 
                 game.Add("history", history);
             }
+
+            base.serialize(UnityEngine.Purchasing.MiniJson.JsonEncode(dict), path);
         }
 
         public override void onSerialize(string turn)
