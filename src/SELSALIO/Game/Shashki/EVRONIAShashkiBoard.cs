@@ -130,7 +130,7 @@ namespace SELSALIO.Game.Shashki
         // Получает клетку белой стойки
         public EVRONIAShashkiCell whiteBarCell()
         {
-            return m_cells[27] as EVRONIAShashkiCell;
+            return m_cells[26] as EVRONIAShashkiCell;
         }
         public EVRONIAShashkiCell blackBarCell()
         {
